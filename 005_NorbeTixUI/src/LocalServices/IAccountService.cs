@@ -1,0 +1,22 @@
+using System.IO.IsolatedStorage;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using NorbeTix.UI.LocalServices;
+using DecisionsFramework.ServiceLayer.Services.Accounts;
+
+namespace NorbeTix.UI.LocalServices
+{
+    /// <summary>
+    /// Exposes the signed-in account to client code.
+    /// </summary>
+    public interface IAccountService
+    {
+        Account Account { get; }
+        /// <summary>
+        /// Answers for the current account only.
+        /// </summary>
+        bool CanViewFolder(string folderId);
+    }
+}

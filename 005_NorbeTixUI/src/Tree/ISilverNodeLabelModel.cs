@@ -1,0 +1,3 @@
+namespace NorbeTix.UI.Tree
+{
+}

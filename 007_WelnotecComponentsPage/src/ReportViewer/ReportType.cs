@@ -1,0 +1,28 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using Welnotec.Components.Page.Helpers;
+using Welnotec.Editors.Editors.ResouceSelector;
+using Welnotec.Editors.Editors.UserControls;
+using Welnotec.Editors.Editors;
+using TorveNor.ServiceLayer.Utilities.Data.TypeEditorProviders;
+using Welnotec.Controls.Helpers;
+
+
+namespace Welnotec.Components.Page.ReportViewer
+{
+    /// <summary>
+    /// ReportsWithGrouping is zero, so it cannot be tested as a flag; All combines SubTotals and
+    /// Matrix, since 0x02 or 0x04 gives 0x06.
+    /// </summary>
+    [Flags]
+    public enum ReportType
+    {
+        ReportsWithGrouping = 0x00,
+        ReportsWithSubTotals = 0x02,
+        ReportsWithMatrix = 0x04,
+        All = 0x06
+    }
+}

@@ -1,0 +1,25 @@
+using System.Xml.Serialization;
+using DecisionsFramework.Design.Properties;
+using DecisionsFramework.Design.Reports;
+using System.ComponentModel;
+
+namespace Welnotec.Controls.ReportDesigner
+{
+	/// <summary>
+	/// Values are explicit so stored or serialized numbers keep their meaning if members are
+	/// reordered.
+	/// </summary>
+	public enum NavigateBehavior
+	{
+		/// <summary>
+		/// Default has no Description.
+		/// </summary>
+		Default = 0,
+		[Description("In Layer")]
+		Layer = 1,
+		[Description("In New Window")]
+		Window = 2,
+		[Description("Portal Navigation")]
+		Portal = 3
+	}
+}

@@ -1,0 +1,16 @@
+using Welnotec.Designers.Flows.Adorners;
+using NorbeTix.UI.Tree;
+using NorbeTix.UI.Resources;
+using NorbeTix.UI.Graphics.Shapes;
+
+namespace Welnotec.Designers.Flows
+{
+    /// <summary>
+    /// The side of a component that a temporary link is drawn from.
+    /// </summary>
+    public enum TempLinkLayerDirection
+    {
+        Inbound,
+        Outbound
+    }
+}

@@ -1,0 +1,23 @@
+using Decisions.Designers.Properties;
+using DecisionsFramework.Design.Properties;
+using DecisionsFramework;
+using Decisions.Forms.Controls.PropertyEditing.Editors;
+using DecisionsFramework.Design.Report.Matrix.Dimensions;
+using Decisions.Forms.Controls.PropertyEditing;
+using Decisions.Forms.Controls.Reports.Matrix.Dimensions;
+using Decisions.Forms.Design.ReportDesigner;
+using DecisionsFramework.Design.Report;
+
+namespace Welnotec.Designers.Reports.Matrix.Editors
+{
+    /// <summary>
+    /// Adds no properties: a total dimension has no field list and uses the base sheet only.
+    /// </summary>
+    public class TotalConfigInfo : DimensionConfigInfo
+    {
+        public TotalConfigInfo(TotalConfig config)
+            : base(config, null)
+        {
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using NorbeTix.UI;
+using NorbeTix.UI.Actions;
+using DecisionsFramework.Design.EntityActions;
+using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
+using System.Collections.Generic;
+
+namespace Welnotec.Host.Actions.Handlers
+{
+    /// <summary>
+    /// Creates a before-save flow for an entity through the entity actions folder service, then
+    /// opens the flow designer.
+    /// </summary>
+    public class CreateEntityBeforeSaveFlowActionHandler : BaseCreateElementRegistrationActionHandler<CreateEntityBeforeSaveFlowAction>
+    {
+        public CreateEntityBeforeSaveFlowActionHandler() :
+            base(ElementType.EntityAction, "")
+        {
+        }
+
+        protected override string CreateElementRegistration(string contextId)
+        {
+            // Folder, name and template come from the creation context.
+            ElementContextInfo info = GetElementContextInfo(contextId);
+            EntityActionsFolderServiceClient client = new EntityActionsFolderServiceClient();
+            return client.CreateEntityBeforeSaveFlow(SilverServices.Context, info.FolderId, info.Name, info.TemplateId);
+        }
+
+        /// <summary>
+        /// The wasCreated argument marks the flow as new for the designer.
+        /// </summary>
+        protected override void OnCreated(string elementId, string folderId)
+        {
+            Dictionary<string, string> args = new Dictionary<string, string>();
+            args.Add("wasCreated", "yes");
+            ShowDesignersHelper.ShowFlowDesigner(elementId, args);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using NorbeTix.UI.Controls.Dialogs;
+using NorbeTix.UI.Dialogs;
+using NorbeTix.UI.SilverServices;
+using DecisionsFramework;
+using DecisionsFramework.ServiceLayer.Actions;
+using DecisionsFramework.ServiceLayer.Actions.Common;
+using DecisionsFramework.ServiceLayer.Utilities;
+using Welnotec.Editors.Approval;
+using Welnotec.Host.Actions.UI;
+using Welnotec.Core.Helpers;
+using System.Windows;
+using DecisionsFramework.SL;
+using NorbeTix.UI.Controls.Layers;
+
+
+namespace Welnotec.Host.Actions.Handlers
+{
+    /// <summary>
+    /// Opens an approval editor in a resizable 640 by 480 dialog for trying out approval creation.
+    /// </summary>
+    public sealed class TestApprovalCreation : BaseActionHandler
+    {
+        public override void Execute(AbstractUserContext userContext, BaseActionType action, string entityID, string entityTypeName, string folderID)
+        {
+            ApprovalEditor approvalEditor = new ApprovalEditor();
+            OKCancelDialog dialog = new OKCancelDialog() { CanResize = true };
+            dialog.SetupDialog("Test Approval Creation", null, approvalEditor, null, new Size(640, 480));
+            dialog.Closed += (a, b) =>
+                                 {
+                                     // Completion is only signalled when the dialog closes with no
+                                     // result set at all; closing with OK or Cancel does not
+                                     // signal it.
+                                     if (!dialog.DialogResult.HasValue)
+                                     {
+                                         OnExecutionCompleted();
+                                     }
+                                 };
+            dialog.Show();
+        }
+    }
+}

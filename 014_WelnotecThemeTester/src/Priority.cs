@@ -1,0 +1,19 @@
+using Welnotec;
+using Welnotec.Designer;
+using System.Windows;
+using System.Windows.Controls;
+using Decisions.SL.UI;
+
+namespace Welnotec.ThemeTester
+{
+    /// <summary>
+    /// Members take values 0 to 3 in order; default is Low.
+    /// </summary>
+    public enum Priority
+    {
+        Low,
+        Normal,
+        High,
+        Urgent
+    }
+}
