@@ -136,7 +136,7 @@ namespace JaltaTec.ChartRenderer
             // The label is hidden when either the counter label setting or the chart label type
             // turns it off.
             bool showLabel = labelBehavior != CounterChartLabelBehavior.None
-                && data.ChartLabelType != ChartLabelType.DontShow;
+                && data.ChartLabelType != ChartLabelType.None;
             // The fonts, formats and brushes are shared by every tile and disposed only when
             // enumeration ends, so a caller must finish or dispose the enumerator.
             using (var valueFont = new Font("Arial", 20, FontStyle.Bold, GraphicsUnit.Pixel))

@@ -77,12 +77,12 @@ namespace JaltaTec.ChartRenderer
                     lbl.AttachMethod = AttachMethodEnum.DataIndex;
                     lbl.AttachMethodData.GroupIndex = 0;
                     lbl.AttachMethodData.PointIndex = 0;
-                    lbl.AttachMethodData.SeriesIndex = colorIndex;
+                    lbl.AttachMethodData.SeriesIndex = chart.ChartGroups[0].ChartData.SeriesList.IndexOf(ds);
                     if (data.ChartLabelType == ChartLabelType.Value)
                         lbl.Text = string.Format("{0}", v);
                     else if (data.ChartLabelType == ChartLabelType.Label)
                         lbl.Text = string.Format("{0}", l);
-                    else if (data.ChartLabelType == ChartLabelType.All)
+                    else if (data.ChartLabelType == ChartLabelType.Both)
                         lbl.Text = string.Format("{0} {1}", l, v);
                     // Centres the label on the slice it is attached to.
                     lbl.Compass = LabelCompassEnum.Center;
