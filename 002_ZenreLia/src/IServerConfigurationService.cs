@@ -4,15 +4,8 @@ using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.ServerManagement;
 using DecisionsFramework.ServiceLayer.Services.ServiceManagement;
 using DecisionsFramework.ServiceLayer.Utilities;
-using DecisionsFramework.Utilities.Diagnostics;
-using DecisionsFramework.Design.ProcessCompiler;
-using DecisionsFramework.Design.Properties.Attributes;
-using DecisionsFramework.Design.Properties;
-using DecisionsFramework.Design.FlowControl;
 using DecisionsFramework;
 using DecisionsFramework.Data.ORMapper;
-using DecisionsFramework.Security;
-using DecisionsFramework.WebSessions;
 
 namespace ZenreLia
 {

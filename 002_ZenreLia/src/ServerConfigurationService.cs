@@ -9,8 +9,6 @@ using DecisionsFramework.ServiceLayer.Services.Portal;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
 using DecisionsFramework.ServiceLayer.Services.Accounts.ActiveDirectory;
 using DecisionsFramework.Data.ORMapper;
-using DecisionsFramework.ServiceLayer.Services.ExecutionLog;
-using DecisionsFramework.ServiceLayer.Services.ServiceStudio.Security;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Utilities;
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Reflection;
-using TorveNor;
-using TorveNor.Utilities;
+using DecisionsFramework;
+using DecisionsFramework.Utilities;
 using ZenreLia.ServicesClients.Generators;
 
 namespace ZenreLia.ServicesClients
@@ -15,7 +15,7 @@ namespace ZenreLia.ServicesClients
     /// </summary>
     public class RuntimeCompiledAssemblyServicesClients
     {
-        private readonly TorveNor.Log log = new TorveNor.Log(typeof(RuntimeCompiledAssemblyServicesClients));
+        private readonly DecisionsFramework.Log log = new DecisionsFramework.Log(typeof(RuntimeCompiledAssemblyServicesClients));
 
         static string[] SilverLightReferences = new string[] {
                                     "mscorlib.dll",

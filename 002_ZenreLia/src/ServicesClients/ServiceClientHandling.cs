@@ -5,10 +5,10 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.IO;
 using System.Runtime.CompilerServices;
-using TorveNor;
-using TorveNor.Utilities;
+using DecisionsFramework;
+using DecisionsFramework.Utilities;
 using System.Linq;
-using TorveNor.ServiceLayer;
+using DecisionsFramework.ServiceLayer;
 using ZenreLia.ServicesClients.Generators;
 using ZenreLia.ServicesClients.Utilities;
 using ZenreLia.ServicesClients.Handlers;
@@ -21,8 +21,8 @@ namespace ZenreLia.ServicesClients
     /// </summary>
     public static class ServiceClientHandling
     {
-        private static TorveNor.Log log = new TorveNor.Log("Server");
-        private static Assembly frameworkAssembly = typeof(TorveNor.ServiceLayer.Services.Folder.IFolderService).Assembly;
+        private static DecisionsFramework.Log log = new DecisionsFramework.Log("Server");
+        private static Assembly frameworkAssembly = typeof(DecisionsFramework.ServiceLayer.Services.Folder.IFolderService).Assembly;
 
         /// <summary>
         /// Handlers run in this order, and the first failure stops those that follow.
@@ -147,7 +147,7 @@ namespace ZenreLia.ServicesClients
                 AbstractServiceClientGenerator generator = generationInfoEntry.CreateGenerator();                
                 // The debug-info setting is read for every handler, so all platforms follow the
                 // same setting.
-                generator.IncludeDebugInfo = TorveNor.ServiceLayer.Settings.GetSettings().GenerateServiceClientsAssemblyDebugInfo;
+                generator.IncludeDebugInfo = DecisionsFramework.ServiceLayer.Settings.GetSettings().GenerateServiceClientsAssemblyDebugInfo;
                 generator.AddKnownTypes(generationInfoEntry.GetKnownTypes());
                 log.LogDebug(null, "Generating Code And Assembly. Generator : {0}", generator); 
                 if (generationInfoEntry.OutputAssemblyPath == null)
