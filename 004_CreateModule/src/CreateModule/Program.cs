@@ -460,9 +460,6 @@ namespace CreateModule {
 					if (options.HasValue(ArgsParser.SwitchOutput))
 						createInfo.OutputDirectory = options[ArgsParser.SwitchOutput].Values[0];
 
-					if (options.HasValue(ArgsParser.SwitchReferencedModule))
-						createInfo.Dependencies = options[ArgsParser.SwitchReferencedModule].Values;
-
 					log.LogDebug(null, "validating input");
 					ValidateBuildRuntimeAssemblyClients(options, createInfo);
 					var runtimeAssemblyPath = options[ArgsParser.SwitchBuildRuntimeAssemblyClients].Values[0];
@@ -499,9 +496,6 @@ namespace CreateModule {
 
 					if (options.HasValue(ArgsParser.SwitchReferences))
 						createInfo.Clients.References = options[ArgsParser.SwitchReferences].Values;
-					if (options.HasValue(ArgsParser.SwitchReferencedModule))
-						createInfo.Dependencies = options[ArgsParser.SwitchReferencedModule].Values;
-
 					createInfo.ModuleName = options[ArgsParser.SwitchBuildSlClients].Values[0];
 
 					log.LogDebug(null, "validating input");
@@ -522,9 +516,6 @@ namespace CreateModule {
 
 					if (options.HasValue(ArgsParser.SwitchReferences))
 						createInfo.Clients.References = options[ArgsParser.SwitchReferences].Values;
-
-					if (options.HasValue(ArgsParser.SwitchReferencedModule))
-						createInfo.Dependencies = options[ArgsParser.SwitchReferencedModule].Values;
 
 					createInfo.ModuleName = options[ArgsParser.SwitchBuildClients].Values[0];
 
@@ -549,9 +540,6 @@ namespace CreateModule {
 
 					if (options.HasValue(ArgsParser.SwitchReferences))
 						createInfo.Clients.References = options[ArgsParser.SwitchReferences].Values;
-
-					if (options.HasValue(ArgsParser.SwitchReferencedModule))
-						createInfo.Dependencies = options[ArgsParser.SwitchReferencedModule].Values;
 
 					createInfo.ModuleName = options[ArgsParser.SwitchBuildModule].Values[0];
 

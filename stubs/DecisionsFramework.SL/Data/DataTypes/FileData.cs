@@ -1,0 +1,20 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): a file's description and
+// a file with its contents, as the server lists and hands out files (XML-serializable).
+using System;
+
+namespace DecisionsFramework.Data.DataTypes
+{
+    public class FileInfoData
+    {
+        public string FileName { get; set; }
+        public string FileExtension { get; set; }
+        public long Length { get; set; }
+        public DateTime LastWriteTime { get; set; }
+    }
+
+    public class FileData
+    {
+        public string FileName { get; set; }
+        public byte[] Contents { get; set; }
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the named-value streams an
+// IWritable object is saved to and read from, and the hooks around reading.
+using System.Collections.Generic;
+
+namespace DecisionsFramework.Design.ConfigurationStorage
+{
+    public interface IWritable
+    {
+        void Read(ReadStream stream);
+        void Save(WriteStream stream);
+    }
+
+    /// <summary>Called before an object's values are read.</summary>
+    public interface IBeforeRead
+    {
+        void BeforeRead();
+    }
+
+    /// <summary>Called after all of an object's values are read.</summary>
+    public interface IReadComplete
+    {
+        void ReadComplete();
+    }
+
+    public class WriteStream
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public void Add(string name, object value)
+        {
+            values[name] = value;
+        }
+
+        public IDictionary<string, object> Values
+        {
+            get { return values; }
+        }
+    }
+
+    public class ReadStream
+    {
+        private readonly Dictionary<string, object> values;
+
+        public ReadStream(IDictionary<string, object> values)
+        {
+            this.values = new Dictionary<string, object>(values ?? new Dictionary<string, object>());
+        }
+
+        public bool ContainsValue(string name)
+        {
+            return values.ContainsKey(name);
+        }
+
+        public T GetValue<T>(string name)
+        {
+            return (T)values[name];
+        }
+    }
+}

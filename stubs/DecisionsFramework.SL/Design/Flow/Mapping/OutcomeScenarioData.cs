@@ -1,0 +1,9 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): one outcome of a flow or
+// rule and the data it gives.
+namespace DecisionsFramework.Design.Flow.Mapping
+{
+    public class OutcomeScenarioData
+    {
+        public DataDescription[] OutputData { get; set; }
+    }
+}

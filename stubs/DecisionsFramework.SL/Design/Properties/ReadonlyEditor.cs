@@ -1,0 +1,10 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): marker attribute [ReadonlyEditor] of the property grid.
+using System;
+
+namespace DecisionsFramework.Design.Properties
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public class ReadonlyEditorAttribute : Attribute
+    {
+    }
+}

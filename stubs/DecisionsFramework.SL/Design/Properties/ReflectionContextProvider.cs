@@ -1,0 +1,194 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the context provider of a
+// local object. Its properties marked [PropertyClassification] become property nodes under category nodes
+// named by the attribute's categories ([CategoryClassification] on the class orders them); [PropertyHidden],
+// [PropertyHiddenByValue] and [BooleanPropertyHidden] keep a property out while they apply. Values are read
+// and written through reflection; a write that shows or hides other properties raises NodeAdded/NodeRemoved.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace DecisionsFramework.Design.Properties
+{
+    public class ReflectionContextProvider : IContextProvider
+    {
+        private Dictionary<string, string[]> visiblePaths;
+
+        public ReflectionContextProvider(object target)
+        {
+            Target = target;
+            visiblePaths = BuildVisiblePaths();
+        }
+
+        public object Target { get; private set; }
+
+        public bool IsAsync
+        {
+            get { return false; }
+        }
+
+        public event ContextProviderNodeChangedHandler NodeChanged;
+        public event ContextProviderSubmitHandler BeforeSubmit;
+
+        public ContextNode[] GetRootNodes()
+        {
+            return GetChildrenNodes(new string[0]);
+        }
+
+        public ContextNode[] GetChildrenNodes(string[] path)
+        {
+            path = path ?? new string[0];
+            var nodes = new List<ContextNode>();
+            foreach (string[] full in visiblePaths.Values)
+            {
+                if (full.Length <= path.Length || !StartsWith(full, path)) continue;
+                string name = full[path.Length];
+                if (nodes.Any(n => n.Name == name)) continue;
+                nodes.Add(full.Length == path.Length + 1
+                    ? (ContextNode)CreatePropertyNode(GetProperty(full))
+                    : new ContextCategoryNode { Name = name, DisplayName = name, Index = GetCategoryIndex(full.Take(path.Length + 1).ToArray()) });
+            }
+            return nodes.ToArray();
+        }
+
+        public object GetValue(string[] path)
+        {
+            return GetProperty(path).GetValue(Target, null);
+        }
+
+        public void SetValue(string[] path, object value)
+        {
+            PropertyInfo property = GetProperty(path);
+            property.SetValue(Target, value, null);
+            Refresh(path);
+        }
+
+        public ValidationIssue[] GetInvalidReasons(string[] path)
+        {
+            IValidationSource source = Target as IValidationSource;
+            if (source == null || path == null || path.Length == 0) return new ValidationIssue[0];
+            string name = path[path.Length - 1];
+            return (source.GetValidationIssues() ?? new ValidationIssue[0]).Where(i => i != null && i.PropertyName == name).ToArray();
+        }
+
+        public object GetEditorConfigurationValue(string[] path, string key)
+        {
+            PropertyInfo property = GetProperty(path);
+            var provider = (PropertyEditorDataProviderAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorDataProviderAttribute));
+            if (provider == null) return null;
+            Dictionary<string, object> data = provider.GetEditorData(Target, new MemberInformation(property));
+            object value;
+            return data != null && data.TryGetValue(key, out value) ? value : null;
+        }
+
+        public T GetEditorConfigurationValue<T>(string[] path, string key)
+        {
+            object value = GetEditorConfigurationValue(path, key);
+            return value is T ? (T)value : default(T);
+        }
+
+        public IContextProvider CreateContextForProperty(string[] path)
+        {
+            return new ReflectionContextProvider(GetValue(path));
+        }
+
+        public IContextProvider CreateContextForProperty(string[] path, int index)
+        {
+            return new ReflectionContextProvider(((IList)GetValue(path))[index]);
+        }
+
+        public void Submit()
+        {
+            ContextProviderSubmitHandler handler = BeforeSubmit;
+            if (handler != null) handler(this);
+        }
+
+        private PropertyInfo GetProperty(string[] path)
+        {
+            if (Target == null || path == null || path.Length == 0)
+                throw new ArgumentException("No property at this path.", "path");
+            string name = path[path.Length - 1];
+            PropertyInfo property = Target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            if (property == null)
+                throw new ArgumentException(string.Format("{0} has no property {1}.", Target.GetType().Name, name), "path");
+            return property;
+        }
+
+        private ContextPropertyNode CreatePropertyNode(PropertyInfo property)
+        {
+            var classification = (PropertyClassificationAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyClassificationAttribute));
+            var editor = (PropertyEditorAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorAttribute));
+            return new ContextPropertyNode
+            {
+                Name = property.Name,
+                DisplayName = classification.DisplayName ?? property.Name,
+                Order = classification.Order,
+                EditorClassName = editor == null ? null : editor.EditorClassName
+            };
+        }
+
+        private int GetCategoryIndex(string[] categoryPath)
+        {
+            foreach (CategoryClassificationAttribute category in Attribute.GetCustomAttributes(Target.GetType(), typeof(CategoryClassificationAttribute)))
+                if (category.CategoryPath.SequenceEqual(categoryPath))
+                    return category.Order;
+            return 0;
+        }
+
+        private Dictionary<string, string[]> BuildVisiblePaths()
+        {
+            var paths = new Dictionary<string, string[]>();
+            if (Target == null) return paths;
+            foreach (PropertyInfo property in Target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var classification = (PropertyClassificationAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyClassificationAttribute));
+                if (classification == null || IsHidden(property)) continue;
+                paths[property.Name] = classification.Categories.Concat(new[] { property.Name }).ToArray();
+            }
+            return paths;
+        }
+
+        private bool IsHidden(PropertyInfo property)
+        {
+            if (Attribute.IsDefined(property, typeof(PropertyHiddenAttribute))) return true;
+            foreach (BooleanPropertyHiddenAttribute hidden in Attribute.GetCustomAttributes(property, typeof(BooleanPropertyHiddenAttribute)))
+                if (ReadOther(hidden.PropertyName) is bool && (bool)ReadOther(hidden.PropertyName)) return true;
+            foreach (PropertyHiddenByValueAttribute hidden in Attribute.GetCustomAttributes(property, typeof(PropertyHiddenByValueAttribute)))
+                if (object.Equals(ReadOther(hidden.PropertyName), hidden.Value) == hidden.HiddenWhenEqual) return true;
+            return false;
+        }
+
+        private object ReadOther(string name)
+        {
+            PropertyInfo other = Target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
+            return other == null ? null : other.GetValue(Target, null);
+        }
+
+        private void Refresh(string[] changedPath)
+        {
+            Dictionary<string, string[]> old = visiblePaths;
+            visiblePaths = BuildVisiblePaths();
+            foreach (var removed in old.Where(p => !visiblePaths.ContainsKey(p.Key)))
+                OnNodeChanged(ContextProviderEventType.NodeRemoved, removed.Value, new ContextPropertyNode { Name = removed.Key, DisplayName = removed.Key });
+            foreach (var added in visiblePaths.Where(p => !old.ContainsKey(p.Key)))
+                OnNodeChanged(ContextProviderEventType.NodeAdded, added.Value, CreatePropertyNode(GetProperty(added.Value)));
+            string[] current;
+            if (visiblePaths.TryGetValue(changedPath[changedPath.Length - 1], out current))
+                OnNodeChanged(ContextProviderEventType.NodeChanged, current, CreatePropertyNode(GetProperty(current)));
+        }
+
+        private void OnNodeChanged(ContextProviderEventType type, string[] path, ContextNode node)
+        {
+            ContextProviderNodeChangedHandler handler = NodeChanged;
+            if (handler != null) handler(this, new ContextProviderEventArgs(type, path, node));
+        }
+
+        private static bool StartsWith(string[] path, string[] prefix)
+        {
+            for (int i = 0; i < prefix.Length; i++)
+                if (path[i] != prefix[i]) return false;
+            return true;
+        }
+    }
+}

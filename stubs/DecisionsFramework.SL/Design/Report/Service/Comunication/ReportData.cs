@@ -1,0 +1,48 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the columns and rows of a
+// report result as the report viewer shows them.
+using DecisionsFramework.ServiceLayer.Services.ContextData;
+
+namespace DecisionsFramework.Design.Report.Service.Comunication
+{
+    public class ReportColumnInfo
+    {
+        public string Title { get; set; }
+        public string FieldName { get; set; }
+        public bool AllowSort { get; set; }
+        public bool AllowGroup { get; set; }
+        public string FullTypeName { get; set; }
+        public bool IsVisible { get; set; }
+        public double Width { get; set; }
+        public SortOrder SortingOrder { get; set; }
+        public TextAlignment Alignment { get; set; }
+    }
+
+    public class ReportRow
+    {
+        /// <summary>The row's values, one per column, named by the column's FieldName.</summary>
+        public DataPair[] Data { get; set; }
+        public EntityReportAction[] EntityActions { get; set; }
+        public string PreviewText { get; set; }
+    }
+
+    public class ResultData
+    {
+        public ReportColumnInfo[] Columns { get; set; }
+        public ReportRow[] Rows { get; set; }
+    }
+
+    /// <summary>How a report is laid out: its columns, groupings and sorts.</summary>
+    public class ReportConfiguration
+    {
+        public ReportColumnInfo[] Columns { get; set; }
+        public string[] Groups { get; set; }
+        public string[] Sorts { get; set; }
+    }
+
+    /// <summary>A report as it is being viewed.</summary>
+    public class ReportViewContext
+    {
+        public ReportConfiguration Configuration { get; set; }
+        public DecisionsFramework.Design.Report.SubcalcFields.SubCalcFieldDefinition[] SubTotals { get; set; }
+    }
+}

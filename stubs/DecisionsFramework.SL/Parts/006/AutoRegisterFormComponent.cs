@@ -1,0 +1,27 @@
+// Stand-in for the outside framework's form component marker (DecisionsFramework.Design.AutoRegisterFormComponent,
+// assembly DecisionsFramework.SL). CreateModule's SilverlightComponentsParser finds the components of a client dll by
+// this exact type name and reads its Name and Category into the module's Components.xml, which the form designer's
+// toolbox and the runtime use to create each component by its class name.
+using System;
+
+namespace DecisionsFramework.Design
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class AutoRegisterFormComponent : Attribute
+    {
+        public AutoRegisterFormComponent(string name)
+        {
+            Name = name;
+        }
+
+        public AutoRegisterFormComponent(string name, string category)
+        {
+            Name = name;
+            Category = category;
+        }
+
+        public string Name { get; private set; }
+
+        public string Category { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the export elements the
+// page parts hand to the print/export service for a matrix and for a chart (which the server renders as
+// an image). Data classes only.
+using DecisionsFramework.Design.Report;
+using DecisionsFramework.Design.Report.SubcalcFields;
+
+namespace DecisionsFramework.Design.Page.Layouts
+{
+    public class ExportMatrixView : ExportElement
+    {
+        public string ComponentId { get; set; }
+        public string FolderId { get; set; }
+        public string ReportId { get; set; }
+        public string ReportContextId { get; set; }
+    }
+
+    public class ExportChartView : ExportElement
+    {
+        public string ComponentId { get; set; }
+        public string FolderId { get; set; }
+        public string ReportId { get; set; }
+        public ChartInfo ChartInfo { get; set; }
+        public SubCalcFieldDefinition[] Series { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): small types the picker,
+// array and dialog controls of part 008 use (called members only).
+using System;
+
+namespace DecisionsFramework
+{
+    /// <summary>An error that tells the user a business rule stops the operation.</summary>
+    public class BusinessRuleException : Exception
+    {
+        public BusinessRuleException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace DecisionsFramework.Utilities
+{
+    /// <summary>Enum values shown as their names, e.g. in combo boxes, and parsed back.</summary>
+    public static class EnumUtility
+    {
+        public static string[] GetNames(Type enumType)
+        {
+            return Enum.GetNames(enumType);
+        }
+
+        public static string GetName(Type enumType, object value)
+        {
+            return Enum.GetName(enumType, value);
+        }
+
+        public static T GetValue<T>(string name)
+        {
+            return (T)Enum.Parse(typeof(T), name, false);
+        }
+    }
+}
+
+namespace DecisionsFramework.Design.Properties
+{
+    /// <summary>How the entries of an array editor are ordered.</summary>
+    public enum ArraySortOrder
+    {
+        None,
+        SortAscending,
+        SortDescending
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Actions
+{
+    /// <summary>
+    /// Names the header whose actions the server returns for an entity picker node; only its full
+    /// name is sent.
+    /// </summary>
+    public sealed class ActionsForEntityPickerHeader
+    {
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Actions.Common
+{
+    /// <summary>The kind of text box a get-text action asks with.</summary>
+    public enum GetTextType
+    {
+        Default,
+        Multiline
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): kinds of entity actions and how actions are searched.
+namespace DecisionsFramework.ServiceLayer.Actions
+{
+    public enum EntityActionType
+    {
+    }
+
+    public enum ActionSearchType
+    {
+        ActionActive
+    }
+}

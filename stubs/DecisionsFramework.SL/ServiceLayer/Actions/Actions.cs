@@ -1,0 +1,100 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): actions the server offers
+// on entities, their headers, and the message sent when one has run.
+namespace DecisionsFramework.ServiceLayer.Actions
+{
+    /// <summary>What the client refreshes after an action has run.</summary>
+    public enum RefreshScope
+    {
+    }
+
+    /// <summary>Names the client class that handles an action.</summary>
+    public class SilverLightActionHandler
+    {
+        public string ClassName { get; set; }
+    }
+
+    public class BaseActionType
+    {
+        public string Name { get; set; }
+        public string Category { get; set; }
+        public int Order { get; set; }
+        public string ActionGroupName { get; set; }
+        public bool IsDefaultGridAction { get; set; }
+        public bool AllowSingleActions { get; set; }
+        public string InvokeEntityId { get; set; }
+        public string InvokeEntityType { get; set; }
+        public SilverLightActionHandler SilverLightActionHandler { get; set; }
+        public string ActionUniqueName { get; set; }
+        public RefreshScope RefreshScope { get; set; }
+        public bool RequiresLeaseCheck { get; set; }
+    }
+
+    /// <summary>The short form of an action the server lists for an entity.</summary>
+    public class ActionHeader
+    {
+        public string Name { get; set; }
+        public string Category { get; set; }
+        public int Order { get; set; }
+        public bool AllowSingleActions { get; set; }
+        public bool IsDefaultGridAction { get; set; }
+        public bool IsViewElementPreviewAction { get; set; }
+        public string ActionUniqueName { get; set; }
+    }
+
+    /// <summary>An entity an action runs on, as the client knows it.</summary>
+    public class EntityActionInfo
+    {
+        public string FolderID { get; set; }
+        public string EntityClassName { get; set; }
+        public string EntityID { get; set; }
+        public string ActionID { get; set; }
+    }
+
+    /// <summary>An entity an action runs on, as the server takes it.</summary>
+    public class EntityAction
+    {
+        public string ActionUniqueName { get; set; }
+        public string EntityId { get; set; }
+        public string EntityTypeName { get; set; }
+        public string EntityFolderId { get; set; }
+    }
+
+    /// <summary>Sent on the actions bus when an action has run.</summary>
+    public class ActionMessage
+    {
+        public string FolderID { get; set; }
+        public RefreshScope RefreshScope { get; set; }
+        public string ActionName { get; set; }
+        public string ActionTypeName { get; set; }
+        public bool RequiresLeaseCheck { get; set; }
+        public string ActionUniqueName { get; set; }
+        public EntityActionInfo[] Entities { get; set; }
+    }
+
+    public enum NavigateType
+    {
+        NewWindow
+    }
+
+    /// <summary>The header of an action that opens a folder.</summary>
+    public class NavigateActionHeader : ActionHeader
+    {
+        public string FolderId { get; set; }
+        public NavigateType NavigationType { get; set; }
+    }
+
+    /// <summary>An action that opens a folder.</summary>
+    public class NavigateToFolderAction : BaseActionType
+    {
+        public string FolderId { get; set; }
+        public NavigateType NavigationType { get; set; }
+    }
+
+    /// <summary>An action offered for several selected entities at once, with the entities it applies to.</summary>
+    public class GroupAction
+    {
+        public string Name { get; set; }
+        public BaseActionType Action { get; set; }
+        public EntityAction[] Entities { get; set; }
+    }
+}

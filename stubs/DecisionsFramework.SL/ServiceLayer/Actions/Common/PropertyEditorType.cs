@@ -1,0 +1,11 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): how an object is edited.
+namespace DecisionsFramework.ServiceLayer.Actions.Common
+{
+    public enum PropertyEditorType
+    {
+        DefaultDialog,
+        ArrayEditor,
+        DataAssociation,
+        Property
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): contract of the server's
+// AccountService (the operations the client calls) and its client, which reaches the implementation registered
+// with ServiceClientFactory (no server here).
+using DecisionsFramework.SL;
+using DecisionsFramework.ServiceLayer.Utilities;
+using System;
+
+namespace DecisionsFramework.ServiceLayer.Services.Accounts
+{
+    public interface IAccountServiceContract
+    {
+        void CheckUserContext(AbstractUserContext userContext);
+        Account GetCurrentAccount(AbstractUserContext userContext);
+    }
+
+    public class AccountServiceClient : ServiceClientBase<IAccountServiceContract>
+    {
+        public void CheckUserContext(AbstractUserContext userContext)
+        {
+            Invoke("CheckUserContext", s => s.CheckUserContext(userContext));
+        }
+
+        public Account GetCurrentAccount(AbstractUserContext userContext)
+        {
+            return Invoke("GetCurrentAccount", s => s.GetCurrentAccount(userContext));
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the kinds of designer
+// elements the configuration storage holds.
+namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
+{
+    public enum ElementType
+    {
+        Data,
+        Flow,
+        FlowOrBlock,
+        OptionTemplate,
+        Page,
+        Role,
+        Rule,
+        Validation
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): what the portal knows of the
+// signed-in user at start-up.
+using DecisionsFramework.ServiceLayer.Services.Accounts;
+
+namespace DecisionsFramework.ServiceLayer.Services.Portal
+{
+    public class UserPortalSetupInfo
+    {
+        public Account UserAccount { get; set; }
+    }
+}

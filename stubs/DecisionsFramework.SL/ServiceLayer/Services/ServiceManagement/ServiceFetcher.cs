@@ -1,0 +1,14 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): contract of the service
+// that hands the client its dynamic libraries, and its client.
+using DecisionsFramework.SL;
+
+namespace DecisionsFramework.ServiceLayer.Services.ServiceManagement
+{
+    public interface IServiceFetcher
+    {
+    }
+
+    public class ServiceFetcherClient : ServiceClientBase<IServiceFetcher>, IServiceFetcher
+    {
+    }
+}

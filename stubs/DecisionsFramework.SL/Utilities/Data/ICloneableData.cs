@@ -1,0 +1,8 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): data that can hand out a copy of itself.
+namespace DecisionsFramework.Utilities.Data
+{
+    public interface ICloneableData
+    {
+        object CloneData();
+    }
+}
