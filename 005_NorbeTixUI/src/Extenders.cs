@@ -21,6 +21,14 @@ namespace NorbeTix.UI
         /// <param name="location"><see cref="GlobalPoint"/> to verify.</param>
         /// <param name="element">Element where the location belongs.</param>
         /// <returns>True if the <see cref="GlobalPoint"/> is inside the specified element, false otherwise.</returns>
+        /// <summary>
+        /// The T provided to source by it or its parents (see ProviderHelper).
+        /// </summary>
+        public static T GetProvidedStuff<T>(DependencyObject source)
+        {
+            return Providers.ProviderHelper.GetProvidedStuff<T>(source);
+        }
+
         public static bool IsInside(this GlobalPoint location, UIElement element)
         {
             var point = location.GetPoint(element);
@@ -417,7 +425,7 @@ namespace NorbeTix.UI
         {
             // The nullable check must come first, because Nullable<int> itself would fail
             // IsNumber.
-            if (type.IsNullable())
+            if (type.IsNullableType())
             {
                 return type.GetGenericArguments()[0].IsNumber();
             }
@@ -429,7 +437,7 @@ namespace NorbeTix.UI
 
         public static bool IsEnumOrNullableEnum(this Type type)
         {
-            if (type.IsNullable())
+            if (type.IsNullableType())
             {
                 return type.GetGenericArguments()[0].IsEnum;
             }

@@ -18,7 +18,6 @@ using System.Linq;
 using System.IO;
 using System.Reflection;
 using NorbeTix.UI;
-using NorbeTix.UI.Services;
 using NorbeTix.UI.Workers;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Contexts;
@@ -31,19 +30,14 @@ using DecisionsFramework.ServiceLayer.Services.Portal;
 using NorbeTix.UI.Controls.Workers;
 using Welnotec.Core.IsolatedCache;
 using System.Windows.Controls;
-using NorbeTix.UI.Core.Data;
 using NorbeTix.UI.Logging;
 using System.ServiceModel;
 using DecisionsFramework.ServiceLayer.Services.Approvals;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Tracking;
 using DecisionsFramework.Utilities.Data;
 using DecisionsFramework.Utilities.Messaging;
-using Welnotec.Core.Helpers;
 using System.Windows.Controls.Primitives;
-using Welnotec.Core.AttachedPropertyBehaviors;
-using Welnotec.Core.Layers.PopupLayers;
 using System.Globalization;
 using DecisionsFramework.Client;
 using Decisions.Client;
@@ -103,7 +97,7 @@ namespace Welnotec.Core
         {            
             this.UnhandledException += new EventHandler<ApplicationUnhandledExceptionEventArgs>(OnApplicationUnhandledException);
             this.Startup += new StartupEventHandler(OnApplicationStartup);
-            this.Exit += new EventHandler(OnApplicationExit);            
+            this.Exit += OnApplicationExit;            
         }
 
      
@@ -397,7 +391,7 @@ namespace Welnotec.Core
 
             ((ScriptObject)HtmlPage.Window).Invoke("scroll", left, top); // this forces the scroll offset to the remembered value, if the screen size is increased all the way then the scroll offset gets reset to (0,0)
 
-            base.Host.Settings.EnableAutoZoom = this.useZoomFactor;
+            this.Host.Settings.EnableAutoZoom = this.useZoomFactor;
         }
 
         #endregion
@@ -432,7 +426,7 @@ namespace Welnotec.Core
                 this.minHeight = Convert.ToDouble(this.initParams["minHeight"]);
             if (this.initParams.ContainsKey("useBrowserZoom"))
                 this.useZoomFactor = Convert.ToBoolean(this.initParams["useBrowserZoom"]);
-            base.Host.Settings.EnableAutoZoom = this.useZoomFactor;
+            this.Host.Settings.EnableAutoZoom = this.useZoomFactor;
 
             string startColor = String.Empty;
             string stopColor = String.Empty;
@@ -464,9 +458,9 @@ namespace Welnotec.Core
             // Otherwise it gets a vertical gradient built from startcolor and stopcolor, or from
             // the built-in colors when those are missing or empty.
             if (this.isHosted)
-                base.RootVisual = new RootVisualHolder() { Background = new SolidColorBrush(Colors.Transparent) };
+                this.RootVisual = new RootVisualHolder() { Background = new SolidColorBrush(Colors.Transparent) };
             else
-                base.RootVisual = new RootVisualHolder() { Background = brush };
+                this.RootVisual = new RootVisualHolder() { Background = brush };
 
             this.syncContext = SynchronizationContext.Current;
 
@@ -583,7 +577,7 @@ namespace Welnotec.Core
             }
             catch (Exception ex)
             {
-                Extenders.LogFatal(ex);
+                NorbeTix.UI.Logging.Extenders.LogFatal(ex);
             }
 
             // This also stops the worker run early, so OnWorkerCompleted sees isContextValid false
@@ -746,7 +740,7 @@ namespace Welnotec.Core
                 return;
             }
 
-            ((RootVisualHolder)base.RootVisual).RootVisual = rootVisual;
+            ((RootVisualHolder)this.RootVisual).RootVisual = rootVisual;
 
             ISilverContext context = rootVisual as ISilverContext;
 

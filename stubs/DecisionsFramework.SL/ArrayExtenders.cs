@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace DecisionsFramework
 {
-    public static class ArrayExtenders
+    public static partial class ArrayExtenders
     {
         /// <summary>True when <paramref name="array"/> begins with every element of <paramref name="prefix"/>, in order.</summary>
         public static bool StartsWith<T>(this T[] array, T[] prefix)

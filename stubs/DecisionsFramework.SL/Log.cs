@@ -25,13 +25,13 @@ namespace DecisionsFramework
         All = Debug | Info | Warning | Error | Fatal
     }
 
-    public interface ILogWriter
+    public partial interface ILogWriter
     {
         void Write(LogData obj);
     }
 
     /// <summary>One log entry.</summary>
-    public class LogData
+    public partial class LogData
     {
         /// <summary>An entry whose message is <paramref name="format"/> filled with <paramref name="args"/>.</summary>
         public LogData(LogSeverity level, string category, string format, params object[] args)
@@ -60,7 +60,7 @@ namespace DecisionsFramework
         }
     }
 
-    public class Log
+    public partial class Log
     {
         private static readonly List<ILogWriter> writers = new List<ILogWriter>();
         private static readonly HashSet<string> disabledCategories = new HashSet<string>();
@@ -116,6 +116,11 @@ namespace DecisionsFramework
         public void LogError(object source, string message, params object[] args)
         {
             Write(LogSeverity.Error, null, message, args);
+        }
+
+        public void LogError(object source, Exception ex)
+        {
+            Write(LogSeverity.Error, ex, ex == null ? null : ex.Message, null);
         }
 
         public void LogException(object source, Exception ex, string message)

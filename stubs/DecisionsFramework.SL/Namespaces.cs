@@ -17,3 +17,5 @@ namespace DecisionsFramework.ServiceLayer.Services.Utility { internal static cla
 namespace DecisionsFramework.ServiceLayer.Services.Versioning { internal static class NamespaceMarker { } }
 namespace DecisionsFramework.Utilities.Extenders { internal static class NamespaceMarker { } }
 namespace DecisionsFramework.Utilities.Security { internal static class NamespaceMarker { } }
+// The maker's client namespace outside DecisionsFramework.*, imported by the application class.
+namespace Decisions.Client { internal static class NamespaceMarker { } }

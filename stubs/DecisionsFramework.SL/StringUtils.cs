@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace DecisionsFramework
 {
-    public static class StringUtils
+    public static partial class StringUtils
     {
         /// <summary>Plain text of an HTML fragment: line and paragraph breaks become new lines, other tags go, entities are decoded.</summary>
         public static string HtmlToAscii(string html)
@@ -42,7 +42,7 @@ namespace DecisionsFramework
         }
 
         /// <summary>The names and unescaped values of a query string ("a=1&amp;b=2", with or without the leading "?").</summary>
-        public static IDictionary<string, string> UriQueryToDictionary(string query)
+        public static Dictionary<string, string> UriQueryToDictionary(string query)
         {
             var result = new Dictionary<string, string>();
             if (string.IsNullOrEmpty(query)) return result;

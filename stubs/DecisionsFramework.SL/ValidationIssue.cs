@@ -9,7 +9,7 @@ namespace DecisionsFramework
 {
     /// <summary>Marks a class whose properties carry validation rule attributes (such as [EmptyStringRule]).</summary>
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class ValidationRulesAttribute : Attribute
+    public partial class ValidationRulesAttribute : Attribute
     {
     }
 
@@ -17,18 +17,27 @@ namespace DecisionsFramework
     {
         Fatal,
         Break,
-        High
+        High,
+        Blocker,
+        Confirm,
+        Low,
+        NoBreak,
+        NonCritical,
+        Pause,
+        Save,
+        Unset,
+        Warning
     }
 
-    public interface IValidationSource
+    public partial interface IValidationSource
     {
         ValidationIssue[] GetValidationIssues();
     }
 
-    public static class ValidationEngine
+    public static partial class ValidationEngine
     {
         /// <summary>
-        /// False when the object reports an issue that blocks (Fatal or Break), or when its class is marked
+        /// False when the object reports an issue that blocks (Fatal, Break or Blocker), or when its class is marked
         /// [ValidationRules] and a property marked [EmptyStringRule] holds an empty string.
         /// </summary>
         public static bool IsValid(object target)
@@ -42,12 +51,12 @@ namespace DecisionsFramework
             IValidationSource source = target as IValidationSource;
             if (source == null) return true;
             foreach (ValidationIssue issue in source.GetValidationIssues() ?? new ValidationIssue[0])
-                if (issue != null && (issue.Level == BreakLevel.Fatal || issue.Level == BreakLevel.Break)) return false;
+                if (issue != null && (issue.Level == BreakLevel.Fatal || issue.Level == BreakLevel.Break || issue.Level == BreakLevel.Blocker)) return false;
             return true;
         }
     }
 
-    public class ValidationIssue
+    public partial class ValidationIssue
     {
         public ValidationIssue(object source, string reason, string detail = null, BreakLevel issueType = BreakLevel.Fatal, string propertyName = null)
         {
@@ -56,6 +65,12 @@ namespace DecisionsFramework
             Detail = detail;
             Level = issueType;
             PropertyName = propertyName;
+        }
+
+        /// <summary>An issue about no particular object: its reason, detail and level.</summary>
+        public ValidationIssue(string reason, string detail, BreakLevel issueType)
+            : this(null, reason, detail, issueType)
+        {
         }
 
         public object Source { get; set; }

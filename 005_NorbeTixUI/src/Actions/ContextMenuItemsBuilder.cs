@@ -2,26 +2,16 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using System.Windows.Controls;
-using TorveNor;
-using TorveNor.ServiceLayer.Actions;
-using TorveNor.ServiceLayer.Actions.Common;
-using TorveNor.ServiceLayer.Services.Navigation;
-using Silverlight.Common;
-using Silverlight.Common.ActionHandlers;
-using Silverlight.Common.ActionHandlers.Async;
-using Silverlight.Common.ServiceLocation;
-using Silverlight.UI.Controls;
-using Silverlight.UI.Services.Common;
-using TorveNor.ServiceLayer.Services.Folder;
-using TorveNor.Utilities;
-using TorveNor.Utilities.Messaging;
+using DecisionsFramework;
+using DecisionsFramework.ServiceLayer.Actions;
+using DecisionsFramework.ServiceLayer.Actions.Common;
+using DecisionsFramework.ServiceLayer.Services.Navigation;
+using DecisionsFramework.ServiceLayer.Services.Folder;
+using DecisionsFramework.Utilities;
+using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.EditTemplates;
 using NorbeTix.UI.Actions.Interfaces;
-using NorbeTix.UI.DataSourceRegistration;
-using NorbeTix.UI.Context;
-using NorbeTix.UI.ClientLogic.Navigation;
 
 namespace NorbeTix.UI.Actions
 {
@@ -106,6 +96,11 @@ namespace NorbeTix.UI.Actions
 		public static ContextMenuItem[] BuildActions(IEnumerable<BaseActionType> actions, string entityClassName, string entityId, string folderId)
 		{
 			return BuildActions(actions, entityClassName, entityId, folderId, false);
+		}
+
+		public static ContextMenuItem[] BuildActions(IEnumerable<ActionHeader> actions, string entityClassName, string entityId)
+		{
+			return BuildActions(actions, entityClassName, entityId, null, false);
 		}
 
 		public static ContextMenuItem[] BuildActions(IEnumerable<ActionHeader> actions, string entityClassName, string entityId, string folderId)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using NorbeTix.UI.Extensions;
+using static NorbeTix.UI.Extensions;
 using DecisionsFramework.Utilities.Extenders;
 
 namespace NorbeTix.UI.Adorners {
@@ -283,7 +283,7 @@ namespace NorbeTix.UI.Adorners {
 		}
 		public void RemoveAdorners(UIElement target) {
 			// Works on a copy because RemoveAdorner changes Children while iterating.
-			var adorners = new List<UIElement>(this.Children);
+			var adorners = new List<UIElement>(System.Linq.Enumerable.OfType<UIElement>(this.Children));
 			foreach (UIElement child in adorners) {
 				UIElement adornedElement = GetAttachedToElement(child);
 				if (adornedElement == target)
@@ -295,7 +295,7 @@ namespace NorbeTix.UI.Adorners {
 		/// survives.
 		/// </summary>
 		public void RemoveAllAdorners() {
-			var adorners = new List<UIElement>(this.Children);
+			var adorners = new List<UIElement>(System.Linq.Enumerable.OfType<UIElement>(this.Children));
 			foreach (UIElement child in adorners) {
 				UIElement adornedElement = GetAttachedToElement(child);
 				if (adornedElement != null)

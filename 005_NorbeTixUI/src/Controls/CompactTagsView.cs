@@ -926,6 +926,14 @@ namespace NorbeTix.UI.Controls
             this.AddTagNoteAction(tagView, note);
         }
 
+        /// <summary>
+        /// Deleting a note stores an empty note for the tag.
+        /// </summary>
+        private void view_DeleteTagNote(CompactTagView tagView)
+        {
+            this.AddTagNoteAction(tagView, string.Empty);
+        }
+
         #endregion
 
         #region Deleting

@@ -1,5 +1,4 @@
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Tooltips;
 using NorbeTix.UI.Themes;
 
 using System;

@@ -162,7 +162,7 @@ namespace NorbeTix.UI.Controls
             if (this.presenter == null)
                 return null;
 
-            var item = this.presenter.Children.FirstOrDefault((element) => { return (element is MenuItemView) && (element as MenuItemView).Item.Label == label; }) as FrameworkElement;
+            var item = this.presenter.Children.OfType<UIElement>().FirstOrDefault((element) => { return (element is MenuItemView) && (element as MenuItemView).Item.Label == label; }) as FrameworkElement;
             if (item != null)
             {
                 (item as MenuItemView).IsSelected = true;

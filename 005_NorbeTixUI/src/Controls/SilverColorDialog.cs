@@ -245,7 +245,7 @@ namespace NorbeTix.UI.Controls
             tabTheme.Visibility = ShowBrushes ? Visibility.Visible : Visibility.Collapsed;
             // With one visible tab the header strip is hidden and the panel border is shown
             // instead; with two or more the header is shown and the border is not.
-            int count = tabControl.Items.Count(item => ((TabItem)item).Visibility == Visibility.Visible);
+            int count = tabControl.Items.Cast<object>().Count(item => ((TabItem)item).Visibility == Visibility.Visible);
             tabControl.ShowTabHeader = (count > 1);
             ShowPanelBorder = (count == 1);
 

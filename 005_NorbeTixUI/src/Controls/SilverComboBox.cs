@@ -883,7 +883,7 @@ namespace NorbeTix.UI.Controls
         private void RaiseSelectedItemsChanged(Object oldValue, Object newValue)
         {
             if (this.SelectionChanged != null)
-                this.SelectionChanged(this, new SelectionChangedEventArgs(new[] { oldValue }.ToList(), new[] { newValue }.ToList()));
+                this.SelectionChanged(this, new SelectionChangedEventArgs(System.Windows.Controls.Primitives.Selector.SelectionChangedEvent, new[] { oldValue }.ToList(), new[] { newValue }.ToList()));
         }
 
         private Boolean CanRaiseTextChangedEvent()

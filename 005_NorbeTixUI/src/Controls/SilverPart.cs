@@ -8,13 +8,11 @@ using DecisionsFramework.ServiceLayer.Utilities;
 using NorbeTix.UI.Adorners;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core;
-using NorbeTix.UI.ImageResources;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Providers.Traversing;
 using System.Security;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.Design.Properties;
@@ -514,7 +512,7 @@ namespace NorbeTix.UI.Controls
             // handlers are removed here.
             base.Initialize( );
             // Sometime even the test harness fails to detach from events, so we check here to make sure it has occurred.
-            if ( ( EnvironmentState & ( SilverEnvironmentState.Designer | SilverEnvironmentState.Runtime ) ) == 0 )
+            if ( ( EnvironmentState & ( SilverEnvironmentState.Design | SilverEnvironmentState.Runtime ) ) == 0 )
             {
                 this.UnsubscribeToTemplatePartEvents ( );
             }

@@ -17,13 +17,13 @@ namespace NorbeTix.UI.Core
 	/// ClientEventsHandler.Initialize() and disconnect ClientEventsHandler.UnregisterClientSession()
 	/// 
 	/// Functions to Start and Stop a polling for events are there too.
-	/// ClientEventsHandler.StartPooling(), ClientEventsHandler.StopPooling(). 
+	/// ClientEventsHandler.StartPolling(), ClientEventsHandler.StopPolling(). 
 	/// ClientEventsHandler.GetNow() will immediately retrieve the events blocking until they've been retrieved.
 	/// 
 	/// Registration to an event is made using the Register function, which maps the event to a local notification bus.
 	/// ClientEventsHandler.Register(eventId, localBusName).
 	/// </summary>
-	public sealed class ClientEventsHandler
+	public sealed partial class ClientEventsHandler
 	{
 		private static DecisionsFramework.Log log = new DecisionsFramework.Log(typeof(ClientEventsHandler));
 		private static System.Threading.Timer timer = null;
@@ -58,7 +58,7 @@ namespace NorbeTix.UI.Core
 				ClientEventsHandler.timer.Dispose();
 				ClientEventsHandler.timer = null;
 			}
-			// The timer is created with no due time, so nothing polls until StartPooling or
+			// The timer is created with no due time, so nothing polls until StartPolling or
 			// RestoreSession arms it.
 			ClientEventsHandler.timer = new System.Threading.Timer(new System.Threading.TimerCallback(ClientEventsHandler.DoWork));
 			ClientEventsHandler.poolingEnabled = false;
@@ -190,7 +190,7 @@ namespace NorbeTix.UI.Core
 				SilverServices.ClientEventsService.UnRegisterForEvent(SilverServices.Context, ClientEventsHandler.ClientEventSessionId, eventId);
 			}
 		}
-		public static void StartPooling()
+		public static void StartPolling()
 		{
 			bool lockTaken = false;
 			try
@@ -216,7 +216,7 @@ namespace NorbeTix.UI.Core
 				}
 			}
 		}
-		public static void StopPooling()
+		public static void StopPolling()
 		{
 			bool lockTaken = false;
 			try
@@ -382,6 +382,7 @@ namespace NorbeTix.UI.Core
 					ClientEventsHandler.log.LogDebug((object) null, "getting events for session {0}", new object[]{ClientEventsHandler.clientEventsSessionID});
 					eventsForSession = SilverServices.ClientEventsService.GetEventsForSession(SilverServices.Context, ClientEventsHandler.ClientEventSessionId);
 					ClientEventsHandler.log.LogDebug((object) null, "{0} events were received. Processing events now.", new object[]{eventsForSession.Length});
+					ClientEventsHandler.lastPollTime = DateTime.UtcNow;
 					ClientEventsHandler.SendNotificationsForEvents(eventsForSession);
 					SilverUtils.IsSHMAvailable = true;
 				}
@@ -416,7 +417,7 @@ namespace NorbeTix.UI.Core
 		{
 			if (SilverUtils.IsApplicationShutingDown)
 			{
-				ClientEventsHandler.StopPooling();
+				ClientEventsHandler.StopPolling();
 				return false;
 			}
 			return true;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using NorbeTix.UI.Core.PortalAccess;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Contexts;
 using DecisionsFramework.Design.Properties;

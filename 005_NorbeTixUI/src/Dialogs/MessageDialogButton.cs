@@ -16,6 +16,9 @@ namespace NorbeTix.UI.Dialogs
       No      = 4,
       Cancel  = 8,
       Retry   = 16,
-      Abort   = 32
+      Abort   = 32,
+      YesNo   = Yes | No,
+      OKCancel = OK | Cancel,
+      YesNoCancel = Yes | No | Cancel
     }
 }

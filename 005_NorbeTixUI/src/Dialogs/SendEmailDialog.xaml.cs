@@ -8,8 +8,6 @@ namespace NorbeTix.UI.Dialogs
 	using System.Windows.Documents;
 	using System.Windows.Media.Animation;
 	using NorbeTix.UI.Controls;
-	using NorbeTix.UI.ResourceProviders;
-	using NorbeTix.UI.ResourceProviders.ServiceLayer;
 	using DecisionsFramework.ServiceLayer.Actions.Common;
 	using DecisionsFramework.ServiceLayer.Actions.FileStore;
 	using DecisionsFramework.SL;

@@ -57,7 +57,7 @@ namespace NorbeTix.UI.Dialogs
         }
 
         /// <summary>
-        /// Returns the names of every enum member whose bits are all set in Buttons, in declaration
+        /// Returns the names of every single-flag enum member whose bit is set in Buttons, in declaration
         /// order. A zero-valued member always passes the test, since (flags &amp; 0) == 0.
         /// </summary>
         private List<string> GetSelectedButtons()
@@ -79,7 +79,7 @@ namespace NorbeTix.UI.Dialogs
             foreach (var v in enumValues)
             {
                 int vInt = Convert.ToInt32(v);
-                if (vInt == (flags & vInt))
+                if (vInt == (flags & vInt) && (vInt & (vInt - 1)) == 0)
                     buttonsList.Add(Enum.GetName(typeof(MessageDialogButton), vInt));
             }
             return buttonsList; 

@@ -6,14 +6,11 @@ namespace NorbeTix.UI.Export
     using NorbeTix.UI.Workers;
     using DecisionsFramework.ServiceLayer.Actions.Common;
     using DecisionsFramework.ServiceLayer.Actions.FileStore;
-    using NorbeTix.UI.ResourceProviders;
     using System.IO;
     using NorbeTix.UI.Dialogs;
     using System.Windows;
     using NorbeTix.UI.Controls;
     using DecisionsFramework.Design.ViewModel;
-    using Controls.PremadeForms.LegacyReports;
-    using NorbeTix.UI.ResourceProviders.ServiceLayer;
     using NorbeTix.UI.Core.FormDesignerModel;
     using DecisionsFramework.Utilities;
 

@@ -10,11 +10,7 @@ using System.Windows.Media.Animation;
 using DecisionsFramework.Serialization;
 
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Core.DragDrop;
-using NorbeTix.UI.Designers.Forms;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Forms.Controls;
-using NorbeTix.UI.Forms.ActionBinding;
 using System.Runtime.CompilerServices;
 
 namespace NorbeTix.UI.Forms

@@ -18,5 +18,9 @@ namespace NorbeTix.UI.LocalServices
         /// Answers for the current account only.
         /// </summary>
         bool CanViewFolder(string folderId);
+        /// <summary>
+        /// Prepares the session's actions for the current account (called once at startup).
+        /// </summary>
+        void SetupSessionActionsType();
     }
 }

@@ -8,7 +8,6 @@ using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Controls;
-using ConfigService = NorbeTix.UI.SilverServices.ConfigSerivce;
 
 namespace Welnotec.Core.Dialogs
 {
@@ -37,7 +36,7 @@ namespace Welnotec.Core.Dialogs
             // and listener setup are sent back to the UI thread once the id is known.
             SilverDispatcher.StartSafeThread(delegate
             {
-                editingContext = ConfigService.RegisterElementInfoContext(SilverServices.Context, folderId, elementType, templateId, behaviorType, subElementType);
+                editingContext = SilverServices.ConfigSerivce.RegisterElementInfoContext(SilverServices.Context, folderId, elementType, templateId, behaviorType, subElementType);
                 SilverDispatcher.SafeSend(delegate
                 {
                     contextEditor.SetContextBuilder(new RemoteContextBuilder(editingContext, false));
@@ -76,12 +75,12 @@ namespace Welnotec.Core.Dialogs
                 return;
             }
 
-            ElementContextInfo info = ConfigService.GetElementInfoFromContext(SilverServices.Context, editingContext);
+            ElementContextInfo info = SilverServices.ConfigSerivce.GetElementInfoFromContext(SilverServices.Context, editingContext);
             // A preview needs a template basis and a non-empty template id. Otherwise the preview
             // panel is hidden.
             if (info.BasedOn == CreateElementBasedOn.Template && string.IsNullOrEmpty(info.TemplateId) == false)
             {
-                DesignerFolderItem item = ConfigService.GetDesignerItem(SilverServices.Context, info.TemplateId);
+                DesignerFolderItem item = SilverServices.ConfigSerivce.GetDesignerItem(SilverServices.Context, info.TemplateId);
                 if (item == null)
                 {
                     throw new InvalidOperationException(string.Format("Element registration with id '{0}' not found.", info.TemplateId));
@@ -135,7 +134,7 @@ namespace Welnotec.Core.Dialogs
                 ClientEventsHandler.UnRegister(editingContext);
             }
             // Unregistering runs on a worker thread, like the other server calls.
-            SilverDispatcher.StartThread(() => ConfigService.UnRegisterElementInfoContext(SilverServices.Context, editingContext));
+            SilverDispatcher.StartThread(() => SilverServices.ConfigSerivce.UnRegisterElementInfoContext(SilverServices.Context, editingContext));
         }
     }
 }

@@ -17,8 +17,6 @@ using DecisionsFramework.ServiceLayer.Services.ServiceManagement;
 using DecisionsFramework.ServiceLayer.Utilities;
 using NorbeTix.UI;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Services.ServiceManagement;
-using NorbeTix.UI.Startup;
 using NorbeTix.UI.Workers;
 
 #endregion
@@ -174,7 +172,7 @@ namespace Welnotec.Core.IsolatedCache {
                 } else {
                     StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(fileInfo.FileName, UriKind.Relative));
                     if (resourceInfo != null) {
-                        DynamicKnownTypes.GetInstance().UpdateKnownType(fileInfo.FileName, resourceInfo.Stream);
+                        DynamicKnownTypesHelper.UpdateKnownType(fileInfo.FileName, resourceInfo.Stream);
                         if (worker != null) worker.ShowMessage("{0} loaded from xap.", fileInfo.FileName);
                         result = true;
                     }

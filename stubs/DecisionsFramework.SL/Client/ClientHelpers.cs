@@ -8,7 +8,7 @@ using DecisionsFramework.Utilities;
 
 namespace DecisionsFramework.Client
 {
-    public static class UserCultureHelper
+    public static partial class UserCultureHelper
     {
         /// <summary>Name of the culture the client runs in (e.g. "en-US"); null keeps the system's.</summary>
         public static string CurrentCultureName { get; set; }
@@ -33,7 +33,7 @@ namespace DecisionsFramework.Client
     }
 
     /// <summary>Keeps the metadata of user-defined data types the client has looked up, by type name.</summary>
-    public class DefinedTypeMetadataResolver : IDefinedTypeResolver
+    public partial class DefinedTypeMetadataResolver : IDefinedTypeResolver
     {
         private readonly Dictionary<string, object> metadata = new Dictionary<string, object>();
 
@@ -44,7 +44,7 @@ namespace DecisionsFramework.Client
     }
 
     /// <summary>The client side of approval chains.</summary>
-    public class ApprovalChainClientSideHelper
+    public partial class ApprovalChainClientSideHelper
     {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the settings of the designers.
 namespace DecisionsFramework.Design
 {
-    public class DesignerSettings
+    public partial class DesignerSettings
     {
     }
 }

@@ -2,12 +2,12 @@
 // an application (read with XmlSerializer), naming the theme bundled with it.
 namespace DecisionsFramework.SL
 {
-    public class ApplicationManifestInfo
+    public partial class ApplicationManifestInfo
     {
         public ApplicationManifestTheme Theme { get; set; }
     }
 
-    public class ApplicationManifestTheme
+    public partial class ApplicationManifestTheme
     {
         public string Name { get; set; }
     }

@@ -3,16 +3,16 @@
 namespace DecisionsFramework.SL
 {
     /// <summary>Storage on the client machine.</summary>
-    public interface ILocalStorage
+    public partial interface ILocalStorage
     {
     }
 
     /// <summary>A file in the client's isolated storage.</summary>
-    public class IsolatedFileInfo
+    public partial class IsolatedFileInfo
     {
     }
 
-    public class SystemInformation
+    public partial class SystemInformation
     {
     }
 }

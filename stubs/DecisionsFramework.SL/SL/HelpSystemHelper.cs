@@ -4,7 +4,7 @@ using DecisionsFramework.ServiceLayer.Services.HelpSystem;
 
 namespace DecisionsFramework.SL
 {
-    public static class HelpSystemHelper
+    public static partial class HelpSystemHelper
     {
         private static readonly System.Collections.Generic.Dictionary<string, string> messages = new System.Collections.Generic.Dictionary<string, string>();
 

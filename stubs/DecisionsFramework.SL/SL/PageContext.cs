@@ -4,7 +4,7 @@ using DecisionsFramework.ServiceLayer.Utilities;
 
 namespace DecisionsFramework.SL
 {
-    public class PageContext
+    public partial class PageContext
     {
         public PageContext(string pageId, string folderId)
         {

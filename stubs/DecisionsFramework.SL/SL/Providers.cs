@@ -5,12 +5,12 @@ using System.Reflection;
 
 namespace DecisionsFramework.SL
 {
-    public interface IAssemblyResolver
+    public partial interface IAssemblyResolver
     {
         IEnumerable<Assembly> GetAssemblies();
     }
 
-    public interface IThreadPoolProvider
+    public partial interface IThreadPoolProvider
     {
         IThreadPool ThreadPool { get; }
         IThreadPool GetNamedPool(string poolName);

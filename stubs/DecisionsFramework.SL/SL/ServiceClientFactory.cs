@@ -1,9 +1,12 @@
-// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the factory the generated
-// service clients go through. The real one opens WCF channels to the server at BaseUrl; the server can't
-// be had here, so the factory keeps an in-process registry instead: a host or a test registers an object
-// implementing a service contract (RegisterService), and every client of that contract calls it. With
-// nothing registered, a call fails with EndpointNotFoundException ("no server"), the error a client gets
-// when the server can't be reached.
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the factory the service
+// clients go through. The real one opens WCF channels to the server at BaseUrl; the server can't be had
+// here, so the factory keeps an in-process registry instead. Each service has a contract interface
+// (IXxxServiceContract, the operations the client calls) and a client class (XxxServiceClient) whose
+// methods hand the call to whatever a host or a test registered for the contract
+// (ServiceClientFactory.RegisterService<IXxxServiceContract>(impl)). With nothing registered, a call fails
+// with EndpointNotFoundException ("No server: ..."), the error a client gets when the server can't be
+// reached, and the client passes it on to its caller. Contracts and clients are partial, so the
+// operations another part calls can be added beside them.
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
@@ -11,7 +14,7 @@ using DecisionsFramework.ServiceLayer.Services.ServiceManagement;
 
 namespace DecisionsFramework.SL
 {
-    public sealed class ServiceClientFactory
+    public sealed partial class ServiceClientFactory
     {
         private static readonly ServiceClientFactory instance = new ServiceClientFactory();
         private static readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
@@ -75,7 +78,7 @@ namespace DecisionsFramework.SL
     /// Base of the service clients: each call looks up the contract's implementation through the
     /// factory, logs like the generated clients do, and passes errors on to the caller.
     /// </summary>
-    public abstract class ServiceClientBase<TContract> where TContract : class
+    public abstract partial class ServiceClientBase<TContract> where TContract : class
     {
         private readonly Log log;
 

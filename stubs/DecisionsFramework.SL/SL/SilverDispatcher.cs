@@ -9,7 +9,7 @@ using System.Windows.Threading;
 
 namespace DecisionsFramework.SL
 {
-    public static class SilverDispatcher
+    public static partial class SilverDispatcher
     {
         private static readonly Log log = new Log("SilverDispatcher");
         private static Dispatcher dispatcher;

@@ -15,7 +15,7 @@ namespace DecisionsFramework.Utilities
     }
 
     /// <summary>One edit: First/FirstIndex refer to the old list, Second/SecondIndex to the new one.</summary>
-    public class Difference<T>
+    public partial class Difference<T>
     {
         public DifferenceType Type { get; set; }
         public T First { get; set; }
@@ -24,7 +24,7 @@ namespace DecisionsFramework.Utilities
         public int SecondIndex { get; set; }
     }
 
-    public static class ArrayUtilities
+    public static partial class ArrayUtilities
     {
         public static bool IsEmpty<T>(T[] array)
         {
@@ -110,7 +110,7 @@ namespace DecisionsFramework.Utilities
         }
     }
 
-    public static class EnumerableExtenders
+    public static partial class EnumerableExtenders
     {
         /// <summary>The edits between two sequences whose items are matched by <paramref name="same"/> (no change edits).</summary>
         public static IEnumerable<Difference<T>> GetDifferences<T>(this IEnumerable<T> first, IEnumerable<T> second, Func<T, T, bool> same)

@@ -2,13 +2,13 @@
 // user-defined data types; a change of such a type on the server invalidates what was looked up.
 namespace DecisionsFramework.Utilities
 {
-    public interface IDefinedTypeResolver
+    public partial interface IDefinedTypeResolver
     {
         /// <summary>Forgets what is known of the named type.</summary>
         void Invalidate(string typeName);
     }
 
-    public static class DecisionsTypeHelper
+    public static partial class DecisionsTypeHelper
     {
         private static IDefinedTypeResolver resolver;
 

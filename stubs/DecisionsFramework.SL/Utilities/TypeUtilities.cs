@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace DecisionsFramework.Utilities
 {
-    public static class TypeUtilities
+    public static partial class TypeUtilities
     {
         /// <summary>
         /// The type named by a full or assembly-qualified name; null when no loaded assembly holds it.

@@ -1,5 +1,4 @@
 using System.Linq;
-using NorbeTix.UI.Charting.Controls;
 using NorbeTix.UI.Controls.Charting.Primitives;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.Report;

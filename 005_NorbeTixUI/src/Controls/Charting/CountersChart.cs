@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
-using NorbeTix.UI.Charting.Controls;
 using NorbeTix.UI.Controls.Charting.Primitives;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Utilities;
@@ -68,7 +67,7 @@ namespace NorbeTix.UI.Controls.Charting
             // by FindNMaxElements keep their own counters.
             if (this.ChartInfo.PutAnyGroupOverXIntoOtherCategory && this.ChartInfo.GroupsOverXCount < this.DataSource.Count)
             {
-                PutInGroup = this.ChartHost.FindNMaxElements(DataSource, this.ChartInfo.GroupsOverXCount);
+                PutInGroup = ChartHost.FindNMaxElements(DataSource, this.ChartInfo.GroupsOverXCount);
             }
 
             double currentValue = 0.0;

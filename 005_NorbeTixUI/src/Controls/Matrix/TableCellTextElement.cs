@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using NorbeTix.Contracts.UI;
 
 namespace NorbeTix.UI.Controls.Matrix
 {

@@ -9,7 +9,6 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Providers;
-using NorbeTix.Contracts.UI;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Design.Report.Matrix.IntersectionTemplate;

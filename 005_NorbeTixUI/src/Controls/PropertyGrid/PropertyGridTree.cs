@@ -19,7 +19,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// </summary>
 	public sealed class PropertyGridTree : SilverTree, IObjectEditor
 	{
-		private Silverlight.UI.Contexts.ISilverContext editorSilverContext = null;
+		private NorbeTix.UI.Contexts.ISilverContext editorSilverContext = null;
 		private EditorInformation editorInformation = null;
 
 		bool _hideTopLevelGroup = false;
@@ -102,7 +102,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		/// IObjectEditor getters return them. IsEmbedded is copied into the model here, so set it
 		/// before calling.
 		/// </summary>
-		public void Initialize(Silverlight.UI.Contexts.ISilverContext context, DecisionsFramework.Design.Properties.IContextProvider provider, DecisionsFramework.Design.Properties.EditorInformation information)
+		public void Initialize(NorbeTix.UI.Contexts.ISilverContext context, DecisionsFramework.Design.Properties.IContextProvider provider, DecisionsFramework.Design.Properties.EditorInformation information)
 		{
 			this.editorSilverContext = context;
 			this.editorInformation = information;

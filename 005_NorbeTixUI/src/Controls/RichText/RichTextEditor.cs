@@ -9,7 +9,6 @@ using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.Design.Properties;
-using NorbeTix.UI.Services;
 using C1.Silverlight.RichTextBox;
 using C1.Silverlight.RichTextBox.Documents;
 using System.Text.RegularExpressions;

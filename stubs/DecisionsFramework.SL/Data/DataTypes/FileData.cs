@@ -4,7 +4,7 @@ using System;
 
 namespace DecisionsFramework.Data.DataTypes
 {
-    public class FileInfoData
+    public partial class FileInfoData
     {
         public string FileName { get; set; }
         public string FileExtension { get; set; }
@@ -12,7 +12,7 @@ namespace DecisionsFramework.Data.DataTypes
         public DateTime LastWriteTime { get; set; }
     }
 
-    public class FileData
+    public partial class FileData
     {
         public string FileName { get; set; }
         public byte[] Contents { get; set; }

@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): a size of the user interface.
 namespace DecisionsFramework.Data.DataTypes
 {
-    public class UISize
+    public partial class UISize
     {
     }
 }

@@ -4,25 +4,25 @@ using System.Collections.Generic;
 
 namespace DecisionsFramework.Design.ConfigurationStorage
 {
-    public interface IWritable
+    public partial interface IWritable
     {
         void Read(ReadStream stream);
         void Save(WriteStream stream);
     }
 
     /// <summary>Called before an object's values are read.</summary>
-    public interface IBeforeRead
+    public partial interface IBeforeRead
     {
         void BeforeRead();
     }
 
     /// <summary>Called after all of an object's values are read.</summary>
-    public interface IReadComplete
+    public partial interface IReadComplete
     {
         void ReadComplete();
     }
 
-    public class WriteStream
+    public partial class WriteStream
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -37,7 +37,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
         }
     }
 
-    public class ReadStream
+    public partial class ReadStream
     {
         private readonly Dictionary<string, object> values;
 

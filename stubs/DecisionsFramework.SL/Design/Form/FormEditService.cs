@@ -8,12 +8,12 @@ using System;
 
 namespace DecisionsFramework.Design.Form
 {
-    public interface IFormEditServiceContract
+    public partial interface IFormEditServiceContract
     {
         string GetEditObjectContext(AbstractUserContext userContext, DataPair input);
     }
 
-    public class FormEditServiceClient : ServiceClientBase<IFormEditServiceContract>
+    public partial class FormEditServiceClient : ServiceClientBase<IFormEditServiceContract>
     {
         public string GetEditObjectContext(AbstractUserContext userContext, DataPair input)
         {

@@ -4,14 +4,14 @@ using DecisionsFramework.Design.Page.Layouts;
 namespace DecisionsFramework.Design.Page
 {
     /// <summary>Where the printed page comes from.</summary>
-    public class PrintContext
+    public partial class PrintContext
     {
         public string FolderName { get; set; }
         public string FolderPath { get; set; }
         public string PageName { get; set; }
     }
 
-    public class PDFSettings
+    public partial class PDFSettings
     {
         public ExportElement PrintTemplate { get; set; }
     }

@@ -9,7 +9,7 @@ using System;
 
 namespace DecisionsFramework.Design.Page
 {
-    public interface IPrintExportServiceContract
+    public partial interface IPrintExportServiceContract
     {
         void SendExportedFileInEmail(AbstractUserContext userContext, string exportFolderId, SimpleEmail mail);
         long GetExportedFileSize(AbstractUserContext userContext, string exportFolderId);
@@ -20,7 +20,7 @@ namespace DecisionsFramework.Design.Page
         string GetJobResult(AbstractUserContext userContext, string jobId);
     }
 
-    public class PrintExportServiceClient : ServiceClientBase<IPrintExportServiceContract>
+    public partial class PrintExportServiceClient : ServiceClientBase<IPrintExportServiceContract>
     {
         public void SendExportedFileInEmail(AbstractUserContext userContext, string exportFolderId, SimpleEmail mail)
         {

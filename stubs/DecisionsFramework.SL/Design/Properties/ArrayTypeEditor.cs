@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class ArrayTypeEditorAttribute : Attribute
+    public partial class ArrayTypeEditorAttribute : Attribute
     {
         public ArrayTypeEditorAttribute(bool canAdd, bool canRemove, bool canReorder, bool canEdit)
         {

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class BooleanPropertyHiddenAttribute : Attribute
+    public partial class BooleanPropertyHiddenAttribute : Attribute
     {
         public BooleanPropertyHiddenAttribute(string propertyName)
         {

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class CategoryClassificationAttribute : Attribute
+    public partial class CategoryClassificationAttribute : Attribute
     {
         public CategoryClassificationAttribute(int order, params string[] categoryPath)
         {

@@ -12,8 +12,10 @@ namespace DecisionsFramework.Design.Properties
 
     public delegate void ContextProviderSubmitHandler(IContextProvider sender);
 
-    public interface IContextProvider
+    public partial interface IContextProvider
     {
+        /// <summary>Id of the context on the server; null for a context that lives only on the client.</summary>
+        string ContextID { get; }
         bool IsAsync { get; }
         ContextNode[] GetRootNodes();
         ContextNode[] GetChildrenNodes(string[] path);
@@ -37,7 +39,7 @@ namespace DecisionsFramework.Design.Properties
         NodeChanged
     }
 
-    public class ContextProviderEventArgs : EventArgs
+    public partial class ContextProviderEventArgs : EventArgs
     {
         public ContextProviderEventArgs(ContextProviderEventType eventType, string[] path, ContextNode node)
         {
@@ -52,26 +54,26 @@ namespace DecisionsFramework.Design.Properties
         public ContextNode Node { get; private set; }
     }
 
-    public abstract class ContextNode
+    public abstract partial class ContextNode
     {
         public string Name { get; set; }
         public string DisplayName { get; set; }
     }
 
-    public class ContextCategoryNode : ContextNode
+    public partial class ContextCategoryNode : ContextNode
     {
         /// <summary>Sort position among the categories of one level.</summary>
         public int Index { get; set; }
     }
 
-    public class ContextPropertyNode : ContextNode
+    public partial class ContextPropertyNode : ContextNode
     {
         public int Order { get; set; }
         public string EditorClassName { get; set; }
     }
 
     /// <summary>A member of an object as seen by the property grid.</summary>
-    public class MemberInformation
+    public partial class MemberInformation
     {
         public MemberInformation(PropertyInfo property)
         {
@@ -92,7 +94,7 @@ namespace DecisionsFramework.Design.Properties
     }
 
     /// <summary>An object editor offered for an object: its display name, class and kind.</summary>
-    public class EditorInformation
+    public partial class EditorInformation
     {
         public string Name { get; set; }
         public string EditorClassName { get; set; }
@@ -100,12 +102,12 @@ namespace DecisionsFramework.Design.Properties
     }
 
     /// <summary>An editor of the property grid.</summary>
-    public interface IEditor
+    public partial interface IEditor
     {
     }
 
     /// <summary>What an editor host shows an editor in.</summary>
-    public class EditorHost
+    public partial class EditorHost
     {
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class EditableDropDownEditorAttribute : Attribute
+    public partial class EditableDropDownEditorAttribute : Attribute
     {
         public EditableDropDownEditorAttribute(string[] options)
         {

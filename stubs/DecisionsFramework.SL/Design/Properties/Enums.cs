@@ -4,7 +4,19 @@ namespace DecisionsFramework.Design.Properties
     public enum SelectStringEditorType
     {
         Dropdown,
-        Explicit_Refresh
+        Explicit_Refresh,
+        AdhocDropDown,
+        Combobox,
+        Designer,
+        Dictionary,
+        DropDown,
+        DropDownList,
+        DropdownList,
+        Editable,
+        FormatString,
+        ListOnly,
+        RadioDropDown,
+        UserEntry
     }
 
     public enum ObjectEditorType

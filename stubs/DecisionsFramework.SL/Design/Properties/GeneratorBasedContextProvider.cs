@@ -8,7 +8,7 @@ using DecisionsFramework.Design.Properties.Internal;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public class GeneratorBasedContextProvider : IContextProvider
+    public partial class GeneratorBasedContextProvider : IContextProvider, IEditableContextProvider
     {
         private ContextGenerator rootGenerator;
 
@@ -26,6 +26,12 @@ namespace DecisionsFramework.Design.Properties
         public virtual bool IsAsync
         {
             get { return false; }
+        }
+
+        /// <summary>Null: this context lives only on the client.</summary>
+        public string ContextID
+        {
+            get { return null; }
         }
 
         public event ContextProviderNodeChangedHandler NodeChanged;
@@ -73,6 +79,35 @@ namespace DecisionsFramework.Design.Properties
             return FindProperty(path).CreateContextForProperty(null);
         }
 
+        public IDictionary<string, object> GetEditorConfiguration(string[] path)
+        {
+            return FindProperty(path).Editable().GetEditorConfiguration(FindProperty(path).SourcePath);
+        }
+
+        public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
+        {
+            PropertyGenerator property = FindProperty(path);
+            return property.Editable().AddValueAndCreateContext(property.SourcePath, itemType);
+        }
+
+        public void RemoveValue(string[] path, int index)
+        {
+            PropertyGenerator property = FindProperty(path);
+            property.Editable().RemoveValue(property.SourcePath, index);
+        }
+
+        public void MoveValueUp(string[] path, int index)
+        {
+            PropertyGenerator property = FindProperty(path);
+            property.Editable().MoveValueUp(property.SourcePath, index);
+        }
+
+        public void MoveValueDown(string[] path, int index)
+        {
+            PropertyGenerator property = FindProperty(path);
+            property.Editable().MoveValueDown(property.SourcePath, index);
+        }
+
         public IContextProvider CreateContextForProperty(string[] path, int index)
         {
             return FindProperty(path).CreateContextForProperty(index);
@@ -116,7 +151,7 @@ namespace DecisionsFramework.Design.Properties.Internal
     public delegate void ContextGeneratorChangedHandler(ContextProviderEventType type, string[] path, ContextNode node);
 
     /// <summary>A node of a generator-based context: a category or a property.</summary>
-    public abstract class ContextGenerator
+    public abstract partial class ContextGenerator
     {
         public abstract string Name { get; }
         public abstract ContextNode Node { get; }
@@ -147,17 +182,22 @@ namespace DecisionsFramework.Design.Properties.Internal
         }
     }
 
-    public abstract class PropertyGenerator : ContextGenerator
+    public abstract partial class PropertyGenerator : ContextGenerator
     {
         public abstract object GetValue();
         public abstract void SetValue(object value);
         public abstract ValidationIssue[] GetInvalidReasons();
         public abstract object GetEditorConfigurationValue(string key);
         public abstract IContextProvider CreateContextForProperty(int? index);
+
+        /// <summary>The provider and path the property's list operations go to.</summary>
+        public abstract string[] SourcePath { get; }
+
+        public abstract IEditableContextProvider Editable();
     }
 
     /// <summary>A category holding sub-categories and properties.</summary>
-    public class GenericCategoryGenerator : ContextGenerator
+    public partial class GenericCategoryGenerator : ContextGenerator
     {
         private readonly List<ContextGenerator> children = new List<ContextGenerator>();
         private readonly ContextCategoryNode node;
@@ -228,7 +268,7 @@ namespace DecisionsFramework.Design.Properties.Internal
     }
 
     /// <summary>A property of another context provider, shown at a place of this one.</summary>
-    public class WrapperPropertyGenerator : PropertyGenerator
+    public partial class WrapperPropertyGenerator : PropertyGenerator
     {
         private readonly IContextProvider context;
         private readonly string[] path;
@@ -259,6 +299,18 @@ namespace DecisionsFramework.Design.Properties.Internal
         public override IContextProvider CreateContextForProperty(int? index)
         {
             return index.HasValue ? context.CreateContextForProperty(path, index.Value) : context.CreateContextForProperty(path);
+        }
+
+        public override string[] SourcePath
+        {
+            get { return path; }
+        }
+
+        public override IEditableContextProvider Editable()
+        {
+            IEditableContextProvider editable = context as IEditableContextProvider;
+            if (editable == null) throw new NotSupportedException(context.GetType().Name + " does not support this operation.");
+            return editable;
         }
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class LongTextPropertyEditorAttribute : Attribute
+    public partial class LongTextPropertyEditorAttribute : Attribute
     {
         public LongTextPropertyEditorAttribute(int height)
         {

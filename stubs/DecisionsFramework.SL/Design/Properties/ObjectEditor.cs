@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class ObjectEditorAttribute : Attribute
+    public partial class ObjectEditorAttribute : Attribute
     {
         public ObjectEditorAttribute(string editorClassName, ObjectEditorType editorType, string displayName)
         {

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class PropertyClassificationAttribute : Attribute
+    public partial class PropertyClassificationAttribute : Attribute
     {
         public PropertyClassificationAttribute(int order, string displayName, params string[] categories)
         {

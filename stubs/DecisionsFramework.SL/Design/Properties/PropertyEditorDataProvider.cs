@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public abstract class PropertyEditorDataProviderAttribute : PropertyEditorAttribute
+    public abstract partial class PropertyEditorDataProviderAttribute : PropertyEditorAttribute
     {
         protected PropertyEditorDataProviderAttribute(string editorClassName)
             : base(editorClassName)

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class PropertyHiddenByValueAttribute : Attribute
+    public partial class PropertyHiddenByValueAttribute : Attribute
     {
         public PropertyHiddenByValueAttribute(string propertyName, object value)
             : this(propertyName, value, true)

@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class ReadonlyEditorAttribute : Attribute
+    public partial class ReadonlyEditorAttribute : Attribute
     {
     }
 }

@@ -11,7 +11,7 @@ using System.Reflection;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public class ReflectionContextProvider : IContextProvider
+    public partial class ReflectionContextProvider : IContextProvider, IEditableContextProvider
     {
         private Dictionary<string, string[]> visiblePaths;
 
@@ -22,6 +22,12 @@ namespace DecisionsFramework.Design.Properties
         }
 
         public object Target { get; private set; }
+
+        /// <summary>Null: this context lives only on the client.</summary>
+        public string ContextID
+        {
+            get { return null; }
+        }
 
         public bool IsAsync
         {
@@ -80,6 +86,94 @@ namespace DecisionsFramework.Design.Properties
             Dictionary<string, object> data = provider.GetEditorData(Target, new MemberInformation(property));
             object value;
             return data != null && data.TryGetValue(key, out value) ? value : null;
+        }
+
+        public IDictionary<string, object> GetEditorConfiguration(string[] path)
+        {
+            PropertyInfo property = GetProperty(path);
+            var provider = (PropertyEditorDataProviderAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorDataProviderAttribute));
+            return provider == null ? null : provider.GetEditorData(Target, new MemberInformation(property));
+        }
+
+        /// <summary>
+        /// Adds a new instance of <paramref name="itemType"/> (or of the list's element type when it is null)
+        /// to the list or array at <paramref name="path"/>.
+        /// </summary>
+        public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
+        {
+            PropertyInfo property = GetProperty(path);
+            Type type = string.IsNullOrEmpty(itemType) ? ElementType(property.PropertyType) : DecisionsFramework.Utilities.TypeUtilities.FindTypeByFullName(itemType);
+            if (type == null) throw new ArgumentException("Unknown item type " + itemType, "itemType");
+            object item = Activator.CreateInstance(type);
+            List<object> items = ReadList(property);
+            items.Add(item);
+            WriteList(property, items, path);
+            return new ReflectionContextProvider(item);
+        }
+
+        public void RemoveValue(string[] path, int index)
+        {
+            PropertyInfo property = GetProperty(path);
+            List<object> items = ReadList(property);
+            items.RemoveAt(index);
+            WriteList(property, items, path);
+        }
+
+        public void MoveValueUp(string[] path, int index)
+        {
+            Swap(path, index, index - 1);
+        }
+
+        public void MoveValueDown(string[] path, int index)
+        {
+            Swap(path, index, index + 1);
+        }
+
+        private void Swap(string[] path, int index, int other)
+        {
+            PropertyInfo property = GetProperty(path);
+            List<object> items = ReadList(property);
+            if (index < 0 || other < 0 || index >= items.Count || other >= items.Count) return;
+            object item = items[index];
+            items[index] = items[other];
+            items[other] = item;
+            WriteList(property, items, path);
+        }
+
+        private List<object> ReadList(PropertyInfo property)
+        {
+            var list = new List<object>();
+            IEnumerable values = property.GetValue(Target, null) as IEnumerable;
+            if (values != null)
+                foreach (object value in values) list.Add(value);
+            return list;
+        }
+
+        /// <summary>Stores the items back: a new array for an array property, else into the (new or existing) list.</summary>
+        private void WriteList(PropertyInfo property, List<object> items, string[] path)
+        {
+            Type type = property.PropertyType;
+            object value;
+            if (type.IsArray)
+            {
+                Array array = Array.CreateInstance(type.GetElementType(), items.Count);
+                for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                value = array;
+            }
+            else
+            {
+                IList list = (property.GetValue(Target, null) as IList) ?? (IList)Activator.CreateInstance(type);
+                list.Clear();
+                foreach (object item in items) list.Add(item);
+                value = list;
+            }
+            SetValue(path, value);
+        }
+
+        private static Type ElementType(Type listType)
+        {
+            if (listType.IsArray) return listType.GetElementType();
+            return listType.IsGenericType ? listType.GetGenericArguments()[0] : typeof(object);
         }
 
         public T GetEditorConfigurationValue<T>(string[] path, string key)

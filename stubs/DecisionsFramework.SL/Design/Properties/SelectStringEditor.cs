@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class SelectStringEditorAttribute : Attribute
+    public partial class SelectStringEditorAttribute : Attribute
     {
         public SelectStringEditorAttribute(SelectStringEditorType editorType)
         {

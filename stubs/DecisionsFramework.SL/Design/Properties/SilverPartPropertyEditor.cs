@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.Properties
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class SilverPartPropertyEditorAttribute : Attribute
+    public partial class SilverPartPropertyEditorAttribute : Attribute
     {
         public SilverPartPropertyEditorAttribute(string nullText, string trueText, string falseText)
         {

@@ -27,7 +27,7 @@ namespace DecisionsFramework.Design.Report
         None
     }
 
-    public class ChartInfo : INotifyPropertyChanged
+    public partial class ChartInfo : INotifyPropertyChanged
     {
         private ChartLabelType chartLabelType;
         private int groupsOverXCount;
@@ -79,7 +79,7 @@ namespace DecisionsFramework.Design.Report
     }
 
     /// <summary>Settings of a chart whose values are shown as counters colored low/normal/high by thresholds.</summary>
-    public abstract class CounterChartInfoBase : ChartInfo
+    public abstract partial class CounterChartInfoBase : ChartInfo
     {
         private double lowValue, normalValue, highValue, historicalValue;
         private HistoricalValueMode historicalValueMode;
@@ -94,11 +94,11 @@ namespace DecisionsFramework.Design.Report
         public bool ReverseLowAndHighStyles { get { return reverseLowAndHighStyles; } set { Set(ref reverseLowAndHighStyles, value); } }
     }
 
-    public class CounterChartInfo : CounterChartInfoBase
+    public partial class CounterChartInfo : CounterChartInfoBase
     {
     }
 
-    public class CountersChartInfo : CounterChartInfoBase
+    public partial class CountersChartInfo : CounterChartInfoBase
     {
     }
 
@@ -106,11 +106,14 @@ namespace DecisionsFramework.Design.Report
     {
         None,
         Ascending,
-        Descending
+        Descending,
+        Unknown
     }
 
     /// <summary>An action offered on a report row's entity.</summary>
-    public class EntityReportAction
+    public partial class EntityReportAction
     {
+        public string EntityID { get; set; }
+        public string EntityTypeName { get; set; }
     }
 }

@@ -2,7 +2,7 @@
 // ("Category.Field") into the data category and the field.
 namespace DecisionsFramework.Design.Text
 {
-    public static class TextMergeVariableTreeHelper
+    public static partial class TextMergeVariableTreeHelper
     {
         /// <summary>False (and nulls) when the key has no "." separating a category from a field.</summary>
         public static bool TryToGetCategoryAndField(string key, out string category, out string field)

@@ -1,5 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): folder data the folder
 // service hands to pickers and browsers (data only, the members the client parts read).
+using System;
+
 namespace DecisionsFramework.ServiceLayer.Services.Folder
 {
     /// <summary>One entity type a picker lists, with the optional extension type it must carry.</summary>
@@ -18,6 +20,14 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public string EntityFolderID { get; set; }
         public bool Hidden { get; set; }
         public bool ShowInTree { get; set; }
+        public string FullPath { get; set; }
+        public string EntityDescription { get; set; }
+        public string FolderBehaviorType { get; set; }
+        public string State { get; set; }
+        public string CreatedBy { get; set; }
+        public DateTime CreatedOnDate { get; set; }
+        public string ModifiedBy { get; set; }
+        public DateTime ModifiedDate { get; set; }
     }
 
     /// <summary>A user's favourite: the referenced entity and the name it was pinned under.</summary>

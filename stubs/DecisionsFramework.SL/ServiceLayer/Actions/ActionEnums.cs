@@ -3,6 +3,10 @@ namespace DecisionsFramework.ServiceLayer.Actions
 {
     public enum EntityActionType
     {
+        Add,
+        RuntimeControlsAction,
+        UserActionPage,
+        Edit
     }
 
     public enum ActionSearchType

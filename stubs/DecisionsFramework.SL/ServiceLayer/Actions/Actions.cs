@@ -8,15 +8,16 @@ namespace DecisionsFramework.ServiceLayer.Actions
     }
 
     /// <summary>Names the client class that handles an action.</summary>
-    public class SilverLightActionHandler
+    public partial class SilverLightActionHandler
     {
         public string ClassName { get; set; }
     }
 
-    public class BaseActionType
+    public partial class BaseActionType
     {
         public string Name { get; set; }
         public string Category { get; set; }
+        public string SubCategory { get; set; }
         public int Order { get; set; }
         public string ActionGroupName { get; set; }
         public bool IsDefaultGridAction { get; set; }
@@ -30,7 +31,7 @@ namespace DecisionsFramework.ServiceLayer.Actions
     }
 
     /// <summary>The short form of an action the server lists for an entity.</summary>
-    public class ActionHeader
+    public partial class ActionHeader
     {
         public string Name { get; set; }
         public string Category { get; set; }
@@ -38,11 +39,13 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public bool AllowSingleActions { get; set; }
         public bool IsDefaultGridAction { get; set; }
         public bool IsViewElementPreviewAction { get; set; }
+        public bool IsAddRootFolderWithBehavior { get; set; }
+        public bool IsAddSubFolderWithBehavior { get; set; }
         public string ActionUniqueName { get; set; }
     }
 
     /// <summary>An entity an action runs on, as the client knows it.</summary>
-    public class EntityActionInfo
+    public partial class EntityActionInfo
     {
         public string FolderID { get; set; }
         public string EntityClassName { get; set; }
@@ -51,7 +54,7 @@ namespace DecisionsFramework.ServiceLayer.Actions
     }
 
     /// <summary>An entity an action runs on, as the server takes it.</summary>
-    public class EntityAction
+    public partial class EntityAction
     {
         public string ActionUniqueName { get; set; }
         public string EntityId { get; set; }
@@ -60,7 +63,7 @@ namespace DecisionsFramework.ServiceLayer.Actions
     }
 
     /// <summary>Sent on the actions bus when an action has run.</summary>
-    public class ActionMessage
+    public partial class ActionMessage
     {
         public string FolderID { get; set; }
         public RefreshScope RefreshScope { get; set; }
@@ -77,21 +80,21 @@ namespace DecisionsFramework.ServiceLayer.Actions
     }
 
     /// <summary>The header of an action that opens a folder.</summary>
-    public class NavigateActionHeader : ActionHeader
+    public partial class NavigateActionHeader : ActionHeader
     {
         public string FolderId { get; set; }
         public NavigateType NavigationType { get; set; }
     }
 
     /// <summary>An action that opens a folder.</summary>
-    public class NavigateToFolderAction : BaseActionType
+    public partial class NavigateToFolderAction : BaseActionType
     {
         public string FolderId { get; set; }
         public NavigateType NavigationType { get; set; }
     }
 
     /// <summary>An action offered for several selected entities at once, with the entities it applies to.</summary>
-    public class GroupAction
+    public partial class GroupAction
     {
         public string Name { get; set; }
         public BaseActionType Action { get; set; }

@@ -2,19 +2,19 @@
 // service call carries, and the session-based one the client uses.
 namespace DecisionsFramework.ServiceLayer.Utilities
 {
-    public abstract class AbstractUserContext
+    public abstract partial class AbstractUserContext
     {
         /// <summary>The client-events session the calls of this user belong to.</summary>
         public string ClientEventSessionId { get; set; }
     }
 
-    public class SessionUserContext : AbstractUserContext
+    public partial class SessionUserContext : AbstractUserContext
     {
         public string SessionValue { get; set; }
     }
 
     /// <summary>The context of a visitor who has not signed in.</summary>
-    public class GuestUserContext : AbstractUserContext
+    public partial class GuestUserContext : AbstractUserContext
     {
     }
 }

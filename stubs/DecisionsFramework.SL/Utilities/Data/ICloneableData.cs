@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): data that can hand out a copy of itself.
 namespace DecisionsFramework.Utilities.Data
 {
-    public interface ICloneableData
+    public partial interface ICloneableData
     {
         object CloneData();
     }

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace DecisionsFramework.Utilities.Logging
 {
-    public static class LogFormatter
+    public static partial class LogFormatter
     {
         /// <summary>A multi-line preview: time, level and category, then the message, then the exception text if any.</summary>
         public static string RichFormat(string message, string category, string level, DateTime timeStamp, string exceptionText)

@@ -20,10 +20,12 @@ namespace DecisionsFramework.Utilities.Messaging
         /// <summary>On a background thread.</summary>
         BackgroundThread,
         /// <summary>On a background thread.</summary>
-        AnySeparateThread
+        AnySeparateThread,
+        /// <summary>On a background thread.</summary>
+        Background
     }
 
-    public interface INotificationBus
+    public partial interface INotificationBus
     {
         string Name { get; }
         string AddListener<T>(Action<T> callback, MessageThreadOption threadOption);
@@ -33,7 +35,7 @@ namespace DecisionsFramework.Utilities.Messaging
         void Send(object message);
     }
 
-    public static class NotificationBusRepository
+    public static partial class NotificationBusRepository
     {
         private static readonly Dictionary<string, INotificationBus> buses = new Dictionary<string, INotificationBus>();
 

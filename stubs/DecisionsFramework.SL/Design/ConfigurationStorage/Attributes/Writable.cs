@@ -4,7 +4,7 @@ using System;
 namespace DecisionsFramework.Design.ConfigurationStorage.Attributes
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class WritableAttribute : Attribute
+    public partial class WritableAttribute : Attribute
     {
     }
 }

@@ -2,7 +2,7 @@
 // a flow, rule or form takes or gives (its type, name, and whether it is a list or may be null).
 namespace DecisionsFramework.Design.Flow.Mapping
 {
-    public class DataDescription
+    public partial class DataDescription
     {
         public DataDescription()
         {
@@ -19,18 +19,28 @@ namespace DecisionsFramework.Design.Flow.Mapping
 
         public DecisionsType Type { get; set; }
         public string Name { get; set; }
+        public string DisplayName { get; set; }
+        /// <summary>Kept out of the fields offered for text merge.</summary>
+        public bool IsHiddenForMerge { get; set; }
+        /// <summary>Position among the fields of the same level.</summary>
+        public int SortIndex { get; set; }
         public bool IsList { get; set; }
         public bool CanBeNull { get; set; }
         public bool IsOptional { get; set; }
     }
 
     /// <summary>The type of a piece of data, as the flow engine names it.</summary>
-    public class DecisionsType
+    public partial class DecisionsType
     {
+        /// <summary>The .NET type behind this type, or null for a type defined only in the platform.</summary>
+        public virtual System.Type GetNativeType()
+        {
+            return null;
+        }
     }
 
     /// <summary>A data type that is a .NET type.</summary>
-    public class DecisionsNativeType : DecisionsType
+    public partial class DecisionsNativeType : DecisionsType
     {
         public DecisionsNativeType(System.Type type)
         {
@@ -38,5 +48,10 @@ namespace DecisionsFramework.Design.Flow.Mapping
         }
 
         public System.Type NativeType { get; private set; }
+
+        public override System.Type GetNativeType()
+        {
+            return NativeType;
+        }
     }
 }

@@ -3,18 +3,18 @@
 namespace DecisionsFramework.Design.Flow.Mapping
 {
     /// <summary>Gives data on its outcomes.</summary>
-    public interface IDataProducer
+    public partial interface IDataProducer
     {
         OutcomeScenarioData[] OutcomeScenarios { get; }
     }
 
     /// <summary>Takes data.</summary>
-    public interface IDataConsumer
+    public partial interface IDataConsumer
     {
     }
 
     /// <summary>A piece of data a form takes as custom input.</summary>
-    public class FormInputDataDescription
+    public partial class FormInputDataDescription
     {
     }
 }

@@ -2,7 +2,7 @@
 // rule and the data it gives.
 namespace DecisionsFramework.Design.Flow.Mapping
 {
-    public class OutcomeScenarioData
+    public partial class OutcomeScenarioData
     {
         public DataDescription[] OutputData { get; set; }
     }

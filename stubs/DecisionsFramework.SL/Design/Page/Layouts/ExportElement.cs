@@ -2,7 +2,7 @@
 // (to PDF, HTML or Excel), as the client hands it to the print-export service.
 namespace DecisionsFramework.Design.Page.Layouts
 {
-    public class ExportElement
+    public partial class ExportElement
     {
     }
 }

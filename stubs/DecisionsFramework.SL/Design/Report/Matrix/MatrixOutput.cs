@@ -8,10 +8,11 @@ namespace DecisionsFramework.Design.Report.Matrix
     public enum DataDimensionType
     {
         Normal,
-        CalculatedRow
+        CalculatedRow,
+        Total
     }
 
-    public class DataDimension
+    public partial class DataDimension
     {
         public string Name { get; set; }
         public DataDimension Parent { get; set; }
@@ -25,13 +26,13 @@ namespace DecisionsFramework.Design.Report.Matrix
     }
 
     /// <summary>An aggregate (sum, average...) a dimension computes over the values of its cells.</summary>
-    public abstract class DimensionCalculator
+    public abstract partial class DimensionCalculator
     {
         public abstract double? Calculate(IEnumerable<double> values, object parameters);
     }
 
     /// <summary>The value at one row/column intersection.</summary>
-    public class IntersectionData
+    public partial class IntersectionData
     {
         public DataDimension Row { get; set; }
         public DataDimension Column { get; set; }
@@ -41,11 +42,11 @@ namespace DecisionsFramework.Design.Report.Matrix
     }
 
     /// <summary>Data shown for an intersection besides its value.</summary>
-    public class IntersectionDisplayData
+    public partial class IntersectionDisplayData
     {
     }
 
-    public class Output
+    public partial class Output
     {
         public DataDimension[] Rows { get; set; }
         public DataDimension[] Columns { get; set; }

@@ -6,6 +6,9 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         DefaultDialog,
         ArrayEditor,
         DataAssociation,
-        Property
+        Property,
+        Editor,
+        Simple,
+        SimpleProperties
     }
 }

@@ -2,7 +2,7 @@
 // the server to send.
 namespace DecisionsFramework.ServiceLayer.Actions.Common
 {
-    public class SimpleEmail
+    public partial class SimpleEmail
     {
         public string To { get; set; }
         public string Subject { get; set; }

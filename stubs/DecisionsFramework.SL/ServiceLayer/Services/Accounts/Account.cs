@@ -6,7 +6,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
         UserInfo
     }
 
-    public class Account
+    public partial class Account
     {
         public UserAuthenticationType AuthenticationType { get; set; }
         public string UserIdentifier { get; set; }

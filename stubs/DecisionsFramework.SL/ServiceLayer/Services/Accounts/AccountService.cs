@@ -7,13 +7,15 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Accounts
 {
-    public interface IAccountServiceContract
+    public partial interface IAccountServiceContract
     {
         void CheckUserContext(AbstractUserContext userContext);
         Account GetCurrentAccount(AbstractUserContext userContext);
+        AccountSearchReturn SearchAccounts(AbstractUserContext userContext, string searchText, string folderId, string groupId, int maxCount);
+        AccountSearchReturn SearchAccountsInFolderAndSubFolders(AbstractUserContext userContext, string searchText, string folderId, string groupId, int maxCount);
     }
 
-    public class AccountServiceClient : ServiceClientBase<IAccountServiceContract>
+    public partial class AccountServiceClient : ServiceClientBase<IAccountServiceContract>
     {
         public void CheckUserContext(AbstractUserContext userContext)
         {
@@ -23,6 +25,16 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
         public Account GetCurrentAccount(AbstractUserContext userContext)
         {
             return Invoke("GetCurrentAccount", s => s.GetCurrentAccount(userContext));
+        }
+
+        public AccountSearchReturn SearchAccounts(AbstractUserContext userContext, string searchText, string folderId, string groupId, int maxCount)
+        {
+            return Invoke("SearchAccounts", s => s.SearchAccounts(userContext, searchText, folderId, groupId, maxCount));
+        }
+
+        public AccountSearchReturn SearchAccountsInFolderAndSubFolders(AbstractUserContext userContext, string searchText, string folderId, string groupId, int maxCount)
+        {
+            return Invoke("SearchAccountsInFolderAndSubFolders", s => s.SearchAccountsInFolderAndSubFolders(userContext, searchText, folderId, groupId, maxCount));
         }
     }
 }

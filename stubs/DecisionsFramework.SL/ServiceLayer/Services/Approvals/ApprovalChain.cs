@@ -4,7 +4,7 @@ using DecisionsFramework.Client;
 
 namespace DecisionsFramework.ServiceLayer.Services.Approvals
 {
-    public class ApprovalChain
+    public partial class ApprovalChain
     {
         public static ApprovalChainClientSideHelper ClientSideHelper { get; set; }
     }

@@ -7,12 +7,12 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Assignments
 {
-    public interface IAssignmentServiceContract
+    public partial interface IAssignmentServiceContract
     {
         AssignmentSettings GetAssignmentSettings(AbstractUserContext userContext);
     }
 
-    public class AssignmentServiceClient : ServiceClientBase<IAssignmentServiceContract>
+    public partial class AssignmentServiceClient : ServiceClientBase<IAssignmentServiceContract>
     {
         public AssignmentSettings GetAssignmentSettings(AbstractUserContext userContext)
         {

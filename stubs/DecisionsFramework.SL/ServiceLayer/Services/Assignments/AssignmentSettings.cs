@@ -3,7 +3,7 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Assignments
 {
-    public class AssignmentSettings
+    public partial class AssignmentSettings
     {
         public TimeSpan LeaseTimeLimit { get; set; }
     }

@@ -8,7 +8,7 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
 {
-    public interface IClientEventsServiceContract
+    public partial interface IClientEventsServiceContract
     {
         void RegisterSession(AbstractUserContext userContext, string sessionId);
         void UnRegisterSession(AbstractUserContext userContext, string sessionId);
@@ -21,7 +21,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
         void BroadcastEvent(AbstractUserContext userContext, string sessionId, string eventId, object eventData);
     }
 
-    public class ClientEventsServiceClient : ServiceClientBase<IClientEventsServiceContract>
+    public partial class ClientEventsServiceClient : ServiceClientBase<IClientEventsServiceContract>
     {
         public void RegisterSession(AbstractUserContext userContext, string sessionId)
         {

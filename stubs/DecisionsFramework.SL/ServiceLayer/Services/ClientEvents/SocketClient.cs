@@ -19,7 +19,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
         Ack = 5
     }
 
-    public class DataPacket
+    public partial class DataPacket
     {
         public const int HeaderLength = 8;
 
@@ -47,7 +47,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
     public delegate void MessageHandlerDelegate(SocketClient socket, DataPacket packet);
 
     /// <summary>The handler of each message type; a type with none gives null.</summary>
-    public class MessageHandlerMap
+    public partial class MessageHandlerMap
     {
         private readonly Dictionary<MessageTypes, MessageHandlerDelegate> handlers = new Dictionary<MessageTypes, MessageHandlerDelegate>();
 
@@ -66,7 +66,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ClientEvents
         }
     }
 
-    public abstract class SocketClient
+    public abstract partial class SocketClient
     {
         private readonly List<byte> received = new List<byte>();
 

@@ -7,19 +7,27 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
 {
-    public interface IConfigurationStorageServiceContract
+    public partial interface IConfigurationStorageServiceContract
     {
         ElementRegistration GetByID(AbstractUserContext userContext, string id);
         DesignerFolderItem[] SearchDesignerItems(AbstractUserContext userContext, string searchText, string folderId, string[] tags, ElementType[] elementTypes, string subElementType);
         DesignerFolderItem GetDesignerItem(AbstractUserContext userContext, string id);
         byte[] GetThumbnail(AbstractUserContext userContext, string entityId);
         ElementRegistration[] SearchConfigurationsByQuery(AbstractUserContext userContext, BaseElementRegistrationFilter filter);
-        string RegisterElementInfoContext(AbstractUserContext userContext, string folderId, ElementType elementType, string templateId, string behaviorType, string subElementType);
+        string RegisterElementInfoContext(AbstractUserContext userContext, string folderId, ElementType elementType, string templateId, string behaviorType, string subElementType, string defaultName);
         ElementContextInfo GetElementInfoFromContext(AbstractUserContext userContext, string contextId);
         void UnRegisterElementInfoContext(AbstractUserContext userContext, string contextId);
+        string CreateElementRegistrationFromContext(AbstractUserContext userContext, string contextId);
+        DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindRootFoldersWithConfigurations(AbstractUserContext userContext, ElementType elementType);
+        DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindSubFoldersWithConfigurations(AbstractUserContext userContext, string folderId, ElementType elementType);
+        DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindRootFoldersWithConfigurationsByQuery(AbstractUserContext userContext, BaseElementRegistrationFilter filter);
+        DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindSubFoldersWithConfigurationsByQuery(AbstractUserContext userContext, string folderId, BaseElementRegistrationFilter filter);
+        ElementRegistration[] FindConfigurationsInFolderByQuery(AbstractUserContext userContext, string folderId, BaseElementRegistrationFilter filter);
+        ElementForTree[] GetElementsForTree(AbstractUserContext userContext, string[] folderIds, bool includeFavorites, bool includeEmptyFolders, ElementType[] elementTypes, BaseElementRegistrationFilter filter);
+        ElementForTree[] GetSubElementsForTree(AbstractUserContext userContext, string folderId, bool includeEmptyFolders, ElementType[] elementTypes, BaseElementRegistrationFilter filter);
     }
 
-    public class ConfigurationStorageServiceClient : ServiceClientBase<IConfigurationStorageServiceContract>
+    public partial class ConfigurationStorageServiceClient : ServiceClientBase<IConfigurationStorageServiceContract>
     {
         public ElementRegistration GetByID(AbstractUserContext userContext, string id)
         {
@@ -46,9 +54,9 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
             return Invoke("SearchConfigurationsByQuery", s => s.SearchConfigurationsByQuery(userContext, filter));
         }
 
-        public string RegisterElementInfoContext(AbstractUserContext userContext, string folderId, ElementType elementType, string templateId, string behaviorType, string subElementType)
+        public string RegisterElementInfoContext(AbstractUserContext userContext, string folderId, ElementType elementType, string templateId, string behaviorType, string subElementType, string defaultName)
         {
-            return Invoke("RegisterElementInfoContext", s => s.RegisterElementInfoContext(userContext, folderId, elementType, templateId, behaviorType, subElementType));
+            return Invoke("RegisterElementInfoContext", s => s.RegisterElementInfoContext(userContext, folderId, elementType, templateId, behaviorType, subElementType, defaultName));
         }
 
         public ElementContextInfo GetElementInfoFromContext(AbstractUserContext userContext, string contextId)
@@ -59,6 +67,46 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         public void UnRegisterElementInfoContext(AbstractUserContext userContext, string contextId)
         {
             Invoke("UnRegisterElementInfoContext", s => s.UnRegisterElementInfoContext(userContext, contextId));
+        }
+
+        public string CreateElementRegistrationFromContext(AbstractUserContext userContext, string contextId)
+        {
+            return Invoke("CreateElementRegistrationFromContext", s => s.CreateElementRegistrationFromContext(userContext, contextId));
+        }
+
+        public DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindRootFoldersWithConfigurations(AbstractUserContext userContext, ElementType elementType)
+        {
+            return Invoke("FindRootFoldersWithConfigurations", s => s.FindRootFoldersWithConfigurations(userContext, elementType));
+        }
+
+        public DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindSubFoldersWithConfigurations(AbstractUserContext userContext, string folderId, ElementType elementType)
+        {
+            return Invoke("FindSubFoldersWithConfigurations", s => s.FindSubFoldersWithConfigurations(userContext, folderId, elementType));
+        }
+
+        public DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindRootFoldersWithConfigurationsByQuery(AbstractUserContext userContext, BaseElementRegistrationFilter filter)
+        {
+            return Invoke("FindRootFoldersWithConfigurationsByQuery", s => s.FindRootFoldersWithConfigurationsByQuery(userContext, filter));
+        }
+
+        public DecisionsFramework.ServiceLayer.Services.Folder.Folder[] FindSubFoldersWithConfigurationsByQuery(AbstractUserContext userContext, string folderId, BaseElementRegistrationFilter filter)
+        {
+            return Invoke("FindSubFoldersWithConfigurationsByQuery", s => s.FindSubFoldersWithConfigurationsByQuery(userContext, folderId, filter));
+        }
+
+        public ElementRegistration[] FindConfigurationsInFolderByQuery(AbstractUserContext userContext, string folderId, BaseElementRegistrationFilter filter)
+        {
+            return Invoke("FindConfigurationsInFolderByQuery", s => s.FindConfigurationsInFolderByQuery(userContext, folderId, filter));
+        }
+
+        public ElementForTree[] GetElementsForTree(AbstractUserContext userContext, string[] folderIds, bool includeFavorites, bool includeEmptyFolders, ElementType[] elementTypes, BaseElementRegistrationFilter filter)
+        {
+            return Invoke("GetElementsForTree", s => s.GetElementsForTree(userContext, folderIds, includeFavorites, includeEmptyFolders, elementTypes, filter));
+        }
+
+        public ElementForTree[] GetSubElementsForTree(AbstractUserContext userContext, string folderId, bool includeEmptyFolders, ElementType[] elementTypes, BaseElementRegistrationFilter filter)
+        {
+            return Invoke("GetSubElementsForTree", s => s.GetSubElementsForTree(userContext, folderId, includeEmptyFolders, elementTypes, filter));
         }
     }
 }

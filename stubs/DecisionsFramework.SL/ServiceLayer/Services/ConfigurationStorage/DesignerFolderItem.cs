@@ -3,7 +3,7 @@ using DecisionsFramework.ServiceLayer.Actions;
 
 namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
 {
-    public class DesignerFolderItem
+    public partial class DesignerFolderItem
     {
         public string Name { get; set; }
         public string EntityId { get; set; }

@@ -4,7 +4,7 @@ using DecisionsFramework.Design.Flow.Mapping;
 
 namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
 {
-    public class ElementRegistration
+    public partial class ElementRegistration
     {
         public string ComponentRegistrationId { get; set; }
         public string EntityName { get; set; }

@@ -11,6 +11,11 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         Page,
         Role,
         Rule,
-        Validation
+        Validation,
+        FLOW,
+        FORM,
+        REPORT,
+        RULES,
+        TRUTHTABLE
     }
 }

@@ -3,33 +3,51 @@
 // change.
 namespace DecisionsFramework.ServiceLayer.Services.Folder
 {
-    /// <summary>What the client caches to show a folder.</summary>
-    public class FolderViewData
+    /// <summary>What the client shows of a folder: its name, description, header, pages and actions.</summary>
+    public partial class FolderViewData
     {
+        public string FolderName { get; set; }
+        public string FolderDescription { get; set; }
+        /// <summary>HTML shown above the folder's contents.</summary>
+        public string HeaderDisplay { get; set; }
+        public string DefaultPageName { get; set; }
+        public bool ShowBrowseView { get; set; }
+        public ViewPageData[] Pages { get; set; }
+        /// <summary>The folders above this one, nearest first (SubFolderData).</summary>
+        public object[] Parents { get; set; }
+        public DecisionsFramework.ServiceLayer.Actions.ActionHeader[] FolderActions { get; set; }
+    }
+
+    /// <summary>A page a folder can be viewed with.</summary>
+    public partial class ViewPageData
+    {
+        public string ViewPageName { get; set; }
     }
 
     /// <summary>A page of the portal shown in a folder.</summary>
-    public class SilverlightPortalPage
+    public partial class SilverlightPortalPage : ViewPageData
+    {
+        /// <summary>Position among the folder's pages.</summary>
+        public int Order { get; set; }
+    }
+
+    public partial class FolderChangedMessage
     {
     }
 
-    public class FolderChangedMessage
+    public partial class FolderAddedMessage
     {
     }
 
-    public class FolderAddedMessage
+    public partial class FolderRemovedMessage
     {
     }
 
-    public class FolderRemovedMessage
+    public partial class FolderDataChangedMessage
     {
     }
 
-    public class FolderDataChangedMessage
-    {
-    }
-
-    public class FolderEntitiesChangedMessage
+    public partial class FolderEntitiesChangedMessage
     {
     }
 }

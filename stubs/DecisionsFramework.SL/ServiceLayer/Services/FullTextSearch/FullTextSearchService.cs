@@ -7,12 +7,12 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.FullTextSearch
 {
-    public interface IFullTextSearchServiceContract
+    public partial interface IFullTextSearchServiceContract
     {
         string[] SearchQueryRelevanceOnScoreByIndexName(AbstractUserContext userContext, string indexName, string query, float relevance);
     }
 
-    public class FullTextSearchServiceClient : ServiceClientBase<IFullTextSearchServiceContract>
+    public partial class FullTextSearchServiceClient : ServiceClientBase<IFullTextSearchServiceContract>
     {
         public string[] SearchQueryRelevanceOnScoreByIndexName(AbstractUserContext userContext, string indexName, string query, float relevance)
         {

@@ -7,14 +7,14 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.HelpSystem
 {
-    public interface IHelpSystemServiceContract
+    public partial interface IHelpSystemServiceContract
     {
         string GetHelpMessage(string key);
         void EnsureHelpMessageKeyExists(string key);
         string[] GetAllHelpMessageKeys();
     }
 
-    public class HelpSystemServiceClient : ServiceClientBase<IHelpSystemServiceContract>
+    public partial class HelpSystemServiceClient : ServiceClientBase<IHelpSystemServiceContract>
     {
         public string GetHelpMessage(string key)
         {

@@ -7,7 +7,7 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IAddressServiceContract
+    public partial interface IAddressServiceContract
     {
         AddressDetailOwner GetAddressDetailLists(AbstractUserContext userContext);
         void AddAddressCheckAutoAdd(AbstractUserContext userContext, Address address, string ownerId);
@@ -15,7 +15,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
         Address[] GetPermittedAddressesForOwner(AbstractUserContext userContext, string ownerId, bool readOnly);
     }
 
-    public class AddressServiceClient : ServiceClientBase<IAddressServiceContract>
+    public partial class AddressServiceClient : ServiceClientBase<IAddressServiceContract>
     {
         public AddressDetailOwner GetAddressDetailLists(AbstractUserContext userContext)
         {

@@ -8,7 +8,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
         Global
     }
 
-    public class Address : AbstractContactEntity
+    public partial class Address : AbstractContactEntity
     {
         public string AddressId { get; set; }
         public AddressType AddressType { get; set; }
@@ -48,13 +48,13 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
     }
 
     /// <summary>A contact detail that can be ranked among the owner's others.</summary>
-    public abstract class AbstractContactEntity
+    public abstract partial class AbstractContactEntity
     {
         public string ContactPriorityID { get; set; }
         public int ContactPriorityOrder { get; set; }
     }
 
-    public class Phone : AbstractContactEntity
+    public partial class Phone : AbstractContactEntity
     {
         public string PhoneId { get; set; }
         public string PhoneNumber { get; set; }
@@ -64,7 +64,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
         public PhoneType TypeOfPhone { get; set; }
     }
 
-    public class EmailAddress : AbstractContactEntity
+    public partial class EmailAddress : AbstractContactEntity
     {
         public string EmailId { get; set; }
         public string Address { get; set; }
@@ -75,7 +75,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
         Other
     }
 
-    public class InstantMessengerAddress : AbstractContactEntity
+    public partial class InstantMessengerAddress : AbstractContactEntity
     {
         public string InstantMessengerId { get; set; }
         public string InstantMessengerUserName { get; set; }
@@ -83,13 +83,13 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
     }
 
     /// <summary>A kind of contact detail defined on the server.</summary>
-    public class OtherContactType
+    public partial class OtherContactType
     {
         public string OtherContactTypeId { get; set; }
         public string EntityName { get; set; }
     }
 
-    public class OtherContact : AbstractContactEntity
+    public partial class OtherContact : AbstractContactEntity
     {
         public string OtherContactId { get; set; }
         public string OtherContactTypeId { get; set; }
@@ -98,7 +98,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
     }
 
     /// <summary>All contact details of one owner.</summary>
-    public class ContactInfoOwner
+    public partial class ContactInfoOwner
     {
         public Address[] Addresses { get; set; }
         public Phone[] Phones { get; set; }
@@ -107,31 +107,31 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
         public OtherContact[] OtherContacts { get; set; }
     }
 
-    public class CountryInfo
+    public partial class CountryInfo
     {
         public string EntityName { get; set; }
     }
 
-    public class StateInfo
+    public partial class StateInfo
     {
         public string EntityName { get; set; }
         public CountryInfo CountryInfo { get; set; }
     }
 
-    public class CountyInfo
+    public partial class CountyInfo
     {
         public string EntityName { get; set; }
         public StateInfo StateInfo { get; set; }
     }
 
-    public class CityInfo
+    public partial class CityInfo
     {
         public string EntityName { get; set; }
         public CountyInfo CountyInfo { get; set; }
     }
 
     /// <summary>The countries, states, counties and cities address fields are picked from.</summary>
-    public class AddressDetailOwner
+    public partial class AddressDetailOwner
     {
         public CountryInfo[] CountryInfos { get; set; }
         public StateInfo[] StateInfos { get; set; }
@@ -139,27 +139,27 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
         public CityInfo[] CityInfos { get; set; }
     }
 
-    public class AddressChangedEvent
+    public partial class AddressChangedEvent
     {
     }
 
-    public class PhoneChangedEvent
+    public partial class PhoneChangedEvent
     {
     }
 
-    public class EmailAddressChangedEvent
+    public partial class EmailAddressChangedEvent
     {
     }
 
-    public class InstantMessengerChangedEvent
+    public partial class InstantMessengerChangedEvent
     {
     }
 
-    public class OtherContactChangedEvent
+    public partial class OtherContactChangedEvent
     {
     }
 
-    public class ContactDetailAutoAddedEvent
+    public partial class ContactDetailAutoAddedEvent
     {
     }
 }

@@ -7,12 +7,12 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IContactInfoServiceContract
+    public partial interface IContactInfoServiceContract
     {
         ContactInfoOwner GetSecuredContactInfoForOwner(AbstractUserContext userContext, string ownerId, bool readOnly);
     }
 
-    public class ContactInfoServiceClient : ServiceClientBase<IContactInfoServiceContract>
+    public partial class ContactInfoServiceClient : ServiceClientBase<IContactInfoServiceContract>
     {
         public ContactInfoOwner GetSecuredContactInfoForOwner(AbstractUserContext userContext, string ownerId, bool readOnly)
         {

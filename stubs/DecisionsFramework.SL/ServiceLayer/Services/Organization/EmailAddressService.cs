@@ -7,13 +7,13 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IEmailAddressServiceContract
+    public partial interface IEmailAddressServiceContract
     {
         EmailAddress AddEmailAddressFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId);
         EmailAddress[] GetPermittedEmailAddressesForOwner(AbstractUserContext userContext, string ownerId, bool readOnly);
     }
 
-    public class EmailAddressServiceClient : ServiceClientBase<IEmailAddressServiceContract>
+    public partial class EmailAddressServiceClient : ServiceClientBase<IEmailAddressServiceContract>
     {
         public EmailAddress AddEmailAddressFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId)
         {

@@ -7,13 +7,13 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IInstantMessengerServiceContract
+    public partial interface IInstantMessengerServiceContract
     {
         InstantMessengerAddress AddInstantMessengerFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId);
         InstantMessengerAddress[] GetPermittedInstantMessengerAddressesForOwner(AbstractUserContext userContext, string ownerId, bool readOnly);
     }
 
-    public class InstantMessengerServiceClient : ServiceClientBase<IInstantMessengerServiceContract>
+    public partial class InstantMessengerServiceClient : ServiceClientBase<IInstantMessengerServiceContract>
     {
         public InstantMessengerAddress AddInstantMessengerFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId)
         {

@@ -7,13 +7,13 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IOtherContactServiceContract
+    public partial interface IOtherContactServiceContract
     {
         OtherContact AddOtherContactFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId);
         OtherContact[] GetPermittedOtherContactsForOwner(AbstractUserContext userContext, string ownerId, bool readOnly);
     }
 
-    public class OtherContactServiceClient : ServiceClientBase<IOtherContactServiceContract>
+    public partial class OtherContactServiceClient : ServiceClientBase<IOtherContactServiceContract>
     {
         public OtherContact AddOtherContactFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId)
         {

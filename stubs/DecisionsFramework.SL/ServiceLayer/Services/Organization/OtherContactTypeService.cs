@@ -7,12 +7,12 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IOtherContactTypeServiceContract
+    public partial interface IOtherContactTypeServiceContract
     {
         OtherContactType[] GetAll(AbstractUserContext userContext);
     }
 
-    public class OtherContactTypeServiceClient : ServiceClientBase<IOtherContactTypeServiceContract>
+    public partial class OtherContactTypeServiceClient : ServiceClientBase<IOtherContactTypeServiceContract>
     {
         public OtherContactType[] GetAll(AbstractUserContext userContext)
         {

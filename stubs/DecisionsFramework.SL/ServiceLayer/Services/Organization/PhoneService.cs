@@ -7,13 +7,13 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Organization
 {
-    public interface IPhoneServiceContract
+    public partial interface IPhoneServiceContract
     {
         Phone AddPhoneFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId, PhoneType phoneType, bool usePhoneType);
         Phone[] GetPermittedPhonesForOwner(AbstractUserContext userContext, string ownerId, bool readOnly);
     }
 
-    public class PhoneServiceClient : ServiceClientBase<IPhoneServiceContract>
+    public partial class PhoneServiceClient : ServiceClientBase<IPhoneServiceContract>
     {
         public Phone AddPhoneFromEditorContext(AbstractUserContext userContext, string editorId, string ownerId, PhoneType phoneType, bool usePhoneType)
         {

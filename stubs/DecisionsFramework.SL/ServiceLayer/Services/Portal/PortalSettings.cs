@@ -10,11 +10,19 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
         TypeUsername
     }
 
-    public class PortalSettings
+    public partial class PortalSettings
     {
         public AutoLockReloginAppearance AutoLockReloginAppearance { get; set; }
         /// <summary>The portal logo image (encoded bytes), or null.</summary>
         public byte[] Logo { get; set; }
+        /// <summary>Name of the page that shows a folder's contents (the browse view).</summary>
+        public string BrowsePageName { get; set; }
+        /// <summary>Whether text editors submit their value while the user types, and when.</summary>
+        public bool AutoSubmitEditorValue { get; set; }
+        public bool AutoSubmitEditorOnFirstType { get; set; }
+        public bool AutoSubmitEditorOnClear { get; set; }
+        /// <summary>Milliseconds after the last keystroke before a value is submitted.</summary>
+        public double AutoSubmitInterval { get; set; }
         public bool AllowAutoAdd { get; set; }
         public bool ShowContactOrder { get; set; }
         public bool SilverPartBaseHasBorder { get; set; }

@@ -4,7 +4,7 @@ using DecisionsFramework.ServiceLayer.Services.Accounts;
 
 namespace DecisionsFramework.ServiceLayer.Services.Portal
 {
-    public class UserPortalSetupInfo
+    public partial class UserPortalSetupInfo
     {
         public Account UserAccount { get; set; }
     }

@@ -7,12 +7,12 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.PortalLock
 {
-    public interface IPortalLockServiceContract
+    public partial interface IPortalLockServiceContract
     {
         void UnLockPortal(AbstractUserContext userContext, string sessionId, string password);
     }
 
-    public class PortalLockServiceClient : ServiceClientBase<IPortalLockServiceContract>
+    public partial class PortalLockServiceClient : ServiceClientBase<IPortalLockServiceContract>
     {
         public void UnLockPortal(AbstractUserContext userContext, string sessionId, string password)
         {

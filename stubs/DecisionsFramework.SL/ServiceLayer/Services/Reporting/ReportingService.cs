@@ -7,12 +7,12 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Reporting
 {
-    public interface IReportingServiceContract
+    public partial interface IReportingServiceContract
     {
         void UpdateInlineMergeFieldData(AbstractUserContext userContext, string reportContextId, string columnContextId, string content);
     }
 
-    public class ReportingServiceClient : ServiceClientBase<IReportingServiceContract>
+    public partial class ReportingServiceClient : ServiceClientBase<IReportingServiceContract>
     {
         public void UpdateInlineMergeFieldData(AbstractUserContext userContext, string reportContextId, string columnContextId, string content)
         {

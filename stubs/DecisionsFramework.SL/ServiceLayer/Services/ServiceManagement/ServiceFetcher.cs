@@ -4,11 +4,11 @@ using DecisionsFramework.SL;
 
 namespace DecisionsFramework.ServiceLayer.Services.ServiceManagement
 {
-    public interface IServiceFetcher
+    public partial interface IServiceFetcher
     {
     }
 
-    public class ServiceFetcherClient : ServiceClientBase<IServiceFetcher>, IServiceFetcher
+    public partial class ServiceFetcherClient : ServiceClientBase<IServiceFetcher>, IServiceFetcher
     {
     }
 }

@@ -2,7 +2,7 @@
 // event the server sends when tags are added or deleted.
 namespace DecisionsFramework.ServiceLayer.Services.Tagging
 {
-    public class TagData
+    public partial class TagData
     {
         public string Tag { get; set; }
         public string TagNote { get; set; }
@@ -15,7 +15,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Tagging
         DeleteAll
     }
 
-    public class TagEvent
+    public partial class TagEvent
     {
         public TagEventType EventType { get; set; }
         public string Tag { get; set; }

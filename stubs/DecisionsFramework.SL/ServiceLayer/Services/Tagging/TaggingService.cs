@@ -7,7 +7,7 @@ using System;
 
 namespace DecisionsFramework.ServiceLayer.Services.Tagging
 {
-    public interface ITaggingServiceContract
+    public partial interface ITaggingServiceContract
     {
         TagData[] GetTagsByObjectID(AbstractUserContext userContext, string objectId, string objectTypeName);
         void CanAddTag(AbstractUserContext userContext, string objectTypeName, string tagName, string objectShortTypeName);
@@ -19,7 +19,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Tagging
         string[] GetTags(AbstractUserContext userContext, string objectId, string objectTypeName);
     }
 
-    public class TaggingServiceClient : ServiceClientBase<ITaggingServiceContract>
+    public partial class TaggingServiceClient : ServiceClientBase<ITaggingServiceContract>
     {
         public TagData[] GetTagsByObjectID(AbstractUserContext userContext, string objectId, string objectTypeName)
         {

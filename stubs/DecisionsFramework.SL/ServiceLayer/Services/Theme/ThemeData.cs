@@ -5,7 +5,7 @@ using DecisionsFramework.Data.DataTypes;
 
 namespace DecisionsFramework.ServiceLayer.Services.Theme
 {
-    public class ThemeData
+    public partial class ThemeData
     {
         public ThemeColor[] Colors { get; set; }
         public ThemeGradient[] Gradients { get; set; }
@@ -18,7 +18,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
         public ThemeDeviceProfile SlateDefaults { get; set; }
     }
 
-    public class ThemeColor
+    public partial class ThemeColor
     {
         public string Name { get; set; }
         public string Color { get; set; }
@@ -34,13 +34,13 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
         ScriptBrush
     }
 
-    public class ThemeGradientBreak
+    public partial class ThemeGradientBreak
     {
         public double Offset { get; set; }
         public string Color { get; set; }
     }
 
-    public class ThemeGradient
+    public partial class ThemeGradient
     {
         public string Name { get; set; }
         public ThemeGradientType GradientType { get; set; }
@@ -51,7 +51,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
     }
 
     /// <summary>A themed property of a control (Category.Control.Property) set to a color or a gradient.</summary>
-    public class ThemeBrush
+    public partial class ThemeBrush
     {
         public string Category { get; set; }
         public string Control { get; set; }
@@ -60,7 +60,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
         public string Gradient { get; set; }
     }
 
-    public class ThemeFont
+    public partial class ThemeFont
     {
         public string Name { get; set; }
         public string FontName { get; set; }
@@ -71,7 +71,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
     }
 
     /// <summary>A font that also lays out a text block.</summary>
-    public class ThemeLabel : ThemeFont
+    public partial class ThemeLabel : ThemeFont
     {
         public double Width { get; set; }
         public double Height { get; set; }
@@ -89,13 +89,13 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
         public string HorizontalAlignment { get; set; }
     }
 
-    public class ThemeImage
+    public partial class ThemeImage
     {
         public string Name { get; set; }
         public string Id { get; set; }
     }
 
-    public class ThemeDefault
+    public partial class ThemeDefault
     {
         public string Name { get; set; }
         public double Value { get; set; }
@@ -106,7 +106,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Theme
     }
 
     /// <summary>Portal defaults of one kind of device.</summary>
-    public class ThemeDeviceProfile
+    public partial class ThemeDeviceProfile
     {
         public UISize PortalSize { get; set; }
         public bool UsePortalSizeDefault { get; set; }

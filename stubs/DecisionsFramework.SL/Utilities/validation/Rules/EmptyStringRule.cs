@@ -5,7 +5,7 @@ using System;
 namespace DecisionsFramework.Utilities.validation.Rules
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public class EmptyStringRuleAttribute : Attribute
+    public partial class EmptyStringRuleAttribute : Attribute
     {
     }
 }

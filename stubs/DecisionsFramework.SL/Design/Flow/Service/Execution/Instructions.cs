@@ -2,11 +2,11 @@
 // flow sends the client (the state of the flow; a form to show in the session).
 namespace DecisionsFramework.Design.Flow.Service.Execution
 {
-    public class FlowExecutionStateInstruction
+    public partial class FlowExecutionStateInstruction
     {
     }
 
-    public class BaseFormInSessionInstruction
+    public partial class BaseFormInSessionInstruction
     {
     }
 }

@@ -3,8 +3,12 @@
 // items, with their styles.
 namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
 {
-    public class CellTemplateStyle
+    public partial class CellTemplateStyle
     {
+        public NorbeTix.UI.Utilities.DesignerColor Border { get; set; }
+        public NorbeTix.UI.Utilities.DesignerColor Background { get; set; }
+        public NorbeTix.UI.Utilities.LabelAttributes TextAttributes { get; set; }
+
         public double MarginLeft { get; set; }
         public double MarginTop { get; set; }
         public double MarginRight { get; set; }
@@ -16,11 +20,11 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
     }
 
     /// <summary>The style of a whole table template.</summary>
-    public class TableTemplateStyle : CellTemplateStyle
+    public partial class TableTemplateStyle : CellTemplateStyle
     {
     }
 
-    public class TableTemplate
+    public partial class TableTemplate
     {
         public double PaddingLeft { get; set; }
         public double PaddingTop { get; set; }
@@ -31,7 +35,7 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
     }
 
     /// <summary>One cell of a table template, at a row and column.</summary>
-    public class CellTemplate
+    public partial class CellTemplate
     {
         public int Row { get; set; }
         public int Column { get; set; }
@@ -40,20 +44,20 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
     }
 
     /// <summary>An item shown in a template cell.</summary>
-    public abstract class CellDataTemplate
+    public abstract partial class CellDataTemplate
     {
         public bool IsHidden { get; set; }
         public CellTemplateStyle Style { get; set; }
     }
 
     /// <summary>Fixed text.</summary>
-    public class CellTextTemplate : CellDataTemplate
+    public partial class CellTextTemplate : CellDataTemplate
     {
         public string Text { get; set; }
     }
 
     /// <summary>The value of a data field, formatted.</summary>
-    public class CellFieldTemplate : CellDataTemplate
+    public partial class CellFieldTemplate : CellDataTemplate
     {
         public string FieldName { get; set; }
         public string StringFormat { get; set; }
@@ -61,7 +65,7 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
     }
 
     /// <summary>An image whose source is a data field.</summary>
-    public class CellImageTemplate : CellDataTemplate
+    public partial class CellImageTemplate : CellDataTemplate
     {
         public string FieldName { get; set; }
         public double DefaultWidth { get; set; }

@@ -4,7 +4,7 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 
 namespace DecisionsFramework.Design.Report.Service.Comunication
 {
-    public class ReportColumnInfo
+    public partial class ReportColumnInfo
     {
         public string Title { get; set; }
         public string FieldName { get; set; }
@@ -12,12 +12,14 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         public bool AllowGroup { get; set; }
         public string FullTypeName { get; set; }
         public bool IsVisible { get; set; }
+        public bool IsHidden { get; set; }
+        public TextWrapping Wrapping { get; set; }
         public double Width { get; set; }
         public SortOrder SortingOrder { get; set; }
         public TextAlignment Alignment { get; set; }
     }
 
-    public class ReportRow
+    public partial class ReportRow
     {
         /// <summary>The row's values, one per column, named by the column's FieldName.</summary>
         public DataPair[] Data { get; set; }
@@ -25,14 +27,14 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         public string PreviewText { get; set; }
     }
 
-    public class ResultData
+    public partial class ResultData
     {
         public ReportColumnInfo[] Columns { get; set; }
         public ReportRow[] Rows { get; set; }
     }
 
     /// <summary>How a report is laid out: its columns, groupings and sorts.</summary>
-    public class ReportConfiguration
+    public partial class ReportConfiguration
     {
         public ReportColumnInfo[] Columns { get; set; }
         public string[] Groups { get; set; }
@@ -40,7 +42,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
     }
 
     /// <summary>A report as it is being viewed.</summary>
-    public class ReportViewContext
+    public partial class ReportViewContext
     {
         public ReportConfiguration Configuration { get; set; }
         public DecisionsFramework.Design.Report.SubcalcFields.SubCalcFieldDefinition[] SubTotals { get; set; }

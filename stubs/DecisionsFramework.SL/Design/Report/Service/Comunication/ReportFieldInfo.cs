@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): report data class ReportFieldInfo.
 namespace DecisionsFramework.Design.Report.Service.Comunication
 {
-    public class ReportFieldInfo
+    public partial class ReportFieldInfo
     {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): report data class ViewReportResultData.
 namespace DecisionsFramework.Design.Report.Service.Comunication
 {
-    public class ViewReportResultData
+    public partial class ViewReportResultData
     {
     }
 }

@@ -1,0 +1,209 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Shapes;
+
+namespace NorbeTix.UI.Controls.Layers
+{
+	/// <summary>
+	/// A layer shown above the application: an optional overlay covering everything below, and the
+	/// content, placed by the layout strategy (centred without one). Show hands the layer to the
+	/// layer manager (the root visual) under LayerGroupId; Close takes it away again.
+	/// </summary>
+	public class SilverLayer : Panel
+	{
+		private static readonly Brush OverlayFill = new SolidColorBrush(Color.FromArgb(0x40, 0, 0, 0));
+		private readonly Rectangle overlay = new Rectangle();
+		private FrameworkElement content;
+		private bool showOverlay = true;
+		private bool autoClose;
+
+		public SilverLayer()
+		{
+			this.LayerGroupId = KnownSilverLayerGroups.WindowLayers;
+			this.overlay.Fill = OverlayFill;
+			this.overlay.MouseLeftButtonDown += this.OnOverlayMouseLeftButtonDown;
+			this.Children.Add(this.overlay);
+		}
+
+		/// <summary>
+		/// The layer's content.
+		/// </summary>
+		public FrameworkElement Content
+		{
+			get { return this.content; }
+			set
+			{
+				if (this.content == value)
+					return;
+				if (this.content != null)
+					this.Children.Remove(this.content);
+				this.content = value;
+				if (this.content != null)
+					this.Children.Add(this.content);
+			}
+		}
+
+		/// <summary>
+		/// The id the layer manager gave the layer when it was shown.
+		/// </summary>
+		public string LayerId { get; private set; }
+
+		/// <summary>
+		/// The group the layer is shown in (see KnownSilverLayerGroups).
+		/// </summary>
+		public string LayerGroupId { get; set; }
+
+		/// <summary>
+		/// Places the content; null centres it.
+		/// </summary>
+		public ISilverLayerLayoutStrategy LayoutStrategy { get; set; }
+
+		/// <summary>
+		/// Whether the overlay dims (and blocks) what lies below the layer.
+		/// </summary>
+		public bool ShowOverlay
+		{
+			get { return this.showOverlay; }
+			set
+			{
+				this.showOverlay = value;
+				this.UpdateOverlay();
+			}
+		}
+
+		/// <summary>
+		/// The overlay is shown when asked for, and kept (transparent) for AutoClose so that a click
+		/// outside the content reaches the layer.
+		/// </summary>
+		private void UpdateOverlay()
+		{
+			this.overlay.Visibility = this.showOverlay || this.autoClose ? Visibility.Visible : Visibility.Collapsed;
+			this.overlay.Fill = this.showOverlay ? OverlayFill : Brushes.Transparent;
+		}
+
+		public Style OverlayStyle
+		{
+			get { return this.overlay.Style; }
+			set { this.overlay.Style = value; }
+		}
+
+		/// <summary>
+		/// Close the layer when the user clicks outside its content.
+		/// </summary>
+		public bool AutoClose
+		{
+			get { return this.autoClose; }
+			set
+			{
+				this.autoClose = value;
+				this.UpdateOverlay();
+			}
+		}
+
+		public bool IsShown { get; private set; }
+
+		public event SilverLayerEventHandler AfterShow;
+		public event SilverLayerCancelableEventHandler Closing;
+		public event SilverLayerEventHandler AfterClose;
+		public event SilverLayerExceptionEventHandler Error;
+
+		/// <summary>
+		/// The manager that shows the layers: the root visual.
+		/// </summary>
+		protected static ISilverLayerManager LayerManager
+		{
+			get
+			{
+				Application app = Application.Current;
+				ISilverLayerManager manager = app == null ? null : app.RootVisual as ISilverLayerManager;
+				if (manager == null)
+					throw new InvalidOperationException("The application's root visual is not a layer manager.");
+				return manager;
+			}
+		}
+
+		public virtual void Show()
+		{
+			if (this.IsShown)
+				return;
+			try
+			{
+				this.LayerId = LayerManager.AddLayer(this.LayerGroupId, this);
+				this.IsShown = true;
+			}
+			catch (Exception ex)
+			{
+				if (this.Error == null)
+					throw;
+				this.Error(this, new SilverLayerExceptionEventArgs(this, ex));
+				return;
+			}
+			if (this.AfterShow != null)
+				this.AfterShow(this, new SilverLayerEventArgs(this));
+		}
+
+		public void Close()
+		{
+			this.Close(this);
+		}
+
+		/// <summary>
+		/// Closes the layer unless a Closing handler cancels; originalSource tells the handlers what
+		/// asked for it.
+		/// </summary>
+		protected virtual void Close(object originalSource)
+		{
+			if (!this.IsShown)
+				return;
+			if (this.Closing != null)
+			{
+				SilverLayerCancelableEventArgs args = new SilverLayerCancelableEventArgs(this, originalSource);
+				this.Closing(this, args);
+				if (args.Cancel)
+					return;
+			}
+			LayerManager.RemoveLayer(this.LayerId);
+			this.IsShown = false;
+			if (this.AfterClose != null)
+				this.AfterClose(this, new SilverLayerEventArgs(this));
+		}
+
+		private void OnOverlayMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			if (this.AutoClose)
+			{
+				e.Handled = true;
+				this.Close(this.overlay);
+			}
+		}
+
+		protected override Size MeasureOverride(Size availableSize)
+		{
+			this.overlay.Measure(availableSize);
+			if (this.content != null)
+				this.content.Measure(availableSize);
+			double width = double.IsInfinity(availableSize.Width) ? (this.content == null ? 0 : this.content.DesiredSize.Width) : availableSize.Width;
+			double height = double.IsInfinity(availableSize.Height) ? (this.content == null ? 0 : this.content.DesiredSize.Height) : availableSize.Height;
+			return new Size(width, height);
+		}
+
+		protected override Size ArrangeOverride(Size finalSize)
+		{
+			this.overlay.Arrange(new Rect(new Point(0, 0), finalSize));
+			if (this.content != null)
+			{
+				if (this.LayoutStrategy != null)
+					this.LayoutStrategy.ArrangeContent(this.content, finalSize);
+				else
+				{
+					Size desired = this.content.DesiredSize;
+					this.content.Arrange(new Rect(Math.Max(0, (finalSize.Width - desired.Width) / 2), Math.Max(0, (finalSize.Height - desired.Height) / 2), desired.Width, desired.Height));
+				}
+			}
+			return finalSize;
+		}
+	}
+}

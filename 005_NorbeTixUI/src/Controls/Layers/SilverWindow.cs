@@ -1,0 +1,47 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace NorbeTix.UI.Controls.Layers
+{
+	/// <summary>
+	/// A movable window showing an element, in the window layers.
+	/// </summary>
+	public class SilverWindow : SilverWindowBase
+	{
+		public SilverWindow(FrameworkElement content)
+			: base(content)
+		{
+			this.CanMove = true;
+			this.LayerGroupId = KnownSilverLayerGroups.WindowLayers;
+		}
+
+		public bool CanMove { get; set; }
+
+		/// <summary>
+		/// Maximizes the window that shows the element.
+		/// </summary>
+		public static void MaximizeWindow(FrameworkElement content)
+		{
+			SilverWindowBase window = FindWindow(content);
+			if (window != null)
+				window.WindowState = SilverWindowState.Maximized;
+		}
+
+		/// <summary>
+		/// Gives the window that shows the element its normal size again.
+		/// </summary>
+		public static void RestoreWindow(FrameworkElement content)
+		{
+			SilverWindowBase window = FindWindow(content);
+			if (window != null)
+				window.WindowState = SilverWindowState.Normal;
+		}
+
+		private static SilverWindowBase FindWindow(DependencyObject element)
+		{
+			while (element != null && !(element is SilverWindowBase))
+				element = VisualTreeHelper.GetParent(element) ?? (element is FrameworkElement ? ((FrameworkElement)element).Parent : null);
+			return element as SilverWindowBase;
+		}
+	}
+}

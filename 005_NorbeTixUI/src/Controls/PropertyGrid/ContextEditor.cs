@@ -1,0 +1,135 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using DecisionsFramework.Design.Properties;
+using DecisionsFramework.ServiceLayer.Actions.Common;
+using DecisionsFramework.SL;
+using NorbeTix.UI.Core;
+
+namespace NorbeTix.UI.Controls.PropertyGrid
+{
+	/// <summary>
+	/// Edits the context a ContextBuilder makes: once the builder reports it, a property grid for
+	/// it is shown. Enter accepts (submitting the context) and Escape cancels the edit
+	/// (DialogResult true / false); then EditComplete is raised and a window showing the editor is
+	/// closed. Changes to the context are reported by EditedContextGotDirty.
+	/// </summary>
+	public class ContextEditor : ContentControl
+	{
+		private ContextBuilder builder;
+
+		public ContextEditor()
+		{
+			this.EditorType = PropertyEditorType.Property;
+			this.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+			this.VerticalContentAlignment = VerticalAlignment.Stretch;
+			this.KeyUp += (s, e) =>
+			{
+				if (e.Key == System.Windows.Input.Key.Enter || e.Key == System.Windows.Input.Key.Escape)
+					this.EndEdit(e.Key == System.Windows.Input.Key.Enter);
+			};
+		}
+
+		public PropertyEditorType EditorType { get; set; }
+
+		/// <summary>
+		/// How the edit ended: true accepted, false cancelled, null not ended.
+		/// </summary>
+		public bool? DialogResult { get; set; }
+
+		/// <summary>
+		/// The context being edited (null until the builder made it).
+		/// </summary>
+		public IContextProvider Context
+		{
+			get { return this.builder == null ? null : this.builder.Context; }
+		}
+
+		public event EventHandler EditComplete;
+
+		/// <summary>
+		/// Raised when a value of the edited context changed.
+		/// </summary>
+		public event EventHandler EditedContextGotDirty;
+
+		/// <summary>
+		/// Ends the edit: an accepted edit is submitted to the context first; then EditComplete is
+		/// raised.
+		/// </summary>
+		public void EndEdit(bool confirmed)
+		{
+			this.DialogResult = confirmed;
+			IContextProvider context = this.Context;
+			if (confirmed && context != null)
+			{
+				if (context.IsAsync && SilverDispatcher.IsOnUIThread)
+				{
+					SilverDispatcher.StartThread(() =>
+					{
+						context.Submit();
+						SilverDispatcher.Send(this.OnEditComplete);
+					});
+					return;
+				}
+				context.Submit();
+			}
+			this.OnEditComplete();
+		}
+
+		/// <summary>
+		/// Starts making the context to edit; the editor fills in once it exists.
+		/// </summary>
+		public void SetContextBuilder(ContextBuilder builder)
+		{
+			if (this.builder != null)
+			{
+				this.builder.ContextCreated -= this.OnContextCreated;
+				if (this.builder.Context != null)
+					this.builder.Context.NodeChanged -= this.OnContextNodeChanged;
+			}
+			this.builder = builder;
+			this.Content = null;
+			if (builder == null)
+				return;
+			builder.ContextCreated += this.OnContextCreated;
+			builder.CreateContext();
+		}
+
+		private void OnContextCreated(object sender, EventArgs e)
+		{
+			if (sender != this.builder)
+				return;
+			if (!SilverDispatcher.IsOnUIThread)
+			{
+				SilverDispatcher.Send(this.OnContextCreated, sender, e);
+				return;
+			}
+			IContextProvider context = this.builder.Context;
+			if (context == null)
+				return;
+			context.NodeChanged += this.OnContextNodeChanged;
+			PropertyGridTree grid = new PropertyGridTree();
+			grid.Initialize(null, context, null);
+			this.Content = grid;
+		}
+
+		private void OnContextNodeChanged(IContextProvider sender, ContextProviderEventArgs args)
+		{
+			if (this.EditedContextGotDirty == null)
+				return;
+			if (SilverDispatcher.IsOnUIThread)
+				this.EditedContextGotDirty(this, EventArgs.Empty);
+			else
+				SilverDispatcher.Send(() => this.EditedContextGotDirty(this, EventArgs.Empty));
+		}
+
+		protected virtual void OnEditComplete()
+		{
+			if (this.EditComplete != null)
+				this.EditComplete(this, EventArgs.Empty);
+			NorbeTix.UI.Controls.Layers.SilverWindowBase window = System.Windows.Media.VisualTreeHelper.GetParent(this) as NorbeTix.UI.Controls.Layers.SilverWindowBase;
+			if (window != null)
+				window.Close();
+		}
+	}
+}

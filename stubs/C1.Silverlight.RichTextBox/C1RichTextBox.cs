@@ -1,0 +1,153 @@
+// Stands in for ComponentOne's C1.Silverlight.RichTextBox.C1RichTextBox editor control. It holds the HTML and text it is
+// given, a document tree, a selection and the settings; it neither parses HTML nor lays out or draws anything.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using C1.Silverlight.RichTextBox.Documents;
+using C1.Silverlight.SpellChecker;
+
+namespace C1.Silverlight.RichTextBox
+{
+    public class C1RichTextBox : Control
+    {
+        public static readonly DependencyProperty HtmlProperty =
+            DependencyProperty.Register("Html", typeof(string), typeof(C1RichTextBox), new PropertyMetadata(string.Empty, OnContentChanged));
+
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register("Text", typeof(string), typeof(C1RichTextBox), new PropertyMetadata(string.Empty, OnContentChanged));
+
+        public static readonly DependencyProperty IsReadOnlyProperty =
+            DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(C1RichTextBox), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty TextWrappingProperty =
+            DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(C1RichTextBox), new PropertyMetadata(TextWrapping.Wrap));
+
+        private readonly C1Document document = new C1Document();
+        private readonly DocumentHistory documentHistory = new DocumentHistory();
+        private readonly HtmlFilter htmlFilter = new HtmlFilter();
+        private readonly C1TextViewManager viewManager = new C1TextViewManager();
+        private C1TextRange selection;
+
+        public C1RichTextBox()
+        {
+            document.Children.Add(new C1Paragraph());
+            selection = new C1TextRange(document.ContentStart, document.ContentStart);
+        }
+
+        public event EventHandler<C1TextChangedEventArgs> TextChanged;
+        public event EventHandler<ClipboardEventArgs> ClipboardPasting;
+
+        public string Html
+        {
+            get { return (string)GetValue(HtmlProperty); }
+            set { SetValue(HtmlProperty, value); }
+        }
+
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return (bool)GetValue(IsReadOnlyProperty); }
+            set { SetValue(IsReadOnlyProperty, value); }
+        }
+
+        public TextWrapping TextWrapping
+        {
+            get { return (TextWrapping)GetValue(TextWrappingProperty); }
+            set { SetValue(TextWrappingProperty, value); }
+        }
+
+        public C1SpellChecker SpellChecker { get; set; }
+
+        public C1Document Document
+        {
+            get { return document; }
+        }
+
+        public C1TextRange Selection
+        {
+            get { return selection; }
+            set { selection = value ?? new C1TextRange(document.ContentStart, document.ContentStart); }
+        }
+
+        public DocumentHistory DocumentHistory
+        {
+            get { return documentHistory; }
+        }
+
+        public HtmlFilter HtmlFilter
+        {
+            get { return htmlFilter; }
+        }
+
+        public C1TextViewManager ViewManager
+        {
+            get { return viewManager; }
+        }
+
+        public double HorizontalOffset { get; set; }
+
+        public double VerticalOffset { get; set; }
+
+        /// <summary>The HTML in the given encoding; the stand-in keeps one form of it.</summary>
+        public string GetHtml(HtmlEncoding encoding)
+        {
+            return Html;
+        }
+
+        /// <summary>Without a layout every point maps to the start of the document.</summary>
+        public C1TextPointer GetPositionFromPoint(Point point)
+        {
+            return document.ContentStart;
+        }
+
+        /// <summary>Raises ClipboardPasting; true when a handler took over the paste.</summary>
+        public bool OnClipboardPasting()
+        {
+            ClipboardEventArgs args = new ClipboardEventArgs();
+            if (ClipboardPasting != null)
+                ClipboardPasting(this, args);
+            return args.Handled;
+        }
+
+        private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            C1RichTextBox box = (C1RichTextBox)d;
+            if (box.TextChanged != null)
+                box.TextChanged(box, new C1TextChangedEventArgs());
+        }
+    }
+
+    public class C1TextChangedEventArgs : EventArgs
+    {
+    }
+
+    public class ClipboardEventArgs : EventArgs
+    {
+        public bool Handled { get; set; }
+    }
+
+    /// <summary>Maps between screen points and document positions. With no layout there are no element boxes.</summary>
+    public class C1TextViewManager
+    {
+        public Point GetPointFromMouseEvent(UIElement relativeTo, MouseEventArgs e)
+        {
+            return e.GetPosition(relativeTo);
+        }
+
+        public C1TextElement GetElementFromPoint(Point point)
+        {
+            return null;
+        }
+
+        public Rect GetRectFromPosition(C1TextPointer position)
+        {
+            return new Rect();
+        }
+    }
+}

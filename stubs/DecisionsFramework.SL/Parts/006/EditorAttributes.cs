@@ -1,0 +1,118 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): editor attributes the form
+// components of part 006 put on their properties. Each names the client editor class that the property grid
+// creates for the property (EditorClassName) and keeps its arguments; where the client has no editor of that
+// kind the name is left empty and the grid's default editor for the property type is used.
+using System;
+using System.Collections.Generic;
+
+namespace DecisionsFramework.Design.Properties.Attributes
+{
+    internal static class ClientEditors
+    {
+        public static string Name(string className)
+        {
+            return "Welnotec.Editors." + className + ", Welnotec.Editors, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null";
+        }
+    }
+
+    /// <summary>Picks a framework or user-defined type; ConvertOnClient is handed to the editor.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class DecisionsTypePickerEditorAttribute : PropertyEditorDataProviderAttribute
+    {
+        public DecisionsTypePickerEditorAttribute(bool convertOnClient)
+            : base(ClientEditors.Name("DecisionsTypePickerEditor"))
+        {
+            ConvertOnClient = convertOnClient;
+        }
+
+        public bool ConvertOnClient { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "convertOnClient", ConvertOnClient } };
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class RichTextInputEditorAttribute : PropertyEditorAttribute
+    {
+        public RichTextInputEditorAttribute()
+            : this(false)
+        {
+        }
+
+        public RichTextInputEditorAttribute(bool allowHtml)
+            : base(ClientEditors.Name("RichTextInputEditor"))
+        {
+            AllowHtml = allowHtml;
+        }
+
+        public bool AllowHtml { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class DateTimeEditorAttribute : PropertyEditorAttribute
+    {
+        public DateTimeEditorAttribute()
+            : base(ClientEditors.Name("DateTimeEditor"))
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class FormTagsEditorAttribute : PropertyEditorAttribute
+    {
+        public FormTagsEditorAttribute()
+            : base(ClientEditors.Name("FormTagsEditor"))
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class DefinedTypeEditorAttribute : PropertyEditorAttribute
+    {
+        public DefinedTypeEditorAttribute()
+            : base(ClientEditors.Name("DefinedTypeEditor"))
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class DateEditorAttribute : PropertyEditorAttribute
+    {
+        public DateEditorAttribute()
+            : base(ClientEditors.Name("DatePickerEditor"))
+        {
+        }
+    }
+
+    /// <summary>Picks the type of an entity (a folder entity type name).</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class AbstractEntityTypePickerEditorAttribute : PropertyEditorAttribute
+    {
+    }
+
+    /// <summary>Picks a file of the given kind.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class FilePickerEditorAttribute : PropertyEditorAttribute
+    {
+        public FilePickerEditorAttribute(FileType fileType)
+        {
+            FileType = fileType;
+        }
+
+        public FileType FileType { get; set; }
+    }
+
+    /// <summary>Picks a file of the given kind and keeps its content.</summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
+    public class FileContentPickerEditorAttribute : PropertyEditorAttribute
+    {
+        public FileContentPickerEditorAttribute(FileType fileType)
+        {
+            FileType = fileType;
+        }
+
+        public FileType FileType { get; set; }
+    }
+}
