@@ -118,3 +118,14 @@ namespace DecisionsFramework.Data.DataTypes
         public object[][] Rows { get; set; }
     }
 }
+
+namespace DecisionsFramework.ServiceLayer
+{
+    /// <summary>State of a long server request that the client polls by its id.</summary>
+    public enum RequestStatus
+    {
+        Pending,
+        Complete,
+        Failed
+    }
+}
