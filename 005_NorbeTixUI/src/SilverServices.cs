@@ -9,7 +9,7 @@ namespace NorbeTix.UI
 	/// service client per server service, created on first use. The clients' calls are blocking,
 	/// so callers run them off the UI thread (SilverDispatcher.StartThread).
 	/// </summary>
-	public static class SilverServices
+	public static partial class SilverServices
 	{
 		private static readonly object sync = new object();
 		private static AbstractUserContext context;
@@ -65,6 +65,7 @@ namespace NorbeTix.UI
 				otherContactService = null;
 				otherContactTypeService = null;
 				contactInfoService = null;
+				clients.Clear();
 			}
 		}
 

@@ -15,7 +15,6 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer.Services.Approvals;
-using DefaultAppPages.Components;
 using Welnotec.Editors.Approval;
 
 namespace Welnotec.Components

@@ -5,6 +5,7 @@ namespace Welnotec.Components
     /// </summary>
     public enum AutoExitDisplayMode
     {
+        Default = 0,
         /// <summary>
         /// auto close dialog or popup after timer completed or if other process finished before timer completed.
         /// </summary>
@@ -12,10 +13,10 @@ namespace Welnotec.Components
         /// <summary>
         /// auto close dialog or popup after timer completed and it will show always.
         /// </summary>
-        Visible = 2,
+        NonAbortable = 2,
         /// <summary>
         /// auto close dialog or popup after timer completed but it will hide if other process finished before timer completed.
         /// </summary>
-        Invisible = 3
+        NoTimer = 3
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using DecisionsFramework;
-using DecisionsFramework.Attributes;
 using DecisionsFramework.Design;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Flow.Mapping;
@@ -13,8 +12,6 @@ using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
-using DecisionsFramework.ServiceLayer.Services.Users;
-using NorbeTix.UI.Navigation;
 using NorbeTix.UI.Providers;
 using System.Collections.Generic;
 using System.Windows;
@@ -25,18 +22,14 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.Design.Properties.Attributes;
-using DecisionsFramework.ServiceLayer.Services.Users;
 using NorbeTix.UI.Core.FormDesignerModel;
 using DecisionsFramework.Data.DataTypes;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Navigation;
-using NorbeTix.UI.Attachments;
 using NorbeTix.UI.LocalServices;
 using DecisionsFramework;
 using DecisionsFramework.Design.Flow.Service.Execution;
 using DecisionsFramework.ServiceLayer;
-using DefaultAppPages.Components;
 
 namespace Welnotec.Components
 {

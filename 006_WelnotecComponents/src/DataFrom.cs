@@ -1,12 +1,15 @@
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Object is the default value 0, so an unset field reads as Object.
+    /// InputData is the default value 0, so an unset field reads as InputData. The wizard property grid
+    /// names the same two sources FormValue and InputString.
     /// </summary>
     public enum DataFrom
     {
-        Object,
+        InputData,
         
-        ContextProviderId
+        ContextProviderId,
+        FormValue = InputData,
+        InputString = ContextProviderId
     }
 }

@@ -5,10 +5,10 @@ namespace Welnotec.Components
     /// </summary>
     public enum FileReferenceOutputType
     { 
-        Selectable = 1,
+        Menu = 1,
 
-        Internal = 2,
+        DirectDownload = 2,
 
-        Url = 3
+        DirectDownloadUrl = 3
     }
 }

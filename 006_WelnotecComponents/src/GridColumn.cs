@@ -7,13 +7,9 @@ using DecisionsFramework.Design.Properties.Attributes;
 using System.Xml.Serialization;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.Data;
-using DecisionsFramework.Data.Expressions;
-using DecisionsFramework.Data.Expressions.Filter;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.Data.DataTypes;
-using DecisionsFramework.Utilities.Types;
 using DecisionsFramework.Design.Report;
-using Welnotec.Core.Services.Helpers;
 using DecisionsFramework.Utilities.Data;
 using DecisionsFramework;
 

@@ -8,32 +8,32 @@ namespace Welnotec.Components
         /// <summary>
         /// Grid will always display information only and retains no selectable behavior
         /// </summary>
-        InfoOnly,
+        OutputOnly,
 
         /// <summary>
         /// Grid will retain single item selection behavior that will populate selected item.
         /// </summary>
-        SingleSelect,
+        SelectSingle,
 
         /// <summary>
         /// Grid will retain multi-select mode that will populate selected items.
         /// </summary>
-        MultipleSelect,
+        SelectMultiple,
 
         /// <summary>
         /// Grid will retain inline edit mode that will populate selected items.
         /// </summary>
-        InlineEdit,
+        SelectWithInlineEdit,
 
         /// <summary>
         /// Grid will retain property grid edit mode that will populate selected items.
         /// </summary>
-        PropertyGridEdit,
+        SelectWithPopupEdit,
 
         /// <summary>
         /// Grid will output all of its items.
         /// </summary>
-        OutputAll
+        EditableRows
     }
   
 }

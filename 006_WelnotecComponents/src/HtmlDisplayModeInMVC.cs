@@ -1,14 +1,14 @@
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Dialog is 0 and Inline is 1, so an uninitialised value means Dialog here.
+    /// Popup is 0 and Inline is 1, so an uninitialised value means Popup here.
     /// </summary>
     public enum HtmlDisplayModeInMVC
     {
         /// <summary>
         /// opens HTML within an MVC dialog that opens on top of the current page
         /// </summary>
-        Dialog,
+        Popup,
 
         /// <summary>
         /// opens HTML in-line with the rest of the mobile page on a desktop or touchscreen device.

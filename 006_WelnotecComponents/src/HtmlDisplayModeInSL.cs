@@ -1,18 +1,18 @@
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Dialog is 0 by position, making it the default when nothing is set.
+    /// Popup is 0 by position, making it the default when nothing is set.
     /// </summary>
     public enum HtmlDisplayModeInSL
     {
         /// <summary>
         /// opens HTML within a Silverlight dialog that opens on top of the current page
         /// </summary>
-        Dialog,
+        Popup,
 
         /// <summary>
         /// opens HTML in-line with the rest of the Silverlight page
         /// </summary>
-        Inline
+        InlineWithContent
     }
 }

@@ -5,9 +5,9 @@ namespace Welnotec.Components
     /// </summary>
     public enum HtmlSourceEnum
     {
-        URL = 0,
+        Url = 0,
         
-        Data = 1,
+        Html = 1,
         
         Static = 2
     }

@@ -1,13 +1,22 @@
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Starts at 1, so Middle is 2, Bottom is 3, and 0 names no member.
+    /// 0 is the unset value (NotSet, named Default, Auto or None by some callers); Top is 1, Middle 2 (also named
+    /// Center), Bottom 3; the Vertical* names are the same values.
     /// </summary>
     public enum LabelVerticalAlignment
     {
+        NotSet = 0,
+        Default = NotSet,
+        Auto = NotSet,
+        None = NotSet,
         Top = 1,
         Middle,
-        Bottom
+        Bottom,
+        Center = Middle,
+        VerticalTop = Top,
+        VerticalCenter = Middle,
+        VerticalBottom = Bottom
     }
     
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Welnotec.Components.CustomProviders;
 using System.Collections.Generic;
 using DecisionsFramework.Design.Flow.Mapping;
 using System.Linq;
@@ -8,10 +7,7 @@ using System.Collections;
 using DecisionsFramework;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using DecisionsFramework.Design.Flow.CoreSteps.FormPageSteps;
 using DecisionsFramework.Utilities;
-using DecisionsFramework.Design.Properties.Metadata;
-using Welnotec.Components.Constants;
 using DecisionsFramework.Design.Properties;
 
 namespace Welnotec.Components

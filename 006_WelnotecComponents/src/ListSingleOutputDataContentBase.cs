@@ -1,5 +1,4 @@
 using DecisionsFramework.Design.Flow.Mapping;
-using Welnotec.Components.CustomProviders.ListDataContent;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties;
-using Welnotec.Components.Constants;
 
 namespace Welnotec.Components
 {

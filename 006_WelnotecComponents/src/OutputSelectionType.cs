@@ -8,11 +8,26 @@ namespace Welnotec.Components
         /// <summary>
         /// User can select a single item.
         /// </summary>
-        SingleSelect = 0,
+        Single = 0,
 
         /// <summary>
         /// User can select multiple items.
         /// </summary>
-        MultipleSelect = 1
+        Multiple = 1,
+
+        /// <summary>
+        /// User checks items in a list; all checked items go out.
+        /// </summary>
+        List = 2,
+
+        /// <summary>
+        /// Selection is made in a view shown outside this client (the HTML portal).
+        /// </summary>
+        Complex = 3,
+
+        /// <summary>
+        /// Picking an item is an event of the form; one item goes out.
+        /// </summary>
+        Event = 4
     }   
 }

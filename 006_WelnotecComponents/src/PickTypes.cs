@@ -4,9 +4,9 @@ namespace Welnotec.Components
     public enum PickTypes
     {
         /// <summary>
-        /// PickType is value 0 and is the default for an unset PickTypes.
+        /// Static (a picked type) is value 0 and is the default for an unset PickTypes.
         /// </summary>
-        PickType,
+        Static,
         DefinedColumn
     }
     

@@ -14,6 +14,8 @@ namespace Welnotec.Components
         [Description("Each Column")]
         AllColumns = 2,
         [Description("Add Column")]
-        AddColumn = 3
+        LinkTextColumn = 3,
+        [Description("No Link Column")]
+        NonLinkColumn = 4
     }
 }

@@ -178,7 +178,7 @@ namespace Welnotec.Components
                 TypedContent.FileType = (ExcelFileType)DataOperations.GetFileType(value.FileType);
                 // CSV files are decoded as UTF-8 text; other types go to the editor as raw bytes
                 // for it to parse.
-                if (TypedContent.FileType == ExcelFileType.csv)
+                if (TypedContent.FileType == ExcelFileType.CSV)
                 {
                     TypedContent.SetCSVData(Encoding.UTF8.GetString(value.Contents,0,value.Contents.Length));
                 }

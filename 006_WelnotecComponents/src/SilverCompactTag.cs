@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using NorbeTix.UI.Core;
+using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Core.FormDesignerModel;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
@@ -17,7 +18,7 @@ using DecisionsFramework.Utilities;
 
 namespace Welnotec.Components
 {
-    [NorbeTix.UI.Core.SilverComponent("CompactTag")]
+    [SilverComponent("CompactTag")]
     public class SilverCompactTag : ContentBase<CompactTagsView>, ISilverFormDataProducer, ISilverFormDataConsumer, IRuntimeValidationProvider, IReadComplete
     {
         private bool useFormFont = false;

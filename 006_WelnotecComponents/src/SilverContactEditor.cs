@@ -1,4 +1,3 @@
-using DecisionsFramework.Data.Internal;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;

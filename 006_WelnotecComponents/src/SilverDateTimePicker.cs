@@ -20,7 +20,6 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Utilities;
-using DecisionsFramework.Utilities.ObjectEquality;
 using Welnotec.Editors.Controls;
 
 namespace Welnotec.Components

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using DecisionsFramework.Design.ConfigurationStorage.Core;
+using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Utilities.validation.Rules;
 using NorbeTix.UI.Core;

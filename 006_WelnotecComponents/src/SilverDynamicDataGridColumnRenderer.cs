@@ -10,7 +10,6 @@ using DecisionsFramework.Design.Report;
 using Welnotec.Controls.ReportDesigner;
 using NorbeTix.UI.Controls.DataGrid;
 using System.Reflection;
-using NorbeTix.UI.Controls.SilverConverters;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Utilities;

@@ -11,9 +11,9 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.DataGrid;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Extenders;
+using static NorbeTix.UI.Extenders;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework;
 using DecisionsFramework.Design;
 using DecisionsFramework.Design.ConfigurationStorage;
@@ -31,9 +31,7 @@ using DecisionsFramework.SL;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Utilities.Data;
 using DecisionsFramework.Utilities.validation.Rules;
-using Welnotec.Constants;
 using Welnotec.Controls.ReportDesigner;
-using Welnotec.Core.Basic.Extenders;
 using Welnotec.Components.Editors;
 
 namespace Welnotec.Components

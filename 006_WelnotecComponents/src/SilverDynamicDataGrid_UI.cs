@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
@@ -13,19 +13,16 @@ using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using DecisionsFramework.Design.Report.SubcalcFields;
-using DecisionsFramework.Design.Report.SubcalcFields.CalcFields;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.SL;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Utilities.validation.Rules;
 using DecisionsFramework.Design.Flow.Mapping;
-using DecisionsFramework.Design.Report.Viewer;
 using System.Linq.Expressions;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Core;
 using DecisionsFramework.Utilities.Data;
-using NorbeTix.UI.Extenders;
-using Welnotec.Core.Basic.Extenders;
+using static NorbeTix.UI.Extenders;
 
 namespace Welnotec.Components
 {

@@ -7,7 +7,6 @@ using Welnotec.Controls.ReportDesigner;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Report;
-using DecisionsFramework.Utilities.Types;
 using DecisionsFramework.ServiceLayer.Services.Data;
 using DecisionsFramework.ServiceLayer;
 using Welnotec.Core.Helpers;

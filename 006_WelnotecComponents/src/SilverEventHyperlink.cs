@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using DecisionsFramework.Design.ConfigurationStorage.Core;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Utilities.validation.Rules;
 using NorbeTix.UI.Core;

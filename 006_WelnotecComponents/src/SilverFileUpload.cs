@@ -16,7 +16,6 @@ namespace Welnotec.Components
 	using NorbeTix.UI;
 	using NorbeTix.UI.Providers;
 	using NorbeTix.UI.Utilities;
-	using Welnotec.Components.Properties;
 	using NorbeTix.UI.Core;
 	using NorbeTix.UI.Core.CoreControls.FormElements;
 	using DecisionsFramework.Utilities;
@@ -24,7 +23,6 @@ namespace Welnotec.Components
 	using Welnotec.Controls.General;
 	using System.ComponentModel;
 	using System.IO;
-	using Welnotec.Components.Extensions.JaltaTecServices;
 	using DecisionsFramework.Data.DataTypes;
 	using DecisionsFramework.ServiceLayer.Services.FileReference;
 	using NorbeTix.UI.Core.FormDesignerModel;

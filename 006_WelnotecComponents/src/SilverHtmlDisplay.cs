@@ -1,5 +1,4 @@
 using C1.Silverlight.RichTextBox;
-using C1.Silverlight.RichTextBox.Html;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Core;

@@ -21,7 +21,7 @@ namespace Welnotec.Components
     /// Form image control. The picture comes either from a designer-picked ImageInfo (StaticImage
     /// true) or from a byte array supplied as form data under DataName.
     /// </summary>
-    [NorbeTix.UI.Core.SilverComponent("Image")]
+    [SilverComponent("Image")]
     public sealed class SilverImage : ContentBase<Image>, ISilverFormDataConsumer, IDataConsumer, IElementLinkProvider, IReadComplete, IConfigurableComponent
     {
         /// <summary>

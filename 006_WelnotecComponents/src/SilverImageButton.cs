@@ -25,7 +25,7 @@ namespace Welnotec.Components
     /// Image button that selects the outcome path named by ComponentName. It is clickable only in
     /// Preview.
     /// </summary>
-    [NorbeTix.UI.Core.SilverComponent("ImageButton")]
+    [SilverComponent("ImageButton")]
     public sealed class SilverImageButton : ContentBase<Image>, ISilverFormOutcomePathProvider, IElementLinkProvider, IReadComplete, IConfigurableComponent, ISilverImageContainer
     {
 		public SilverImageButton()

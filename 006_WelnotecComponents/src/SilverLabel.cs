@@ -444,7 +444,7 @@ namespace Welnotec.Components
 
         private void UpdateTextBehaviour()
         {
-            if (this.TextBehaviour == TextBehaviour.MultiLineWraPText)
+            if (this.TextBehaviour == TextBehaviour.Wrap)
             {
                 TypedContent.TextWrapping = TextWrapping.Wrap;
             }

@@ -1,6 +1,5 @@
 using System;
 using DecisionsFramework.ServiceLayer.Utilities;
-using NorbeTix.UI.Attributes;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.Properties;
 using System.Collections.Generic;
@@ -9,16 +8,11 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Utilities;
-using NorbeTix.UI.Model;
-using NorbeTix.UI.DataStructures.PrioritySelectDictionary;
-using NorbeTix.UI.Interfaces;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Themes;
 using System.Windows;
-using NorbeTix.UI.Core.Validation;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
-using NorbeTix.UI.Events;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Welnotec.Components

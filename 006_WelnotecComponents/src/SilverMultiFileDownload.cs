@@ -3,7 +3,6 @@ using Welnotec.Components.EditorViews;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.ThemingProperties;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Utilities;
@@ -26,7 +25,6 @@ using System.Windows.Input;
 using Welnotec.Components.EditorViews.ViewAttributes;
 using System.IO;
 using System.Windows.Browser;
-using DecisionsFramework.ServiceLayer.Services.FileReference;
 using DecisionsFramework.SL;
 using System.Security;
 
@@ -259,7 +257,7 @@ namespace Welnotec.Components
         private string text = "Download";
         private FileReferenceOutputType fileReferenceOutputType = FileReferenceOutputType.Menu;
         private string dataName;
-        private OutputType fileOutputType = OutputType.File;
+        private OutputType fileOutputType = OutputType.FileData;
         private FileDownloadButtonType buttonType;
         private bool staticInput;
         private bool translate = true;

@@ -13,14 +13,13 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Controls.PropertyEditors;
 using Welnotec.Editors.Controls;
 using Welnotec.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Providers.Extenders;
+using static NorbeTix.UI.Providers.Extenders;
 using NorbeTix.UI;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.Data.DataTypes;
@@ -28,7 +27,6 @@ using DecisionsFramework.Utilities;
 using DecisionsFramework;
 using DecisionsFramework.SL;
 using System.Collections.ObjectModel;
-using DecisionsFramework.ServiceLayer.Services.FileReference;
 using System.IO;
 
 namespace Welnotec.Components

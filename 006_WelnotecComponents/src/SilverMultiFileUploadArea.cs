@@ -8,7 +8,6 @@ using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Controls.PropertyEditors;
 using Welnotec.Controls;
 using Welnotec.Editors.Controls;
 

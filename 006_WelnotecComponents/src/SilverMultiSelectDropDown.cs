@@ -37,9 +37,6 @@ namespace Welnotec.Components
             // The border replaces the combo's content, so no real list is shown in any mode.
             this.Content = border;
 
-            if (this.TypedContent != null)
-                this.TypedContent.Content = border;
-
             // Runtime and preview show a notice instead of the designer caption, as this view
             // works only in the HTML portal.
             if ((this.IsInRuntimeMode) || (this.IsInPreviewMode))

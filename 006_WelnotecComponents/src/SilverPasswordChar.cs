@@ -8,15 +8,15 @@ namespace Welnotec.Components
         /// <summary>
         /// Show star instead of actual data.
         /// </summary>
-        Star = 1,
+        Asterisk = 1,
         /// <summary>
         /// Show Hash instead of actual data.
         /// </summary>
-        Hash,
+        Pound,
         /// <summary>
         /// Show X instead of actual data.
         /// </summary>
-        LetterX
+        X
     }
       
 }

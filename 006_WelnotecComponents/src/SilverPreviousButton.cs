@@ -6,6 +6,7 @@ using NorbeTix.UI.Themes;
 using NorbeTix.UI.Utilities;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage;
+using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Utilities.validation;
 using DecisionsFramework.Utilities.validation.Rules;

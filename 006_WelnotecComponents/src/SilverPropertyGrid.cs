@@ -6,7 +6,6 @@ using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Editors;
 using NorbeTix.UI.Providers;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage;
@@ -17,7 +16,6 @@ using DecisionsFramework.Design.Properties;
 using System.Linq;
 using S = NorbeTix.UI.Controls.PropertyGrid;
 using DecisionsFramework.Utilities;
-using NorbeTix.UI.Core.Registration;
 
 namespace Welnotec.Components
 {

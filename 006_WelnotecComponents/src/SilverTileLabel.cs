@@ -28,7 +28,6 @@ using NorbeTix.UI.Actions;
 using DecisionsFramework.ServiceLayer.Actions;
 using System.Windows.Input;
 using System.ServiceModel;
-using DecisionsFramework.Design.Properties.ReflectionProviders;
 
 namespace Welnotec.Components
 {

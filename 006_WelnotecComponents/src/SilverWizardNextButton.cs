@@ -18,9 +18,7 @@ using DecisionsFramework.Utilities;
 using DecisionsFramework.Design.Properties;
 using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.DesktopHelpers;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Services;
 using NorbeTix.UI.Core;
 
 namespace Welnotec.Components

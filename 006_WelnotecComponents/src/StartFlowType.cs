@@ -1,14 +1,14 @@
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Pick is 1 and GetFromData is 2 by position, and RunSame is the default.
+    /// SelectFlow is 1 and FlowInput is 2 by position, and StaticInput is the default.
     /// </summary>
     public enum StartFlowType
     {
-        RunSame = 0,
+        StaticInput = 0,
         
-        Pick,
+        SelectFlow,
 
-        GetFromData
+        FlowInput
     }
 }

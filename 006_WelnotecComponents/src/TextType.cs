@@ -1,22 +1,20 @@
 using System;
-using DecisionsFramework.Design.UITypes;
-using DecisionsFramework.Design.FlowData.AppSettings;
 
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Members after General count up by one, so Custom is 6; inserting a member renumbers later
+    /// Members after String count up by one, so CustomRegex is 6; inserting a member renumbers later
     /// ones.
     /// </summary>
     public enum TextType
     {
-        General = 0,
-        Number,
+        String = 0,
+        Integer,
         Decimal,
-        Currency,
-        EmailAddress,
+        Money,
+        Email,
         SSN,
-        Custom
+        CustomRegex
     }
 
 }

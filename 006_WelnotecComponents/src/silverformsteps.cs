@@ -13,14 +13,9 @@ using NorbeTix.UI.Providers;
 using NorbeTix.UI.Utilities;
 using System.Windows.Controls;
 using DecisionsFramework.Design.ConfigurationStorage;
-using NorbeTix.UI.Forms.Design;
-using NorbeTix.UI.Properties;
 using DecisionsFramework.Utilities;
 using System.Windows.Ink;
 using System.Windows;
-using NorbeTix.UI.Forms.Properties;
-using NorbeTix.UI.ImageEditorControl.Operations.Adjustments;
-using DecisionsFramework.Design.ResourceHandling;
 using NorbeTix.UI.Dialogs;
 
 

@@ -15,10 +15,8 @@ using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.Properties.Attributes;
-using NorbeTix.UI.Core.Design.PropertyEditors;
 using NorbeTix.UI.LocalServices;
 using System.Windows.Media;
-using DecisionsFramework.Design.ConfigurationStorage.Serializers;
 
 namespace Welnotec.Components
 {

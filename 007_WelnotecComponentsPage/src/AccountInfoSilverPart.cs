@@ -10,13 +10,12 @@ namespace Welnotec.Components.Page {
     using System.Windows.Media.Animation;
     using NorbeTix.UI.Controls;
     using NorbeTix.UI.LocalServices;
-    using NorbeTix.UI.SilverServices;
+    using static NorbeTix.UI.SilverServices;
     using DecisionsFramework;
     using DecisionsFramework.ServiceLayer.Services.ContextData;
     using DecisionsFramework.ServiceLayer.Services.Folder;
     using DecisionsFramework.SL;
     using NorbeTix.UI.Forms;
-    using NorbeTix.UI.TaskResult;
     
     
     public class AccountInfoSilverPart : SilverPart, IValidationSource {
@@ -65,14 +64,14 @@ namespace Welnotec.Components.Page {
             base.InitializePart(context);
             switch (this.EnvironmentState)
             {
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Development:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
                     
                     InitializePartLayout();
                     break;
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Quality:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
                     InitializePartLayout();
                     break;
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:
                 default:
                     LayoutRoot.IsHitTestVisible = false;
                     break;

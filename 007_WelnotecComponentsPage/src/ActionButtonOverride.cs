@@ -70,7 +70,7 @@ namespace Welnotec.Components.Page {
 
         // The display defaults apply only when OverrideDisplayInfo is true. Until then the
         // attributes hide these properties.
-        private ActionButtonOverrideType overridedType = ActionButtonOverrideType.DlgButtonTypePrimary;
+        private ActionButtonOverrideType overridedType = ActionButtonOverrideType.Primary;
         [PropertyClassification(20, "Display type", new string[] { "Display Information" })]
         [PropertyHiddenByValueAttribute("OverrideDisplayInfo", false)]
         [WritableValue]

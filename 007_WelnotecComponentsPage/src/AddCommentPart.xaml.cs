@@ -8,7 +8,7 @@ using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using Welnotec.Components;
 using Welnotec.Controls.Helpers;
 using Welnotec.Core.Helpers;
@@ -24,7 +24,7 @@ namespace Welnotec.Components.Page {
 
         private static Log log = new Log("AddComment");
 
-        private PageContext _context;
+        private DecisionsFramework.SL.PageContext _context;
         private FileData file;
 
         public AddCommentPart() {
@@ -35,7 +35,7 @@ namespace Welnotec.Components.Page {
 
         public static readonly DependencyProperty showCommentsProperty =
                                 DependencyProperty.Register("ShowComments", typeof(ShowCommentsOptions),
-                                typeof(AddCommentPart), new PropertyMetadata(ShowCommentsOptions.Default, OnCommentsChanged));
+                                typeof(AddCommentPart), new PropertyMetadata(ShowCommentsOptions.DefaultComment, OnCommentsChanged));
 
         /// <summary>
         /// Gets or sets the comment options, determines the commenting system view.
@@ -102,17 +102,17 @@ namespace Welnotec.Components.Page {
             part.InitializeCommentPart();
         }
 
-        public override void InitializePart(PageContext context) {
+        public override void InitializePart(DecisionsFramework.SL.PageContext context) {
             base.InitializePart(context);
             _context = context;
-            // Only Design and Edit set up the field layout; AdminView and any other state leave
+            // Only Runtime and Preview set up the field layout; Design and any other state leave
             // the part unable to take clicks.
             switch (base.EnvironmentState) {
-                case SilverEnvironmentState.Design:
-                case SilverEnvironmentState.Edit:
+                case SilverEnvironmentState.Runtime:
+                case SilverEnvironmentState.Preview:
                     this.InitializeCommentPart();
                     break;
-                case SilverEnvironmentState.AdminView:
+                case SilverEnvironmentState.Design:
                 default:
                     this.LayoutRoot.IsHitTestVisible = false;
                     break;
@@ -129,7 +129,7 @@ namespace Welnotec.Components.Page {
             // follows the setting while it is edited.
             SilverInvoker.SafeExecute(() => {
                 Title = ComponentName;
-                if (ShowComments == ShowCommentsOptions.AddComment) {
+                if (ShowComments == ShowCommentsOptions.QuickComment) {
                     VisibilityHelper.SetVisible(this.lbl_Name, false);
                     VisibilityHelper.SetVisible(this.txt_Name, false);
                     VisibilityHelper.SetVisible(this.txt_doc, false);
@@ -137,7 +137,7 @@ namespace Welnotec.Components.Page {
                     VisibilityHelper.SetVisible(this.btnUpload, false);
                 }
 
-                if (ShowComments == ShowCommentsOptions.AddAttachment) {
+                if (ShowComments == ShowCommentsOptions.AllowAddDoc) {
                     VisibilityHelper.SetVisible(this.txt_doc, true);
                     VisibilityHelper.SetVisible(this.lbl_Doc, true);
                     VisibilityHelper.SetVisible(this.btnUpload, true);
@@ -145,7 +145,7 @@ namespace Welnotec.Components.Page {
                     VisibilityHelper.SetVisible(this.txt_Name, true);
                 }
 
-                if (ShowComments == ShowCommentsOptions.Default) {
+                if (ShowComments == ShowCommentsOptions.DefaultComment) {
                     VisibilityHelper.SetVisible(this.lbl_Name, true);
                     VisibilityHelper.SetVisible(this.txt_Name, true);
                     VisibilityHelper.SetVisible(this.txt_doc, false);
@@ -180,26 +180,26 @@ namespace Welnotec.Components.Page {
             bool defaultComment = false, docComment = false, quickComment = false;
             // A title is required in Default and AddAttachment modes; AddComment hides the name
             // field, so it is not checked there.
-            if (string.IsNullOrEmpty(txt_Name.Text) && (ShowComments == ShowCommentsOptions.Default || ShowComments == ShowCommentsOptions.AddAttachment)) {
+            if (string.IsNullOrEmpty(txt_Name.Text) && (ShowComments == ShowCommentsOptions.DefaultComment || ShowComments == ShowCommentsOptions.AllowAddDoc)) {
                 TranslationHelper.SetTranslationKey(this.lbl_Message, "Enter comment title");
                 lbl_Message.Visibility = Visibility.Visible;
             }
-            else if (ShowComments == ShowCommentsOptions.AddAttachment && string.IsNullOrEmpty(txt_doc.Text)) {
+            else if (ShowComments == ShowCommentsOptions.AllowAddDoc && string.IsNullOrEmpty(txt_doc.Text)) {
                 this.lbl_Message.Visibility = Visibility.Visible;
                 TranslationHelper.SetTranslationKey(this.lbl_Message, "Attach the document");
             }
-            else if (ShowComments == ShowCommentsOptions.AddComment
+            else if (ShowComments == ShowCommentsOptions.QuickComment
                 && (string.IsNullOrEmpty(rtbDescription.XmlText) && UseRichTextEditor || string.IsNullOrEmpty(txt_Description.Text) && !UseRichTextEditor)) {
                 this.lbl_Message.Visibility = Visibility.Visible;
                 TranslationHelper.SetTranslationKey(this.lbl_Message, "Enter the comment description");
             }
             else {
-                if (ShowComments == ShowCommentsOptions.Default)
+                if (ShowComments == ShowCommentsOptions.DefaultComment)
                     defaultComment = true;
-                else if (ShowComments == ShowCommentsOptions.AddAttachment) {
+                else if (ShowComments == ShowCommentsOptions.AllowAddDoc) {
                     docComment = true;
                 }
-                else if (ShowComments == ShowCommentsOptions.AddComment)
+                else if (ShowComments == ShowCommentsOptions.QuickComment)
                     quickComment = true;
                 try {
                     // The service call runs asynchronously, so this catch only sees exceptions

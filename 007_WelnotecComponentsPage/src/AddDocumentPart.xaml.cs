@@ -198,11 +198,11 @@ namespace Welnotec.Components.Page
             _context = context;
             switch (this.EnvironmentState)
             {              
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.FormDesigner:
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.FormInitiationPreview:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
                     InitializePartLayout();
                     break;
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.ReportDesigner:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:
                 default:
                     LayoutRoot.IsHitTestVisible = false;
                     break;

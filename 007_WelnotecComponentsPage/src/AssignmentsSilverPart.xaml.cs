@@ -17,7 +17,6 @@ using DecisionsFramework.ServiceLayer.Services.Assignments.EntityData;
 using DecisionsFramework.ServiceLayer;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Services;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.ServiceLayer.Services.ResourceAllocation;
@@ -43,7 +42,7 @@ namespace Welnotec.Components.Page
         {
             UpdateList();
         }
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             folderId = context.FolderId;

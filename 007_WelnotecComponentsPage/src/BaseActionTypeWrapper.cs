@@ -66,7 +66,7 @@ namespace Welnotec.Components.Page {
             {
                 // BaseAction keeps the action's own style; Label and Image map directly, and any
                 // other override type shows both image and label.
-                return (Override == null || !Override.OverrideDisplayInfo || Override.OverridedType == ActionButtonOverrideType.BaseAction) ? ((GroupAction != null) ? GroupAction.Action.DisplayType : Action.DisplayType) : ((Override.OverridedType == ActionButtonOverrideType.ActionLabel) ? ActionDisplayType.Label : ((Override.OverridedType == ActionButtonOverrideType.ActionImage) ? ActionDisplayType.Image : ActionDisplayType.ImageAndLabel));
+                return (Override == null || !Override.OverrideDisplayInfo || Override.OverridedType == ActionButtonOverrideType.KeepOriginal) ? ((GroupAction != null) ? GroupAction.Action.DisplayType : Action.DisplayType) : ((Override.OverridedType == ActionButtonOverrideType.Primary) ? ActionDisplayType.Label : ((Override.OverridedType == ActionButtonOverrideType.Secondary) ? ActionDisplayType.Image : ActionDisplayType.ImageAndLabel));
             }
 	    }
     }

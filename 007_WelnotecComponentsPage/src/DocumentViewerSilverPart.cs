@@ -5,12 +5,9 @@ namespace Welnotec.Components.Page {
     using System.Collections.Generic;
     using System.Windows.Controls;
     using System.Windows;
-    using NorbeTix.UI.Core2;
     using System.Linq;
     using DecisionsFramework;
     using NorbeTix.UI.Core.FormDesignerModel;
-    using NorbeTix.UI.Core.FormRuntime.Events;
-    using NorbeTix.UI.Core.Styling.Cssless;
     using DecisionsFramework.Design.ConfigurationStorage.Attributes;
     using DecisionsFramework.Design.Properties;
     using DecisionsFramework.ServiceLayer;
@@ -49,7 +46,7 @@ namespace Welnotec.Components.Page {
         }
 
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             Border border = new Border();
             TextBlock textBlock = new TextBlock();

@@ -8,7 +8,6 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Styles;
 using System.ComponentModel;
 using NorbeTix.UI.Forms;
 using DecisionsFramework.ServiceLayer.Services.Folder;
@@ -17,7 +16,7 @@ namespace Welnotec.Components.Page
 {
     public partial class FolderActions : SilverPart
     {
-        private Welnotec.Components.ButtonType selectedButtonType = ButtonType.RegularAnchor;
+        private Components.ButtonType selectedButtonType = Components.ButtonType.Button;
 
         /// <summary>
         /// Used as the single search text when SearchType is NamedAction, or AnyAction with
@@ -107,7 +106,7 @@ namespace Welnotec.Components.Page
 
         [WritableValue]
         [PropertyClassification(0, "Select Button Type", "Component Settings")]
-        public Welnotec.Components.ButtonType  SelectedButtonType {
+        public Components.ButtonType  SelectedButtonType {
             get
             {
                 return selectedButtonType;
@@ -133,7 +132,7 @@ namespace Welnotec.Components.Page
             InitializeComponent();
             ComponentName = "Folder Actions";
             Title = "Folder Actions";
-            SilverPartType = SilverPartType.Data;
+            SilverPartType = SilverPartType.BaseContent;
         }
 
         protected override void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -149,15 +148,15 @@ namespace Welnotec.Components.Page
             }
         }
         
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
-            // Actions are loaded only in editable and designer states; in any other state the part
+            // Actions are loaded only in runtime and preview states; in any other state the part
             // just blocks input to its content.
             switch (this.EnvironmentState)
             {
-                case SilverEnvironmentState.Editable:
-                case SilverEnvironmentState.Designer:
+                case SilverEnvironmentState.Runtime:
+                case SilverEnvironmentState.Preview:
                     SubscribeToNotificationBusEvents();
                     InitializeAsync();
                     break;
@@ -304,9 +303,9 @@ namespace Welnotec.Components.Page
 
             // Styling is applied only for the two known button types; any other value leaves the
             // default button style.
-            if (SelectedButtonType == Welnotec.Components.ButtonType.RegularAnchor)
+            if (SelectedButtonType == Components.ButtonType.Button)
                 ThemeManager.SetStyleKey(actionButton, "Button");
-            if (SelectedButtonType == Welnotec.Components.ButtonType.Link)
+            if (SelectedButtonType == Components.ButtonType.Link)
                 ThemeManager.SetStyleKey(actionButton, "ButtonAsLink");
         }
 

@@ -27,7 +27,7 @@ namespace Welnotec.Components.Page
         public FolderActionsBarPart()
         {
             this.InitializeComponent();
-            this.SilverPartType = SilverPartType.FormPart;
+            this.SilverPartType = SilverPartType.BaseContent;
         }
 
         private Button allButton = null;

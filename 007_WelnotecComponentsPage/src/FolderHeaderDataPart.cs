@@ -16,16 +16,10 @@ using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Controls.Editors;
-using NorbeTix.UI.Controls.Editors.Metadata;
-using NorbeTix.UI.Factory;
-using NorbeTix.UI.Forms.DataGrids;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
-using NorbeTix.UI.ExecutableItems;
 using System.Windows.Threading;
 using DecisionsFramework.ServiceLayer.Actions;
-using MessageBox = NorbeTix.UI.Controls.MessageBox;
 using DecisionsFramework.Design.Common;
 using DecisionsFramework.ServiceLayer.Services.FormsDataService.FormLayout;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
@@ -132,15 +126,15 @@ namespace Welnotec.Components.Page
         {
             base.InitializePart(context);
             // The runtime state, including bus listeners and fetching, is set up only for
-            // design-time and preview pages. In the form designer the part is shown but does not
+            // runtime and preview pages. In the designer the part is shown but does not
             // respond to input.
             switch(EnvironmentState)
             {
-                case SilverEnvironmentState.DesignTime:
-                case SilverEnvironmentState.PreviewPage:
+                case SilverEnvironmentState.Runtime:
+                case SilverEnvironmentState.Preview:
                     this.InitializeRuntimeState();
                     break;
-                case SilverEnvironmentState.FormDesigner:
+                case SilverEnvironmentState.Design:
                 default:
                     IsHitTestVisible = false;
                     break;

@@ -18,14 +18,14 @@ namespace Welnotec.Components.Page
             this.Title = "Folder Browser";
         }
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
 
-            // In admin-form or workflow state the tree shows a bare root node and ignores input;
+            // In the designer the tree shows a bare root node and ignores input;
             // otherwise it loads the dummy root and expands every node.
-            if ((this.EnvironmentState & (NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.AdminForm
-                | NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Workflow)) != 0)
+            if ((this.EnvironmentState & (NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design
+                | NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Unknown)) != 0)
             {
                 this.LayoutRoot.IsHitTestVisible = false;
                 // The root node is built from an empty id with the "[root]" label.

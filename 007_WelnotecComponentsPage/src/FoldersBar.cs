@@ -16,25 +16,18 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using System.ComponentModel;
-using NorbeTix.UI.ObjectTypeGlueUp;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.Editors;
-using NorbeTix.UI.Controls.Editors.Metadata;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI;
-using NorbeTix.UI.ExecutableItems;
 using DecisionsFramework.ServiceLayer.Services.Folder.BusinessLogging;
 using DecisionsFramework.Design.Common;
-using MessageBox = NorbeTix.UI.Controls.MessageBox;
 using DecisionsFramework.Design.Flow.Service.Debugging;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Design.ConfigurationStorage;
-using NorbeTix.UI.Template;
 using DecisionsFramework.Design.ExtensionMethods;
 using DecisionsFramework.Design.UrlNavigationSystem;
 using DecisionsFramework.Design.UrlNavigationSystem.Configuration;
-using NorbeTix.UI.HttpService;
 using DecisionsFramework.Design.ContextData;
 using DecisionsFramework.Security.RightsManagment.ObjectRights;
 using NorbeTix.UI.Controls.RichText;
@@ -113,7 +106,7 @@ namespace Welnotec.Components.Page
 
             // This checks for a main-container entry before grouping, so secondary buttons know
             // whether the "All" button will follow them. A null entry in Folders would throw here.
-            if (folders.Any(a => a.Type == FolderButtonType.MainContainer))
+            if (folders.Any(a => a.Type == FolderButtonType.Menu))
             {
                 hasFooder = true;
             }
@@ -128,7 +121,7 @@ namespace Welnotec.Components.Page
             foreach (var group in groupedButtons)
             {
                 var orderedGroup = group.ToArray().OrderBy(a => a.SortIndex);
-                if (orderedGroup.Any(a => a.Type == FolderButtonType.MainContainer))
+                if (orderedGroup.Any(a => a.Type == FolderButtonType.Menu))
                 {
                     // Every main-container entry, ordered by SortIndex, becomes an item of the
                     // "All" dropdown rather than a button of its own.
@@ -139,13 +132,13 @@ namespace Welnotec.Components.Page
                     all.Style = this.Resources["FolderButtonAllStyle"] as Style;
                     all.Click += btnAll_Click;
                 }
-                else if (orderedGroup.All(a => a.Type == FolderButtonType.PrimaryContainer))
+                else if (orderedGroup.All(a => a.Type == FolderButtonType.Primary))
                 {
                     foreach (GotoFolder folder in orderedGroup)
                     {
                         if (String.IsNullOrEmpty(folder.ButtonText))
                         { continue; }
-                        if (folder.Type == FolderButtonType.PrimaryContainer)
+                        if (folder.Type == FolderButtonType.Primary)
                         {
                             FolderButton button = new FolderButton();
                             button.Content = folder.ButtonText;
@@ -156,7 +149,7 @@ namespace Welnotec.Components.Page
                         }
                     }
                 }
-                else if (orderedGroup.All(a => a.Type == FolderButtonType.SecondaryContainer))
+                else if (orderedGroup.All(a => a.Type == FolderButtonType.Secondary))
                 {
                     hasSecondary = true;
                     // The count and the indexes below are taken over the ordered group. This keeps
@@ -166,7 +159,7 @@ namespace Welnotec.Components.Page
                     for (int i = 0; i < orderedGroup.Count(); i++)
                     {
                         GotoFolder folder = orderedGroup.ToArray()[i];
-                        if (folder.Type == FolderButtonType.SecondaryContainer)
+                        if (folder.Type == FolderButtonType.Secondary)
                         {
                             FolderButton button = new FolderButton();
                             button.Style = this.Resources["FolderButtonSecondaryStyle"] as Style;

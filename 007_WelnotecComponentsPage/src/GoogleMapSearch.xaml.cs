@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI;
-using Welnotec.Core.Enums;
 using Welnotec.Controls.Helpers;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
@@ -44,7 +43,7 @@ namespace Welnotec.Components.Page
             control.InitializePartLayout();
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
 
@@ -52,11 +51,11 @@ namespace Welnotec.Components.Page
             // state make the part ignore clicks and touches.
             switch (this.EnvironmentState)
             {
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.AdminForm:
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Workflow:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
                     InitializePartLayout();
                     break;
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.FormDesigner:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:
                 default:
                     this.LayoutRoot.IsHitTestVisible = false;
                     break;

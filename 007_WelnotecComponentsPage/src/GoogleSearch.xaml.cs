@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using NorbeTix.UI;
-using Welnotec.Core.Enums;
 using Welnotec.Controls.Helpers;
 using DecisionsFramework.Design.Properties;
 
@@ -35,19 +34,19 @@ namespace Welnotec.Components.Page
             control.InitializePartLayout();
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
 
-            // The live layout is set up only in admin-form and workflow states; any other state
+            // The live layout is set up only in runtime and preview states; any other state
             // disables hit testing on the whole part.
             switch (this.EnvironmentState)
             {
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.AdminForm:
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Workflow:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
                     InitializePartLayout();
                     break;
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.FormDesigner:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:
                 default:
                     this.LayoutRoot.IsHitTestVisible = false;
                     break;

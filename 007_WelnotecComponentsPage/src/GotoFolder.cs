@@ -23,7 +23,7 @@ namespace Welnotec.Components.Page
         string selectedFolder;
         string selectedPage;
         int sortIndex = 0;
-        FolderButtonType type = FolderButtonType.LeftAligned;
+        FolderButtonType type = FolderButtonType.Primary;
         bool showPageNameOption = false;
         bool showInWindowOption1 = false;
         bool showInWindow = false;

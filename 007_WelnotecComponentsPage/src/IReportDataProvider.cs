@@ -1,4 +1,4 @@
-using TorveNor.Design.Report.Matrix;
+using DecisionsFramework.Design.Report.Matrix;
 
 namespace Welnotec.Components.Page
 {

@@ -23,7 +23,6 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.ServiceLayer;
 using NorbeTix.UI.Contexts;
-using NorbeTix.UI.Security;
 using DecisionsFramework.Design.Page;
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.ServiceLayer.Services.Image;
@@ -31,6 +30,7 @@ using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Actions.Common.Elements;
+using NorbeTix.UI.Export;
 
 namespace Welnotec.Components.Page
 {
@@ -41,7 +41,7 @@ namespace Welnotec.Components.Page
     {
         private static Log log = new Log("Image");
         private ImageInfo image;
-        NorbeTix.UI.Forms.PageContext _context;
+        DecisionsFramework.SL.PageContext _context;
         /// <summary>
         /// Initializes a new instance of the <see cref="ImagePart"/> class.
         /// Where you should initialize stuff.
@@ -50,22 +50,21 @@ namespace Welnotec.Components.Page
         {
             InitializeComponent();
             this.Title = "Image";
-            this.SilverPartType = SilverPartType.Content;
+            this.SilverPartType = SilverPartType.BaseContent;
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             _context = context;
             switch (EnvironmentState)
             {
-                // The knockout designer shows the image but stays interactive, unlike the form
-                // designer.
-                case SilverEnvironmentState.KnockoutDesigner:
-                case SilverEnvironmentState.Viewing:
+                // Runtime and preview show the image and stay interactive, unlike the designer.
+                case SilverEnvironmentState.Preview:
+                case SilverEnvironmentState.Runtime:
                     InitializePartLayout();
                     break;
-                case SilverEnvironmentState.Designer:
+                case SilverEnvironmentState.Design:
                 default:
                     //if we are in the designer, set the part to not interact with
                     //so that the designer handles the mouse events.
@@ -239,13 +238,13 @@ namespace Welnotec.Components.Page
             {
                 tempImageInfo = new ImageInfo();
                 ImageSource src = stream.GetValue<ImageSource>("ImageSource");
-                if (src == ImageSource.UploadUrl)
+                if (src == ImageSource.Image)
                 {
                     tempImageInfo.ImageType = ImageInfoType.RawData;
                     // Missing stored content reads as null rather than failing.
                     tempImageInfo.RawData = stream.GetValue("ImageContent", (byte[])null);
                 }
-                else if (src == ImageSource.DocuSignEnvelope)
+                else if (src == ImageSource.ImageDocument)
                 {
                     tempImageInfo.ImageType = ImageInfoType.DocumentId;
                     tempImageInfo.DocumentId = stream.GetValue("ImageDocument", (string)null);

@@ -14,7 +14,6 @@ using DecisionsFramework.ServiceLayer;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Forms;
 using DecisionsFramework.ServiceLayer.Actions.Common;
-using NorbeTix.UI.Security;
 using NorbeTix.UI;
 using System.Windows.Browser;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
@@ -48,7 +47,7 @@ namespace Welnotec.Components.Page
             InitializeComponent();
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             // The folder id is read once here. Both loading and replacing the image use it to
@@ -56,18 +55,18 @@ namespace Welnotec.Components.Page
             folderId = context.FolderId;
             switch (EnvironmentState)
             {
-                case SilverEnvironmentState.Viewing:
+                case SilverEnvironmentState.Runtime:
                     InitializePartLayout();
                     break;
-                case SilverEnvironmentState.KnockoutDesigner:
-                    // In the knockout designer the image loads only when a folder is known;
-                    // otherwise the part is left inert like in the form designer.
+                case SilverEnvironmentState.Preview:
+                    // In preview the image loads only when a folder is known; otherwise the part
+                    // is left inert like in the designer.
                     if(!String.IsNullOrEmpty(folderId))
                         InitializePartLayout();
                     else
                         LayoutRoot.IsHitTestVisible = false;
                     break;
-                case SilverEnvironmentState.Designer:
+                case SilverEnvironmentState.Design:
                 default:
                     //if we are in the designer, set the part to not interact with
                     //so that the designer handles the mouse events.

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.Configuration.GradientEditors;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
@@ -127,12 +126,12 @@ namespace Welnotec.Components.Page
 		public override void InitializePart(PageContext context)
 		{
 			base.InitializePart(context);
-			// In designer and read-only modes, hit testing is turned off so the search box cannot
-			// be typed into.
+			// In the designer and before a state is set, hit testing is turned off so the search
+			// box cannot be typed into.
 			switch (EnvironmentState)
 			{
-				case SilverEnvironmentState.DESIGNING:
-				case SilverEnvironmentState.READ_ONLY:
+				case SilverEnvironmentState.Design:
+				case SilverEnvironmentState.Unknown:
 					LayoutRoot.IsHitTestVisible = false;
 					break;
 			}

@@ -18,8 +18,8 @@ namespace Welnotec.Components.Page
         private string folderId;
         private string parentFolderId;
         private const string FOLDER_TYPE_NAME = "Process Data";
-        private LabelAlignment alignment = LabelAlignment.none;
-        private LabelVerticalAlignment labelVerticalAlignment = LabelVerticalAlignment.none;
+        private LabelAlignment alignment = LabelAlignment.None;
+        private LabelVerticalAlignment labelVerticalAlignment = LabelVerticalAlignment.None;
 
         [DecisionsFramework.Design.Properties.PropertyClassification(0, "Alignment", new string[] { "Common" })]
         [DecisionsFramework.Design.ConfigurationStorage.Attributes.WritableValue]
@@ -28,8 +28,8 @@ namespace Welnotec.Components.Page
             get
             {
                 // none means never set, so the getter falls back to left.
-                if (alignment == LabelAlignment.none)
-                    return LabelAlignment.left;
+                if (alignment == LabelAlignment.None)
+                    return LabelAlignment.Left;
                 return alignment;
             }
             set
@@ -46,8 +46,8 @@ namespace Welnotec.Components.Page
             get
             {
                 // An unset vertical alignment reads as center.
-                if (labelVerticalAlignment == LabelVerticalAlignment.none)
-                    return LabelVerticalAlignment.center;
+                if (labelVerticalAlignment == LabelVerticalAlignment.None)
+                    return LabelVerticalAlignment.Center;
                 return labelVerticalAlignment;
             }
             set
@@ -72,7 +72,7 @@ namespace Welnotec.Components.Page
                 LabelAlignment labelAlignment = this.LabelAlignment;
                 switch (labelAlignment)
                 {
-                    case Components.LabelAlignment.left:
+                    case Components.LabelAlignment.Left:
                         this.link.HorizontalAlignment = HorizontalAlignment.Left;
                         break;
                     case Components.LabelAlignment.right:
@@ -105,15 +105,15 @@ namespace Welnotec.Components.Page
             base.InitializePart(context);
             folderId = context.FolderId;
 
-            // Design time and runtime query folders; compile and any other state show a fixed
+            // Preview and runtime query folders; design and any other state show a fixed
             // inert label.
             switch (EnvironmentState)
             {
-                case SilverEnvironmentState.designTime:
-                case SilverEnvironmentState.runtime:
+                case SilverEnvironmentState.Preview:
+                case SilverEnvironmentState.Runtime:
                     this.IntializePart();
                     break;
-                case SilverEnvironmentState.compile:
+                case SilverEnvironmentState.Design:
                 default:
                     this.link.Content = "Parent Process";
                     // Turns off clicks on the placeholder label.

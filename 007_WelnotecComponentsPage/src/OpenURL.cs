@@ -37,7 +37,7 @@ namespace Welnotec.Components.Page
         public OpenURL()
         {
             this.Text = "Open URL";
-            this.SelectedButtonType = ButtonType.Normal;
+            this.SelectedButtonType = ButtonType.Button;
         }
 
         public override void OnConfigurableButtonClicked(object sender, RoutedEventArgs e)

@@ -15,7 +15,7 @@ using System.Windows.Controls;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
 using Welnotec.Components;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using ImageTools;
 using ImageTools.IO.Png;
 
@@ -67,7 +67,7 @@ namespace Welnotec.Components.Page
         public NavigateToFolder()
         {
             this.Text = "Navigate To Folder";
-            this.SelectedButtonType = ButtonType.Black;
+            this.SelectedButtonType = ButtonType.Button;
             
         }
 
@@ -136,7 +136,7 @@ namespace Welnotec.Components.Page
         {
             // Both buttons start with the same default caption and style.
             this.Text = "Navigate To Folder";
-            this.SelectedButtonType = ButtonType.Black;
+            this.SelectedButtonType = ButtonType.Button;
             
         }
 

@@ -20,6 +20,7 @@ namespace Welnotec.Components.Page
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
+    using Welnotec.Editors.Attributes;
 
     public partial class PageViewerPart : SilverPart, IElementLinkProvider, IValidationSource
     {
@@ -33,7 +34,7 @@ namespace Welnotec.Components.Page
         private string pageId;
         [PropertyClassification(1, "Page", new[] { "Page Settings" })]
         [WritableValue]
-        [PropertyHiddenByValue("Specify", PageInput.Provided, true)]
+        [PropertyHiddenByValue("Specify", PageInput.PageName, true)]
         [ElementRegistrationPickerEditor(ElementType.Page)]
         public string PageId
         {
@@ -68,7 +69,7 @@ namespace Welnotec.Components.Page
         /// when Specify is Selected.
         /// </summary>
         private string pageName;
-        [PropertyHiddenByValue("Specify", PageInput.Selected, true)]
+        [PropertyHiddenByValue("Specify", PageInput.PageId, true)]
         [WritableValue]
         [PropertyClassification(1, "Page", new[] { "Page Settings" })]
         public string PageName
@@ -144,8 +145,8 @@ namespace Welnotec.Components.Page
         /// <summary>
         /// This method is called when part is being initialized.
         /// </summary>
-        /// <param name="context">The base <see cref="NorbeTix.UI.Forms.PageContext"/>.</param>
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        /// <param name="context">The base <see cref="DecisionsFramework.SL.PageContext"/>.</param>
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             // The base call must run first so EnvironmentState and FolderId are set before they
             // are read below.
@@ -154,12 +155,12 @@ namespace Welnotec.Components.Page
             switch (this.EnvironmentState)
             {
                 case SilverEnvironmentState.Preview:
-                case SilverEnvironmentState.Web:
-                    // Only Preview and Web load the target page; in the designer the part stays
+                case SilverEnvironmentState.Runtime:
+                    // Only Preview and Runtime load the target page; in the designer the part stays
                     // empty and ignores input.
                     InitializePage();
                     break;
-                case SilverEnvironmentState.WebEditor:
+                case SilverEnvironmentState.Design:
                 default:
                     this.LayoutRoot.IsHitTestVisible = false;
                     break;
@@ -176,7 +177,7 @@ namespace Welnotec.Components.Page
             // touches controls must be marshalled back.
             SilverDispatcher.StartThread(() =>
             {
-                if (Specify == PageInput.Provided)
+                if (Specify == PageInput.PageName)
                 {
                     // An empty name or folder returns quietly, showing neither the page nor the
                     // not-found message.
@@ -240,9 +241,9 @@ namespace Welnotec.Components.Page
             List<ValidationIssue> issues = new List<ValidationIssue>();
             // Only the field that matches Specify is required; the other may be empty. At most one
             // issue is reported.
-            if (this.Specify == PageInput.Provided && string.IsNullOrEmpty(this.PageName))
+            if (this.Specify == PageInput.PageName && string.IsNullOrEmpty(this.PageName))
                 issues.Add(new ValidationIssue(this, "Page Name can not be null", null, BreakLevel.Fatal, "PageName"));
-            else if (this.Specify == PageInput.Selected && string.IsNullOrEmpty(this.PageId))
+            else if (this.Specify == PageInput.PageId && string.IsNullOrEmpty(this.PageId))
                         issues.Add(new ValidationIssue(this, "Page Id can not be null", null, BreakLevel.Fatal, "PageId"));
 
             return issues.ToArray();

@@ -22,12 +22,12 @@ namespace Welnotec.Components.Page
 
             switch (this.EnvironmentState)
             {
-                case SilverEnvironmentState.WebEditor:
+                case SilverEnvironmentState.Design:
                     // In the designer the editor is shown inert; other states not listed do
                     // nothing.
                     this.LayoutRoot.IsHitTestVisible = false;
                     break;
-                case SilverEnvironmentState.Web:
+                case SilverEnvironmentState.Runtime:
                 case SilverEnvironmentState.Preview:
                     this.IntializePropertyGridEditorPart();
                     break;

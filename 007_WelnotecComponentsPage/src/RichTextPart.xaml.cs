@@ -9,6 +9,7 @@ using C1.Silverlight.RichTextBox;
 using System.Windows.Browser;
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.Design.Page;
+using NorbeTix.UI.Export;
 
 namespace Welnotec.Components.Page
 {
@@ -50,7 +51,7 @@ namespace Welnotec.Components.Page
             InitializeComponent();
             this.ComponentName = "Rich Text";
             this.Title = this.ComponentName;
-            this.SilverPartType = SilverPartType.LabelsAndSeparators;
+            this.SilverPartType = SilverPartType.Chromeless;
         }
 
         protected override void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -65,7 +66,7 @@ namespace Welnotec.Components.Page
             }
         }
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             if (this.IsInDesignMode)

@@ -14,6 +14,7 @@ namespace Welnotec.Components.Page
     using DecisionsFramework.Design.Properties;
     using DecisionsFramework.Design.Properties.Attributes;
     using System.Windows;
+    using Welnotec.Components.Page.ReportViewer;
 
     public partial class RunAssignmentsSilverPart : SilverPart, INotifyPropertyChanged
     {
@@ -82,7 +83,7 @@ namespace Welnotec.Components.Page
         /// Keeps the folder id and the optional "PageName" entry from the page context so a later
         /// click can build a link; without that key the page name stays null.
         /// </summary>
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             this.folderId = context.FolderId;

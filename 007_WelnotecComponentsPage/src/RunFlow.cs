@@ -8,9 +8,8 @@ namespace Welnotec.Components.Page
     using Welnotec.Core.Helpers;
     using DecisionsFramework.Design;
     using System.Collections.Generic;
-    using Welnotec.Components.Properties.Attributes.Editors;
+    using Welnotec.Editors.Attributes;
     using DecisionsFramework.SL;
-    using System.Windows.Graphics;
     using DecisionsFramework.Design.Properties.Attributes;
     using DecisionsFramework.Design.Properties;
     using DecisionsFramework.Design.Properties.Attributes.Editors;
@@ -70,7 +69,7 @@ namespace Welnotec.Components.Page
         public RunFlow()
         {
             this.Text = "Run Flow";
-            this.SelectedButtonType = Welnotec.Components.ButtonType.Background;
+            this.SelectedButtonType = ButtonType.Button;
 
         }
 

@@ -8,9 +8,8 @@ namespace Welnotec.Components.Page
     using Welnotec.Core.Helpers;
     using DecisionsFramework.Design;
     using System.Collections.Generic;
-    using Welnotec.Components.Properties.Attributes.Editors;
+    using Welnotec.Editors.Attributes;
     using DecisionsFramework.SL;
-    using System.Windows.Graphics;
     using DecisionsFramework.Design.Properties.Attributes;
     using DecisionsFramework.Design.Properties;
     using DecisionsFramework.Design.Properties.Attributes.Editors;
@@ -66,7 +65,7 @@ namespace Welnotec.Components.Page
         public RunReportSettingsFlow()
         {
             this.Text = "Run Flow";
-            this.SelectedButtonType = Welnotec.Components.ButtonType.ReportToolbar;
+            this.SelectedButtonType = ButtonType.Button;
 
             this.Loaded += new RoutedEventHandler(MyRunFlow_Loaded);
         }

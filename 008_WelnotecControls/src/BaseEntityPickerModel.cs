@@ -2,7 +2,6 @@ using DecisionsFramework;
 using DecisionsFramework.Data.ORMapper;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.PropertyEditors;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer;

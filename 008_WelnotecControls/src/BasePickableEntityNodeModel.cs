@@ -12,7 +12,7 @@ namespace Welnotec.Controls
 	/// <summary>
 	/// Node model for nodes that can be picked (have value)
 	/// </summary>
-	public class BasePickableEntityNodeModel<T> : SilverNodeModelBase<T>, IEntityPickerItemModel, ISilverNodeFavoriteModel
+	public class BasePickableEntityNodeModel<T> : SilverNodeModelBase<T>, IEntityPickerItemModel, ISilverNodeFavoriteModel, ISilverNodeSelectedModel
 		where T : ISilverTreeModel
     {
         private bool isFavorite;

@@ -68,6 +68,15 @@ namespace Welnotec.Controls
             this.Close();
         }
 
+        /// <summary>
+        /// Closing releases the creation context the create side registered on the server.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            this.createCnt.Dispose();
+            base.OnClosed(e);
+        }
+
         private void SetIsBusy(bool isBusy)
         {
             // Disabling Cancel too keeps the dialog from closing while the callback is still

@@ -45,6 +45,15 @@ namespace Welnotec.Controls
         }
 
 
+        /// <summary>
+        /// Closing releases the creation context the create side registered on the server.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            this.createCnt.Dispose();
+            base.OnClosed(e);
+        }
+
         public String WindowId { get { return "CreateOrPickElementDialog"; } }
 
 

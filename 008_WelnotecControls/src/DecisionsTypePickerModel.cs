@@ -1,7 +1,6 @@
 using DecisionsFramework.Data.ORMapper;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.PropertyEditors;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Properties.Attributes;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Tree;
-using Operations.Constants;
 
 namespace Welnotec.Controls
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Properties.Attributes;
-using DecisionsFramework.Utilities.Extensions;
-using DecisionsFramework.Utilities.Reflection;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.ServiceLayer;
@@ -311,8 +309,38 @@ namespace Welnotec.Controls
             this.Entities[selectedIdx + 1] = temp;
         }
 
+        /// <summary>
+        /// Searches the typed text through the model's loader off the UI thread. A single match is
+        /// added like a pick from the dialog; otherwise the message tells how many were found.
+        /// </summary>
         private void btnSearch_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            string text = this.txtSearch.Text;
+            if (String.IsNullOrWhiteSpace(text) || this.Model == null)
+                return;
+
+            this.txtSearchMessage.Text = "Searching...";
+            BaseEntityPickerModel model = this.Model;
+            DecisionsFramework.SL.SilverDispatcher.StartSafeThread(() =>
+            {
+                EntityHeaderData[] found = model.DataLoader.SearchEntities(text);
+                DecisionsFramework.SL.SilverDispatcher.SafeSend(() =>
+                {
+                    if (found.Length == 1)
+                    {
+                        this.txtSearchMessage.Text = String.Empty;
+                        this.txtSearch.Text = String.Empty;
+                        this.AddEntity(found[0]);
+                        InvokeOnAdd(EventArgs.Empty);
+                    }
+                    else
+                    {
+                        this.txtSearchMessage.Text = found.Length == 0
+                            ? "Nothing found."
+                            : String.Format("{0} found; type more of the name or use Add.", found.Length);
+                    }
+                });
+            });
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DecisionsFramework.Utilities.Extensions;
 using System.Windows;
 using System;
 

@@ -1,7 +1,5 @@
-using DecisionsFramework.Utilities.Extensions;
 using System.Windows;
 using DecisionsFramework.Design.Properties.Attributes;
-using DecisionsFramework.Utilities.Comparisons;
 using Welnotec.Editors.Controls;
 using System;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using NorbeTix.UI.Core;
-using NorbeTix.DataTypes;
 using Welnotec.Editors.Controls;
 using DecisionsFramework.SL;
 namespace Welnotec.Editors

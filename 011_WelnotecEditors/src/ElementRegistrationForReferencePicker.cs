@@ -12,7 +12,6 @@ using DecisionsFramework.Design.Properties;
 using NorbeTix;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.WebAPI;
 using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

@@ -11,7 +11,6 @@ using NorbeTix;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Core;
-using NorbeTix.WebAPI;
 using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

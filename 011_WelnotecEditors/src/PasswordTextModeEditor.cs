@@ -51,7 +51,7 @@ namespace Welnotec.Editors
 
             // Portal settings give the default auto-submit behaviour; without them the field
             // defaults stay, with auto-submit off.
-            DecisionsFramework.ServiceLayer.Services.Portal.BasicPortalSetupInfo basicSetup = LocalServicesHelper.PortalSettingsService.GetBasicPortalSetupInfo();
+            DecisionsFramework.ServiceLayer.Services.Portal.PortalSettings basicSetup = LocalServicesHelper.PortalSettingsService.PortalSettings;
             if (basicSetup != null)
             {
                 this.autoSubmit = basicSetup.AutoSubmitEditorValue;

@@ -2,14 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using NorbeTix.UI.SilverServices;
-using C1.Silverlight.DataFilter;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.ServiceLayer.Utilities;
-using DecisionsSL.UI;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.Controls.PropertyGrid.Editors;
 
 namespace Welnotec.Editors
 {

@@ -63,7 +63,7 @@ namespace Welnotec.Editors
             // Created without a due time, so the timer only fires once TextChanged arms it.
             typingTimer = new Timer(TypingTimerCallback);
 
-            BasicPortalSetupInfo portalInfo = LocalServicesHelper.PortalSettingsService.GetBasicPortalSetupInfo();
+            PortalSettings portalInfo = LocalServicesHelper.PortalSettingsService.PortalSettings;
             if (portalInfo != null)
             {
                 autoSubmit =  portalInfo.AutoSubmitEditorValue;

@@ -10,7 +10,6 @@ using NorbeTix.UI.Actions;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.SL;
 using Welnotec.Core;

@@ -26,7 +26,9 @@ namespace DecisionsFramework
         Pause,
         Save,
         Unset,
-        Warning
+        Warning,
+        Error,
+        AllErrors
     }
 
     public partial interface IValidationSource

@@ -20,7 +20,7 @@ namespace NorbeTix.UI.Forms
     [ValidationRules]
     [CategoryClassification(-2, new string[] { COMMON_CATEGORY })]
     [ObjectEditor("Welnotec.Designers.Forms.Editors.ComponentEditor, welnotec.designer, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", ObjectEditorType.EditButton, "Edit")]
-    public abstract class SilverFormComponentBase : ContentControl, ISilverFormComponent
+    public abstract partial class SilverFormComponentBase : ContentControl, ISilverFormComponent
     {
         // Category name shared by the class attribute and the Name property.
         public const string COMMON_CATEGORY = "Common";
@@ -525,7 +525,7 @@ namespace NorbeTix.UI.Forms
         [PropertyClassification(10, "Minimum Width", "Size", "Minimum")]
         [WritableValue]
         [PropertyHiddenByValue("SetMinSize", true)]
-        public double RequestedMinWidth
+        public virtual double RequestedMinWidth
         {
             get { return requestedMinWidth; }
             set
@@ -557,7 +557,7 @@ namespace NorbeTix.UI.Forms
         [PropertyClassification(10, "Maximum Width", "Size", "Maximum")]
         [WritableValue]
         [PropertyHiddenByValue("SetMaxSize", true)]
-        public double RequestedMaxWidth
+        public virtual double RequestedMaxWidth
         {
             get { return requestedMaxWidth; }
             set

@@ -54,9 +54,9 @@ namespace CSVModifier
                         byte[] data = null;
                         this.fileType = HelperClass.DataOperations.GetFileType(fileType);
                         string csvSperated = string.Empty;
-                        if (this.fileType == ExcelFileType.Excel)
+                        if (this.fileType == ExcelFileType.CSV)
                         {
-                            // For Excel files the CSV text comes from the local import; every
+                            // For CSV files the text comes from the local import; every
                             // other type is sent as raw bytes to the server converter on the
                             // background thread.
                             csvSperated = DataOperations.ImportExcelFile(fs);
@@ -70,7 +70,7 @@ namespace CSVModifier
                         // are ready.
                         SilverDispatcher.StartThread(() =>
                         {
-                            if (this.fileType == ExcelFileType.Excel)
+                            if (this.fileType == ExcelFileType.CSV)
                             {
                                 _csvData = HelperClass.DataOperations.GetData(csvSperated);
                             }

@@ -5,7 +5,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls.DataGrid;
 using DecisionsFramework;
-using DecisionsFramework.Design.DataStructure;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer;

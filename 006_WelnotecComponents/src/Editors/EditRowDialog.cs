@@ -10,7 +10,6 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer.Actions.Common;
-using DecisionsFramework.ServiceLayer.Services.Internationalization;
 using DecisionsFramework.SL;
 using Welnotec.Components.Editors;
 using Welnotec.Controls;

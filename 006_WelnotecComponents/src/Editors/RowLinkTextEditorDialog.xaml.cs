@@ -54,12 +54,12 @@ namespace Welnotec.Components.Editors
             get { return true; }
         }
 
-        string IMergeDataLoader.GetLabel(string path, DataDescription dataDesc)
+        string IMergeDataLoader.GetLabel(string path)
         {
             return null;
         }
 
-        DataDescription[] IMergeDataLoader.LoadData(string path)
+        string[] IMergeDataLoader.LoadData(string path)
         {
             // LoadData must run off the UI thread; calling it on the UI thread throws.
             if (SilverDispatcher.IsOnUIThread)
@@ -72,7 +72,7 @@ namespace Welnotec.Components.Editors
                 if (fields == null || fields.Length == 0)
                     return null;
 
-                return fields.Select(f => new DataDescription() { Name = f }).ToArray();
+                return fields.ToArray();
             }
 
             return null;

@@ -13,7 +13,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using Welnotec.Core;
-using NorbeTix.UI.Services.Chat;
 using NorbeTix.UI.LocalServices;
 using DecisionsFramework.ServiceLayer.Services.Comment;
 

@@ -9,7 +9,6 @@ using NorbeTix.UI.Forms;
 using NorbeTix.UI.LocalServices;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
-using DecisionsFramework.ServiceLayer.Services.Localization;
 
 namespace Welnotec.Components.Navigation
 {

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Form;
-using DecisionsFramework.Design.Form.Validation;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Utilities.validation.Rules;

@@ -1,7 +1,6 @@
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Utilities;
 using NorbeTix.UI.Themes;
-using DecisionsFramework.Design.Form.Validation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -10,7 +9,6 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties;
-using DecisionsFramework.Design.View;
 using DecisionsFramework.Design.Form;
 
 namespace Welnotec.Components.OpenURLComponents

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework;
-using DecisionsFramework.ServiceLayer.Services.Localization;
 
 namespace Welnotec.Components.OpenURLComponents
 {

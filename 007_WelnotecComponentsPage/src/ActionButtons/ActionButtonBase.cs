@@ -6,12 +6,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
-using NorbeTix.UI.Attachables;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI;
-using NorbeTix.UI.PropertyEditor;
 
 using DecisionsFramework.Design;
 using DecisionsFramework.Design.Properties;
@@ -20,7 +18,6 @@ using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 
 using Welnotec.Controls;
-using Welnotec.Controls.Components;
 using DecisionsFramework.ServiceLayer.Services.Image;
 using Welnotec.Components.Page.Components;
 
@@ -63,11 +60,11 @@ namespace Welnotec.Components.Page.ActionButtons
             if (data.ContainsKey("linkType"))
             {
                 string type = (string)data["linkType"];
-                this.SelectedButtonType = type == "image" ? ButtonType.Image : type == "link" ? ButtonType.UnderlinedLink : ButtonType.ActionButtonUseSectionStyling;
+                this.SelectedButtonType = type == "image" ? ButtonType.Image : type == "link" ? ButtonType.Link : ButtonType.PrimaryActionButton;
 
-                // ActionButton2 is never chosen above, so only the section-styled action button
+                // SecondaryActionButton is never chosen above, so only the primary action button
                 // gets its height set to exactly 30.
-                if (this.SelectedButtonType == ButtonType.ActionButtonUseSectionStyling || this.SelectedButtonType == ButtonType.ActionButton2)
+                if (this.SelectedButtonType == ButtonType.PrimaryActionButton || this.SelectedButtonType == ButtonType.SecondaryActionButton)
                 {
                     this.RequestedHeight = 30;
                 }

@@ -37,9 +37,9 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Utilities.Expressions;
 using DecisionsFramework.Design.Report.ServiceInterface;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Forms.Buttons;
 using DecisionsFramework.ServiceLayer.Services.Folder.Attachment;
 using NorbeTix.UI.Actions;
+using Welnotec.Components.Page.ReportViewer;
 namespace Welnotec.Components.Page.Activity
 {
     public partial class FolderActivityViewPart : SilverFormComponentBase, IElementLinkProvider
@@ -388,7 +388,7 @@ namespace Welnotec.Components.Page.Activity
             // Empty plain text is rejected; text made only of whitespace still passes.
             if (string.IsNullOrEmpty(this.richEditor.PlainText))
             {
-                MessageDialog.Show("Your comment must say something.", MessageDialogIcon.Exclamation);
+                MessageDialog.Show("Your comment must say something.", MessageDialogIcon.Warning);
                 return;
             }
             string comment;

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using DecisionsFramework.ServiceLayer.Services.Document;
 using Decisions.ApplicationStore.Service.AppStore;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Helpers;
 using DecisionsFramework.SL;
 using Welnotec.Core;
 using Welnotec.Core.Helpers;
@@ -22,7 +21,6 @@ using DecisionsFramework.ServiceLayer.Actions.ApplicationLaunch.FormEntity;
 using NorbeTix.UI.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using NorbeTix.UI.Types;
 using DecisionsFramework.ServiceLayer.Services.KnowledgeBase;
 using Welnotec.Components.Page.KnowledgeBase;
 

@@ -67,20 +67,20 @@ namespace Welnotec.Components.Page.ApplicationStore
             }
         }
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
 
-            // The form designer gets no service call, so the designer surface shows an empty list.
+            // The designer gets no service call, so the designer surface shows an empty list.
             switch (EnvironmentState)
             {
-                case SilverEnvironmentState.FormDesigner:
+                case SilverEnvironmentState.Design:
                     {
 
                         break;
                     }
-                case SilverEnvironmentState.DashboardDesigner:
-                case SilverEnvironmentState.FormRuntime:
+                case SilverEnvironmentState.Preview:
+                case SilverEnvironmentState.Runtime:
                     {
                         InitializeAsync();
                         break;

@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using DecisionsFramework.ServiceLayer.Services.Document;
 using Decisions.ApplicationStore.Service.AppStore;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Helpers;
 using DecisionsFramework.SL;
 using Welnotec.Core;
 using DecisionsFramework.ServiceLayer.Actions;
@@ -17,7 +16,6 @@ using NorbeTix.UI.Actions;
 using DecisionsFramework.ServiceLayer.Actions.ApplicationLaunch;
 using DecisionsFramework.ServiceLayer.Actions.ApplicationLaunch.FormEntity;
 using System.Windows.Controls.Primitives;
-using Newtonsoft.Json;
 
 namespace Welnotec.Components.Page.ApplicationStore
 {

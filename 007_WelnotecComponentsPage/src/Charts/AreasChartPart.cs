@@ -11,7 +11,7 @@ namespace Welnotec.Components.Page.Charts
         {
             Title = "Areas Chart";
             ComponentName = "Areas Chart";
-            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.Area);
+            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.AreaChart);
             chartInfo.EditChartSeries = false;
             ChartInfo = chartInfo;
         }

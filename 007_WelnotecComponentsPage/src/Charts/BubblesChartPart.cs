@@ -12,7 +12,7 @@ namespace Welnotec.Components.Page.Charts
         {
             Title = "Bubbles Chart";
             ComponentName = "Bubbles Chart";
-            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.Bubble);
+            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.BubbleChart);
             chartInfo.EditChartSeries = false;
             ChartInfo = chartInfo;
         }

@@ -8,7 +8,6 @@ using NorbeTix.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.DataAccess;
 using Welnotec.Editors;
 using DecisionsFramework.ServiceLayer;
 

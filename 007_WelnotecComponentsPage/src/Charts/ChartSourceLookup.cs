@@ -426,8 +426,8 @@ namespace Welnotec.Components.Page.Charts
 
         void UpdateSearchResults() 
         {
-            // Duplicates are removed by label only, so the first node with a given subtotal label
-            // wins even if it belongs to another report.
+            // Duplicates are removed by id and label, so same-named subtotals of different reports
+            // all stay.
             List<SuggestionEntity> results = selectDialog.RootNodeModel.Model.Normalize()
                 .Distinct(new ChartSourceNodeModelComparer())
                 .Select(element => new SuggestionEntity

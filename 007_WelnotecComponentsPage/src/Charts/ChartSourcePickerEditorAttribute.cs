@@ -8,7 +8,6 @@ using Welnotec.Editors.Pickers;
 using Welnotec.Editors;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using DecisionsFramework.Design.Report.Service;
-using Welnotec.Editors.Framework;
 using DecisionsFramework.Design.Properties;
 
 namespace Welnotec.Components.Page.Charts

@@ -100,7 +100,7 @@ namespace Welnotec.Components.Page.Charts
 
             return new ChartDataSource()
             {
-                Mode = source.UseMatrix ? ChartDataSourceMode.MATRIX : ChartDataSourceMode.TOTALS,
+                Mode = source.UseMatrix ? ChartDataSourceMode.Matrix : ChartDataSourceMode.Report,
                 ReportId = source.Id,
                 Series = source.Series,
                 DefaultSeries = item.Label
@@ -118,7 +118,7 @@ namespace Welnotec.Components.Page.Charts
 
         /// <summary>
         /// Filters are intersected, so results must be reports, within the root/current folder
-        /// scope, matching the text, and having a matrix in MATRIX mode or subtotals/groupings
+        /// scope, matching the text, and having a matrix in Matrix mode or subtotals/groupings
         /// otherwise.
         /// </summary>
         public ISilverNodeModel[] Search(string filter)
@@ -129,7 +129,7 @@ namespace Welnotec.Components.Page.Charts
             filters.Add(new ElementTypeFilter() { Attributes = new ElementType[] { ElementType.Report } });
             filters.Add(new TextFilter() { TextToSearch = filter });
 
-            if (sourceMode == ChartDataSourceMode.MATRIX)
+            if (sourceMode == ChartDataSourceMode.Matrix)
                 filters.Add(new HasMatrixFilter());
             else
                 filters.Add(new HasSubtotalsOrGroupingsFilter());
@@ -172,7 +172,7 @@ namespace Welnotec.Components.Page.Charts
         protected override PickerItem[] LoadItemsInternal()
         {
             ReportViewServiceClient serv = new ReportViewServiceClient();
-            ChartSourceForTree[] results = serv.BuildChartsSourcesFromReport(SilverServices.Context, this.registration.ComponentRegistrationId, sourceMode == ChartDataSourceMode.MATRIX);
+            ChartSourceForTree[] results = serv.BuildChartsSourcesFromReport(SilverServices.Context, this.registration.ComponentRegistrationId, sourceMode == ChartDataSourceMode.Matrix);
 
             var source = (from er in (results ?? new ChartSourceForTree[0])
                           where er != null
@@ -216,8 +216,8 @@ namespace Welnotec.Components.Page.Charts
             filters.Add(new ElementTypeFilter() { Attributes = new ElementType[] { ElementType.Report } });
 
             // The mode test here is inverted from Search but equivalent: anything other than
-            // TOTALS uses the matrix filter.
-            if (sourceMode == ChartDataSourceMode.TOTALS)
+            // Report uses the matrix filter.
+            if (sourceMode == ChartDataSourceMode.Report)
                 filters.Add(new HasSubtotalsOrGroupingsFilter());
             else
                 filters.Add(new HasMatrixFilter());
@@ -246,7 +246,7 @@ namespace Welnotec.Components.Page.Charts
             List<BaseElementRegistrationFilter> filters = new List<BaseElementRegistrationFilter>();
             filters.Add(new ParentFolderFilter() { ParentFolderId = this.folderId, TypeOfSearch = FolderSearchType.Current });
             filters.Add(new ElementTypeFilter() { Attributes = new ElementType[] { ElementType.Report } });
-            if (sourceMode == ChartDataSourceMode.TOTALS)
+            if (sourceMode == ChartDataSourceMode.Report)
                 filters.Add(new HasSubtotalsOrGroupingsFilter());
             else
                 filters.Add(new HasMatrixFilter());

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using NorbeTix.UI;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.ServiceClasses;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.Design.ProcessFlow.ServiceClasses;
@@ -29,7 +28,7 @@ namespace Welnotec.Components.Page.Charts
     	
         #region Initializable members
         private bool isInitialized;
-        private ReportForTree[] treeModel;
+        private ChartSourceForTree[] treeModel;
         
         public void Initialize()
         {

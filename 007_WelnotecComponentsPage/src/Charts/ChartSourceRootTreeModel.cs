@@ -8,10 +8,11 @@ using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.Categories;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Report.SubcalcFields;
-using NorbeTix.UI.Data;
 
 namespace Welnotec.Components.Page.Charts
 {
+    // Repeat of ChartSourceNodeModelComparer in ChartSourceRootTreeModel.2.cs, which compares Id and Label: that copy is built.
+#if CHART_SOURCE_COMPARER_BY_LABEL
     /// <summary>
     /// Nodes count as equal by label alone, and a null never equals anything, not even another
     /// null.
@@ -34,6 +35,7 @@ namespace Welnotec.Components.Page.Charts
             return obj.Label.GetHashCode();
         }
     }
+#endif
 
     public class ChartSourceRootNodeModel :
         SilverNodeModelBase<ChartSourceRootTreeModel>

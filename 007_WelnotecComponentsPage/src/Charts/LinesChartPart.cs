@@ -11,7 +11,7 @@ namespace Welnotec.Components.Page.Charts
         {
             Title = "Lines Chart";
             ComponentName = "Lines Chart";
-            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.Line);
+            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.LineChart);
             chartInfo.EditChartSeries = false;
             ChartInfo = chartInfo;
         }

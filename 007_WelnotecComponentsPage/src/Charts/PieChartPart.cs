@@ -11,7 +11,7 @@ namespace Welnotec.Components.Page.Charts
         {
             Title = "Pies Chart";
             ComponentName = "Pies Chart";
-            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.PieChart);
+            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.Pie);
             chartInfo.EditChartSeries = false;
             chartInfo.CanUseCustomColors = true;
             ChartInfo = chartInfo;

@@ -11,7 +11,7 @@ namespace Welnotec.Components.Page.Charts
         {
             Title = "Ring Chart";
             ComponentName = "Ring Chart";
-            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.Ring);
+            var chartInfo = DecisionsFramework.Design.Report.ChartInfo.BuildChartInfo(ChartType.Doughnut);
             chartInfo.EditChartSeries = false;
             chartInfo.CanUseCustomColors = true;
             ChartInfo = chartInfo;

@@ -143,9 +143,9 @@ namespace Welnotec.Components.Page.Chat
             switch (this.EnvironmentState)
             {
                    
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Build:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
                    
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Run:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
 
                     this.InitializeChatPart();
 

@@ -130,15 +130,13 @@ namespace Welnotec.Components.Page.Chat
         }
 
         /// <summary>
-        /// Exactly one flag must be true; all four set also passes, since an XOR of four trues is
-        /// false and an XOR with an odd count of trues is true.
+        /// Exactly one flag must be true.
         /// </summary>
         public SystemMessage(string user, DateTime time, string body, bool isUserLeft, bool isUserJoined, bool isFilePosted, bool isUserOffline)
             : base(user, time, body)
         {
-            // Example: isUserLeft true and the rest false gives true, so construction goes on; two
-            // trues give false and throw.
-            if (!(isUserLeft ^ isUserJoined ^ isFilePosted ^ isUserOffline))
+            // Example: isUserLeft true and the rest false goes on; two or more trues throw.
+            if ((isUserLeft ? 1 : 0) + (isUserJoined ? 1 : 0) + (isFilePosted ? 1 : 0) + (isUserOffline ? 1 : 0) != 1)
                 throw new Exception("Only one of isUserLeft, isUserJoined, isFilePosted, isUserOffline parameters can be true");
             
             IsUserLeftMessage = isUserLeft;

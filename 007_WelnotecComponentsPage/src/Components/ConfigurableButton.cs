@@ -8,12 +8,10 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
-using NorbeTix.UI.Attachables;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI;
-using NorbeTix.UI.PropertyEditor;
 
 using DecisionsFramework.Design;
 using DecisionsFramework.Design.Properties;
@@ -22,7 +20,6 @@ using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 
 using Welnotec.Controls;
-using Welnotec.Controls.Components;
 using DecisionsFramework.ServiceLayer.Services.Image;
 
 namespace Welnotec.Components.Page.Components
@@ -32,9 +29,9 @@ namespace Welnotec.Components.Page.Components
     {
         /// <summary>
         /// Instance field holding a registration of the SelectedButtonType property; the default is
-        /// ActionButtonUseSectionStyling, and every change runs UpdateType.
+        /// PrimaryActionButton, and every change runs UpdateType.
         /// </summary>
-        DependencyProperty buttonType = DependencyProperty.Register("SelectedButtonType", typeof(ButtonType), typeof(ConfigurableButton), new PropertyMetadata(ButtonType.ActionButtonUseSectionStyling, OnButtonTypeChanged));
+        DependencyProperty buttonType = DependencyProperty.Register("SelectedButtonType", typeof(ButtonType), typeof(ConfigurableButton), new PropertyMetadata(ButtonType.PrimaryActionButton, OnButtonTypeChanged));
         ImageInfo tempImageInfo = null;
         public ConfigurableButton()
             : base(new Size(100, 20))
@@ -138,17 +135,17 @@ namespace Welnotec.Components.Page.Components
                 this.EnsureContentIsButton();
                 ThemeManager.SetStyleKey(TypedContent, "Button");
             }
-            else if (SelectedButtonType == ButtonType.UnderlinedLink)
+            else if (SelectedButtonType == ButtonType.Link)
             {
                 this.EnsureContentIsButton();
                 ThemeManager.SetStyleKey(TypedContent, "ButtonAsLink");
             }
-            else if (SelectedButtonType == ButtonType.ActionButtonUseSectionStyling)
+            else if (SelectedButtonType == ButtonType.PrimaryActionButton)
             {
                 this.EnsureContentIsActionButton();
                 ThemeManager.SetStyleKey(TypedContent, "ActionButtonStyle");
             }
-            else if (SelectedButtonType == ButtonType.ActionButton2)
+            else if (SelectedButtonType == ButtonType.SecondaryActionButton)
             {
                 this.EnsureContentIsActionButton();
                 ThemeManager.SetStyleKey(TypedContent, "ActionButtonSecondaryStyle");
@@ -240,12 +237,12 @@ namespace Welnotec.Components.Page.Components
                 tempImageInfo = new ImageInfo();
                 ImageSource imageSource = stream.GetValue<ImageSource>("ImageSource");
 
-                if (imageSource == ImageSource.UploadImage)
+                if (imageSource == ImageSource.Image)
                 {
                     tempImageInfo.ImageType = ImageInfoType.UploadNewImage;
                     tempImageInfo.RawData = stream.GetValue<byte[]>("ImageContent", null);
                 }
-                else if (imageSource == ImageSource.Document)
+                else if (imageSource == ImageSource.ImageDocument)
                 {
                     tempImageInfo.ImageType = ImageInfoType.Document;
                     tempImageInfo.DocumentId = stream.GetValue<string>("ImageDocument", null);

@@ -10,7 +10,6 @@ using DecisionsFramework.SL;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
-using NorbeTix.UI.Editors;
 using NorbeTix.UI.Core.FormDesignerModel;
 using System.Windows.Media.Imaging;
 using System.IO;
@@ -37,7 +36,7 @@ namespace Welnotec.Components.Page.FolderData
 
 			InitializeComponent();
 			this.Title = "DynamicImage";
-			this.SilverPartType = SilverPartType.Style;
+			this.SilverPartType = SilverPartType.Chromeless;
 		}
 
 		public override void InitializePart(PageContext context)

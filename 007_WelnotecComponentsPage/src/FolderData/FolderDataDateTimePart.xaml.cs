@@ -23,18 +23,18 @@ namespace Welnotec.Components.Page.FolderData
 			this.Title = this.ComponentName;
 		}
 
-		public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+		public override void InitializePart(DecisionsFramework.SL.PageContext context)
 		{
 			base.InitializePart(context);
 			switch (this.EnvironmentState)
 			{
 				// Unlike the text parts, a state other than these three gets no handling at all,
 				// so the grid stays hit-test visible.
-				case SilverEnvironmentState.DesignTime:
+				case SilverEnvironmentState.Design:
 					this.LayoutRoot.IsHitTestVisible = false;
 					break;
 				case SilverEnvironmentState.Runtime:
-				case SilverEnvironmentState.RuntimePreview:
+				case SilverEnvironmentState.Preview:
 					this.IntializeFolderDataDateTimePart();
 					break;
 			}

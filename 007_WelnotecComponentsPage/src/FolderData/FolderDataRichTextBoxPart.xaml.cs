@@ -15,7 +15,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using NorbeTix.UI.Editors;
 
 
 namespace Welnotec.Components.Page.FolderData
@@ -68,15 +67,15 @@ namespace Welnotec.Components.Page.FolderData
             }
         }
 
-		public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+		public override void InitializePart(DecisionsFramework.SL.PageContext context)
 		{
 			base.InitializePart(context);
 			switch(EnvironmentState){
 				case SilverEnvironmentState.Runtime:
-				case SilverEnvironmentState.RuntimePreview:
+				case SilverEnvironmentState.Preview:
 					IntializeFolderDataRichTextBoxPart();
 					break;
-				case SilverEnvironmentState.DesignTime:
+				case SilverEnvironmentState.Design:
                 default:
 					LayoutRoot.IsHitTestVisible = false;
 					break;

@@ -49,20 +49,20 @@ namespace Welnotec.Components.Page.FolderData {
             ((FolderDataSaveButtonPart)d).IntializeFolderSaveDataButtonPart();
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context) {
+        public override void InitializePart(DecisionsFramework.SL.PageContext context) {
             base.InitializePart(context);
 
-            // Only design preview and disconnected run mode wire the button and listen for data
+            // Only preview and runtime wire the button and listen for data
             // changes. Every other state turns off hit-testing, so the button never takes clicks
             // there.
             switch (this.EnvironmentState) {
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.DesignModePreview:
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.RunModeDisconnected: {
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime: {
                         IntializeFolderSaveDataButtonPart();
                         SubscribeToNotificationBusEvents();
                         break;
                     }
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.DesignMode:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:
                 default: {
                         LayoutRoot.IsHitTestVisible = false;
                         break;

@@ -1,14 +1,10 @@
 using System.Windows;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Editors;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using System.Collections.Generic;
-using NorbeTix.UI.Controls.SilverpartStencils;
 using System.Windows.Controls;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.MarkupExtensions;
-using NorbeTix.UI.MarkupExtensions.KnownMarkupExtensions;
 using NorbeTix.UI.Providers;
 using DecisionsFramework.Data;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;

@@ -5,7 +5,6 @@ namespace Welnotec.Components.Page.FolderData {
     using DecisionsFramework.Design.Properties;
     using Welnotec.Controls;
     using NorbeTix.UI.Core.FormDesignerModel;
-    using NorbeTix.UI.Core.Styling.Cssless;
     using NorbeTix.UI.Forms;
     using DecisionsFramework.ServiceLayer.Services.Folder;
     using DecisionsFramework.ServiceLayer;

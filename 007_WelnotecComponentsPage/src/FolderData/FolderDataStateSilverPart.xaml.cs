@@ -14,7 +14,6 @@ using DecisionsFramework.Design.Properties.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
 using System.ComponentModel;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Core.FormDesignerModel.Resources.UIElements;
 using Welnotec.Components;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 

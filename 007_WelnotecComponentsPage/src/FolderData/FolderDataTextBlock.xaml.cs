@@ -12,7 +12,6 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
-using Welnotec.Core.Editors;
 using Welnotec.Components;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;

@@ -27,16 +27,16 @@ namespace Welnotec.Components.Page.FolderData
 		/// just stop the grid taking mouse input so the part can be selected and moved in the
 		/// designer.
 		/// </summary>
-		public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+		public override void InitializePart(DecisionsFramework.SL.PageContext context)
 		{
 			base.InitializePart(context);
 			switch (EnvironmentState)
 			{
 				case SilverEnvironmentState.Runtime:
-				case SilverEnvironmentState.RuntimePreview:
+				case SilverEnvironmentState.Preview:
 					IntializeFolderDataTextBoxPart();
 					break;
-				case SilverEnvironmentState.DesignTime:
+				case SilverEnvironmentState.Design:
 				default:
 					LayoutRoot.IsHitTestVisible = false;
 					break;

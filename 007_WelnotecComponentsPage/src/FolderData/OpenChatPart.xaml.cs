@@ -29,17 +29,17 @@ namespace Welnotec.Components.Page.FolderData
             this.Title = this.ComponentName;
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context) {
+        public override void InitializePart(DecisionsFramework.SL.PageContext context) {
             base.InitializePart(context);
 
-            // Preview and disconnected run mode leave the button clickable. Every other state
+            // Preview and runtime leave the button clickable. Every other state
             // turns off hit-testing, so clicks do nothing there.
             switch (this.EnvironmentState) {
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.DesignModePreview:
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.RunModeDisconnected: {
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime: {
                         break;
                     }
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.DesignMode:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:
                 default: {
                         LayoutRoot.IsHitTestVisible = false;
                         break;

@@ -1,6 +1,5 @@
 using DecisionsFramework.ServiceLayer.Services.Folder.Items;
 using NorbeTix.UI.Tree;
-using NorbeTix.DataLoading;
 
 
 

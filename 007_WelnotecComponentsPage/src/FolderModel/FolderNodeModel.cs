@@ -1,7 +1,6 @@
 using NorbeTix.UI;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using NorbeTix.UI.Tree;
-using NorbeTix.DataLoading;
 
 
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 
 using NorbeTix.UI;
-using NorbeTix.DataLoading;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer;

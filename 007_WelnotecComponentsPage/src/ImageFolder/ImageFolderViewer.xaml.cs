@@ -5,13 +5,8 @@ using System.Windows.Controls;
 using NorbeTix.UI;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Services;
-using NorbeTix.UI.Workflow;
-using NorbeTix.UI.Workflow.Data;
 using DecisionsFramework.ServiceLayer.Services.Image;
 using DecisionsFramework.SL;
-using Welnotec.Core.Workers;
-using NorbeTix.UI.Lookups;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 

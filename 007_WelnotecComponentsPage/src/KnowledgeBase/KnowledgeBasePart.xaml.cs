@@ -28,7 +28,6 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.KnowledgeBase;
 using DecisionsFramework.Utilities.Messaging;
-using Welnotec.Components.Controls;
 using Welnotec.Core.Helpers;
 
 namespace Welnotec.Components.Page.KnowledgeBase
@@ -459,7 +458,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
 
                     break;
 
-                case SilverEnvironmentState.FormDesigner:
+                case SilverEnvironmentState.Design:
                 default:
                     // In the designer the part is shown but cannot be clicked.
                     this.LayoutRoot.IsHitTestVisible = false;

@@ -18,7 +18,7 @@ using NorbeTix.UI.Export;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Logging;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.XamlConverters;
 using DecisionsFramework.Design;
@@ -213,7 +213,7 @@ namespace Welnotec.Components.Page.Matrix
         /// Only shown when the column size mode is FitToColumn.
         /// </summary>
         [PropertyClassification(11, "Minimum Column Width", "Matrix Display Settings")]
-        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.FitToColumn, false)]
+        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseMinimum, false)]
         [WritableValue]
         public double MinimumColumnWidth
         {
@@ -229,7 +229,7 @@ namespace Welnotec.Components.Page.Matrix
         /// <summary>
         /// Only shown when the column size mode is FixedWidth.
         /// </summary>
-        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.FixedWidth, false)]
+        [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseValue, false)]
         [WritableValue]
         [PropertyClassification(12, "Column Width", "Matrix Display Settings")]
         public double ColumnDesiredWidth
@@ -260,7 +260,7 @@ namespace Welnotec.Components.Page.Matrix
         /// Only shown when the row size mode is FitToColumn.
         /// </summary>
         [PropertyClassification(14, "Minimum Row Height", "Matrix Display Settings")]
-        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.FitToColumn, false)]
+        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseMinimum, false)]
         [WritableValue]
         public double MinimumRowHeight
         {
@@ -277,7 +277,7 @@ namespace Welnotec.Components.Page.Matrix
         /// Only shown when the row size mode is FixedWidth.
         /// </summary>
         [WritableValue]
-        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.FixedWidth, false)]
+        [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseValue, false)]
         [PropertyClassification(15, "Row Height", "Matrix Display Settings")]
         public double RowDesiredHeight
         {
@@ -307,7 +307,7 @@ namespace Welnotec.Components.Page.Matrix
         /// Only shown when the item size mode is FixedWidth. The item height below follows the same
         /// rule.
         /// </summary>
-        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.FixedWidth, false)]
+        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue, false)]
         [WritableValue]
         [PropertyClassification(17, "Item Width", "Matrix Display Settings")]
         public double ItemWidth
@@ -323,7 +323,7 @@ namespace Welnotec.Components.Page.Matrix
 
         [PropertyClassification(18, "Item Height", "Matrix Display Settings")]
         [WritableValue]
-        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.FixedWidth, false)]
+        [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue, false)]
         public double ItemHeight
         {
             get { return itemHeight; }
@@ -382,8 +382,8 @@ namespace Welnotec.Components.Page.Matrix
 
         /// <summary>
         /// Popup shows runtime filters in a dialog. Any other mode shows them in the inline panel.
-        /// AutoShow also opens them on load when the report has runtime filters. A missing saved
-        /// value reads back as AutoShow.
+        /// InlineStartOpen also opens them on load when the report has runtime filters. A missing saved
+        /// value reads back as InlineStartOpen.
         /// </summary>
         [WritableValue]
         [PropertyClassification(22, "Show Filters Mode", "Matrix Display Settings")]
@@ -630,9 +630,10 @@ namespace Welnotec.Components.Page.Matrix
         public MatrixPart()
         {
             InitializeComponent();
+            LayoutRoot.DataContext = this;
             Title = "Matrix";
             this.ComponentName = "Matrix";
-            SilverPartType = NorbeTix.UI.Controls.SilverPartType.IconMode;
+            SilverPartType = NorbeTix.UI.Controls.SilverPartType.BaseContent;
             // The initial star brush is kept so it can be put back when a report is removed from
             // favorites.
             originalStarFill = pathStar.Fill;
@@ -667,7 +668,7 @@ namespace Welnotec.Components.Page.Matrix
             };
         }
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             // Both Runtime and Preview get live data. Any other state shows only the design-time
@@ -732,7 +733,7 @@ namespace Welnotec.Components.Page.Matrix
             hybridReportLookup.SelectedReportId = contextInfo.ReportId;
             hybridReportLookup.SelectedReportName = contextInfo.ReportName;
             hybridReportLookup.ShowFavorites = true;
-            hybridReportLookup.ShowSnapshotsMode = ShowSnapshotMode.None;
+            hybridReportLookup.ShowSnapshotsMode = ShowSnapshotMode.No;
             hybridReportLookup.ReportSelected += OnSelectedReportChanged;
 
             InitializeContextAsync();
@@ -780,12 +781,12 @@ namespace Welnotec.Components.Page.Matrix
             if (stream.ContainsValue("ShowFiltersMode"))
                 showFiltersMode = stream.GetValue<ShowFiltersMode>("ShowFiltersMode");
             else
-                showFiltersMode = ShowFiltersMode.AutoShow;
+                showFiltersMode = ShowFiltersMode.InlineStartOpen;
 
             if (stream.ContainsValue("_dataDrillView"))
                 dataDrillView = stream.GetValue<DataDrillView>("_dataDrillView");
                                 else
-                                    dataDrillView = DataDrillView.PopupOverRow;
+                                    dataDrillView = DataDrillView.Grid;
 
             if (stream.ContainsValue("_intervalBetweenEvents"))
                 intervalBetweenEvents = stream.GetValue<TimeSpan>("_intervalBetweenEvents");

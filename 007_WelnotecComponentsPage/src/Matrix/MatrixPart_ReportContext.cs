@@ -2,7 +2,7 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Matrix;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service.Comunication;
@@ -64,7 +64,7 @@ namespace Welnotec.Components.Page.Matrix
         /// </summary>
         private bool refreshReportByFolder = true;
 
-        DataDrillView dataDrillView = DataDrillView.PopupOverRow;
+        DataDrillView dataDrillView = DataDrillView.Grid;
 
         private string reportId;
         private bool autoRefresh;
@@ -130,7 +130,7 @@ namespace Welnotec.Components.Page.Matrix
             IsRTEButtonVisible = ReportViewContext.HasRuntimeFilters;
             // A newly loaded context has no unsaved changes.
             HasChanges = false;
-            if(ReportViewContext.HasRuntimeFilters && ShowFiltersMode == ShowFiltersMode.AutoShow)
+            if(ReportViewContext.HasRuntimeFilters && ShowFiltersMode == ShowFiltersMode.InlineStartOpen)
             {
                 ShowRTEFilters();
             }
@@ -199,7 +199,7 @@ namespace Welnotec.Components.Page.Matrix
         {
             // Border is 1 in IconMode and 0 otherwise. The mode is set to IconMode in the
             // constructor.
-            get { return SilverPartType == NorbeTix.UI.Controls.SilverPartType.IconMode ? new Thickness(1) : new Thickness(0); }
+            get { return SilverPartType == NorbeTix.UI.Controls.SilverPartType.BaseContent ? new Thickness(1) : new Thickness(0); }
         }
 
         [PropertyHidden]
@@ -368,7 +368,7 @@ namespace Welnotec.Components.Page.Matrix
                 // A cancelled load returns without clearing the busy state.
                 if (args.Cancelled) return;
                 // Assigning the context schedules the filter visibility update and may open the
-                // filters in AutoShow mode.
+                // filters in InlineStartOpen mode.
                 ReportViewContext = contextInfo.ReportViewContext;
 
 
@@ -1381,7 +1381,7 @@ namespace Welnotec.Components.Page.Matrix
 
         public ICommand ExportCommand
         {
-            get { return new SilverPartCommand(() => Export(PrintExporterType.Pdf)); }
+            get { return new SilverPartCommand(() => Export(PrintExporterType.PDF)); }
         }
 
         public ICommand RefreshCommand
@@ -1446,7 +1446,7 @@ namespace Welnotec.Components.Page.Matrix
 
         private void ShowRuntimeEditableFilters(string contextId)
         {
-            if (ShowFiltersMode == ShowFiltersMode.Popup)
+            if (ShowFiltersMode == ShowFiltersMode.Form)
             {
                 var edit = LocalServicesHelper.EditObjectService.GetEditObjectDialog(contextId, DecisionsFramework.ServiceLayer.Actions.Common.PropertyEditorType.Expanded, "Runtime Editable Filters", new Size(200, 350));
                 if (edit != null)
@@ -1554,7 +1554,7 @@ namespace Welnotec.Components.Page.Matrix
             }
         }
 
-        private void Export(PrintExporterType defaultType = PrintExporterType.Pdf)
+        private void Export(PrintExporterType defaultType = PrintExporterType.PDF)
         {
             if (contextInfo != null)
             {

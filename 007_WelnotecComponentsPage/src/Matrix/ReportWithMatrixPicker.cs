@@ -16,8 +16,8 @@ using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer;
-using Welnotec.Editors.Pickers.Congifuration;
 using Welnotec.Editors;
+using Welnotec.Controls;
 
 namespace Welnotec.Components.Page.Matrix
 {

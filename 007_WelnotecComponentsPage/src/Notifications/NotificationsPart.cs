@@ -23,7 +23,7 @@ namespace Welnotec.Components.Page.Notifications
     /// Page part listing the current user's notifications for the page folder. It shows defaults
     /// first, then folder-specific ones, and hides any type named in ExcludeNotificationTypes.
     /// </summary>
-    public class NotificationsPart : SilverPart
+    public partial class NotificationsPart : SilverPart
     {
         private string[] excludeTypes;
 
@@ -67,15 +67,15 @@ namespace Welnotec.Components.Page.Notifications
         }
 
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             // Only runtime and preview load data and listen to the bus. In the designer the layout
             // is made unclickable so the button and list can't fire service calls.
             switch (EnvironmentState)
             {
-                case SilverEnvironmentState.RUNTIME:
-                case SilverEnvironmentState.PREVIEW:
+                case SilverEnvironmentState.Runtime:
+                case SilverEnvironmentState.Preview:
                     SubscribeToNotificationBusEvents();
                     InitializeNotificationsPart();
                     break;

@@ -6,6 +6,7 @@ namespace Welnotec.Components.Page.Printing
     using DecisionsFramework.Design.Page;
     using DecisionsFramework.Design.Page.Layouts;
     using DecisionsFramework.Design.Properties;
+    using NorbeTix.UI.Export;
     
     /// <summary>
     /// Specifies that the element can be dropped onto a container that accepts <see cref="SilverFormComponentBase"/> as a child element(s).

@@ -13,6 +13,7 @@ namespace Welnotec.Components.Page.Printing
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Media.Animation;
+    using NorbeTix.UI.Export;
 
     /// <summary>
     /// Placeholder element in a print template: in the designer it shows the chosen data type as a

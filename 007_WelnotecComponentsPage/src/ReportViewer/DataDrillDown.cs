@@ -91,13 +91,13 @@ namespace Welnotec.Components.Page.ReportViewer
 		private static ReportViewerPart BuildRVSP(ReportContextInfo context, DecisionsFramework.Design.Report.Matrix.IntersectionData intersection, bool useMatrix, Views view, Welnotec.Controls.ReportDesigner.NavigateBehavior navigateBehavior)
 		{
 			var rvsp = new ReportViewerPart();
-			rvsp.SilverPartType = NorbeTix.UI.Controls.SilverPartType.RightDialog;
+			rvsp.SilverPartType = NorbeTix.UI.Controls.SilverPartType.Child;
 			rvsp.AllowReportSelection = false;
-			rvsp.SaveSelectedReportMode = SettingsSaveMode.Off;
-			rvsp.SaveGridSettingsMode = SettingsSaveMode.Off;
-			rvsp.ShowReportSaveButton = OptionShowMode.Off;
-			rvsp.ShowRTEButton = OptionShowMode.Off;
-			rvsp.ReportViews = Views.DataGrid | Views.Matrix | Views.Summary | Views.Cells;
+			rvsp.SaveSelectedReportMode = SettingsSaveMode.No;
+			rvsp.SaveGridSettingsMode = SettingsSaveMode.No;
+			rvsp.ShowReportSaveButton = OptionShowMode.None;
+			rvsp.ShowRTEButton = OptionShowMode.None;
+			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Cells;
 			// Normal and NormalSingleNonViewerTarget are widened to
 			// NormalMultipleNonViewerTargets. Any other behaviour is passed through unchanged.
 			if (navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.Normal || navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalSingleNonViewerTarget)
@@ -114,13 +114,13 @@ namespace Welnotec.Components.Page.ReportViewer
 		private static ReportViewerPart BuildRVSP(ReportContextInfo context, string tileId, string tileName, Views view, Welnotec.Controls.ReportDesigner.NavigateBehavior navigateBehavior)
 		{
 			var rvsp = new ReportViewerPart();
-			rvsp.SilverPartType = NorbeTix.UI.Controls.SilverPartType.RightDialog;
+			rvsp.SilverPartType = NorbeTix.UI.Controls.SilverPartType.Child;
 			rvsp.AllowReportSelection = false;
-			rvsp.SaveSelectedReportMode = SettingsSaveMode.Off;
-			rvsp.SaveGridSettingsMode = SettingsSaveMode.Off;
-			rvsp.ShowReportSaveButton = OptionShowMode.Off;
-			rvsp.ShowRTEButton = OptionShowMode.Off;
-			rvsp.ReportViews = Views.DataGrid | Views.Matrix | Views.Summary | Views.Cells;
+			rvsp.SaveSelectedReportMode = SettingsSaveMode.No;
+			rvsp.SaveGridSettingsMode = SettingsSaveMode.No;
+			rvsp.ShowReportSaveButton = OptionShowMode.None;
+			rvsp.ShowRTEButton = OptionShowMode.None;
+			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Cells;
 			if (navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.Normal || navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalSingleNonViewerTarget)
 				navigateBehavior = Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalMultipleNonViewerTargets;
 			rvsp.GridModeNavigateBehavior = navigateBehavior;
@@ -134,13 +134,13 @@ namespace Welnotec.Components.Page.ReportViewer
 		private static ReportViewerPart BuildRVSP(ReportContextInfo context, System.DateTime dateStart, System.DateTime dateEnd, Views view, Welnotec.Controls.ReportDesigner.NavigateBehavior navigateBehavior)
 		{
 			var rvsp = new ReportViewerPart();
-			rvsp.SilverPartType = NorbeTix.UI.Controls.SilverPartType.RightDialog;
+			rvsp.SilverPartType = NorbeTix.UI.Controls.SilverPartType.Child;
 			rvsp.AllowReportSelection = false;
-			rvsp.SaveSelectedReportMode = SettingsSaveMode.Off;
-			rvsp.SaveGridSettingsMode = SettingsSaveMode.Off;
-			rvsp.ShowReportSaveButton = OptionShowMode.Off;
-			rvsp.ShowRTEButton = OptionShowMode.Off;
-			rvsp.ReportViews = Views.DataGrid | Views.Matrix | Views.Summary | Views.Cells;
+			rvsp.SaveSelectedReportMode = SettingsSaveMode.No;
+			rvsp.SaveGridSettingsMode = SettingsSaveMode.No;
+			rvsp.ShowReportSaveButton = OptionShowMode.None;
+			rvsp.ShowRTEButton = OptionShowMode.None;
+			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Cells;
 			if (navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.Normal || navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalSingleNonViewerTarget)
 				navigateBehavior = Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalMultipleNonViewerTargets;
 			rvsp.GridModeNavigateBehavior = navigateBehavior;

@@ -53,7 +53,7 @@ namespace Welnotec.Components.Page.ReportViewer
             InitializeComponent();
         }
 
-        public override void InitializePart(NorbeTix.UI.Forms.PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             UpdateList();
@@ -109,7 +109,7 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 // At runtime a changed report id does not reload the list; only the designer
                 // refreshes it, while runtime loading happens in InitializePart.
-                if (this.EnvironmentState == SilverEnvironmentState.FormDesigner)
+                if (this.EnvironmentState == SilverEnvironmentState.Design)
                     UpdateList();
             }
 

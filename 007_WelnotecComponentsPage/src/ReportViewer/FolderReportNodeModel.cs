@@ -1,4 +1,3 @@
-using NorbeTix.UI.Globalization;
 using NorbeTix.UI.Tree;
 using DecisionsFramework;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Welnotec.Components.Page.Designers;
 using System.Collections.Generic;
 using NorbeTix.UI.Controls;
 using System.Linq;

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using NorbeTix.UI.Controls.Helpers;
-using Welnotec.Components.Page.Helpers;
 
 namespace Welnotec.Components.Page.ReportViewer
 {

@@ -567,7 +567,7 @@ namespace Welnotec.Components.Page.ReportViewer
         /// </summary>
         public void Release()
         {
-            PageContext pageContext = silverpart.Context;
+            DecisionsFramework.SL.PageContext pageContext = silverpart.Context;
             if (pageContext != null)
             {
                 var contextKeyName = string.Format("{0} {1}", silverpart.ComponentName, silverpart.ComponentId);

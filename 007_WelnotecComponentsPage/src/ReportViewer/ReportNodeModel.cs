@@ -2,7 +2,6 @@ namespace Welnotec.Components.Page.ReportViewer
 {
     #region Usings
     using System.Windows;
-    using NorbeTix.UI.Globalization;
     using NorbeTix.UI.Themes;
     using NorbeTix.UI.Tree;
     using DecisionsFramework;

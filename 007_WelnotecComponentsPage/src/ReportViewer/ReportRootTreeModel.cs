@@ -9,7 +9,6 @@ namespace Welnotec.Components.Page.ReportViewer
     using NorbeTix.UI.LocalServices;
     using NorbeTix.UI.Themes;
     using NorbeTix.UI.Tree;
-    using NorbeTix.UI.Utility;
     using DecisionsFramework.Design.Report.Service.Comunication;
     using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
     using DecisionsFramework.SL;

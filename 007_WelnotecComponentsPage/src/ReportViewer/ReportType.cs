@@ -3,11 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Welnotec.Components.Page.Helpers;
-using Welnotec.Editors.Editors.ResouceSelector;
-using Welnotec.Editors.Editors.UserControls;
-using Welnotec.Editors.Editors;
-using TorveNor.ServiceLayer.Utilities.Data.TypeEditorProviders;
 using Welnotec.Controls.Helpers;
 
 

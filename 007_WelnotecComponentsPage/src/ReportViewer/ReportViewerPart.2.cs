@@ -4,11 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DecisionsFramework.Design.Report.DbCalculation;
-using Welnotec.Components.Report;
-using Welnotec.Components.Report.FlowActions;
 using Welnotec.Controls.ReportDesigner;
-using Welnotec.Controls.Charts;
-using Welnotec.Controls.Reporting;
 using System.Windows.Controls;
 using System.Windows;
 using NorbeTix.UI.Controls.DataGrid;
@@ -19,7 +15,6 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Design.Flow.Mapping;
-using NorbeTix.UI.Theming;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.Report.Service.Comunication;
@@ -33,33 +28,28 @@ using DecisionsFramework.Design.Page;
 using DecisionsFramework.Design.Report.Service;
 using DecisionsFramework.ServiceLayer.Utilities;
 using System.Windows.Media;
-using NorbeTix.UI.Controls.DataGrid.DragDrop;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Design.ConfigurationStorage.Category;
 using Welnotec.Controls.Actions.Interfaces;
 using DecisionsFramework.ServiceLayer.Actions;
 using Welnotec.Controls.Actions;
 using C1.Silverlight;
 using System.Windows.Controls.Primitives;
-using NorbeTix.UI.Controls.Dialogs.Selectors.FolderExplorer.Validators;
 using Welnotec.Controls;
-using C1.Silverlight.DataAnalysis;
 using System.Windows.Threading;
 using DecisionsFramework.Design.Report.Tiles;
 using System.Linq.Expressions;
 using ImageTools;
 using Welnotec.Components.Page.ReportViewer;
-using Welnotec.Components.Page.ReportViewer.Filtering;
-using Welnotec.Components.Page.ReportViewer.Matrix.OutputExporters;
-using Welnotec.Components.Page.ReportViewer.Matrix.ViewExporters;
 using System.Windows.Browser;
 using C1.Silverlight.RichTextBox.Documents;
-using C1.Silverlight.RichTextBoxCommandBars;
 using System.ComponentModel.DataAnnotations;
 using DecisionsFramework;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Design.ApplicationState;
+using NorbeTix.UI.Export;
+using NorbeTix.UI.Core;
 #endregion
 
 namespace Welnotec.Components.Page.ReportViewer
@@ -74,7 +64,7 @@ namespace Welnotec.Components.Page.ReportViewer
 		{
 			// Columns, groups and sorts are captured from the live grid only while the grid view
 			// is current. In other views, the previously stored column state is left untouched.
-			if (reportViewerContext.CurrentView == Views.GridView)
+			if (reportViewerContext.CurrentView == Views.Data)
 			{
 				List<ReportColumnInfo> reportColumns = new List<ReportColumnInfo>();
 
@@ -117,8 +107,8 @@ namespace Welnotec.Components.Page.ReportViewer
 			{
 				reportContextInfo.Configuration.ComponentId = settingsIdPart;
 				reportContextInfo.Configuration.PageId = PageId;
-				reportContextInfo.Configuration.SaveGridSettings = SaveGridSettingsMode != SettingsSaveMode.DontSave;
-				reportContextInfo.Configuration.SaveGridSettingsForAnyFolder = SaveGridSettingsMode == SettingsSaveMode.SaveForAnyFolder;
+				reportContextInfo.Configuration.SaveGridSettings = SaveGridSettingsMode != SettingsSaveMode.No;
+				reportContextInfo.Configuration.SaveGridSettingsForAnyFolder = SaveGridSettingsMode == SettingsSaveMode.CurrentView;
 				// Empty search text is stored as null, so "no filter" has a single representation.
 				reportContextInfo.Configuration.TextFilter = string.IsNullOrEmpty(incrementalSearch.Text) ? null : incrementalSearch.Text;
 
@@ -260,16 +250,16 @@ namespace Welnotec.Components.Page.ReportViewer
 		private string GetViewerSettingsId()
 		{
 			string result = string.Empty;
-			// The key holds the folder only in SaveForCurrentPage mode, so SaveForAnyFolder shares
+			// The key holds the folder only in CurrentFolder mode, so CurrentView shares
 			// one key across folders. Any other mode returns an empty string. With no Context, the
 			// placeholders "unknown_folder" and "unknown_page" are used, so every context-less
 			// viewer with the same ComponentId shares one key.
-			if (SaveSelectedReportMode == SettingsSaveMode.SaveForCurrentPage)
+			if (SaveSelectedReportMode == SettingsSaveMode.CurrentFolder)
 			{
 				// For example, folder F, page P and component C give "F.P.C.settings".
 				result = string.Format("{0}.{1}.{2}.settings", Context != null ? Context.FolderId : "unknown_folder", Context != null ? Context.PageId : "unknown_page", this.ComponentId);
 			}
-			else if (SaveSelectedReportMode == SettingsSaveMode.SaveForAnyFolder)
+			else if (SaveSelectedReportMode == SettingsSaveMode.CurrentView)
 			{
 				result = string.Format("{0}.{1}.settings", Context != null ? Context.PageId : "unknown_page", this.ComponentId);
 			}
@@ -279,17 +269,17 @@ namespace Welnotec.Components.Page.ReportViewer
 		/// <summary>
 		/// This key is per report and uses settingsIdPart, not ComponentId, so several reports
 		/// shown by one viewer keep separate grid settings. The mode is passed in so callers can
-		/// build either form of the key. For example, in SaveForAnyFolder mode, page P, part S and
+		/// build either form of the key. For example, in CurrentView mode, page P, part S and
 		/// report R give "P.S.R".
 		/// </summary>
 		private string GetReportSettingsId(SettingsSaveMode mode)
 		{
 			string result = string.Empty;
-			if (mode == SettingsSaveMode.SaveForCurrentPage)
+			if (mode == SettingsSaveMode.CurrentFolder)
 			{
 				result = string.Format("{0}.{1}.{2}.{3}", Context != null ? Context.FolderId : "unknown_folder", Context != null ? Context.PageId : "unknown_page", this.settingsIdPart, reportContextInfo.ReportId);
 			}
-			else if (mode == SettingsSaveMode.SaveForAnyFolder)
+			else if (mode == SettingsSaveMode.CurrentView)
 			{
 				result = string.Format("{0}.{1}.{2}", Context != null ? Context.PageId : "unknown_page", this.settingsIdPart, reportContextInfo.ReportId);
 			}
@@ -300,6 +290,24 @@ namespace Welnotec.Components.Page.ReportViewer
 
 		#region View Related Methods
 
+		/// <summary>
+		/// Switches to the given view, as the view buttons and the view menu do.
+		/// </summary>
+		internal void DisplayView(Views view)
+		{
+			switch (view)
+			{
+				case Views.Data: DisplayDataView(); break;
+				case Views.Matrix: DisplayMatrixView(); break;
+				case Views.Blurb: DisplayBlurbView(); break;
+				case Views.Text: DisplayTextView(); break;
+				case Views.Cells: DisplayCellsView(); break;
+				case Views.Tiles: DisplayTilesView(); break;
+				case Views.Calendar: DisplayCalendarView(); break;
+				case Views.Charts: DisplayChartView(); break;
+			}
+		}
+
 		private void DisplayDataView()
 		{
 			if (incrementalSearch != null)
@@ -308,16 +316,16 @@ namespace Welnotec.Components.Page.ReportViewer
 			// Data is reloaded only when switching in from another view. Re-selecting the current
 			// view just refreshes the pager. In drill-down mode, the intersection data for the
 			// current page is loaded instead of the full report.
-			if (reportViewerContext.CurrentView != Views.GridView)
+			if (reportViewerContext.CurrentView != Views.Data)
 			{
-				currentView = Views.GridView;
+				currentView = Views.Data;
 				// If you are in drilldown mode then load drilldown data instead of default report data
 				if (isInDrillDownMode)
 					LoadReportIntersectionData(ReportContextInfo.ReportViewContext.PageIndex, ReportTextOutputType.HTML);
 				else
 					ReloadData(false);
 			}
-			reportViewerContext.CurrentView = Views.GridView;
+			reportViewerContext.CurrentView = Views.Data;
 		}
 
 		private void DisplayMatrixView()
@@ -326,9 +334,9 @@ namespace Welnotec.Components.Page.ReportViewer
 				incrementalSearch.Visibility = System.Windows.Visibility.Collapsed;
 			// On first entry, the matrix is loaded asynchronously. On re-entry, the cached
 			// MatrixOutput from the view context is reused without a server trip.
-			if (reportViewerContext.CurrentView != Views.MatrixView)
+			if (reportViewerContext.CurrentView != Views.Matrix)
 			{
-				currentView = Views.MatrixView;
+				currentView = Views.Matrix;
 				LoadMatrixOutputAsync();
 			}
 			else
@@ -336,7 +344,7 @@ namespace Welnotec.Components.Page.ReportViewer
 				matrixOutputHost.MatrixSource = ReportContextInfo.ReportViewContext.MatrixOutput;
 				matrixOutputHost.ShowMatrixOutput();
 			}
-			reportViewerContext.CurrentView = Views.MatrixView;
+			reportViewerContext.CurrentView = Views.Matrix;
 		}
 
 		private void DisplayBlurbView()
@@ -344,16 +352,16 @@ namespace Welnotec.Components.Page.ReportViewer
 			if (incrementalSearch != null)
 				incrementalSearch.Visibility = IsFilterButtonVisible;
 			dataPager.Refresh();
-			if (reportViewerContext.CurrentView != Views.BlurbView)
+			if (reportViewerContext.CurrentView != Views.Blurb)
 			{
-				currentView = Views.BlurbView;
+				currentView = Views.Blurb;
 
 				if (isInDrillDownMode)
 					LoadReportIntersectionData(ReportContextInfo.ReportViewContext.PageIndex, ReportTextOutputType.Blurb);
 				else
 					LoadReportData(ReportContextInfo.ReportViewContext.PageIndex);
 			}
-			reportViewerContext.CurrentView = Views.BlurbView;
+			reportViewerContext.CurrentView = Views.Blurb;
 		}
 
 		private void DisplayTextView()
@@ -361,15 +369,15 @@ namespace Welnotec.Components.Page.ReportViewer
 			if (incrementalSearch != null)
 				incrementalSearch.Visibility = IsFilterButtonVisible;
 			dataPager.Refresh();
-			if (reportViewerContext.CurrentView != Views.TextView)
+			if (reportViewerContext.CurrentView != Views.Text)
 			{
-				currentView = Views.TextView;
+				currentView = Views.Text;
 				if (isInDrillDownMode)
 					LoadReportIntersectionData(ReportContextInfo.ReportViewContext.PageIndex, ReportTextOutputType.Text);
 				else
 					LoadReportData(ReportContextInfo.ReportViewContext.PageIndex);
 			}
-			reportViewerContext.CurrentView = Views.TextView;
+			reportViewerContext.CurrentView = Views.Text;
 		}
 
 		private void DisplayCellsView()
@@ -377,25 +385,25 @@ namespace Welnotec.Components.Page.ReportViewer
 			if (incrementalSearch != null)
 				incrementalSearch.Visibility = IsFilterButtonVisible;
 			dataPager.Refresh();
-			if (reportViewerContext.CurrentView != Views.CellsView)
+			if (reportViewerContext.CurrentView != Views.Cells)
 			{
-				currentView = Views.CellsView;
+				currentView = Views.Cells;
 
 				if (isInDrillDownMode)
 					LoadReportIntersectionData(ReportContextInfo.ReportViewContext.PageIndex, ReportTextOutputType.CSV);
 				else
 					LoadReportData(ReportContextInfo.ReportViewContext.PageIndex);
 			}
-			reportViewerContext.CurrentView = Views.CellsView;
+			reportViewerContext.CurrentView = Views.Cells;
 		}
 
 		private void DisplayTilesView()
 		{
 			if(incrementalSearch != null)
 				incrementalSearch.Visibility = IsFilterButtonVisible;
-			if (reportViewerContext.CurrentView != Views.TilesView)
+			if (reportViewerContext.CurrentView != Views.Tiles)
 			{
-				currentView = Views.TilesView;
+				currentView = Views.Tiles;
 				// Tiles are fetched only if none are cached. OnBeforeLoadingData clears the cache,
 				// so a data reload forces a fresh fetch here.
 				if (reportContextInfo.ReportViewContext.Tiles == null)
@@ -407,7 +415,7 @@ namespace Welnotec.Components.Page.ReportViewer
 					ShowTiles();
 				}
 			}
-			reportViewerContext.CurrentView = Views.TilesView;
+			reportViewerContext.CurrentView = Views.Tiles;
 		}
 
 		private void DisplayCalendarView()
@@ -417,12 +425,12 @@ namespace Welnotec.Components.Page.ReportViewer
 			// currentView is set before the check, unlike the other views, so it is updated even
 			// when the calendar is already current. The calendar is rendered only on a view
 			// change.
-			currentView = Views.CalendarView;
-			if (reportViewerContext.CurrentView != Views.CalendarView)
+			currentView = Views.Calendar;
+			if (reportViewerContext.CurrentView != Views.Calendar)
 			{
 				RenderCalendarView();
 			}
-			reportViewerContext.CurrentView = Views.CalendarView;
+			reportViewerContext.CurrentView = Views.Calendar;
 		}
 
 		private void DisplayChartView()
@@ -431,8 +439,8 @@ namespace Welnotec.Components.Page.ReportViewer
 				incrementalSearch.Visibility = IsFilterButtonVisible;
 			// The chart view triggers no load here. It only records the view and leaves chart
 			// content to the tab items.
-			currentView = Views.ChartView;
-			reportViewerContext.CurrentView = Views.ChartView;
+			currentView = Views.Charts;
+			reportViewerContext.CurrentView = Views.Charts;
 		}
 		#endregion
 
@@ -490,7 +498,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             get
             {
-                return showRefreshButton == OptionShowMode.Show ? Visibility.Visible : Visibility.Collapsed;
+                return showRefreshButton == OptionShowMode.Button ? Visibility.Visible : Visibility.Collapsed;
             }
         }
         [PropertyHidden]
@@ -498,7 +506,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             get
             {
-                return showExportButton == OptionShowMode.Show ? Visibility.Visible : Visibility.Collapsed;
+                return showExportButton == OptionShowMode.Button ? Visibility.Visible : Visibility.Collapsed;
             }
         }
         [PropertyHidden]
@@ -506,7 +514,7 @@ namespace Welnotec.Components.Page.ReportViewer
 		{
 			get
 			{
-				return showFavoriteButton == OptionShowMode.Show ? Visibility.Visible : Visibility.Collapsed;
+				return showFavoriteButton == OptionShowMode.Button ? Visibility.Visible : Visibility.Collapsed;
 			}
 		}
         [PropertyHidden]
@@ -518,7 +526,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 // actually have runtime filters, and the option to be set to Show.
                 if (loadToolbarLayout == true && reportContextInfo != null)
                 {
-                                if (reportContextInfo.ReportViewContext.HasRuntimeFilters == true && showRteButton == OptionShowMode.Show)
+                                if (reportContextInfo.ReportViewContext.HasRuntimeFilters == true && showRteButton == OptionShowMode.Button)
                         return Visibility.Visible;
                 }
                 return Visibility.Collapsed;
@@ -584,7 +592,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             get
             {
-                if (showReportSaveButton != OptionShowMode.Show)
+                if (showReportSaveButton != OptionShowMode.Button)
                     return Visibility.Collapsed;
                 if (reportContextInfo == null || reportContextInfo.ReportViewContext == null)
                     return Visibility.Collapsed;
@@ -597,7 +605,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             get
             {
-                // Visible only in GridView.
+                // Visible only in the Data view.
                 Visibility visibility = Visibility.Collapsed;
                 if (this.IsGridViewEnabled && this.showGroupActionsButton)
                     visibility = Visibility.Visible;
@@ -614,7 +622,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 Visibility visibility = Visibility.Collapsed;
                 // The expander is shown only when the grid currently has groups, so this value
                 // depends on grid state and needs re-reading after regrouping.
-                if(IsGridViewEnabled && showGroupExpanderMode == OptionShowMode.Show)
+                if(IsGridViewEnabled && showGroupExpanderMode == OptionShowMode.Button)
                 {
                     visibility = grid.HasGroups ? Visibility.Visible : Visibility.Collapsed;
                 }
@@ -627,7 +635,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             get
             {
-                if (SaveGridSettingsMode == SettingsSaveMode.DontSave)
+                if (SaveGridSettingsMode == SettingsSaveMode.No)
                     return Visibility.Collapsed;
                 return (IsGridViewEnabled) ? Visibility.Visible : Visibility.Collapsed;
             }
@@ -640,10 +648,9 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 if (IsGridViewEnabled)
                 {
-                    // All chart-type flags must be enabled, not just any one of them, for the
-                    // chart buttons to show.
-                    if ((ReportViews & ReportViews.ChartTypes) == ReportViews.ChartTypes)
-                        return showChartButtonsMode == OptionShowMode.Show ? Visibility.Visible : Visibility.Collapsed;
+                    // The charts view must be enabled for the chart buttons to show.
+                    if ((ReportViews & Views.Charts) == Views.Charts)
+                        return showChartButtonsMode == OptionShowMode.Button ? Visibility.Visible : Visibility.Collapsed;
                 }
                 
                 return Visibility.Collapsed;
@@ -727,7 +734,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             get
             {
-                if (SilverPartType == SilverPartType.InlineDialog)
+                if (SilverPartType == SilverPartType.Child)
                     return new Thickness(1);
                 return new Thickness(0);
             }

@@ -12,25 +12,17 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Services.ApplicationState;
-using NorbeTix.UI.HttpHandlers;
-using NorbeTix.UI.Globalization;
-using NorbeTix.UI.Core.UserPreferences;
 using NorbeTix.UI.Controls.DataGrid;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Controls.Matrix;
 using NorbeTix.UI;
-using NorbeTix.UI.Services;
-using NorbeTix.UI.Core.Services;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using DecisionsFramework.Design;
 using DecisionsFramework.Design.Page;
 using DecisionsFramework.Design.Report.Service;
 using DecisionsFramework.Design.Report.Service.Comunication;
-using NorbeTix.UI.Core.RPC.Model;
 
-using Welnotec.Components.Page.ReportSource;
 using Welnotec.Core;
 
 #if Version5
@@ -47,21 +39,16 @@ using System.Globalization;
 using NorbeTix.UI.Controls.Menu;
 using DecisionsFramework.ServiceLayer.Actions.Context.Reports;
 using DecisionsFramework.Design.Report.Service.ReportActions;
-using NorbeTix.UI.Controls.DecisionsGrid.Extensions;
-using Welnotec.Controls.UserForms;
-using Welnotec.Controls.Reports;
 using Welnotec.Controls.ReportDesigner;
 
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Extenders;
 using Welnotec.Controls.Actions.Interfaces;
-using NorbeTix.UI.Container;
 using Welnotec.Controls.Actions;
 using System.Windows.Data;
-using NorbeTix.UI.Globalization.Pages;
-using Welnotec.Components.Page.ReportViewer.Model;
 using C1.Silverlight.RichTextBox;
+using NorbeTix.UI.Export;
 
 namespace Welnotec.Components.Page.ReportViewer
 {
@@ -111,7 +98,7 @@ namespace Welnotec.Components.Page.ReportViewer
             switch (e.PropertyName)
             {
                 case "IsCollapsed":
-                    if (base.EnvironmentState != SilverEnvironmentState.FormDesign && !base.IsCollapsed && !this.isReportLoaded)
+                    if (base.EnvironmentState != SilverEnvironmentState.Design && !base.IsCollapsed && !this.isReportLoaded)
                         LoadReport(this.reportContextInfo);
                     break;
                 case "SilverPartType":
@@ -140,31 +127,31 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             List<ContextMenuItem> menuItems = new List<ContextMenuItem>();
 
-            if (ShowExportButton == OptionShowMode.IsTrue)
+            if (ShowExportButton == OptionShowMode.Menu)
                 menuItems.Add(new ContextMenuItem("Export Page", (cmi) => { this.Export(); }));
 
-            if (ShowRefreshButton == OptionShowMode.IsTrue)
+            if (ShowRefreshButton == OptionShowMode.Menu)
                 menuItems.Add(new ContextMenuItem("Refresh", (cmi) => { this.RefreshData(); }));
 
             if (reportContextInfo != null
-                && ShowFavoriteButton == OptionShowMode.IsTrue)
+                && ShowFavoriteButton == OptionShowMode.Menu)
                 menuItems.Add(new ContextMenuItem(reportContextInfo.IsReportFavorite ? "Remove from Favorites" : "Add to Favorites", (cms) => { this.ChangeFavoritesAsync(); }));
 
-            if (ShowRTEButton == OptionShowMode.IsTrue)
+            if (ShowRTEButton == OptionShowMode.Menu)
             {
                 bool canShow = false;
-                if (ShowFiltersMode == ShowFiltersMode.InPopup) canShow = true;
+                if (ShowFiltersMode == ShowFiltersMode.Form) canShow = true;
                 else canShow = IsEmbeddedFilterEditorVisible == Visibility.Collapsed;
 
                 if (canShow)
                     menuItems.Add(new ContextMenuItem("Edit Filters", (cmi) => { this.ShowRTEFilters(); }));
             }
 
-            if (showReportSaveButton == OptionShowMode.IsTrue
+            if (showReportSaveButton == OptionShowMode.Menu
                 && reportContextInfo != null)
                 menuItems.Add(new ContextMenuItem("Save Report", (cmi) => { this.SaveReportDefinition(); }));
 
-            if (ShowGroupExpanderMode == OptionShowMode.IsTrue && grid.HasGroups)
+            if (ShowGroupExpanderMode == OptionShowMode.Menu && grid.HasGroups)
             {
                 menuItems.Add(new ContextMenuItem("Collapse Groups", (cmi) => { this.grid.CollapseGroups(); }));
                 menuItems.Add(new ContextMenuItem("Expand Groups", (cmi) => { this.grid.ExpandGroups(); }));
@@ -179,7 +166,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 }));
             }
 
-            if (this.showChartButtonsMode == OptionShowMode.IsTrue)
+            if (this.showChartButtonsMode == OptionShowMode.Menu)
             {
                 if (grid.HasGroups)
                     menuItems.Add(new ContextMenuItem("Add Ad Hoc Chart", (cmi) => { this.AddAdHocChart(); }));
@@ -191,7 +178,7 @@ namespace Welnotec.Components.Page.ReportViewer
                     }));
             }
 
-            if (this.SaveGridSettingsMode != SettingsSaveMode.FinalReportOnly
+            if (this.SaveGridSettingsMode != SettingsSaveMode.No
                 && this.IsGridViewEnabled
                 && this.HasSettings)
                 menuItems.Add(new ContextMenuItem("Reset Grid to Defaults", (cmi) => { this.DiscardReportChanged(); }));
@@ -204,24 +191,24 @@ namespace Welnotec.Components.Page.ReportViewer
                         LocalServicesHelper.DesignerService.ShowReportDesigner(this.reportContextInfo.ReportId); 
                     }));
 
-            if (viewSwitchMode == ViewSwitchMode.IsEnabled)
+            if (viewSwitchMode == ViewSwitchMode.Menu)
             {
                 int insertLocation = menuItems.Count;
 
-                if (((Views.GridView & ReportViewerContext.AvailableViews) == Views.GridView))
+                if (((Views.Data & ReportViewerContext.AvailableViews) == Views.Data))
                     menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Data"), (cmi) => 
                     {   
-                        ShowGridView(); 
+                        DisplayDataView(); 
                     }));
 
-                if (((Views.MatrixView & ReportViewerContext.AvailableViews) == Views.MatrixView))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Matrix"), (cmi) => { this.ShowMatrixView(); }));
+                if (((Views.Matrix & ReportViewerContext.AvailableViews) == Views.Matrix))
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Matrix"), (cmi) => { this.DisplayMatrixView(); }));
 
-                if (((Views.ChartStackView & ReportViewerContext.AvailableViews) == Views.ChartStackView))
+                if (((Views.Charts & ReportViewerContext.AvailableViews) == Views.Charts))
                 {
                     List<ContextMenuItem> chartViews = new List<ContextMenuItem>();
                     foreach (TabItem chart in this.tabReport.Items.Where(x => ChartTabPredicate(x)).OfType<TabItem>())
-                        chartViews.Add(new ContextMenuItem(chart.Header.ToString(), item => ShowChartView(item.Label)));
+                        chartViews.Add(new ContextMenuItem(chart.Header.ToString(), item => { tabReport.SelectedItem = chart; DisplayChartView(); }));
 
                     ContextMenuView chartMenu = new ContextMenuView(chartViews);
                     if (chartViews.Count == 1)
@@ -238,20 +225,20 @@ namespace Welnotec.Components.Page.ReportViewer
                     }
                 }
 
-                if (((Views.StackedView & ReportViewerContext.AvailableViews) == Views.StackedView))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Tiles"), (cmi) => { this.ShowStackedView(); }));
+                if (((Views.Tiles & ReportViewerContext.AvailableViews) == Views.Tiles))
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Tiles"), (cmi) => { this.DisplayTilesView(); }));
 
-                if (((Views.BlurbsView & ReportViewerContext.AvailableViews) == Views.BlurbsView))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Rich Text"), (cmi) => { this.ShowBlurbsView(); }));
+                if (((Views.Blurb & ReportViewerContext.AvailableViews) == Views.Blurb))
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Rich Text"), (cmi) => { this.DisplayBlurbView(); }));
 
-                if (((Views.TextView & ReportViewerContext.AvailableViews) == Views.TextView))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Text List"), (cmi) => { this.ShowTextView(); }));
+                if (((Views.Text & ReportViewerContext.AvailableViews) == Views.Text))
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Text List"), (cmi) => { this.DisplayTextView(); }));
 
-                if (((Views.CellView & ReportViewerContext.AvailableViews) == Views.CellView))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Layout Based View"), (cmi) => { this.ShowCellsView(); }));
+                if (((Views.Cells & ReportViewerContext.AvailableViews) == Views.Cells))
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Layout Based View"), (cmi) => { this.DisplayCellsView(); }));
 
                 if (((Views.Calendar & ReportViewerContext.AvailableViews) == Views.Calendar))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Calendar"), (cmi) => { this.ShowCalendarView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Calendar"), (cmi) => { this.DisplayCalendarView(); }));
 
                 if(insertLocation < menuItems.Count)
                     menuItems.Insert(insertLocation, ContextMenuItem.SeparatorItem);
@@ -310,20 +297,20 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 this.currentView = Views.None;
 
-                if (Views.GridView == (this.reportViews & Views.GridView))
-                    this.currentView = Views.GridView;
-                else if (Views.BlurbsView == (this.reportViews & Views.BlurbsView))
-                    this.currentView = Views.BlurbsView;
-                else if (Views.TextView == (this.reportViews & Views.TextView))
-                    this.currentView = Views.TextView;
-                else if (Views.CellView == (this.reportViews & Views.CellView))
-                    this.currentView = Views.CellView;
-                else if (Views.MatrixView == (this.reportViews & Views.MatrixView))
-                    this.currentView = Views.MatrixView;
-                else if (Views.ChartStackView == (this.reportViews & Views.ChartStackView))
-                    this.currentView = Views.ChartStackView;
-                else if (Views.StackedView == (this.reportViews & Views.StackedView))
-                    this.currentView = Views.StackedView;
+                if (Views.Data == (this.reportViews & Views.Data))
+                    this.currentView = Views.Data;
+                else if (Views.Blurb == (this.reportViews & Views.Blurb))
+                    this.currentView = Views.Blurb;
+                else if (Views.Text == (this.reportViews & Views.Text))
+                    this.currentView = Views.Text;
+                else if (Views.Cells == (this.reportViews & Views.Cells))
+                    this.currentView = Views.Cells;
+                else if (Views.Matrix == (this.reportViews & Views.Matrix))
+                    this.currentView = Views.Matrix;
+                else if (Views.Charts == (this.reportViews & Views.Charts))
+                    this.currentView = Views.Charts;
+                else if (Views.Tiles == (this.reportViews & Views.Tiles))
+                    this.currentView = Views.Tiles;
                 else if (Views.Calendar == (this.reportViews & Views.Calendar))
                     this.currentView = Views.Calendar;                
             }

@@ -17,9 +17,7 @@ namespace Welnotec.Components.Page.ReportViewer
     using NorbeTix.UI.Actions;
     using NorbeTix.UI.Controls.Charting;
     using DecisionsFramework.Design.Report.Service.Comunication;
-    using Decisions.BROWSER;
     using DecisionsFramework.Design.Report;
-    using NorbeTix.UI.Data;
     using DecisionsFramework.Utilities;
     using NorbeTix.UI;
     using DecisionsFramework.Design.Report.Matrix;
@@ -27,15 +25,10 @@ namespace Welnotec.Components.Page.ReportViewer
 
     using Welnotec.Controls.ReportDesigner;
     using Welnotec.Core;
-    using TextMode = DecisionsFramework.Design.Report.TextMode;
-    using Welnotec.Core.Classes.Base;
     using Welnotec.Components.Page.ReportViewer.Controls;
     using NorbeTix.UI.Forms;
     using DecisionsFramework.Design.Report.Service.Comunication._2007._06;
-    using NorbeTix.Services.Providers;
-    using NorbeTix.UI.Controls.XAML;
     using DecisionsFramework.Design.Report.SubcalcFields;
-    using Welnotec.Utilities;
 
     #endregion
 
@@ -106,44 +99,44 @@ namespace Welnotec.Components.Page.ReportViewer
             // show.
             if (ReportViewContext.ReportViewResult != null && !isInDrillDownMode)
             {
-                if (currentView == Views.Grid && ArrayUtilities.IsEmpty(ReportViewContext.ReportViewResult.Rows))
+                if (currentView == Views.Data && ArrayUtilities.IsEmpty(ReportViewContext.ReportViewResult.Rows))
                 {
                     //we are suppose to render gird view but the view contain no rows - lets render the normal view
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
                 else if (currentView == Views.Matrix && null == ReportViewContext.MatrixOutput)
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
-                else if (currentView == Views.Tile && !ReportViewContext.HasTiles)
+                else if (currentView == Views.Tiles && !ReportViewContext.HasTiles)
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
                 else if (currentView == Views.Charts && ArrayUtilities.IsEmpty(ReportViewContext.Charts))
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
                 else if (currentView == Views.Blurb && ArrayUtilities.IsEmpty(ReportViewContext.ReportViewResult.BlurbOutput))
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
                 else if (currentView == Views.Text && ArrayUtilities.IsEmpty(ReportViewContext.ReportViewResult.TextOutput))
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
                 else if (currentView == Views.Calendar && !ReportViewContext.HasCalendar)
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
                 else if (currentView == Views.Cells && null == ReportViewContext.ReportViewResult.ReportCells)
                 {
-                    currentView = Views.Default;
+                    currentView = Views.None;
                 }
             }
             // Default means either nothing was chosen yet or the chosen view had no data; the
             // report's own default view is used, and every view the report defines is offered, not
             // only those allowed by ReportViews.
-            if (currentView == Views.Default)
+            if (currentView == Views.None)
             {
                 currentView = reportDefinedView;
                 showAllReportDefinedViews = true;
@@ -157,14 +150,14 @@ namespace Welnotec.Components.Page.ReportViewer
             // A cells view without a cells template drops to the grid, but only when ReportViews
             // allows the grid; otherwise the cells view stays selected.
             if(currentView == Views.Cells && !reportContextInfo.ReportViewContext.ShowCellsTemplate)
-                if (0 != (int)(ReportViews & Views.Grid))
-                    currentView = Views.Grid;
+                if (0 != (int)(ReportViews & Views.Data))
+                    currentView = Views.Data;
 
             // Same fallback for tiles: an empty tile view becomes the grid only if the grid is an
             // allowed view.
-            if (currentView == Views.Tile && !reportContextInfo.ReportViewContext.HasTiles)
-                if (0 != (int)(ReportViews & Views.Grid))
-                    currentView = Views.Grid;
+            if (currentView == Views.Tiles && !reportContextInfo.ReportViewContext.HasTiles)
+                if (0 != (int)(ReportViews & Views.Data))
+                    currentView = Views.Data;
                                     
             reportViewerContext.CurrentView = currentView;
 
@@ -183,7 +176,7 @@ namespace Welnotec.Components.Page.ReportViewer
 
             if (IsGridViewEnabled) UpdateGridProperties();
 
-            if (currentView == Views.Grid)
+            if (currentView == Views.Data)
                 RenderGridMode();
             else if (currentView == Views.Blurb)
                 RenderBlurbView();
@@ -195,7 +188,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 RenderCalendarView();
             else if (currentView == Views.Matrix)
                 RenderMatrixView();
-            else if (currentView == Views.Tile)
+            else if (currentView == Views.Tiles)
                 RenderTilesView();
             else if (currentView == Views.Charts)
             {
@@ -203,7 +196,7 @@ namespace Welnotec.Components.Page.ReportViewer
             }
 
             //setup the data pager
-            if (tabReport.SelectedItem != null && (currentView == Views.Grid || currentView == Views.Blurb || currentView == Views.Text || currentView == Views.Cells))
+            if (tabReport.SelectedItem != null && (currentView == Views.Data || currentView == Views.Blurb || currentView == Views.Text || currentView == Views.Cells))
             {
                 // With no RowsPerPage the pager keeps whatever state it had from a previous
                 // render.
@@ -242,7 +235,7 @@ namespace Welnotec.Components.Page.ReportViewer
             OnPropertyChanged("RuntimeFiltersCount");
             OnPropertyChanged("ChartsCount");
 
-            if (PreviewDisplayMode == PreviewDisplayMode.WithPreview)
+            if (PreviewDisplayMode == PreviewDisplayMode.Tooltip)
             {
                 previewLayer = new ReportPreviewToolTipLayer();
                 previewControl = previewLayer.PreviewControl;
@@ -252,9 +245,9 @@ namespace Welnotec.Components.Page.ReportViewer
 
             UpdateReportFavoriteState();
 
-            // Runtime filters pop up on their own only in Popup mode; other modes leave showing
+            // Runtime filters pop up on their own only in Form mode; other modes leave showing
             // them to the user.
-            if (reportContextInfo.ReportViewContext.HasRuntimeFilters && ShowFiltersMode == ShowFiltersMode.Popup)
+            if (reportContextInfo.ReportViewContext.HasRuntimeFilters && ShowFiltersMode == ShowFiltersMode.Form)
             {
                 ShowRTEFilters();
             }
@@ -319,7 +312,7 @@ namespace Welnotec.Components.Page.ReportViewer
 
                 //the loaded event is needed for the context menu to be opened on click as follows:
                 //if we don't have a context menu release selection. if we do then keep selection and do not select the clicked row.
-                if (!(this.SaveGridSettingsMode == SettingsSaveMode.Off))
+                if (!(this.SaveGridSettingsMode == SettingsSaveMode.No))
                 {
                     grid.Loaded -= OnGridLoaded;
                     grid.Loaded += OnGridLoaded;
@@ -421,22 +414,22 @@ namespace Welnotec.Components.Page.ReportViewer
             var chCount = reportContextInfo.Charts.Length;
             if (ArrayUtilities.IsNotEmpty(reportContextInfo.UserCharts)) chCount += reportContextInfo.UserCharts.Length;
 
-            bool showGridView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Grid);
+            bool showGridView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Data);
             bool showMatrixView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Matrix);
             bool showChartsView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Charts);
             bool showBlurbView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Blurb);
             bool showTextView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Text);
-            bool showTilesView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Tile);
+            bool showTilesView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Tiles);
             bool showCalendarView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Calendar);
             bool showCellsView = showAllReportDefinedViews || 0 != (int)(ReportViews & Views.Cells);
 
             // The grid tab stays whenever the grid is current, even if ReportViews leaves it out.
-            showGridView |= (Views.Grid == currentView);
+            showGridView |= (Views.Data == currentView);
             showMatrixView = showMatrixView && (reportContextInfo.ReportViewContext.HasMatrix || Views.Matrix == currentView);
             showChartsView = showChartsView && 0 < chCount;
             showBlurbView = showBlurbView && (reportContextInfo.ReportViewContext.HasBlurbSummary || Views.Blurb == currentView);
             showTextView = showTextView && (reportContextInfo.ReportViewContext.HasTextSummary || Views.Text == currentView);
-            showTilesView = showTilesView && (reportContextInfo.ReportViewContext.HasTiles || Views.Tile == currentView);
+            showTilesView = showTilesView && (reportContextInfo.ReportViewContext.HasTiles || Views.Tiles == currentView);
             showCalendarView = showCalendarView && (reportContextInfo.ReportViewContext.HasCalendar || Views.Calendar == currentView);
             // When ignoreContextForCellsVisibility is set, the cells tab follows ReportViews
             // alone.
@@ -454,27 +447,27 @@ namespace Welnotec.Components.Page.ReportViewer
             visibleViewsCount += chCount;
 
             Views views = Views.None;
-            if (showGridView) views |= Views.Grid;
+            if (showGridView) views |= Views.Data;
             if (showMatrixView) views |= Views.Matrix;
             if (showBlurbView) views |= Views.Blurb;
             if (showTextView) views |= Views.Text;
             if (showChartsView) views |= Views.Charts;
-            if (showTilesView) views |= Views.Tile;
+            if (showTilesView) views |= Views.Tiles;
             if (showCalendarView) views |= Views.Calendar;
             if (showCellsView) views |= Views.Cells;
             reportViewerContext.AvailableViews = views;
 
             tabReport.Visibility = visibleViewsCount > 0 ? Visibility.Visible : Visibility.Collapsed;
-            // Switch controls appear only when the view switch mode is Off and there is more than
+            // Switch buttons appear only when the view switch mode is Button and there is more than
             // one tab, counting every chart tab on its own.
             reportViewerContext.ShowViewsSwitchControls = 
-                ViewSwitchMode == ReportViewer.ViewSwitchMode.Off && visibleViewsCount > 1;
+                ViewSwitchMode == ReportViewer.ViewSwitchMode.Button && visibleViewsCount > 1;
 
             OnPropertyChanged("ChartsCount");
 
             // Default picks the first visible tab in this order: grid, matrix, blurb, text,
             // charts, tiles, calendar, cells.
-            if (currentView == Views.Default)
+            if (currentView == Views.None)
             {
                 if (showGridView)
                     tabReport.SelectedItem = tiGrid;
@@ -493,7 +486,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 else if (showCellsView)
                     tabReport.SelectedItem = tiCellsView;
             }
-            else if (currentView == Views.Grid)
+            else if (currentView == Views.Data)
             {
                 if (showGridView)
                     tabReport.SelectedItem = tiGrid;
@@ -518,7 +511,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 if (showChartsView)
                     tabReport.SelectedItem = tabReport.Items.FirstOrDefault(ChartTabPredicate);
             }
-            else if (currentView == Views.Tile)
+            else if (currentView == Views.Tiles)
             {
                 if (showTilesView)
                     tabReport.SelectedItem = tiStackedView;
@@ -537,7 +530,7 @@ namespace Welnotec.Components.Page.ReportViewer
             // The empty view label is considered when a row-based view has no tab, or when there
             // are no charts at all; it is shown only if no tab is selected.
             bool isEmptyView = false;
-            if (null == tabReport.SelectedItem && (currentView == Views.Grid || currentView == Views.Blurb || currentView == Views.Text || currentView == Views.Cells))
+            if (null == tabReport.SelectedItem && (currentView == Views.Data || currentView == Views.Blurb || currentView == Views.Text || currentView == Views.Cells))
             {
                 isEmptyView = true;
             }

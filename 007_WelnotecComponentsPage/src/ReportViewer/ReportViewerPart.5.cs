@@ -5,8 +5,7 @@ using NorbeTix.UI.Controls.DataGrid;
 using NorbeTix.UI.Controls.Matrix;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Editors;
-using NorbeTix.UI.Extensions;
+using static NorbeTix.UI.Extensions;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
 using DecisionsFramework;
@@ -29,14 +28,10 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Utilities.ErrorHandling;
-using ExpressionEvaluator;
 using ImageTools;
 using Welnotec.Components.Page.ReportViewer.Controls;
-using Welnotec.Components.Page.ReportViewer.Events;
-using Welnotec.Components.Page.ReportViewer.Panels;
 using Welnotec.Controls.Actions.Interfaces;
 using Welnotec.Controls.ReportDesigner;
-using Welnotec.Controls.Stacking;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,6 +43,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using NorbeTix.UI.Export;
 
 
 
@@ -133,7 +129,7 @@ namespace Welnotec.Components.Page.ReportViewer
             if( reportContextInfo.ReportViewResult == null )
                 return;
 
-            if ( currentView == Views.Grid )
+            if ( currentView == Views.Data )
             {
                 if( grid != null )
                 {
@@ -148,11 +144,11 @@ namespace Welnotec.Components.Page.ReportViewer
                         RefreshGrid(true);
                 }
             }
-            else if( currentView == Views.TextMode )
+            else if( currentView == Views.Blurb )
             {
                 RenderBlurbView();
             }
-            else if (currentView == Views.TextGrid) {
+            else if (currentView == Views.Text) {
                 RenderTextView(textModeGrid);
             }
             else if( currentView == Views.Calendar )
@@ -163,7 +159,7 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 RenderCellsView();
             }
-            else if( currentView == Views.Charting )
+            else if( currentView == Views.Charts )
             {
                 RefreshCharts();
             }
@@ -176,7 +172,7 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 // Only the grid, text, text-grid and cells views page their rows; charts, calendar
                 // and matrix always hide the pager.
-                bool usePager = tabReport.SelectedItem != null && ( currentView == Views.Grid || currentView == Views.TextMode || currentView == Views.TextGrid || currentView == Views.Cells );
+                bool usePager = tabReport.SelectedItem != null && ( currentView == Views.Data || currentView == Views.Blurb || currentView == Views.Text || currentView == Views.Cells );
                 usePager &= reportContextInfo.ReportViewContext.PageCount > 1;
 
                 if( usePager )

@@ -68,16 +68,16 @@ namespace Welnotec.Components.Page.ReportViewer {
     [PropertyHidden]
     public bool HasPreview {
       get {
-        // A preview pane exists for every mode except Off and OffHorizontal.
-        return this.previewDisplayMode != PreviewDisplayMode.OffHorizontal && this.previewDisplayMode != PreviewDisplayMode.Off;
+        // A preview pane exists for every mode except None and Outside.
+        return this.previewDisplayMode != PreviewDisplayMode.Outside && this.previewDisplayMode != PreviewDisplayMode.None;
       }
     }
     [PropertyHidden]
     public bool CanSetPreviewWidth {
       get {
-        // Width applies only to side-by-side layouts, which includes OffHorizontal even though
+        // Width applies only to side-by-side layouts, which includes Outside even though
         // HasPreview is false there, so the width can be set while no preview is shown.
-        return this.previewDisplayMode == PreviewDisplayMode.Horizontal || this.previewDisplayMode == PreviewDisplayMode.OffHorizontal;
+        return this.previewDisplayMode == PreviewDisplayMode.RightSide || this.previewDisplayMode == PreviewDisplayMode.Outside;
       }
     }
     /// <summary>
@@ -110,10 +110,10 @@ namespace Welnotec.Components.Page.ReportViewer {
       }
     }
     /// <summary>
-    /// Hidden when the mode is OffHorizontal or actions are not shown. It shares order 3 and the
+    /// Hidden when the mode is Outside or actions are not shown. It shares order 3 and the
     /// "Height" label with PreviewHeight in the same group.
     /// </summary>
-    [PropertyHiddenByValue("PreviewDisplayMode", PreviewDisplayMode.OffHorizontal, false)]
+    [PropertyHiddenByValue("PreviewDisplayMode", PreviewDisplayMode.Outside, false)]
     [PropertyClassification(3, "Height", new string[] { "View", "Preview" })]
     [WritableValue]
     [PropertyHiddenByValue("PreviewShowActions", true, false)]
@@ -211,7 +211,7 @@ namespace Welnotec.Components.Page.ReportViewer {
     /// Shown only when column sizing is Minimum; ColumnDesiredWidth is the counterpart shown for
     /// Desired.
     /// </summary>
-    [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.Minimum, false)]
+    [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseMinimum, false)]
     [PropertyClassification(2, "Minimum Column Width", new string[] { "View", "Matrix" })]
     [PropertyHiddenByValue("IsMatrixViewEnabled", true, false)]
     [WritableValue]
@@ -232,7 +232,7 @@ namespace Welnotec.Components.Page.ReportViewer {
     /// </summary>
     [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
     [WritableValue]
-    [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.Desired, false)]
+    [PropertyHiddenByValue("ColumnSizeMode", MatrixCellSizeMode.UseValue, false)]
     [PropertyClassification(3, "Column Width", new string[] { "View", "Matrix" })]
     public double ColumnDesiredWidth {
       get { return this.columnDesiredWidth; }
@@ -256,7 +256,7 @@ namespace Welnotec.Components.Page.ReportViewer {
     [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
     [WritableValue]
     [PropertyClassification(5, "Minimum Row Height", new string[] { "View", "Matrix" })]
-    [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.Minimum, false)]
+    [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseMinimum, false)]
     public double MinimumRowHeight {
       get {
         return this.minimumRowHeight;
@@ -271,7 +271,7 @@ namespace Welnotec.Components.Page.ReportViewer {
     [PropertyClassification(6, "Row Height", new string[] { "View", "Matrix" })]
     [WritableValue]
     [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
-    [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.Desired, false)]
+    [PropertyHiddenByValue("RowSizeMode", MatrixCellSizeMode.UseValue, false)]
     public double RowDesiredHeight {
       get { return this.rowDesiredHeight; }
       set {
@@ -300,7 +300,7 @@ namespace Welnotec.Components.Page.ReportViewer {
     /// minimum-size field for items.
     /// </summary>
     [WritableValue]
-    [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.Desired, false)]
+    [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue, false)]
     [PropertyClassification(8, "Item Width", new string[] { "View", "Matrix" })]
     [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
     public double ItemWidth {
@@ -315,7 +315,7 @@ namespace Welnotec.Components.Page.ReportViewer {
       }
     }
     [WritableValue]
-    [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.Desired, false)]
+    [PropertyHiddenByValue("ItemSizeMode", MatrixCellSizeMode.UseValue, false)]
     [PropertyClassification(9, "Item Height", new string[] { "View", "Matrix" })]
     [PropertyHiddenByValue("IsMatrixViewEnabled", false, true)]
     public double ItemHeight {

@@ -26,6 +26,7 @@ using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Core;
+using Welnotec.Components.Page.ReportViewer;
 
 namespace Welnotec.Components.Page.Resources
 {
@@ -186,10 +187,10 @@ namespace Welnotec.Components.Page.Resources
                 case SilverEnvironmentState.Preview:
                     InitializeResourcesViewPart();
                     break;
-                case SilverEnvironmentState.Disabled:
+                case SilverEnvironmentState.Unknown:
                 case SilverEnvironmentState.Design:
                 default:
-                    // Design, disabled and any unknown state make the part inert to clicks.
+                    // Design, unknown and any other state make the part inert to clicks.
                     LayoutRoot.IsHitTestVisible = false;
                     break;
             }

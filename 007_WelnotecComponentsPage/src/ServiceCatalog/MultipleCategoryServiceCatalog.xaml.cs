@@ -11,19 +11,13 @@ using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Design.ConfigurationStorage;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Resources;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using NorbeTix.UI.Core.Helpers;
 using DecisionsFramework.ServiceLayer;
-using Welnotec.Components.Page.FileEditors;
-using NorbeTix.UI.Validation;
 using NorbeTix.UI.LocalServices;
 using System.ComponentModel;
-using NorbeTix.Database.FileEditors;
 using Welnotec.Editors;
-using Welnotec.Components.Page.Icons;
 
 namespace Welnotec.Components.Page.ServiceCatalog
 {
@@ -148,10 +142,10 @@ namespace Welnotec.Components.Page.ServiceCatalog
             switch (EnvironmentState)
             {
                 // In the designer nothing is loaded; only Preview and Run fetch the catalog.
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Designer:                   
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design:                   
                     break;
                 case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview:
-                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Run:
+                case NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime:
                     InitializeAsync();
                     break;
             }

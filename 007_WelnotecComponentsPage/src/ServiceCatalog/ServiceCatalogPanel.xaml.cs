@@ -208,7 +208,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
 							menu.HorizontalAlignment = HorizontalAlignment.Right;
 							menu.VerticalAlignment = VerticalAlignment.Top;
 							menu.HasTitle = false;
-							menu.MenuCorners = Corners.Round;
+							menu.MenuCorners = Corners.All;
 							menu.Highlighted = true;
 							menu.Margin = new Thickness(1);
 							menu.HasIcons = false;

@@ -315,6 +315,12 @@ namespace Welnotec.Components.Page.Tagging
             var labelAttribs = LabelAttributes;
             if (labelAttribs != null)
             {
+                label.FontFamily = new System.Windows.Media.FontFamily(labelAttribs.FontFamily);
+                label.FontSize = labelAttribs.FontSize;
+                label.Foreground = ColorUtilities.GetBrush(labelAttribs.LabelColor);
+                label.FontWeight = labelAttribs.IsBold ? FontWeights.Bold : FontWeights.Normal;
+                label.FontStyle = labelAttribs.IsItalic ? FontStyles.Italic : FontStyles.Normal;
+                label.TextDecorations = labelAttribs.IsUnderlined ? TextDecorations.Underline : null;
             }
         }
 

@@ -54,6 +54,7 @@ namespace Welnotec.Components.Page.Tagging
         public TagBrowser()
         {
             InitializeComponent();
+            LayoutRoot.DataContext = this;
             alternateItemBackground = Resources["AlternateItemBackground"] as Brush;
             ComponentName = "Tag Browse";
             Title = ComponentName;
@@ -61,18 +62,18 @@ namespace Welnotec.Components.Page.Tagging
 
         #region Overrides of SilverPart
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
 
             // In the designer no services are called, so the list stays empty.
             switch (EnvironmentState)
             {
-                case SilverEnvironmentState.DESIGNER:
+                case SilverEnvironmentState.Design:
                     // Do nothing
                     break;
-                case SilverEnvironmentState.PORTABLE:
-                case SilverEnvironmentState.RUNTIME:
+                case SilverEnvironmentState.Preview:
+                case SilverEnvironmentState.Runtime:
                     InitializeChatPart();
                     break;
             }
@@ -133,7 +134,7 @@ namespace Welnotec.Components.Page.Tagging
                                         HorizontalAlignment = HorizontalAlignment.Right,
                                         VerticalAlignment = VerticalAlignment.Top,
                                         HasTitle = false,
-                                        MenuCorners = Corners.BottomLeftTopRight,
+                                        MenuCorners = Corners.UseBottomLeft | Corners.UseTopRight,
                                         Highlighted = true,
                                         Margin = new Thickness(1),
                                         HasIcons = false,

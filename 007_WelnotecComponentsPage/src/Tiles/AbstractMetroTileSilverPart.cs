@@ -18,6 +18,7 @@ using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.ServiceLayer.Services.Folder;
+using Welnotec.Editors.Attributes;
 
 namespace Welnotec.Components.Page.Tiles
 {
@@ -34,7 +35,7 @@ namespace Welnotec.Components.Page.Tiles
   )]
   [RequiredProperty("Please select the flow")]
   [WritableValue]
-  public string FlowId
+  public virtual string FlowId
   {
    get { return flowId; }
    set

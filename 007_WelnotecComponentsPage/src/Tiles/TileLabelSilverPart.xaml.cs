@@ -23,10 +23,10 @@ namespace Welnotec.Components.Page.Tiles
         {
             this.InitializeComponent();
             this.Title = "Tile Label";
-            this.SilverPartType = SilverPartType.CUSTOM;
+            this.SilverPartType = SilverPartType.Chromeless;
         }
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             // Both Design and PageView run the flow; other states show only the placeholder text.

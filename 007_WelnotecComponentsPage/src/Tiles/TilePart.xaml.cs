@@ -27,10 +27,10 @@ namespace Welnotec.Components.Page.Tiles
         {
             this.InitializeComponent();
             this.Title = "Tile Part";
-            this.SilverPartType = SilverPartType.CUSTOM;
+            this.SilverPartType = SilverPartType.Chromeless;
         }
 
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
             // Both Design and PageView run the flow; every other environment state gets only the

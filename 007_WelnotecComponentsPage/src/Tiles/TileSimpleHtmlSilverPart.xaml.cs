@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Welnotec.Components.Tiles;
+using Welnotec.Components.Page.Tiles;
 using Smo = NorbeTix.UI.Core.FormDesignerModel;
 
 using NorbeTix.UI.Controls.RichText;
@@ -19,7 +19,7 @@ namespace Welnotec.Components.Page.Tiles
         {
             InitializeComponent();
             this.Title = "Tile Simple HTML Text";
-            this.SilverPartType = NorbeTix.UI.Controls.SilverPartType.Additional;
+            this.SilverPartType = NorbeTix.UI.Controls.SilverPartType.Chromeless;
         }
 
         #region SilverPart Members
@@ -27,13 +27,13 @@ namespace Welnotec.Components.Page.Tiles
         /// Called by the displayer of this page. This allows setting of the context.
         /// Which gives details about the environment this part will live in.
         /// </summary>
-        public override void InitializePart(PageContext context)
+        public override void InitializePart(DecisionsFramework.SL.PageContext context)
         {
             base.InitializePart(context);
-            // Only preview and runtime forms subscribe to the bus and run the flow; every other
+            // Only preview and runtime subscribe to the bus and run the flow; every other
             // environment gets static placeholder content.
-            if (this.EnvironmentState == Smo.SilverEnvironmentState.PreviewForms ||
-                this.EnvironmentState == Smo.SilverEnvironmentState.RuntimeForms)
+            if (this.EnvironmentState == Smo.SilverEnvironmentState.Preview ||
+                this.EnvironmentState == Smo.SilverEnvironmentState.Runtime)
             {
                 SubscribeToNotificationBusEvents();
                 InitializeRuntimeState();

@@ -24,7 +24,7 @@ namespace Welnotec.Components.Page.Tiles {
         /// makes an unset flow fail with "Please select the flow".
         /// </summary>
         [DecisionsFramework.Design.ConfigurationStorage.Attributes.WritableValue]
-        [DecisionsFramework.Design.Properties.Attributes.ElementRegistrationPickerEditor(new DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ElementType[] {
+        [Welnotec.Editors.Attributes.ElementRegistrationPickerEditor(new DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ElementType[] {
             DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ElementType.Flow}, BehaviorTypeName="DecisionsFramework.Design.Flow.CoreSteps.Metro.TilesReturnFlowBehavior"), DecisionsFramework.Design.Properties.RequiredProperty("Please select the flow")]
         [DecisionsFramework.Design.Properties.PropertyClassification(0, "Flow", new string[] {
             "Common Properties"})]

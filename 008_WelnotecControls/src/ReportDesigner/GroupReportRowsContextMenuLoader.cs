@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using DecisionsFramework.Design.Report.Service.Comunication;
-using DecisionsFramework.ServiceData;
+using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.SL;
 using NorbeTix.UI.Controls;

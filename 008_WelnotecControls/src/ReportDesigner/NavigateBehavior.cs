@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using DecisionsFramework.Design.Properties;
-using DecisionsFramework.Design.Reports;
 using System.ComponentModel;
 
 namespace Welnotec.Controls.ReportDesigner

@@ -3,13 +3,6 @@ using System.Collections.Generic;
 using DecisionsFramework;
 namespace Welnotec.Controls.ReportDesigner
 {
-    public enum PlatformActionType
-    {
-        RunFlow,
-        OpenUrl,
-        Default
-    }
-
     /// <summary>
     /// Parsing runs inside the base constructor, so SetActionParameters runs before the derived
     /// constructor body. Derived fields set there must not be overwritten by initializers or by the

@@ -3,12 +3,13 @@ namespace Welnotec.Controls.ReportDesigner
     public enum PreviewDisplayMode
     {
         Inline,
-        Outside,
+        Bottom,
         Tooltip,
         None,
         /// <summary>
         /// Values follow declaration order (None is 3, RightSide 4); append new members here.
         /// </summary>
-        RightSide
+        RightSide,
+        ElementMenu
     }
 }

@@ -9,7 +9,6 @@ using NorbeTix.UI.Controls.Imaging;
 using DecisionsFramework.Design.Report;
 using NorbeTix.UI.Themes;
 using System.Windows.Data;
-using NorbeTix.UI.Controls.DataGrid.Extenders;
 
 namespace Welnotec.Controls.ReportDesigner
 {
@@ -161,7 +160,7 @@ namespace Welnotec.Controls.ReportDesigner
                 if (this.Binding != null || !System.ComponentModel.DesignerProperties.IsInDesignTool)
                 {
 
-                    Binding platformActionBinding = new Binding(this.Binding);
+                    Binding platformActionBinding = System.Windows.Data.Binding.Copy(this.Binding);
                     platformActionBinding.Converter = new PlatformActionConverter();
                     actionControl.SetBinding(PlatformActionControl.PlatformActionProperty, platformActionBinding);
                     actionControl.IsInDesignTool = this.IsInDesignTool;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using DecisionsFramework.Design.Form;
-using NorbeTix.UI.Library;
 
 namespace Welnotec.Controls.ReportDesigner;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using DecisionsFramework.Design.Form;
-using NorbeTix.UI.Library;
 using DecisionsFramework.Design.Report.Service.Comunication;
 
 namespace Welnotec.Controls.ReportDesigner;

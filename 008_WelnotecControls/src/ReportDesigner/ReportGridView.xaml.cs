@@ -1486,19 +1486,19 @@ namespace Welnotec.Controls.ReportDesigner {
 
             NavigateActionHeader navigate = gridAction as NavigateActionHeader;
             if (navigate != null) {
-                if (this.NavigateBehavior == NavigateBehavior.InPlace) {
+                if (this.NavigateBehavior == NavigateBehavior.Layer) {
                     handled = false;
                     ReportGridViewActionLayer newLayer = new ReportGridViewActionLayer(this.grid, hyperlink);
                     LocalServicesHelper.NavigationService.ShowPageInLayer(newLayer, navigate.FolderId, navigate.PageName, navigate.PageParameters);
                 }
                 else {
-                    if (this.NavigateBehavior == NavigateBehavior.InNewWindow) {
+                    if (this.NavigateBehavior == NavigateBehavior.Window) {
                         navigate.NavigationType = DecisionsFramework.ServiceLayer.Actions.NavigateType.Window;
                     }
-                    else if (this.NavigateBehavior == NavigateBehavior.InPortal) {
+                    else if (this.NavigateBehavior == NavigateBehavior.Portal) {
                         navigate.NavigationType = DecisionsFramework.ServiceLayer.Actions.NavigateType.Folder;
                     }
-                    else if (this.NavigateBehavior == NavigateBehavior.SameAsRuntime) {
+                    else if (this.NavigateBehavior == NavigateBehavior.Default) {
                         // Standalone applications and windowed content navigate inside the folder.
                         if (LocalServicesHelper.SilverApplication != null && !LocalServicesHelper.SilverApplication.RunInPortal)
                             navigate.NavigationType = DecisionsFramework.ServiceLayer.Actions.NavigateType.Folder;

@@ -68,6 +68,7 @@ namespace Welnotec.Controls.ReportDesigner
                 return;
 
             var y = StickTo.Y;
+            arrowElement.Points.Clear();
             arrowElement.Points.Add(new Point(0, y + 8));
             arrowElement.Points.Add(new Point(-9, y));
             arrowElement.Points.Add(new Point(0, y - 8));

@@ -7,6 +7,7 @@ using NorbeTix.UI;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service.Comunication;
+using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 
 namespace Welnotec.Controls.ReportDesigner

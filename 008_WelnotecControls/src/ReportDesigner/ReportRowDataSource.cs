@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using NorbeTix.UI.Controls.DataGrid;
 using DecisionsFramework.Design.Report.Service.Comunication;
-using DecisionsFramework.Utilities.General.Service;
 
 namespace Welnotec.Controls.ReportDesigner
 {
@@ -22,7 +21,7 @@ namespace Welnotec.Controls.ReportDesigner
             this.originalSource = rows;
             // The typed grid source is built once from the rows, and later changes reach it only
             // through the collection-changed handler.
-            this.source = ReportRowUtils.GenerateTypedReportSource(columns, this.originalSource, isInlineEdit);
+            this.source = ReportRowUtils.GenerateTypedReportSource(columns, this.originalSource, isInlineEdit) as IList;
 
             SubscribeToCollectionEvents(originalSource as INotifyCollectionChanged);
         }

@@ -8,10 +8,10 @@ using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.Utilities;
-using NorbeTix.UI.EventUtils;
 using System.Reflection;
 using NorbeTix.UI.Utilities;
 using System.Reflection.Emit;
+using System.Dynamic;
 using NorbeTix.UI.Controls.DataGrid;
 
 namespace Welnotec.Controls.ReportDesigner

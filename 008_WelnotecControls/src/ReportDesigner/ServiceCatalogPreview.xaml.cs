@@ -11,7 +11,6 @@ using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Actions;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.ActionViews.Entity;
 
 namespace Welnotec.Controls.ReportDesigner
 {

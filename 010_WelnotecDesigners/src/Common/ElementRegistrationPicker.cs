@@ -4,7 +4,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Tree.Models;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.Folder;

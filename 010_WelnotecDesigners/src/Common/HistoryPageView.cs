@@ -3,7 +3,6 @@ using System.Linq;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.LocalServices.ASync;
 
 namespace Welnotec.Designers.Common
 {

@@ -10,7 +10,6 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.SilverApp;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Utilities;
 using System.Windows;
@@ -45,7 +44,7 @@ namespace Welnotec.Designers.Common
             }
 
             // NONE stays the result when the window is closed without using any button.
-            MessageDialogResult = MessageDialogButton.NONE;
+            MessageDialogResult = 0;
 
             ThemeManager.SetStyleKey( lstDuplicates, "ReportViewerTextOutputListBox" );
 
@@ -67,19 +66,19 @@ namespace Welnotec.Designers.Common
                 }
             }
 
-            MessageDialogResult = MessageDialogButton.YES;
+            MessageDialogResult = MessageDialogButton.Yes;
             DialogResult = true;
         }
 
         private void OnNoButtonClick(object sender, RoutedEventArgs e)
         {
-            MessageDialogResult = MessageDialogButton.NO;
+            MessageDialogResult = MessageDialogButton.No;
             DialogResult = false;
         }
 
         private void OnCancelButtonClick(object sender, RoutedEventArgs e)
         {
-            MessageDialogResult = MessageDialogButton.CANCEL;
+            MessageDialogResult = MessageDialogButton.Cancel;
             DialogResult = false;
         }
 

@@ -5,13 +5,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using NorbeTix.UI;
-using NorbeTix.UI.Containers;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Layout;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Styles;
+using DecisionsFramework.Design.Flow;
 namespace Welnotec.Designers.Flows {
 	public partial class FlowBuilderExtraView : System.Windows.Controls.UserControl, IDisposable, IProviderContainer, IPersistPopupSize {
 		Action<FlowBuilderExtraView> closed;

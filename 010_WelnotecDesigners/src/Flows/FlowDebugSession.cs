@@ -9,7 +9,7 @@ using DecisionsFramework.Design.Flow.Service.Debugging.Events;
 using DecisionsFramework.SL;
 using DecisionsFramework.Design.Flow.CoreActivities.Run;
 
-using DebugFlowHost;
+using static Welnotec.Designers.Flows.DebugFlowHost;
 
 namespace Welnotec.Designers.Flows
 {

@@ -1,6 +1,5 @@
 using NorbeTix.UI;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.Commands;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.PropertyGrid;
@@ -8,16 +7,12 @@ using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Controls.Workers;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Dragging;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Popups;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Selection;
 using NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Workers;
 using Welnotec.Controls.Editors;
-using Welnotec.Controls.Primitives;
 using Welnotec.Core.Helpers;
 using Welnotec.Designers.Common;
 using Welnotec.Designers.Common.Mapping;
@@ -167,13 +162,13 @@ namespace Welnotec.Designers.Flows {
 					&& !registration.ElementAttribute.Contains(ElementType.Service);
 
 				if (registration != null)
-					WindowTitle = "{1}Flow : {0}".format(registration.Name, isAgentMixin ? "Agent " : string.Empty);
-				else WindowTitle = "{0}Flow".format(isAgentMixin ? "Agent " : string.Empty);
+					WindowTitle = string.Format("{1}Flow : {0}", registration.Name, isAgentMixin ? "Agent " : string.Empty);
+				else WindowTitle = string.Format("{0}Flow", isAgentMixin ? "Agent " : string.Empty);
 
 				worker.ShowMessage("flow editing session: {0}.", flowSessionId);
 				var settings = LocalServicesHelper.DesignerSettingsService.DesignerSettings;
 				var productName = settings.ProductNameToShowInDesigners;
-				var designerName = "{0} Flow Designer".format(productName);
+				var designerName = string.Format("{0} Flow Designer", productName);
 
 				// Assumes the registration was found; a null registration gets past the title code
 				// but not this line.
@@ -698,10 +693,10 @@ namespace Welnotec.Designers.Flows {
 			else {
 				var type = TypeUtilities.FindTypeByFullName(className);
 				if (type == null)
-					throw new Exception("Debugger type '{0}' was not found".format(className));
+					throw new Exception(string.Format("Debugger type '{0}' was not found", className));
 				var debugger = Activator.CreateInstance(type) as ICustomFlowDebugger;
 				if (debugger == null)
-					throw new Exception("Type '{0}' does not implement ICustomFlowDebugger".format(type));
+					throw new Exception(string.Format("Type '{0}' does not implement ICustomFlowDebugger", type));
 				debugger.Start(flowId);
 			}
 		}

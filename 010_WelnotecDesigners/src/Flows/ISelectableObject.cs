@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using NorbeTix.UI.Core;
 using Welnotec.Designers.Flows.Adorners;
-using NorbeTix.UI.Platform;
 
 namespace Welnotec.Designers.Flows
 {

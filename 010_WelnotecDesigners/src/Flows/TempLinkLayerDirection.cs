@@ -1,7 +1,5 @@
 using Welnotec.Designers.Flows.Adorners;
 using NorbeTix.UI.Tree;
-using NorbeTix.UI.Resources;
-using NorbeTix.UI.Graphics.Shapes;
 
 namespace Welnotec.Designers.Flows
 {

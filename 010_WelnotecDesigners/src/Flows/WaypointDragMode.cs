@@ -1,7 +1,5 @@
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Graphics.Adorners;
-using NorbeTix.UI.Graphics.Shapes;
 
 namespace Welnotec.Designers.Flows
 {

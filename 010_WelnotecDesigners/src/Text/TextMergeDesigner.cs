@@ -15,12 +15,10 @@ using DecisionsFramework.SL.Workers;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.Utilities.Messaging;
 using Welnotec.Controls;
-using Welnotec.Designers.Binding;
 using Welnotec.Designers.Common;
 using Welnotec.Designers.Common.Validation;
 using Welnotec.Designers.Flows;
 using Welnotec.Designers.Forms;
-using Welnotec.Designers.Validation;
 using Welnotec.Editors;
 using System;
 using System.Collections.Generic;
@@ -82,7 +80,7 @@ namespace Welnotec.Designers.Text {
                 throw new InvalidOperationException("TextMerge editing session could not be created.");
             // set DesignerInformation EntityTypeDescription
 
-            var designerSettings = LocalServices.LocalServicesHelper.DesignerSettingsService.DesignerSettings;
+            var designerSettings = LocalServicesHelper.DesignerSettingsService.DesignerSettings;
             var productNameToShow = designerSettings.ProductNameToShowInDesigners;
             var entityTypeDescription = String.Format("{0} Text Designer", productNameToShow);
             

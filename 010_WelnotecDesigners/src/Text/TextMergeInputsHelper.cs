@@ -4,7 +4,6 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.ViewModel;
-using Welnotec.Core.Helpers;
 using DecisionsFramework.SL;
 
 namespace Welnotec.Designers.Text

@@ -5,7 +5,7 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.SL;
 using DecisionsFramework.Utilities;
 using NorbeTix.UI;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 namespace Welnotec.Designers.TextMerge
 {
 	/// <summary>

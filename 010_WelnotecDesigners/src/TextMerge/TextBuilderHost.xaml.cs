@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using DecisionsFramework.Design.Flow;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Core.Texts;
 using NorbeTix.UI.Core;
 using C1.Silverlight.RichTextBox;
 using C1.Silverlight.RichTextBox.Documents;

@@ -1,12 +1,9 @@
 using System;
-using Decisions.SL.UI.ControlComponents;
-using Decisions.SL.UI.PropertyGridComponents;
 using Welnotec.Controls;
 using System.Windows;
 using Welnotec.Core;
 using System.Windows.Controls;
 using Welnotec.Components;
-using Decisions.SL.UI.FormComponents;
 namespace Welnotec.Designers.TextMerge
 {
     /// <summary>

@@ -10,8 +10,6 @@ using DecisionsFramework.Utilities;
 using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI;
 using NorbeTix.UI.Contexts;
-using NorbeTix.UI.Controls.Dialogs;
-using NorbeTix.UI.ControlWrappers;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Workers;
 using NorbeTix.UI.Workers;

@@ -1,7 +1,6 @@
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using NorbeTix.UI;
-using Welnotec.Core.Helpers;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Text;
 using DecisionsFramework.Design.Flow.Mapping;

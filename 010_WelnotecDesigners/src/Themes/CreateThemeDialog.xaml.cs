@@ -8,7 +8,6 @@ using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Workers;
 using DecisionsFramework.SL;
-using Welnotec.Core.extensibility;
 
 namespace Welnotec.Designers.Themes
 {

@@ -17,13 +17,8 @@ using NorbeTix.UI.Themes;
 using DecisionsFramework.SL;
 using System.Threading;
 using System.ComponentModel;
-using DecisionsFramework.Utilities.Threading;
-using Welnotec.Editors.Controls.Tree;
 using DecisionsFramework.ServiceLayer;
-using CoreServicesClients.SL;
-using CoreServicesClients.SL.Async;
 using System.Windows.Controls.Primitives;
-using DecisionsFramework.ServiceLayer.DataEngineServices;
 using System.Windows.Threading;
 
 namespace Welnotec.Editors.Controls

@@ -26,7 +26,7 @@ namespace Welnotec.Editors.Controls
     {
 
         public EntityPickerContent(string[] typesNames, string rootFolderID, String title, bool showCurrentFolderNode = false, bool showParentFolderNode = false, bool showRootFolderNode = false)
-            : this(typesNames, rootFolderID, null, title, showCurrentFolderNode, showParentFolderNode, showRootFolderNode)
+            : this(typesNames.Select(t => new EntityTypeInfo() { EntityTypeName = t }).ToArray(), rootFolderID, null, title, showCurrentFolderNode, showParentFolderNode, showRootFolderNode)
         {
         }
         public EntityPickerContent(EntityTypeInfo[] types, String RootFolderID, String title, bool showCurrentFolderNode = false, bool showParentFolderNode = false, bool showRootFolderNode = false)

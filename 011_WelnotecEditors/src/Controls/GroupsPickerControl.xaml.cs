@@ -157,9 +157,9 @@ namespace Welnotec.Editors.Controls
         private void bn_AddWindow(object sender, RoutedEventArgs e)
         {
             groupPickerDialog = new EntityPickerDialog(
-                typeof(Group),
-                 SessionID,
-                 Filters
+                new DecisionsFramework.ServiceLayer.Services.Folder.EntityTypeInfo[] { new DecisionsFramework.ServiceLayer.Services.Folder.EntityTypeInfo() { EntityTypeName = typeof(Group).FullName } },
+                 Filters,
+                 null
                  );
             groupPickerDialog.Closed += new EventHandler(groupPickerDialog_Closed);
             groupPickerDialog.Show();

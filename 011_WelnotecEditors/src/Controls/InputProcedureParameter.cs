@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
-using Decisions.SilverlightServices.IntegrationEditor;
 using DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;
 using System.Runtime.Serialization;
 using DecisionsFramework.Design.Properties;

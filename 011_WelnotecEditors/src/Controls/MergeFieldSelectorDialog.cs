@@ -1,5 +1,4 @@
 using C1.Silverlight;
-using C1.Silverlight.DataConnection;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText.Internal;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.SilverController.Elements;
-using NorbeTix.UI.SilverController.Elements.Shared;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

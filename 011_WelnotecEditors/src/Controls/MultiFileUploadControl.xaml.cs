@@ -13,7 +13,6 @@ using DecisionsFramework.Data.DataTypes;
 using NorbeTix.UI;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Controls.DataEntry;
 using NorbeTix.UI.XamlConverters;
 using Welnotec.Controls;
 
@@ -149,7 +148,7 @@ namespace Welnotec.Editors.Controls
             int i = 0;
             foreach (FileData fileData in fileDatas)
             {
-                arrayItems.Add(new LinkArrayItem(fileData.FileName, value: i)
+                arrayItems.Add(new LinkArrayItem(fileData.FileName, arrayIndex: i)
                 {
                     IsEditable = false,
                     IsDeletable = true,

@@ -6,25 +6,16 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using DecisionsFramework.Design.Form.EditorHints;
-using DecisionsFramework.Design.ProofEngine;
 using DecisionsFramework.Design.Properties;
-using DecisionsFramework.Design.Properties.Providers;
-using DecisionsFramework.Design.Properties.Providers.CommonPropertiesForExpressions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
-using DecisionsFramework.ServiceLayer.Services.Database;
 using NorbeTix.UI;
 using DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.ExtensionMethods;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.ActionCommon.Editors;
-using NorbeTix.UI.Controls.DataEntry;
 using NorbeTix.UI.Controls.Layers;
 using System.Data;
-using NorbeTix.UI.Designer;
 
 namespace Welnotec.Editors.Controls
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Decisions.OAuth;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.SL;
-using Decisions.SilverlightServices.IntegrationEditor;
 
 using System;
 using NorbeTix.UI.Controls.PropertyGrid;

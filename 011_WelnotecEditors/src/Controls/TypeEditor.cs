@@ -5,12 +5,12 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.SilverServices;
+using NorbeTix.UI;
 using System.Collections.Generic;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.SL;
 
-namespace Welnotec.Editors.Controls
+namespace Welnotec.Editors
 {
 	/// <summary>
 	/// An editor used to select one of the folder entity types known to the system.
@@ -28,7 +28,7 @@ namespace Welnotec.Editors.Controls
             SilverDispatcher.SafeSend(() =>
             {
                 var types = new List<string>();
-                string[] classes = DataStuctureService.GetAllFolderEntityTypes(SilverServices.Context);
+                string[] classes = SilverServices.DataStructureService.GetAllFolderEntityTypes(SilverServices.Context);
                 foreach (var clss in classes)
                 {
                     // Only the part after the last dot is kept, e.g. "A.B.Customer" becomes

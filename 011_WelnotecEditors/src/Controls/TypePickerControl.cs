@@ -13,7 +13,7 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using NorbeTix.UI;
 using DecisionsFramework.SL;
 
 namespace Welnotec.Editors.Controls

@@ -243,7 +243,7 @@ namespace Welnotec.Host.LocalServices
 		public void SurfaceUpdatedAtRuntime(UIElement element)
 		{
 			// Looks through the element's visual parents for the hosting surface.
-			ISilverSurface surface = Extenders.GetProvidedStuff<ISilverSurface>(element);
+			ISilverSurface surface = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<ISilverSurface>(element);
 			if (surface == null)
 				throw new ArgumentException("Could not find a valid ISilverSurface in the visual parents list of provided element.", "element");
 

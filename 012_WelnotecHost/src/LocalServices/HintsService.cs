@@ -170,7 +170,7 @@ namespace Welnotec.Host.LocalServices
 
             // find the manager on the control
 
-            ISilverLayerManager manager = Extenders.GetProvidedStuff<ISilverLayerManager>(target);
+            ISilverLayerManager manager = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<ISilverLayerManager>(target);
 
             // No layer manager is reachable yet, for example while the target is not loaded. The
             // hint and cleanup are parked on the element and tried again on Loaded.

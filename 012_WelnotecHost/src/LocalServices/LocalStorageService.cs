@@ -224,6 +224,10 @@ namespace Welnotec.Host.LocalServices
         {
             return Store(name, buffer, true, reclaimStorageSpace);
         }
+        // The service's contract has the forms without reclaimStorageSpace; through it, storage space is not reclaimed.
+        bool ILocalStorageService.Store(string name, byte[] buffer) { return Store(name, buffer, reclaimStorageSpace: false); }
+        bool ILocalStorageService.Store(string name, byte[] buffer, bool mapFile) { return Store(name, buffer, mapFile, false); }
+
         /// <summary>
         /// Store a bytes to the storage.
         /// </summary>

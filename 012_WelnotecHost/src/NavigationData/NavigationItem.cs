@@ -260,6 +260,10 @@ namespace Welnotec.Host.NavigationData
         }
         internal int Index { get; set; }
         internal bool CustomNavigation { get; set; }
+        /// <summary>
+        /// Keeps the children in the order they are loaded in (recent and favorite folders).
+        /// </summary>
+        public bool DoNotSortChildren { get; set; }
         #endregion
      
         #region Methods

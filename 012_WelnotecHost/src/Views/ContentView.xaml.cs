@@ -67,7 +67,19 @@ namespace Welnotec.Host.Views
 
         public void SubscribeToNotifications()
         {
-            listenerIds = new string[] { };
+            // Both handlers run on a background thread; the content methods send their UI work
+            // through the dispatcher.
+            listenerIds = new string[]
+            {
+                NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, UpdateContent, MessageThreadOption.BackgroundThread),
+                NotificationsHelper.Instance.SubscribeToNotificationBus<FolderChangedMessage>(KnownNotificationBuses.FolderNotificationBus, OnFolderChanged, MessageThreadOption.BackgroundThread)
+            };
+        }
+
+        private void OnFolderChanged(FolderChangedMessage message)
+        {
+            if (message.FolderId == currentFolderId)
+                UpdateContent(message.FolderId);
         }
 
         public void UnsubscribeFromNotifications()

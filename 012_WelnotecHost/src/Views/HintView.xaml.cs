@@ -222,7 +222,7 @@ namespace Welnotec.Host.Views
         /// </summary>
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {
-            SilverLayer layer = Extenders.GetProvidedStuff<SilverLayer>(this);
+            SilverLayer layer = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<SilverLayer>(this);
             if (layer != null)
             {
                 if (layer is HintLayer)
@@ -238,7 +238,7 @@ namespace Welnotec.Host.Views
         /// </summary>
         private void OnHideButtonClick(object sender, RoutedEventArgs e)
         {
-            SilverLayer layer = Extenders.GetProvidedStuff<SilverLayer>(this);
+            SilverLayer layer = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<SilverLayer>(this);
 
             if (layer is HintLayer)
                 ((HintLayer)layer).Hide();
@@ -251,7 +251,7 @@ namespace Welnotec.Host.Views
         /// </summary>
         private void OnHideAllButtonClick(object sender, RoutedEventArgs e)
         {
-            SilverLayer layer = Extenders.GetProvidedStuff<SilverLayer>(this);
+            SilverLayer layer = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<SilverLayer>(this);
 
             if (layer is HintLayer)
                 ((HintLayer)layer).HideAll();

@@ -8,7 +8,7 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.UI;
 using NorbeTix.UI.Workers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.Assignments;

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Themes;
+using MenuItem = NorbeTix.UI.Controls.MenuItem;
 
 namespace Welnotec.Host.Views
 {

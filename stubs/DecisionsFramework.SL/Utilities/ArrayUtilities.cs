@@ -11,7 +11,11 @@ namespace DecisionsFramework.Utilities
     {
         Add,
         Remove,
-        Change
+        Change,
+        Added = Add,
+        Addition = Add,
+        Changed = Change,
+        Difference = Change
     }
 
     /// <summary>One edit: First/FirstIndex refer to the old list, Second/SecondIndex to the new one.</summary>

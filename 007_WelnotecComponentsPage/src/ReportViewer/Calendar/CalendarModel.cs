@@ -11,7 +11,7 @@ namespace Welnotec.Components.Page.ReportViewer.Calendar
     /// </summary>
     public class CalendarModel : INotifyPropertyChanged
     {
-        Calendar calendar;
+        System.Globalization.Calendar calendar;
         DateTime currentDay;
         DateTime? selectedDay;
 
@@ -23,7 +23,7 @@ namespace Welnotec.Components.Page.ReportViewer.Calendar
             currentDay = DateTime.Today;
         }
 
-        public Calendar Calendar
+        public System.Globalization.Calendar Calendar
         {
             get
             {

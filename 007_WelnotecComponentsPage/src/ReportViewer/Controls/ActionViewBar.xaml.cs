@@ -67,12 +67,12 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
         /// </summary>
         internal override bool CanHandleHint(AbstractHintData hint)
         {
-            if (hint is ReportViewRefreshHintData && this.part != null && this.part.ShowRefreshButton == OptionShowMode.Visible && this.bnRefresh != null && this.bnRefresh.Visibility == Visibility.Visible)
+            if (hint is ReportViewRefreshHintData && this.part != null && this.part.ShowRefreshButton == OptionShowMode.Button && this.bnRefresh != null && this.bnRefresh.Visibility == Visibility.Visible)
             {
                 LocalServicesHelper.HintService.ShowHint(this.bnRefresh, hint);
                 return true;
             }
-            else if (hint is ReportViewSaveHintData && this.part != null && this.part.ShowReportSaveButton == OptionShowMode.Visible && this.btnSave != null && this.btnSave.Visibility == Visibility.Visible)
+            else if (hint is ReportViewSaveHintData && this.part != null && this.part.ShowReportSaveButton == OptionShowMode.Button && this.btnSave != null && this.btnSave.Visibility == Visibility.Visible)
             {
                 LocalServicesHelper.HintService.ShowHint(this.btnSave, hint);
                 return true;
@@ -82,7 +82,7 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
                 LocalServicesHelper.HintService.ShowHint(this.incrementalSearch, hint);
                 return true;
             }
-            else if (hint is PrintReportHintData && this.part != null && this.part.ShowExportButton == OptionShowMode.Visible && this.btnExport != null && this.btnExport.Visibility == Visibility.Visible)
+            else if (hint is PrintReportHintData && this.part != null && this.part.ShowExportButton == OptionShowMode.Button && this.btnExport != null && this.btnExport.Visibility == Visibility.Visible)
             {
                 LocalServicesHelper.HintService.ShowHint(this.btnExport, hint);
                 return true;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using NorbeTix.UI.Design.Loader;
 using NorbeTix.UI.LocalServices;
 using DecisionsFramework.Design.Hints;
 using DecisionsFramework.Design.Hints.ReportView;

@@ -3,7 +3,6 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
     using System.Windows;
     using System.Windows.Controls;
 
-    using NorbeTix.UI.Collections;
 
     /// <summary>
     /// Toolbar layout of the report view.

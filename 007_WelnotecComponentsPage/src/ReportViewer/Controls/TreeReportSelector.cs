@@ -4,7 +4,6 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
     using System.Windows;
     using System.Windows.Controls;
 
-    using CoreServices;
     using DecisionsFramework.ServiceLayer;
     using DecisionsFramework.ServiceLayer.Services.Content;
 
@@ -16,7 +15,7 @@ using NorbeTix.UI;
     /// <summary>
     /// This report selector uses a tree view
     /// </summary> 
-    public class TreeReportSelector: ContentControl, NorbeTix.UI.IReportSelector, IClosable
+    public class TreeReportSelector: ContentControl, IReportSelector, IClosable
     {
         #region Private Variables
 
@@ -75,7 +74,7 @@ using NorbeTix.UI;
         /// True if the tree selector will inlude the user's favorite reports. 
         /// If false then the user's favorites are not shown.
         /// </summary>
-        public bool ShowFavorites { get { return false; } set {} }
+        public bool ShowFavorites { get; set; }
 
         /// <summary>
         /// True if the currently set folder is displayed in the tree (By default, this folder is not shown.)
@@ -105,7 +104,7 @@ using NorbeTix.UI;
         {
             get
             {
-                return ShowSnapshotsMode != ShowSnapshotMode.no ? true : false;
+                return ShowSnapshotsMode != ShowSnapshotMode.No ? true : false;
             }
         }
         public ShowSnapshotMode ShowSnapshotsMode {get; set; }
@@ -113,13 +112,13 @@ using NorbeTix.UI;
 
         public TimeSpan SnapshotTimespan { get; set; }
         /// <summary>
-        /// Only in filterdate mode is this a window ending now and starting SnapshotTimespan
+        /// Only in NewerThen mode is this a window ending now and starting SnapshotTimespan
         /// earlier, e.g. a 7-day span at 12:00 gives From 7 days before 12:00; in every other mode
         /// From and To are null.
         /// </summary>
         public DateTime? From {
             get { 
-                return ShowSnapshotsMode == ShowSnapshotMode.filterdate ? 
+                return ShowSnapshotsMode == ShowSnapshotMode.NewerThen ? 
                     (DateTime?)DateTime.Now.Subtract(SnapshotTimespan) : null; 
             } 
         }
@@ -127,7 +126,7 @@ using NorbeTix.UI;
         {
             get
             {
-                return ShowSnapshotsMode == ShowSnapshotMode.filterdate ?
+                return ShowSnapshotsMode == ShowSnapshotMode.NewerThen ?
                     (DateTime?)DateTime.Now : null;
             }
         }

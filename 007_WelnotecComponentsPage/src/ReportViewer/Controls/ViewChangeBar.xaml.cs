@@ -11,15 +11,24 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
         }
 
         /// <summary>
+        /// Each button's Tag names the view it switches the report viewer to.
+        /// </summary>
+        private void OnViewButtonClick(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (this.part != null)
+                this.part.DisplayView((Views)System.Enum.Parse(typeof(Views), (string)((System.Windows.FrameworkElement)sender).Tag));
+        }
+
+        /// <summary>
         /// NewView is a flag set here: each button is shown only if its flag is included, so
         /// several view buttons can be visible at once.
         /// </summary>
         protected override void OnAvailableViewsChanged(object sender, ViewChangedEventArgs e)
         {
-            this.showGridViewButton.Visibility = (e.NewView & Views.Grid) == Views.Grid ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            this.showStackViewButton.Visibility = (e.NewView & Views.Stack) == Views.Stack ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            this.showGridViewButton.Visibility = (e.NewView & Views.Data) == Views.Data ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            this.showStackViewButton.Visibility = (e.NewView & Views.Tiles) == Views.Tiles ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             this.showMatrixViewButton.Visibility = (e.NewView & Views.Matrix) == Views.Matrix ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-            this.showChartViewButton.Visibility = (e.NewView & Views.Chart) == Views.Chart ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            this.showChartViewButton.Visibility = (e.NewView & Views.Charts) == Views.Charts ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             this.showCalendarViewButton.Visibility = (e.NewView & Views.Calendar) == Views.Calendar ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             this.showBlurbViewButton.Visibility = (e.NewView & Views.Blurb) == Views.Blurb ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             this.showTextViewButton.Visibility = (e.NewView & Views.Text) == Views.Text ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
@@ -44,11 +53,11 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
 
             // These are exact comparisons, so a NewView that combines several flags or matches no
             // single view leaves every button unchecked after a change.
-            if (e.NewView == Views.Grid)
+            if (e.NewView == Views.Data)
             {
                 this.showGridViewButton.IsChecked = true;
             }
-            else if (e.NewView == Views.Stack)
+            else if (e.NewView == Views.Tiles)
             {
                 this.showStackViewButton.IsChecked = true;
             }
@@ -56,7 +65,7 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
             {
                 this.showMatrixViewButton.IsChecked = true;
             }
-            else if (e.NewView == Views.Chart)
+            else if (e.NewView == Views.Charts)
             {
                 this.showChartViewButton.IsChecked = true;
             }

@@ -33,7 +33,7 @@ namespace Welnotec.Controls.General.Browser
 
 		private ObservableCollection<ReportRow> gridDataSource;
 
-		public readonly DependencyProperty AllowToggleHiddenProperty = DependencyProperty.Register("AllowToggleHidden", typeof(bool), typeof(FolderGridView), new PropertyMetadata(true));
+		public static readonly DependencyProperty AllowToggleHiddenProperty = DependencyProperty.Register("AllowToggleHidden", typeof(bool), typeof(FolderGridView), new PropertyMetadata(true));
 
 		public string FolderId { get; set; }
 
@@ -240,6 +240,11 @@ namespace Welnotec.Controls.General.Browser
 				contextMenuView.Show();
 				folderActions.Visibility = Visibility.Visible;
 			}
+		}
+
+		private void OnCheckHiddenChanged(object sender, RoutedEventArgs e)
+		{
+			RefreshFilters();
 		}
 
 		private bool FilterHiddenRows(object obj)

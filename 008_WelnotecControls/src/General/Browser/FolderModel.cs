@@ -6,7 +6,6 @@ using System.Threading;
 using DecisionsFramework.SL;
 using System.Collections.Generic;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Check;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.Utilities;

@@ -7,9 +7,7 @@ using NorbeTix.UI.Tree;
 using NorbeTix.UI.Controls.Timber;
 using DecisionsFramework.Utilities.Data;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Tabs;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Help;
 
 namespace Welnotec.Designers.Common.Inspector
 {

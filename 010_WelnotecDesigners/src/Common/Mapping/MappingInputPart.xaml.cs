@@ -74,9 +74,9 @@ namespace Welnotec.Designers.Common.Mapping
             mappingTree.RootModelNode = new MappingRootNode(null, builder, isOrdered: false);
             ((MappingRootNode)mappingTree.RootModelNode).Model.ContextProviderCreated += this.OnMappingTreeContextProviderCreated;
 
-            // isOutput is passed as true here even though this part edits inputs; the link view
+            // dataTreeOnLeft is passed as true here, unlike the output part; the link view
             // decides arrow direction from it, so change both sides together.
-            linksView.Initialize(context, dataTree, mappingTree, isOutput: true);
+            linksView.Initialize(context, dataTree, mappingTree, dataTreeOnLeft: true);
         }
 
         #endregion

@@ -10,17 +10,10 @@ namespace Welnotec.Designers.Common.Sidebar
     /// Lays its content out turned a quarter turn counter-clockwise: width and height are swapped
     /// for measure and arrange, then a render transform turns the result.
     /// </summary>
-    public sealed class RotateContent : ContentControl
+    public sealed partial class RotateContent
     {
         private RotateTransform rotate = null;
         private TranslateTransform translate = null;
-
-        public RotateContent()
-        {
-            // Builds the transforms at once, so RenderTransform is set before the first layout
-            // pass.
-            UpdateTranform(DesiredSize);
-        }
 
         protected override Size MeasureOverride(Size availableSize)
         {

@@ -6,8 +6,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
 
-using NorbeTix.UI.Collections;
-using ControlExtended;
 using Welnotec;
 using Welnotec.Editors;
 using NorbeTix.UI.Controls;
@@ -42,52 +40,34 @@ namespace Welnotec.Designers.Common.Sidebar
                 new PropertyMetadata(false, OnRotateChange));
 
         /// <summary>
-        /// The centre set here uses ActualWidth and ActualHeight, which are zero before the first
-        /// layout. The Loaded and SizeChanged handlers recompute it once real sizes exist.
+        /// The quarter turn and its centre follow the size on every arrange (UpdateTranform in
+        /// RotateContent.2.cs), so no handler for Loaded or SizeChanged is needed.
         /// </summary>
         public RotateContent()
         {
-            InitializeComponent();
-
-
-            this.PointTransform.CenterX = this.ActualWidth / 2;
-            this.PointTransform.CenterY = this.ActualHeight / 2;
-            // A rotation of -90 turns the content to read bottom-to-top, for use in the narrow
-            // folded-pane strip.
-            this.PointTransform.Rotation = -90;
-
-            this.Loaded += (s, e) => ResizeControl();
-            this.SizeChanged += delegate
-            {
-                ResizeControl();
-            };
-
-           
-
-
+            UpdateTranform(DesiredSize);
+            ShowContent();
         }
 
-
         /// <summary>
-        /// Keeps the rotation centred on the control's current size. Without this, the content
-        /// would pivot around the top-left corner after a resize.
+        /// Shows the image (when set) before the text, on one line that the control then turns.
         /// </summary>
-        private void ResizeControl()
+        private void ShowContent()
         {
-
-
-            this.PointTransform.CenterX = this.ActualWidth / 2;
-            this.PointTransform.CenterY = this.ActualHeight / 2;
-            this.PointTransform.Rotation = -90;
+            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
+            if (ContentImageSource != null)
+                panel.Children.Add(new Image { Source = ContentImageSource, Stretch = Stretch.None, Margin = new Thickness(0, 0, 4, 0) });
+            panel.Children.Add(new TextBlock { Text = ContentText, VerticalAlignment = VerticalAlignment.Center });
+            Content = panel;
         }
 
         private static void OnContentTextChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs eventArgs)
         {
-          
+            ((RotateContent)dependencyObject).ShowContent();
         }
         private static void OnContentImageSourceChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs eventArgs)
         {
-
+            ((RotateContent)dependencyObject).ShowContent();
         }
 
         private static void OnRotateChange(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs eventArgs)

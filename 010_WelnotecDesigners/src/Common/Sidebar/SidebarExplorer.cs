@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
-using NorbeTix.UI.Bits;
 using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Tree;
 using Welnotec.Designers.Common.Inspector;
-using Welnotec.Utility.MarkupExtensions;
 
 namespace Welnotec.Designers.Common.Sidebar
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Tree;
-using Welnotec.Utility.MarkupExtensions;
 using Welnotec.Designers.Common.Inspector;
 
 namespace Welnotec.Designers.Common.Sidebar

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Welnotec.Designers.Common.Validation;
-using Welnotec.Utility.MarkupExtensions;
 
 namespace Welnotec.Designers.Common.Sidebar
 {

@@ -3,7 +3,7 @@ using System.Windows;
 using NorbeTix.UI.Controls;
 using System.Windows.Controls;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework;
 using DecisionsFramework.Data.DataTypes;
@@ -15,7 +15,6 @@ using NorbeTix.UI.Core;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Controls.PropertyGrid;
 using DecisionsFramework.ServiceLayer;
-using NorbeTix.UI.Controls.Tabs;
 using NorbeTix.UI;
 using Welnotec.Designers.DatabaseIntegration.Component;
 

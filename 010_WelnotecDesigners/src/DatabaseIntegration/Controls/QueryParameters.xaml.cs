@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI;
-using Welnotec.Common.Utilities;
 using NorbeTix.UI.Dialogs;
 using DecisionsFramework.Types;
 using DecisionsFramework.Utilities;

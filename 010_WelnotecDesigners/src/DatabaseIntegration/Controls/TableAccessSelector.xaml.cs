@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using NorbeTix.UI;
-using NorbeTix.UI.Data.Framework;
 using NorbeTix.UI.Dialogs;
 using DecisionsFramework.ServiceLayer.Services.DatabaseIntegration;
 using DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.IntegrationDefinitions;

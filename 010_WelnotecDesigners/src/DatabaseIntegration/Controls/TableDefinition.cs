@@ -19,9 +19,6 @@ using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Plugins;
-using NorbeTix.UI.Interfaces;
-using NorbeTix.UI.ServiceLayer;
 
 using Welnotec.Designers.DatabaseIntegration.Component;
 using Welnotec.Designers.DatabaseIntegration.Dialogs;

@@ -6,7 +6,7 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Controls.Workers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Workers;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using System.Linq;

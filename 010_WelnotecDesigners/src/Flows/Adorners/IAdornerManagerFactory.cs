@@ -1,4 +1,3 @@
-using Welnotec.Designers.Flows.Adorners.Managers;
 
 namespace Welnotec.Designers.Flows.Adorners
 {

@@ -25,7 +25,7 @@ namespace Welnotec.Designers.Flows.Adorners
 		{
 		}
 		
-		public override void Initialize(ISelectableObject selectable, IAdornerLayer layer, NorbeTix.UI.Providers.FlowDesignerContent designer, GlobalPoint selectionPoint)
+		public override void Initialize(ISelectableObject selectable, IAdornerLayer layer, FlowDesignerContent designer, GlobalPoint selectionPoint)
 		{
 			FlowComponentLink component = selectable as FlowComponentLink;
 			

@@ -5,7 +5,6 @@ namespace Welnotec.Designers.Flows.AnnotationViews
 	using DecisionsFramework.Design.Flow; 
 	using DecisionsFramework.Design.Properties; 
 	using Welnotec.Designers.Flows; 
-	using Welnotec.Designers.Flows.Annotations; 
 	using Welnotec.Designers.Flows.Adorners; 
     using NorbeTix.UI.Adorners;
     using NorbeTix.UI.Controls;

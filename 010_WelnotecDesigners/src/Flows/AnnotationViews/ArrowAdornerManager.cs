@@ -4,7 +4,6 @@ namespace Welnotec.Designers.Flows.AnnotationViews
 	
 	using DecisionsFramework.Design.Properties; 
 	using Welnotec.Designers.Flows; 
-	using Welnotec.Designers.Flows.Annotations; 
 	using Welnotec.Designers.Flows.Adorners;
     using NorbeTix.UI.Adorners;
     using NorbeTix.UI.Controls;

@@ -15,7 +15,6 @@ using DecisionsFramework.Design.Flow.Service;
 using DecisionsFramework.Design.Flow.Service.Debugging;
 using DecisionsFramework.SL;
 
-using debugService;
 
 namespace Welnotec.Designers.Flows.Diagram
 {

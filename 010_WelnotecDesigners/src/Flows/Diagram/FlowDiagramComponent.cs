@@ -5,10 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Platforms.Desktop;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Providers.Interfaces;
-using NorbeTix.UI.SupportClasses;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.Flow.Service.Debugging;
 

@@ -15,12 +15,9 @@ using NorbeTix.UI.Controls;
 using DecisionsFramework;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Logging;
-using NorbeTix.UI.Models;
 using Welnotec.Designers.Flows.QuickAdd;
-using NorbeTix.UI.Core.Entity;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
-using Welnotec.Designers.Common.MenuItems;
 
 namespace Welnotec.Designers.Flows.Editors
 {

@@ -7,7 +7,6 @@ using DecisionsFramework.SL;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.Flow.Service.Debugging;
 using NorbeTix.UI.Contexts;
-using NorbeTix.UI.Models;
 using NorbeTix.UI;
 
 namespace Welnotec.Designers.Flows.Editors

@@ -8,7 +8,6 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Controls.PropertyGrid;
 using Welnotec.Designers.Common.Mapping;
-using NorbeTix.UI.Models;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Providers;
 

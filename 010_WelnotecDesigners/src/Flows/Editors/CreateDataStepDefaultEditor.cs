@@ -1,15 +1,12 @@
 using System.Windows.Controls;
 using System.Windows;
-using Welnotec.Designers.Common.MenuItems;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Core;
 using DecisionsFramework;
 using Welnotec.Designers.Flows.QuickAdd;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Logging;
-using NorbeTix.UI.Models;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Core.Entity;
 using DecisionsFramework.SL;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Controls.Timber;

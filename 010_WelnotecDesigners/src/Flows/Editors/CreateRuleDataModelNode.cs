@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using NorbeTix.UI.StringResources;
 using NorbeTix.UI.Tree;
 using DecisionsFramework;
 using DecisionsFramework.Design.Flow;
@@ -8,7 +7,6 @@ using DecisionsFramework.Utilities;
 using System.Windows.Controls;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.Data;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls.PropertyGrid;
 using DecisionsFramework.Design.Flow.CoreSteps.Connectors;

@@ -22,7 +22,7 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.SL;
 using Welnotec.Designers.Flows.QuickAdd;
-using welnotec.editors;
+using Welnotec.Editors;
 using DecisionsFramework.Utilities.Data;
 
 namespace Welnotec.Designers.Flows.Editors

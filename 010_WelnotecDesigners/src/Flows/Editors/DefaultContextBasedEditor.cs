@@ -12,7 +12,6 @@ using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Dialogs;
-using Decisions.UI.Test;
 using System.Linq;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Actions.ContextActions;

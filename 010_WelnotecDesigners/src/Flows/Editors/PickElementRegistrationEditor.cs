@@ -8,7 +8,6 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Logging;
 using NorbeTix.UI.Providers;
-using Decisions.Utilities;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.SL;

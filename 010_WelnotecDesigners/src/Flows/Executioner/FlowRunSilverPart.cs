@@ -12,12 +12,7 @@ using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.Builder;
 using NorbeTix.UI.Forms;
-using NorbeTix.UI.Events;
-using NorbeTix.UI.Services;
-using NorbeTix.UI.Services.Data;
-using NorbeTix.UI.Services.Data.Binding;
 using DecisionsFramework.Design.Flow.Service.Execution;
 
 namespace Welnotec.Designers.Flows.Executioner

@@ -16,7 +16,6 @@ using NorbeTix.UI.Providers;
 using Welnotec.Designers.Forms;
 using Welnotec.Designers.Forms.Runtime;
 using NorbeTix.UI.Core;
-using Welnotec.Designers.Forms.Controls;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 

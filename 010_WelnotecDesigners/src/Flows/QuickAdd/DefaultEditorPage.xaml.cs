@@ -6,10 +6,10 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Designers;
 using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.SL;
+using Welnotec.Designers.Flows.Editors;
 
 
 namespace Welnotec.Designers.Flows.QuickAdd

@@ -4,7 +4,6 @@ using System.Windows.Media.Animation;
 using DecisionsFramework.Utilities.Data;
 using Welnotec.Designers.Common.Mapping;
 using Welnotec.Designers.Common.Mapping.Editors;
-using Welnotec.Designers.Common.Mapping.FunctionVariables;
 
 
 namespace Welnotec.Designers.Flows.QuickAdd

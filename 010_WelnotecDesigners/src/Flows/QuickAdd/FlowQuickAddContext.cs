@@ -1,6 +1,5 @@
 using System;
 using NorbeTix.UI.Providers;
-using Welnotec.Designers.Flows.Composites;
 
 
 namespace Welnotec.Designers.Flows.QuickAdd

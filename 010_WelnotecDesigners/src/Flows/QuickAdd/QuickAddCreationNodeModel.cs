@@ -7,7 +7,6 @@ using DecisionsFramework.Design.Flow;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Utilities;
-using Welnotec.Designers.Flows.ToolboxContents;
 using Welnotec.Designers.Flows.Toolbox;
 using System.Collections.Generic;
 using System.Windows.Controls;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Welnotec.Designers.Flows.Tests;
 using NorbeTix.UI;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Tree;
@@ -24,10 +23,7 @@ using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Core;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Controls.ProgressIndicators;
 using System.Threading;
-using NorbeTix.UI.Controls.Pages;
-using NorbeTix.UI.Designers;
 
 namespace Welnotec.Designers.Flows.QuickAdd
 {

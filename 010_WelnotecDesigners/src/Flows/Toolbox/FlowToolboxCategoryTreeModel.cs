@@ -6,6 +6,7 @@ using DecisionsFramework.Design.Flow;
 using NorbeTix.UI.LocalServices;
 using DecisionsFramework.Utilities.Messaging;
 using DecisionsFramework.ServiceLayer.Services;
+using ConfigurationStorage = DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using NorbeTix.UI;
 using NorbeTix.UI.Logging;
 using DecisionsFramework.ServiceLayer.Services.Folder;

@@ -11,14 +11,10 @@ using DecisionsFramework.ServiceLayer.Services;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.SearchFilters;
-using NorbeTix.Controls;
-using NorbeTix.Resources;
 using NorbeTix.UI;
 using NorbeTix.UI.Logging;
 using NorbeTix.UI.Tree;
-using NorbeTix.Utility;
 using Welnotec.Designers.Flows;
-using NorbeTix.UI.Services;
 using DecisionsFramework.SL;
 
 namespace Welnotec.Designers.Flows.Toolbox

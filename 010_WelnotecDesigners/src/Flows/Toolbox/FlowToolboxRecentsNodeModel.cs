@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using DecisionsFramework;
 using DecisionsFramework.Design.Flow;
-using NorbeTix.Controls;
-using NorbeTix.Resources;
 using NorbeTix.UI;
 using NorbeTix.UI.Tree;
-using NorbeTix.Utility;
 using Welnotec.Designers.Flows.QuickAdd;
 
 namespace Welnotec.Designers.Flows.Toolbox

@@ -13,8 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using NorbeTix.UI.Extensibility;
-using NorbeTix.UI.Editors;
 using DecisionsFramework.ServiceLayer;
 
 namespace Welnotec.Designers.Flows.Toolbox

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Data.DataTypes;
 using DecisionsFramework.Design;
 using DecisionsFramework.Design.Flow.Mapping;

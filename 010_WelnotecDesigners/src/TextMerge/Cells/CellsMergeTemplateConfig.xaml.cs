@@ -7,7 +7,8 @@ using Welnotec.Designers.Reports.Controls;
 using DecisionsFramework.Design.Properties.Attributes;
 using Welnotec.Designers.Reports.Templates;
 using DecisionsFramework.SL;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
+using NorbeTix.UI;
 using DecisionsFramework.Data.DataTypes;
 using System;
 namespace Welnotec.Designers.TextMerge.Cells

@@ -1,7 +1,7 @@
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;

@@ -1,7 +1,7 @@
 using System;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Utilities.Messaging;

@@ -3,7 +3,7 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Utilities.Messaging;
 using Welnotec.Host.Actions.UI;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Actions;
 using Welnotec.Core.Helpers;

@@ -11,7 +11,7 @@ using NorbeTix.UI.Actions;
 using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 
 namespace Welnotec.Host.Actions.Handlers

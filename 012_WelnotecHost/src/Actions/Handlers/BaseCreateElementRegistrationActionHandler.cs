@@ -5,7 +5,8 @@ using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.SL;
 using Welnotec.Controls;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
+using SilverServices = NorbeTix.UI.SilverServices;
 
 namespace Welnotec.Host.Actions.Handlers
 {

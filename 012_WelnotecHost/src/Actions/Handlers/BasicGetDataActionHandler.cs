@@ -3,6 +3,7 @@ using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.Controls;
+using NorbeTix.UI.Actions.Interfaces;
 using DecisionsFramework;
 
 namespace Welnotec.Host.Actions.Handlers

@@ -9,7 +9,7 @@ using NorbeTix.UI;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using System;
 using System.Windows.Controls;
 using Welnotec.Core.Helpers;

@@ -10,7 +10,7 @@ using DecisionsFramework.Utilities;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using Welnotec.Designers.Utilities;
 using Welnotec.Host.Actions.UI;
 using Welnotec.Host.LocalServices;
@@ -77,6 +77,20 @@ namespace Welnotec.Host.Actions.Handlers
     {
         public CreateFormWithBackgroundActionHandler()
         {
+        }
+
+        /// <summary>
+        /// Runs on a form background: asks for the new form's name, with the folder and the
+        /// background kept in the dialog's Tag for DialogClosed.
+        /// </summary>
+        public override void Execute(AbstractUserContext userContext, BaseActionType action, string entityID, string entityTypeName, string folderID)
+        {
+            StringEditDialog dialog = new StringEditDialog();
+            dialog.SetupDialog("Form with Background", "Form name:", string.Empty, GetTextType.Default);
+            dialog.Tag = new Storage<string, string>(folderID, entityID);
+            dialog.Closed += DialogClosed;
+            OnLayoutResized(200, 200);
+            dialog.Show();
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using DecisionsFramework.ServiceLayer.Utilities;
 using NorbeTix.UI.Dialogs;
 using Welnotec.Host.Actions.UI;
 using System.Windows.Controls;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Utilities;
 using SL = DecisionsFramework.SL;

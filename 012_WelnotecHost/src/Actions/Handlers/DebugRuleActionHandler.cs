@@ -5,6 +5,7 @@ using NorbeTix.UI.Actions.Interfaces;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Core;
+using SilverServices = NorbeTix.UI.SilverServices;
 using DecisionsFramework;
 using DecisionsFramework.Design.Flow.Service.Debugging;
 using DecisionsFramework.ServiceLayer.Actions;

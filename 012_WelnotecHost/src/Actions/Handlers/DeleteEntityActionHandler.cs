@@ -7,7 +7,7 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Utilities;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;

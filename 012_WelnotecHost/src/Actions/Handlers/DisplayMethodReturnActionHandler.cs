@@ -2,7 +2,7 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Utilities;
 using Welnotec.Core.Helpers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions;
 using NorbeTix.UI.Dialogs;
 

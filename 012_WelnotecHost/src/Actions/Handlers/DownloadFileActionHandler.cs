@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows.Controls;
 using NorbeTix.UI.Actions.Interfaces;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using Welnotec.Core.Helpers;
 using DecisionsFramework.Data.DataTypes;
 using DecisionsFramework.ServiceLayer.Actions;

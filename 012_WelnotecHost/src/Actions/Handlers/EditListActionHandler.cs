@@ -1,5 +1,5 @@
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using Welnotec.Core.Helpers;
 using Welnotec.Host.Actions.UI;
 using DecisionsFramework.ServiceLayer.Actions.Common;

@@ -6,7 +6,7 @@ using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Actions.Common;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.Actions;
 using Welnotec.Core.Helpers;

@@ -1,7 +1,7 @@
 using Welnotec.Host.Actions.UI;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using Welnotec.Core.Helpers;
 using DecisionsFramework.Utilities.Messaging;
 

@@ -1,6 +1,6 @@
 using System.Windows.Browser;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Data.DataTypes;
 using DecisionsFramework.ServiceLayer.Actions.Common;

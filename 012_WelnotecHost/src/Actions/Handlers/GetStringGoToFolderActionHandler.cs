@@ -1,7 +1,7 @@
 using System.Windows.Browser;
 using DecisionsFramework;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using Welnotec.Host.Actions.UI;
 using Welnotec.Core.Helpers;

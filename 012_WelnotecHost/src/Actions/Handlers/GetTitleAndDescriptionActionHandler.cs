@@ -5,7 +5,7 @@ using Welnotec.Host.Actions.UI;
 using NorbeTix.UI.Dialogs;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Utilities.Messaging;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Actions;
 using System.Windows.Controls;

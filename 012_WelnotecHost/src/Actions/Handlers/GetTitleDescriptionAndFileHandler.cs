@@ -7,7 +7,7 @@ using DecisionsFramework.SL;
 using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Actions.Interfaces;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
 using Welnotec.Core.Helpers;

@@ -2,7 +2,7 @@ using System;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Actions.Interfaces;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Dialogs;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;

@@ -1,6 +1,6 @@
 using System;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Utilities;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Browser;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.ServiceExplorer;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.XamlControls;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Actions;

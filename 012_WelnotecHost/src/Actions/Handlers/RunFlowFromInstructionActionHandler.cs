@@ -5,7 +5,7 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Dialogs;
 using System.ServiceModel;
 using Welnotec.Designers.Flow;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.SL;
 
 namespace Welnotec.Host.Actions.Handlers

@@ -1,5 +1,5 @@
 using System;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Controls.Layers;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.Folder;

@@ -1,7 +1,7 @@
 using NorbeTix.UI;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Actions.Interfaces;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using Welnotec.Core.Helpers;

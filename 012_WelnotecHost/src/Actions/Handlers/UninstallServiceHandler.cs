@@ -1,5 +1,5 @@
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ServiceManagement;
 using DecisionsFramework.ServiceLayer.Utilities;

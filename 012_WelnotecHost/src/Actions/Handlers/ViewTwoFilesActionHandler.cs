@@ -1,7 +1,7 @@
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;

@@ -6,7 +6,7 @@ namespace Welnotec.Host.Actions.UI
 	using System.Windows.Media;
 	using System.Windows;
 
-	using NorbeTix.UI.SilverServices;
+	using static NorbeTix.UI.SilverServices;
     using DecisionsFramework.SL;
     using Welnotec.Controls.Editors;
 

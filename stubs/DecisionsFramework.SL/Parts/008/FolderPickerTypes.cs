@@ -31,7 +31,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     }
 
     /// <summary>A user's favourite: the referenced entity and the name it was pinned under.</summary>
-    public class FavoriteReturn
+    public partial class FavoriteReturn
     {
         public string ReferenceId { get; set; }
         public string Name { get; set; }

@@ -42,7 +42,9 @@ namespace DecisionsFramework.Design.Properties
     {
         None,
         SortAscending,
-        SortDescending
+        SortDescending,
+        Ascending = SortAscending,
+        Up = SortAscending
     }
 }
 

@@ -5,7 +5,7 @@ using DecisionsFramework.ServiceLayer.Services.Image;
 namespace DecisionsFramework.ServiceLayer.Services.Image
 {
     /// <summary>An image stored by the server, shown beside an entity.</summary>
-    public class ImageInfo
+    public partial class ImageInfo
     {
     }
 }

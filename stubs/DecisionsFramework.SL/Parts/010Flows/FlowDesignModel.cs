@@ -12,8 +12,6 @@ namespace DecisionsFramework.Design.Flow
 
     public enum FlowStepToolboxItemType { Step, ToolboxBranch }
 
-    public enum EditCompleteType { Save, Commit, Cancel, Saved, Cancelled }
-
     public enum NewFlowEntityType { Step, Connection, Annotation }
 
     /// <summary>Where a step stands on the surface and what it shows.</summary>
@@ -29,6 +27,7 @@ namespace DecisionsFramework.Design.Flow
         public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
+        public string DefaultEditorClass { get; set; }
     }
 
     /// <summary>A connection from one step's path and port to another step's port.</summary>
@@ -109,10 +108,6 @@ namespace DecisionsFramework.Design.Flow
         public bool ShowInitialScreen { get; set; }
     }
 
-    public partial class FlowStepCreateInformation
-    {
-    }
-
     public abstract partial class FlowServiceNotification
     {
         public string FlowId { get; set; }
@@ -149,6 +144,12 @@ namespace DecisionsFramework.Design.Flow
     public partial class FlowServiceRunFlowValidationNotification : FlowServiceNotification
     {
     }
+}
+
+namespace DecisionsFramework.Design.Properties
+{
+    /// <summary>How an edit of a context ends: its values are kept or dropped.</summary>
+    public enum EditCompleteType { Save, Commit, Cancel, Saved, Cancelled }
 }
 
 namespace DecisionsFramework.Design.Flow.StepImplementations
@@ -390,7 +391,7 @@ namespace DecisionsFramework.Design.Form
     public partial class PreloadFormInformation
     {
         public string FormId { get; set; }
-        public DateTime TimeStamp { get; set; }
+        public long? TimeStamp { get; set; }
     }
 
     public partial class FormDataDictionary { }
@@ -402,8 +403,20 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
     {
         public string FlowTrackingId { get; set; }
         public string StepTrackingId { get; set; }
-        public DateTime TimeStamp { get; set; }
-        public DateTime BackgroundFormTimeStamp { get; set; }
+        public long? TimeStamp { get; set; }
+        public long? BackgroundFormTimeStamp { get; set; }
         public DecisionsFramework.Design.Form.PreloadFormInformation[] PreloadFormList { get; set; }
+        /// <summary>The form to show and the data it opens with.</summary>
+        public string FormId { get; set; }
+        public DataPair[] FormData { get; set; }
+        public bool ShowTitle { get; set; }
+        public FormPositionType DialogPositionType { get; set; }
+        public SizeType SizeTypeInOwnWindow { get; set; }
+        public bool OwnWindowSetSizeOnlyIfNotSpecified { get; set; }
     }
+
+    /// <summary>How a form's own window is placed and sized.</summary>
+    public enum FormPositionType { FitContent, Center, Maximized }
+
+    public enum SizeType { Content, Fixed }
 }

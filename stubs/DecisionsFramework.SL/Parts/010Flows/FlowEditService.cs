@@ -56,6 +56,9 @@ namespace DecisionsFramework.Design.Flow
         string GetInputMappingContextForStep(AbstractUserContext userContext, string flowSessionId, string flowStepId, string path);
         string GetOutputMappingContextForStep(AbstractUserContext userContext, string flowSessionId, string flowStepId);
         string GetCustomInputMappingContextId(AbstractUserContext userContext, string flowSessionId, string flowStepId);
+        bool CanPasteFlowStep(AbstractUserContext userContext, string clientId);
+        PreviousStepInformation[] GetPreviousSteps(AbstractUserContext userContext, string flowSessionId, string flowStepId, bool includeAllPrevious);
+        FlowStepToolboxInformation[] GetToolboxStepsForDataDescription(AbstractUserContext userContext, DataDescription data, string flowSessionId);
     }
 
     public partial class FlowEditServiceClient : ServiceClientBase<IFlowEditServiceContract>
@@ -273,6 +276,21 @@ namespace DecisionsFramework.Design.Flow
         public string GetCustomInputMappingContextId(AbstractUserContext userContext, string flowSessionId, string flowStepId)
         {
             return Invoke("GetCustomInputMappingContextId", s => s.GetCustomInputMappingContextId(userContext, flowSessionId, flowStepId));
+        }
+
+        public bool CanPasteFlowStep(AbstractUserContext userContext, string clientId)
+        {
+            return Invoke("CanPasteFlowStep", s => s.CanPasteFlowStep(userContext, clientId));
+        }
+
+        public PreviousStepInformation[] GetPreviousSteps(AbstractUserContext userContext, string flowSessionId, string flowStepId, bool includeAllPrevious)
+        {
+            return Invoke("GetPreviousSteps", s => s.GetPreviousSteps(userContext, flowSessionId, flowStepId, includeAllPrevious));
+        }
+
+        public FlowStepToolboxInformation[] GetToolboxStepsForDataDescription(AbstractUserContext userContext, DataDescription data, string flowSessionId)
+        {
+            return Invoke("GetToolboxStepsForDataDescription", s => s.GetToolboxStepsForDataDescription(userContext, data, flowSessionId));
         }
     }
 }

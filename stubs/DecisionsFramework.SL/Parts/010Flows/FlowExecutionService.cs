@@ -12,6 +12,7 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
     public partial interface IFlowExecutionServiceContract
     {
         DataDescription[] GetFlowInputs(AbstractUserContext userContext, string flowId);
+        FlowExecutionStateInstruction StartFlow(AbstractUserContext userContext, string flowId, string folderId, string pageName);
     }
 
     public partial class FlowExecutionServiceClient : ServiceClientBase<IFlowExecutionServiceContract>
@@ -19,6 +20,11 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
         public DataDescription[] GetFlowInputs(AbstractUserContext userContext, string flowId)
         {
             return Invoke("GetFlowInputs", s => s.GetFlowInputs(userContext, flowId));
+        }
+
+        public FlowExecutionStateInstruction StartFlow(AbstractUserContext userContext, string flowId, string folderId, string pageName)
+        {
+            return Invoke("StartFlow", s => s.StartFlow(userContext, flowId, folderId, pageName));
         }
     }
 }

@@ -22,7 +22,15 @@ namespace DecisionsFramework.Utilities.Messaging
         /// <summary>On a background thread.</summary>
         AnySeparateThread,
         /// <summary>On a background thread.</summary>
-        Background
+        Background,
+        /// <summary>On the UI thread.</summary>
+        MainThread = UIThread,
+        /// <summary>On a background thread.</summary>
+        NewThread = BackgroundThread,
+        /// <summary>On a background thread.</summary>
+        Asynchronous = BackgroundThread,
+        /// <summary>On a background thread.</summary>
+        Callback = BackgroundThread
     }
 
     public partial interface INotificationBus

@@ -11,6 +11,8 @@ namespace Welnotec.Editors.Attributes
 	{
 		public ElementType[] ElementTypes { get; set; }
 		public BaseElementRegistrationFilter Filter { get; set; }
+		/// <summary>Behavior type name the picked element must have; handed to the picker as ElementRegistrationBehavior.</summary>
+		public string BehaviorTypeName { get; set; }
 
 		
 		/// <summary>
@@ -46,6 +48,7 @@ namespace Welnotec.Editors.Attributes
 		{
 			Dictionary<string, object> ret = new Dictionary<string, object>();
 			ret["ElementTypes"] = ElementTypes;
+			ret["ElementRegistrationBehavior"] = BehaviorTypeName;
 			if (ArrayUtilities.IsEmpty(ElementTypes))
 			{
 				ret["Filter"] = Filter;

@@ -3,7 +3,6 @@ using System.Linq;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Utilities.Data;
-using NorbeTix.UI.Providers.Targets;
 using NorbeTix.UI;
 using NorbeTix.UI.Logging;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using DecisionsFramework.Design.Flow.Mapping;
 using NorbeTix.UI;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Providers.Targets;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.Utilities.Data;
 
@@ -71,7 +70,7 @@ namespace Welnotec.Designers.Common.Mapping.Models
 			this.view = element;
 
 			// The node registers with the mapping view found on its element, if any.
-			var provider = Extenders.GetProvidedStuff<IMappingView>(view);
+			var provider = NorbeTix.UI.Extenders.GetProvidedStuff<IMappingView>(view);
 			if (provider != null)
 			{
 				provider.DataNodeAdded(this);

@@ -1,7 +1,7 @@
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Utilities;
 using Welnotec.Core.Helpers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using System;
 using System.Windows.Controls;
 

@@ -9,6 +9,9 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         Property,
         Editor,
         Simple,
-        SimpleProperties
+        SimpleProperties,
+        Panel,
+        SmallFullFormEditor,
+        Step
     }
 }

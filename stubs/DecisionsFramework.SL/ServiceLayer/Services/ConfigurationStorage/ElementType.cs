@@ -16,6 +16,24 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         FORM,
         REPORT,
         RULES,
-        TRUTHTABLE
+        TRUTHTABLE,
+        Agent,
+        DecisionTable,
+        DecisionTree,
+        EndForm,
+        FlowFile,
+        FlowSubDialog,
+        Form,
+        FormTemplate,
+        Forms,
+        InputData,
+        RootType,
+        Service,
+        SilverPartForm,
+        SubFlow,
+        TextMerge,
+        UiEndForm,
+        UiForm,
+        UserStory
     }
 }

@@ -6,7 +6,7 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
     {
     }
 
-    public partial class BaseFormInSessionInstruction
+    public partial class BaseFormInSessionInstruction : FlowExecutionStateInstruction
     {
     }
 }

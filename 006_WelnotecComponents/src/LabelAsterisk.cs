@@ -1,0 +1,10 @@
+namespace Welnotec.Components
+{
+    /// <summary>
+    /// Whether the label shows a required-field asterisk.
+    /// </summary>
+    public enum LabelAsterisk
+    {
+        DoNotShow
+    }
+}

@@ -1,0 +1,441 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using DecisionsFramework.Data.ORMapper;
+using DecisionsFramework.ServiceLayer.Actions;
+using DecisionsFramework.ServiceLayer.Services.ContextData;
+using DecisionsFramework.ServiceLayer.Services.Folder;
+using DecisionsFramework.ServiceLayer.Services.Portal;
+using DecisionsFramework.SL;
+using NorbeTix.UI;
+using NorbeTix.UI.Actions;
+using NorbeTix.UI.Contexts;
+using NorbeTix.UI.Controls;
+using NorbeTix.UI.Controls.Layers;
+using NorbeTix.UI.Themes;
+using NorbeTix.UI.Workers;
+using Welnotec.Core;
+using Welnotec.Host.LocalServices;
+using Welnotec.Host.Models;
+using Welnotec.Host.NavigationData;
+using Welnotec.Host.Views;
+
+namespace Welnotec.Host
+{
+    /// <summary>
+    /// The portal's controller: loads the signed-in user's portal into the Page, builds the
+    /// Frontend, and carries out what its panels ask for (navigation, history, search, actions,
+    /// chrome and toolbar state).
+    /// </summary>
+    internal sealed class FrontendController : IFrontendController
+    {
+        private readonly Page page;
+        private readonly NavigationStateHelper navigationState = new NavigationStateHelper();
+        private readonly NotificationsController notifications = new NotificationsController();
+        private readonly List<NavigationHistoryEntry> history = new List<NavigationHistoryEntry>();
+        private int historyIndex = -1;
+        private bool movingInHistory;
+        private bool started;
+        private ToolbarMode toolbarMode = ToolbarMode.Navigation;
+        private string defaultLogoKey;
+        private ActionHeader[] globalActions = new ActionHeader[0];
+
+        public FrontendController(Page page)
+        {
+            this.page = page;
+            NavigateToFolder.AfterNavigating += this.OnAfterNavigating;
+            this.navigationState.ChromeChanged += (s, e) => this.RaiseChromeSettingChanged();
+        }
+
+        /// <summary>
+        /// The main window's views; null until Initialize has built them.
+        /// </summary>
+        internal Frontend Content { get; private set; }
+
+        public event EventHandler<EventArgs> FrontendViewsLoaded;
+        public event EventHandler<EventArgs> ToolbarModeChanged;
+        public event EventHandler<EventArgs> LogoChanged;
+        public event EventHandler<ChromeSettingEventArgs> ChromeSettingChanged;
+
+        /// <summary>
+        /// Runs on a worker thread: loads the user's portal set-up, then builds the views on the UI
+        /// thread and opens the start location. Called again after a restart for another user.
+        /// </summary>
+        public void Initialize(IBackgroundWorker worker)
+        {
+            worker.ShowMessage("Loading portal settings.");
+            UserPortalSetupInfo info = new PortalSettingsServiceClient().GetPortalSetupInfo(SilverServices.Context);
+            SilverApplication.Current.UserPortalSetupInfo = info;
+            LocalServices.AccountService.Instance.InitializeService(info);
+            PortalSettingsService.Instance.Load(info);
+            TranslationService.Instance.Initialize();
+
+            worker.ShowMessage("Loading folders.");
+            NavigationItemStorage.Initialize();
+            this.globalActions = SilverServices.CommonActionService.GetGlobalActionHeaders(SilverServices.Context, new EntityActionType[1]) ?? new ActionHeader[0];
+
+            if (!this.started)
+                this.notifications.Initialize();
+
+            worker.ShowMessage("Building portal.");
+            NavigationBookmark bookmark = null;
+            bool built = false;
+            SilverDispatcher.Send(() =>
+            {
+                if (!this.started)
+                    this.navigationState.InitializeNavigationState();
+                bookmark = this.navigationState.BuildCurrentBookmark();
+
+                if (this.Content != null)
+                {
+                    this.Content.Controller = null;
+                    this.page.LayoutRoot.Children.Remove(this.Content);
+                }
+                this.Content = new Frontend();
+                // A user without portal access has been sent away by the Frontend, which then
+                // builds no views.
+                built = this.Content.TopBar != null;
+                if (built)
+                {
+                    this.page.LayoutRoot.Children.Insert(0, this.Content);
+                    this.Content.Controller = this;
+                    this.RaiseChromeSettingChanged();
+                }
+            });
+            this.started = true;
+            if (!built)
+                return;
+            this.FrontendViewsLoaded.RaiseEvent(this, EventArgs.Empty);
+
+            this.history.Clear();
+            this.historyIndex = -1;
+            if (bookmark != null && !bookmark.IsEmpty)
+                NavigateToFolder.OpenFolder(bookmark.FolderId, bookmark.PageName);
+            else if (!this.IgnoreDefaultFolderAtStartup)
+                this.GoHome();
+        }
+
+        /// <summary>
+        /// Records each move of the main view: the address bar (bookmark) follows it, and it is
+        /// added to the history unless it was made by going back or forward.
+        /// </summary>
+        private void OnAfterNavigating(object sender, NavigateToFolderEventArgs e)
+        {
+            this.navigationState.UpdateNavigationState(new NavigationBookmark { FolderId = e.NewFolderId, PageName = e.NewPageName });
+            if (this.movingInHistory)
+                return;
+            NavigationHistoryEntry entry = new NavigationHistoryEntry { FolderId = e.NewFolderId, PageName = e.NewPageName };
+            if (this.historyIndex >= 0 && this.history[this.historyIndex].FolderId == entry.FolderId && this.history[this.historyIndex].PageName == entry.PageName)
+                return;
+            // A new move drops the entries ahead of the current one.
+            this.history.RemoveRange(this.historyIndex + 1, this.history.Count - this.historyIndex - 1);
+            this.history.Add(entry);
+            this.historyIndex = this.history.Count - 1;
+        }
+
+        private void MoveInHistory(int step)
+        {
+            int index = this.historyIndex + step;
+            if (index < 0 || index >= this.history.Count)
+                return;
+            this.historyIndex = index;
+            NavigationHistoryEntry entry = this.history[index];
+            this.movingInHistory = true;
+            try
+            {
+                NavigateToFolder.OpenFolder(entry.FolderId, entry.PageName);
+            }
+            finally
+            {
+                this.movingInHistory = false;
+            }
+        }
+
+        public void GoBack()
+        {
+            this.MoveInHistory(-1);
+        }
+
+        public void GoForward()
+        {
+            this.MoveInHistory(1);
+        }
+
+        /// <summary>
+        /// Opens the portal's default folder and page; without one, the user's default folder, and
+        /// last the root.
+        /// </summary>
+        public void GoHome()
+        {
+            if (SilverDispatcher.IsOnUIThread)
+            {
+                SilverDispatcher.StartSafeThread(this.GoHome);
+                return;
+            }
+            string folderId = PortalSettingsServiceHelper.DefaultFolderId;
+            string pageName = PortalSettingsServiceHelper.NavigateDefaultPageName;
+            if (string.IsNullOrEmpty(folderId))
+            {
+                folderId = NavigationItemService.GetDefaultFolderId();
+                pageName = null;
+            }
+            if (string.IsNullOrEmpty(folderId))
+                folderId = NavigationItemStorage.Root.FolderId;
+            NavigateToFolder.OpenFolder(folderId, pageName);
+        }
+
+        public void GoToUserHomeFolder()
+        {
+            string folderId = NavigationItemStorage.HomeFolderId;
+            NavigateToFolder.OpenFolder(string.IsNullOrEmpty(folderId) ? NavigationItemStorage.Root.FolderId : folderId);
+        }
+
+        public void GoToSettingsFolder()
+        {
+            if (SilverDispatcher.IsOnUIThread)
+            {
+                SilverDispatcher.StartSafeThread(this.GoToSettingsFolder);
+                return;
+            }
+            NavigateToFolder.OpenFolder(NavigationItemService.GetSystemFolderId(SystemFolder.Settings));
+        }
+
+        /// <summary>
+        /// Reloads the current folder from the server; the views showing it refresh on the
+        /// folder-changed message this sends.
+        /// </summary>
+        public void Refresh()
+        {
+            if (!string.IsNullOrEmpty(this.CurrentFolderId))
+                CachingService.Instance.RefreshFolderViewData(this.CurrentFolderId);
+        }
+
+        public void GoTo(string path)
+        {
+            NavigateToFolder.Navigate(path);
+        }
+
+        /// <summary>
+        /// Items with their own navigation (such as the recent-folders root) open their folder when
+        /// they are an entity, and the user's home folder otherwise.
+        /// </summary>
+        public void CustomNavigateTo(NavigationItem navigationItem)
+        {
+            if (navigationItem != null && navigationItem.IsEntity)
+                NavigateToFolder.OpenFolder(navigationItem.FolderId);
+            else
+                this.GoToUserHomeFolder();
+        }
+
+        /// <summary>
+        /// Finds the entities matching the search and lists them in the content area's browser.
+        /// The server filters by text, types, folder and tags; dates and authors are applied here.
+        /// </summary>
+        public void RunSearch(SearchItem search)
+        {
+            if (search == null || this.Content == null)
+                return;
+            ContentView view = this.Content.ContentView;
+            view.ShowBrowser(view.FolderBrowser == null, true, false);
+            view.FolderBrowser.ShowHidden = !search.ExcludeHidden;
+            string folderId = (search.SearchInCurrentFolderOnly || search.SearchInCurrentFolderAndSubFolder) ? this.CurrentFolderId : null;
+            EntityTypeInfo[] types = (search.EntityType ?? new string[0]).Select(t => new EntityTypeInfo { EntityTypeName = t }).ToArray();
+            SilverDispatcher.StartSafeThread(() =>
+            {
+                EntityHeaderData[] found = SilverServices.FolderService.SearchEntitiesWithFilters(SilverServices.Context, types, folderId, search.TextToSearch ?? string.Empty, search.Tags ?? new string[0]) ?? new EntityHeaderData[0];
+                view.FolderBrowser.LoadEntitiesAsync(FilterSearchResults(found, search, AccountService.Instance.Account == null ? null : AccountService.Instance.Account.AccountID, DateTime.Now).ToArray());
+            });
+        }
+
+        /// <summary>
+        /// The search conditions the server doesn't apply: creation and update dates, and the
+        /// entities the user created or last updated.
+        /// </summary>
+        internal static IEnumerable<EntityHeaderData> FilterSearchResults(IEnumerable<EntityHeaderData> entities, SearchItem search, string accountId, DateTime now)
+        {
+            return entities.Where(e =>
+                (!search.ExcludeHidden || !e.Hidden)
+                && (!search.OlderThan.HasValue || e.CreatedOnDate < search.OlderThan.Value)
+                && (!search.NewerThan.HasValue || e.CreatedOnDate > search.NewerThan.Value)
+                && (!search.UpdatedWithinDays.HasValue || e.ModifiedDate >= search.UpdatedWithinDays.Value)
+                && (!search.NotUpdatedWithinDays.HasValue || e.ModifiedDate < search.NotUpdatedWithinDays.Value)
+                && (!search.CreatedByMe || string.Equals(e.CreatedBy, accountId, StringComparison.OrdinalIgnoreCase))
+                && (!search.LastUpdatedByMe || string.Equals(e.ModifiedBy, accountId, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        public List<ContextMenuItem> GetFrontendActionsMenu(NavigationItem item, ActionHeader[] currentItemActions)
+        {
+            if (item == null)
+                return this.GetPortalActionsMenu();
+            return ContextMenuItemsBuilder.BuildFolderActions(currentItemActions ?? new ActionHeader[0], item.EntityClassName, item.EntityId, item.ParentId).ToList();
+        }
+
+        public List<ContextMenuItem> GetPortalActionsMenu()
+        {
+            return ContextMenuItemsBuilder.BuildFolderActions(this.GlobalActions, null, null, this.CurrentFolderId).ToList();
+        }
+
+        public void HandleActions(BaseActionType[] actions, string entityClassName, string entityId, string folderId)
+        {
+            foreach (BaseActionType action in actions ?? new BaseActionType[0])
+                ActionHelper.ExecuteCommand(action, SilverServices.Context, entityClassName, entityId, folderId);
+        }
+
+        /// <summary>
+        /// Presents the folder's page inside the layer instead of the main view, and shows the
+        /// layer.
+        /// </summary>
+        public void ShowPageInLayer(SilverLayer layer, string folderId, string pageName, params DataPair[] pageParameters)
+        {
+            if (SilverDispatcher.IsOnUIThread)
+            {
+                SilverDispatcher.StartSafeThread(() => this.ShowPageInLayer(layer, folderId, pageName, pageParameters));
+                return;
+            }
+            ViewPageData data = NavigationItemStorage.GetPortalPage(folderId, pageName, double.MaxValue);
+            if (data == null)
+                return;
+            SilverDispatcher.Send(() =>
+            {
+                System.Windows.Controls.ContentControl holder = new System.Windows.Controls.ContentControl();
+                layer.Content = holder;
+                PagePresenterFactory.PresentPage(holder, folderId, data, false, false, pageParameters);
+                if (!layer.IsShown)
+                    layer.Show();
+            });
+        }
+
+        public bool IsApplicationStoreVisible
+        {
+            get { return SilverApplication.Current.UserPortalSetupInfo != null && !string.IsNullOrEmpty(SilverApplication.Current.UserPortalSetupInfo.InstanceName); }
+        }
+
+        public bool IsAccountVisible
+        {
+            get { return AccountService.Instance.Account != null; }
+        }
+
+        public bool IgnoreDefaultFolderAtStartup { get; set; }
+
+        public void ShowSystemInformation()
+        {
+            new SystemInformationsDialog().Show();
+        }
+
+        public void Logout()
+        {
+            SilverApplication.Current.Logout();
+        }
+
+        public void LockPortal()
+        {
+            SilverApplication.Current.LockPortal();
+        }
+
+        public string CurrentFolderId
+        {
+            get { return NavigateToFolder.CurrentFolderId; }
+        }
+
+        public Rect GetContentViewRect()
+        {
+            if (this.Content == null || this.Content.ContentView == null || Application.Current.RootVisual == null)
+                return Rect.Empty;
+            FrameworkElement view = this.Content.ContentView;
+            Point origin = view.TransformToVisual(Application.Current.RootVisual).Transform(new Point(0, 0));
+            return new Rect(origin, new Size(view.ActualWidth, view.ActualHeight));
+        }
+
+        public void UpdateDesignerNavigationState(DesignerInformation designerInformation)
+        {
+            this.navigationState.UpdateDesignerNavigationState(designerInformation);
+        }
+
+        public void ResetDesignerNavigationState()
+        {
+            this.navigationState.ResetDesignerNavigationState();
+        }
+
+        public ToolbarMode ToolbarMode
+        {
+            get { return this.toolbarMode; }
+            set
+            {
+                if (this.toolbarMode == value)
+                    return;
+                this.toolbarMode = value;
+                this.ToolbarModeChanged.RaiseEvent(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The portal's own logo when its settings hold one; otherwise the theme image named by
+        /// DefaultLogoKey.
+        /// </summary>
+        public ImageSource LogoSource
+        {
+            get
+            {
+                ImageSource logo = PortalSettingsServiceHelper.LogoSource;
+                if (logo != null || string.IsNullOrEmpty(this.defaultLogoKey))
+                    return logo;
+                string uri = ThemeManager.Instance.GetThemedImageByKey(this.defaultLogoKey);
+                return string.IsNullOrEmpty(uri) ? null : new BitmapImage(new Uri(uri, UriKind.RelativeOrAbsolute));
+            }
+        }
+
+        public string DefaultLogoKey
+        {
+            get { return this.defaultLogoKey; }
+            set
+            {
+                if (this.defaultLogoKey == value)
+                    return;
+                this.defaultLogoKey = value;
+                this.LogoChanged.RaiseEvent(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// True when the address names a chrome setting this portal knows.
+        /// </summary>
+        public bool HasChromeSetting
+        {
+            get { return ParseChrome(this.navigationState.Chrome).HasValue; }
+        }
+
+        public ChromeSetting ChromeSetting
+        {
+            get { return ParseChrome(this.navigationState.Chrome) ?? ChromeSetting.None; }
+        }
+
+        internal static ChromeSetting? ParseChrome(string chrome)
+        {
+            ChromeSetting setting;
+            if (!string.IsNullOrEmpty(chrome) && Enum.TryParse(chrome, true, out setting) && Enum.IsDefined(typeof(ChromeSetting), setting))
+                return setting;
+            return null;
+        }
+
+        private void RaiseChromeSettingChanged()
+        {
+            this.ChromeSettingChanged.RaiseEvent(this, new ChromeSettingEventArgs(this.HasChromeSetting, this.ChromeSetting));
+        }
+
+        public ActionHeader[] GlobalActions
+        {
+            get { return this.globalActions; }
+        }
+
+        /// <summary>
+        /// Breadcrumbs are shown when the portal runs inside the desktop host.
+        /// </summary>
+        public bool ActiveBreadcrumbs
+        {
+            get { return WinHostHelper.IsAppHostedFromWinHost; }
+        }
+    }
+}
