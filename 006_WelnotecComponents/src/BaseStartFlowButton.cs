@@ -1,3 +1,4 @@
+using Welnotec.Editors.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -478,6 +478,12 @@ namespace Welnotec.Components {
         /// </summary>
         private bool isFirstConsume = true;
 
+        /// <summary>The name the form designer gives a new component of this kind (GetDefaultName).</summary>
+        private string defaultComponentName
+        {
+            get { return this.GetDefaultName(); }
+        }
+
         public DataContentBase(Size defaultSize) :
             base(defaultSize)
         {

@@ -1,3 +1,4 @@
+using DecisionsFramework.Utilities.Types;
 using System;
 using System.ComponentModel;
 using System.Linq;

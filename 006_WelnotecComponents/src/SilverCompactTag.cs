@@ -55,7 +55,7 @@ namespace Welnotec.Components
         public override void Initialize()
         {
             base.Initialize();
-            this.TypedContent.Initialize(this.ComponentId.ToString(), typeof(SilverCompactTag).FullName, typeof(SilverCompactTag).Name);
+            this.TypedContent.Initialize(this.ComponentId.ToString(), typeof(SilverCompactTag).FullName, typeof(SilverCompactTag).Name, this.Tags);
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace Welnotec.Components
             if (e.PropertyName == "Tags")
             {
                 // Pushes designer changes to the view, applying the current type restriction.
-                this.TypedContent.SetTags(this.Tags ?? new string[0], this.RestrictByType);
+                this.TypedContent.SetTags(this.Tags ?? new string[0], this.RestrictedTagsOnly, this.RestrictByType);
             }
             else if (e.PropertyName == "TagsData")
             {
@@ -479,7 +479,7 @@ namespace Welnotec.Components
                         TagNote = kvp.Value
                     });
                 }
-                this.TypedContent.SetTagsData(list.ToArray(), this.RestrictByType);
+                this.TypedContent.SetTagsData(list.ToArray(), this.RestrictedTagsOnly, this.RestrictByType);
             }
         }
         #endregion
@@ -504,7 +504,7 @@ namespace Welnotec.Components
                 {
                     object input = data[DataName];
                     if (input != null)
-                        this.TypedContent.SetTags((string[]) input, this.RestrictByType);
+                        this.TypedContent.SetTags((string[]) input, this.RestrictedTagsOnly, this.RestrictByType);
                 }
             }
         }

@@ -222,7 +222,7 @@ namespace Welnotec.Components
 
                 // The combo lists enum names as strings, so the converter maps between the enum
                 // value and its name.
-                comboBox.SetBinding(ComboBox.SelectedItemProperty, new Binding(Binding) { Converter = new NorbeTix.UI.XamlConverters.EnumToStringConverter() });
+                comboBox.SetBinding(ComboBox.SelectedItemProperty, new Binding(((Binding)Binding).Path.Path) { Converter = new NorbeTix.UI.XamlConverters.EnumToStringConverter() });
 
                 ThemeManager.SetStyleKey(comboBox, "ComboBox");
 

@@ -1,3 +1,4 @@
+using DecisionsFramework.Utilities.Types;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -228,8 +229,8 @@ namespace Welnotec.Components
         {
             // Actions are fetched on load only in preview states. At runtime they arrive through
             // ConsumeData.
-            if (EnvironmentState == SilverEnvironmentState.Designer_Preview
-                || EnvironmentState == SilverEnvironmentState.Debugging_Preview)
+            if (EnvironmentState == SilverEnvironmentState.Preview
+                || EnvironmentState == SilverEnvironmentState.Preview)
                 GetActions();
         }
 

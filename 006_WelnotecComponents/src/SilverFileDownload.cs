@@ -1,3 +1,4 @@
+using DecisionsFramework.ServiceLayer.Services.FileReference;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -439,7 +440,7 @@ namespace Welnotec.Components
             menu.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
             menu.VerticalAlignment = System.Windows.VerticalAlignment.Top;
             menu.HasTitle = false;
-            menu.MenuCorners = Corners.LeftBottom | Corners.RightBottom | Corners.RightTop;
+            menu.MenuCorners = Corners.UseBottomLeft | Corners.UseBottomRight | Corners.UseTopRight;
             menu.Highlighted = true;
             menu.Margin = new Thickness(1);
             menu.HasIcons = false;

@@ -17,9 +17,7 @@ namespace Welnotec.Components
 	using NorbeTix.UI.Providers;
 	using NorbeTix.UI.Utilities;
 	using NorbeTix.UI.Core;
-	using NorbeTix.UI.Core.CoreControls.FormElements;
 	using DecisionsFramework.Utilities;
-	using NorbeTix.UI.Utilities.JSON;
 	using Welnotec.Controls.General;
 	using System.ComponentModel;
 	using System.IO;
@@ -574,7 +572,7 @@ namespace Welnotec.Components
                         return;
                     var validationProvider = form as ISilverRuntimeFormValidationProvider;
                     if (validationProvider != null)
-                            validationProvider.ShowValidationIssues(this);
+                            validationProvider.ShowValidationIssues(this, this.GetRuntimeValidationIssues());
                 }
 
             }
@@ -759,7 +757,7 @@ namespace Welnotec.Components
         {
             get
             {
-                var form = GetProvidedStuff<ISilverFormSurface>();
+                var form = this.GetProvidedStuff<ISilverFormSurface>();
                 if (form == null)
                     return false;
                 return (form.CustomRules ?? new NorbeTix.UI.Forms.FormCustomRule[0]).Count() > 0;

@@ -31,6 +31,10 @@ namespace Welnotec.Components
     [CategoryClassification(2, new string[] { DIALOG_CATEGORY })]
     public class SilverHtmlDisplay : ContentBase<ScrollViewer>, ISilverFormDataConsumer, IDataConsumer
     {
+        public SilverHtmlDisplay() : base(new Size(300, 300))
+        {
+        }
+
         #region Properties
         private const string DISPLAY_CATEGORY = "Display Mode";
         private const string SOURCE_CATEGORY = "Source";
@@ -365,7 +369,7 @@ namespace Welnotec.Components
                         // Live data HTML is used only in test mode; in every other state the popup
                         // shows the data name in brackets, for example "[Body]", or "[n/a]" when
                         // no name is set.
-                        string dataHtmlOrPlaceholder = EnvironmentState == SilverEnvironmentState.TestMode? dataHtml : string.Format("[{0}]", string.IsNullOrEmpty(DataName) ? "n/a" : DataName); 
+                        string dataHtmlOrPlaceholder = EnvironmentState == SilverEnvironmentState.Preview? dataHtml : string.Format("[{0}]", string.IsNullOrEmpty(DataName) ? "n/a" : DataName); 
                         OpenHtmlHelper.PopupHtml(dataHtmlOrPlaceholder, PopupWidth, PopupHeight, IsChrome);
                         break;
                     case HtmlSourceEnum.Static:
@@ -464,7 +468,7 @@ namespace Welnotec.Components
                     // At test or run time the consumed data HTML is shown, which stays null until
                     // ConsumeData receives a string. In the designer a placeholder such as
                     // "[Body]" stands in for it.
-                    if(this.EnvironmentState == SilverEnvironmentState.TestMode || this.EnvironmentState == SilverEnvironmentState.Runtime)
+                    if(this.EnvironmentState == SilverEnvironmentState.Preview || this.EnvironmentState == SilverEnvironmentState.Runtime)
                     {
                         InlineDisplayWithHtml(dataHtml);
                     }

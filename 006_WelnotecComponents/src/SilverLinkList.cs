@@ -410,7 +410,7 @@ namespace Welnotec.Components
         /// </summary>
         private void ProcessOutcome(LinkListItem link)
         {
-            if (this.EnvironmentState != SilverEnvironmentState.Run)
+            if (this.EnvironmentState != SilverEnvironmentState.Runtime)
                 return;
 
             if (String.IsNullOrWhiteSpace(this.OutcomePathName))

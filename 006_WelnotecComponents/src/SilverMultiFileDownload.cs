@@ -1,3 +1,4 @@
+using DecisionsFramework.ServiceLayer.Services.FileReference;
 using System;
 using Welnotec.Components.EditorViews;
 using NorbeTix.UI;
@@ -285,7 +286,7 @@ namespace Welnotec.Components
             ThemeManager.SetStyleKey(TypedContent, "TreeScrollViewer");
 
             // At design time only a place holder is shown
-            if (EnvironmentState == SilverEnvironmentState.Designer)
+            if (EnvironmentState == SilverEnvironmentState.Design)
             {
                 TranslationHelper.SetTranslationKey(typedContentText, "Multiple File Download Control");
                 TypedContent.Content = typedContentText;
@@ -313,7 +314,7 @@ namespace Welnotec.Components
             // Nothing is redrawn while LabelAttributes is null. The content shown stays as it was.
             if (LabelAttributes != null)
             {
-                if (EnvironmentState == SilverEnvironmentState.Designer)
+                if (EnvironmentState == SilverEnvironmentState.Design)
                 {
                     SetControlFontProperties(typedContentText);
                     TranslationHelper.SetTranslationKey(typedContentText, "Multiple File Download Control");
@@ -491,7 +492,7 @@ namespace Welnotec.Components
             contextMenuView.HorizontalAlignment = HorizontalAlignment.Right;
             contextMenuView.VerticalAlignment = VerticalAlignment.Top;
             contextMenuView.HasTitle = false;
-            contextMenuView.MenuCorners = Corners.Around;
+            contextMenuView.MenuCorners = Corners.All;
             contextMenuView.Highlighted = true;
             contextMenuView.Margin = new Thickness(1);
             contextMenuView.HasIcons = false;
@@ -569,7 +570,7 @@ namespace Welnotec.Components
             contextMenuView.HorizontalAlignment = HorizontalAlignment.Right;
             contextMenuView.VerticalAlignment = VerticalAlignment.Top;
             contextMenuView.HasTitle = false;
-            contextMenuView.MenuCorners = Corners.Around;
+            contextMenuView.MenuCorners = Corners.All;
             contextMenuView.Highlighted = true;
             contextMenuView.Margin = new Thickness(1);
             contextMenuView.HasIcons = false;

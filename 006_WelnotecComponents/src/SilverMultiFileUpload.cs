@@ -1,3 +1,4 @@
+using DecisionsFramework.ServiceLayer.Services.FileReference;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -338,7 +339,7 @@ namespace Welnotec.Components
         public override void Initialize()
         {
             base.Initialize();
-            if (EnvironmentState == SilverEnvironmentState.Designer)
+            if (EnvironmentState == SilverEnvironmentState.Design)
             {
                 TypedContent.Content = typedContentText;
                 TranslationHelper.SetTranslationKey(typedContentText, "Multiple File Upload Control");
@@ -730,7 +731,7 @@ namespace Welnotec.Components
             LabelAttributes attrs = LabelAttributes;
             if (attrs != null)
             {
-                if (EnvironmentState != SilverEnvironmentState.Designer)
+                if (EnvironmentState != SilverEnvironmentState.Design)
                 {
 
                     TypedContent.UpdateButtonStyle

@@ -329,7 +329,7 @@ namespace Welnotec.Components
             base.Initialize();
             // The grid is embedded in the form, so its own OK/Cancel buttons are turned off and
             // submission goes through the form's outcomes.
-            this.TypedContent.EditorType = DecisionsFramework.ServiceLayer.Actions.Common.PropertyEditorType.Expandable;
+            this.TypedContent.EditorType = DecisionsFramework.ServiceLayer.Actions.Common.PropertyEditorType.Expanded;
             this.TypedContent.ShowOkCancelButtons = false;
         }
 

@@ -83,7 +83,7 @@ namespace Welnotec.Components
 		private void OnButtonClick(object sender, RoutedEventArgs e)
 		{
 			// Clicks in the designer are ignored; only a running form starts the flow.
-			if (EnvironmentState != SilverEnvironmentState.Running)
+			if (EnvironmentState != SilverEnvironmentState.Runtime)
 				return;
 			StartFlow();
 		}

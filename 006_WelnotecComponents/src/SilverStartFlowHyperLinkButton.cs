@@ -43,7 +43,7 @@ namespace Welnotec.Components
 		void OnSilverButtonLoaded(object sender, RoutedEventArgs e)
 		{
 			// Not attached in the designer, so design-time clicks never reach the handler.
-			if (EnvironmentState == SilverEnvironmentState.Running)
+			if (EnvironmentState == SilverEnvironmentState.Runtime)
 				TypedContent.Click += OnButtonClick;
 		}
 
@@ -51,7 +51,7 @@ namespace Welnotec.Components
 		{
 			// Repeats the running check because a handler attached earlier can outlive a later
 			// change of state.
-			if (EnvironmentState != SilverEnvironmentState.Running)
+			if (EnvironmentState != SilverEnvironmentState.Runtime)
 				return;
 			StartFlow();
 		}

@@ -43,13 +43,13 @@ namespace Welnotec.Components
 		{
 			// Only a running form listens for presses, so selecting the image in the designer
 			// starts nothing.
-			if (EnvironmentState == SilverEnvironmentState.Running)
+			if (EnvironmentState == SilverEnvironmentState.Runtime)
 				TypedContent.MouseLeftButtonDown += OnButtonClick;
 		}
 
 		private void OnButtonClick(object sender, RoutedEventArgs e)
 		{
-			if (EnvironmentState != SilverEnvironmentState.Running)
+			if (EnvironmentState != SilverEnvironmentState.Runtime)
 				return;
 			StartFlow();
 		}

@@ -14,7 +14,7 @@ namespace Welnotec.Components
     /// Interface Layout: Single Text
     /// </summary>
     [SilverComponent("Label")]
-    public class SilverTextBlock : ContentBase<TextBlock>, DecisionsFramework.Design.Page.IPrintExport, DecisionsFramework.Design.ConfigurationStorage.IReadComplete,
+    public class SilverTextBlock : ContentBase<TextBlock>, NorbeTix.UI.Export.IPrintExport, DecisionsFramework.Design.ConfigurationStorage.IReadComplete,
         DecisionsFramework.Design.ConfigurationStorage.IBeforeRead
     {
 
@@ -361,7 +361,7 @@ namespace Welnotec.Components
         /// </summary>
         /// <param name="context">the export context containing DataSources data, required upload files, etc.</param>
         /// <returns>a content element with relevant text data to be placed in the report.</returns>
-        public DecisionsFramework.Design.Page.Layouts.ExportElement Export(DecisionsFramework.Design.Page.PrintExportContext context)
+        public DecisionsFramework.Design.Page.Layouts.ExportElement Export(NorbeTix.UI.Export.PrintExportContext context)
         {
             // Export uses the untranslated Text, not the translated string shown on screen.
             var text = this.Text;

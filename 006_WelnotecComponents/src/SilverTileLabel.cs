@@ -1,3 +1,4 @@
+using Welnotec.Editors.Attributes;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties.Attributes;
 using System.ComponentModel;
@@ -189,7 +190,7 @@ namespace Welnotec.Components
         private void Load()
         {
             // Only a runtime form surface can supply data, so without one no flow is run.
-            ISilverRuntimeFormSurface surface = Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
+            ISilverRuntimeFormSurface surface = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
             if (surface != null)
             {
                 this.searchTimeStamp = DateTime.Now;

@@ -67,7 +67,7 @@ namespace Welnotec.Components
         /// </summary>
         public void DoneButtonClick()
         {
-            if (EnvironmentState != SilverEnvironmentState.Render)
+            if (EnvironmentState != SilverEnvironmentState.Runtime)
                 return;
 
             ISilverRuntimeFormSurface formSurface = this.GetProvidedStuff<ISilverRuntimeFormSurface>();

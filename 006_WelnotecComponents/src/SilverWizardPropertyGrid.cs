@@ -403,11 +403,11 @@ namespace Welnotec.Components
 
             // Button captions and visibility are set only at runtime, so the designer view is left
             // as it is.
-            if (WizardNextButton != null && this.EnvironmentState == SilverEnvironmentState.Run)
+            if (WizardNextButton != null && this.EnvironmentState == SilverEnvironmentState.Runtime)
             {
                 WizardNextButton.CurrentCaption = WizardNextButton.NextCaption;
             }
-            if ((WizardPreviousButton != null) && (EnvironmentState == SilverEnvironmentState.Run))
+            if ((WizardPreviousButton != null) && (EnvironmentState == SilverEnvironmentState.Runtime))
             {
                 if (PreviousButtonOnFirstScreen)
                     WizardPreviousButton.Visibility = Visibility.Visible;
@@ -453,7 +453,7 @@ namespace Welnotec.Components
         public DecisionsFramework.ValidationIssue[] GetRuntimeValidationIssues()
         {
             // get all validation issues
-            return TypedContent.Context.GetInvalidReasons();
+            return TypedContent.Context.GetInvalidReasons(new string[0]);
         }
 
         #region Silverlight related.
@@ -914,7 +914,7 @@ namespace Welnotec.Components
         /// </summary>
         public void GoToPrevious()
         {
-            if (this.EnvironmentState != SilverEnvironmentState.Run)
+            if (this.EnvironmentState != SilverEnvironmentState.Runtime)
                 return;
 
             ISilverRuntimeFormSurface runtimeFormSurface = this.GetProvidedStuff<ISilverRuntimeFormSurface>();

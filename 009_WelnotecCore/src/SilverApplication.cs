@@ -255,6 +255,14 @@ namespace Welnotec.Core
             protected set;
         }
 
+        /// <summary>
+        /// True while the host page's bridge is there, i.e. the application runs inside its page.
+        /// </summary>
+        public virtual bool IsHosted
+        {
+            get { return HtmlPage.IsEnabled; }
+        }
+
         #endregion
 
         public virtual IThreadPool ThreadPool

@@ -18,6 +18,9 @@ namespace DecisionsFramework
         Fatal,
         Break,
         High,
+        Medium,
+        Fix,
+        Unresolvable,
         Blocker,
         Confirm,
         Low,
@@ -28,7 +31,8 @@ namespace DecisionsFramework
         Unset,
         Warning,
         Error,
-        AllErrors
+        AllErrors,
+        Critical
     }
 
     public partial interface IValidationSource

@@ -62,7 +62,7 @@ namespace System.Windows.Browser
         }
     }
 
-    public class HtmlElement : HtmlObject
+    public partial class HtmlElement : HtmlObject
     {
         private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -78,7 +78,7 @@ namespace System.Windows.Browser
         }
     }
 
-    public class HtmlDocument : HtmlObject
+    public partial class HtmlDocument : HtmlObject
     {
         private readonly HtmlElement documentElement = new HtmlElement();
 
@@ -143,6 +143,12 @@ namespace System.Windows.Browser
         public static HtmlElement Plugin
         {
             get { return plugin; }
+        }
+
+        /// <summary>The page bridge of this stand-in (Window, Document, Plugin) is always there.</summary>
+        public static bool IsEnabled
+        {
+            get { return window != null && document != null; }
         }
     }
 

@@ -21,7 +21,7 @@ namespace NorbeTix.UI.Actions
     /// SilverLightActionHandler.ClassName. When the handler completes or resizes, it notifies the
     /// actions bus, the server client-events service and a hosting window.
     /// </summary>
-    public static class ActionHelper
+    public static partial class ActionHelper
     {
         public const string ACTIONS_NOTIFICATION_BUS = "ActionsNotificationBus";
         public const string ACTIONS_EVENT_ID = "ActionsEventId";

@@ -54,6 +54,13 @@ namespace NorbeTix.UI.Core
 
 		bool RunInPortal { get; }
 
+		/// <summary>
+		/// True when the application runs inside its host page (so it can reload the page's URL).
+		/// </summary>
+		bool IsHosted { get; }
+
+		ILocalTranslationService TranslationService { get; }
+
 		bool UseIsolatedStorage { get; }
 
 		SystemInformation SystemInformation { get; }

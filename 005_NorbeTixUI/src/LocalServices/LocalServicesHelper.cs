@@ -31,6 +31,7 @@ namespace NorbeTix.UI.LocalServices
 		public static ILocalSettingsService LocalSettingsService { get { return Get(a => a.LocalSettingsService); } }
 		public static ILocalPagesService LocalPagesService { get { return Get(a => a.LocalPagesService); } }
 		public static IFormsCacheService FormsCacheService { get { return Get(a => a.FormsCacheService); } }
+		public static ILocalTranslationService TranslationService { get { return Get(a => a.TranslationService); } }
 		public static IThreadPool ReportingThreadPool { get { return Get(a => a.ReportingThreadPool); } }
 		public static IThreadPool RemoteContextPool { get { return Get(a => a.RemoteContextPool); } }
 		public static ApplicationManifestInfo ApplicationManifest { get { return Get(a => a.ApplicationManifest); } }

@@ -177,14 +177,20 @@ namespace NorbeTix.UI.Themes
 		}
 
 		/// <summary>
-		/// The brushes whose keys start with the key, in key order.
+		/// The brushes collection with the key in the current theme; else the brushes whose keys
+		/// start with the key, named by the rest of their key, in key order.
 		/// </summary>
-		public Brush[] GetBrushesCollectionByKey(string key)
+		public BrushesCollection GetBrushesCollectionByKey(string key)
 		{
 			if (this.CurrentTheme == null)
-				return new Brush[0];
-			return (ThemeDefinition.GetThemeBrushes(this.CurrentTheme, k => k != null && k.StartsWith(key), b => true) ?? Enumerable.Empty<Tuple<string, Brush>>())
-				.OrderBy(t => t.Item1).Select(t => t.Item2).ToArray();
+				return new BrushesCollection();
+			BrushesCollection collection = ThemeDefinition.GetResource<BrushesCollection>(this.CurrentTheme, key);
+			if (collection != null)
+				return collection;
+			collection = new BrushesCollection();
+			collection.AddRange((ThemeDefinition.GetThemeBrushes(this.CurrentTheme, k => k != null && k.StartsWith(key), b => true) ?? Enumerable.Empty<Tuple<string, Brush>>())
+				.OrderBy(t => t.Item1).Select(t => new BrushInfo { Key = t.Item1.Substring(key.Length), Value = t.Item2 }));
+			return collection;
 		}
 
 		public double GetThemeDouble(string key)

@@ -1,3 +1,6 @@
+using DecisionsFramework.ServiceLayer.Services.CMS.Content;
+using DecisionsFramework.ServiceLayer.Services.CMS.Editing;
+using DecisionsFramework.ServiceLayer.Services.CMS.Templates;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

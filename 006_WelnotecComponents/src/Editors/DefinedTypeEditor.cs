@@ -1,3 +1,4 @@
+using DecisionsFramework.Design.DataStructure;
 using System;
 using System.ComponentModel.Composition;
 using DecisionsFramework.Design.Properties;

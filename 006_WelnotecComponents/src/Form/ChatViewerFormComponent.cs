@@ -208,7 +208,7 @@ namespace Welnotec.Components.Form
                     {
                         commentsToAdd.Add(new ChatMessageWrapper { ChatMessage = new ChatMessage 
                                                             { 
-                                                                Message = comment.CommentDescription, 
+                                                                Text = comment.CommentDescription, 
                                                                 Username = comment.CreatedBy, 
                                                                 Time = comment.CreatedOnDate
                                                             }});
@@ -277,7 +277,7 @@ namespace Welnotec.Components.Form
         {
             get
             {
-                return this.ChatMessage.Message;
+                return this.ChatMessage.Text;
             }
         }
         public string Username

@@ -1,4 +1,5 @@
 using NorbeTix.UI.Controls;
+using DecisionsFramework.SL;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Properties;
 using NorbeTix.UI.Controls.Timber;

@@ -671,7 +671,7 @@ namespace Welnotec.Components.Page.Matrix
             // copy.
             dlg.Closed += (sender, args) =>
             {
-                if (dlg.IsConfirmed)
+                if (dlg.DialogResult == true)
                 {
                     if (dlg.SaveReportMode == SaveReportMode.OverrideCurrentReport)
                         SaveReportAsync();
@@ -1564,7 +1564,7 @@ namespace Welnotec.Components.Page.Matrix
                     // A single section, labelled "Matrix", is offered for export.
                     var exportSections = new List<Tuple<string, string>>();
                     exportSections.Add(new Tuple<string, string>("Matrix", "[Matrix]"));
-                    var exportController = new PrintExportController<MatrixPart>(this, reportViewContext.ContextId, exportSections.ToArray());
+                    var exportController = new PrintExportController<MatrixPart>((worker, view, part) => part, null, this, reportId, exportSections.ToArray(), FolderId);
                     exportController.ShowDialog();
                 }
             }

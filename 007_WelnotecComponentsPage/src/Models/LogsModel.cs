@@ -115,7 +115,7 @@ namespace Welnotec.Components.Page.Models
                 sevList.Add(LogSeverity.Debug.ToString());
                 sevList.Add(LogSeverity.Info.ToString());
                 sevList.Add(LogSeverity.Warning.ToString());
-                sevList.Add(LogSeverity.Severe.ToString());
+                sevList.Add(LogSeverity.Error.ToString());
                 sevList.Add(LogSeverity.Fatal.ToString());
 
                 return sevList;

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace Welnotec.Components.Page.ReportViewer
 {
@@ -7,7 +8,7 @@ namespace Welnotec.Components.Page.ReportViewer
     /// views the report offers, whether the report is loaded and whether it is a favorite. Each
     /// setter raises its event only when the value changes.
     /// </summary>
-    public class ReportViewerContext
+    public class ReportViewerContext : INotifyPropertyChanged
     {
         private Views currentView;
         private Views availableViews;
@@ -70,6 +71,24 @@ namespace Welnotec.Components.Page.ReportViewer
                 isFavorite = value;
                 if (FavoriteStateChanged != null)
                     FavoriteStateChanged(this, new FavoriteStateChangedEventArgs(value));
+            }
+        }
+
+        private bool showViewsSwitchControls;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>True when the view switch buttons are shown (Button mode and more than one view).</summary>
+        public bool ShowViewsSwitchControls
+        {
+            get { return showViewsSwitchControls; }
+            set
+            {
+                if (showViewsSwitchControls == value)
+                    return;
+                showViewsSwitchControls = value;
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new PropertyChangedEventArgs("ShowViewsSwitchControls"));
             }
         }
     }

@@ -388,7 +388,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 if (LocalServicesHelper.SilverApplication.IsShutingDown || !LocalServicesHelper.SilverApplication.IsSHMAvailable) return;
             }
 
-            SilverErrorPopup.LogException(ex);
+            SilverErrorPopup.LogException(ex.Message, ex);
             this.lastException = ex;
 
             this.tabReport.Visibility = Visibility.Collapsed;

@@ -51,7 +51,7 @@ namespace Welnotec.Components.Page.ReportViewer
 {
     public partial class ReportViewerPart : SilverPart,
          DecisionsFramework.Design.ConfigurationStorage.IBeforeWrite,
-        DecisionsFramework.Design.Page.IPrintExport,
+        NorbeTix.UI.Export.IPrintExport,
         IRunFlowHandler,
         IProvider<IRunFlowHandler>,
         IReadComplete,
@@ -641,6 +641,7 @@ namespace Welnotec.Components.Page.ReportViewer
         void SaveSnapshot()
         {
             SaveSnapshotDialog dialog = new SaveSnapshotDialog();
+            dialog.ReportId = reportContextInfo.ReportId;
             dialog.Closed += delegate
             {
                 if( dialog.DialogResult.GetValueOrDefault() )

@@ -68,16 +68,16 @@ namespace Welnotec.Components.Page.ReportViewer {
     [PropertyHidden]
     public bool HasPreview {
       get {
-        // A preview pane exists for every mode except None and Outside.
-        return this.previewDisplayMode != PreviewDisplayMode.Outside && this.previewDisplayMode != PreviewDisplayMode.None;
+        // A preview pane exists for every mode except None and ElementMenu.
+        return this.previewDisplayMode != PreviewDisplayMode.ElementMenu && this.previewDisplayMode != PreviewDisplayMode.None;
       }
     }
     [PropertyHidden]
     public bool CanSetPreviewWidth {
       get {
-        // Width applies only to side-by-side layouts, which includes Outside even though
+        // Width applies only to side-by-side layouts, which includes ElementMenu even though
         // HasPreview is false there, so the width can be set while no preview is shown.
-        return this.previewDisplayMode == PreviewDisplayMode.RightSide || this.previewDisplayMode == PreviewDisplayMode.Outside;
+        return this.previewDisplayMode == PreviewDisplayMode.RightSide || this.previewDisplayMode == PreviewDisplayMode.ElementMenu;
       }
     }
     /// <summary>
@@ -110,10 +110,10 @@ namespace Welnotec.Components.Page.ReportViewer {
       }
     }
     /// <summary>
-    /// Hidden when the mode is Outside or actions are not shown. It shares order 3 and the
+    /// Hidden when the mode is ElementMenu or actions are not shown. It shares order 3 and the
     /// "Height" label with PreviewHeight in the same group.
     /// </summary>
-    [PropertyHiddenByValue("PreviewDisplayMode", PreviewDisplayMode.Outside, false)]
+    [PropertyHiddenByValue("PreviewDisplayMode", PreviewDisplayMode.ElementMenu, false)]
     [PropertyClassification(3, "Height", new string[] { "View", "Preview" })]
     [WritableValue]
     [PropertyHiddenByValue("PreviewShowActions", true, false)]

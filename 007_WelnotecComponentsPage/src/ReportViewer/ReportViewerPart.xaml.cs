@@ -20,6 +20,7 @@ namespace Welnotec.Components.Page.ReportViewer
     using NorbeTix.UI.LocalServices;
     using DecisionsFramework.Design.ConfigurationStorage;
     using DecisionsFramework.Design.ConfigurationStorage.Attributes;
+    using DecisionsFramework.Design.Page;
     using DecisionsFramework.Design.Page.Layouts;
     using DecisionsFramework.Design.Properties;
     using DecisionsFramework.Design.Properties.Attributes;
@@ -31,6 +32,15 @@ namespace Welnotec.Components.Page.ReportViewer
     using DecisionsFramework.ServiceLayer.Services.ContextData;
     using DecisionsFramework.ServiceLayer.Utilities;
     using DecisionsFramework.SL;
+    using DecisionsFramework.Data.DataTypes;
+    using DecisionsFramework.Design;
+    using DecisionsFramework.Design.Report.Calendar;
+    using DecisionsFramework.Design.Report.Tiles;
+    using NorbeTix.UI.Contexts;
+    using NorbeTix.UI.Controls.PropertyGrid;
+    using NorbeTix.UI.Providers;
+    using NorbeTix.UI.Utilities;
+    using Welnotec.Controls.Actions.Interfaces;
     using Welnotec.Components.Page.ReportViewer.Controls;
     using Welnotec.Controls.ReportDesigner;
     using static NorbeTix.UI.SilverServices;
@@ -144,8 +154,8 @@ namespace Welnotec.Components.Page.ReportViewer
         private string defaultReportID;
         private string defaultReportName;
         private string defaultFolderID;
-        private DataDrillView dataDrillView = DataDrillView.Grid;
-        private NavigateBehavior gridModeNavigateBehavior = NavigateBehavior.Normal;
+        private Views dataDrillView = Views.Data;
+        private NavigateBehavior gridModeNavigateBehavior = NavigateBehavior.Default;
         private bool gridModeShowLinkOnHover;
         private bool allowGrouping = true;
         private bool allowFiltering = true;
@@ -215,6 +225,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 this.reportViewSelector = layout.ReportViewSelector;
                 this.embeddedFilterEditor = null;
                 BindToContext(layout.ViewChangeBar);
+                layout.SetBinding(ToolbarLayout.ShowViewsChangeControlsProperty, new Binding("ReportViewerContext.ShowViewsSwitchControls"));
             }
             else
             {
@@ -226,6 +237,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 this.embeddedFilterEditor = layout.EmbeddedFilterEditor;
                 this.embeddedFilterEditor.SetBinding(UIElement.VisibilityProperty, new Binding("IsEmbeddedFilterEditorVisible"));
                 BindToContext(layout.ViewChangeBar);
+                layout.SetBinding(PanelLayout.ShowViewsChangeControlsProperty, new Binding("ReportViewerContext.ShowViewsSwitchControls"));
             }
 
             BindToContext(this.actionBar);
@@ -514,7 +526,7 @@ namespace Welnotec.Components.Page.ReportViewer
 
         [PropertyClassification(1, "Data Drill View", new string[] { "Behavior", "Drill Down" })]
         [WritableValue]
-        public DataDrillView DataDrillView
+        public Views DataDrillView
         {
             get { return this.dataDrillView; }
             set { this.dataDrillView = value; OnPropertyChanged("DataDrillView"); }
@@ -935,9 +947,20 @@ namespace Welnotec.Components.Page.ReportViewer
 
         #region Rendering
 
-        private Views GetViewByReportView(ReportViewMode? mode)
+        /// <summary>The viewer's view for the view the report itself opens in.</summary>
+        private static Views GetViewByReportView(ReportView view)
         {
-            return mode.HasValue ? (Views)(int)mode.Value : Views.Data;
+            switch (view)
+            {
+                case ReportView.Matrix: return Views.Matrix;
+                case ReportView.Charts: return Views.Charts;
+                case ReportView.Tiles: return Views.Tiles;
+                case ReportView.Blurb: return Views.Blurb;
+                case ReportView.Text: return Views.Text;
+                case ReportView.Calendar: return Views.Calendar;
+                case ReportView.Cells: return Views.Cells;
+                default: return Views.Data;
+            }
         }
 
         private void RenderMatrixView()
@@ -986,7 +1009,7 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             if (this.reportContextInfo == null || !this.calendarView.SelectedDate.HasValue) return;
             DateTime day = this.calendarView.SelectedDate.Value.Date;
-            DataDrillDown.ShowData(this.reportContextInfo, day, day.AddDays(1), day.ToShortDateString(), (Views)(int)this.DataDrillView, this.GridModeNavigateBehavior);
+            DataDrillDown.ShowData(this.reportContextInfo, day, day.AddDays(1), day.ToShortDateString(), this.DataDrillView, this.GridModeNavigateBehavior);
         }
 
         private void RenderTilesView()
@@ -1011,7 +1034,7 @@ namespace Welnotec.Components.Page.ReportViewer
                         Id = current.Id,
                         Label = string.Format("{0} ({1})", current.Name, current.Count),
                         Tag = current,
-                        ItemAction = () => DataDrillDown.ShowData(this.reportContextInfo, current.Id, current.Name, (Views)(int)this.DataDrillView, this.GridModeNavigateBehavior)
+                        ItemAction = () => DataDrillDown.ShowData(this.reportContextInfo, current.Id, current.Name, this.DataDrillView, this.GridModeNavigateBehavior)
                     }
                 };
                 view.MenuItemClick += (s, e) => e.View.Model.ItemAction();
@@ -1235,18 +1258,18 @@ namespace Welnotec.Components.Page.ReportViewer
 
         private void OnQuickAddColumnClick(object sender, RoutedEventArgs e)
         {
-            EditReportColumnAsync(() => this.reportContextInfo.GetAddColumnEditContextIdAsync(null, false));
+            EditReportColumnAsync(() => this.reportContextInfo.GetAddColumnEditContextIdAsync(null, false), "Add Column");
         }
 
         private void EditReportColumn(ReportColumn column)
         {
-            EditReportColumnAsync(() => this.reportContextInfo.GetEditColumnContextIdAsync(column.ColumnId));
+            EditReportColumnAsync(() => this.reportContextInfo.GetEditColumnContextIdAsync(column.Id), "Edit Column");
         }
 
         private void DeleteReportColumn(ReportColumn column)
         {
             LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.DeleteReportColumnAsync(column.ColumnId),
+                () => this.reportContextInfo.DeleteReportColumnAsync(column.Id),
                 (args) =>
                 {
                     if (args.Error != null) { HandleException(args.Error); return; }
@@ -1255,14 +1278,20 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         /// <summary>Opens the column editor of the report context and re-renders when it is closed.</summary>
-        private void EditReportColumnAsync(Func<string> getEditContextId)
+        private void EditReportColumnAsync(Func<string> getEditContextId, string title)
         {
             LocalServicesHelper.ReportingThreadPool.RunAsync(
                 () =>
                 {
                     string editContextId = getEditContextId();
-                    SilverDispatcher.BeginInvoke(this, () => LocalServicesHelper.DesignerService.ShowReportColumnEditor(editContextId,
-                        () => UpdateReport(this.reportContextInfo.ReportViewContext.PageIndex, true)));
+                    if (string.IsNullOrEmpty(editContextId)) return;
+                    SilverDispatcher.BeginInvoke(this, () =>
+                    {
+                        var edit = LocalServicesHelper.EditObjectService.GetEditObjectDialog(editContextId, DecisionsFramework.ServiceLayer.Actions.Common.PropertyEditorType.Expanded, title, new Size(400, 500));
+                        if (edit == null) return;
+                        edit.Closed += (s, a) => UpdateReport(this.reportContextInfo.ReportViewContext.PageIndex, true);
+                        edit.Show();
+                    });
                 },
                 (args) => { if (args.Error != null) HandleException(args.Error); });
         }
@@ -1271,17 +1300,29 @@ namespace Welnotec.Components.Page.ReportViewer
 
         #region Menu and toolbar actions
 
-        /// <summary>Opens the print/export view of this viewer's page.</summary>
+        /// <summary>Opens the print/export dialog for the view that is shown.</summary>
         public void Export()
         {
-            LocalServicesHelper.PrintService.PrintPage(this.Context, this);
+            if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
+            UpdateContextConfiguration();
+            string section = this.currentView == Views.None ? Views.Data.ToString() : this.currentView.ToString();
+            var exportController = new PrintExportController<ReportViewerPart>((worker, view, part) => part, null, this, this.reportContextInfo.ReportId,
+                new Tuple<string, string>[] { new Tuple<string, string>(section, string.Format("[{0}]", section)) }, this.FolderId);
+            exportController.ShowDialog();
         }
 
+        /// <summary>Offers the report's output handlers (print, send); the chosen one runs on the report context.</summary>
         private void ViewOutputReportAsync()
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             UpdateContextConfiguration();
-            LocalServicesHelper.PrintService.ShowReportOutput(this.reportContextInfo.ReportViewContext.ContextId, this.reportContextInfo.ReportName);
+            string contextId = this.reportContextInfo.ReportViewContext.ContextId;
+            List<ContextMenuItem> items = (this.reportContextInfo.ReportViewContext.OutputHandlers ?? new FlowReference[0])
+                .Select(handler => new ContextMenuItem(handler.Name, (cmi) => new ReportOutputHandler(handler).Show(contextId)))
+                .ToList();
+            if (items.Count == 0)
+                items.Add(new ContextMenuItem("No Output Handlers"));
+            new ContextMenuView(items).ShowAtRight(this.menuTarget ?? this);
         }
 
         private void ChangeFavoritesAsync()
@@ -1296,9 +1337,9 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 SetIsBusy(true);
                 if (!this.reportContextInfo.ReportViewContext.IsFavorite)
-                    ReportViewService.AddReportToFavorites(SilverServices.Context, this.reportContextInfo.ReportId);
+                    SilverServices.ReportViewService.AddReportToFavorites(SilverServices.Context, this.reportContextInfo.ReportId);
                 else
-                    ReportViewService.RemoveReportFromFavorites(SilverServices.Context, this.reportContextInfo.ReportId);
+                    SilverServices.ReportViewService.RemoveReportFromFavorites(SilverServices.Context, this.reportContextInfo.ReportId);
                 this.reportContextInfo.ReportViewContext.IsFavorite = !this.reportContextInfo.ReportViewContext.IsFavorite;
                 UpdateReportFavoriteState();
             }
@@ -1337,43 +1378,93 @@ namespace Welnotec.Components.Page.ReportViewer
                 ToolTipService.SetToolTip(element, toolTipText);
         }
 
-        /// <summary>Shows the runtime filters, inline in the panel layout or in a dialog.</summary>
+        /// <summary>
+        /// Shows the runtime filters of the report context in a dialog (Form mode) or inline above
+        /// the report; the report is updated when they are confirmed.
+        /// </summary>
         private void ShowRTEFilters()
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             LocalServicesHelper.ReportingThreadPool.RunAsync(
                 () =>
                 {
-                    string editContextId = ReportViewService.BuildRuntimeEditContext(SilverServices.Context, this.reportContextInfo.ReportViewContext.ContextId);
-                    SilverDispatcher.BeginInvoke(this, () =>
-                    {
-                        Action onDone = () =>
-                        {
-                            this.IsEmbeddedFilterEditorVisible = Visibility.Collapsed;
-                            UpdateReport(0, true);
-                        };
-                        if (this.embeddedFilterEditor != null && this.ShowFiltersMode != ShowFiltersMode.Form)
-                        {
-                            this.IsEmbeddedFilterEditorVisible = Visibility.Visible;
-                            this.embeddedFilterEditor.Open(editContextId, onDone);
-                        }
-                        else
-                            EditEntityDialog.Show(editContextId, "Edit Filters", onDone);
-                    });
+                    string editContextId = SilverServices.ReportViewService.BuildRuntimeEditContext(SilverServices.Context, this.reportContextInfo.ReportViewContext.ContextId);
+                    if (!string.IsNullOrEmpty(editContextId))
+                        SilverDispatcher.BeginInvoke(this, () => ShowRuntimeEditableFilters(editContextId));
                 },
                 (args) => { if (args.Error != null) HandleException(args.Error); });
+        }
+
+        private void ShowRuntimeEditableFilters(string contextId)
+        {
+            if (this.ShowFiltersMode == ShowFiltersMode.Form)
+            {
+                var edit = LocalServicesHelper.EditObjectService.GetEditObjectDialog(contextId, DecisionsFramework.ServiceLayer.Actions.Common.PropertyEditorType.Expanded, "Runtime Editable Filters", new Size(200, 350));
+                if (edit == null) return;
+                edit.Closed += (sender, args) => UpdateReport(0, true);
+                edit.Show();
+                return;
+            }
+
+            EditEntityPanel panel = LocalServicesHelper.EditObjectService.GetEditObjectPanel(contextId);
+            if (panel == null) return;
+            panel.Closed += (sender, e) =>
+            {
+                this.IsEmbeddedFilterEditorVisible = Visibility.Collapsed;
+                this.filtersPanelHost.Content = null;
+                this.embeddedFilterEditor = null;
+                if (panel.Confirmend) UpdateReport(0, true);
+            };
+            this.embeddedFilterEditor = panel;
+            this.filtersPanelHost.Content = panel;
+            this.IsEmbeddedFilterEditorVisible = Visibility.Visible;
         }
 
         private void SaveReportDefinition()
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             UpdateContextConfiguration();
+            SaveReportDialog dlg = new SaveReportDialog();
+            dlg.Closed += (sender, args) =>
+            {
+                if (dlg.DialogResult != true) return;
+                if (dlg.SaveReportMode == SaveReportMode.OverrideCurrentReport)
+                    SaveReportAsync();
+                else
+                    SaveAsAsync(dlg.ReportName, dlg.SaveReportMode == SaveReportMode.SaveAsInSharedFolder);
+            };
+            dlg.ReportViewContext = this.reportContextInfo.ReportViewContext;
+            dlg.Show();
+        }
+
+        private void SaveReportAsync()
+        {
             LocalServicesHelper.ReportingThreadPool.RunAsync(
                 () => this.reportContextInfo.SaveReportDefinition(this.reportContextInfo.Configuration),
                 (args) =>
                 {
                     if (args.Error != null) { HandleException(args.Error); return; }
                     SilverDispatcher.BeginInvoke(this, () => this.IsStructureChanged = false);
+                });
+        }
+
+        /// <summary>Saves a copy of the report and shows the copy.</summary>
+        private void SaveAsAsync(string name, bool shared)
+        {
+            ReportViewContext saved = null;
+            LocalServicesHelper.ReportingThreadPool.RunAsync(
+                () => saved = this.reportContextInfo.SaveAsReportDefinition(name, shared),
+                (args) =>
+                {
+                    if (args.Error != null) { HandleException(args.Error); return; }
+                    if (saved == null) return;
+                    SilverDispatcher.BeginInvoke(this, () =>
+                    {
+                        this.IsStructureChanged = false;
+                        this.reportContextInfo.ReportId = saved.ReportId;
+                        if (this.reportSelector != null) this.reportSelector.RefreshSelection(saved.ReportId, name);
+                        LoadReport(0);
+                    });
                 });
         }
 

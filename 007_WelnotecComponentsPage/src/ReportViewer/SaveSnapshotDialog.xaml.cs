@@ -19,6 +19,9 @@ namespace Welnotec.Components.Page.ReportViewer
         #endregion
 
         #region Public properties
+        /// <summary>The report the snapshot is taken of.</summary>
+        public string ReportId { get; set; }
+
         public string SnapshotName
         {
             get { return txt.Text; }

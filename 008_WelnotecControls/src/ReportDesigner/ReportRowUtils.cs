@@ -11,7 +11,6 @@ using DecisionsFramework.Utilities;
 using System.Reflection;
 using NorbeTix.UI.Utilities;
 using System.Reflection.Emit;
-using System.Dynamic;
 using NorbeTix.UI.Controls.DataGrid;
 
 namespace Welnotec.Controls.ReportDesigner

@@ -31,7 +31,7 @@ namespace Welnotec.Designers.Common
     /// dialog, save on a worker, preview images) and builds the view a DesignerWindow shows: the
     /// toolbar, the designer surface with the element's page tabs, and the sidebars.
     /// </summary>
-    public abstract class DesignerContext : IDisposable
+    public abstract partial class DesignerContext : IDisposable
     {
         /// <summary>
         /// Height a minimized sidebar decorator returns to when expanded (see DesignerLayout).
@@ -222,10 +222,10 @@ namespace Welnotec.Designers.Common
             get { return null; }
         }
 
-        /// <summary>The toolbox panel; designers with a toolbox supply theirs.</summary>
+        /// <summary>The toolbox panel: the toolbox tree, searchable when the designer allows it.</summary>
         protected virtual SidebarItem CreateSidebarToolbox()
         {
-            return null;
+            return new SidebarToolbox(this);
         }
 
         protected SidebarPropertyEditor CreateSidebarPropertyEditor(string label)
@@ -273,6 +273,7 @@ namespace Welnotec.Designers.Common
 
         protected virtual void OnRefreshValidationButtonClick(object sender, RoutedEventArgs e)
         {
+            OnRefreshValidationButtonClick();
         }
 
         /// <summary>The property editor of the sidebar, once it is built.</summary>
@@ -307,7 +308,7 @@ namespace Welnotec.Designers.Common
             if (view != null)
                 return view;
 
-            view = new Grid();
+            view = this;
             view.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             view.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             view.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
@@ -453,9 +454,9 @@ namespace Welnotec.Designers.Common
             get { return "Similar elements:"; }
         }
 
-        protected virtual bool CanSave
+        protected virtual bool CanSave()
         {
-            get { return canSave; }
+            return canSave;
         }
 
         /// <summary>Elements like the one saved, listed in the save dialog; none by default.</summary>
@@ -481,7 +482,7 @@ namespace Welnotec.Designers.Common
         /// </summary>
         protected void StartSaveProcess(bool isUserAction, Action afterSave)
         {
-            if (!CanSave) return;
+            if (!CanSave()) return;
             if (!SilverDispatcher.IsOnUIThread)
             {
                 SilverDispatcher.Send(() => StartSaveProcess(isUserAction, afterSave));
@@ -523,7 +524,7 @@ namespace Welnotec.Designers.Common
         /// </summary>
         protected void CloseWindowButtonClickHandler(object sender, RoutedEventArgs e)
         {
-            if (!IsDirty || !CanSave)
+            if (!IsDirty || !CanSave())
             {
                 RequestClose();
                 return;

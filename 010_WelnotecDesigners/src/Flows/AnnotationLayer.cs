@@ -138,7 +138,7 @@ namespace Welnotec.Designers.Flows
             // Unsubscribing keeps the mouse handler from being attached again if the layer is
             // unloaded and loaded again.
             Loaded -= AnnotationLayer_Loaded;
-            var ownerContent = Extenders.GetProvidedStuff<StretchContainer>(this);
+            var ownerContent = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<StretchContainer>(this);
             if (ownerContent != null)
                 ownerContent.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnMouseLeftButtonDown), true);
         }
@@ -222,7 +222,7 @@ namespace Welnotec.Designers.Flows
             {
                 if (a.HitTest(pt))
                 {
-                    var flow = Extenders.GetProvidedStuff<FlowDesignerContent>(this);
+                    var flow = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowDesignerContent>(this);
                     if (flow != null)
                         flow.SetAdornedComponent(a, e);
                     // The click is marked handled even when no flow designer is found, so no other

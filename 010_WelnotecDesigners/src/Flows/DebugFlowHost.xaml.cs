@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.SL;
+using Welnotec.Designers.Common;
 
 namespace Welnotec.Designers.Flows
 {

@@ -9,7 +9,7 @@ using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Workers;
 using Welnotec.Controls.Editors;
@@ -444,6 +444,11 @@ namespace Welnotec.Designers.Flows {
 		}
 
 		#region IProvider<FlowDesignerInformation>
+		/// <summary>The designer information of a flow, with its session and selected step.</summary>
+		new FlowDesignerInformation DesignerInformation {
+			get { return (FlowDesignerInformation)base.DesignerInformation; }
+			set { base.DesignerInformation = value; }
+		}
 		FlowDesignerInformation IProvider<FlowDesignerInformation>.GetProvidedStuff() {
 			return DesignerInformation.CloneData();
 		}
@@ -746,7 +751,7 @@ namespace Welnotec.Designers.Flows {
 		#endregion
 
 		void OnCopyButtonClick(object sender, RoutedEventArgs e) {
-			designer.CopyFlowComponent(designer.AdornedComponent as FlowComponent);
+			designer.CopyFlowComponent(designer.AdornedComponent as FlowComponent, false);
 		}
 		void OnCutButtonClick(object sender, RoutedEventArgs e) {
 			designer.CopyFlowComponent(designer.AdornedComponent as FlowComponent, true);
@@ -764,7 +769,7 @@ namespace Welnotec.Designers.Flows {
 					MessageDialog.Warn("You must copy something first!");
 				else ClientEventsHandler.GetNow();
 			} catch (Exception ex) {
-				MessageDialog.Error(ex);
+				MessageDialog.Error(ex.Message);
 			}
 		}
 
@@ -816,14 +821,14 @@ namespace Welnotec.Designers.Flows {
 						CreateFlowStep(newFlowStepInformation);
 					} else {
 						var popup = MessageDialog.Show("Step on Link", "Do you want to place this step on the existing link?",
-							MessageDialogButton.YesNoCancel, MessageDialogIcon.Warn,
+							MessageDialogButton.YesNoCancel, MessageDialogIcon.Warning,
 							OnFlowStepPlaceOnLinkDialogClosed);
 						if (popup != null)
 							popup.Tag = new Tuple<FlowStepCreateInformation, string, GlobalPoint>(newFlowStepInformation, link.FlowStepConnectionId, hitPoint);
 					}
 				} else {
 					var popup = MessageDialog.Show("Step Replace", "Do you want to replace the existing '{0}' step?",
-						MessageDialogButton.YesNoCancel, MessageDialogIcon.Warn,
+						MessageDialogButton.YesNoCancel, MessageDialogIcon.Warning,
 						OnFlowStepReplaceDialogClosed,
 						further.Label);
 					if (popup != null)

@@ -8,7 +8,7 @@ using NorbeTix.UI.Workers;
 /// Contract for a labelled background job that names the flow steps it concerns; every
 /// implementation shows its label through the worker before running.
 /// </summary>
-interface IFlowDesignerSlave : IBackgroundWorkItem
+public partial interface IFlowDesignerSlave : IBackgroundWorkItem
 {
 	string Label { get; }
 	/// <summary>
@@ -25,7 +25,7 @@ sealed class FlowDesignerSimpleSlave : IFlowDesignerSlave
 {
 	private Action action;
 
-	public FlowDesignerSimpleSlave(string label, Action action, string[] flowStepIds)
+	public FlowDesignerSimpleSlave(string label, Action action, params string[] flowStepIds)
 	{
 		this.action = action;
 		this.Label = label;
@@ -72,7 +72,7 @@ sealed class FlowDesignerTypedSlave<T> : IFlowDesignerSlave
 	/// <summary>
 	/// Any of the typed constructors accepts a null action; Run then skips the call.
 	/// </summary>
-	public FlowDesignerTypedSlave(string label, Action<T> action, T parameter, string[] flowStepIds)
+	public FlowDesignerTypedSlave(string label, Action<T> action, T parameter, params string[] flowStepIds)
 	{
 		this.action = action;
 		this.parameter = parameter;

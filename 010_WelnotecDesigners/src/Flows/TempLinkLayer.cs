@@ -146,7 +146,7 @@ namespace Welnotec.Designers.Flows {
         }
 
         internal void Clear() {
-            var children = new List<UIElement>(this.Children);
+            var children = new List<UIElement>(this.Children.Cast<UIElement>());
             foreach (var child in children) {
                 RemoveAdorner(child);
             }

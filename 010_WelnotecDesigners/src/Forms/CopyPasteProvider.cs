@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using NorbeTix.UI.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.DesignerServices;
 using NorbeTix.UI.Forms;
-using Welnotec.Controls.Design;
 using DecisionsFramework.Design.ConfigurationStorage;
-using Welnotec.Designers.Forms.Behaviors;
-using Welnotec.Designers.Forms.Layout;
 
 namespace Welnotec.Designers.Forms
 {

@@ -9,9 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Windows.Controls.Primitives;
-using Welnotec.Designer.Controls;
 using DecisionsFramework.Utilities.Data;
-using DecisionsFramework.Design.Configuration.Serialization;
 using NorbeTix.UI;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Core.FormDesignerModel;
@@ -24,7 +22,6 @@ using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.Properties;
 using Welnotec.Designers.Common.Validation;
 using DecisionsFramework;
-using Welnotec.Designers.Common.Components;
 using NorbeTix.UI.Adorners;
 
 namespace Welnotec.Designers.Forms
@@ -347,7 +344,7 @@ namespace Welnotec.Designers.Forms
             }
         }
 
-        internal ISilverFormContainer GetContainer(GlobalPoint location, ISilverFormContainer ignoreRoot)
+        internal ISilverFormContainer GetContainer(GlobalPoint location, ISilverFormContainer ignoreRoot = null)
         {
             ISilverFormComponent component = GetComponent(location, ignoreRoot);
             return component == null ? null : (
@@ -360,7 +357,7 @@ namespace Welnotec.Designers.Forms
         /// container visited that holds the point is returned. The result is null when there is no
         /// root, or when the root is ignoreRoot.
         /// </summary>
-        internal ISilverFormComponent GetComponent(GlobalPoint location, ISilverFormContainer ignoreRoot)
+        internal ISilverFormComponent GetComponent(GlobalPoint location, ISilverFormContainer ignoreRoot = null)
         {
             if (root == null ||
                 !(root is DependencyObject) ||

@@ -7,17 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Core.ViewModel;
-using NorbeTix.UI.Core.ViewModel.Diagrams;
-using NorbeTix.UI.Editors;
-using NorbeTix.UI.ViewModel;
 using Welnotec.Controls;
-using Welnotec.Controls.Hamburger;
 using Welnotec.Editors;
-using Welnotec.Editors.Steps;
-using Welnotec.Rpc;
-using Welnotec.UI;
-using Welnotec.Validation;
 using NorbeTix.UI.Core;
 
 #endregion
@@ -26,6 +17,15 @@ namespace Welnotec.Designers.Forms
 {
     public static class Extenders
     {
+        /// <summary>
+        /// Forms code calls Extenders.GetProvidedStuff from inside this namespace, where this class
+        /// hides NorbeTix.UI.Providers.Extenders; the lookup is the same.
+        /// </summary>
+        public static T GetProvidedStuff<T>(DependencyObject source)
+        {
+            return NorbeTix.UI.Providers.ProviderHelper.GetProvidedStuff<T>(source);
+        }
+
         /// <summary>
         /// Recursively enumerates all children of the container
         /// </summary>

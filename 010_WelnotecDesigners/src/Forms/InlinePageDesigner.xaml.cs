@@ -11,12 +11,10 @@ using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.Drawing;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Fonts;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Themes;
@@ -25,14 +23,11 @@ using NorbeTix.UI.Workers;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Utilities;
-using NorbeTix.UI.Controls.TextEditors;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using Welnotec.Designers.Common.Validation;
 using Welnotec.Designers.Forms.Toolbox;
 using Welnotec.Designers.Forms.Inspector;
 using NorbeTix.UI.Logging;
-using NorbeTix.ImageEditor.Controls;
-using NorbeTix.UI.Controls.Timber.BuiltInDataProviders;
 
 namespace Welnotec.Designers.Forms
 {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using NorbeTix.UI;
-using NorbeTix.UI.BuildProperties;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Themes;
 

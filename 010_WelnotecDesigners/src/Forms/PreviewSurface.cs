@@ -1,20 +1,15 @@
 using NorbeTix.UI;
 using NorbeTix.UI.Adorners;
-using NorbeTix.UI.Breadcrumbs;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Events;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Logging;
-using NorbeTix.UI.Note;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.Services.ContentExport;
 using NorbeTix.UI.Workers;
 using DecisionsFramework;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.Design.ConfigurationStorage;
-using DecisionsFramework.ServiceLayer.Services.Caching;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
@@ -34,9 +29,7 @@ using System.Windows.Resources;
 using Welnotec.Core;
 using NorbeTix.UI.Themes;
 using System.IO;
-using DecisionsFramework.ServiceLayer.Services.ClientSideServer;
 using System.Xml.Linq;
-using NorbeTix.UI.Interop;
 using NorbeTix.UI.Forms;
 
 namespace Welnotec.Designers.Forms

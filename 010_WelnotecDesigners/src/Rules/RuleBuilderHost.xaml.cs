@@ -8,9 +8,6 @@ namespace Welnotec.Designers.Rules
     using System.Windows;
     using System.Windows.Controls;
     using Welnotec.Designers.Common.Mapping;
-    using Welnotec.Designers.Entities.Endpoints;
-    using Welnotec.Designers.Rules.Metadata;
-    using Exceptions;
     using NorbeTix.UI;
     using NorbeTix.UI.Contexts;
     using NorbeTix.UI.Controls;
@@ -180,7 +177,7 @@ namespace Welnotec.Designers.Rules
             {
                 TruthTableContainer container = this.panelTruthTable.Content as TruthTableContainer;
                 if (container != null)
-                    return container.grid ?? container;
+                    return (FrameworkElement)container.grid ?? container;
                 else
                     return this.panelTruthTable;
             }

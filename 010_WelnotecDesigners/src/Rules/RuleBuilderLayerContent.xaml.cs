@@ -206,7 +206,7 @@ namespace Welnotec.Designers.Rules
 
             // The press point is kept in root-visual terms and mapped to this control on each
             // move, so the size change is measured in local coordinates even if the panel moves.
-            this.initialSizeGripMousePosition = e.GetRootVisualPoint();
+            this.initialSizeGripMousePosition = ((GlobalPoint)e).GetRootVisualPoint();
             // Width and height are read on the first move, not here, so a click with no drag
             // leaves the size alone.
             this.resizeStarted = false;
@@ -225,7 +225,7 @@ namespace Welnotec.Designers.Rules
                 return;
 
             GlobalPoint initialMousePressPoint = this.initialSizeGripMousePosition.GetRootVisualPoint();
-            GlobalPoint currentPoint = e.GetRootVisualPoint();
+            GlobalPoint currentPoint = ((GlobalPoint)e).GetRootVisualPoint();
 
             if (!this.resizeStarted)
             {

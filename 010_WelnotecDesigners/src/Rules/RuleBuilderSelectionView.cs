@@ -403,7 +403,7 @@ namespace Welnotec.Designers.Rules
             object o = null;
             try
             {
-                var extensions = typeof(Extenders)
+                var extensions = typeof(NorbeTix.UI.Providers.Extenders)
                 .GetMethod("GetProvidedStuff")
                 .MakeGenericMethod(type);
                 o = extensions.Invoke(null, new[] { this.designer });

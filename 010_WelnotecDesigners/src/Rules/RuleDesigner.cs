@@ -3,13 +3,9 @@ using NorbeTix.UI.Actions;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Controls.Params;
 using NorbeTix.UI.Controls.Timber;
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Events;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Preferences;
-using NorbeTix.UI.Properties;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Workers;
@@ -26,7 +22,6 @@ using DecisionsFramework.Utilities.Messaging;
 using Welnotec.Core.Helpers;
 using Welnotec.Designers.Common;
 using Welnotec.Designers.Common.Mapping;
-using Welnotec.Designers.Common.MultiFileExplorer;
 using Welnotec.Designers.Common.Sidebar;
 using Welnotec.Designers.Common.Validation;
 using Welnotec.Designers.Forms;
@@ -47,8 +42,20 @@ namespace Welnotec.Designers.Rules
 		, IPersistPopupSize
 		, IProvider<RuleDesignerInformation>
 		, IProvider<IMappingContext>
+		, INotifyPropertyChanged
 	{
 		internal static string ClientId = "rule.designer." + Guid.NewGuid().ToString();
+
+		/// <summary>
+		/// Tells the selection view when the current rule step or editable step changes.
+		/// </summary>
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		private void OnPropertyChanged(string propertyName)
+		{
+			if (this.PropertyChanged != null)
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+		}
 
 		private string ruleId;
 		private string ruleSessionId;

@@ -7,7 +7,6 @@ using DecisionsFramework.Design.Flow.Service;
 using DecisionsFramework.Design.Flow.Service.Debugging;
 using DecisionsFramework.Design.Properties;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.SearchEverything;
 
 namespace Welnotec.Designers.Rules
 {

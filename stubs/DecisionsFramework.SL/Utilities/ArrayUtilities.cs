@@ -30,7 +30,7 @@ namespace DecisionsFramework.Utilities
 
     public static partial class ArrayUtilities
     {
-        public static bool IsEmpty<T>(T[] array)
+        public static bool IsEmpty<T>(this T[] array)
         {
             return array == null || array.Length == 0;
         }

@@ -80,7 +80,7 @@ namespace Welnotec.Designers.Flows.Adorners
         public event Action<LinkWaypointSelector, GlobalPoint> RightClick;
         private void OnHandleMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            this.mouseRightButtonDownLocation = ((GlobalPoint)e).GetRootVisualPoint();
+            this.mouseRightButtonDownLocation = e.GetRootVisualPoint();
             // Marked handled so the press is not passed up to the controls below.
             e.Handled = true;
         }

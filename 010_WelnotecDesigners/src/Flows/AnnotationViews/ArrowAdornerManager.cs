@@ -84,7 +84,7 @@ namespace Welnotec.Designers.Flows.AnnotationViews
 		
     	void OnStartSelectorDragMove(object sender, DragHandleEventArgs args)
 		{
-    		var providedParent = Extenders.GetProvidedStuff<Panel>(selectable);
+    		var providedParent = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<Panel>(selectable);
     		
     		var loc = args.RootedCurrentLocation;
     		
@@ -98,7 +98,7 @@ namespace Welnotec.Designers.Flows.AnnotationViews
 
     	void OnEndSelectorDragMove(object sender, DragHandleEventArgs args)
 		{
-    		var providedParent = Extenders.GetProvidedStuff<Panel>(selectable);
+    		var providedParent = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<Panel>(selectable);
     		
     		var loc = args.RootedCurrentLocation;
     		

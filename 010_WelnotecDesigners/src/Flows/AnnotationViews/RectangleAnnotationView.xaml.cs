@@ -19,7 +19,6 @@ using DecisionsFramework.Design.ProcessFocusedExperience;
 using DecisionsFramework.SL;
 using Welnotec.Designers.Common;
 using Welnotec.Designers.Flows.Adorners;
-using IDataProvider = NorbeTix.UI.Core.IDataProvider;
 
 namespace Welnotec.Designers.Flows.AnnotationViews
 {

@@ -131,7 +131,7 @@ namespace Welnotec.Designers.Flows.Diagram
         {
             // The debugger host is found through the provided-service lookup on this element. If
             // it is missing, an error is shown and no window opens.
-            DebugFlowHost host = Extenders.GetProvidedStuff<DebugFlowHost>(this);
+            DebugFlowHost host = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<DebugFlowHost>(this);
             if (host == null)
             {
                 MessageDialog.Error("Could not find flow debugger.");
@@ -145,7 +145,7 @@ namespace Welnotec.Designers.Flows.Diagram
             }
             // A null message list is treated as empty, so both lookups below yield null instead of
             // throwing.
-            FlowDebugItem[] allMessages = (session.Messages ?? new FlowDebugItem[0]).ToArray();
+            FlowDebugItem[] allMessages = (session.Messages ?? new System.Collections.ObjectModel.ObservableCollection<FlowDebugItem>()).ToArray();
             // Takes the first matching event for this step. If the step ran more than once, later
             // runs are not shown. Either event may be null when the step has not run or no outcome
             // was followed yet.

@@ -4,6 +4,7 @@ using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.SL;
+using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Controls.PropertyGrid;

@@ -10,7 +10,6 @@ using C1.Silverlight.RichTextBox;
 using NorbeTix.UI;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Core;
-using NorbeTix.UI.Extensions.SilverNodeModels.DataDesigner.Tree;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Timber;

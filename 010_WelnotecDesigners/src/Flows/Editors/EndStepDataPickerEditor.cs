@@ -50,7 +50,7 @@ namespace Welnotec.Designers.Flows.Editors
 			IMappingContext mappingContext = context is IProvider<IMappingContext> ? ((IProvider<IMappingContext>) context).GetProvidedStuff() : null;
 			if (mappingContext == null)
 			{
-				MessageDialog.Show("Mapping context not found.", MessageDialogIcon.Advisory);
+				MessageDialog.Show("Mapping context not found.", MessageDialogIcon.Information);
 				// Completed is raised on every path, including this failure, so the caller is
 				// never left waiting.
 				this.OnCompleted();

@@ -13,6 +13,8 @@ using DecisionsFramework.Design.Properties.Attributes;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Forms;
+using Welnotec.Editors.Attributes;
+using DecisionsFramework.SL;
 using DecisionsFramework.Design.Flow.Service.Execution;
 
 namespace Welnotec.Designers.Flows.Executioner

@@ -166,11 +166,7 @@ namespace Welnotec.Designers.Flows.Executioner
 			OnPropertyChanged("HasWindowTitle");
 			OnPropertyChanged("DialogPositionType");
 
-			Dictionary<string, object> data = (instruction.FormData ?? new DataPair[0])
-				.Where(pair => pair != null && pair.Name != null)
-				.GroupBy(pair => pair.Name)
-				.ToDictionary(g => g.Key, g => g.Last().OutputValue);
-			surface.RunForm(instruction, data, instruction.FormId);
+			surface.RunForm(instruction, instruction.FormData.ToDictionary(), instruction.FormId);
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;

@@ -1,4 +1,5 @@
 using System;
+using Welnotec.Editors.Attributes;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -121,7 +122,7 @@ namespace Welnotec.Designers.Flows.Executioner
 
         private void OnClick(object sender, RoutedEventArgs routedEventArgs)
         {
-            ISilverRuntimeFormSurface element = Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
+            ISilverRuntimeFormSurface element = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
             // Only a running form surface can execute the flow, so in the designer or on any other
             // surface a click does nothing.
             if (element is BaseFormRunSurface)

@@ -1,4 +1,5 @@
 using System;
+using Welnotec.Editors.Attributes;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -158,7 +159,7 @@ namespace Welnotec.Designers.Flows.Executioner
         void OnClick(object sender, RoutedEventArgs routedEventArgs)
         {
 
-            ISilverRuntimeFormSurface runtimeSurface = Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
+            ISilverRuntimeFormSurface runtimeSurface = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
 
             // Clicks only run the flow on a BaseFormRunSurface; on any other surface, or with none
             // provided, a click does nothing.

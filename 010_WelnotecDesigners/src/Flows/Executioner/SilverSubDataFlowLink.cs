@@ -1,4 +1,5 @@
 using System;
+using Welnotec.Editors.Attributes;
 using System.Windows;
 using System.ComponentModel;
 using System.Windows.Controls;
@@ -180,7 +181,7 @@ namespace Welnotec.Designers.Flows.Executioner
 
         private void OnClick(object sender, RoutedEventArgs routedEventArgs)
         {
-            ISilverRuntimeFormSurface element = Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
+            ISilverRuntimeFormSurface element = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<ISilverRuntimeFormSurface>(this);
             if (element is BaseFormRunSurface)
             {
                 SubDataFlowHelper.Execute((BaseFormRunSurface)element, this);

@@ -44,11 +44,11 @@ namespace Welnotec.Designers.Flows.QuickAdd
         }
 
         // Methods.
-        public override void Submit(string button)
+        public override void Submit(string button, System.Windows.UIElement view)
         {
             // The base handles the submit first, so its work happens for both buttons before the
             // picker opens.
-            base.Submit(button);
+            base.Submit(button, view);
 
             if (button == "Pick Form")
             {

@@ -106,7 +106,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
 
 			// If the quick-add page is already reachable, the node is live and can be adopted at
 			// once; otherwise the check waits for Loaded.
-			FlowQuickAddFirstPage gate = Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
+			FlowQuickAddFirstPage gate = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
 			if (gate != null)
 			{
 				this.node = node;
@@ -130,7 +130,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
 			// handlers.
 			node.Loaded -= OnSilverNodeLoaded;
 
-			FlowQuickAddFirstPage gate = Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
+			FlowQuickAddFirstPage gate = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
 			if (gate != null)
 			{
 				this.node = node;
@@ -218,7 +218,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
 			if (this.node == null || !this.isQuickAdd || e.Key != Key.Enter)
 				return;
 
-			FlowQuickAddFirstPage gate = Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
+			FlowQuickAddFirstPage gate = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
 			if (gate != null)
 			{
 				gate.Submit("Add Default", sender as UIElement);
@@ -229,7 +229,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
             if (this.node == null || !this.isQuickAdd )
 				return;
 
-			FlowQuickAddFirstPage gate = Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
+			FlowQuickAddFirstPage gate = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowQuickAddFirstPage>(node);
 			if (gate != null)
 			{
                 gate.SetupStep( sender as UIElement );
@@ -246,7 +246,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
 				{
 					// Several boxes may exist; only the one inside the adopted SilverNode holds
 					// the name. If none matches, the result is empty.
-					if (Extenders.GetProvidedStuff<SilverNode>(txtName) == this.node)
+					if (NorbeTix.UI.Providers.Extenders.GetProvidedStuff<SilverNode>(txtName) == this.node)
 					{
 						txt = txtName;
 						break;

@@ -67,12 +67,12 @@ namespace Welnotec.Designers.Flows.QuickAdd
         /// Runs the service calls off the UI thread; the UI thread re-enters this method on a
         /// worker thread and returns at once.
         /// </summary>
-        public override void Submit(string button)
+        public override void Submit(string button, UIElement view)
         {
             // Check to see if we're off the UI thread.
             if (SilverDispatcher.IsOnUIThread)
             {
-                DecisionsFramework.SL.SilverDispatcher.StartSafeThread<string>(this.Submit, button);
+                DecisionsFramework.SL.SilverDispatcher.StartSafeThread<string, UIElement>(this.Submit, button, view);
                 return;
             }
 
@@ -113,7 +113,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
                     from = this.pickerFrom.Text;
                     subject = this.pickerSubject.Text;
                     body = this.editor.XmlText;
-                    designer = Extenders.GetProvidedStuff<FlowDesigner>(
+                    designer = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowDesigner>(
                         this.context.Designer);
                 });
 
@@ -172,7 +172,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
         {
             get
             {
-                FlowDesigner designer = Extenders.GetProvidedStuff<FlowDesigner>(this.context.Designer);
+                FlowDesigner designer = NorbeTix.UI.Providers.Extenders.GetProvidedStuff<FlowDesigner>(this.context.Designer);
                 FlowComponent step = designer?.GetFlowStepById(this.InitialStepId);
                 // Shows "n/a" when the designer, the step or its name is missing.
                 return (step != null && step.DisplayData != null && !string.IsNullOrWhiteSpace(step.DisplayData.StepName)) ? step.DisplayData.StepName : "n/a";

@@ -154,7 +154,7 @@ namespace Welnotec.Designers.Flows.Toolbox
 
 		private IEnumerable<FlowStepToolboxInformation> GetGenericFavorites(ElementType favType)
 		{
-			var favorites = SilverServices.FolderService.GetMyFavoriteEntities(SilverServices.Context, new EntityTypeInfo[]{ new EntityTypeInfo{ EntityTypeName = typeof(ElementRegistration).FullName } }, ElementRegistrationFiltersRegistry.BuildFilterNames(new ElementType[] { favType }, string.Empty, true, string.Empty));
+			var favorites = SilverServices.FolderService.GetMyFavoriteEntities(SilverServices.Context, new EntityTypeInfo[]{ new EntityTypeInfo{ EntityTypeName = typeof(ElementRegistration).FullName } }, DecisionsFramework.ServiceLayer.Services.SearchFilters.EntitySearchFiltersRegistry.BuildElementRegistrationFilters(new ElementType[] { favType }, string.Empty, true, string.Empty));
 			foreach(var fav in favorites ?? new FavoriteReturn[0])
 			{
 				// Only pinned favourites with a non-blank name are shown.

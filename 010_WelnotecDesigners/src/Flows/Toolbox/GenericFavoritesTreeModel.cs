@@ -161,7 +161,7 @@ namespace Welnotec.Designers.Flows.Toolbox
 						{
 							EntityTypeName = typeof(ElementRegistration).FullName
 						}
-					}, ElementRegistrationFiltersRegistry.BuildFilterNames(this.favTypes, String.Empty, true, String.Empty));
+					}, EntitySearchFiltersRegistry.BuildElementRegistrationFilters(this.favTypes, String.Empty, true, String.Empty));
 
 					if (results != null && results.Length > 0)
 					{

@@ -2,7 +2,6 @@ using DecisionsFramework.Design.Form;
 using DecisionsFramework.Design.Page;
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using DecisionsFramework.Utilities.Validation;
 using NorbeTix.UI.Forms;
 using System.Windows;
 using System.Windows.Controls;

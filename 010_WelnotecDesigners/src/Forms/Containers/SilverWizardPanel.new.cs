@@ -3,22 +3,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using NorbeTix.UI.Attributes;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Forms.Placeholderer;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Controls.Wizard;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using Welnotec.Designers.Forms.Layout;
-using NorbeTix.UI.Forms.Layout;
 using Welnotec.Controls;
-using NorbeTix.UI.DesignerServices;
-using NorbeTix.UI.Controls.Layout;
-using Welnotec.Designers.Forms.Reports;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
-using Welnotec.Controls.Extended;
 
 namespace Welnotec.Designers.Forms.Containers
 {

@@ -2,14 +2,11 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Decisions.SL.UI;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Utilities;
 using Welnotec.Controls;
 using Welnotec.Editors;
-using Welnotec.Editors.Designer;
-using Welnotec.Editors.Util;
 
 namespace Welnotec.Designers.Forms.Containers
 {

@@ -7,7 +7,6 @@ using NorbeTix.UI.Forms;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.ModelView;
 using DecisionsFramework.Design.Form;
 using DecisionsFramework.Design.Properties;
 

@@ -3,7 +3,6 @@ using NorbeTix.UI.Forms;
 using Welnotec.Editors;
 using Welnotec.Designers.Common.Mapping.Editors;
 using DecisionsFramework.Design.Flow.Mapping;
-using DecisionsFramework.Design.Flow.Service.Debugger.Session;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Utilities;
 using System;

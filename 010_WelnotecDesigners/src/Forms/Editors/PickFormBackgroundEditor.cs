@@ -1,6 +1,5 @@
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Converts.Mapping;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Dialogs;
@@ -12,7 +11,6 @@ using Welnotec.Designers.Common;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.Design.Form;
 using DecisionsFramework.Design.Properties;
-using DecisionsFramework.ServiceLayer.Actions.Debugging;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.SL;
 using System;

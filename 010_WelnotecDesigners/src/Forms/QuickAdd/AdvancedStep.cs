@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Decisions.Design.Properties;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;

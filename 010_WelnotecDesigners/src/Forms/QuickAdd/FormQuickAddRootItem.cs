@@ -49,7 +49,7 @@ namespace Welnotec.Designers.Forms.QuickAdd
                 items = new IFormQuickAddItem[]
                 {
                     new FormQuickAddItem("Button", typeof(SilverButton)),
-                    new FormQuickAddItem("Text Box", typeof(SilverTextBox)),
+                    new FormQuickAddItem("Text Box", typeof(SilverMaskedTextBox)),
                     new FormQuickAddItem("Label", typeof(SilverLabel)),
                     new FormQuickAddItem("Check Box", typeof(SilverCheckBox)),
                     new FormQuickAddItem("Drop Down", typeof(SilverCombo)),

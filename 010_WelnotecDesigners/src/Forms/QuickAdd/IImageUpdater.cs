@@ -1,5 +1,4 @@
 using System.Windows;
-using Welnotec.Controls.Images;
 using DecisionsFramework.ServiceLayer.Services.Image;
 using NorbeTix.UI.Forms;
 

@@ -17,11 +17,11 @@ namespace Welnotec.Designers.Forms.QuickAdd
             : base(context)
         {
             this.Tree.RootModelNode = new ToolboxCategoryNode(
-                label: "",
+                category: "",
                 path: new string[] { "Actions" },
-                componentType: null,
+                currentFolderId: null,
                 elementType: ElementType.Page.ToString(),
-                folders: null);
+                filter: null);
         }
 
         /// <summary>

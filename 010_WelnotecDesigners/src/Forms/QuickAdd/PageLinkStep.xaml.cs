@@ -1,7 +1,6 @@
 using System;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.MiniWizard;
-using NorbeTix.UI.Cs.LocalServices;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
@@ -11,25 +10,20 @@ using DecisionsFramework.ServiceLayer.Services.Folder;
 using Welnotec.Components.Page;
 using Welnotec.Components.Page.ActionButtons;
 using Welnotec.Components.Page.Components;
-using Welnotec.Components.Page.PageComponents.AsIsRichText;
-using Welnotec.Designers.Framework;
 using DecisionsFramework.ServiceLayer;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using NorbeTix.UI.Controls.Timber;
-using NorbeTix.UI.Designers.BizObjects;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using Welnotec.Controls.Editors;
 using DecisionsFramework.SL;
-using Welnotec.Policies;
 
 namespace Welnotec.Designers.Forms.QuickAdd
 {
 	using Welnotec.Components.Page.ActionButtons;
 	using Welnotec.Components.Page.Components;
-	using Welnotec.Policies;
 	using System;
 	using System.Windows;
 	using System.Windows.Controls;
@@ -151,11 +145,11 @@ namespace Welnotec.Designers.Forms.QuickAdd
                 this.InvokeMoveNext(
                     new RadioButtonListStep(
                         this.context,
-                        new PageAddKnownItem<LinkCreationInfo>("As Primary Button", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.Primary)),
-                        new PageAddKnownItem<LinkCreationInfo>("As Secondary Button", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.Secondary)),
-                        new PageAddKnownItem<LinkCreationInfo>("As Button", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.Default)),
+                        new PageAddKnownItem<LinkCreationInfo>("As Primary Button", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.PrimaryActionButton)),
+                        new PageAddKnownItem<LinkCreationInfo>("As Secondary Button", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.SecondaryActionButton)),
+                        new PageAddKnownItem<LinkCreationInfo>("As Button", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.Button)),
                         new PageQuickAddItem<ImagePickerStep>("As Image", new ImagePickerStep(new ConfigurableButtonImageUpdater(this.CreateButton(creationInfo) as ConfigurableButton), this.context)),
-                        new PageAddKnownItem<LinkCreationInfo>("As Link", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.UrlLink))));
+                        new PageAddKnownItem<LinkCreationInfo>("As Link", this.CreateButton, new LinkCreationInfo(creationInfo, ButtonType.Link))));
             }
         }
 

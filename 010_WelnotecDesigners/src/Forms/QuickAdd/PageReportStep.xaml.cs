@@ -1,20 +1,14 @@
 using System;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.MiniWizard;
-using NorbeTix.UI.Cs.LocalServices;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.LocalServices;
-using NorbeTix.UI.Designers.BizObjects;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using Welnotec.Components.Page.ActionButtons;
 using Welnotec.Components.Page.Components;
-using Welnotec.Components.Page.PageComponents.AsIsRichText;
-using Welnotec.Components.Page.Reports;
-using Welnotec.Components.Page.ReportsEditor.PageReportDesigner;
-using Welnotec.Designers.Framework;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.Reporting;
 using System.Windows;
@@ -37,7 +31,6 @@ namespace Welnotec.Designers.Forms.QuickAdd
 	using System.Windows.Ink;
 	using System.Windows.Media.Animation;
 	using DecisionsFramework.Design.Form;
-	using Welnotec.Designers.Framework;
 	
 	
 	public partial class PageReportStep : QuickAddContentStepBase

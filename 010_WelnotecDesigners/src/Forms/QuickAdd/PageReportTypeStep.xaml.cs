@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using DecisionsFramework.Design.Report.Messages;
 using DecisionsFramework.Design.Report.Service;
 using DecisionsFramework.ServiceLayer.Services.Context;
 using NorbeTix.UI;
@@ -152,9 +151,9 @@ namespace Welnotec.Designers.Forms.QuickAdd
 				var part = new ReportViewerPart() { DefaultReportID = registrationId };
 
 				if (creationInfo.Type == ReportElementCreationType.Text)
-					part.ReportViews = Views.FullEditor;
+					part.ReportViews = Views.Text;
 				else if(creationInfo.Type == ReportElementCreationType.Blurb)
-					part.ReportViews = Views.BlurbEditor;
+					part.ReportViews = Views.Blurb;
 
 				context.AddComponentAction(part);
 			}

@@ -5,22 +5,14 @@ using NorbeTix.UI.Controls.MiniWizard;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.ReferenceExplorer;
 using DecisionsFramework.Utilities;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.SL;
-using DecisionsFramework.ServiceLayer.Model;
 using System.Windows;
-using NorbeTix.UI.Design;
-using DecisionsFramework.ServiceLayer.Services.ResourceManagement;
-using DecisionsFramework.ServiceLayer.Services.Icons;
 using DecisionsFramework.ServiceLayer;
-using ComponentTools.Utilities;
 using Welnotec.Designers.Forms.Handlers.Page;
 
 using RichTextEditor = NorbeTix.UI.Controls.RichText.RichTextEditor;
-using ReportButtons = DecisionsFramework.Design.Report.ButtonType;
-using SilverButtons = NorbeTix.UI.Forms.ButtonType;
 using NorbeTix.UI.LocalServices;
 
 namespace Welnotec.Designers.Forms.QuickAdd

@@ -33,7 +33,7 @@ namespace Welnotec.Designers.Forms.QuickAdd
 			this.InitializeComponent();
 		}
 
-		public RadioButtonListStep(FormQuickAddContext context, IFormQuickAddItem[] items)
+		public RadioButtonListStep(FormQuickAddContext context, params IFormQuickAddItem[] items)
 			: this(context)
 		{
 			this.SetupItems(items);

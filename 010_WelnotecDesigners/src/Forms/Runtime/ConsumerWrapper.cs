@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.DictionaryEditors;
-using NorbeTix.UI.ExpressionBuilder;
 using NorbeTix.UI.Forms;
-using DecisionsFramework.ServiceLayer.DictionaryEditor;
 using DecisionsFramework.Design.Flow.Mapping;
 
 namespace Welnotec.Designers.Forms.Runtime

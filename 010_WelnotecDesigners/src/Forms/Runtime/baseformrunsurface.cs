@@ -2,34 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Welnotec.Designers.Forms.PreviewControls;
 using DecisionsFramework;
 using DecisionsFramework.SL;
 using NorbeTix.UI.Forms;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Flow.Service.Execution;
 using DecisionsFramework.Utilities;
-using Welnotec.Designers.Common.Logging;
 using Welnotec.Designers.Flows.Executioner;
-using NorbeTix.UI.Forms.Runtime;
-using Welnotec.Adorners;
 using Welnotec.Components;
 using Welnotec.Designers.Common.Validation;
-using Welnotec.ToolTips;
 using System.Windows.Controls;
 using NorbeTix.UI.Adorners;
-using DecisionsFramework.Data.Messaging.Queues;
 using System.Windows;
 using System.Windows.Input;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Core.FormDesignerModel;
-using DecisionsFramework.Data.Versioning;
-using Welnotec.Designers.Common.ListControls;
-using DecisionsFramework.DesignTime;
-using DecisionsFramework.Data.Schema;
 using DecisionsFramework.Security;
 using DecisionsFramework.Data.DataTypes;
-using Decisions.ListControlModel;
 
 
 namespace Welnotec.Designers.Forms.Runtime

@@ -17,7 +17,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Design.Flow;
-using DecisionsFramework.Design.ProcessData;
 
 namespace Welnotec.Designers.Forms.Toolbox
 {

@@ -8,9 +8,6 @@ using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.SL;
 using NorbeTix.UI;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Editors;
-using NorbeTix.Data;
-using NorbeTix.UI.ExpressionEditor;
 
 namespace Welnotec.Designers.Forms.Toolbox
 {

@@ -12,7 +12,6 @@ using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Utilities;
 using DecisionsFramework.SL;
 using NorbeTix.UI;
-using NorbeTix.UI.Editors;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Forms;
 

@@ -17,9 +17,7 @@ using DecisionsFramework.Utilities;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.SL;
 using NorbeTix.UI;
-using NorbeTix.UI.Editors;
 using NorbeTix.UI.Themes;
-using C1.Silverlight.RichTextBox.Document;
 
 namespace Welnotec.Designers.Forms.Toolbox
 {
@@ -76,7 +74,7 @@ namespace Welnotec.Designers.Forms.Toolbox
                 // trailing space is still appended.
                 return base.Label + " " + (string.IsNullOrEmpty(NodePath) ? string.Empty : "[" + NodePath + "]");
             }
-            protected set
+            set
             {
                 base.Label = value;
             }

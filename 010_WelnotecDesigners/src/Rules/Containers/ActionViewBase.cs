@@ -12,7 +12,6 @@ using DecisionsFramework;
 using DecisionsFramework.Client;
 using Welnotec.Designers.Common.Mapping;
 using Welnotec.Controls;
-using Welnotec.Client.Services;
 
 namespace Welnotec.Designers.Rules.Containers
 {
@@ -135,7 +134,7 @@ namespace Welnotec.Designers.Rules.Containers
         /// </summary>
         private void OnLayoutRootMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            mouseDownLocation = e.GetPointOnElement(layoutRoot);
+            mouseDownLocation = ((GlobalPoint)e).GetPointOnElement(layoutRoot);
             layoutRoot.CaptureMouse();
         }
         /// <summary>
@@ -172,7 +171,7 @@ namespace Welnotec.Designers.Rules.Containers
 
         private void OnLayoutRootMouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            mouseRightDownLocation = e.GetPointOnElement(layoutRoot);
+            mouseRightDownLocation = ((GlobalPoint)e).GetPointOnElement(layoutRoot);
             layoutRoot.CaptureMouse();
         }
         /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Welnotec.Designers.Rules.Models;
-using Welnotec.UI;
 using NorbeTix.UI;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.LocalServices;

@@ -14,9 +14,7 @@ using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
-using DecisionsFramework.ServiceLayer.Data.DataTypes;
 
-using NorbeTix.UI.Core.ValueEditors;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Core;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Windows;
 
 namespace Welnotec.Designers.Rules.Containers
 {

@@ -1,9 +1,7 @@
 using System.Windows.Controls.Primitives;
-using Welnotec.Designers.Rules.Messages;
 using System;
 using Welnotec.Controls;
 using C1.Silverlight.RichTextBox;
-using NorbeTix.UI.TypeEditors;
 using System.Windows.Controls;
 using System.Linq;
 using System.Windows;

@@ -58,10 +58,10 @@ namespace Welnotec.Designers.Rules.Containers{
 			this.txt.SetBinding(TextBlock.TextProperty, new Binding(){ Source = this, Path = new PropertyPath("DisplayText") });
 			
 			var toolTip = new ToolTip();
-			toolTip.SetBinding(ToolTip.ContentProperty, new Binding(){ Source = this, Path = new PropertyPath("Text") });
+			toolTip.SetBinding(System.Windows.Controls.ToolTip.ContentProperty, new Binding(){ Source = this, Path = new PropertyPath("Text") });
 			// The tooltip with the full Text is visible only while IsTextShortened is true, so
 			// unshortened text gets no tooltip.
-			toolTip.SetBinding(ToolTip.VisibilityProperty, new Binding(){ Source = this, Path = new PropertyPath("IsTextShortened"), Converter = new NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter()});
+			toolTip.SetBinding(System.Windows.Controls.ToolTip.VisibilityProperty, new Binding(){ Source = this, Path = new PropertyPath("IsTextShortened"), Converter = new System.Windows.Controls.BooleanToVisibilityConverter()});
 			ToolTipService.SetToolTip(this.txt, toolTip );
 		}//RuleBuilderItemText
 

@@ -40,9 +40,9 @@ namespace Welnotec.Designers.Rules.Containers
 
             // Take only a single context...
             if (this.ContextType == RuleOutcomeDataContextType.True)
-                provider = new FilteredContextProvider(this.FilterTrueContext, provider, true);
+                provider = new FilteredContextProvider(FilterTrueContext, provider, true);
             else
-                provider = new FilteredContextProvider(this.FilterFalseContext, provider, true);
+                provider = new FilteredContextProvider(FilterFalseContext, provider, true);
 
             this.OnContextCreated(provider);
         }

@@ -35,6 +35,20 @@ namespace Welnotec.Designers.Rules.Containers{
 				this.OnPropertyChanged("IsLast");
 			}
 		}//IsLast
+
+		/// <summary>
+		/// True when the step stands in a list of steps side by side (AllRuleGraphListContainer)
+		/// rather than in a vertical group.
+		/// </summary>
+		private bool isContainedInList = false;
+		public bool IsContainedInList{
+			get{ return this.isContainedInList; }
+			set{
+				if (this.isContainedInList == value) return;
+				this.isContainedInList = value;
+				this.OnPropertyChanged("IsContainedInList");
+			}
+		}//IsContainedInList
 		
 		/// <summary>
 		/// Not re-announced when IsLast changes, only when a Debug property of the model changes.

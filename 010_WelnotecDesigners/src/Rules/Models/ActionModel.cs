@@ -4,20 +4,17 @@ using System.Linq;
 using System.Windows;
 
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Editors;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
 
 using DecisionsFramework.Design;
 using DecisionsFramework.SL;
 using DecisionsFramework.Design.Flow.Service;
+using DecisionsFramework.Design.Properties;
 
-using Welnotec.Controls.TextViews;
-using Welnotec.Designers.Common.Editors;
 using Welnotec.Designers.Common.Mapping;
 using System.Windows.Controls;
 using Welnotec.Designers.Rules.Editors;
-using Welnotec.Designers.Rules.Editors.RuleActionEditors;
 using Welnotec.Designers.Rules.Containers;
 
 namespace Welnotec.Designers.Rules.Models
@@ -27,7 +24,7 @@ namespace Welnotec.Designers.Rules.Models
   /// offers the context menu, opens the editor popup and carries selection and debug-run flags. All
   /// display values read through displayData, so it must never be null after construction.
   /// </summary>
-  public sealed class ActionModel : IRuleAction, IRuleItem, IEditableRuleStep
+  public sealed class ActionModel : IRuleAction, IRuleItem, IEditableRuleStep, IEditableRuleItem
   {
 
     #region Initialization and Properties
@@ -250,14 +247,14 @@ namespace Welnotec.Designers.Rules.Models
         select new ContextMenuItem(issue.Reason)).ToArray()
         ) { Disabled = issues.Length == 0 };
 
-      var contextMenu = new ContextMenuView(
+      var contextMenu = new ContextMenuView(new ContextMenuItem[] {
       validationsItem,
       ContextMenuItem.SeparatorItem,
       new ContextMenuItem("Delete", OnDeleteMenuClick),
       ContextMenuItem.SeparatorItem,
       new ContextMenuItem("Edit", OnEditMenuClick) { Disabled = !displayData.HasFlow, Tag = stickTo },
       new ContextMenuItem("Pick a Flow", OnPickFlowMenuClick) { Disabled = displayData.HasFlow, Tag = stickTo }
-      )
+      })
       {
         Highlighted = true,
         AutoCloseMenu = autoPop,
@@ -353,7 +350,7 @@ namespace Welnotec.Designers.Rules.Models
       var context = Context ?? stickTo.GetProvidedStuff<NorbeTix.UI.Contexts.ISilverContext>();
       UIElement view = CreateView(context, editorType);
 
-      layer = new RuleBuilderEditLayer(context, stickTo, view);
+      layer = new RuleBuilderEditLayer(context, stickTo, view, false);
       layer.AfterClose += OnLayerAfterClose;
       layer.Show();
     }

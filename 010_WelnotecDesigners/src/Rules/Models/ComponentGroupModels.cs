@@ -277,7 +277,7 @@ namespace Welnotec.Designers.Rules.Models
 
             try
             {
-                using (RuleEditServiceClient ruleServiceClient = new RuleEditServiceClient(RuleDesigner.EndpointConfigurationName))
+                using (RuleEditServiceClient ruleServiceClient = new RuleEditServiceClient())
                 {
                     List<ContextMenuItem> items = new List<ContextMenuItem>();
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Welnotec.Designers.Rules.Models
 {
-	internal static class Extenders
+	internal static class RuleModelExtenders
 	{
         /// <summary>
         /// Yields the collection itself first, then everything below it depth-first.

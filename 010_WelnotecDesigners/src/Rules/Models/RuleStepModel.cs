@@ -9,7 +9,6 @@ using Welnotec.Designers.Rules.Containers;
 using Welnotec.Designers.Rules.Editors;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Flow.Service;
-using NorbeTix.UI.SimpleData;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Controls.PropertyGrid;
 using DecisionsFramework.Design.Properties;
@@ -20,7 +19,7 @@ namespace Welnotec.Designers.Rules.Models
 	/// View model for one rule phrase: tracks which part (anchor, verb, value, output override) is
 	/// selected for editing and forwards anchor and verb choices to the rule edit service.
 	/// </summary>
-	public sealed class RuleStepModel : RuleModelBase, IRuleStep, IEditableRuleStep
+	public sealed class RuleStepModel : RuleModelBase, IRuleStep, IEditableRuleStep, IEditableRuleItem
 	{
 		#region Private Members
 
@@ -558,7 +557,7 @@ namespace Welnotec.Designers.Rules.Models
 				}
 				else
 				{
-					commands.Add(new EditableRuleItemCommand("CLOSE", "Close", HorizontalAlignment.Right, VerticalAlignment.Bottom) { SpecialType = EditableRuleItemCommandType.CloseLayer });
+					commands.Add(new EditableRuleItemCommand("CLOSE", "Close", HorizontalAlignment.Right, VerticalAlignment.Bottom, null) { SpecialType = EditableRuleItemCommandType.CloseLayer });
 				}
 
 				// Add delete rule step at the end.

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using Welnotec.Designers.Rules.Editors;
 using DecisionsFramework.SL;
+using DecisionsFramework.Design.Properties;
 
 namespace Welnotec.Designers.Rules.Models
 {

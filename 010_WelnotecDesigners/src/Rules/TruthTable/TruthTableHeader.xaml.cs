@@ -14,8 +14,6 @@ using DecisionsFramework.Design.Flow.Service;
 using Welnotec.Designers.Rules.Editors;
 using DecisionsFramework.SL;
 using NorbeTix.UI.Providers;
-using Welnotec.Stuff.EditControls;
-using Welnotec.Stuff.Automation;
 
 namespace Welnotec.Designers.Rules.TruthTable
 {

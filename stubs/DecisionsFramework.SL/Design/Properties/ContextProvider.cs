@@ -19,7 +19,7 @@ namespace DecisionsFramework.Design.Properties
         bool IsAsync { get; }
         ContextNode[] GetRootNodes();
         ContextNode[] GetChildrenNodes(string[] path);
-        object GetValue(string[] path);
+        object GetValue(params string[] path);
         void SetValue(string[] path, object value);
         ValidationIssue[] GetInvalidReasons(string[] path);
         object GetEditorConfigurationValue(string[] path, string key);

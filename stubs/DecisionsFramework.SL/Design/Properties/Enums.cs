@@ -16,11 +16,16 @@ namespace DecisionsFramework.Design.Properties
         FormatString,
         ListOnly,
         RadioDropDown,
-        UserEntry
+        UserEntry,
+        Plain,
+        ListBoxFullSize,
+        ComboColorBox
     }
 
     public enum ObjectEditorType
     {
-        EditButton
+        EditButton,
+        Basic,
+        Full
     }
 }

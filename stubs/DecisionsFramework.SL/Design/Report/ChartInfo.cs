@@ -11,7 +11,20 @@ namespace DecisionsFramework.Design.Report
         Pie,
         Doughnut,
         CounterChart,
-        CountersChart
+        CountersChart,
+        BarChart,
+        SimpleBarChart,
+        StackedBarChart,
+        MixedBarChart,
+        WinLossChart,
+        BulletChart,
+        ColumnChart,
+        DotChart,
+        GaugeChart,
+        AreaChart,
+        BubbleChart,
+        LineChart,
+        Table
     }
 
     public enum ChartLabelType
@@ -24,7 +37,11 @@ namespace DecisionsFramework.Design.Report
 
     public enum HistoricalValueMode
     {
-        None
+        None,
+        CurrentValue,
+        Provide,
+        ThirtyDays,
+        Stored
     }
 
     public partial class ChartInfo : INotifyPropertyChanged

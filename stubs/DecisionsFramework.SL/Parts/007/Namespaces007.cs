@@ -16,7 +16,6 @@ namespace DecisionsFramework.Design.Flow.CoreSteps.ServiceEntry { internal stati
 namespace DecisionsFramework.Design.Flow.Service.Debugging { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.Design.Flow.Service.LogEntries { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.Design.Hints { internal static class NamespaceMarker007 { } }
-namespace DecisionsFramework.Design.Hints.ReportView { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.Design.ProcessFlow.ServiceClasses { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.Design.Properties.Attributes.Editors { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.Design.Properties.Attributes.Editors.SchemaWithOperator { internal static class NamespaceMarker007 { } }
@@ -56,7 +55,6 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder.Attachment { internal 
 namespace DecisionsFramework.ServiceLayer.Services.Folder.BusinessLogging { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.ServiceLayer.Services.Folder.Items { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.ServiceLayer.Services.FormsDataService.FormLayout { internal static class NamespaceMarker007 { } }
-namespace DecisionsFramework.ServiceLayer.Services.KnowledgeBase { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.ServiceLayer.Services.Logging { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.ServiceLayer.Services.Maps { internal static class NamespaceMarker007 { } }
 namespace DecisionsFramework.ServiceLayer.Services.Matrix.Types { internal static class NamespaceMarker007 { } }

@@ -20,7 +20,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         public DataPair[] GroupData { get; set; }
     }
 
-    public class ReportTextOutput : ReportCustomOutput
+    public partial class ReportTextOutput : ReportCustomOutput
     {
     }
 

@@ -15,6 +15,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     public class FolderForTree
     {
         public string FolderID { get; set; }
+        public bool HasSubFolders { get; set; }
         public string FolderName { get; set; }
         /// <summary>Id of the folder that holds this one.</summary>
         public string EntityFolderID { get; set; }

@@ -43,6 +43,9 @@ namespace DecisionsFramework.Design.Properties
         None,
         SortAscending,
         SortDescending,
+        NoSorting = None,
+        DoesNotAllowSorting = None,
+        ByNameDesc = SortDescending,
         Ascending = SortAscending,
         Up = SortAscending
     }

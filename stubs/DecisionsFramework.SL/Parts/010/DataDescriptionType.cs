@@ -10,6 +10,14 @@ namespace DecisionsFramework.Utilities.Data
         Output,
         MappingInputBackToSource,
         MappingOutputToSource,
-        Properties
+        Properties,
+        AllAny,
+        FlowData,
+        List,
+        OutputData,
+        Variable,
+        Immediate,
+        READ = Read,
+        WRITE = Write
     }
 }

@@ -88,7 +88,7 @@ namespace DecisionsFramework.Design.Flow
     }
 
     /// <summary>What a step editor is opened on.</summary>
-    public partial class FlowStepEditorInformation
+    public partial class FlowStepEditorInformation : DecisionsFramework.Design.Properties.EditorInformation
     {
         public string FlowId { get; set; }
         public string FlowStepId { get; set; }
@@ -149,7 +149,6 @@ namespace DecisionsFramework.Design.Flow
 namespace DecisionsFramework.Design.Properties
 {
     /// <summary>How an edit of a context ends: its values are kept or dropped.</summary>
-    public enum EditCompleteType { Save, Commit, Cancel, Saved, Cancelled }
 }
 
 namespace DecisionsFramework.Design.Flow.StepImplementations
@@ -191,6 +190,16 @@ namespace DecisionsFramework.Design.Flow.Annotations
         public string Id { get { return id; } set { Set(ref id, value, "Id"); } }
         public string Name { get { return name; } set { Set(ref name, value, "Name"); } }
 
+        private double displayX, displayY, displayWidth, displayHeight, minDisplayWidth, minDisplayHeight;
+
+        /// <summary>The box the annotation takes on the surface.</summary>
+        public double DisplayX { get { return displayX; } set { Set(ref displayX, value, "DisplayX"); } }
+        public double DisplayY { get { return displayY; } set { Set(ref displayY, value, "DisplayY"); } }
+        public double DisplayWidth { get { return displayWidth; } set { Set(ref displayWidth, value, "DisplayWidth"); } }
+        public double DisplayHeight { get { return displayHeight; } set { Set(ref displayHeight, value, "DisplayHeight"); } }
+        public double MinDisplayWidth { get { return minDisplayWidth; } set { Set(ref minDisplayWidth, value, "MinDisplayWidth"); } }
+        public double MinDisplayHeight { get { return minDisplayHeight; } set { Set(ref minDisplayHeight, value, "MinDisplayHeight"); } }
+
         protected void Set<T>(ref T field, T value, string propertyName)
         {
             if (Equals(field, value)) return;
@@ -205,20 +214,15 @@ namespace DecisionsFramework.Design.Flow.Annotations
         }
     }
 
-    /// <summary>An annotation with a box of its own on the surface.</summary>
+    /// <summary>A plain text note.</summary>
     public partial class SimpleAnnotation : FlowAnnotation
     {
-        private double displayX, displayY, displayWidth, displayHeight, minDisplayWidth, minDisplayHeight;
+        private string text;
 
-        public double DisplayX { get { return displayX; } set { Set(ref displayX, value, "DisplayX"); } }
-        public double DisplayY { get { return displayY; } set { Set(ref displayY, value, "DisplayY"); } }
-        public double DisplayWidth { get { return displayWidth; } set { Set(ref displayWidth, value, "DisplayWidth"); } }
-        public double DisplayHeight { get { return displayHeight; } set { Set(ref displayHeight, value, "DisplayHeight"); } }
-        public double MinDisplayWidth { get { return minDisplayWidth; } set { Set(ref minDisplayWidth, value, "MinDisplayWidth"); } }
-        public double MinDisplayHeight { get { return minDisplayHeight; } set { Set(ref minDisplayHeight, value, "MinDisplayHeight"); } }
+        public string Text { get { return text; } set { Set(ref text, value, "Text"); } }
     }
 
-    public partial class RectangleAnnotation : SimpleAnnotation
+    public partial class RectangleAnnotation : FlowAnnotation
     {
         private string backgroundBrush, borderBrush, shadowColor;
         private double cornerRadius, shadowDepth;
@@ -243,7 +247,7 @@ namespace DecisionsFramework.Design.Flow.Annotations
         public AnnotationVerticalAlignment VerticalTextAlignment { get { return verticalTextAlignment; } set { Set(ref verticalTextAlignment, value, "VerticalTextAlignment"); } }
     }
 
-    public partial class ImageAnnotation : SimpleAnnotation
+    public partial class ImageAnnotation : FlowAnnotation
     {
         private ImageAnnotationType imageType;
         private string imageUrl, documentId;
@@ -360,9 +364,21 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
 
 namespace DecisionsFramework.Design.Hints
 {
+    /// <summary>One hint the server offers for a designer's context.</summary>
     public partial class AbstractHintData { }
-    public partial class HintsSearchResult { }
-    public partial interface IHintsHandler { }
+
+    /// <summary>The hints found for a context.</summary>
+    public partial class HintsSearchResult
+    {
+        public AbstractHintData[] Hints { get; set; }
+    }
+
+    /// <summary>Supplies a designer's hints and shows the one that is picked.</summary>
+    public partial interface IHintsHandler
+    {
+        HintsSearchResult GetHints();
+        bool ShowHint(AbstractHintData hint);
+    }
 }
 
 namespace DecisionsFramework.Design.Hints.Flow

@@ -185,3 +185,46 @@ namespace DecisionsFramework
         }
     }
 }
+
+namespace DecisionsFramework.Utilities.Messaging
+{
+    public static partial class NotificationBusExtenders
+    {
+        /// <summary>Listens on the synchronization context that is current when the listener is added.</summary>
+        public static string AddListener<T>(this INotificationBus bus, Action<T> callback)
+        {
+            return bus.AddListener(callback, MessageThreadOption.SyncronizationContext);
+        }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.SearchFilters
+{
+    /// <summary>Search filter that keeps the element registrations a flow can use as steps (named by its type name).</summary>
+    public partial class FlowStepElementTypeFilter { }
+}
+
+// Namespaces of the framework that files of part 010 (Flows) import without using any type from them.
+namespace DecisionsFramework.Design.Hints.Shared { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.Connectors { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.Decision { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.Link { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Flow.Execution { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Flow.Service.StepFactories { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.ProcessFocusedExperience { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.ServiceLayer.Actions.ContextActions { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.ServiceLayer.Actions.Folder { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.Data { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.ServiceLayer.Services.Persistence.Remote.Shared { internal static class NamespaceMarker010Flows { } }
+
+namespace DecisionsFramework.SL
+{
+    public static partial class DelegateDispatchExtenders
+    {
+        /// <summary>Raises the event on the UI thread and waits for its handlers; nothing happens when no one listens.</summary>
+        public static void Send<T1, T2>(this Action<T1, T2> handler, T1 arg1, T2 arg2)
+        {
+            if (handler != null) SilverDispatcher.Send(handler, arg1, arg2);
+        }
+    }
+}

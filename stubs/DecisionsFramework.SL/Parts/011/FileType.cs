@@ -6,6 +6,7 @@ namespace DecisionsFramework.Design.Properties.Attributes
     {
         Binary,
         Image,
-        Audio
+        Audio,
+        File
     }
 }

@@ -6,11 +6,18 @@ namespace DecisionsFramework.ServiceLayer.Actions
         Add,
         RuntimeControlsAction,
         UserActionPage,
-        Edit
+        Edit,
+        ActionToEntity,
+        CALL,
+        Folder
     }
 
     public enum ActionSearchType
     {
-        ActionActive
+        ActionActive,
+        AnyAction,
+        ByName,
+        NamedAction,
+        WithQuery
     }
 }

@@ -30,7 +30,19 @@ namespace DecisionsFramework.Utilities.Messaging
         /// <summary>On a background thread.</summary>
         Asynchronous = BackgroundThread,
         /// <summary>On a background thread.</summary>
-        Callback = BackgroundThread
+        Callback = BackgroundThread,
+        /// <summary>On the thread that sends the message, before Send returns.</summary>
+        ImmediateMessageThread,
+        /// <summary>Posted to the synchronization context current when the listener was added (inline without one).</summary>
+        SpecificThread = SyncronizationContext,
+        /// <summary>On a background thread.</summary>
+        Async = BackgroundThread,
+        /// <summary>On the thread that sends the message, before Send returns.</summary>
+        Blocking = ImmediateMessageThread,
+        /// <summary>On the UI thread, before Send returns.</summary>
+        BlockingOnMainThread = UIThread,
+        /// <summary>On the UI thread.</summary>
+        SafeThread = UIThread
     }
 
     public partial interface INotificationBus
@@ -152,6 +164,9 @@ namespace DecisionsFramework.Utilities.Messaging
                             listener.Context.Post(m => listener.Callback(m), message);
                         else
                             listener.Callback(message);
+                        break;
+                    case MessageThreadOption.ImmediateMessageThread:
+                        listener.Callback(message);
                         break;
                     default:
                         SilverDispatcher.StartThread(() => listener.Callback(message));

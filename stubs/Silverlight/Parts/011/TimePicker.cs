@@ -8,7 +8,7 @@ using System.Windows.Input;
 
 namespace System.Windows.Controls
 {
-    public class TimePicker : ComboBox
+    public partial class TimePicker : ComboBox
     {
         private int popupMinutesInterval = 30;
         private DateTime? value;
@@ -53,7 +53,7 @@ namespace System.Windows.Controls
             isUpdating = true;
             Items.Clear();
             for (int minutes = 0; minutes < 24 * 60; minutes += popupMinutesInterval)
-                Items.Add(DateTime.Today.AddMinutes(minutes).ToString("t", CultureInfo.CurrentCulture));
+                Items.Add(DateTime.Today.AddMinutes(minutes).ToString(TimePattern, CultureInfo.CurrentCulture));
             isUpdating = false;
             ShowValue();
         }
@@ -61,7 +61,7 @@ namespace System.Windows.Controls
         private void ShowValue()
         {
             isUpdating = true;
-            Text = value.HasValue ? value.Value.ToString("t", CultureInfo.CurrentCulture) : string.Empty;
+            Text = value.HasValue ? value.Value.ToString(TimePattern, CultureInfo.CurrentCulture) : string.Empty;
             isUpdating = false;
         }
 

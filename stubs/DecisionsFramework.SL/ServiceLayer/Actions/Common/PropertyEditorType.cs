@@ -12,6 +12,11 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         SimpleProperties,
         Panel,
         SmallFullFormEditor,
-        Step
+        Step,
+        Expanded,
+        Tab,
+        ScrollViewer,
+        ObjectFull,
+        ActionStepEditor
     }
 }

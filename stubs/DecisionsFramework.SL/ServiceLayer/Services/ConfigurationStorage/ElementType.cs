@@ -34,6 +34,20 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         TextMerge,
         UiEndForm,
         UiForm,
-        UserStory
+        UserStory,
+        InteractiveScreen,
+        BusinessRule,
+        Truth = TRUTHTABLE,
+        TruthTableView = TRUTHTABLE,
+        Report,
+        Control,
+        LegacyControl,
+        Template,
+        ModalForm,
+        ReportPage,
+        FormBackground,
+        FormBackgroundElement,
+        EndFormElement,
+        None
     }
 }

@@ -30,7 +30,7 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
         public double PaddingTop { get; set; }
         public double PaddingRight { get; set; }
         public double PaddingBottom { get; set; }
-        public CellTemplateStyle Style { get; set; }
+        public TableTemplateStyle Style { get; set; }
         public CellTemplate[] Cells { get; set; }
     }
 

@@ -44,7 +44,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
     /// <summary>A report as it is being viewed.</summary>
     public partial class ReportViewContext
     {
-        public ReportConfiguration Configuration { get; set; }
+        public ReportViewConfiguration Configuration { get; set; }
         public DecisionsFramework.Design.Report.SubcalcFields.SubCalcFieldDefinition[] SubTotals { get; set; }
     }
 }

@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DecisionsFramework;
+using DecisionsFramework.Design.ConfigurationStorage;
+using DecisionsFramework.Design.Flow.Mapping;
+using DecisionsFramework.Design.Properties;
+using NorbeTix.UI;
+using NorbeTix.UI.Adorners;
+using NorbeTix.UI.Core.FormDesignerModel;
+using NorbeTix.UI.Forms;
+
+namespace Welnotec.Designers.Forms
+{
+    /// <summary>
+    /// Base of the form surfaces (designer, preview and run surfaces). The surface is a grid whose
+    /// first child is its Content (the root container, or a scroll viewer holding it) and whose
+    /// other children are adorner layers laid over the content. It holds the form-level data
+    /// that is saved with the form: the root container, the form's input data, custom rules,
+    /// data flows and background.
+    /// </summary>
+    public abstract class SilverFormSurfaceBase : Grid, ISilverFormSurface, INotifyPropertyChanged, IWritable, IReadComplete, IValidationSource
+    {
+        private UIElement content;
+        private string formBackgroundId;
+
+        public event SilverFormContainerEventHandler ComponentSelected;
+        public event SilverFormContainerEventHandler ComponentAdded;
+        public event SilverFormContainerEventHandler ComponentRemoved;
+        public event EventHandler RootContainerChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The element shown under the adorner layers.
+        /// </summary>
+        [PropertyHidden]
+        public UIElement Content
+        {
+            get { return content; }
+            set
+            {
+                if (content == value)
+                    return;
+                if (content != null)
+                    Children.Remove(content);
+                content = value;
+                if (content != null)
+                    Children.Insert(0, content);
+            }
+        }
+
+        [PropertyHidden]
+        public abstract ISilverFormContainer RootContainer { get; set; }
+
+        [PropertyHidden]
+        public abstract SilverEnvironmentState EnvironmentState { get; }
+
+        public abstract RootContainerType RootContainerType { get; set; }
+
+        /// <summary>
+        /// The registration id of the element shown on this surface.
+        /// </summary>
+        [PropertyHidden]
+        public string FormId { get; set; }
+
+        [PropertyHidden]
+        public string ElementRegistrationId
+        {
+            get { return FormId; }
+        }
+
+        [PropertyHidden]
+        public FormInputDataDescription[] InputData { get; set; }
+
+        [PropertyHidden]
+        public FormCustomRule[] CustomRules { get; set; }
+
+        [PropertyHidden]
+        public FormDataFlow[] DataFlows { get; set; }
+
+        /// <summary>
+        /// Pages cannot take a form background; forms, end forms and backgrounds can.
+        /// </summary>
+        [PropertyHidden]
+        public bool CanHaveFormBackground { get; set; }
+
+        [PropertyHidden]
+        public virtual bool IsPage
+        {
+            get { return !CanHaveFormBackground; }
+        }
+
+        [PropertyHidden]
+        public virtual bool IsForm
+        {
+            get { return CanHaveFormBackground; }
+        }
+
+        /// <summary>
+        /// The registration id of the form background drawn behind this form.
+        /// </summary>
+        [PropertyHidden]
+        public string FormBackgroundId
+        {
+            get { return formBackgroundId; }
+            set
+            {
+                if (formBackgroundId == value)
+                    return;
+                formBackgroundId = value;
+                OnPropertyChanged("FormBackgroundId");
+                RefreshFormBackground();
+            }
+        }
+
+        /// <summary>
+        /// Raised when the background changes, so the designer reloads the background it shows.
+        /// </summary>
+        public event EventHandler FormBackgroundChanged;
+
+        protected void RefreshFormBackground()
+        {
+            if (FormBackgroundChanged != null)
+                FormBackgroundChanged(this, EventArgs.Empty);
+        }
+
+        public bool AddChild(ISilverFormComponent child, Point location, Size offset)
+        {
+            ISilverFormContainer root = RootContainer;
+            if (root == null)
+                return false;
+            return root.AddChild(child, new GlobalPoint(this, location), new Point(offset.Width, offset.Height));
+        }
+
+        /// <summary>
+        /// All components on the surface: the root container and everything nested in it.
+        /// </summary>
+        public IEnumerable<ISilverFormComponent> GetComponents()
+        {
+            return RootContainer.EnumerateChildrenAndSelf();
+        }
+
+        public IEnumerable<ISilverFormComponent> FilterChildren(Predicate<ISilverFormComponent> verb)
+        {
+            return GetComponents().Where(c => verb(c));
+        }
+
+        [PropertyHidden]
+        public bool IsBusy
+        {
+            get { return GetComponents().OfType<SilverFormComponentBase>().Any(c => c.IsBusy); }
+        }
+
+        protected virtual void OnComponentAdded(ISilverFormContainer source, SilverFormContainerEventArgs args)
+        {
+            if (ComponentAdded != null)
+                ComponentAdded(source, args);
+        }
+
+        protected virtual void OnComponentRemoved(ISilverFormComponent target)
+        {
+            if (ComponentRemoved != null)
+                ComponentRemoved(RootContainer, new SilverFormContainerEventArgs(target));
+        }
+
+        protected void OnComponentAdorned(ISilverFormContainer source, SilverFormContainerEventArgs args)
+        {
+            if (ComponentSelected != null)
+                ComponentSelected(source, args);
+        }
+
+        protected void OnRootContainerChanged()
+        {
+            if (RootContainerChanged != null)
+                RootContainerChanged(this, EventArgs.Empty);
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Applies a changed design size; the surfaces that have one override this.
+        /// </summary>
+        protected virtual void UpdateSize()
+        {
+            InvalidateMeasure();
+        }
+
+        public virtual IAdornerLayer GetAdornerLayer()
+        {
+            return GetAdornerLayer("default");
+        }
+
+        /// <summary>
+        /// Layers are found by name among the surface's children and created on first request.
+        /// </summary>
+        public IAdornerLayer GetAdornerLayer(string id)
+        {
+            var layer = Children.OfType<FrameworkElement>().FirstOrDefault(ui => ui is IAdornerLayer && ui.Name == id) as IAdornerLayer;
+            if (layer == null)
+            {
+                var ui = new AdornerLayer
+                {
+                    Name = id,
+                    VerticalAlignment = VerticalAlignment.Stretch,
+                    HorizontalAlignment = HorizontalAlignment.Stretch,
+                    Width = double.NaN,
+                    Height = double.NaN
+                };
+                Children.Add(ui);
+                layer = ui;
+            }
+            return layer;
+        }
+
+        public virtual ValidationIssue[] GetValidationIssues()
+        {
+            List<ValidationIssue> issues = new List<ValidationIssue>();
+            foreach (IValidationSource source in (CustomRules ?? new FormCustomRule[0]).Cast<IValidationSource>().Concat(DataFlows ?? new FormDataFlow[0]))
+                if (source != null)
+                    issues.AddRange(source.GetValidationIssues() ?? new ValidationIssue[0]);
+            return issues.ToArray();
+        }
+
+        #region Persistence
+
+        public virtual void Read(ReadStream stream)
+        {
+            InputData = stream.GetValue<FormInputDataDescription[]>("InputData", null);
+            CustomRules = stream.GetValue<FormCustomRule[]>("CustomRules", null);
+            DataFlows = stream.GetValue<FormDataFlow[]>("DataFlows", null);
+            formBackgroundId = stream.GetValue<string>("FormBackgroundId", null);
+            ISilverFormContainer root = stream.GetValue<ISilverFormContainer>("RootContainer", null);
+            if (root != null)
+                RootContainer = root;
+        }
+
+        public virtual void Save(WriteStream stream)
+        {
+            stream.Add("InputData", InputData);
+            stream.Add("CustomRules", CustomRules);
+            stream.Add("DataFlows", DataFlows);
+            stream.Add("FormBackgroundId", formBackgroundId);
+            stream.Add("RootContainer", RootContainer);
+        }
+
+        public virtual void ReadComplete()
+        {
+            OnPropertyChanged("RootContainer");
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using Welnotec.Core;
+
+namespace Welnotec.PropertyEditorHost
+{
+    /// <summary>
+    /// The application class of the property editor host. SilverApplication starts it (settings, session,
+    /// libraries) and then initializes the Page root with its background worker, which opens the context
+    /// the host parameters name (entityId or contextId) in its context editor.
+    /// </summary>
+    public class App : SilverApplication
+    {
+        public App()
+        {
+            this.ApplicationName = "Welnotec";
+        }
+
+        protected override void CreateRootVisual(Action<UIElement> createRootVisualCallback)
+        {
+            createRootVisualCallback(new Page());
+        }
+
+        protected override void CreateHostedRootVisual(Action<UIElement> createRootVisualCallback)
+        {
+            this.CreateRootVisual(createRootVisualCallback);
+        }
+
+        protected override void OnApplicationInitialized()
+        {
+            this.PortalInitializationCompleted = true;
+        }
+    }
+}

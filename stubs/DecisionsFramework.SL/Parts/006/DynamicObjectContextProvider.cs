@@ -1,0 +1,116 @@
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the context provider of a dynamic
+// object (an object of a user-defined type). Its fields (Data) are property nodes under one category named after the
+// object's type, so each field's path is [category, field name]. Values are read from and written to the fields in
+// place; a field that holds an object opens a context of its own.
+using System.Collections;
+using System.Linq;
+using DecisionsFramework.Design.Flow.Mapping;
+using DecisionsFramework.ServiceLayer.Services.ContextData;
+
+namespace DecisionsFramework.Design.Properties
+{
+    public partial class DynamicObjectContextProvider : IContextProvider
+    {
+        public DynamicObjectContextProvider(DynamicObject target)
+        {
+            Target = target;
+        }
+
+        public DynamicObject Target { get; private set; }
+
+        public string ContextID
+        {
+            get { return null; }
+        }
+
+        public bool IsAsync
+        {
+            get { return false; }
+        }
+
+        public event ContextProviderNodeChangedHandler NodeChanged;
+        public event ContextProviderSubmitHandler BeforeSubmit;
+
+        private string CategoryName
+        {
+            get { return Target.Type != null && !string.IsNullOrEmpty(Target.Type.Name) ? Target.Type.Name : "Data"; }
+        }
+
+        private DataPair[] Fields
+        {
+            get { return (Target.Data ?? new DataPair[0]).Where(d => d != null).ToArray(); }
+        }
+
+        public ContextNode[] GetRootNodes()
+        {
+            return new ContextNode[] { new ContextCategoryNode { Name = CategoryName, DisplayName = CategoryName } };
+        }
+
+        public ContextNode[] GetChildrenNodes(string[] path)
+        {
+            if (path == null || path.Length == 0)
+                return GetRootNodes();
+            if (path.Length > 1)
+                return new ContextNode[0];
+            return Fields.Select((d, i) => (ContextNode)new ContextPropertyNode { Name = d.Name, DisplayName = d.Name, Order = i }).ToArray();
+        }
+
+        private DataPair GetField(string[] path)
+        {
+            string name = path == null || path.Length == 0 ? null : path[path.Length - 1];
+            DataPair field = Fields.FirstOrDefault(d => d.Name == name);
+            if (field == null)
+                throw new System.ArgumentException("The dynamic object has no field '" + name + "'", "path");
+            return field;
+        }
+
+        public object GetValue(params string[] path)
+        {
+            return GetField(path).OutputValue;
+        }
+
+        public void SetValue(string[] path, object value)
+        {
+            GetField(path).OutputValue = value;
+        }
+
+        public ValidationIssue[] GetInvalidReasons(string[] path)
+        {
+            return new ValidationIssue[0];
+        }
+
+        public object GetEditorConfigurationValue(string[] path, string key)
+        {
+            return null;
+        }
+
+        public T GetEditorConfigurationValue<T>(string[] path, string key)
+        {
+            return default(T);
+        }
+
+        private static IContextProvider ContextFor(object value)
+        {
+            if (value == null)
+                return null;
+            DynamicObject dynamicObject = value as DynamicObject;
+            return dynamicObject != null ? (IContextProvider)new DynamicObjectContextProvider(dynamicObject) : new ReflectionContextProvider(value);
+        }
+
+        public IContextProvider CreateContextForProperty(string[] path)
+        {
+            return ContextFor(GetValue(path));
+        }
+
+        public IContextProvider CreateContextForProperty(string[] path, int index)
+        {
+            return ContextFor(((IList)GetValue(path))[index]);
+        }
+
+        public void Submit()
+        {
+            ContextProviderSubmitHandler handler = BeforeSubmit;
+            if (handler != null) handler(this);
+        }
+    }
+}
