@@ -16,6 +16,24 @@ namespace NorbeTix.UI
     public static class Extenders
     {
         /// <summary>
+        /// The reasons of the issues, one per line (each with its detail after a colon when it has one).
+        /// </summary>
+        public static string BuildValidationIssuesMessage(DecisionsFramework.ValidationIssue[] issues)
+        {
+            System.Text.StringBuilder message = new System.Text.StringBuilder();
+            foreach (DecisionsFramework.ValidationIssue issue in issues ?? new DecisionsFramework.ValidationIssue[0])
+            {
+                if (issue == null)
+                    continue;
+                message.Append(issue.Reason);
+                if (!string.IsNullOrEmpty(issue.Detail))
+                    message.Append(": ").Append(issue.Detail);
+                message.AppendLine();
+            }
+            return message.ToString();
+        }
+
+        /// <summary>
         /// Verifies whether a <see cref="GlobalPoint"/> is inside a given element.
         /// </summary>
         /// <param name="location"><see cref="GlobalPoint"/> to verify.</param>

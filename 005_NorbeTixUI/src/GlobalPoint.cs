@@ -77,6 +77,16 @@ namespace NorbeTix.UI
 		}
 
 		/// <summary>
+		/// Moves the point by dx, dy in its source element's coordinates.
+		/// </summary>
+		public void Offset(double dx, double dy)
+		{
+			Point p = this.SourcePoint;
+			p.Offset(dx, dy);
+			this.SourcePoint = p;
+		}
+
+		/// <summary>
 		/// The point in the coordinates of target (null for the root visual).
 		/// </summary>
 		public virtual Point GetPoint(UIElement target)

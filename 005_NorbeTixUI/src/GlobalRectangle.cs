@@ -45,7 +45,13 @@ namespace NorbeTix.UI
 		public double Y { get { return this.GetRect(null).Y; } }
 
 		/// <summary>
-		/// The rectangle in target's coordinates (null for the root visual).
+		/// When set, the rectangle is cut to the part that lies inside Clip (for example a row cut
+		/// to the visible part of its grid).
+		/// </summary>
+		public GlobalRectangle Clip { get; set; }
+
+		/// <summary>
+		/// The rectangle in target's coordinates (null for the root visual), cut to Clip.
 		/// </summary>
 		public Rect GetRect(UIElement target)
 		{
@@ -54,16 +60,9 @@ namespace NorbeTix.UI
 				return source;
 			Point topLeft = GlobalPoint.Transform(this.SourceElement, target, source.TopLeft);
 			Point bottomRight = GlobalPoint.Transform(this.SourceElement, target, source.BottomRight);
-			return new Rect(topLeft, bottomRight);
-		}
-
-		/// <summary>
-		/// The part of this rectangle that lies inside clip, in target's coordinates.
-		/// </summary>
-		public Rect Clip(GlobalRectangle clip, UIElement target)
-		{
-			Rect r = this.GetRect(target);
-			r.Intersect(clip.GetRect(target));
+			Rect r = new Rect(topLeft, bottomRight);
+			if (this.Clip != null && this.Clip != this)
+				r.Intersect(this.Clip.GetRect(target));
 			return r;
 		}
 	}

@@ -36,6 +36,13 @@ namespace NorbeTix.UI
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.QueryDefinitionServiceClient QueryDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.QueryDefinitionServiceClient>(); } }
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseViewDefinitionServiceClient DatabaseViewDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseViewDefinitionServiceClient>(); } }
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseTableDefinitionServiceClient DatabaseTableDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseTableDefinitionServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.FileReference.FileReferenceServiceClient FileReferenceService { get { return Client<DecisionsFramework.ServiceLayer.Services.FileReference.FileReferenceServiceClient>(); } }
+		public static DecisionsFramework.Design.DataStructure.DataStructureServiceClient DataStructureService { get { return Client<DecisionsFramework.Design.DataStructure.DataStructureServiceClient>(); } }
+
+		/// <summary>
+		/// The same client as DataStructureService, under the name some callers use.
+		/// </summary>
+		public static DecisionsFramework.Design.DataStructure.DataStructureServiceClient DataStuctureService { get { return DataStructureService; } }
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseProcedureDefinitionServiceClient DatabaseProcedureDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseProcedureDefinitionServiceClient>(); } }
 	}
 }

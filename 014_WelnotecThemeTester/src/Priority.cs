@@ -1,8 +1,6 @@
 using Welnotec;
-using Welnotec.Designer;
 using System.Windows;
 using System.Windows.Controls;
-using Decisions.SL.UI;
 
 namespace Welnotec.ThemeTester
 {

@@ -8,12 +8,9 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Decisions.Repositories.ForScheduledActions;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.ConfigurationPopups;
-using NorbeTix.UI.Controls.Generation;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Controls.Workers;
 using NorbeTix.UI.Core.FormDesignerModel;
-using NorbeTix.UI.Core.ThemeManagerModel.ThemeItems;
 using NorbeTix.UI.Forms;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Utilities;
@@ -23,7 +20,6 @@ using DecisionsFramework.SL;
 using Welnotec.Components.Page.ReportViewer;
 using Welnotec.Controls.General.Browser;
 using Welnotec.Designers.Flows;
-using Welnotec.Designers.Flows.Composite;
 using Welnotec.Designers.Flows.Diagram;
 using Welnotec.Designers.Reports.Matrix;
 using System.Collections;
@@ -153,10 +149,10 @@ namespace Welnotec.ThemeTester
 				VerticalAlignment.Center;
 
 			embeddedContextMenu.MenuCorners =
-				Corners.LeftTop | Corners.LeftBottom;
+				Corners.UseTopLeft | Corners.UseBottomLeft;
 
 			embeddedContextMenu.TitleCorners =
-				Corners.RightTop;
+				Corners.UseTopRight;
 
 			embeddedContextMenu.HasTitle =
 				false;
@@ -206,10 +202,10 @@ namespace Welnotec.ThemeTester
 				VerticalAlignment.Center;
 
 			embeddedContextMenu.MenuCorners =
-				Corners.RightTop | Corners.RightBottom;
+				Corners.UseTopRight | Corners.UseBottomRight;
 
 			embeddedContextMenu.TitleCorners =
-				Corners.LeftTop;
+				Corners.UseTopLeft;
 
 			embeddedContextMenu.HasTitle =
 				false;
@@ -1622,7 +1618,7 @@ namespace Welnotec.ThemeTester
 		{
 			get
 			{
-				return SilverEnvironmentState.DesignMode;
+				return SilverEnvironmentState.Design;
 			}
 		}
 

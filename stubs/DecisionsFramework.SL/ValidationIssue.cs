@@ -32,7 +32,8 @@ namespace DecisionsFramework
         Warning,
         Error,
         AllErrors,
-        Critical
+        Critical,
+        Immediate
     }
 
     public partial interface IValidationSource

@@ -1421,6 +1421,14 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 				this.child = null;
 			}
 		}
+		/// <summary>
+		/// Where the shown menu is stuck to, or null when no menu is shown.
+		/// </summary>
+		public static GlobalPoint GetStickTo()
+		{
+			return IsMenuVisible ? ((ContextMenuView)ContextMenuView.menuHolder.Child).StickTo : null;
+		}
+
 		public static void HideMenu()
 		{
 			if (ContextMenuView.menuHolder != null && ContextMenuView.menuHolder.Child != null && ContextMenuView.menuHolder.Child is ContextMenuView)

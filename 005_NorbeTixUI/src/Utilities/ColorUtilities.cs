@@ -39,10 +39,31 @@ namespace NorbeTix.UI.Utilities
 		}
 
 		/// <summary>
+		/// As GetColorFromString(text); result tells whether the text was a color (else the color
+		/// is transparent).
+		/// </summary>
+		public static Color GetColorFromString(string text, out bool result)
+		{
+			result = false;
+			if (string.IsNullOrWhiteSpace(text))
+				return Colors.Transparent;
+			string trimmed = text.Trim();
+			if (trimmed.StartsWith("#"))
+			{
+				string hex = trimmed.Substring(1);
+				uint value;
+				result = (hex.Length == 3 || hex.Length == 6 || hex.Length == 8) && uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value);
+			}
+			else
+				result = typeof(Colors).GetProperty(trimmed, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase) != null;
+			return result ? GetColorFromString(trimmed) : Colors.Transparent;
+		}
+
+		/// <summary>
 		/// The brush painting the color: a solid brush, or a gradient from left to right (linear) or
 		/// from the centre out (radial). Null gives null.
 		/// </summary>
-		public static Brush GetBrush(DesignerColor color)
+		public static Brush GetBrush(this DesignerColor color)
 		{
 			if (color == null)
 				return null;
@@ -71,7 +92,7 @@ namespace NorbeTix.UI.Utilities
 	/// </summary>
 	public static class DesignerColorUtilities
 	{
-		public static Brush ConvertToBrush(DesignerColor color)
+		public static Brush ConvertToBrush(this DesignerColor color)
 		{
 			return ColorUtilities.GetBrush(color);
 		}

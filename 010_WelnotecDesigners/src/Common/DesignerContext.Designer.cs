@@ -182,7 +182,7 @@ namespace Welnotec.Designers.Common
         }
 
         /// <summary>Opens the toolbox panel of the sidebar.</summary>
-        protected void BringToolboxIntoView()
+        protected internal void BringToolboxIntoView()
         {
             SidebarItem toolbox = sidebarItems.FirstOrDefault(i => i is IToolboxTreeProvider);
             SidebarGroupView sidebar = Children.OfType<SidebarGroupView>().FirstOrDefault();

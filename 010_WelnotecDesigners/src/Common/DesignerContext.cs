@@ -285,7 +285,7 @@ namespace Welnotec.Designers.Common
         /// <summary>
         /// Shows a context in the property editor; kept until the editor exists when called early.
         /// </summary>
-        protected void SetContextBuilder(ContextBuilder builder)
+        protected internal void SetContextBuilder(ContextBuilder builder)
         {
             pendingContextBuilder = builder;
             if (contextEditor != null)

@@ -78,7 +78,7 @@ namespace Welnotec.Designers.Forms
             {
                 // The cached folder data for the background is cleared first, so that the refresh
                 // below fetches the changed entity rather than the stale cached copy.
-                LocalServices.LocalServicesHelper.CachingService.StoreFolderData(FormBackgroundId, null);
+                NorbeTix.UI.LocalServices.LocalServicesHelper.CachingService.StoreFolderData(FormBackgroundId, null);
 
                 RefreshFormBackground();
             }

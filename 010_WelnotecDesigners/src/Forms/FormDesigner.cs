@@ -594,7 +594,7 @@ namespace Welnotec.Designers.Forms
             else
             {
                 // Default position 10px to the left of the target.
-                location = GlobalRelativePoint.Create(target, -10, double.NaN, double.NaN, double.NaN);
+                location = GlobalRelativePoint.Create((UIElement)target, -10, double.NaN, double.NaN, double.NaN);
             }
 
             // Only show the menu if there is an item that's not disabled.

@@ -68,7 +68,7 @@ namespace Welnotec.Designers.Forms
         /// </summary>
         public IAdornerLayer GetAdornerLayer(String id)
         {
-            return CreateAdornerLayer<AdornerLayer>(id);
+            return CreateAdornerLayer<NorbeTix.UI.Adorners.AdornerLayer>(id);
         }
 
         #endregion

@@ -8,6 +8,7 @@ using NorbeTix.UI.Logging;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Workers;
 using DecisionsFramework;
+using DecisionsFramework.SL;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
@@ -99,7 +100,7 @@ namespace Welnotec.Designers.Forms
         {
             get
             {
-                return SilverEnvironmentState.PreviewMode;
+                return SilverEnvironmentState.Preview;
             }
         }
 

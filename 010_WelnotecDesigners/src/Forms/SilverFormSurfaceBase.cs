@@ -81,6 +81,22 @@ namespace Welnotec.Designers.Forms
         [PropertyHidden]
         public FormDataFlow[] DataFlows { get; set; }
 
+        private string formTitle;
+
+        /// <summary>
+        /// The title a window showing the form carries.
+        /// </summary>
+        [PropertyClassification(0, "Form Title", "Form")]
+        public string FormTitle
+        {
+            get { return formTitle; }
+            set
+            {
+                formTitle = value;
+                OnPropertyChanged("FormTitle");
+            }
+        }
+
         /// <summary>
         /// Pages cannot take a form background; forms, end forms and backgrounds can.
         /// </summary>
@@ -117,14 +133,40 @@ namespace Welnotec.Designers.Forms
         }
 
         /// <summary>
-        /// Raised when the background changes, so the designer reloads the background it shows.
+        /// The form background drawn behind this form's components, while one is set.
         /// </summary>
-        public event EventHandler FormBackgroundChanged;
+        [PropertyHidden]
+        public PreviewSurface BackgroundSurface { get; private set; }
 
+        /// <summary>
+        /// Prepares the background surface before it loads; by default it takes no input, so
+        /// clicks reach this form.
+        /// </summary>
+        protected virtual void SetupBackgroundSurface(PreviewSurface background)
+        {
+            background.IsHitTestVisible = false;
+        }
+
+        /// <summary>
+        /// Replaces the background shown behind the form with the one FormBackgroundId names; it
+        /// is loaded on a background worker.
+        /// </summary>
         protected void RefreshFormBackground()
         {
-            if (FormBackgroundChanged != null)
-                FormBackgroundChanged(this, EventArgs.Empty);
+            if (BackgroundSurface != null)
+            {
+                Children.Remove(BackgroundSurface);
+                BackgroundSurface = null;
+            }
+            if (!CanHaveFormBackground || string.IsNullOrWhiteSpace(FormBackgroundId))
+                return;
+
+            PreviewSurface background = new PreviewSurface("formBackground", new Dictionary<string, string> { { "registrationId", FormBackgroundId } });
+            SetupBackgroundSurface(background);
+            BackgroundSurface = background;
+            Panel.SetZIndex(background, -1);
+            Children.Add(background);
+            new NorbeTix.UI.Controls.Workers.BackgroundWorker(false).Start(background.Initialize);
         }
 
         public bool AddChild(ISilverFormComponent child, Point location, Size offset)
@@ -228,6 +270,31 @@ namespace Welnotec.Designers.Forms
             return issues.ToArray();
         }
 
+        /// <summary>
+        /// The elements this surface itself links to: its form background.
+        /// </summary>
+        public DecisionsFramework.Design.ElementUsageData[] GetElementUsages()
+        {
+            if (string.IsNullOrWhiteSpace(FormBackgroundId))
+                return new DecisionsFramework.Design.ElementUsageData[0];
+            return new[] { new DecisionsFramework.Design.ElementUsageData { ToEntityId = FormBackgroundId, Role = "FormBackground" } };
+        }
+
+        /// <summary>
+        /// Releases the components when the surface is closed: each is disposed and the root is
+        /// detached.
+        /// </summary>
+        public void Cleanup()
+        {
+            ISilverFormContainer root = RootContainer;
+            if (root == null)
+                return;
+            foreach (SilverFormComponentBase component in GetComponents().OfType<SilverFormComponentBase>().ToArray())
+                component.Dispose();
+            root.Surface = null;
+            Content = null;
+        }
+
         #region Persistence
 
         public virtual void Read(ReadStream stream)
@@ -236,6 +303,7 @@ namespace Welnotec.Designers.Forms
             CustomRules = stream.GetValue<FormCustomRule[]>("CustomRules", null);
             DataFlows = stream.GetValue<FormDataFlow[]>("DataFlows", null);
             formBackgroundId = stream.GetValue<string>("FormBackgroundId", null);
+            formTitle = stream.GetValue<string>("FormTitle", null);
             ISilverFormContainer root = stream.GetValue<ISilverFormContainer>("RootContainer", null);
             if (root != null)
                 RootContainer = root;
@@ -247,6 +315,7 @@ namespace Welnotec.Designers.Forms
             stream.Add("CustomRules", CustomRules);
             stream.Add("DataFlows", DataFlows);
             stream.Add("FormBackgroundId", formBackgroundId);
+            stream.Add("FormTitle", formTitle);
             stream.Add("RootContainer", RootContainer);
         }
 

@@ -1,9 +1,7 @@
 using NorbeTix.UI.Tree;
 using System.Windows;
 using DecisionsFramework.Design.Report;
-using DecisionsFramework.Design.Report.Elements;
 using DecisionsFramework.Design.Report.Service;
-using DecisionsFramework.Design.Report.Elements.Matrix;
 using Welnotec.Designers.Reports.ToolBox;
 
 namespace Welnotec.Designers.Reports

@@ -180,7 +180,7 @@ namespace Welnotec.Designers.Reports
 		DataSourceNode IToolboxLoader.BuildDataSourceNode(ReportElementInfo element, bool isActive, bool isExpandable)
 		{
 			// isActive is not passed on; the node is always built as inactive.
-			DataSourceNode node = new DataSourceNode(this, element.ElementRegistrationID, element.Name, false, isExpandable);
+			DataSourceNode node = new DataSourceNode(this, element.ElementRegistrationID, element.Name, isActive, isExpandable);
 			node.ReportElementHandler = this.ReportElementHandler;
 			return node;
 		}

@@ -26,6 +26,37 @@ namespace NorbeTix.UI.Controls.DataGrid
 		/// </summary>
 		public Action RefreshCallback { get; set; }
 
+		/// <summary>
+		/// The index of the selected row in the view, or -1.
+		/// </summary>
+		public int SelectedIndex
+		{
+			get { return Grid != null ? Grid.SelectedIndex : -1; }
+			set
+			{
+				if (Grid != null)
+					Grid.SelectedIndex = value;
+			}
+		}
+
+		/// <summary>
+		/// The theme style key of the wrapped grid (same as StyleKey).
+		/// </summary>
+		public string GridStyleKey
+		{
+			get { return StyleKey; }
+			set { StyleKey = value; }
+		}
+
+		/// <summary>
+		/// Selects every row (with multiple selection allowed).
+		/// </summary>
+		public void SelectAll()
+		{
+			if (Grid != null && AllowMultipleSelection)
+				Grid.SelectAll();
+		}
+
 		public int ColumnCount
 		{
 			get { return Columns.Count; }

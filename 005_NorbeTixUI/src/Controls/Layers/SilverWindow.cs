@@ -6,7 +6,7 @@ namespace NorbeTix.UI.Controls.Layers
 	/// <summary>
 	/// A movable window showing an element, in the window layers.
 	/// </summary>
-	public class SilverWindow : SilverWindowBase
+	public class SilverWindow : SilverWindowBase, NorbeTix.UI.Providers.IProvider<SilverWindowContent>
 	{
 		public SilverWindow(FrameworkElement content)
 			: base(content)
@@ -16,6 +16,11 @@ namespace NorbeTix.UI.Controls.Layers
 		}
 
 		public bool CanMove { get; set; }
+
+		public SilverWindowContent GetProvidedStuff()
+		{
+			return new SilverWindowContent(this);
+		}
 
 		/// <summary>
 		/// Maximizes the window that shows the element.

@@ -41,5 +41,23 @@ namespace NorbeTix.UI.Controls.RichText
             // Read-only because this control only displays content loaded from Xml.
             this.IsReadOnly = true;
         }
+
+        /// <summary>
+        /// Wrap breaks the text at the control's width; NoWrap keeps each paragraph on one line.
+        /// </summary>
+        public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register( "TextWrapping", typeof( TextWrapping ), typeof( RichTextBlock ), new PropertyMetadata( TextWrapping.Wrap, OnTextWrappingChanged ) );
+
+        public TextWrapping TextWrapping
+        {
+            get { return (TextWrapping)GetValue( TextWrappingProperty ); }
+            set { this.SetValue( TextWrappingProperty, value ); }
+        }
+
+        static void OnTextWrappingChanged( DependencyObject dependecyObject, DependencyPropertyChangedEventArgs e )
+        {
+            var block = dependecyObject as RichTextBlock;
+            if ( block != null && block.Document != null )
+                block.Document.PageWidth = (TextWrapping)e.NewValue == TextWrapping.NoWrap ? 100000 : double.NaN;
+        }
     }
 }

@@ -3,6 +3,7 @@ using DecisionsFramework.Design.Page;
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using NorbeTix.UI.Forms;
+using NorbeTix.UI.Export;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
@@ -13,7 +14,7 @@ using System.Windows.Browser;
 
 namespace Welnotec.Designers.Forms.Containers
 {
-    public sealed class PageTemplateContent : NorbeTix.UI.Forms.SilverFormComponentBase, DecisionsFramework.Design.Page.IPrintExport
+    public sealed class PageTemplateContent : NorbeTix.UI.Forms.SilverFormComponentBase, NorbeTix.UI.Export.IPrintExport
     {
         public PageTemplateContent()
         {

@@ -494,7 +494,7 @@ namespace Welnotec.Designers.Forms.Containers
             {
                 feedback = new SilverFeedback();
 
-                GlobalRectangle r = new GlobalRectangle(component);
+                GlobalRectangle r = new GlobalRectangle((UIElement)component);
 
                 Rect actual = r.GetRect(panel);
 

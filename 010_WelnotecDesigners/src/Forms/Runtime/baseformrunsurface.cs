@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using DecisionsFramework;
+using DecisionsFramework.Design.Form;
 using DecisionsFramework.SL;
 using NorbeTix.UI.Forms;
 using DecisionsFramework.Design.Flow.Mapping;
@@ -408,7 +409,7 @@ namespace Welnotec.Designers.Forms.Runtime
 
         public void ProvidedValueChanged(ISilverFormComponent component)
         {
-            this.RaiseEvents(component, FormDesignerModel.SilverFormEvents.ValueChanged);
+            this.RaiseEvents(component, NorbeTix.UI.Core.FormDesignerModel.SilverFormEvents.ValueChanged);
         }
 
         /// <summary>
@@ -421,7 +422,7 @@ namespace Welnotec.Designers.Forms.Runtime
                 return;
 
             // If we have a component here, we are either a postback button or we are on form load
-            if (component is ISilverFormPostbackComponent && (events ?? new SilverFormEvent[0]).Any(e => e.Name == FormDesignerModel.SilverFormEvents.Click.Name))
+            if (component is ISilverFormPostbackComponent && (events ?? new SilverFormEvent[0]).Any(e => e.Name == NorbeTix.UI.Core.FormDesignerModel.SilverFormEvents.Click.Name))
             {
                 this.postbackButtonsHistory.Add(component.ComponentName); // Here we keep track of how people reached this form
             }

@@ -136,7 +136,7 @@ namespace Welnotec.Designers.Forms.Toolbox
 
     sealed class ToolboxRootNode : SilverNodeModelBase<ToolboxRootModel>
     {
-        public ToolboxRootNode(string elementType, string currentFolderId, SilverFormSurfaceBase surface, bool addFlowData, string flowSessionId = "", string flowStepId = "", Func<ISilverNodeModel, bool> filter = null)
+        public ToolboxRootNode(string elementType, string currentFolderId, SilverFormSurfaceBase surface = null, bool addFlowData = false, string flowSessionId = "", string flowStepId = "", Func<ISilverNodeModel, bool> filter = null)
             : base(new ToolboxRootModel(elementType, currentFolderId, surface, addFlowData, flowSessionId, flowStepId, filter))
         { 
         }

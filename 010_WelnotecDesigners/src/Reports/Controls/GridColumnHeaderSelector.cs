@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using NorbeTix.UI.Controls.Primitives;
 using NorbeTix.UI.Providers;
 
 namespace Welnotec.Designers.Reports.Controls

@@ -819,7 +819,7 @@ namespace Welnotec.Designers.Reports.Controls
                 // grouping appears only once, at index 0, in the list given to the dialog.
                 if ( firstGrouping != null &&
                      s.FieldName == firstGrouping.FieldName &&
-                     s.CalculationType == firstGrouping.CalculationType &&
+                     s.TypeOfCalc == firstGrouping.TypeOfCalc &&
                      s.OutputName == firstGrouping.OutputName )
                     continue;
 

@@ -1,5 +1,4 @@
 using NorbeTix.UI.Controls.RichText;
-using NorbeTix.UI.Controls.Window;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;

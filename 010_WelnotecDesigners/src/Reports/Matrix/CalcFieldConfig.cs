@@ -12,7 +12,6 @@ using System.Windows.Media.Animation;
 using Welnotec.Components;
 using Welnotec.Components.Page;
 using NorbeTix.UI.Controls;
-using DecisionsFramework.ServiceClient;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using System.Windows.Controls.Primitives;

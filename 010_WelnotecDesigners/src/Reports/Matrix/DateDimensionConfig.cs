@@ -10,7 +10,6 @@ using Welnotec.Components;
 using Welnotec.Components.Page;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Report.Matrix.Dimensions;
-using DecisionsFramework.ServiceClient;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using System.Reflection;

@@ -5,7 +5,6 @@ namespace Welnotec.Designers.Reports.Matrix
     using DecisionsFramework.Design.Report.Service.Comunication;
     using NorbeTix.UI;
     using NorbeTix.UI.Providers;
-    using CD;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Matrix.Dimensions;
 using DecisionsFramework.Design.Report.Service.Comunication;
-using DecisionsFramework.ServiceLayer.Actions.TypeConversions;
 using NorbeTix.UI.Controls;
 using Welnotec.Designers.Reports.Matrix.Editors;
 

@@ -43,7 +43,7 @@ namespace Welnotec.Designers.Reports.QuickAdd
                 tree.RootModelNode = 
                     categoryType.Value == ReportingCategoryType.CalculatedColumn ? 
                         new QuickAddColumnsNodeModel(this.designer.ReportContextId) : 
-                        (NorbeTix.UI.Tree.ISilverNodeModel)new ToolboxCategoryRootNode(categoryType.Value, this.designer.ToolboxLoader, false);
+                        (NorbeTix.UI.Tree.ISilverNodeModel)new ReportCategoryRootNode(categoryType.Value, this.designer.ToolboxLoader, false);
             }
 
             tree.SelectedNodeChanged += OnTreeSelectedNodeChanged;

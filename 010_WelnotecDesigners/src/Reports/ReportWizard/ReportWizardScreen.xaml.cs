@@ -18,11 +18,9 @@ using Welnotec.Designers.Reports.ReportWizard.Controls;
 using System.Collections.ObjectModel;
 using DecisionsFramework.SL;
 using DecisionsFramework.Data.ORMapper;
-using NorbeTix.UI.HubProviderWrapper;
 using System.Collections.Generic;
 using DecisionsFramework.Utilities;
 using Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps;
-using NorbeTix.HubProvider;
 using DecisionsFramework.ServiceLayer.Utilities;
 
 namespace Welnotec.Designers.Reports.ReportWizard

@@ -1,5 +1,3 @@
-using DecisionsFramework.Design.Flow.Service.ActiveFields;
-using DecisionsFramework.Design.Flow.Service.Documents.Fields;
 using DecisionsFramework.ServiceLayer;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.SL;

@@ -9,7 +9,7 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Charting;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Widget;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;

@@ -2,7 +2,6 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.SL;
-using Welnotec.Designers.Documents;
 using Welnotec.Designers.Flows;
 using System;
 using System.Windows.Browser;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.Actions.Flow;
 using NorbeTix.UI.ServerContent;
 using NorbeTix.UI.Tools;
 using DecisionsFramework.Design.Flow;

@@ -4,7 +4,6 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Utilities;
-using Welnotec.Designers.Utilities;
 
 namespace Welnotec.Host.Actions.Handlers
 {

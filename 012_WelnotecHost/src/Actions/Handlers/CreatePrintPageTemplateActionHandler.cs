@@ -14,8 +14,6 @@ using DecisionsFramework.Utilities;
 using SL = DecisionsFramework.SL;
 using Design = DecisionsFramework.Design.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
-using Welnotec.Hosts.Flow;
-using Welnotec.Designers.Utilities;
 using System.Collections.Generic;
 using Welnotec.Host.LocalServices;
 using DecisionsFramework.Design.Flow.Mapping;

@@ -1,5 +1,4 @@
 using System;
-using Welnotec.Designers.EndStep;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Utilities;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DecisionsFramework.ServiceLayer.Actions;
 using NorbeTix.UI.Actions.Interfaces;
-using Welnotec.Designers.UserContext;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI;

@@ -2,8 +2,6 @@ using System;
 using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
-using Welnotec.Designers.Flow;
-using Welnotec.Designers.Flow.RunFlowHandler;
 using Welnotec.Host.Actions.UI;
 
 namespace Welnotec.Host.Actions.Handlers

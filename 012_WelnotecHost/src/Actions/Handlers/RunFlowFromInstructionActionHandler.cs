@@ -4,7 +4,6 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Dialogs;
 using System.ServiceModel;
-using Welnotec.Designers.Flow;
 using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.SL;
 

@@ -2,9 +2,7 @@ using System;
 using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
-using Welnotec.Designers.Flow;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
-using Welnotec.Designers.Flow.RunFlowHandler;
 
 namespace Welnotec.Host.Actions.Handlers
 {

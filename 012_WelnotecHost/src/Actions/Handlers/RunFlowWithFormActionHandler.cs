@@ -1,6 +1,5 @@
 using System;
 using NorbeTix.UI.Actions.Handlers;
-using Welnotec.Designers.Flow;
 using DecisionsFramework.Design.Form;
 using DecisionsFramework.ServiceLayer.Actions;
 
@@ -17,7 +16,7 @@ namespace Welnotec.Host.Actions.Handlers
                 throw new ArgumentException("action must be an RunFlowWithFormAction");
 
             RunFlowWithFormAction formAction = (RunFlowWithFormAction)action;
-            Designers.Flow.RunFlowHandler.ShowDesignersHelper.ShowRunFlowWithForm(formAction.Intruction, base.OnExecutionCompleted);
+            ShowDesignersHelper.ShowRunFlowWithForm(formAction.Intruction, base.OnExecutionCompleted);
         }
 
     }

@@ -1,11 +1,9 @@
 using System;
 using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
-using Welnotec.Designers.Flow;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.Folder.FolderUserActions;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
-using Welnotec.Designers.Flow.RunFlowHandler;
 
 namespace Welnotec.Host.Actions.Handlers
 {

@@ -4,11 +4,9 @@ using NorbeTix.UI.Actions.Handlers;
 using NorbeTix.UI.Actions.Interfaces;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
-using Welnotec.Designers.Flow;
 using DecisionsFramework.ServiceLayer.Services.Folder.FolderUserActions;
 using System.Windows.Controls;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
-using Welnotec.Designers.Flow.RunFlowHandler;
 
 namespace Welnotec.Host.Actions.Handlers
 {

@@ -26,6 +26,10 @@ namespace DecisionsFramework.Design.Properties
     {
         EditButton,
         Basic,
-        Full
+        Full,
+        ActionEditor,
+        EvaluateEditor,
+        InstanceAction,
+        MenuAction
     }
 }

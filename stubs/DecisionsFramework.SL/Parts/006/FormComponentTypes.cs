@@ -46,7 +46,7 @@ namespace DecisionsFramework.Design.Flow.CoreSteps.Metro
         public string Text { get; set; }
         public decimal FontSize { get; set; }
         public string FontFamily { get; set; }
-        public string FontColor { get; set; }
+        public NorbeTix.UI.Utilities.DesignerColor FontColor { get; set; }
         public TileVerticalAlign VerticalAlign { get; set; }
         public TileHorizontalAlign HorizontalAlign { get; set; }
     }

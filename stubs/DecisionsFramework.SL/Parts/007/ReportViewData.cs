@@ -21,7 +21,11 @@ namespace DecisionsFramework.Design.Report
         Blurb,
         Text,
         Calendar,
-        Cells
+        Cells,
+        BlurbSummaryFromMatrix,
+        TextSummaryFromMatrix,
+        CellSummaryFromMatrix,
+        CalendarSummaryFromMatrix
     }
 
     /// <summary>What a report does with a group of selected rows.</summary>
@@ -54,7 +58,8 @@ namespace DecisionsFramework.Design.Report.SubcalcFields
 {
     public enum CalculationType
     {
-        Count
+        Count,
+        GroupedBy
     }
 
     public partial class SubCalcFieldDefinition

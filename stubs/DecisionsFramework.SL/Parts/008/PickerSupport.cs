@@ -32,6 +32,12 @@ namespace DecisionsFramework.Utilities
         {
             return (T)Enum.Parse(typeof(T), name, false);
         }
+
+        /// <summary>The member of enum T with the same name as the given value of another enum.</summary>
+        public static T Translate<T>(Enum value)
+        {
+            return (T)Enum.Parse(typeof(T), value.ToString(), false);
+        }
     }
 }
 

@@ -21,6 +21,17 @@ namespace DecisionsFramework.Design.Report
     }
 }
 
+namespace DecisionsFramework.Design.Report.Matrix
+{
+    public partial class Output
+    {
+        /// <summary>Why the matrix could not be computed; empty when it was.</summary>
+        public string Error { get; set; }
+        /// <summary>True when the data had more rows than the matrix may use.</summary>
+        public bool DataLimitExceed { get; set; }
+    }
+}
+
 namespace DecisionsFramework.Design.Report.Service.Comunication
 {
     /// <summary>The kinds of elements a report is built from.</summary>
@@ -29,7 +40,9 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         DataSource,
         Filter,
         DataFilter,
-        Data
+        Data,
+        ReportFilter,
+        CalculatedColumn
     }
 
     /// <summary>A field a data source of the report offers.</summary>
@@ -62,14 +75,20 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         public bool IsUsed { get; set; }
     }
 
+    /// <summary>A report result as a grid shows it: its columns and rows, grouping and subtotals.</summary>
+    public partial class ViewReportResultData : ResultData
+    {
+        public string[] ClientGroupBy { get; set; }
+        public DecisionsFramework.Design.Report.SubcalcFields.SubCalcFieldDefinition[] SubTotals { get; set; }
+    }
+
     /// <summary>The preview of the report being designed, with its settings.</summary>
-    public partial class DesignReportResultData : ResultData
+    public partial class DesignReportResultData : ViewReportResultData
     {
         public string Name { get; set; }
         public int TotalRows { get; set; }
         public string SQLText { get; set; }
-        public string[] ClientGroupBy { get; set; }
-        public DecisionsFramework.Design.Report.SubcalcFields.SubCalcFieldDefinition[] SubTotals { get; set; }
+        public DecisionsFramework.Design.Report.ChartInfo[] Charts { get; set; }
         public ReportFieldInfo[] InlineFields { get; set; }
         public DecisionsFramework.Design.Report.Matrix.IntersectionTemplate.TableTemplate CellTemplate { get; set; }
         public DecisionsFramework.Design.Report.Matrix.Output ReportAggregationData { get; set; }
@@ -122,6 +141,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
     /// <summary>The designer's client-side state of a report (summaries and which views show), saved with it.</summary>
     public partial class ReportClientData
     {
+        public string[] GroupedCols { get; set; }
         public string SummaryMergeData { get; set; }
         public string TextMergeData { get; set; }
         public string BlurbMergeData { get; set; }
@@ -160,5 +180,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
     /// <summary>A folder of the report designer's toolbox tree.</summary>
     public partial class ReportDesignerFolderInfo
     {
+        public string FolderId { get; set; }
+        public ReportElementInfo[] Elements { get; set; }
     }
 }

@@ -121,6 +121,14 @@ namespace DecisionsFramework.Design.Properties
         }
     }
 
+    public partial class PropertyEditorAttribute
+    {
+        public PropertyEditorAttribute(Type editorType)
+            : this(editorType == null ? null : editorType.FullName)
+        {
+        }
+    }
+
     public partial class NumericEditorAttribute
     {
         public bool IsNullable { get; set; }

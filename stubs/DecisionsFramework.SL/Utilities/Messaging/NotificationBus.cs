@@ -42,7 +42,8 @@ namespace DecisionsFramework.Utilities.Messaging
         /// <summary>On the UI thread, before Send returns.</summary>
         BlockingOnMainThread = UIThread,
         /// <summary>On the UI thread.</summary>
-        SafeThread = UIThread
+        SafeThread = UIThread,
+        Default = UIThread
     }
 
     public partial interface INotificationBus

@@ -1,4 +1,5 @@
 using System;
+using NorbeTix.UI.Export;
 using DecisionsFramework.Design.Form;
 using DecisionsFramework.Design.Page;
 using DecisionsFramework.Utilities;

@@ -6,7 +6,6 @@ using Welnotec.Components;
 using System.Windows.Media.Effects;
 using System.Windows.Media;
 using DecisionsFramework.Design.Report.Matrix;
-using DecisionsFramework.Design.Report.Matrix.Layout;
 using System.Windows.Ink;
 using Welnotec.Controls;
 using DecisionsFramework.Design.Report.Matrix.Dimensions;

@@ -9,7 +9,6 @@ using DecisionsFramework.Design.Properties;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Core;
 using DecisionsFramework;
-using WelnotecCommon.Controls;
 
 namespace Welnotec.Designers.Reports.Matrix.Editors
 {

@@ -1,13 +1,7 @@
 using System;
-using Decisions.Designers.Properties;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework;
-using Decisions.Forms.Controls.PropertyEditing.Editors;
 using DecisionsFramework.Design.Report.Matrix.Dimensions;
-using Decisions.Forms.Controls.PropertyEditing;
-using Decisions.Forms.Controls.Reports;
-using Decisions.Forms.Design.ReportDesigner;
-using Decisions.Utilities;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Matrix;

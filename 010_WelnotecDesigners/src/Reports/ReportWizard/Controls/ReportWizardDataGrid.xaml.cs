@@ -8,7 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls.RichText;
-using NorbeTix.UI.SilverServices;
+using SilverServices = NorbeTix.UI.SilverServices;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Service;
 using DecisionsFramework.Design.Report.Service.Comunication;

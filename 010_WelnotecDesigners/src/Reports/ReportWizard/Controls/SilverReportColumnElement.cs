@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using Welnotec.Designers.Reports.Components;
 using Welnotec.Designers.Reports.ToolBox;

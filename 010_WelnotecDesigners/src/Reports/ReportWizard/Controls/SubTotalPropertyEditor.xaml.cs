@@ -10,7 +10,6 @@ using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Core;
 using DecisionsFramework.Design.Properties;
-using DecisionsFramework.Utilities.Serialization;
 using NorbeTix.UI;
 
 namespace Welnotec.Designers.Reports.ReportWizard.Controls {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using DecisionsFramework.Design.Report.Service.Comunication;
-using DecisionsFramework.Design.Report.Service.Comunication.Filters;
 using Welnotec.Designers.Reports.Components;
 using Welnotec.Designers.Reports.ToolBox;
 using SilverControls = NorbeTix.UI.Controls;

@@ -4,7 +4,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Welnotec.Designers.Reports.Controls;
 using DecisionsFramework.Design.Report.Service.Comunication;
-using DecisionsFramework.ServiceLayer.Actions.Logging;
 using DecisionsFramework.Design.Report.Service;
 using NorbeTix.UI.Core;
 

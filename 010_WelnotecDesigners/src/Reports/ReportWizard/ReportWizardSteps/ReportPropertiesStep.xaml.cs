@@ -6,7 +6,8 @@ using System.Windows.Shapes;
 using Welnotec.Designers.Reports.Controls;
 using DecisionsFramework.Data.ORMapper;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.SilverServices;
+using static NorbeTix.UI.SilverServices;
+using SilverServices = NorbeTix.UI.SilverServices;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using System.Windows.Media.Imaging;
 using ImageTools.IO.Png;
@@ -21,7 +22,6 @@ using System.Collections.Generic;
 using DecisionsFramework.Utilities;
 using Welnotec.Editors.Controls;
 using System.IO;
-using DecisionsFramework.ServiceLayer.Utilities.Security;
 using NorbeTix.UI.Controls;
 
 namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps

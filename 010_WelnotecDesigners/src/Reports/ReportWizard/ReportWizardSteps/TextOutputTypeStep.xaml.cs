@@ -1,10 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI.Dialogs;
-using Welnotec.UI.WindowsDesigner;
-using welnotec.DataSet;
-using welnotec.designers;
-using welnotec.windows;
 
 
 namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps

@@ -2,12 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Controls.RichText;
-using welnotec.DataSet;
-using welnotec.designers;
-using welnotec.controls;
-using Welnotec.UI.WindowsDesigner;
 using Welnotec.Designers.Reports.Controls;
-using welnotec.windows;
 
 namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 {

@@ -6,8 +6,6 @@ using NorbeTix.UI.Controls.ColorPicker;
 using System.Windows.Controls.Primitives;
 using DecisionsFramework.Design.Report.Matrix.IntersectionTemplate;
 using DecisionsFramework.ServiceLayer.Utilities;
-using DecisionsFramework.Design.ProcessData.DataTypes;
-using Welnotec.Designers.Reports.Utilities;
 using NorbeTix.UI.Controls.RichText;
 
 namespace Welnotec.Designers.Reports.Templates.Views

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Welnotec.Designers.Reports.Entities;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

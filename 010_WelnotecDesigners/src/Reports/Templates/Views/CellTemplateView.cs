@@ -175,7 +175,7 @@ namespace Welnotec.Designers.Reports.Templates.Views
             presenter = this.GetTemplateChild("Presenter") as Panel;
             // The designer is looked up when the template is applied, so before that point the
             // menu actions and flags see it as null.
-            designer = Extenders.GetProvidedStuff<TableTemplateDesigner>(this);
+            designer = NorbeTix.UI.Extenders.GetProvidedStuff<TableTemplateDesigner>(this);
             gridPresenter = this.GetTemplateChild("GridPresenter") as Grid;
             // Render runs here as well as on model change, because a model set before the template
             // exists finds no presenter and renders nothing.

@@ -17,6 +17,8 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         Tab,
         ScrollViewer,
         ObjectFull,
-        ActionStepEditor
+        ActionStepEditor,
+        AllProperties,
+        ActionEditor
     }
 }
