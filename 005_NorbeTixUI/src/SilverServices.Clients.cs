@@ -36,6 +36,12 @@ namespace NorbeTix.UI
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.QueryDefinitionServiceClient QueryDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.QueryDefinitionServiceClient>(); } }
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseViewDefinitionServiceClient DatabaseViewDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseViewDefinitionServiceClient>(); } }
 		public static DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseTableDefinitionServiceClient DatabaseTableDefinitionService { get { return Client<DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.DatabaseTableDefinitionServiceClient>(); } }
+		public static DecisionsFramework.Design.Report.Service.ReportViewServiceClient ReportViewService { get { return Client<DecisionsFramework.Design.Report.Service.ReportViewServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Notifications.NotificationServiceClient NotificationService { get { return Client<DecisionsFramework.ServiceLayer.Services.Notifications.NotificationServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.KnowledgeBase.KnowledgeBaseServiceClient KnowledgeBaseService { get { return Client<DecisionsFramework.ServiceLayer.Services.KnowledgeBase.KnowledgeBaseServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.PopularEntities.PopularEntitiesServiceClient PopularEntitiesService { get { return Client<DecisionsFramework.ServiceLayer.Services.PopularEntities.PopularEntitiesServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Comment.CommentServiceClient CommentService { get { return Client<DecisionsFramework.ServiceLayer.Services.Comment.CommentServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Accounts.GroupServiceClient GroupService { get { return Client<DecisionsFramework.ServiceLayer.Services.Accounts.GroupServiceClient>(); } }
 		public static DecisionsFramework.ServiceLayer.Services.FileReference.FileReferenceServiceClient FileReferenceService { get { return Client<DecisionsFramework.ServiceLayer.Services.FileReference.FileReferenceServiceClient>(); } }
 		public static DecisionsFramework.Design.DataStructure.DataStructureServiceClient DataStructureService { get { return Client<DecisionsFramework.Design.DataStructure.DataStructureServiceClient>(); } }
 

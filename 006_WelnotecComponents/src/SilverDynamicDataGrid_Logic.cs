@@ -722,7 +722,7 @@ namespace Welnotec.Components
             // afterwards. The preselection is applied after the grid is bound, by RowId.
             this.gridDataSource = new ObservableCollection<ReportRow>(rows);
 
-            this.TypedContent.InitializeGrid(columns, this.gridDataSource);
+            this.TypedContent.InitializeGrid(columns, this.gridDataSource, null);
 
             if (this.SelectAll)
                 this.TypedContent.SelectAll();

@@ -20,6 +20,7 @@ using NorbeTix.UI.Controls;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.ServiceLayer.Services.ResourceAllocation;
+using DecisionsFramework.SL;
 
 namespace Welnotec.Components.Page
 {

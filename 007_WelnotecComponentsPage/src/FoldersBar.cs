@@ -31,6 +31,7 @@ using DecisionsFramework.Design.UrlNavigationSystem.Configuration;
 using DecisionsFramework.Design.ContextData;
 using DecisionsFramework.Security.RightsManagment.ObjectRights;
 using NorbeTix.UI.Controls.RichText;
+using DecisionsFramework.Design;
 
 namespace Welnotec.Components.Page
 {

@@ -58,6 +58,7 @@ namespace Welnotec.Components.Page
 		private List<string> typesVal = new List<string>();
 		private ObservableCollection<SuggestionEntity> entityitems;
 		private EntityTypeInfo[] typesToSearch;
+		private static DecisionsFramework.ServiceLayer.Services.Portal.PortalSettings portalSettings;
 
 		[StringList("AllTypes")]
 		[WritableValue]

@@ -72,10 +72,10 @@ namespace Welnotec.Components.Page
                 LabelAlignment labelAlignment = this.LabelAlignment;
                 switch (labelAlignment)
                 {
-                    case Components.LabelAlignment.Left:
+                    case Welnotec.Components.LabelAlignment.Left:
                         this.link.HorizontalAlignment = HorizontalAlignment.Left;
                         break;
-                    case Components.LabelAlignment.right:
+                    case Welnotec.Components.LabelAlignment.Right:
                         this.link.HorizontalAlignment = HorizontalAlignment.Right;
                         break;
                     default:
@@ -88,10 +88,10 @@ namespace Welnotec.Components.Page
                 LabelVerticalAlignment labelVerticalAlignment = this.LabelVerticalAlignment;
                 switch (labelVerticalAlignment)
                 {
-                    case Components.LabelVerticalAlignment.top:
+                    case Welnotec.Components.LabelVerticalAlignment.Top:
                         this.link.VerticalAlignment = VerticalAlignment.Top;
                         break;
-                    case Components.LabelVerticalAlignment.bottom:
+                    case Welnotec.Components.LabelVerticalAlignment.Bottom:
                         this.link.VerticalAlignment = VerticalAlignment.Bottom;
                         break;
                     default:

@@ -18,6 +18,7 @@ using Welnotec.Components;
 using static NorbeTix.UI.SilverServices;
 using ImageTools;
 using ImageTools.IO.Png;
+using NorbeTix.UI;
 
 namespace Welnotec.Components.Page
 {

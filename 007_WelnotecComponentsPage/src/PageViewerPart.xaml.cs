@@ -21,6 +21,7 @@ namespace Welnotec.Components.Page
     using System.Windows;
     using System.Windows.Controls;
     using Welnotec.Editors.Attributes;
+    using SilverTextBlock = NorbeTix.UI.Controls.SilverTextBlock;
 
     public partial class PageViewerPart : SilverPart, IElementLinkProvider, IValidationSource
     {

@@ -10,6 +10,7 @@ using System.Windows.Browser;
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.Design.Page;
 using NorbeTix.UI.Export;
+using DecisionsFramework.Design.Properties;
 
 namespace Welnotec.Components.Page
 {

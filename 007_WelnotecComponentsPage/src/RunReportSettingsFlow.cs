@@ -28,6 +28,7 @@ namespace Welnotec.Components.Page
     using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
     using DecisionsFramework.Utilities.Messaging;
     using DecisionsFramework.Interface.Services;
+    using Extenders = NorbeTix.UI.Extenders;
 
     /// <summary>
     /// Report toolbar button that starts a flow on the server, copies its results into the page

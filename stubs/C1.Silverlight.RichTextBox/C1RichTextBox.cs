@@ -9,7 +9,7 @@ using C1.Silverlight.SpellChecker;
 
 namespace C1.Silverlight.RichTextBox
 {
-    public class C1RichTextBox : Control
+    public partial class C1RichTextBox : Control
     {
         public static readonly DependencyProperty HtmlProperty =
             DependencyProperty.Register("Html", typeof(string), typeof(C1RichTextBox), new PropertyMetadata(string.Empty, OnContentChanged));

@@ -33,7 +33,9 @@ namespace DecisionsFramework
         Error,
         AllErrors,
         Critical,
-        Immediate
+        Immediate,
+        /// <summary>An issue that makes the object invalid (the breaking level).</summary>
+        Invalid = Break
     }
 
     public partial interface IValidationSource

@@ -92,6 +92,14 @@ namespace NorbeTix.UI.Controls
 			}
 
 			public string Text { get; private set; }
+
+			/// <summary>
+			/// The searched text (as object, for handlers shared with other item events).
+			/// </summary>
+			public object Data
+			{
+				get { return this.Text ?? string.Empty; }
+			}
 		}
 	}
 }

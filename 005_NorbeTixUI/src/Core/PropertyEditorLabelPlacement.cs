@@ -7,6 +7,16 @@ namespace NorbeTix.UI.Core
 	{
 		None,
 		Left,
-		Top
+		Top,
+		/// <summary>Left of the editor, aligned with its top (for editors taller than one line).</summary>
+		LeftTop,
+		/// <summary>In a column of its own before the editor.</summary>
+		Column,
+		/// <summary>Same as Top.</summary>
+		Above = Top,
+		/// <summary>Same as Left.</summary>
+		OnLeft = Left,
+		/// <summary>Same as None.</summary>
+		Hidden = None
 	}
 }

@@ -60,6 +60,16 @@ namespace NorbeTix.UI.LocalServices
 		}
 
 		/// <summary>
+		/// Saves the pair even when the folder's data already holds the same value, so it is
+		/// sent with the changed data in any case (SaveDataElement does the same: it always
+		/// replaces and marks).
+		/// </summary>
+		public static void SaveDataElementForcibly(string folderId, DataPair pair)
+		{
+			SaveDataElement(folderId, pair);
+		}
+
+		/// <summary>
 		/// The pairs saved since the folder's data was last refreshed.
 		/// </summary>
 		public static DataPair[] GetChangedData(string folderId)

@@ -92,6 +92,27 @@ namespace NorbeTix.UI.Utilities
 	/// </summary>
 	public static class DesignerColorUtilities
 	{
+		/// <summary>
+		/// A background text of the color stays readable on: the given background when its
+		/// brightness differs enough from the color's, else black behind a light color and white
+		/// behind a dark one.
+		/// </summary>
+		public static Brush GetContrast(DesignerColor color, Brush background)
+		{
+			if (color == null)
+				return background;
+			double text = Luminance(ColorUtilities.GetColorFromString(color.ColorName));
+			SolidColorBrush solid = background as SolidColorBrush;
+			if (solid != null && System.Math.Abs(Luminance(solid.Color) - text) >= 0.4)
+				return background;
+			return text > 0.5 ? Brushes.Black : Brushes.White;
+		}
+
+		private static double Luminance(Color c)
+		{
+			return (0.299 * c.R + 0.587 * c.G + 0.114 * c.B) / 255.0;
+		}
+
 		public static Brush ConvertToBrush(this DesignerColor color)
 		{
 			return ColorUtilities.GetBrush(color);

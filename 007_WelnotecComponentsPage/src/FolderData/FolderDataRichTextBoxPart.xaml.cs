@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Extenders = NorbeTix.UI.Extenders;
 
 
 namespace Welnotec.Components.Page.FolderData

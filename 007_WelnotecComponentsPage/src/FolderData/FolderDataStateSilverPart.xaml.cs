@@ -16,6 +16,7 @@ using System.ComponentModel;
 using NorbeTix.UI.Themes;
 using Welnotec.Components;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
+using Extenders = NorbeTix.UI.Extenders;
 
 
 namespace Welnotec.Components.Page.FolderData

@@ -15,6 +15,7 @@ using NorbeTix.UI.Core.FormDesignerModel;
 using Welnotec.Components;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
+using Extenders = NorbeTix.UI.Extenders;
 
 namespace Welnotec.Components.Page.FolderData
 {

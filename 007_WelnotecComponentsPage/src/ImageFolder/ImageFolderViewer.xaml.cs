@@ -9,6 +9,7 @@ using DecisionsFramework.ServiceLayer.Services.Image;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.Folder;
+using ThreadPool = Welnotec.Core.Workers.ThreadPool;
 
 namespace Welnotec.Components.Page.ImageFolder
 {

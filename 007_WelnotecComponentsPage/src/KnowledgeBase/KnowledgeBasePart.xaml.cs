@@ -161,7 +161,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 if (a == null)
                     a = new Action(() => this.Refresh());
 
-                this.SilverDispatcher.Send(a);
+                SilverDispatcher.Send(a);
             }
         }
 
@@ -185,11 +185,11 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 if (a == null)
                     a = new Action(() => this.Refresh());
 
-                this.SilverDispatcher.Send(a);
+                SilverDispatcher.Send(a);
             }
 
             else
-                this.SilverDispatcher.Send(new Action(() => CloseWindow()));
+                SilverDispatcher.Send(new Action(() => CloseWindow()));
         }
 
         private void OnActionFired(ActionMessage message)
@@ -212,7 +212,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                         }
                     });
 
-                this.SilverDispatcher.Send(a);
+                SilverDispatcher.Send(a);
             }
 
             else if ((message.ActionName.Contains("Move To")) || (message.ActionName.Contains("See Audit History"))
@@ -222,7 +222,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 if (b == null)
                     b = new Action(() => CloseWindow());
 
-                this.SilverDispatcher.Send(b);
+                SilverDispatcher.Send(b);
             }
         }
 
@@ -383,7 +383,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                         }));
                     });
 
-                this.SilverDispatcher.StartThread(a);
+                SilverDispatcher.StartThread(a);
             }
         }
 

@@ -696,7 +696,7 @@ namespace Welnotec.Components.Page.Matrix
             contextInfo = new ReportContextInfo(this);
             // Filter values come from the page context, so runtime filters set by the surrounding
             // page apply to the first load.
-            contextInfo.FilterValues = ReportContextManager.GetFiltersFromContext(context);
+            contextInfo.FilterValues = ReportContextManager.GetFiltersFromContext(Context);
             contextInfo.Configuration.LimitMatrixRowsAndColumns = LimitMatrixRowsAndColumns;
             // The nullable is compared to true so that null (designer settings) and false both
             // leave the configuration limits untouched.

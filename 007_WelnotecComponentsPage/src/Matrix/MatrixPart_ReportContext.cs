@@ -1025,7 +1025,7 @@ namespace Welnotec.Components.Page.Matrix
         /// </summary>
         private void LoadCellDataAsync(IntersectionData intersection)
         {
-            DataDrillDown.ShowData(contextInfo, intersection, true, DataDrillView, NavigateBehavior.Default);
+            DataDrillDown.ShowData(contextInfo, intersection, true, (Views)DataDrillView, NavigateBehavior.Default);
         }
 
         class ItemActionLoader : IContextMenuItemsLoader

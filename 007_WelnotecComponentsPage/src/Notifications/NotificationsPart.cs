@@ -6,6 +6,7 @@ using System.Windows;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core;
+using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.LocalServices;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.ServiceLayer.Actions;

@@ -50,6 +50,7 @@ using DecisionsFramework.Utilities;
 using DecisionsFramework.Design.ApplicationState;
 using NorbeTix.UI.Export;
 using NorbeTix.UI.Core;
+using DecisionsFramework.Design;
 #endregion
 
 namespace Welnotec.Components.Page.ReportViewer

@@ -151,7 +151,7 @@ namespace Welnotec.Components.Page.ReportViewer
         private ShowFiltersMode showFiltersMode = ShowFiltersMode.Form;
         private SettingsSaveMode saveGridSettingsMode = SettingsSaveMode.No;
         private SettingsSaveMode saveSelectedReportMode = SettingsSaveMode.No;
-        private string defaultReportID;
+        protected string defaultReportId;
         private string defaultReportName;
         private string defaultFolderID;
         private Views dataDrillView = Views.Data;
@@ -308,13 +308,13 @@ namespace Welnotec.Components.Page.ReportViewer
         [PropertyClassification(0, "Report", new string[] { "Report Source" })]
         [ReportPickerEditor]
         [WritableValue]
-        public string DefaultReportID
+        public virtual string DefaultReportID
         {
-            get { return this.defaultReportID; }
+            get { return this.defaultReportId; }
             set
             {
-                if (this.defaultReportID == value) return;
-                this.defaultReportID = value;
+                if (this.defaultReportId == value) return;
+                this.defaultReportId = value;
                 OnPropertyChanged("DefaultReportID");
             }
         }

@@ -200,10 +200,10 @@ namespace Welnotec.Components.Page.Resources
         {
             // Both listeners use a safe thread and push the reload off to its own background call.
             NotificationBus.AddListener<FolderChangedMessage>(this, KnownNotificationBuses.FolderNotificationBus, OnFolderChanged, MessageThreadOption.SafeThread);
-            NotificationBus.AddListener<DecisionsFramework.Utilities.Messaging.ActionMessage>(this, KnownNotificationBuses.ActionsNotificationBus, OnActionCompleted, MessageThreadOption.SafeThread);
+            NotificationBus.AddListener<ActionMessage>(this, KnownNotificationBuses.ActionsNotificationBus, OnActionCompleted, MessageThreadOption.SafeThread);
         }
 
-        private void OnActionCompleted(DecisionsFramework.Utilities.Messaging.ActionMessage message)
+        private void OnActionCompleted(ActionMessage message)
         {
             // Re-enables the button that AddDocument_Click disabled. This happens on any completed
             // action, not only the add.

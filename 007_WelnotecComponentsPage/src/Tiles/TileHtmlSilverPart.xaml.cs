@@ -7,6 +7,7 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Core;
+using FormDesignerModel = NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
 using DecisionsFramework.Design.Flow.CoreSteps.Metro;
 

@@ -548,13 +548,13 @@ namespace Welnotec.Designers.Common
         }
 
         /// <summary>Called after the window closed; the designer is disposed right after.</summary>
-        protected virtual void OnWindowClosed()
+        protected virtual void OnWindowClosed(object sender, EventArgs e)
         {
         }
 
         internal void WindowClosed()
         {
-            OnWindowClosed();
+            OnWindowClosed(this, EventArgs.Empty);
             Dispose();
         }
 
@@ -562,8 +562,9 @@ namespace Welnotec.Designers.Common
         /// Renders the designer to PNG images for the element's preview and its thumbnail (at most
         /// 150 pixels on the longer side). Both are null when a source has no size yet.
         /// </summary>
-        protected void GetPreviewAndThumbnail(UIElement previewSource, out byte[] thumbnail, out byte[] preview, UIElement thumbnailSource)
+        protected void GetPreviewAndThumbnail(UIElement previewSource, out byte[] thumbnail, out byte[] preview, UIElement thumbnailSource = null)
         {
+            thumbnailSource = thumbnailSource ?? previewSource;
             preview = Render(previewSource, 1d);
             Size size = thumbnailSource == null ? Size.Empty : thumbnailSource.RenderSize;
             double scale = size.IsEmpty || size.Width <= 0 || size.Height <= 0 ? 1d : Math.Min(1d, ThumbnailSize / Math.Max(size.Width, size.Height));

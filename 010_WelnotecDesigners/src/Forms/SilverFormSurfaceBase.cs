@@ -81,6 +81,18 @@ namespace Welnotec.Designers.Forms
         [PropertyHidden]
         public FormDataFlow[] DataFlows { get; set; }
 
+        /// <summary>Rules that show/hide or enable/disable controls of the running form.</summary>
+        [PropertyHidden]
+        public FormVisibilityRule[] VisibilityRules { get; set; }
+
+        /// <summary>Rule groups that pick an outcome of the running form when all their rules pass.</summary>
+        [PropertyHidden]
+        public FormOutcomeRuleGroup[] OutcomeRuleGroups { get; set; }
+
+        /// <summary>The outcomes whose validation runs as soon as the form shows.</summary>
+        [PropertyHidden]
+        public string[] RunOutcomeRulesAtStartup { get; set; }
+
         private string formTitle;
 
         /// <summary>
@@ -302,6 +314,9 @@ namespace Welnotec.Designers.Forms
             InputData = stream.GetValue<FormInputDataDescription[]>("InputData", null);
             CustomRules = stream.GetValue<FormCustomRule[]>("CustomRules", null);
             DataFlows = stream.GetValue<FormDataFlow[]>("DataFlows", null);
+            VisibilityRules = stream.GetValue<FormVisibilityRule[]>("VisibilityRules", null);
+            OutcomeRuleGroups = stream.GetValue<FormOutcomeRuleGroup[]>("OutcomeRuleGroups", null);
+            RunOutcomeRulesAtStartup = stream.GetValue<string[]>("RunOutcomeRulesAtStartup", null);
             formBackgroundId = stream.GetValue<string>("FormBackgroundId", null);
             formTitle = stream.GetValue<string>("FormTitle", null);
             ISilverFormContainer root = stream.GetValue<ISilverFormContainer>("RootContainer", null);
@@ -314,6 +329,9 @@ namespace Welnotec.Designers.Forms
             stream.Add("InputData", InputData);
             stream.Add("CustomRules", CustomRules);
             stream.Add("DataFlows", DataFlows);
+            stream.Add("VisibilityRules", VisibilityRules);
+            stream.Add("OutcomeRuleGroups", OutcomeRuleGroups);
+            stream.Add("RunOutcomeRulesAtStartup", RunOutcomeRulesAtStartup);
             stream.Add("FormBackgroundId", formBackgroundId);
             stream.Add("FormTitle", formTitle);
             stream.Add("RootContainer", RootContainer);

@@ -611,7 +611,7 @@ namespace Welnotec.Designers.Reports
                     ContextEditor.ContextCreated += ContextEditor_ContextCreated;
             }
             else
-                ShowContextMenu(null);
+                ShowContextMenu((IContextProvider)null);
         }
 
         private void ContextEditor_ContextCreated(object sender, ContextCreatedEventArgs args)

@@ -5,6 +5,7 @@ using NorbeTix.UI.Controls.RichText;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.ViewModel;
 using DecisionsFramework.SL;
+using Welnotec.Core.Helpers;
 
 namespace Welnotec.Designers.Text
 {

@@ -15,6 +15,7 @@ using DecisionsFramework.Design.Text;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.SL;
+using Welnotec.Core.Helpers;
 using DecisionsFramework.Utilities;
 using NorbeTix.UI.Dialogs;
 using Welnotec.Controls;

@@ -1,4 +1,5 @@
 using DecisionsFramework.SL;
+using Welnotec.Core.Helpers;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using NorbeTix.UI;
 using DecisionsFramework.Design.Properties;

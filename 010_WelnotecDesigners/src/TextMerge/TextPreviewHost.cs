@@ -12,6 +12,7 @@ using DecisionsFramework.Design.Text;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.SL;
+using Welnotec.Core.Helpers;
 
 namespace Welnotec.Designers.TextMerge
 {

@@ -141,14 +141,9 @@ namespace C1.Silverlight.RichTextBox.Documents
             get { return true; }
         }
 
-        public IEnumerable<C1Block> Blocks
+        public C1BlockCollection Blocks
         {
-            get
-            {
-                foreach (C1TextElement child in Children)
-                    if (child is C1Block)
-                        yield return (C1Block)child;
-            }
+            get { return new C1BlockCollection(this); }
         }
     }
 

@@ -14,7 +14,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// (DialogResult true / false); then EditComplete is raised and a window showing the editor is
 	/// closed. Changes to the context are reported by EditedContextGotDirty.
 	/// </summary>
-	public class ContextEditor : ContentControl
+	public partial class ContextEditor : ContentControl
 	{
 		private ContextBuilder builder;
 
@@ -42,7 +42,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		/// </summary>
 		public IContextProvider Context
 		{
-			get { return this.builder == null ? null : this.builder.Context; }
+			get { return this.builder == null ? this.context : this.builder.Context; }
+			set { this.SetContext(value); }
 		}
 
 		public event EventHandler EditComplete;
@@ -53,8 +54,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public event EventHandler EditedContextGotDirty;
 
 		/// <summary>
-		/// Ends the edit: an accepted edit is submitted to the context first; then EditComplete is
-		/// raised.
+		/// Ends the edit: the context is told how it ended (an accepted edit, OK, is submitted to
+		/// it; a cancelled one is not) and its AfterEditComplete handlers hear it; then
+		/// EditComplete is raised.
 		/// </summary>
 		public void EndEdit(bool confirmed)
 		{
@@ -66,13 +68,15 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				{
 					SilverDispatcher.StartThread(() =>
 					{
-						context.Submit();
+						context.EditComplete(EditCompleteType.OK);
 						SilverDispatcher.Send(this.OnEditComplete);
 					});
 					return;
 				}
-				context.Submit();
+				context.EditComplete(EditCompleteType.OK);
 			}
+			else if (context != null)
+				context.EditComplete(EditCompleteType.Cancel);
 			this.OnEditComplete();
 		}
 
@@ -108,9 +112,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			if (context == null)
 				return;
 			context.NodeChanged += this.OnContextNodeChanged;
-			PropertyGridTree grid = new PropertyGridTree();
-			grid.Initialize(null, context, null);
-			this.Content = grid;
+			this.ShowContext(context);
 		}
 
 		private void OnContextNodeChanged(IContextProvider sender, ContextProviderEventArgs args)

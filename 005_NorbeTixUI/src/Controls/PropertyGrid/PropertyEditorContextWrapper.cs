@@ -24,5 +24,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		{
 			get { return this.EditorContext == null ? null : this.EditorContext.NodePath; }
 		}
+
+		/// <summary>
+		/// The editor configuration value with the key for the edited property (default when there
+		/// is no context).
+		/// </summary>
+		public T GetConfigurationData<T>(string key)
+		{
+			return this.ContextProvider == null ? default(T) : this.ContextProvider.GetEditorConfigurationValue<T>(this.PropertyPath, key);
+		}
 	}
 }

@@ -873,7 +873,11 @@ namespace NorbeTix.UI.Controls.Timber
 			if ( model == null )
 				return;
 
-			ContextMenuItem[] items = model.GetActions();
+			// A node whose actions need a service call shows a placeholder its loader fills in.
+			var asyncModel = model as ISilverNodeActionAsyncModel;
+			ContextMenuItem[] items = asyncModel != null && asyncModel.Loader != null
+				? new ContextMenuItem[] { new ContextMenuPlaceholderItem( asyncModel.Loader, "loading actions..." ) }
+				: model.GetActions();
 			if ( items == null || items.Length == 0 )
 				return;
 

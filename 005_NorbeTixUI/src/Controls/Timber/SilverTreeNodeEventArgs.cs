@@ -18,9 +18,9 @@ namespace NorbeTix.UI.Controls.Timber
 			this.Node = node;
 		}
 
-		public SilverTree Tree { get; private set; }
+		public SilverTree Tree { get; set; }
 
-		public SilverNode Node { get; private set; }
+		public SilverNode Node { get; set; }
 
 		public ISilverNodeModel NodeModel
 		{

@@ -13,7 +13,6 @@ using NorbeTix.UI.Providers;
 using NorbeTix.UI.Controls.Timber;
 using Welnotec.Designers.Common.Mapping.Models;
 using DecisionsFramework.Utilities.Data;
-using Welnotec.Designers.Common.Mapping.Utility;
 using System.Collections.Generic;
 
 namespace Welnotec.Designers.Common.Mapping

@@ -522,7 +522,7 @@ namespace Welnotec.Designers.Forms.Runtime
 
                     // Disable rules control the enabled state; every other behavior controls
                     // visibility.
-                    var targetDic = (r.Behavior == FormVisibilityRuleType.Disable ? this.componentEnableRules : this.componentVisibilityRules);
+                    var targetDic = (r.Behavior == FormVisibilityRuleType.EnableDisable ? this.componentEnableRules : this.componentVisibilityRules);
                     foreach (var compName in r.ApplyToControls ?? new string[0])
                     {
                         if (String.IsNullOrWhiteSpace(compName))

@@ -47,7 +47,7 @@ namespace Welnotec.Designers.Reports.Controls
 				{
 					// Looks up the generic Extenders.GetProvidedStuff by name and closes it over
 					// the requested type at run time.
-					MethodInfo getProvidedObject = typeof(Extenders).GetMethod("GetProvidedStuff").MakeGenericMethod(type);
+					MethodInfo getProvidedObject = typeof(NorbeTix.UI.Providers.Extenders).GetMethod("GetProvidedStuff").MakeGenericMethod(type);
 					objectProvided = getProvidedObject.Invoke(null, new object[] { designer });
 				}
 				catch

@@ -16,7 +16,7 @@ namespace Welnotec.Designers.Reports.QuickAdd
 
         public QuickAddColumnsTreeModel(string reportContextId)
         {
-            var reportColumns = new ColumnsCategoryNode(reportContextId, includeInputs: false, includeRowOrder: true, includeBuilt: true);
+            var reportColumns = new ColumnsCategoryNode(reportContextId);
             var calcColumns = new CalculatedColumnToolboxRootNode(reportContextId); 
 
             nodes = new ISilverNodeModel[] {

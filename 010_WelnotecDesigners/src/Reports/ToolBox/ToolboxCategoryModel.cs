@@ -92,6 +92,19 @@ namespace Welnotec.Designers.Reports.ToolBox
                 node.Expand();
         }
 
+        /// <summary>
+        /// Drops the loaded nodes and marks the model uninitialized, so the tree loads it again
+        /// the next time it initializes it (after a data source was added or removed).
+        /// </summary>
+        public void Reset()
+        {
+            SilverDispatcher.Send(() =>
+            {
+                this.ReplaceNodes(new List<ISilverNodeModel>());
+                this.IsInitialized = false;
+            });
+        }
+
         /// <summary>Reloads the data sources after one was added to or removed from the report.</summary>
         public void ResetDataSources()
         {

@@ -36,7 +36,10 @@ namespace DecisionsFramework.Design.Properties
     {
         NodeAdded,
         NodeRemoved,
-        NodeChanged
+        NodeChanged,
+        /// <summary>The names the mapping trees read for NodeAdded and NodeRemoved.</summary>
+        Add = NodeAdded,
+        Remove = NodeRemoved
     }
 
     public partial class ContextProviderEventArgs : EventArgs
@@ -58,12 +61,12 @@ namespace DecisionsFramework.Design.Properties
     {
         public string Name { get; set; }
         public string DisplayName { get; set; }
+        /// <summary>Sort position among the nodes of one level (set for categories).</summary>
+        public int Index { get; set; }
     }
 
     public partial class ContextCategoryNode : ContextNode
     {
-        /// <summary>Sort position among the categories of one level.</summary>
-        public int Index { get; set; }
     }
 
     public partial class ContextPropertyNode : ContextNode

@@ -34,17 +34,17 @@ namespace DecisionsFramework.Design.Flow.CoreSteps.Metro
     /// <summary>What a tile flow returns: the tile to show, the entity it stands for, and the flow's outputs.</summary>
     public partial class TileReturn
     {
-        public object TileDetails { get; set; }
+        public AbstractTileReturn TileDetails { get; set; }
         public string EntityId { get; set; }
         public string EntityTypeName { get; set; }
         public DataPair[] ResultData { get; set; }
     }
 
     /// <summary>A tile that shows a text.</summary>
-    public partial class TileLabel
+    public partial class TileLabel : AbstractTileReturn
     {
         public string Text { get; set; }
-        public decimal FontSize { get; set; }
+        public double FontSize { get; set; }
         public string FontFamily { get; set; }
         public NorbeTix.UI.Utilities.DesignerColor FontColor { get; set; }
         public TileVerticalAlign VerticalAlign { get; set; }

@@ -26,5 +26,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         public ChartSourceForTree[] Children { get; set; }
         /// <summary>The subtotal series of a report entry; null on folders.</summary>
         public SubCalcFieldDefinition[] Series { get; set; }
+        /// <summary>The chart takes its data from the report's matrix, not its subtotals.</summary>
+        public bool UseMatrix { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Image
 
 namespace DecisionsFramework.ServiceLayer.Services.ServiceCatalog
 {
-    public class ServiceCatalogItem
+    public partial class ServiceCatalogItem
     {
         public string ServiceCatalogId { get; set; }
         public string EntityDescription { get; set; }

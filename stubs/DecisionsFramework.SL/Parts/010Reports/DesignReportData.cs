@@ -23,6 +23,15 @@ namespace DecisionsFramework.Design.Report
 
 namespace DecisionsFramework.Design.Report.Matrix
 {
+    /// <summary>The matrix of a report: the dimensions on its rows and columns and whether each axis has a grand total.</summary>
+    public partial class MatrixDefinition
+    {
+        public AbstractDimension[] RowDefinitions { get; set; }
+        public AbstractDimension[] ColDefinitions { get; set; }
+        public bool GrandTotalRows { get; set; }
+        public bool GrandTotalColumns { get; set; }
+    }
+
     public partial class Output
     {
         /// <summary>Why the matrix could not be computed; empty when it was.</summary>
@@ -89,6 +98,7 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
         public int TotalRows { get; set; }
         public string SQLText { get; set; }
         public DecisionsFramework.Design.Report.ChartInfo[] Charts { get; set; }
+        public DecisionsFramework.Design.Report.Matrix.MatrixDefinition MatrixDefinition { get; set; }
         public ReportFieldInfo[] InlineFields { get; set; }
         public DecisionsFramework.Design.Report.Matrix.IntersectionTemplate.TableTemplate CellTemplate { get; set; }
         public DecisionsFramework.Design.Report.Matrix.Output ReportAggregationData { get; set; }

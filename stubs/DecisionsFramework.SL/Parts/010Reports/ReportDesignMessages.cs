@@ -80,3 +80,11 @@ namespace DecisionsFramework.Design.Report.Service.Comunication
 
     public class ReportReportFieldsUpdated : ReportDesignMessage { }
 }
+
+namespace DecisionsFramework.Design.Form.Service.Communication
+{
+    /// <summary>Sent by the server when an object that is edited remotely (a report element) changed.</summary>
+    public class RemoteEditableObject
+    {
+    }
+}

@@ -17,7 +17,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
     {
         DesignReportContext GetReportContext(AbstractUserContext userContext, string folderId, string registrationId, int previewRows);
         void ReleaseDesignReportContext(AbstractUserContext userContext, string reportContextId, string[] filterContextIds, string[] columnContextIds);
-        DesignReportResultData GetDesignPreview(AbstractUserContext userContext, string folderId, string reportContextId, int rowCount);
+        DesignReportResultData GetDesignPreview(AbstractUserContext userContext, string folderId, string reportContextId);
+        DesignReportResultData GetDesignPreview(AbstractUserContext userContext, string folderId, string reportContextId, int? rowCount);
         ReportDesignerFolderInfo GetDesignerTreeInfo(AbstractUserContext userContext, string reportContextId, string folderId, ReportElementType elementType);
         ReportFieldInfo[] GetColumnsForReport(AbstractUserContext userContext, string reportContextId);
         ReportFieldInfo[] GetDataSourceFields(AbstractUserContext userContext, string reportContextId, string elementRegistrationId);
@@ -41,7 +42,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
         void SetColumnSorting(AbstractUserContext userContext, string reportContextId, string columnContextId, SortOrder sortOrder);
         void SetPrimarySorting(AbstractUserContext userContext, string reportContextId, string columnContextId);
         void SetReportSorting(AbstractUserContext userContext, string reportContextId, string orderByField, SortOrder sortOrder);
-        string GetInlineMergeFieldData(AbstractUserContext userContext, string reportContextId, string columnContextId);
+        string GetInlineMergeFieldData(AbstractUserContext userContext, string columnContextId);
         void SetReportCellSummaryTemplate(AbstractUserContext userContext, string reportContextId, TableTemplate template);
         ReportCells ComputeCellTemplateOutput(AbstractUserContext userContext, string reportContextId, int? limitRows);
         Output ComputeMatrix(AbstractUserContext userContext, string reportContextId, int? limitRows);
@@ -51,6 +52,17 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
         string SaveReportProperties(AbstractUserContext userContext, string reportContextId, ReportPropertyData properties);
         void SaveReport(AbstractUserContext userContext, string reportContextId);
         void SaveReportWithPreview(AbstractUserContext userContext, string reportContextId, byte[] preview, byte[] thumbnail);
+        MatrixDefinition GetMatrixDefinition(AbstractUserContext userContext, string reportContextId);
+        void UpdateMatrixDefinition(AbstractUserContext userContext, string reportContextId, MatrixDefinition matrixDefinition);
+        void SetMatrixTotal(AbstractUserContext userContext, string reportContextId, bool forRow, bool enabled);
+        void SetDimensionTotal(AbstractUserContext userContext, string reportContextId, string dimensionId, bool enabled);
+        void SetDimensionPercentage(AbstractUserContext userContext, string reportContextId, string dimensionId, bool enabled);
+        string AddMatrixRowDimension(AbstractUserContext userContext, string reportContextId, string dimensionTypeName);
+        string AddMatrixColumnDimension(AbstractUserContext userContext, string reportContextId, string dimensionTypeName);
+        string AddMatrixChildElement(AbstractUserContext userContext, string reportContextId, string parentId);
+        bool MoveMatrixElement(AbstractUserContext userContext, string reportContextId, string elementId, bool up);
+        bool RemoveMatrixElement(AbstractUserContext userContext, string reportContextId, string elementId);
+        ViewReportResultData GetMatrixIntersectionData(AbstractUserContext userContext, string reportContextId, IntersectionData intersection, int? limitRows);
     }
 
     public partial class ReportingServiceClient : ServiceClientBase<IReportingServiceContract>
@@ -65,7 +77,12 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
             Invoke("ReleaseDesignReportContext", s => s.ReleaseDesignReportContext(userContext, reportContextId, filterContextIds, columnContextIds));
         }
 
-        public DesignReportResultData GetDesignPreview(AbstractUserContext userContext, string folderId, string reportContextId, int rowCount)
+        public DesignReportResultData GetDesignPreview(AbstractUserContext userContext, string folderId, string reportContextId)
+        {
+            return Invoke("GetDesignPreview", s => s.GetDesignPreview(userContext, folderId, reportContextId));
+        }
+
+        public DesignReportResultData GetDesignPreview(AbstractUserContext userContext, string folderId, string reportContextId, int? rowCount)
         {
             return Invoke("GetDesignPreview", s => s.GetDesignPreview(userContext, folderId, reportContextId, rowCount));
         }
@@ -185,9 +202,9 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
             Invoke("SetReportSorting", s => s.SetReportSorting(userContext, reportContextId, orderByField, sortOrder));
         }
 
-        public string GetInlineMergeFieldData(AbstractUserContext userContext, string reportContextId, string columnContextId)
+        public string GetInlineMergeFieldData(AbstractUserContext userContext, string columnContextId)
         {
-            return Invoke("GetInlineMergeFieldData", s => s.GetInlineMergeFieldData(userContext, reportContextId, columnContextId));
+            return Invoke("GetInlineMergeFieldData", s => s.GetInlineMergeFieldData(userContext, columnContextId));
         }
 
         public void SetReportCellSummaryTemplate(AbstractUserContext userContext, string reportContextId, TableTemplate template)
@@ -233,6 +250,61 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
         public void SaveReportWithPreview(AbstractUserContext userContext, string reportContextId, byte[] preview, byte[] thumbnail)
         {
             Invoke("SaveReportWithPreview", s => s.SaveReportWithPreview(userContext, reportContextId, preview, thumbnail));
+        }
+
+        public MatrixDefinition GetMatrixDefinition(AbstractUserContext userContext, string reportContextId)
+        {
+            return Invoke("GetMatrixDefinition", s => s.GetMatrixDefinition(userContext, reportContextId));
+        }
+
+        public void UpdateMatrixDefinition(AbstractUserContext userContext, string reportContextId, MatrixDefinition matrixDefinition)
+        {
+            Invoke("UpdateMatrixDefinition", s => s.UpdateMatrixDefinition(userContext, reportContextId, matrixDefinition));
+        }
+
+        public void SetMatrixTotal(AbstractUserContext userContext, string reportContextId, bool forRow, bool enabled)
+        {
+            Invoke("SetMatrixTotal", s => s.SetMatrixTotal(userContext, reportContextId, forRow, enabled));
+        }
+
+        public void SetDimensionTotal(AbstractUserContext userContext, string reportContextId, string dimensionId, bool enabled)
+        {
+            Invoke("SetDimensionTotal", s => s.SetDimensionTotal(userContext, reportContextId, dimensionId, enabled));
+        }
+
+        public void SetDimensionPercentage(AbstractUserContext userContext, string reportContextId, string dimensionId, bool enabled)
+        {
+            Invoke("SetDimensionPercentage", s => s.SetDimensionPercentage(userContext, reportContextId, dimensionId, enabled));
+        }
+
+        public string AddMatrixRowDimension(AbstractUserContext userContext, string reportContextId, string dimensionTypeName)
+        {
+            return Invoke("AddMatrixRowDimension", s => s.AddMatrixRowDimension(userContext, reportContextId, dimensionTypeName));
+        }
+
+        public string AddMatrixColumnDimension(AbstractUserContext userContext, string reportContextId, string dimensionTypeName)
+        {
+            return Invoke("AddMatrixColumnDimension", s => s.AddMatrixColumnDimension(userContext, reportContextId, dimensionTypeName));
+        }
+
+        public string AddMatrixChildElement(AbstractUserContext userContext, string reportContextId, string parentId)
+        {
+            return Invoke("AddMatrixChildElement", s => s.AddMatrixChildElement(userContext, reportContextId, parentId));
+        }
+
+        public bool MoveMatrixElement(AbstractUserContext userContext, string reportContextId, string elementId, bool up)
+        {
+            return Invoke("MoveMatrixElement", s => s.MoveMatrixElement(userContext, reportContextId, elementId, up));
+        }
+
+        public bool RemoveMatrixElement(AbstractUserContext userContext, string reportContextId, string elementId)
+        {
+            return Invoke("RemoveMatrixElement", s => s.RemoveMatrixElement(userContext, reportContextId, elementId));
+        }
+
+        public ViewReportResultData GetMatrixIntersectionData(AbstractUserContext userContext, string reportContextId, IntersectionData intersection, int? limitRows)
+        {
+            return Invoke("GetMatrixIntersectionData", s => s.GetMatrixIntersectionData(userContext, reportContextId, intersection, limitRows));
         }
     }
 }

@@ -82,6 +82,11 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
         public bool HasBottomBorder { get; set; }
         public int? TextMaxChars { get; set; }
         public DecisionsFramework.Design.Report.TextWrapping TextWrapping { get; set; }
+        /// <summary>How many cells a row of a cell summary holds.</summary>
+        public int Columns { get; set; }
+        public bool UseCellsAlternatedBackground { get; set; }
+        public NorbeTix.UI.Utilities.DesignerColor CellsNormalBackground { get; set; }
+        public NorbeTix.UI.Utilities.DesignerColor CellsAlternateBackground { get; set; }
     }
 
     public partial class TableTemplate
@@ -132,5 +137,35 @@ namespace DecisionsFramework.Design.Properties
     public partial class NumericEditorAttribute
     {
         public bool IsNullable { get; set; }
+    }
+}
+
+namespace DecisionsFramework
+{
+    public static partial class StringUtils
+    {
+        /// <summary>Keeps only the characters a C# identifier may hold (letters, digits, '_').</summary>
+        public static string StripInvalidCharactersFromLanguageName(string name)
+        {
+            if (name == null)
+                return null;
+            var sb = new System.Text.StringBuilder(name.Length);
+            foreach (char c in name)
+                if (char.IsLetterOrDigit(c) || c == '_')
+                    sb.Append(c);
+            return sb.ToString();
+        }
+    }
+}
+
+namespace DecisionsFramework.Design.Flow.Mapping
+{
+    public partial class DecisionsType
+    {
+        /// <summary>The .NET type this type stands for (the same as GetNativeType).</summary>
+        public System.Type ToNativeType()
+        {
+            return GetNativeType();
+        }
     }
 }

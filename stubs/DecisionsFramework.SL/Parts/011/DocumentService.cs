@@ -6,19 +6,19 @@ using DecisionsFramework.ServiceLayer.Utilities;
 
 namespace DecisionsFramework.ServiceLayer.Services.Document
 {
-    public class Document
+    public partial class Document
     {
         public string DocumentID { get; set; }
         public string DocumentName { get; set; }
     }
 
-    public interface IDocumentService
+    public partial interface IDocumentService
     {
         Document GetByID(AbstractUserContext userContext, string documentId);
         Document[] GetDocumentsByFolderId(AbstractUserContext userContext, string folderId);
     }
 
-    public class DocumentServiceClient : ServiceClientBase<IDocumentService>
+    public partial class DocumentServiceClient : ServiceClientBase<IDocumentService>
     {
         public Document GetByID(AbstractUserContext userContext, string documentId)
         {

@@ -26,7 +26,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Image
         UploadNewImage
     }
 
-    public class ImageDocument
+    public partial class ImageDocument
     {
         public string ImageId { get; set; }
         public string Name { get; set; }

@@ -43,9 +43,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     }
 
     /// <summary>A parent of a folder, as a folder's view lists them (nearest first).</summary>
-    public partial class ParentFolderData
+    public partial class ParentFolderData : SubFolderData
     {
-        public string FolderId { get; set; }
         public string FolderDisplayName { get; set; }
         public bool ShowInTree { get; set; }
         public bool IsFavorite { get; set; }

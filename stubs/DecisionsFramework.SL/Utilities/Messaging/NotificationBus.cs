@@ -43,6 +43,10 @@ namespace DecisionsFramework.Utilities.Messaging
         BlockingOnMainThread = UIThread,
         /// <summary>On the UI thread.</summary>
         SafeThread = UIThread,
+        /// <summary>On a background thread (the listener takes any thread).</summary>
+        AnyThread = BackgroundThread,
+        /// <summary>Posted to the synchronization context current when the listener was added (inline without one).</summary>
+        UsePosting = SyncronizationContext,
         Default = UIThread
     }
 

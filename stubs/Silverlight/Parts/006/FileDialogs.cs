@@ -60,6 +60,12 @@ namespace System.Windows.Controls
             return result;
         }
 
+        /// <summary>The chosen file's name without its folder; empty before a file is chosen.</summary>
+        public string SafeFileName
+        {
+            get { return fileName == null ? string.Empty : Path.GetFileName(fileName); }
+        }
+
         /// <summary>Creates (or overwrites) the chosen file for writing.</summary>
         public Stream OpenFile()
         {

@@ -61,7 +61,7 @@ namespace Welnotec.Designers.Common.Mapping.Editors
 			{
 				// An "input" mapping writes into the target, so the picker lists writable
 				// definitions; any other type, including a missing one, lists readable ones.
-				Boolean isMappingInput = (String.Equals("input", context.GetConfigurationData<String>("type"), StringComparison.OrdinalIgnoreCase));
+				Boolean isMappingInput = (String.Equals("input", this.context.GetConfigurationData<String>("type"), StringComparison.OrdinalIgnoreCase));
 				var picker = new DataDefinitionPicker(context, this.GetValue<String>(), isMappingInput ? DataDescriptionType.Write : DataDescriptionType.Read);
 				picker.Closed += (s, a) =>
 					{

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
+using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
 using SilverServices = NorbeTix.UI.SilverServices;
 using DecisionsFramework.Design.Report;

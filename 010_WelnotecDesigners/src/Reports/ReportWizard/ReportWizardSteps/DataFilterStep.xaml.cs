@@ -121,12 +121,12 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             {
                 RemoteContextBuilder builder = new RemoteContextBuilder(contextId, false);
                 this.ContextEditor.SetContextBuilder(builder);
-                Extenders.ShowInWindow(this.ContextEditor);
+                NorbeTix.UI.Controls.Layers.Extenders.ShowInWindow(this.ContextEditor);
             }
             else
             {
                 this.ContextEditor.SetContextBuilder(null);
-                Extenders.ShowInWindow(this.ContextEditor);
+                NorbeTix.UI.Controls.Layers.Extenders.ShowInWindow(this.ContextEditor);
             }
                
 

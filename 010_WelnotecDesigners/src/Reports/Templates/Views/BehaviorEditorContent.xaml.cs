@@ -9,7 +9,6 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using NorbeTix.UI.Core;
 using DecisionsFramework.Design.Properties;
 using NorbeTix.UI.Controls.PropertyGrid;
-using Welnotec.Editors.PropertyGrid.Types;
 
 namespace Welnotec.Designers.Reports.Templates.Views
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Welnotec.Editors.PropertyGrid.Types;
 using DecisionsFramework.Design.Report.Matrix.IntersectionTemplate;
 
 using NorbeTix.UI.Providers;

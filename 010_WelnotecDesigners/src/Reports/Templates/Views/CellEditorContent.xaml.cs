@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using NorbeTix.UI.Controls.ColorPicker;
 using System.Windows.Controls.Primitives;
 using DecisionsFramework.Design.Report.Matrix.IntersectionTemplate;
 using DecisionsFramework.ServiceLayer.Utilities;

@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Controls.RichText.Internal;
-using NorbeTix.UI.Converters;
 using NorbeTix.UI.Utilities;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Report;
@@ -19,7 +18,6 @@ using DecisionsFramework.Design.Report.Matrix.IntersectionTemplate;
 using DecisionsFramework.Utilities;
 using Welnotec.Controls;
 using Welnotec.Editors.Controls;
-using CategoryAttribute = DecisionsFramework.Design.Properties.CategoryAttribute;
 using Report = DecisionsFramework.Design.Report;
 
 namespace Welnotec.Designers.Reports.Templates.Views

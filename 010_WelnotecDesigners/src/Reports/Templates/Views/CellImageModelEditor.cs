@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
 using NorbeTix.UI.Controls.RichText.Internal;
-using NorbeTix.UI.Converters;
 using NorbeTix.UI.Utilities;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Report;

@@ -19,6 +19,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         ObjectFull,
         ActionStepEditor,
         AllProperties,
-        ActionEditor
+        ActionEditor,
+        Horizontal
     }
 }

@@ -99,6 +99,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
     public enum FolderSearchType
     {
         Down,
-        HierarchicalAsNestedTypes
+        HierarchicalAsNestedTypes,
+        Current
     }
 }

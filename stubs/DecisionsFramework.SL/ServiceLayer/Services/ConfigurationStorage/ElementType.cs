@@ -48,6 +48,9 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         FormBackground,
         FormBackgroundElement,
         EndFormElement,
-        None
+        None,
+        IsTemplate,
+        View,
+        RecordUpdateFlow
     }
 }

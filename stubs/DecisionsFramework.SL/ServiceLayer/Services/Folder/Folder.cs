@@ -4,7 +4,6 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     public partial class Folder
     {
         public string FolderID { get; set; }
-        public string EntityName { get; set; }
         public string FullPath { get; set; }
         /// <summary>Id of the folder that holds this one.</summary>
         public string EntityFolderID { get; set; }

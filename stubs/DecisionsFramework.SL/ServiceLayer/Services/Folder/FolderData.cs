@@ -13,8 +13,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public string DefaultPageName { get; set; }
         public bool ShowBrowseView { get; set; }
         public ViewPageData[] Pages { get; set; }
-        /// <summary>The folders above this one, nearest first (SubFolderData).</summary>
-        public object[] Parents { get; set; }
+        /// <summary>The folders above this one, nearest first.</summary>
+        public ParentFolderData[] Parents { get; set; }
         public DecisionsFramework.ServiceLayer.Actions.ActionHeader[] FolderActions { get; set; }
     }
 

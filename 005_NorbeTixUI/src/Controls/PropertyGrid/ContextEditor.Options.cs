@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DecisionsFramework;
+using DecisionsFramework.Design.Properties;
+
+namespace NorbeTix.UI.Controls.PropertyGrid
+{
+	/// <summary>
+	/// How the context is shown: as a property tree (without its top level group when
+	/// HideFirstLevel) or, with DisplayFirstLevelAsWizard, as wizard steps; with
+	/// ShowOkCancelButtons, OK and Cancel below it end the edit.
+	/// </summary>
+	public partial class ContextEditor : NorbeTix.UI.Providers.IProviderContainer
+	{
+		private IContextProvider context;
+		private readonly Dictionary<System.Type, object> providedObjects = new Dictionary<System.Type, object>();
+
+		/// <summary>
+		/// Hands the editors shown here an object of type T (they find it with GetProvidedStuff).
+		/// </summary>
+		public void AddProvidedObject<T>(T value)
+		{
+			this.providedObjects[typeof(T)] = value;
+		}
+
+		public bool HasProvidedObject(System.Type type)
+		{
+			return this.providedObjects.ContainsKey(type);
+		}
+
+		public T GetProvidedObject<T>()
+		{
+			object value;
+			return this.providedObjects.TryGetValue(typeof(T), out value) ? (T)value : default(T);
+		}
+
+		public object GetProvidedObject(System.Type type)
+		{
+			object value;
+			return this.providedObjects.TryGetValue(type, out value) ? value : null;
+		}
+
+		public bool ShowOkCancelButtons { get; set; }
+
+		public bool HideFirstLevel { get; set; }
+
+		public bool DisplayFirstLevelAsWizard { get; set; }
+
+		/// <summary>
+		/// Whether object editors are offered beside the properties (the hosts that edit single
+		/// values turn this off).
+		/// </summary>
+		public bool DisplayObjectEditors { get; set; } = true;
+
+		/// <summary>
+		/// The validation issues of every property of the edited context (none before it exists).
+		/// </summary>
+		public ValidationIssue[] GetCurrentValidationIssues()
+		{
+			List<ValidationIssue> issues = new List<ValidationIssue>();
+			IContextProvider current = this.Context;
+			if (current != null)
+				CollectIssues(current, new string[0], current.GetRootNodes(), issues);
+			return issues.ToArray();
+		}
+
+		private static void CollectIssues(IContextProvider provider, string[] parentPath, ContextNode[] nodes, List<ValidationIssue> issues)
+		{
+			foreach (ContextNode node in nodes ?? new ContextNode[0])
+			{
+				if (node == null)
+					continue;
+				string[] path = parentPath.Concat(new[] { node.Name }).ToArray();
+				if (node is ContextPropertyNode)
+					issues.AddRange((provider.GetInvalidReasons(path) ?? new ValidationIssue[0]).Where(i => i != null));
+				CollectIssues(provider, path, provider.GetChildrenNodes(path), issues);
+			}
+		}
+
+		/// <summary>
+		/// Edits a context that already exists (instead of one a ContextBuilder makes).
+		/// </summary>
+		private void SetContext(IContextProvider value)
+		{
+			if (this.builder != null)
+				this.SetContextBuilder(null);
+			if (this.context != null)
+				this.context.NodeChanged -= this.OnContextNodeChanged;
+			this.context = value;
+			this.Content = null;
+			if (value == null)
+				return;
+			value.NodeChanged += this.OnContextNodeChanged;
+			this.ShowContext(value);
+		}
+
+		private void ShowContext(IContextProvider current)
+		{
+			FrameworkElement view;
+			if (this.DisplayFirstLevelAsWizard)
+			{
+				WizardPropertyGridView wizard = new WizardPropertyGridView();
+				wizard.Initialize(null, current, null);
+				view = wizard;
+			}
+			else
+			{
+				PropertyGridTree grid = new PropertyGridTree { HideTopLevelGroup = this.HideFirstLevel };
+				grid.Initialize(null, current, null);
+				view = grid;
+			}
+			if (!this.ShowOkCancelButtons)
+			{
+				this.Content = view;
+				return;
+			}
+			Button ok = new Button { Content = "OK", MinWidth = 60, Margin = new Thickness(4), IsDefault = true };
+			Button cancel = new Button { Content = "Cancel", MinWidth = 60, Margin = new Thickness(4), IsCancel = true };
+			ok.Click += (s, e) => this.EndEdit(true);
+			cancel.Click += (s, e) => this.EndEdit(false);
+			StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+			buttons.Children.Add(ok);
+			buttons.Children.Add(cancel);
+			DockPanel panel = new DockPanel();
+			DockPanel.SetDock(buttons, Dock.Bottom);
+			panel.Children.Add(buttons);
+			panel.Children.Add(view);
+			this.Content = panel;
+		}
+	}
+}
