@@ -971,7 +971,7 @@ namespace Welnotec.Components
 
             if (this.Surface != null)
             {
-                WizardNextButtonsList.AddRange(SilverFormSurfaceExtenders.FilterChildren<SilverWizardNextButton>(this.Surface));
+                WizardNextButtonsList.AddRange(SilverFormExtenders.FilterChildren<SilverWizardNextButton>(this.Surface));
             }
 
             return WizardNextButtonsList.Select(d => d.ComponentName).ToArray();
@@ -986,7 +986,7 @@ namespace Welnotec.Components
 
             if (this.Surface != null)
             {
-                WizardPreviousButtonsList.AddRange(SilverFormSurfaceExtenders.FilterChildren<SilverWizardPreviousButton>(this.Surface));
+                WizardPreviousButtonsList.AddRange(SilverFormExtenders.FilterChildren<SilverWizardPreviousButton>(this.Surface));
             }
             return WizardPreviousButtonsList.Select(d => d.ComponentName).ToArray();
         }

@@ -20,6 +20,7 @@ namespace DecisionsFramework
         Debug = 1,
         Info = 2,
         Warning = 4,
+        Warn = Warning,
         Error = 8,
         Fatal = 16,
         All = Debug | Info | Warning | Error | Fatal

@@ -1,6 +1,7 @@
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.XamlConverters;
+using BooleanToVisibilityConverter = NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

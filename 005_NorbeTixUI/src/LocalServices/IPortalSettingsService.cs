@@ -9,5 +9,10 @@ namespace NorbeTix.UI.LocalServices
     public interface IPortalSettingsService
     {
         PortalSettings PortalSettings { get; }
+
+        /// <summary>
+        /// The settings the portal's chrome is drawn from (its logo among them).
+        /// </summary>
+        PortalSettings GetBasicPortalSetupInfo();
     }
 }

@@ -24,6 +24,8 @@ using DecisionsFramework.ServiceLayer.Services.Image;
 
 namespace Welnotec.Components.Page.Components
 {
+    using SilverComponent = DecisionsFramework.Design.AutoRegisterFormComponent;
+
     [SilverComponent("ConfigurableButton")]
     public abstract class ConfigurableButton : ContentBase<Button>, IElementLinkProvider, IReadComplete
     {

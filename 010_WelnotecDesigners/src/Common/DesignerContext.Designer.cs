@@ -226,6 +226,17 @@ namespace Welnotec.Designers.Common
             StartSaveProcess(true, null);
         }
 
+        /// <summary>
+        /// Shows a hint that belongs to no single part of the designer, over the whole designer.
+        /// </summary>
+        public bool ShowSharedHint(DecisionsFramework.Design.Hints.AbstractHintData hint)
+        {
+            if (hint == null || NorbeTix.UI.LocalServices.LocalServicesHelper.HintService == null)
+                return false;
+            NorbeTix.UI.LocalServices.LocalServicesHelper.HintService.ShowHint(this, hint);
+            return true;
+        }
+
         /// <summary>A save did not reach the server: the designer is free again and stays dirty.</summary>
         protected void SaveFailed()
         {

@@ -63,6 +63,8 @@ namespace Welnotec.Designers.Common
         private readonly List<IPageView> pageViews = new List<IPageView>();
         private readonly Queue<IBackgroundWorkItem> workItems = new Queue<IBackgroundWorkItem>();
         private bool workerRunning;
+        private IBackgroundWorkItem currentWorkItem;
+        private readonly List<IDisposable> cleanupItems = new List<IDisposable>();
         private ContextBuilder pendingContextBuilder;
         private ContextEditor contextEditor;
         private SidebarMessages sidebarMessages;
@@ -421,11 +423,10 @@ namespace Welnotec.Designers.Common
                 else
                     item = workItems.Dequeue();
             }
+            currentWorkItem = item;
+            WorkerQueueChanged();
             if (item == null)
-            {
-                WorkerQueueChanged();
                 return;
-            }
 
             NorbeTix.UI.Controls.Workers.BackgroundWorker worker = new NorbeTix.UI.Controls.Workers.BackgroundWorker { CanCloseWhenCrashed = true };
             worker.Completed += (s, e) => SilverDispatcher.Send(() => { worker.Close(); RunNextWorkItem(); });
@@ -434,7 +435,20 @@ namespace Welnotec.Designers.Common
             worker.Start(item.Run);
         }
 
-        /// <summary>Called when work is queued or the queue runs empty.</summary>
+        /// <summary>The work item running now (first) and those still queued.</summary>
+        protected IBackgroundWorkItem[] WorkItems
+        {
+            get
+            {
+                lock (workItems)
+                {
+                    IBackgroundWorkItem running = currentWorkItem;
+                    return (running == null ? workItems : new[] { running }.Concat(workItems)).ToArray();
+                }
+            }
+        }
+
+        /// <summary>Called when work is queued, when the next item starts and when the queue runs empty.</summary>
         protected virtual void WorkerQueueChanged()
         {
         }
@@ -605,13 +619,33 @@ namespace Welnotec.Designers.Common
             GC.SuppressFinalize(this);
         }
 
-        /// <summary>Releases the sidebars; subclasses close their editing session.</summary>
+        /// <summary>Hands over an object the designer disposes when it is disposed itself.</summary>
+        public void NeedsCleanup(IDisposable item)
+        {
+            if (item == null) return;
+            lock (cleanupItems)
+            {
+                if (!cleanupItems.Contains(item))
+                    cleanupItems.Add(item);
+            }
+        }
+
+        /// <summary>Releases the sidebars and the objects handed to NeedsCleanup; subclasses close their editing session.</summary>
         public virtual void Dispose(bool disposing)
         {
             if (!disposing) return;
             foreach (SidebarItem item in sidebarItems)
                 item.Dispose();
             sidebarItems.Clear();
+
+            IDisposable[] toDispose;
+            lock (cleanupItems)
+            {
+                toDispose = cleanupItems.ToArray();
+                cleanupItems.Clear();
+            }
+            foreach (IDisposable item in toDispose)
+                item.Dispose();
         }
 
         #endregion

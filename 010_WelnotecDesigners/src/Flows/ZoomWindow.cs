@@ -230,7 +230,7 @@ namespace Welnotec.Designers.Flows
             int width = (int)Math.Floor(ActualWidth);
             int height = (int)Math.Floor(ActualHeight);
 
-            image.Source = bitmap = new WriteableBitmap(width, height);
+            image.Source = bitmap = new WriteableBitmap(width, height, 96, 96, PixelFormats.Pbgra32, null);
 
             double sourceWidth, sourceHeight;
             // Before the container has been laid out, its size comes from an unconstrained measure

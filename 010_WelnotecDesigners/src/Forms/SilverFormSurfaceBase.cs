@@ -178,7 +178,18 @@ namespace Welnotec.Designers.Forms
             BackgroundSurface = background;
             Panel.SetZIndex(background, -1);
             Children.Add(background);
-            new NorbeTix.UI.Controls.Workers.BackgroundWorker(false).Start(background.Initialize);
+            new NorbeTix.UI.Controls.Workers.BackgroundWorker(false).Start(w =>
+            {
+                try { background.Initialize(w); }
+                finally { OnBackgroundSurfaceInitialized(background); }
+            });
+        }
+
+        /// <summary>
+        /// Called on the worker once the background surface has loaded (or failed to).
+        /// </summary>
+        protected virtual void OnBackgroundSurfaceInitialized(PreviewSurface background)
+        {
         }
 
         public bool AddChild(ISilverFormComponent child, Point location, Size offset)

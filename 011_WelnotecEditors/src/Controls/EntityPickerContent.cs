@@ -607,7 +607,7 @@ namespace Welnotec.Editors.Controls
                 this.lstEnities.ItemsSource = "";
                 // Tags are not passed here, so a group change re-runs the text search without tag
                 // filtering.
-                DecisionsFramework.SL.SilverDispatcher.StartSafeThread<string, string[]>(SearchEntities, searchBox.SearchText, null);
+                DecisionsFramework.SL.SilverDispatcher.StartSafeThread<string, string[]>(SearchEntities, searchBox.Text, null);
             }
         }
 

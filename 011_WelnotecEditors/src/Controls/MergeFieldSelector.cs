@@ -138,7 +138,7 @@ namespace Welnotec.Editors.Controls
             this.searchSuggestion = (NorbeTix.UI.Controls.SilverSuggestionBox)GetTemplateChild("SearchSuggestionElement");
             if (this.searchSuggestion != null)
             {
-                searchSuggestion.SelectionAction = SuggestionBoxSelectionHandler;
+                searchSuggestion.SelectionAction = (layer, entity) => SuggestionBoxSelectionHandler(entity);
                 searchSuggestion.Clicked = SuggestionBoxClicked;
                 this.searchSuggestion.AutoClose = true;
                 this.searchSuggestion.FilterSuggestions = true;

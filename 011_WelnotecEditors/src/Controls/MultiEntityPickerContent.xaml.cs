@@ -424,7 +424,7 @@ namespace Welnotec.Editors.Controls
             lstEnities.ItemsSource = "";
             // Changing the group re-runs the current query so the matches reflect the new group;
             // tags are not used here.
-            SilverDispatcher.StartSafeThread<string,string[]>(SearchEntities, searchBox.SearchText, null);
+            SilverDispatcher.StartSafeThread<string,string[]>(SearchEntities, searchBox.Text, null);
         }
 
         public bool? CanMaximize { get { return null; } }

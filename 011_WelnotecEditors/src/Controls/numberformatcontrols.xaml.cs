@@ -145,7 +145,7 @@ namespace Welnotec.Editors.Controls
                 NumberOfDecimalPlaces = null;
                 return;
             }
-            this.SetAreHandlersSuspended(true);
+            ExtensionProperties.SetAreHandlersSuspended(this, true);
             try
             {
 
@@ -167,7 +167,7 @@ namespace Welnotec.Editors.Controls
             }
             finally
             {
-                this.SetAreHandlersSuspended(false);
+                ExtensionProperties.SetAreHandlersSuspended(this, false);
             }
 
         }

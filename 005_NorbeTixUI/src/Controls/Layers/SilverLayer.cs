@@ -165,10 +165,26 @@ namespace NorbeTix.UI.Controls.Layers
 				if (args.Cancel)
 					return;
 			}
+			this.OnBeforeClose();
 			LayerManager.RemoveLayer(this.LayerId);
 			this.IsShown = false;
+			this.OnAfterClose();
 			if (this.AfterClose != null)
 				this.AfterClose(this, new SilverLayerEventArgs(this));
+		}
+
+		/// <summary>
+		/// Called when the layer is about to close (no Closing handler cancelled), while it is still shown.
+		/// </summary>
+		protected virtual void OnBeforeClose()
+		{
+		}
+
+		/// <summary>
+		/// Called once the layer was removed, before AfterClose is raised.
+		/// </summary>
+		protected virtual void OnAfterClose()
+		{
 		}
 
 		private void OnOverlayMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -11,6 +11,7 @@ using DecisionsFramework.ServiceLayer.Services.DatabaseIntegration.IntegrationDe
 using NorbeTix.UI;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Themes;
+using NorbeTix.UI.LocalServices;
 using Welnotec.Designers.DatabaseIntegration.Component;
 using Welnotec.Designers.DatabaseIntegration.Dialogs;
 

@@ -360,6 +360,18 @@ namespace Welnotec.Designers.Flows.Executioner
             return result;
         }
 
+        protected override void SetupBackgroundSurface(PreviewSurface background)
+        {
+            base.SetupBackgroundSurface(background);
+            this.backgroundInitializeEvent = new System.Threading.ManualResetEvent(false);
+        }
+
+        protected override void OnBackgroundSurfaceInitialized(PreviewSurface background)
+        {
+            if (this.backgroundInitializeEvent != null)
+                this.backgroundInitializeEvent.Set();
+        }
+
         private string currentFormId;
         private string flowTrackingId;
         private string stepTrackingId;
@@ -369,6 +381,8 @@ namespace Welnotec.Designers.Flows.Executioner
 
         private long? formTimeStamp;
         private long? backgroundFormTimeStamp;
+        /// <summary>Set once the form background (if the form has one) has finished loading.</summary>
+        private System.Threading.ManualResetEvent backgroundInitializeEvent;
         private Panel spinnerPanel = null;
         private SilverSpinner spinner = null;
 

@@ -13,6 +13,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using NorbeTix.UI.LocalServices;
+using Logging = NorbeTix.UI.Logging;
 
 namespace Welnotec.Designers.Flows.Toolbox
 {

@@ -31,7 +31,7 @@ namespace Welnotec.Designers.Forms.Runtime
 		/// Returns exactly one pair per input, in input order, and uses each input's IName as the
 		/// pair name.
 		/// </summary>
-		protected static DataPair[] GetInputData(
+		protected internal static DataPair[] GetInputData(
 			IDictionary<string, object> rawData,
 			FormCustomRuleInput[] inputs)
 		{

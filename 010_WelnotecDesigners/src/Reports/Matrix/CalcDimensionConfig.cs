@@ -97,7 +97,7 @@ namespace Welnotec.Designers.Reports.Matrix
                     dimensionConfig.configurations.Add(config);
                 }
             } 
-            dimensionConfig.HasPercent = dimension.TotalDimension;
+            dimensionConfig.HasTotal = dimension.TotalDimension;
             dimensionConfig.HasPercent = dimension.ComputePercentageDimension;
         }
 
@@ -119,7 +119,7 @@ namespace Welnotec.Designers.Reports.Matrix
                     configurations.Add(config);
                 }
             }
-            HasPercent = calculatedDim.TotalDimension;
+            HasTotal = calculatedDim.TotalDimension;
             HasPercent = calculatedDim.ComputePercentageDimension;
         }
     }

@@ -208,6 +208,19 @@ protected internal set
             }
         }
         /// <summary>
+        /// Shows the title, calculation and field of the calculated field this config stands for.
+        /// </summary>
+        protected override void AfterDimensionIsSet()
+        {
+            CalculatedField field = base.dimensionDefinition as CalculatedField;
+            if (field == null)
+                return;
+            if (field.Title != null)
+                this.Title = field.Title;
+            this.CalculationType = field.CalculationType;
+            base.AfterDimensionIsSet();
+        }
+        /// <summary>
         /// Asks the matrix to add another child element under this config's parent dimension.
         /// Nothing happens while there is no MatrixConfig.
         /// </summary>

@@ -7,7 +7,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Matrix.Dimensions;
-using Welnotec.Resources;
 using System.Windows.Controls;
 using Welnotec.Controls.ReportDesigner;
 

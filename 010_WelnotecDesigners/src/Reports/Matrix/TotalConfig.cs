@@ -3,7 +3,6 @@ using System.Windows.Media;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using DecisionsFramework.Design.Report;
-using Welnotec.Resources;
 using System.Windows.Controls;
 using DecisionsFramework.Design.Report.Matrix;
 using Welnotec.Controls.ReportDesigner;

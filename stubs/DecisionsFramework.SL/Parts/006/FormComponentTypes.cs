@@ -113,6 +113,12 @@ namespace DecisionsFramework.Design.Properties.Attributes
             FolderType = folderType;
         }
 
+        public FolderPickerEditorAttribute(string entityTypeName, string rootFolderId, string folderType, PickerFolderVisibility visibility)
+            : this(entityTypeName, rootFolderId, folderType)
+        {
+            Visibility = visibility;
+        }
+
         public string EntityTypeName { get; set; }
         public string RootFolderId { get; set; }
         public string FolderType { get; set; }

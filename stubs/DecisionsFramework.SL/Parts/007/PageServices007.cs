@@ -225,11 +225,13 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         Execute = 2,
         Modify = 4,
         Delete = 8,
-        Administer = 16
+        Administer = 16,
+        ViewReference = 32,
+        InherieViewReference = 64
     }
 
     /// <summary>An entity found by the portal search.</summary>
-    public class PlatformEntityData
+    public partial class PlatformEntityData
     {
         public string EntityId { get; set; }
         public string EntityName { get; set; }

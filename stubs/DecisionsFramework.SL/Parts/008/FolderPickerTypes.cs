@@ -12,7 +12,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     }
 
     /// <summary>A folder as shown in a tree.</summary>
-    public class FolderForTree
+    public partial class FolderForTree
     {
         public string FolderID { get; set; }
         public bool HasSubFolders { get; set; }
@@ -49,6 +49,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         Shapes,
         Templates,
         TemplatesRoot,
-        CrossTenantAsset
+        CrossTenantAsset,
+        Settings
     }
 }

@@ -9,3 +9,4 @@ namespace DecisionsFramework.ServiceLayer.ProcessData { internal static class Na
 namespace DecisionsFramework.ServiceLayer.Services.Context { internal static class NamespaceMarker010 { } }
 namespace DecisionsFramework.Design.Report.EntityDesign { internal static class NamespaceMarker010 { } }
 namespace DecisionsFramework.SL.Workers { internal static class NamespaceMarker010 { } }
+namespace DecisionsFramework.Design.Text.CellMerge { internal static class NamespaceMarker010 { } }

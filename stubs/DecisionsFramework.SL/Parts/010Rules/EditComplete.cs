@@ -3,7 +3,7 @@
 // (flow, rule, form and mapping designers, dialogs of parts 006, 007, 011, 012), so the enum stands here.
 namespace DecisionsFramework.Design.Properties
 {
-    public enum EditCompleteType { Save, Commit, Cancel, Saved, Cancelled, Normal, Complete, OK, Close }
+    public enum EditCompleteType { Save, Commit, Cancel, Saved, Cancelled, Normal, Complete, OK, Close, AcceptEdit, StopEdit }
 
     public static partial class ContextProviderEditCompleteExtensions
     {

@@ -7,6 +7,7 @@ namespace DecisionsFramework.Design.Properties.Attributes
         Binary,
         Image,
         Audio,
-        File
+        File,
+        Unknown
     }
 }

@@ -55,6 +55,22 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public int Order { get; set; }
     }
 
+    public partial class FolderForTree
+    {
+        public string Alias { get; set; }
+        public SubMenuBehavior SubMenuBehavior { get; set; }
+        public string SubMenuGroupName { get; set; }
+        public bool IsFavorite { get; set; }
+        public bool IsPinned { get; set; }
+    }
+
+    /// <summary>Id and type name of a search result, as the tagging service takes them.</summary>
+    public partial class PlatformEntityData
+    {
+        public string Id { get; set; }
+        public string Type { get; set; }
+    }
+
     public partial class Folder
     {
         public string ModifiedBy { get; set; }
@@ -110,6 +126,9 @@ namespace DecisionsFramework.ServiceLayer.Actions
         /// <summary>Short names the server sends: the action's name and type name.</summary>
         public string Nm { get; set; }
         public string Tp { get; set; }
+        /// <summary>Flag characters; a leading '1' marks the default action.</summary>
+        public string Flg { get; set; }
+        public bool IsGetFileAction { get; set; }
     }
 
     public partial class BaseActionType

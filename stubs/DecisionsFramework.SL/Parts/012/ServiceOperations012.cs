@@ -7,14 +7,14 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     public partial interface IFolderServiceContract
     {
         void AddFolderToFavorites(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID);
-        bool EnsureFolderName(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, string answer, bool arg3);
+        bool EnsureFolderName(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, string answer, bool isRootFolder);
         bool FolderInFavorites(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID);
         string GetDescriptionForAnyEntity(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityClassName, string entityId);
         global::DecisionsFramework.ServiceLayer.Services.Folder.Folder GetFolderByPathIfHaveAccess(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderPath);
         global::DecisionsFramework.ServiceLayer.Services.Folder.Folder[] GetFoldersByBehaviorType(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string selectedFolderId, string folderBehaviorTypeName);
         global::DecisionsFramework.ServiceLayer.Services.Folder.SubFolderData[] GetFoldersByPath(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string textToSearch);
-        global::DecisionsFramework.ServiceLayer.Services.Folder.FolderViewData GetFolderViewData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] arg2);
-        global::DecisionsFramework.ServiceLayer.Actions.BaseActionType[] GetGlobalActions(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] arg1);
+        global::DecisionsFramework.ServiceLayer.Services.Folder.FolderViewData GetFolderViewData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] actionTypes);
+        global::DecisionsFramework.ServiceLayer.Actions.BaseActionType[] GetGlobalActions(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] actionTypes);
         string GetMyDefaultFolderID(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext);
         global::DecisionsFramework.ServiceLayer.Services.Folder.FolderForTree[] GetMyFavoritesForTree(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext);
         global::DecisionsFramework.ServiceLayer.Services.Folder.FolderForTree[] GetMyRecentFoldersForTree(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext);
@@ -28,9 +28,9 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
             Invoke("AddFolderToFavorites", s => s.AddFolderToFavorites(userContext, entityID));
         }
 
-        public bool EnsureFolderName(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, string answer, bool arg3)
+        public bool EnsureFolderName(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID, string answer, bool isRootFolder)
         {
-            return Invoke("EnsureFolderName", s => s.EnsureFolderName(userContext, entityID, answer, arg3));
+            return Invoke("EnsureFolderName", s => s.EnsureFolderName(userContext, entityID, answer, isRootFolder));
         }
 
         public bool FolderInFavorites(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string entityID)
@@ -58,14 +58,14 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
             return Invoke("GetFoldersByPath", s => s.GetFoldersByPath(userContext, textToSearch));
         }
 
-        public global::DecisionsFramework.ServiceLayer.Services.Folder.FolderViewData GetFolderViewData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] arg2)
+        public global::DecisionsFramework.ServiceLayer.Services.Folder.FolderViewData GetFolderViewData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] actionTypes)
         {
-            return Invoke("GetFolderViewData", s => s.GetFolderViewData(userContext, folderId, arg2));
+            return Invoke("GetFolderViewData", s => s.GetFolderViewData(userContext, folderId, actionTypes));
         }
 
-        public global::DecisionsFramework.ServiceLayer.Actions.BaseActionType[] GetGlobalActions(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] arg1)
+        public global::DecisionsFramework.ServiceLayer.Actions.BaseActionType[] GetGlobalActions(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] actionTypes)
         {
-            return Invoke("GetGlobalActions", s => s.GetGlobalActions(userContext, arg1));
+            return Invoke("GetGlobalActions", s => s.GetGlobalActions(userContext, actionTypes));
         }
 
         public string GetMyDefaultFolderID(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext)
@@ -97,7 +97,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
     public partial interface IConfigurationStorageServiceContract
     {
         string CreateFlow(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string subFolderId, string elementName);
-        string CreateFlowFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string nOTIFICATION_FLOW_FOLDER, string name, string templateId);
+        string CreateFlowFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
         void RemoveUserCustomPage(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string elementId);
         void SaveWithConfigurationData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ElementRegistration elementRegister, byte[] dataForm);
         void SetConfigurationData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string registrationId, byte[] configurationData);
@@ -111,9 +111,9 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
             return Invoke("CreateFlow", s => s.CreateFlow(userContext, subFolderId, elementName));
         }
 
-        public string CreateFlowFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string nOTIFICATION_FLOW_FOLDER, string name, string templateId)
+        public string CreateFlowFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
         {
-            return Invoke("CreateFlowFromTemplate", s => s.CreateFlowFromTemplate(userContext, nOTIFICATION_FLOW_FOLDER, name, templateId));
+            return Invoke("CreateFlowFromTemplate", s => s.CreateFlowFromTemplate(userContext, folderId, name, templateId));
         }
 
         public void RemoveUserCustomPage(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string elementId)
@@ -143,22 +143,22 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
 {
     public partial interface IAccountServiceContract
     {
-        void AddAccountToGroups(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string accountID, string[] arg2);
-        global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext LoginUser(global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext arg0);
+        void AddAccountToGroups(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string accountID, string[] groupIds);
+        global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext LoginUser(global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext sessionContext);
         void RemoveAccountFromGroup(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string accountID, string currentGroupID);
-        void SetSessionActionsType(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] arg1);
+        void SetSessionActionsType(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] actionTypes);
     }
 
     public partial class AccountServiceClient
     {
-        public void AddAccountToGroups(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string accountID, string[] arg2)
+        public void AddAccountToGroups(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string accountID, string[] groupIds)
         {
-            Invoke("AddAccountToGroups", s => s.AddAccountToGroups(userContext, accountID, arg2));
+            Invoke("AddAccountToGroups", s => s.AddAccountToGroups(userContext, accountID, groupIds));
         }
 
-        public global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext LoginUser(global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext arg0)
+        public global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext LoginUser(global::DecisionsFramework.ServiceLayer.Utilities.SessionUserContext sessionContext)
         {
-            return Invoke("LoginUser", s => s.LoginUser(arg0));
+            return Invoke("LoginUser", s => s.LoginUser(sessionContext));
         }
 
         public void RemoveAccountFromGroup(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string accountID, string currentGroupID)
@@ -166,9 +166,9 @@ namespace DecisionsFramework.ServiceLayer.Services.Accounts
             Invoke("RemoveAccountFromGroup", s => s.RemoveAccountFromGroup(userContext, accountID, currentGroupID));
         }
 
-        public void SetSessionActionsType(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] arg1)
+        public void SetSessionActionsType(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityActionType[] actionTypes)
         {
-            Invoke("SetSessionActionsType", s => s.SetSessionActionsType(userContext, arg1));
+            Invoke("SetSessionActionsType", s => s.SetSessionActionsType(userContext, actionTypes));
         }
     }
 
@@ -235,7 +235,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         void ProcessMakeSelectionSearchAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string actionUniqueName, string entityID, string selectedValue);
         void ProcessMultiApproveAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, string notes);
         void ProcessMultiBoolAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, bool answer);
-        void ProcessMultiConfirmAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] arg1);
+        void ProcessMultiConfirmAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions);
         void ProcessMultiConfirmGoToFolderAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions);
         void ProcessMultiDateTimeAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, global::System.DateTime answer);
         void ProcessMultiDecimalAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, decimal answer);
@@ -247,7 +247,7 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         void ProcessMultiNullableDecimalAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, decimal? answer);
         void ProcessMultiRejectAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, string notes);
         void ProcessMultiSendEmailAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, global::DecisionsFramework.ServiceLayer.Actions.Common.SimpleEmail data);
-        void ProcessMultiSimpleAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] arg1);
+        void ProcessMultiSimpleAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions);
         void ProcessMultiTextAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, string answer);
         void ProcessMultiTimespanAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, global::System.TimeSpan answer);
         void ProcessMultiTitleAndDescriptionAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, global::DecisionsFramework.ServiceLayer.Actions.Common.TitleAndDescription data);
@@ -440,9 +440,9 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
             Invoke("ProcessMultiBoolAction", s => s.ProcessMultiBoolAction(userContext, entityActions, answer));
         }
 
-        public void ProcessMultiConfirmAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] arg1)
+        public void ProcessMultiConfirmAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions)
         {
-            Invoke("ProcessMultiConfirmAction", s => s.ProcessMultiConfirmAction(userContext, arg1));
+            Invoke("ProcessMultiConfirmAction", s => s.ProcessMultiConfirmAction(userContext, entityActions));
         }
 
         public void ProcessMultiConfirmGoToFolderAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions)
@@ -500,9 +500,9 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
             Invoke("ProcessMultiSendEmailAction", s => s.ProcessMultiSendEmailAction(userContext, entityActions, data));
         }
 
-        public void ProcessMultiSimpleAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] arg1)
+        public void ProcessMultiSimpleAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions)
         {
-            Invoke("ProcessMultiSimpleAction", s => s.ProcessMultiSimpleAction(userContext, arg1));
+            Invoke("ProcessMultiSimpleAction", s => s.ProcessMultiSimpleAction(userContext, entityActions));
         }
 
         public void ProcessMultiTextAction(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, global::DecisionsFramework.ServiceLayer.Actions.EntityAction[] entityActions, string answer)
@@ -687,5 +687,96 @@ namespace DecisionsFramework.ServiceLayer.Services.DatabaseIntegration
         }
 
 
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Folder
+{
+    public partial interface IFolderServiceContract
+    {
+        string CreateSubFolder(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string newFolderId, string name, string folderBehaviorTypeName, string parentFolderId);
+    }
+
+    public partial class FolderServiceClient
+    {
+        /// <summary>Creates a folder under the parent (with the given behaviour type name, or a plain folder) and returns its id.</summary>
+        public string CreateSubFolder(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string newFolderId, string name, string folderBehaviorTypeName, string parentFolderId)
+        {
+            return Invoke("CreateSubFolder", s => s.CreateSubFolder(userContext, newFolderId, name, folderBehaviorTypeName, parentFolderId));
+        }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Theme
+{
+    public partial interface IThemeServiceContract
+    {
+        void CreateTheme(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string themeName, ThemeData themeData, string folderId);
+        void SaveThemeData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, ThemeData themeData, string themeId);
+    }
+
+    public partial class ThemeServiceClient
+    {
+        public void CreateTheme(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string themeName, ThemeData themeData, string folderId)
+        {
+            Invoke("CreateTheme", s => s.CreateTheme(userContext, themeName, themeData, folderId));
+        }
+
+        public void SaveThemeData(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, ThemeData themeData, string themeId)
+        {
+            Invoke("SaveThemeData", s => s.SaveThemeData(userContext, themeData, themeId));
+        }
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
+{
+    public partial interface IConfigurationStorageServiceContract
+    {
+        string CreateFormFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
+        string CreateEndFormFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
+        string CreatePageFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
+        string CreateRuleFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
+        string CreateTruthTableFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
+        string CreateReportFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId);
+    }
+
+    public partial class ConfigurationStorageServiceClient
+    {
+        /// <summary>Creates a copy of the template element in the folder and returns the new element's id.</summary>
+        public string CreateFormFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
+        {
+            return Invoke("CreateFormFromTemplate", s => s.CreateFormFromTemplate(userContext, folderId, name, templateId));
+        }
+
+        /// <summary>Creates a copy of the template element in the folder and returns the new element's id.</summary>
+        public string CreateEndFormFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
+        {
+            return Invoke("CreateEndFormFromTemplate", s => s.CreateEndFormFromTemplate(userContext, folderId, name, templateId));
+        }
+
+        /// <summary>Creates a copy of the template element in the folder and returns the new element's id.</summary>
+        public string CreatePageFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
+        {
+            return Invoke("CreatePageFromTemplate", s => s.CreatePageFromTemplate(userContext, folderId, name, templateId));
+        }
+
+        /// <summary>Creates a copy of the template element in the folder and returns the new element's id.</summary>
+        public string CreateRuleFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
+        {
+            return Invoke("CreateRuleFromTemplate", s => s.CreateRuleFromTemplate(userContext, folderId, name, templateId));
+        }
+
+        /// <summary>Creates a copy of the template element in the folder and returns the new element's id.</summary>
+        public string CreateTruthTableFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
+        {
+            return Invoke("CreateTruthTableFromTemplate", s => s.CreateTruthTableFromTemplate(userContext, folderId, name, templateId));
+        }
+
+        /// <summary>Creates a copy of the template element in the folder and returns the new element's id.</summary>
+        public string CreateReportFromTemplate(global::DecisionsFramework.ServiceLayer.Utilities.AbstractUserContext userContext, string folderId, string name, string templateId)
+        {
+            return Invoke("CreateReportFromTemplate", s => s.CreateReportFromTemplate(userContext, folderId, name, templateId));
+        }
     }
 }

@@ -9,7 +9,10 @@ namespace DecisionsFramework.ServiceLayer.Actions
         Edit,
         ActionToEntity,
         CALL,
-        Folder
+        Folder,
+        ReadSingle,
+        ReadMultiple,
+        Utility
     }
 
     public enum ActionSearchType

@@ -44,15 +44,6 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public string ActionUniqueName { get; set; }
     }
 
-    /// <summary>An entity an action runs on, as the client knows it.</summary>
-    public partial class EntityActionInfo
-    {
-        public string FolderID { get; set; }
-        public string EntityClassName { get; set; }
-        public string EntityID { get; set; }
-        public string ActionID { get; set; }
-    }
-
     /// <summary>An entity an action runs on, as the server takes it.</summary>
     public partial class EntityAction
     {
@@ -71,12 +62,13 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public string ActionTypeName { get; set; }
         public bool RequiresLeaseCheck { get; set; }
         public string ActionUniqueName { get; set; }
-        public EntityActionInfo[] Entities { get; set; }
+        public DecisionsFramework.Utilities.Messaging.EntityActionInfo[] Entities { get; set; }
     }
 
     public enum NavigateType
     {
-        NewWindow
+        NewWindow,
+        Popup
     }
 
     /// <summary>The header of an action that opens a folder.</summary>
@@ -99,5 +91,17 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public string Name { get; set; }
         public BaseActionType Action { get; set; }
         public EntityAction[] Entities { get; set; }
+    }
+}
+
+namespace DecisionsFramework.Utilities.Messaging
+{
+    /// <summary>An entity an action runs on, as the client knows it.</summary>
+    public partial class EntityActionInfo
+    {
+        public string FolderID { get; set; }
+        public string EntityClassName { get; set; }
+        public string EntityID { get; set; }
+        public string ActionID { get; set; }
     }
 }

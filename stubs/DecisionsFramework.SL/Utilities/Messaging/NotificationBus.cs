@@ -47,6 +47,26 @@ namespace DecisionsFramework.Utilities.Messaging
         AnyThread = BackgroundThread,
         /// <summary>Posted to the synchronization context current when the listener was added (inline without one).</summary>
         UsePosting = SyncronizationContext,
+        /// <summary>On a background thread (the listener takes any thread).</summary>
+        AnyThead = BackgroundThread,
+        /// <summary>On the thread that sends the message, before Send returns.</summary>
+        CurrentThread = ImmediateMessageThread,
+        /// <summary>On the thread that sends the message, before Send returns.</summary>
+        Synchronous = ImmediateMessageThread,
+        /// <summary>On the UI thread.</summary>
+        CurrentUIThread = UIThread,
+        /// <summary>On the UI thread.</summary>
+        Dispatched = UIThread,
+        /// <summary>On the UI thread.</summary>
+        InvokeOnUIThread = UIThread,
+        /// <summary>On the UI thread.</summary>
+        MainDispatcher = UIThread,
+        /// <summary>On the UI thread.</summary>
+        PostOnUiThread = UIThread,
+        /// <summary>On the UI thread.</summary>
+        RunOnUIThread = UIThread,
+        /// <summary>Posted to the synchronization context current when the listener was added (inline without one).</summary>
+        SynchronizationContext = SyncronizationContext,
         Default = UIThread
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using DecisionsFramework.Design.Flow.Mapping;
+using DecisionsFramework;
 using DecisionsFramework.Design.Properties;
 using NorbeTix.UI;
 using NorbeTix.UI.Tree;
@@ -194,6 +195,16 @@ namespace Welnotec.Designers.Common.Mapping.Models
 				}
 				return 0;
 			}
+		}
+
+		public bool IsLevelOdd
+		{
+			get { return this.Level % 2 == 1; }
+		}
+
+		public bool IsLevelEven
+		{
+			get { return this.Level % 2 == 0; }
 		}
 
 		#region ISilverLinkableNode Members

@@ -30,7 +30,7 @@ namespace Welnotec.Designers.Common.Mapping.Models
 	/// Category level of the mapping root: loads asynchronously from the built context and hands
 	/// every change the context reports to the server nodes of the whole tree.
 	/// </summary>
-	public sealed class MappingRootTree : CategoryTree, ISilverTreeAsyncModel
+	public sealed class MappingRootTree : CategoryTree, ISilverTreeAsyncModel, IDisposable
 	{
 		private ContextBuilder builder;
 		private bool initializing;

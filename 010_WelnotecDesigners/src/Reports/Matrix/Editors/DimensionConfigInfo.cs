@@ -8,6 +8,7 @@ using DecisionsFramework.Design;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Design.Report;
 using DecisionsFramework.Design.Report.Matrix.Dimensions;
+using DecisionsFramework.Design.Report.Matrix.Field;
 using DecisionsFramework.Utilities.validation.Rules;
 
 namespace Welnotec.Designers.Reports.Matrix.Editors
@@ -253,7 +254,7 @@ namespace Welnotec.Designers.Reports.Matrix.Editors
         CalcFieldConfig config = this.config as CalcFieldConfig;
         config.CalculationType = value;
         // Only ReportFieldInfo entries are kept, and their display names become the choices.
-        AvailableFields = config.FieldsView.OfType<DecisionsFramework.Design.Report.Service.Comunication.ReportFieldInfo>().Select(field => field.DisplayName).ToArray();
+        AvailableFields = config.FieldsView.OfType<DecisionsFramework.Design.Report.Service.Comunication.ReportFieldInfo>().Select(f => f.DisplayName).ToArray();
         // This is an ordinal, case-sensitive match. A field missing from the new list sets the
         // selection to null, which trips the required-field rule.
         SelectedFieldName = AvailableFields.FirstOrDefault(fieldName => fieldName.Equals(SelectedFieldName, System.StringComparison.Ordinal));

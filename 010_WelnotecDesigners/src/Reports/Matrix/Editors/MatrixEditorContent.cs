@@ -120,7 +120,7 @@ namespace Welnotec.Designers.Reports.Matrix.Editors
 
             this.context = this.editor.Context;
             if (this.context != null)
-                this.context.NodeChanged += new ContextProviderEventHandler(this.OnContextNodeChanged);
+                this.context.NodeChanged += new ContextProviderNodeChangedHandler(this.OnContextNodeChanged);
 
             this.editor.EditComplete += new EventHandler(this.OnEditorCompleted);
         }
@@ -131,7 +131,7 @@ namespace Welnotec.Designers.Reports.Matrix.Editors
         void OnEditorCompleted(object sender, EventArgs e)
         {
             if (this.context != null)
-                this.context.NodeChanged -= new ContextProviderEventHandler(this.OnContextNodeChanged);
+                this.context.NodeChanged -= new ContextProviderNodeChangedHandler(this.OnContextNodeChanged);
             this.context = null;
 
             // Handlers are removed before Close so the owner tearing down the popup cannot call
@@ -155,7 +155,7 @@ namespace Welnotec.Designers.Reports.Matrix.Editors
         void ResetEditor()
         {
             if (this.context != null)
-                this.context.NodeChanged -= new ContextProviderEventHandler(this.OnContextNodeChanged);
+                this.context.NodeChanged -= new ContextProviderNodeChangedHandler(this.OnContextNodeChanged);
 
             this.editor.EditComplete -= new EventHandler(this.OnEditorCompleted);
 

@@ -20,6 +20,8 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         ActionStepEditor,
         AllProperties,
         ActionEditor,
-        Horizontal
+        Horizontal,
+        Basic,
+        Standard
     }
 }

@@ -39,6 +39,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         BusinessRule,
         Truth = TRUTHTABLE,
         TruthTableView = TRUTHTABLE,
+        TruthTable = TRUTHTABLE,
         Report,
         Control,
         LegacyControl,
@@ -51,6 +52,13 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         None,
         IsTemplate,
         View,
-        RecordUpdateFlow
+        RecordUpdateFlow,
+        AgentFlow,
+        CellsMerge,
+        EntityAction,
+        HTML,
+        PAGE,
+        ReportDefinition,
+        ServicesFlow
     }
 }
