@@ -25,15 +25,5 @@ namespace Welnotec.Editors
         {
             get { return PropertyEditorLabelPlacement.Left; }
         }
-
-        /// <summary>
-        /// Whether a change of the property made elsewhere may be read into the editor now.
-        /// Editors that are typed into return false while focused, so a refresh does not
-        /// overwrite what the user is typing.
-        /// </summary>
-        protected virtual bool ShouldReadValue()
-        {
-            return true;
-        }
     }
 }

@@ -69,6 +69,7 @@ namespace DecisionsFramework
         public Log(string category)
         {
             Category = category;
+            RegisterCategory(category);
         }
 
         public Log(Type type)

@@ -22,7 +22,6 @@ using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
 using NorbeTix.UI.Tree;
 using NorbeTix.UI.Workers;
-using Welnotec.Controls.Controls;
 using Welnotec.Core;
 using Welnotec.Core.Helpers;
 using Welnotec.Designers.Common;

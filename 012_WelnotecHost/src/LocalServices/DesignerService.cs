@@ -252,7 +252,7 @@ namespace Welnotec.Host.LocalServices
 
         public void ShowPrintDialog(string folderId, string pageId)
         {
-			var controller = new PrintExportControllerEx<Tuple<string, string>>(Tuple.Create(pageId, folderId), folderId, pageId);
+			var controller = new PrintExportController<Tuple<string, string>>(LoadContainer, CleanUpContainer, Tuple.Create(pageId, folderId), folderId, pageId);
 			controller.ShowDialog();
         }
 

@@ -105,11 +105,17 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 			// On removal the node is still recorded but nothing is reread, since the property no
 			// longer exists.
 			if (!(args.EventType == ContextProviderEventType.NodeRemoved)) {
-				DecisionsFramework.SL.SilverDispatcher.Send(this.ReadValue);
+				DecisionsFramework.SL.SilverDispatcher.Send(() => { if (this.ShouldReadValue()) this.ReadValue(); });
 				DecisionsFramework.SL.SilverDispatcher.Send(this.RefreshInvalidReasons);
 				DecisionsFramework.SL.SilverDispatcher.Send(this.ConfigurationDataChanged);
 			}
 		}
+
+		/// <summary>
+		/// Whether a change of the property made elsewhere may be read into the editor now (editors
+		/// being typed into return false, so a refresh does not overwrite the typing).
+		/// </summary>
+		protected virtual bool ShouldReadValue() { return true; }
 
 		public virtual void ReadValue() { }
 		public virtual void SubmitValue() { }

@@ -181,7 +181,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// <summary>
 	/// A property of a property grid: a leaf that hosts the property's editor.
 	/// </summary>
-	public class ContextPropertyNodeModel : SilverNodeModelBase<ContextTreeModel>, IContextNode, IEditorHostNode
+	public class ContextPropertyNodeModel : SilverNodeModelBase<ContextTreeModel>, IContextNode, IEditorHostNode, ISilverUINodeModel
 	{
 		public ContextPropertyNodeModel(IContextProvider provider, string[] path, ContextPropertyNode node)
 			: base(null)
@@ -211,7 +211,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public PropertyNodeInformation NodeInformation { get; private set; }
 
 		/// <summary>
-		/// The host of the property's editor (set by the view).
+		/// The host of the property's editor (set by the host when the view makes it).
 		/// </summary>
 		public EditorHost Editor { get; private set; }
 
@@ -229,6 +229,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public void SetEditor(EditorHost host)
 		{
 			this.Editor = host;
+		}
+
+		/// <summary>
+		/// The tree made the node's view: it shows the property's editor (the host sets itself here).
+		/// </summary>
+		public void SetView(System.Windows.UIElement element)
+		{
+			((System.Windows.Controls.ContentControl)element).Content = new EditorHost(this);
 		}
 
 		public void NodeRemoved()

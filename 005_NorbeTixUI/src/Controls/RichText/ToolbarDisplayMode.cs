@@ -7,6 +7,14 @@ namespace NorbeTix.UI.Controls.RichText
 	{
 		Full,
 		Simple,
-		None
+		None,
+		/// <summary>Same as Full (the whole toolbar, always shown).</summary>
+		Always = Full,
+		/// <summary>Same as Full.</summary>
+		Permanent = Full,
+		/// <summary>Same as Simple (the small, one-row toolbar).</summary>
+		CondensedToolbarOnly = Simple,
+		/// <summary>Same as Simple.</summary>
+		SingleRow = Simple
 	}
 }

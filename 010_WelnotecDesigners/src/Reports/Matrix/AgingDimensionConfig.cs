@@ -60,6 +60,12 @@ namespace Welnotec.Designers.Reports.Matrix
         public static void PopulateDimensionConfiguration(AgingDimension dimension, AgingDimensionConfig dimensionConfig)
         {
             dimensionConfig.AgingSummaries = dimension.AgingSummaries ?? new AgingSummary[0];
+            dimensionConfig.AgingSortOrder = dimension.SortOrder;
+            dimensionConfig.ReferencePointType = dimension.ReferencePointType;
+            dimensionConfig.BeforeSummariesAction = dimension.BeforeSummariesAction;
+            dimensionConfig.BeforeSummariesLabel = dimension.BeforeSummariesLabel;
+            dimensionConfig.AfterSummariesAction = dimension.AfterSummariesAction;
+            dimensionConfig.AfterSummariesLabel = dimension.AfterSummariesLabel;
         }
     }
 }

@@ -188,6 +188,12 @@ namespace Welnotec.Designers.Reports.Matrix
             return new DateDimensionConfig();
         }
 
+        /// <summary>Shows the calculation the definition groups its date field by.</summary>
+        public static void PopulateDimensionConfiguration(ByDateValueDimension dimension, DateDimensionConfig dimensionConfig)
+        {
+            dimensionConfig.CalculationType = dimension.CalculationType;
+        }
+
 		
 	}
 }

@@ -204,6 +204,9 @@ namespace Welnotec.Designers.Reports.Matrix
                     HasPercent = value.ComputePercentageDimension;
                 }
                 RefreshFieldsView();
+                // The field the definition groups by is picked before the kind-specific part.
+                if (value != null && value.FieldName != null)
+                    SelectedField = Fields.FirstOrDefault(f => f.FieldName == value.FieldName);
                 AfterDimensionIsSet();
             }
         }
@@ -223,11 +226,9 @@ namespace Welnotec.Designers.Reports.Matrix
         {
         }
 
-        /// <summary>Picks the field the definition groups by.</summary>
+        /// <summary>Lets each kind of config show the rest of its definition.</summary>
         protected virtual void AfterDimensionIsSet()
         {
-            if (dimensionDefinition != null && dimensionDefinition.FieldName != null)
-                SelectedField = Fields.FirstOrDefault(f => f.FieldName == dimensionDefinition.FieldName);
         }
 
         protected virtual void OnSelectedFieldChanged(ReportFieldInfo newValue)

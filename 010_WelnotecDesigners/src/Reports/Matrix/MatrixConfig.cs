@@ -325,6 +325,14 @@ namespace Welnotec.Designers.Reports.Matrix
         /// </summary>
         internal void SaveDefinition()
         {
+            // The grand totals shown are written into the definition, which goes to the owner's
+            // callback (the wizard sends it to the service).
+            if (_matrixDefinition == null)
+                return;
+            _matrixDefinition.GrandTotalRows = HasRowsTotal;
+            _matrixDefinition.GrandTotalColumns = HasColumnsTotal;
+            if (onMatrixDefinitionChanged != null)
+                onMatrixDefinitionChanged(_matrixDefinition);
         }
 
         public MatrixDefinition MatrixDefinition

@@ -164,6 +164,13 @@ namespace Welnotec.Designers.Reports.Matrix
 
         public static void PopulateDimensionConfiguration(NumericRangeDimension dimension, NumericRangeDimensionConfig dimensionConfig)
         {
+            dimensionConfig.NumericRangeSummaries = dimension.NumericRangeSummaries ?? new NumericRangeSummary[0];
+            dimensionConfig.Start = dimension.Start;
+            dimensionConfig.SortOrder = dimension.SortOrder;
+            dimensionConfig.BeforeSummariesAction = dimension.BeforeSummariesAction;
+            dimensionConfig.BeforeSummariesLabel = dimension.BeforeSummariesLabel;
+            dimensionConfig.AfterSummariesAction = dimension.AfterSummariesAction;
+            dimensionConfig.AfterSummariesLabel = dimension.AfterSummariesLabel;
         }
     }
 }

@@ -9,6 +9,7 @@ using NorbeTix.UI.Controls;
 using Welnotec.Designers.Forms;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework;
+using DecisionsFramework.SL;
 
 namespace Welnotec.Designers.Reports.Preview
 {

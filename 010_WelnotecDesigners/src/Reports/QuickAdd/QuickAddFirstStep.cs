@@ -49,7 +49,7 @@ namespace Welnotec.Designers.Reports.QuickAdd
             tree.SelectedNodeChanged += OnTreeSelectedNodeChanged;
 
             this.IsValid = false;
-            this.NextStepButtons = new[] { Resources.Labels.Create };
+            this.NextStepButtons = new[] { Welnotec.Designers.Resources.Labels.Create };
         }
 
         private void OnTreeSelectedNodeChanged(object sender, SilverTreeNodeEventArgs args)

@@ -11,7 +11,6 @@ using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Charting;
 using static NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Tree;
-using NorbeTix.UI.Widget;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Report;
 using ReportChartToolboxNode = Welnotec.Designers.Reports.ToolBox.ReportChartToolboxNode;

@@ -6,7 +6,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Tree;
-using NorbeTix.UI.Widget;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.SL;
 

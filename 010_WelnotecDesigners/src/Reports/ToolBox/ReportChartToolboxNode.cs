@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Tree;
-using NorbeTix.UI.Widget;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Report;
 

@@ -108,9 +108,4 @@ namespace DecisionsFramework.Design.Properties
     public partial interface IEditor
     {
     }
-
-    /// <summary>What an editor host shows an editor in.</summary>
-    public partial class EditorHost
-    {
-    }
 }

@@ -34,7 +34,7 @@ namespace DecisionsFramework.Design.Properties.Attributes
         OnlyEntity
     }
 
-    public class EntityPickerSettings
+    public partial class EntityPickerSettings
     {
         public string Title { get; set; }
         public string RootFolderId { get; set; }

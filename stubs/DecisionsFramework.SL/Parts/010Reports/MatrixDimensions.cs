@@ -104,6 +104,12 @@ namespace DecisionsFramework.Design.Report.Matrix.Dimensions
     public class AgingDimension : AbstractDimension
     {
         public AgingSummary[] AgingSummaries { get; set; }
+        public AgingSummarySortOrder SortOrder { get; set; }
+        public AgingDimensionReferencePointType ReferencePointType { get; set; }
+        public SummaryOverflowType BeforeSummariesAction { get; set; }
+        public string BeforeSummariesLabel { get; set; }
+        public SummaryOverflowType AfterSummariesAction { get; set; }
+        public string AfterSummariesLabel { get; set; }
     }
 
     public class AgingSummary
@@ -116,6 +122,12 @@ namespace DecisionsFramework.Design.Report.Matrix.Dimensions
     public class NumericRangeDimension : AbstractDimension
     {
         public NumericRangeSummary[] NumericRangeSummaries { get; set; }
+        public decimal Start { get; set; }
+        public SortOrder SortOrder { get; set; }
+        public SummaryOverflowType BeforeSummariesAction { get; set; }
+        public string BeforeSummariesLabel { get; set; }
+        public SummaryOverflowType AfterSummariesAction { get; set; }
+        public string AfterSummariesLabel { get; set; }
     }
 
     public class NumericRangeSummary

@@ -1,6 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the groupings and subtotals
 // a designed chart is drawn from, and the ReportingService operation that adds a chart to the report being
-// designed (the client reaches the implementation registered with ServiceClientFactory; no server here).
+// designed (the client reaches the implementation registered with ServiceClientFactory; no server here). Also the object editor information of
+// ReplaceDateColumnEditor.
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Design.Report;
@@ -29,5 +30,15 @@ namespace DecisionsFramework.ServiceLayer.Services.Reporting
         {
             return Invoke("AddChart", s => s.AddChart(userContext, reportContextId, title, chartType, fieldsDefinition, categoryLabels));
         }
+    }
+}
+
+namespace DecisionsFramework.Design.Report
+{
+    /// <summary>The object editor that replaces a date column by a calculated column of the given type.</summary>
+    public partial class ReplaceDateColumnEditorInformation : DecisionsFramework.Design.Properties.EditorInformation
+    {
+        public string SourceColumnId { get; set; }
+        public string CalculatedColumnTypeName { get; set; }
     }
 }

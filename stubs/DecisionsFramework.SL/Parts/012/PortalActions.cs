@@ -172,8 +172,8 @@ namespace DecisionsFramework.ServiceLayer.Actions.Common
         public string Title { get; set; }
         public string[] Filters { get; set; }
         public string RootFolderID { get; set; }
-        public bool ShowFolders { get; set; }
-        public bool ExpandFolders { get; set; }
+        public PickerFolders ShowFolders { get; set; }
+        public PickerFolders ExpandFolders { get; set; }
         public PickerEntityVisibility EntityVisibility { get; set; }
         public PickerFolderVisibility FolderVisibility { get; set; }
         /// <summary>The actions offered on the picked entity.</summary>

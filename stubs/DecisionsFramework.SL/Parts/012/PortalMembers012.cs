@@ -97,6 +97,13 @@ namespace DecisionsFramework.ServiceLayer.Services.ServiceCatalog
         public bool IsCostAproximate { get; set; }
         public int ExpectedDaysToComplete { get; set; }
         public bool CanSuggestToUser { get; set; }
+        public ChargeModel ChargeModel { get; set; }
+    }
+
+    /// <summary>How a service catalog item is charged.</summary>
+    public enum ChargeModel
+    {
+        FixedCost
     }
 }
 
@@ -116,6 +123,16 @@ namespace DecisionsFramework.Design.Page
     {
         public string FolderId { get; set; }
         public string RegistrationId { get; set; }
+        public PrintContextType ExportType { get; set; }
+    }
+
+    /// <summary>The format a print context is exported to.</summary>
+    public enum PrintContextType
+    {
+        HTML,
+        PDF,
+        Excel,
+        CSV
     }
 }
 
@@ -168,5 +185,14 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
     {
         public string Name { get; set; }
         public string FolderId { get; set; }
+    }
+}
+
+namespace DecisionsFramework.Design.Properties.Attributes
+{
+    public partial class EntityPickerSettings
+    {
+        /// <summary>The actions offered on the picked entity.</summary>
+        public DecisionsFramework.ServiceLayer.Actions.BaseActionType[] Actions { get; set; }
     }
 }

@@ -256,6 +256,23 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             this.nodes = dataNodes.OrderBy(n => n.Label).Select(m => m as ISilverNodeModel).ToArray();
         }
 
+        /// <summary>
+        /// Every field node (categories left out) loaded so far at and below this level, depth
+        /// first in display order. Levels not loaded yet are not walked, so this starts no load.
+        /// </summary>
+        public IEnumerable<MergeEditorNodeModel> Normalize()
+        {
+            foreach (MergeEditorNodeModel node in this.Nodes.OfType<MergeEditorNodeModel>())
+            {
+                if (node.NodeType != MergeEditorNodeType.Category)
+                    yield return node;
+                MergeEditorDataTreeModel children = node.Children as MergeEditorDataTreeModel;
+                if (children != null && children.IsInitialized)
+                    foreach (MergeEditorNodeModel child in children.Normalize())
+                        yield return child;
+            }
+        }
+
         public event EventHandler Initialized;
         public event EventHandler<SilverTreeAsyncModelErrorArgs> InitializeError;
 

@@ -51,6 +51,22 @@ namespace NorbeTix.UI.Controls.RichText.Internal
         public MergeEditorNodeType NodeType { get; private set; }
         public string DataField { get; private set; }
 
+        /// <summary>
+        /// The labels of the field and of the fields it lies under, outermost first, joined by
+        /// " > " (e.g. "Customer > Address > City"); the category nodes above them are left out.
+        /// </summary>
+        public string FullLabel
+        {
+            get
+            {
+                string label = this.Label;
+                string path = this.DataField ?? string.Empty;
+                for (var parent = this.ParentNode as MergeEditorNodeModel; parent != null && !string.IsNullOrEmpty(parent.DataField) && path.StartsWith(parent.DataField + "."); parent = parent.ParentNode as MergeEditorNodeModel)
+                    label = parent.Label + " > " + label;
+                return label;
+            }
+        }
+
         public void SetView(UIElement element)
         {
             uiNode = element as SilverNode;

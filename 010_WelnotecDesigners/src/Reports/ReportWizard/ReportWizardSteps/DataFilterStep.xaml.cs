@@ -2,7 +2,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Controls.PropertyGrid;
-using NorbeTix.UI.Converters;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Tree;

@@ -14,7 +14,6 @@ using SilverControls = NorbeTix.UI.Controls;
 using ContextBuilder = NorbeTix.UI.Core.ContextBuilder;
 using ContextEditor = NorbeTix.UI.Controls.PropertyGrid.ContextEditor;
 using RemoteContextBuilder = NorbeTix.UI.Core.RemoteContextBuilder;
-using Welnotec.Controls.Tree;
 using Welnotec.Designers.Reports.Core;
 using Welnotec.Core;
 using DecisionsFramework.SL;

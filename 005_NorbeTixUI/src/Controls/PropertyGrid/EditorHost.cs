@@ -1,0 +1,84 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using DecisionsFramework.Design.Properties;
+using NorbeTix.UI.Core;
+using NorbeTix.UI.Dialogs;
+
+namespace NorbeTix.UI.Controls.PropertyGrid
+{
+	/// <summary>
+	/// Shows the editor of a property grid node beside or above the property's label, as the
+	/// editor's LabelPlacement asks. The editor is the class the node's EditorClassName names,
+	/// resolved through EditorFactory. A context popup the editor asks for is shown as a context
+	/// editor in an OK/Cancel dialog, and its end is handed back to the editor.
+	/// </summary>
+	public class EditorHost : ContentControl
+	{
+		public EditorHost(IEditorHostNode node)
+		{
+			this.Node = node;
+			this.IsTabStop = false;
+			this.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+			this.Editor = CreateEditor(node.NodeInformation.PropertyNode.EditorClassName);
+			this.Editor.ContextPopup += this.OnEditorContextPopup;
+			this.Editor.Initialize(node.ContextProvider, node.NodeInformation);
+			this.Content = this.Layout((UIElement)this.Editor, this.Editor.LabelPlacement);
+			node.SetEditor(this);
+		}
+
+		public IEditorHostNode Node { get; private set; }
+
+		public IPropertyEditor Editor { get; private set; }
+
+		public string Label
+		{
+			get
+			{
+				ContextPropertyNode property = this.Node.NodeInformation.PropertyNode;
+				return string.IsNullOrEmpty(property.DisplayName) ? property.Name : property.DisplayName;
+			}
+		}
+
+		/// <summary>
+		/// A new editor of the class an editor name gives ("default:..." names through the
+		/// EditorFactory table, others as type names).
+		/// </summary>
+		public static IPropertyEditor CreateEditor(string editorClassName)
+		{
+			return (IPropertyEditor)Activator.CreateInstance(EditorFactory.GetEditorType(editorClassName));
+		}
+
+		private UIElement Layout(UIElement editor, PropertyEditorLabelPlacement placement)
+		{
+			if (placement == PropertyEditorLabelPlacement.None)
+				return editor;
+			var label = new TextBlock { Text = this.Label, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 0, 6, 2) };
+			var grid = new Grid();
+			grid.Children.Add(label);
+			grid.Children.Add(editor);
+			if (placement == PropertyEditorLabelPlacement.Top)
+			{
+				grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				grid.RowDefinitions.Add(new RowDefinition());
+				Grid.SetRow(editor, 1);
+				return grid;
+			}
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+			grid.ColumnDefinitions.Add(new ColumnDefinition());
+			Grid.SetColumn(editor, 1);
+			label.VerticalAlignment = placement == PropertyEditorLabelPlacement.Left ? VerticalAlignment.Center : VerticalAlignment.Top;
+			return grid;
+		}
+
+		private void OnEditorContextPopup(IPropertyEditor editor, ContextPopupArgs args)
+		{
+			var contextEditor = new ContextEditor();
+			contextEditor.SetContextBuilder(args.ContextBuilder);
+			var dialog = new OKCancelDialog();
+			dialog.SetupDialog(this.Label, null, contextEditor);
+			dialog.Closed += (s, e) => editor.ContextPopupClosed(dialog.IsConfirmed, contextEditor.Context);
+			dialog.Show();
+		}
+	}
+}
