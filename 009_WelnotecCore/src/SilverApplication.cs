@@ -249,6 +249,14 @@ namespace Welnotec.Core
             }
         }
 
+        public virtual ILocalHintsService HintService
+        {
+            get
+            {
+                return null;
+            }
+        }
+
         public virtual bool RunInPortal
         {
             get;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.RichText;
-using NorbeTix.UI.Controls.Toolbox;
 using static NorbeTix.UI.SilverServices;
 using SilverServices = NorbeTix.UI.SilverServices;
 using NorbeTix.UI.Workers;

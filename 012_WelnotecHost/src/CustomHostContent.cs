@@ -11,7 +11,6 @@ using Welnotec.Host;
 using Welnotec.Host.NavigationData;
 using DecisionsFramework.ServiceLayer.Actions;
 using Welnotec.Host.Views;
-using NorbeTix.UI.Services.DataPortal;
 
 namespace Welnotec.Host
 {

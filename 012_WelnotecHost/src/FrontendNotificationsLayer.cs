@@ -3,7 +3,6 @@ using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.ServiceLayer.Services.Notifications;
-using NorbeTix.UI.Resources.Images;
 using System.Windows.Controls.Primitives;
 using DecisionsFramework.SL;
 

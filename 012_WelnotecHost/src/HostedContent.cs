@@ -1,7 +1,6 @@
 using NorbeTix.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using NorbeTix.UI.Context;
 
 namespace Welnotec.Host
 {

@@ -19,9 +19,7 @@ namespace Welnotec.Host
     using NorbeTix.UI;
     using NorbeTix.UI.Contexts;
     using NorbeTix.UI.Core;
-    using NorbeTix.UI.Definitions;
     using NorbeTix.UI.Forms;
-    using NorbeTix.UI.AsyncCalls;
     using Welnotec.Core;
     using Welnotec.Editors;
     using DecisionsFramework.Design.Report;

@@ -8,11 +8,15 @@ namespace NorbeTix.UI.Controls
 {
 	/// <summary>
 	/// A dialog written as a control: Show puts it in a window layer, setting DialogResult or
-	/// calling Close takes it away. Closing may be cancelled; Closed follows.
+	/// calling Close takes it away. Closing may be cancelled; Closed follows. The window that
+	/// shows it exists from the start, so a dialog can set it up (style, layout) in its constructor.
 	/// </summary>
-	public class SilverChildWindow : ContentControl, INotifyPropertyChanged
+	public class SilverChildWindow : ContentControl, INotifyPropertyChanged, ISilverWindow
 	{
-		private SilverWindowBase window;
+		/// <summary>
+		/// The window layer that shows this dialog (its content is the dialog).
+		/// </summary>
+		protected SilverWindowBase window;
 		private bool? dialogResult;
 
 		public SilverChildWindow()
@@ -21,6 +25,10 @@ namespace NorbeTix.UI.Controls
 			this.CanMaximize = true;
 			this.CanClose = true;
 			this.HasCloseButton = true;
+			this.window = new SilverWindow(this);
+			this.window.Closing += this.OnWindowClosing;
+			this.window.Closed += this.OnWindowClosed;
+			this.window.AfterShow += this.OnWindowShown;
 		}
 
 		public static readonly DependencyProperty WindowTitleProperty = DependencyProperty.Register("WindowTitle", typeof(object), typeof(SilverChildWindow), new PropertyMetadata(null, OnWindowTitleChanged));
@@ -60,6 +68,11 @@ namespace NorbeTix.UI.Controls
 		public bool CanClose { get; set; }
 		public bool HasCloseButton { get; set; }
 
+		/// <summary>
+		/// Whether the user may move the window.
+		/// </summary>
+		public bool CanMove { get; set; }
+
 		public bool IsOpen
 		{
 			get { return this.window != null && this.window.IsShown; }
@@ -75,13 +88,26 @@ namespace NorbeTix.UI.Controls
 			{
 				this.dialogResult = value;
 				if (value.HasValue)
-					this.Close();
+					this.Close(value);
 			}
+		}
+
+		/// <summary>
+		/// True when the dialog was closed with a true result (OK, or Close(true)).
+		/// </summary>
+		public bool IsConfirmed
+		{
+			get { return this.dialogResult == true; }
 		}
 
 		public event EventHandler<CancelEventArgs> Closing;
 
 		public event EventHandler Closed;
+
+		/// <summary>
+		/// Raised once the window is shown.
+		/// </summary>
+		public event EventHandler Opened;
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
@@ -103,16 +129,16 @@ namespace NorbeTix.UI.Controls
 				this.Width = this.DefaultWindowSize.Width;
 			if (double.IsNaN(this.Height) && this.DefaultWindowSize.Height > 0)
 				this.Height = this.DefaultWindowSize.Height;
-			this.window = new SilverWindowBase(this)
-			{
-				Title = this.Title,
-				CanResize = this.CanResize,
-				CanMaximize = this.CanMaximize,
-				CanClose = this.CanClose && this.HasCloseButton,
-				LayerGroupId = KnownSilverLayerGroups.DialogLayers
-			};
-			this.window.Closing += this.OnWindowClosing;
-			this.window.Closed += this.OnWindowClosed;
+			this.dialogResult = null;
+			this.window.DialogResult = null;
+			this.window.Title = this.Title;
+			this.window.CanResize = this.CanResize;
+			this.window.CanMaximize = this.CanMaximize;
+			this.window.CanClose = this.CanClose && this.HasCloseButton;
+			this.window.LayerGroupId = KnownSilverLayerGroups.DialogLayers;
+			SilverWindow movable = this.window as SilverWindow;
+			if (movable != null)
+				movable.CanMove = this.CanMove;
 			this.window.Show();
 		}
 
@@ -125,24 +151,49 @@ namespace NorbeTix.UI.Controls
 				this.window.Close();
 		}
 
+		/// <summary>
+		/// Closes the dialog with the result (null: without an outcome) unless a Closing handler
+		/// cancels.
+		/// </summary>
+		public void Close(bool? dialogResult)
+		{
+			this.dialogResult = dialogResult;
+			if (this.window != null)
+				this.window.Close(dialogResult);
+		}
+
+		private void OnWindowShown(object sender, SilverLayerEventArgs e)
+		{
+			this.OnOpened(EventArgs.Empty);
+		}
+
 		private void OnWindowClosing(object sender, SilverLayerCancelableEventArgs args)
 		{
 			CancelEventArgs e = new CancelEventArgs();
 			this.OnClosing(e);
 			args.Cancel = e.Cancel;
+			if (e.Cancel)
+			{
+				// The dialog stays open, so it has no result yet.
+				this.dialogResult = null;
+				this.window.DialogResult = null;
+			}
 		}
 
+		/// <summary>
+		/// A result given to the window itself (window.Close(true)) becomes the dialog's result.
+		/// </summary>
 		private void OnWindowClosed(object sender, EventArgs e)
 		{
-			SilverWindowBase closed = this.window;
-			this.window = null;
-			if (closed != null)
-			{
-				closed.Closing -= this.OnWindowClosing;
-				closed.Closed -= this.OnWindowClosed;
-				closed.Content = null;
-			}
+			if (this.window != null && this.window.DialogResult.HasValue)
+				this.dialogResult = this.window.DialogResult;
 			this.OnClosed(EventArgs.Empty);
+		}
+
+		protected virtual void OnOpened(EventArgs e)
+		{
+			if (this.Opened != null)
+				this.Opened(this, e);
 		}
 
 		protected virtual void OnClosing(CancelEventArgs e)

@@ -61,6 +61,8 @@ namespace NorbeTix.UI.Core
 
 		ILocalTranslationService TranslationService { get; }
 
+		ILocalHintsService HintService { get; }
+
 		bool UseIsolatedStorage { get; }
 
 		SystemInformation SystemInformation { get; }

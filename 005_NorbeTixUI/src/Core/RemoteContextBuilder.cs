@@ -29,9 +29,10 @@ namespace NorbeTix.UI.Core
         /// This constructor specifies the context to remote to by it's context id.
         /// </summary>
         /// <param name="contextId">The id of the context that should be remoted</param>
-        public RemoteContextBuilder(string contextId, bool persistent = false)
+        /// <param name="createEditableContext">Whether the remote context is kept (persistent) on the server.</param>
+        public RemoteContextBuilder(string contextId, bool createEditableContext = false)
         {
-            this.persistent = persistent;
+            this.persistent = createEditableContext;
             this.contextId = contextId;
             this.contextProvider = null;
         }
@@ -40,9 +41,10 @@ namespace NorbeTix.UI.Core
         /// This constructor remotes the context provided by the given context provider method.
         /// </summary>
         /// <param name="contextProvider">Returns the id of the context that will be remoted when wanted.</param>
-        public RemoteContextBuilder(Func<string> contextProvider, bool persistent = false)
+        /// <param name="isOrdered">Whether the remote context is kept (persistent) on the server.</param>
+        public RemoteContextBuilder(Func<string> contextProvider, bool isOrdered = false)
         {
-            this.persistent = persistent;
+            this.persistent = isOrdered;
             this.contextId = null;
             this.contextProvider = contextProvider;
         }

@@ -81,8 +81,10 @@ namespace NorbeTix.UI.Dialogs
 			set
 			{
 				this.icon = value;
-				ThemeManager.SetImageKey(this.iconText, value == MessageDialogIcon.None ? null : "MessageDialog" + value);
-				this.iconText.Text = value == MessageDialogIcon.None ? string.Empty : value.ToString();
+				// The name of the value's first member (Warning, not its alias Exclamation).
+				string name = System.Linq.Enumerable.FirstOrDefault(typeof(MessageDialogIcon).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static), f => (MessageDialogIcon)f.GetValue(null) == value)?.Name ?? value.ToString();
+				ThemeManager.SetImageKey(this.iconText, value == MessageDialogIcon.None ? null : "MessageDialog" + name);
+				this.iconText.Text = value == MessageDialogIcon.None ? string.Empty : name;
 				this.iconText.Visibility = value == MessageDialogIcon.None ? Visibility.Collapsed : Visibility.Visible;
 			}
 		}

@@ -17,8 +17,11 @@ namespace NorbeTix.UI.Dialogs
       Cancel  = 8,
       Retry   = 16,
       Abort   = 32,
+      Close   = 64,
       YesNo   = Yes | No,
       OKCancel = OK | Cancel,
+      OKCANCEL = OKCancel,
+      OkCancel = OKCancel,
       YesNoCancel = Yes | No | Cancel
     }
 }

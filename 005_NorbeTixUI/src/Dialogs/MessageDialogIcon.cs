@@ -12,6 +12,11 @@ namespace NorbeTix.UI.Dialogs
       Information,
       Question,
       Warning,
-      Error
+      Error,
+      // Other names callers give the same icons.
+      Info = Information,
+      GenericInformation = Information,
+      Exclamation = Warning,
+      Attention = Warning
    }
 }

@@ -55,14 +55,6 @@ namespace NorbeTix.UI.Dialogs
 		}
 
 		/// <summary>
-		/// True when the dialog closed through OK.
-		/// </summary>
-		public bool IsConfirmed
-		{
-			get { return this.DialogResult == true; }
-		}
-
-		/// <summary>
 		/// Asked when OK is pressed; a dialog that returns false stays open.
 		/// </summary>
 		public virtual bool IsAccepted()

@@ -32,6 +32,7 @@ namespace NorbeTix.UI.LocalServices
 		public static ILocalPagesService LocalPagesService { get { return Get(a => a.LocalPagesService); } }
 		public static IFormsCacheService FormsCacheService { get { return Get(a => a.FormsCacheService); } }
 		public static ILocalTranslationService TranslationService { get { return Get(a => a.TranslationService); } }
+		public static ILocalHintsService HintService { get { return Get(a => a.HintService); } }
 		public static IThreadPool ThreadPool { get { return Get(a => a.ThreadPool); } }
 		public static IThreadPool ReportingThreadPool { get { return Get(a => a.ReportingThreadPool); } }
 		public static IThreadPool RemoteContextPool { get { return Get(a => a.RemoteContextPool); } }

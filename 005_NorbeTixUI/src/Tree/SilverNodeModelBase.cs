@@ -19,6 +19,8 @@ namespace NorbeTix.UI.Tree
 		private string leafStyleThemeKey;
 		private string nodeIconStyleKey;
 		private bool isSelectable = true;
+		private Style nodeIconStyle;
+		private bool showCheckBox;
 
 		public SilverNodeModelBase(T model)
 		{
@@ -40,7 +42,7 @@ namespace NorbeTix.UI.Tree
 		public virtual string Label
 		{
 			get { return this.label; }
-			set { this.Set(ref this.label, value, "Label"); }
+			protected set { this.Set(ref this.label, value, "Label"); }
 		}
 
 		public virtual string ImageURI
@@ -82,7 +84,25 @@ namespace NorbeTix.UI.Tree
 		public virtual string NodeIconStyleKey
 		{
 			get { return this.nodeIconStyleKey; }
-			set { this.Set(ref this.nodeIconStyleKey, value, "NodeIconStyleKey"); }
+			protected set { this.Set(ref this.nodeIconStyleKey, value, "NodeIconStyleKey"); }
+		}
+
+		/// <summary>
+		/// The icon's style itself, for a node whose icon is not a theme key.
+		/// </summary>
+		public virtual Style NodeIconStyle
+		{
+			get { return this.nodeIconStyle; }
+			set { this.Set(ref this.nodeIconStyle, value, "NodeIconStyle"); }
+		}
+
+		/// <summary>
+		/// Whether the node's view shows a check box in front of the label.
+		/// </summary>
+		public virtual bool ShowCheckBox
+		{
+			get { return this.showCheckBox; }
+			set { this.Set(ref this.showCheckBox, value, "ShowCheckBox"); }
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.SilverContent;
 using DecisionsFramework.Design.Hints;
 using DecisionsFramework.SL;
 using Welnotec.Host.Views;

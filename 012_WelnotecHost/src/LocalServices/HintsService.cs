@@ -8,7 +8,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Controls.Layers;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Providers;
-using NorbeTix.UI.SilverContent;
 using DecisionsFramework.Design.Hints;
 using DecisionsFramework.SL;
 using Welnotec.Host.Views;

@@ -8,8 +8,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using static NorbeTix.UI.SilverServices;
 using SilverServices = NorbeTix.UI.SilverServices;
-using NorbeTix.UI.DataStructure;
-using NorbeTix.UI.Data;
 using Welnotec.Host.Models;
 using NorbeTix.UI.Logging;
 

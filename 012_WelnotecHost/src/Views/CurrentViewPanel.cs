@@ -9,7 +9,6 @@ using DecisionsFramework.ServiceLayer.Services.Search.Types;
 using Welnotec.Core;
 using Welnotec.Host.NavigationData;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.ApplicationStorage;
 
 namespace Welnotec.Host.Views
 {

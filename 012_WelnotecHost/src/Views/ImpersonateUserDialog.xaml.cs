@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Helpers;
 using Welnotec.Host.LocalServices;
 using System.Windows;
 using DecisionsFramework.SL;

@@ -6,7 +6,6 @@ using NorbeTix.UI.Actions;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Themes;
-using NorbeTix.UI.Troubleshooting;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Troubleshooting;

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using NorbeTix.UI;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Core.UI;
 using NorbeTix.UI.Workers;
 using static NorbeTix.UI.SilverServices;
 using DecisionsFramework;
@@ -16,15 +15,12 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.Portal;
 using DecisionsFramework.SL;
-using NorbeTix.UI.Core.Applications;
-using NorbeTix.UI.Workers.Controls;
 using Welnotec.Host.LocalServices;
 using Welnotec.Host.NavigationData;
 using NorbeTix.UI.Core;
 using DecisionsFramework.Utilities.Messaging;
 using DecisionsFramework.Utilities;
 using NorbeTix.UI.Controls.Workers;
-using NorbeTix.UI.Core.Controls;
 
 namespace Welnotec.Host.Views
 {

@@ -8,7 +8,6 @@ using NorbeTix.UI.LocalServices;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Utilities.Messaging;
-using NorbeTix.UI.Data;
 
 namespace Welnotec.Host.Views
 {

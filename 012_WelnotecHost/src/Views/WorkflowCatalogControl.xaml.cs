@@ -10,7 +10,6 @@ using DecisionsFramework.SL;
 using DecisionsFramework.Data.ORMapper;
 using DecisionsFramework.Utilities.Messaging;
 using System.Windows;
-using NorbeTix.UI.Data;
 using NorbeTix.UI.Controls;
 
 namespace Welnotec.Host.Views

@@ -10,7 +10,7 @@ namespace NorbeTix.UI.Controls.Layers
 		/// <summary>
 		/// Shows the element in a dialog window with the title; returns the window.
 		/// </summary>
-		public static SilverWindowBase ShowInWindow(this FrameworkElement element, string title)
+		public static SilverWindowBase ShowInWindow(this FrameworkElement element, string title = null)
 		{
 			if (element == null)
 				return null;

@@ -49,7 +49,7 @@ namespace NorbeTix.UI.Controls.Layers
 		/// <summary>
 		/// The id the layer manager gave the layer when it was shown.
 		/// </summary>
-		public string LayerId { get; private set; }
+		public string Id { get; private set; }
 
 		/// <summary>
 		/// The group the layer is shown in (see KnownSilverLayerGroups).
@@ -103,7 +103,39 @@ namespace NorbeTix.UI.Controls.Layers
 			}
 		}
 
+		/// <summary>
+		/// Hide the layer like a context menu: a mouse press anywhere outside its content closes
+		/// it, without an overlay blocking what lies below (notices leave it off).
+		/// </summary>
+		public bool AutoHideContextMenu { get; set; }
+
 		public bool IsShown { get; private set; }
+
+		private UIElement autoHideRoot;
+
+		private void AttachAutoHide()
+		{
+			Application app = Application.Current;
+			this.autoHideRoot = this.AutoHideContextMenu && app != null ? app.RootVisual : null;
+			if (this.autoHideRoot != null)
+				this.autoHideRoot.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.OnRootMouseLeftButtonDown), true);
+		}
+
+		private void DetachAutoHide()
+		{
+			if (this.autoHideRoot != null)
+				this.autoHideRoot.RemoveHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.OnRootMouseLeftButtonDown));
+			this.autoHideRoot = null;
+		}
+
+		private void OnRootMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			DependencyObject source = e.OriginalSource as DependencyObject;
+			while (source != null && source != this.content)
+				source = VisualTreeHelper.GetParent(source) ?? (source is FrameworkElement ? ((FrameworkElement)source).Parent : null);
+			if (source == null)
+				this.Close(e.OriginalSource);
+		}
 
 		public event SilverLayerEventHandler AfterShow;
 		public event SilverLayerCancelableEventHandler Closing;
@@ -131,8 +163,9 @@ namespace NorbeTix.UI.Controls.Layers
 				return;
 			try
 			{
-				this.LayerId = LayerManager.AddLayer(this.LayerGroupId, this);
+				this.Id = LayerManager.AddLayer(this.LayerGroupId, this);
 				this.IsShown = true;
+				this.AttachAutoHide();
 			}
 			catch (Exception ex)
 			{
@@ -166,7 +199,8 @@ namespace NorbeTix.UI.Controls.Layers
 					return;
 			}
 			this.OnBeforeClose();
-			LayerManager.RemoveLayer(this.LayerId);
+			this.DetachAutoHide();
+			LayerManager.RemoveLayer(this.Id);
 			this.IsShown = false;
 			this.OnAfterClose();
 			if (this.AfterClose != null)

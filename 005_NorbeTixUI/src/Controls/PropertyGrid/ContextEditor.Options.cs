@@ -98,6 +98,13 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 		private void ShowContext(IContextProvider current)
 		{
+			FrameworkElement view = this.WithSearch(this.WrapForView(current), this.CreateContextView(this.WrapForView(current)));
+			this.ShowView(view);
+			this.RaiseContextCreated(current);
+		}
+
+		private FrameworkElement CreateContextView(IContextProvider current)
+		{
 			FrameworkElement view;
 			if (this.DisplayFirstLevelAsWizard)
 			{
@@ -111,6 +118,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				grid.Initialize(null, current, null);
 				view = grid;
 			}
+			return view;
+		}
+
+		private void ShowView(FrameworkElement view)
+		{
 			if (!this.ShowOkCancelButtons)
 			{
 				this.Content = view;

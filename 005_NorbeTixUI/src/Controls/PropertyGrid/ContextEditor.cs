@@ -60,6 +60,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		/// </summary>
 		public void EndEdit(bool confirmed)
 		{
+			if (confirmed && this.RefusesCommit())
+				return;
 			this.DialogResult = confirmed;
 			IContextProvider context = this.Context;
 			if (confirmed && context != null)

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using NorbeTix.UI.Actions;
-using NorbeTix.UI.ServerContent;
-using NorbeTix.UI.Tools;
 using DecisionsFramework.Design.Flow;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

@@ -4,7 +4,6 @@ using System;
 using NorbeTix.UI.Actions.Interfaces;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Serialization;
 using NorbeTix.UI.Themes;
 using DecisionsFramework;
 using DecisionsFramework.ServiceLayer.Actions;

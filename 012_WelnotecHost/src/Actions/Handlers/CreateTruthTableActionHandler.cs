@@ -1,6 +1,5 @@
 namespace Welnotec.Host.Actions.Handlers;
 
-using NorbeTix.UI.Serialization;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.SL;

@@ -13,8 +13,6 @@ using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.SL;
 using DecisionsFramework.Utilities;
 using Welnotec.Designers.Rules;
-using NorbeTix.UI.Serialization;
-using NorbeTix.UI.Controls.Docking;
 using NorbeTix.UI.Controls.Workers;
 using DecisionsFramework.ServiceLayer.Utilities;
 

@@ -1,5 +1,4 @@
 using System;
-using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using System.IO;
@@ -17,16 +16,8 @@ using NorbeTix.UI.Workers;
 using System.Windows.Browser;
 using NorbeTix.UI.Controls;
 using System.Threading;
-using NorbeTix.UI.Widgets.ReportViewer;
 using NorbeTix.UI.Controls.Layers;
-using NorbeTix.UI.Controls.BusyIndicators;
-using NorbeTix.UI.Helpers;
 using NorbeTix.UI.Export;
-using NorbeTix.UI.Export.Exporters;
-using NorbeTix.UI.Export.Exporters.Excel;
-using NorbeTix.UI.Export.Exporters.Text;
-using NorbeTix.UI.Export.Exporters.HTML;
-using NorbeTix.UI.Export.Exporters.PDF;
 using DecisionsFramework.Design.Form.Navigation;
 using DecisionsFramework.Design.Page.Layouts;
 

@@ -4,8 +4,6 @@ using NorbeTix.UI;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Actions.Interfaces;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.SmartListControl;
-using NorbeTix.UI.Controls.SmartListControl.Local;
 using NorbeTix.UI.Dialogs;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using DecisionsFramework.ServiceLayer;

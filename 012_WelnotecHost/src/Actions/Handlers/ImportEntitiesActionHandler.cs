@@ -11,7 +11,6 @@ namespace Welnotec.Host.Actions.Handlers
     using NorbeTix.UI.Controls;
     using NorbeTix.UI.Controls.Workers;
     using NorbeTix.UI.Dialogs;
-    using NorbeTix.UI.Resources;
     using NorbeTix.UI.Workers;
 
     using DecisionsFramework;

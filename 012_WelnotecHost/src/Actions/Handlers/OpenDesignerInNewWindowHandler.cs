@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Browser;
 using NorbeTix.UI.Controls;
-using NorbeTix.UI.Controls.ServiceExplorer;
 using static NorbeTix.UI.SilverServices;
-using NorbeTix.UI.XamlControls;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

@@ -1,5 +1,4 @@
 using System;
-using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
 using Welnotec.Designers.TextMerge;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

@@ -1,5 +1,4 @@
 using System;
-using NorbeTix.UI.Actions.Handlers;
 using NorbeTix.UI.Actions.Interfaces;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ContextData;

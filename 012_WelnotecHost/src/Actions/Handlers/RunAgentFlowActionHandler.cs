@@ -1,5 +1,4 @@
 using System;
-using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using Welnotec.Host.Actions.UI;

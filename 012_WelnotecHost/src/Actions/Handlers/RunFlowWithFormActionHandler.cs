@@ -1,5 +1,4 @@
 using System;
-using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.Design.Form;
 using DecisionsFramework.ServiceLayer.Actions;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using NorbeTix.UI.Actions.Handlers;
 using NorbeTix.UI.Actions.Interfaces;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;

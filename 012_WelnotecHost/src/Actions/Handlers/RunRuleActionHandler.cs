@@ -1,4 +1,3 @@
-using NorbeTix.UI.Actions.Handlers;
 using DecisionsFramework.ServiceLayer.Actions;
 using NorbeTix.UI.Dialogs;
 

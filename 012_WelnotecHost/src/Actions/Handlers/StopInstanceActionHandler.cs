@@ -6,7 +6,6 @@ using System.Windows;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.SL;
 using NorbeTix.UI.Dialogs;
-using NorbeTix.UI.Information;
 using NorbeTix.UI.Workers;
 using static NorbeTix.UI.SilverServices;
 using SilverServices = NorbeTix.UI.SilverServices;

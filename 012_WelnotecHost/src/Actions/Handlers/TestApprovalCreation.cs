@@ -1,4 +1,3 @@
-using NorbeTix.UI.Controls.Dialogs;
 using NorbeTix.UI.Dialogs;
 using static NorbeTix.UI.SilverServices;
 using DecisionsFramework;

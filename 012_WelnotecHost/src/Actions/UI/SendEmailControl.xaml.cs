@@ -5,7 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using NorbeTix.UI;
-using NorbeTix.UI.Data.ServiceNotification;
 using NorbeTix.UI.Controls;
 using System.Xml;
 using DecisionsFramework.ServiceLayer.Actions.Common;

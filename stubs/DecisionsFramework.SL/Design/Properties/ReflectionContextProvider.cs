@@ -2,7 +2,8 @@
 // local object. Its properties marked [PropertyClassification] become property nodes under category nodes
 // named by the attribute's categories ([CategoryClassification] on the class orders them); [PropertyHidden],
 // [PropertyHiddenByValue] and [BooleanPropertyHidden] keep a property out while they apply. Values are read
-// and written through reflection; a write that shows or hides other properties raises NodeAdded/NodeRemoved.
+// and written through reflection (enums by name); a write that shows or hides other properties raises
+// NodeAdded/NodeRemoved. Each property node names its editor and hands on its editor data (PropertyEditorNames).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,14 +59,18 @@ namespace DecisionsFramework.Design.Properties
             return nodes.ToArray();
         }
 
+        /// <summary>An enum value is handed out by name (the drop-down of names edits it).</summary>
         public object GetValue(string[] path)
         {
-            return GetProperty(path).GetValue(Target, null);
+            object value = GetProperty(path).GetValue(Target, null);
+            return value is Enum ? value.ToString() : value;
         }
 
         public void SetValue(string[] path, object value)
         {
             PropertyInfo property = GetProperty(path);
+            Type enumType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            if (value is string && enumType.IsEnum) value = Enum.Parse(enumType, (string)value);
             property.SetValue(Target, value, null);
             Refresh(path);
         }
@@ -80,19 +85,14 @@ namespace DecisionsFramework.Design.Properties
 
         public object GetEditorConfigurationValue(string[] path, string key)
         {
-            PropertyInfo property = GetProperty(path);
-            var provider = (PropertyEditorDataProviderAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorDataProviderAttribute));
-            if (provider == null) return null;
-            Dictionary<string, object> data = provider.GetEditorData(Target, new MemberInformation(property));
+            Dictionary<string, object> data = PropertyEditorNames.DataOf(Target, GetProperty(path));
             object value;
             return data != null && data.TryGetValue(key, out value) ? value : null;
         }
 
         public IDictionary<string, object> GetEditorConfiguration(string[] path)
         {
-            PropertyInfo property = GetProperty(path);
-            var provider = (PropertyEditorDataProviderAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorDataProviderAttribute));
-            return provider == null ? null : provider.GetEditorData(Target, new MemberInformation(property));
+            return PropertyEditorNames.DataOf(Target, GetProperty(path));
         }
 
         /// <summary>
@@ -212,13 +212,12 @@ namespace DecisionsFramework.Design.Properties
         private ContextPropertyNode CreatePropertyNode(PropertyInfo property)
         {
             var classification = (PropertyClassificationAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyClassificationAttribute));
-            var editor = (PropertyEditorAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorAttribute));
             return new ContextPropertyNode
             {
                 Name = property.Name,
                 DisplayName = classification.DisplayName ?? property.Name,
                 Order = classification.Order,
-                EditorClassName = editor == null ? null : editor.EditorClassName
+                EditorClassName = PropertyEditorNames.Of(property)
             };
         }
 

@@ -372,13 +372,6 @@ namespace DecisionsFramework.Design.Hints
     {
         public AbstractHintData[] Hints { get; set; }
     }
-
-    /// <summary>Supplies a designer's hints and shows the one that is picked.</summary>
-    public partial interface IHintsHandler
-    {
-        HintsSearchResult GetHints();
-        bool ShowHint(AbstractHintData hint);
-    }
 }
 
 namespace DecisionsFramework.Design.Hints.Flow

@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): further framework types the portal
-// (012) uses: server-instance states, install types, the impersonating user context, translations (with the
+// (012) uses: server-instance states, install types, the impersonating user context, web pages, notification
+// messages, translations (with the
 // TranslationService client, which reaches the implementation registered with ServiceClientFactory; no server
 // here), the service catalog's change event and the framework's service fault. Data classes and enums; only the
 // members 012 uses.
@@ -93,5 +94,39 @@ namespace DecisionsFramework.ServiceLayer.Services.ServiceCatalog
     {
         /// <summary>The client event id the portal registers its catalog bus under.</summary>
         public const string EventId = "ServiceCatalogChangedEvent";
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Folder
+{
+    /// <summary>A folder view page that shows a web page.</summary>
+    public partial class WebPageViewData : ViewPageData
+    {
+        public string WebPageID { get; set; }
+        public string Url { get; set; }
+        /// <summary>True when Url is relative to the site that hosts the portal.</summary>
+        public bool RelativeToWebHost { get; set; }
+    }
+
+    /// <summary>A portal page as an entity (its type name asks the server for a page's actions).</summary>
+    public partial class PageData
+    {
+    }
+}
+
+namespace DecisionsFramework.ServiceLayer.Services.Notifications
+{
+    /// <summary>The kind of a notification message; its name picks the message's themed image.</summary>
+    public enum NotificationMessageType
+    {
+        Error
+    }
+
+    public partial class NotificationMessage
+    {
+        public string From { get; set; }
+        public string Subject { get; set; }
+        public string Text { get; set; }
+        public NotificationMessageType NotificationMessageType { get; set; }
     }
 }

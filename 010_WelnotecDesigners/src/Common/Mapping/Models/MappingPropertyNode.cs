@@ -9,7 +9,7 @@ namespace Welnotec.Designers.Common.Mapping.Models
 	/// A plain property of the mapping context (one that is no mapping field), shown as a leaf that
 	/// hosts the property's editor, like a property grid row.
 	/// </summary>
-	public sealed class MappingPropertyNode : SilverNodeModelBase<DummyTreeModel>, IServerNode, IEditorHostNode, IDisposable
+	public sealed class MappingPropertyNode : SilverNodeModelBase<DummyTreeModel>, IServerNode, IEditorHostNode, ISilverUINodeModel, IDisposable
 	{
 		public MappingPropertyNode(ISilverNodeModel parent, IContextProvider provider, PropertyNodeInformation information)
 			: base(new DummyTreeModel())
@@ -22,6 +22,14 @@ namespace Welnotec.Designers.Common.Mapping.Models
 			this.NodeInformation = information;
 			this.Label = string.IsNullOrEmpty(information.PropertyNode.DisplayName) ? information.PropertyNode.Name : information.PropertyNode.DisplayName;
 			this.IsSelectable = false;
+		}
+
+		/// <summary>
+		/// The tree's view of this node shows the property's editor.
+		/// </summary>
+		public void SetView(System.Windows.UIElement element)
+		{
+			((System.Windows.Controls.ContentControl)element).Content = new EditorHost(this);
 		}
 
 		public override string StyleThemeKey
