@@ -22,6 +22,14 @@ namespace NorbeTix.UI
 			this.rect = rect;
 		}
 
+		/// <summary>
+		/// The rectangle at location with size, in the source element's coordinates.
+		/// </summary>
+		public GlobalRectangle(UIElement sourceElement, Point location, Size size)
+			: this(sourceElement, new Rect(location, size))
+		{
+		}
+
 		public UIElement SourceElement { get; private set; }
 
 		/// <summary>
@@ -85,25 +93,27 @@ namespace NorbeTix.UI
 		}
 
 		/// <summary>
-		/// The point tied to the bounds of element.
+		/// The centre of the rectangle.
 		/// </summary>
-		public static GlobalRelativePoint Create(UIElement element, double offsetLeft, double offsetTop, double offsetRight, double offsetBottom)
+		public GlobalRelativePoint(GlobalRectangle rectangle)
+			: this(rectangle, double.NaN, double.NaN, double.NaN, double.NaN)
 		{
-			return new GlobalRelativePoint(new GlobalRectangle(element), offsetLeft, offsetTop, offsetRight, offsetBottom);
 		}
 
 		/// <summary>
-		/// The point offsetLeft right of and offsetTop below the top left corner of element.
+		/// The point tied to the bounds of element; an offset left out is not used (Create(element,
+		/// -5.0) is 5 left of its left edge, vertically centred; Create(element, right: 5.0) is 5
+		/// right of its right edge).
 		/// </summary>
-		public static GlobalRelativePoint Create(UIElement element, double offsetLeft, double offsetTop)
+		public static GlobalRelativePoint Create(UIElement element, double left = double.NaN, double top = double.NaN, double right = double.NaN, double bottom = double.NaN)
 		{
-			return Create(element, offsetLeft, offsetTop, double.NaN, double.NaN);
+			return new GlobalRelativePoint(new GlobalRectangle(element), left, top, right, bottom);
 		}
 
 		public GlobalRectangle Rectangle { get; private set; }
-		public double OffsetLeft { get; private set; }
+		public double OffsetLeft { get; set; }
 		public double OffsetTop { get; private set; }
-		public double OffsetRight { get; private set; }
+		public double OffsetRight { get; set; }
 		public double OffsetBottom { get; private set; }
 
 		public override Point GetPoint(UIElement target)

@@ -68,6 +68,35 @@ namespace NorbeTix.UI
 			}
 		}
 
+		/// <summary>
+		/// Shows the image stored in the image library under imageId (its bytes are fetched off the
+		/// UI thread); an empty id shows none.
+		/// </summary>
+		public static void SetSourceFromStoredImage(this Image image, string imageId)
+		{
+			if (image == null)
+				return;
+			if (string.IsNullOrEmpty(imageId))
+			{
+				image.SetSource(null);
+				return;
+			}
+			ImageInfo stored = new ImageInfo { ImageId = imageId, ImageType = ImageInfoType.LibraryImage };
+			DecisionsFramework.SL.SilverDispatcher.StartThread(() =>
+			{
+				byte[] bytes = null;
+				try
+				{
+					bytes = stored.GetBytes();
+				}
+				catch (Exception ex)
+				{
+					log.LogError(null, ex, "Stored image {0} could not be loaded: {1}", imageId, ex.Message);
+				}
+				DecisionsFramework.SL.SilverDispatcher.Send(() => image.SetSource(bytes == null ? null : new ImageInfo { RawData = bytes }));
+			});
+		}
+
 		private static ISilverImageContainer FindContainer(FrameworkElement element)
 		{
 			for (DependencyObject current = element; current != null; current = (current as FrameworkElement) != null ? ((FrameworkElement)current).Parent : null)

@@ -32,6 +32,7 @@ using DecisionsFramework.Utilities.Data;
 using DecisionsFramework.Utilities.validation.Rules;
 using Welnotec.Controls.ReportDesigner;
 using Welnotec.Components.Editors;
+using Welnotec.Core.Basic.Extenders;
 
 
 namespace Welnotec.Components

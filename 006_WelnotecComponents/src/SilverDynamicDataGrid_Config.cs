@@ -26,6 +26,7 @@ using NorbeTix.UI.Core;
 using DecisionsFramework.Utilities.Data;
 using static NorbeTix.UI.Extenders;
 using Welnotec.Controls.ReportDesigner;
+using Welnotec.Core.Basic.Extenders;
 
 namespace Welnotec.Components
 {

@@ -23,6 +23,7 @@ using NorbeTix.UI.Dialogs;
 using NorbeTix.UI.Core;
 using DecisionsFramework.Utilities.Data;
 using static NorbeTix.UI.Extenders;
+using Welnotec.Core.Basic.Extenders;
 
 namespace Welnotec.Components
 {

@@ -113,7 +113,7 @@ namespace Welnotec.Controls
         /// </summary>
         internal void Refresh(string lastPickedItemId)
         {
-            Children.ReInitialize();
+            Model.ReInitialize();
         }
     }
 

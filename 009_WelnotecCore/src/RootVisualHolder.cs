@@ -87,6 +87,11 @@ namespace Welnotec.Core
 				parent.Children.Remove(layer);
 		}
 
+		public SilverLayer[] GetLayers(string layerGroupId)
+		{
+			return this.layers.Values.Where(l => l.LayerGroupId == layerGroupId).ToArray();
+		}
+
 		/// <summary>
 		/// Moves the layer above the others of its group.
 		/// </summary>

@@ -58,7 +58,7 @@ namespace NorbeTix.UI.Actions
         /// Maps each info to a service EntityAction, with ActionID carried over as
         /// ActionUniqueName. A null array gives an empty result.
         /// </summary>
-        public static EntityAction[] GetEntityActions(EntityActionInfo[] array)
+        public static EntityAction[] GetEntityActions(this EntityActionInfo[] array)
         {
             var actions = new List<EntityAction>();
 

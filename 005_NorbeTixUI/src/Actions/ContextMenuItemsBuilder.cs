@@ -89,6 +89,27 @@ namespace NorbeTix.UI.Actions
 			return retval;
 		}
 
+		/// <summary>
+		/// One item per flow, running it on the selected rows of the report (inputs ReportContextId
+		/// and RowIds); null when flows is null.
+		/// </summary>
+		public static ContextMenuItem[] BuildFlowGroupAction(DecisionsFramework.Data.DataTypes.FlowReference[] flows, string reportContextId, int[] rowIds)
+		{
+			if (flows == null)
+				return null;
+			return flows.Where(flow => flow != null && !string.IsNullOrEmpty(flow.Id)).Select(flow => new ContextMenuItem(flow.Name ?? flow.Id, item =>
+			{
+				DecisionsFramework.ServiceLayer.Services.ContextData.DataPair[] data = new[]
+				{
+					new DecisionsFramework.ServiceLayer.Services.ContextData.DataPair { Name = "ReportContextId", OutputValue = reportContextId },
+					new DecisionsFramework.ServiceLayer.Services.ContextData.DataPair { Name = "RowIds", OutputValue = rowIds ?? new int[0] }
+				};
+				NorbeTix.UI.LocalServices.IDesignerService designer = NorbeTix.UI.LocalServices.LocalServicesHelper.DesignerService;
+				if (designer != null)
+					designer.RunFlowWithData(flow.Id, data);
+			})).ToArray();
+		}
+
 		#endregion
 
 		#region Actions

@@ -9,10 +9,15 @@ namespace NorbeTix.UI.Controls
 	/// Base of the controls that open a drop-down: ContentElement is shown in a layer attached to
 	/// RootElement, placed by the offsets and alignments that InitializeContent sets (see
 	/// AttachedLayoutStrategy); by default it opens below the control's left corner. A click
-	/// outside closes it.
+	/// outside closes it unless autoClose is turned off. Content inside may close it through
+	/// IClosable.
 	/// </summary>
-	public abstract class SilverDropDown : Control
+	public abstract class SilverDropDown : Control, IClosable
 	{
+		/// <summary>
+		/// Whether a click outside the open drop-down closes it.
+		/// </summary>
+		protected bool autoClose = true;
 		protected double offsetLeft, offsetTop, offsetRight, offsetBottom;
 		protected HorizontalAlignment horizontalAlignment;
 		protected VerticalAlignment verticalAlignment;
@@ -70,7 +75,7 @@ namespace NorbeTix.UI.Controls
 		{
 			if (this.IsDropDownOpen || this.ContentElement == null)
 				return;
-			this.layer = new SilverDropDownLayer { AutoClose = true, Content = this.ContentElement };
+			this.layer = new SilverDropDownLayer { AutoClose = this.autoClose, Content = this.ContentElement };
 			this.layer.AfterShow += (s, a) =>
 			{
 				this.shown = true;
@@ -84,6 +89,14 @@ namespace NorbeTix.UI.Controls
 		{
 			if (this.IsDropDownOpen)
 				this.layer.Close();
+		}
+
+		/// <summary>
+		/// Closes the drop-down (for content that only knows its owner as IClosable).
+		/// </summary>
+		public void Close()
+		{
+			this.CloseDropDown();
 		}
 
 		private void OnLayerClosed(object sender, SilverLayerEventArgs args)

@@ -58,6 +58,22 @@ namespace NorbeTix.UI.Controls
 			set { this.details.Content = value; }
 		}
 
+		/// <summary>
+		/// The error's details as text (shown read-only, scrollable, under the description).
+		/// </summary>
+		public string Details
+		{
+			get
+			{
+				TextBox box = this.details.Content as TextBox;
+				return box != null ? box.Text : this.details.Content as string;
+			}
+			set
+			{
+				this.Content = string.IsNullOrEmpty(value) ? null : new TextBox { Text = value, IsReadOnly = true, TextWrapping = TextWrapping.Wrap, MaxHeight = 200, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+			}
+		}
+
 		public bool HasCloseButton
 		{
 			get { return this.closeButton.Visibility == Visibility.Visible; }
@@ -84,7 +100,7 @@ namespace NorbeTix.UI.Controls
 		/// <summary>
 		/// The exception and its inner exceptions, message and stack trace each.
 		/// </summary>
-		private static string Details(Exception ex)
+		private static string GetDetails(Exception ex)
 		{
 			StringBuilder text = new StringBuilder();
 			for (Exception current = ex; current != null; current = current.InnerException)
@@ -108,7 +124,7 @@ namespace NorbeTix.UI.Controls
 			{
 				Title = title,
 				Description = description,
-				Content = ex == null ? null : new TextBox { Text = Details(ex), IsReadOnly = true, TextWrapping = TextWrapping.Wrap, MaxHeight = 200, VerticalScrollBarVisibility = ScrollBarVisibility.Auto }
+				Details = ex == null ? null : GetDetails(ex)
 			}.Show());
 		}
 

@@ -45,12 +45,39 @@ namespace NorbeTix.UI.Controls
 			this.Content = this.list;
 		}
 
-		public List<SuggestionEntity> DataItems { get; private set; }
+		private IList<SuggestionEntity> dataItems;
+
+		/// <summary>
+		/// The entries to choose from; null stands for none.
+		/// </summary>
+		public IList<SuggestionEntity> DataItems
+		{
+			get { return this.dataItems; }
+			set { this.dataItems = value ?? new List<SuggestionEntity>(); }
+		}
 
 		/// <summary>
 		/// Called with the picked entry.
 		/// </summary>
 		public Action<SilverLayer, SuggestionEntity> SelectionAction { get; set; }
+
+		/// <summary>
+		/// When set, picking an entry shows that entry's actions instead: it is called with the
+		/// point beside the entry (the list stays open) and the entry.
+		/// </summary>
+		public Action<GlobalPoint, SuggestionEntity> ShowContextMenuAction { get; set; }
+
+		/// <summary>
+		/// The text the entries are matched against instead of the text box's text (such as the
+		/// last part of a typed path); null or empty uses the text box.
+		/// </summary>
+		public string AlternateMatch { get; set; }
+
+		/// <summary>
+		/// The number of coming text changes of the text box to pass over (each one counts it
+		/// down), so text set by the owner does not open the suggestions.
+		/// </summary>
+		public int IgnoreTextChanged { get; set; }
 
 		/// <summary>
 		/// Called after an entry was picked.
@@ -116,6 +143,11 @@ namespace NorbeTix.UI.Controls
 
 		private void OnTextChanged(object sender, TextChangedEventArgs e)
 		{
+			if (this.IgnoreTextChanged > 0)
+			{
+				this.IgnoreTextChanged--;
+				return;
+			}
 			if (this.IgnoreTextBoxEvents)
 				return;
 			if (this.CountMatches() > 0)
@@ -148,7 +180,7 @@ namespace NorbeTix.UI.Controls
 		/// </summary>
 		private IEnumerable<SuggestionEntity> Matches()
 		{
-			string text = this.Text;
+			string text = string.IsNullOrEmpty(this.AlternateMatch) ? this.Text : this.AlternateMatch.Trim();
 			IEnumerable<SuggestionEntity> items = this.DataItems.Where(i => i != null && i.EntityName != null);
 			if (this.FilterSuggestions && text.Length > 0)
 				items = items.Where(i => i.EntityName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
@@ -166,7 +198,7 @@ namespace NorbeTix.UI.Controls
 		{
 			this.list.Items.Clear();
 			foreach (SuggestionEntity item in this.Matches())
-				this.list.Items.Add(new SuggestionListBoxItem { Content = this.DetailedMode ? string.Format("{0} ({1})", item.EntityName, item.EntityTypeName) : item.EntityName, Tag = item });
+				this.list.Items.Add(new SuggestionListBoxItem { Content = this.DetailedMode ? string.Format("{0} ({1})", item.EntityName, item.EntityTypeName) : item.EntityName, Tag = item, ToolTip = string.IsNullOrEmpty(item.Description) ? null : item.Description });
 			if (this.textBox != null)
 			{
 				this.list.MinWidth = this.textBox.ActualWidth;
@@ -186,6 +218,11 @@ namespace NorbeTix.UI.Controls
 			SuggestionEntity entity = selected == null ? null : selected.Tag as SuggestionEntity;
 			if (entity == null)
 				return;
+			if (this.ShowContextMenuAction != null)
+			{
+				this.ShowContextMenuAction(new GlobalPoint(selected, new Point(selected.ActualWidth, 0)), entity);
+				return;
+			}
 			bool ignore = this.IgnoreTextBoxEvents;
 			this.IgnoreTextBoxEvents = true;
 			if (this.textBox != null)

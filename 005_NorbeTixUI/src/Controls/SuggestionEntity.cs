@@ -1,3 +1,5 @@
+using DecisionsFramework.ServiceLayer.Services.Folder;
+
 namespace NorbeTix.UI.Controls
 {
 	/// <summary>
@@ -5,11 +7,56 @@ namespace NorbeTix.UI.Controls
 	/// </summary>
 	public class SuggestionEntity
 	{
+		public SuggestionEntity()
+		{
+		}
+
+		/// <summary>
+		/// The entry for an entity a platform search found.
+		/// </summary>
+		public SuggestionEntity(PlatformEntityData data)
+		{
+			if (data == null)
+				return;
+			this.EntityName = data.EntityName;
+			this.EntityId = data.EntityId ?? data.Id;
+			this.EntityTypeName = data.EntityTypeName ?? data.Type;
+			this.Description = data.EntityDescription;
+			this.FolderId = data.FolderId;
+			this.IsFolder = data.IsFolder;
+			this.Tag = data;
+		}
+
+		/// <summary>
+		/// The entry for a found entity, with the tags it carries.
+		/// </summary>
+		public SuggestionEntity(PlatformEntityData data, string[] tags)
+			: this(data)
+		{
+			this.Tags = tags;
+		}
+
 		public string EntityName { get; set; }
+
+		/// <summary>
+		/// Shown as the entry's tool tip.
+		/// </summary>
+		public string Description { get; set; }
+
+		public string[] Tags { get; set; }
 
 		public string EntityId { get; set; }
 
 		public string EntityTypeName { get; set; }
+
+		/// <summary>
+		/// Same as EntityTypeName (the kind of entity the entry stands for).
+		/// </summary>
+		public string EntityType
+		{
+			get { return this.EntityTypeName; }
+			set { this.EntityTypeName = value; }
+		}
 
 		public string FolderId { get; set; }
 

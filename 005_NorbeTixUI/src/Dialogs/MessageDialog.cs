@@ -41,12 +41,17 @@ namespace NorbeTix.UI.Dialogs
 			return Show(title, message, MessageDialogButton.OK, MessageDialogIcon.None, null);
 		}
 
-		public static MessageDialog Show(string title, string message, MessageDialogButton buttons, MessageDialogIcon icon, MessageDialogClosedEvent closed)
+		public static MessageDialog Show(string title, string message, MessageDialogButton buttonType, MessageDialogIcon icon)
+		{
+			return Show(title, message, buttonType, icon, null);
+		}
+
+		public static MessageDialog Show(string title, string message, MessageDialogButton buttonSet, MessageDialogIcon icon, MessageDialogClosedEvent messageClosed)
 		{
 			MessageDialog dialog = null;
 			Action show = () =>
 			{
-				dialog = new MessageDialog { Title = title, Message = message, Buttons = buttons, Icon = icon, ClosedEvent = closed };
+				dialog = new MessageDialog { Title = title, Message = message, Buttons = buttonSet, Icon = icon, ClosedEvent = messageClosed };
 				dialog.Show();
 			};
 			if (SilverDispatcher.IsOnUIThread)
@@ -76,9 +81,9 @@ namespace NorbeTix.UI.Dialogs
 			return Error(title, string.Format(format, args));
 		}
 
-		public static MessageDialog Question(string message, MessageDialogButton buttons, MessageDialogClosedEvent closed)
+		public static MessageDialog Question(string message, MessageDialogButton buttonset, MessageDialogClosedEvent messageClosed)
 		{
-			return Show(ApplicationName, message, buttons, MessageDialogIcon.Question, closed);
+			return Show(ApplicationName, message, buttonset, MessageDialogIcon.Question, messageClosed);
 		}
 
 		public static MessageDialog Question(string title, string message, MessageDialogButton buttons, MessageDialogClosedEvent closed)

@@ -30,6 +30,63 @@ namespace NorbeTix.UI.Dialogs
 			this.DialogContent = content;
 		}
 
+		/// <summary>
+		/// As SetupDialog(title, label, content), with the OK button's text.
+		/// </summary>
+		public void SetupDialog(string title, string label, string okButtonText, object content)
+		{
+			this.SetupDialog(title, label, content);
+			if (okButtonText != null)
+				this.OKButtonText = okButtonText;
+		}
+
+		/// <summary>
+		/// As SetupDialog(title, label, content); the window opens at size and keeps its size under
+		/// windowId.
+		/// </summary>
+		public void SetupDialog(string title, string label, object content, string windowId, Size size)
+		{
+			this.SetupDialog(title, label, content);
+			this.WindowId = windowId;
+			this.DefaultWindowSize = size;
+		}
+
+		/// <summary>
+		/// A dialog asking the message, with OK only.
+		/// </summary>
+		public static OKCancelDialog SetupDialog(string title, string message)
+		{
+			OKCancelDialog dialog = CreateMessageDialog(title, message);
+			dialog.panel.CancelButton.Visibility = Visibility.Collapsed;
+			return dialog;
+		}
+
+		/// <summary>
+		/// A dialog asking the message, with the OK and Cancel buttons' texts (null keeps the
+		/// default text).
+		/// </summary>
+		public static OKCancelDialog SetupDialog(string title, string message, string okText, string cancelText)
+		{
+			OKCancelDialog dialog = CreateMessageDialog(title, message);
+			if (okText != null)
+				dialog.OKButtonText = okText;
+			if (cancelText != null)
+				dialog.CancelButtonText = cancelText;
+			return dialog;
+		}
+
+		private static OKCancelDialog CreateMessageDialog(string title, string message)
+		{
+			OKCancelDialog dialog = new OKCancelDialog();
+			dialog.SetupDialog(title, null, new System.Windows.Controls.TextBlock { Text = message ?? string.Empty, TextWrapping = TextWrapping.Wrap, MaxWidth = 400, Margin = new Thickness(8) });
+			return dialog;
+		}
+
+		/// <summary>
+		/// The key the window keeps its size under (null: none).
+		/// </summary>
+		public string WindowId { get; set; }
+
 		public object DialogContent
 		{
 			get { return this.panel.DialogContent; }

@@ -1,6 +1,9 @@
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.Versioning;
 using System.Linq;
+using System.Collections.Generic;
+using DecisionsFramework.Design.Page;
+using DecisionsFramework.ServiceLayer.Services.ContextData;
 
 namespace NorbeTix.UI.Export
 {
@@ -27,5 +30,29 @@ namespace NorbeTix.UI.Export
         /// The folder in which this report output is located.
         /// </summary>
         public string FolderId { get; private set; }
+
+        /// <summary>
+        /// The runtime data of the exported components (IPrintExportEx), by component id; e.g.
+        /// the report context a report part shows, so its export shows the same data.
+        /// </summary>
+        public IDictionary<string, DataPair[]> RuntimeData { get; private set; } = new Dictionary<string, DataPair[]>();
+
+        /// <summary>
+        /// Takes the runtime data of root and of the components on it.
+        /// </summary>
+        internal void CollectRuntimeData(NorbeTix.UI.Core.FormDesignerModel.ISilverFormComponent root)
+        {
+            List<IPrintExportEx> sources = new List<IPrintExportEx>();
+            if (root is IPrintExportEx)
+                sources.Add((IPrintExportEx)root);
+            NorbeTix.UI.Core.FormDesignerModel.ISilverFormSurface surface = root as NorbeTix.UI.Core.FormDesignerModel.ISilverFormSurface;
+            if (surface != null)
+                sources.AddRange(surface.FilterChildren(c => c is IPrintExportEx).OfType<IPrintExportEx>());
+            foreach (IPrintExportEx source in sources)
+            {
+                if (!string.IsNullOrEmpty(source.ComponentId))
+                    this.RuntimeData[source.ComponentId] = source.RuntimeData;
+            }
+        }
     }
 }

@@ -88,6 +88,7 @@ namespace NorbeTix.UI.Export
                 worker.ShowMessage("generating " + this.settings.ExportType.ToString().ToLower() + "...");
 
                 PrintExportContext context = new PrintExportContext(this.folderId, selectedView);
+                context.CollectRuntimeData(root);
                 ExportElement result = null;
                 // A root that is not IPrintExport yields no result, so no job is started and only
                 // cleanup and "done." follow.

@@ -110,5 +110,13 @@ namespace NorbeTix.UI.Forms
     {
         IFormQuickAddHandler QuickAddHandler { get; }
         void SelectComponent(Core.FormDesignerModel.ISilverFormComponent component);
+        /// <summary>
+        /// The component selected on the designer's surface (null when none).
+        /// </summary>
+        Core.FormDesignerModel.ISilverFormComponent SelectedComponent { get; }
+        /// <summary>
+        /// Rebuilds the property editor of the selected component.
+        /// </summary>
+        void RefreshContextEditor();
     }
 }

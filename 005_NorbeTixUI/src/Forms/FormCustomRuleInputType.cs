@@ -12,6 +12,19 @@ namespace NorbeTix.UI.Forms
 		/// </summary>
 		[Description("Input Data")]
 		InputData,
-		Form
+		Form,
+		/// <summary>
+		/// The name of the postback button that submitted the form (the last one pressed).
+		/// </summary>
+		PostBack,
+		/// <summary>
+		/// The names of every postback button pressed.
+		/// </summary>
+		PostBackCollection,
+		// The names the form runtime gives the same kinds: a form control's data (FormDataName)
+		// and the form's input data (FormInputName).
+		FormData = Form,
+		FormField = InputData,
+		POSTBACK = PostBack
 	}
 }

@@ -35,6 +35,10 @@ namespace NorbeTix.UI.LocalServices
         /// show next.
         /// </summary>
         void RunFlow(string flowId, Action<FlowExecutionStateInstruction> callback);
+        /// <summary>
+        /// Runs the flow with the data as its inputs.
+        /// </summary>
+        void RunFlowWithData(string flowId, DataPair[] data);
         void ShowRuleDesigner(string ruleId);
         void ShowFormPreview(string formId);
         /// <summary>

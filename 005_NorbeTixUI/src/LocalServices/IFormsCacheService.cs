@@ -13,5 +13,9 @@ namespace NorbeTix.UI.LocalServices
         /// The worker carries status messages while data loads.
         /// </summary>
         byte[] LoadFormData(string elementId, IBackgroundWorker worker);
+        /// <summary>
+        /// The form data of the version with the time stamp given.
+        /// </summary>
+        byte[] LoadFormDataFromCache(string elementId, long? timeStamp, IBackgroundWorker worker);
     }
 }

@@ -14,6 +14,10 @@ namespace NorbeTix.UI.LocalServices
         /// Loading may fall back to slower work that is reported through the worker.
         /// </summary>
         byte[] LoadPage(string elementId, IBackgroundWorker worker);
+        /// <summary>
+        /// The page from the local copy; on a miss it is loaded with the time stamp given.
+        /// </summary>
+        byte[] LoadPageFromCache(string elementId, long? timeStamp, IBackgroundWorker worker);
         void RemoveLocalPage(string elementId);
     }
 }

@@ -28,6 +28,7 @@ namespace NorbeTix.UI.LocalServices
         public static readonly string InlineCommitNotificationBus = "InlineCommitNotificationBus";
         public static readonly string ReportContextNotificationBus = "ReportContextNotificationBus";
         public static readonly string RefreshReportNotificationBus = "RefreshReportNotificationBus";
+        public static readonly string FavoritesNotificationBus = "FavoritesNotificationBus";
 
         internal static INotificationBus PropertyStateChangedBus
         {

@@ -234,7 +234,7 @@ namespace Welnotec.Components.Page.Charts
 
             if (this.searchSuggestion != null)
             {
-                this.searchSuggestion.SelectionAction = SuggestionBoxSelectionHandler;
+                this.searchSuggestion.SelectionAction = (layer, entity) => SuggestionBoxSelectionHandler(entity);
                 this.searchSuggestion.Clicked = SuggestionBoxClicked;
                 this.searchSuggestion.AutoClose = true;
             }

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welnotec.Host.LocalServices;
 using System.ComponentModel;
-using Welnotec.Host.MenuService;
 using DecisionsFramework.ServiceLayer.Services.DataStores;
 using DecisionsFramework.ServiceLayer.Services.Folder.Designer;
 using DecisionsFramework.ServiceLayer.Services.Folder.NavigationData;

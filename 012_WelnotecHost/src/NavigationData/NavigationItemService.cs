@@ -8,7 +8,6 @@ using DecisionsFramework.ServiceLayer.Services.Folder.NavigationData;
 using System.Collections.Generic;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Design.Properties;
-using Welnotec.Host.MenuService;
 using Welnotec.Host.NavigationData;
 using NorbeTix.UI;
 

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using NorbeTix.UI.Providers;
-using Welnotec.Host.Properties;
 using Welnotec.Host.WorkflowCatalog;
 using Welnotec.Host.NavigationData;
 

@@ -15,7 +15,6 @@ using NorbeTix.UI.LocalServices;
 using Welnotec.Host.LocalServices;
 using NorbeTix.UI.Actions;
 using DecisionsFramework.SL;
-using Welnotec.Controls.General.Dialogs.ModalDialog;
 using DecisionsFramework.Utilities.Messaging;
 using DecisionsFramework.ServiceLayer.Services.Portal;
 using Welnotec.Host.NavigationData;

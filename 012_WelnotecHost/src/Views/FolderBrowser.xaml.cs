@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Welnotec.Controls.General.Dialogs.ModalDialog;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.Data.ORMapper;
 using Welnotec.Core;

@@ -11,7 +11,6 @@ using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.Troubleshooting;
 using DecisionsFramework.ServiceLayer;
 using Welnotec.Host.NavigationData;
-using Welnotec.Host.Troubleshooting;
 using DecisionsFramework.Utilities.Messaging;
 using DecisionsFramework.ServiceLayer.Actions;
 

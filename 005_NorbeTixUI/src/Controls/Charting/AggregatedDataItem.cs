@@ -29,7 +29,7 @@ namespace NorbeTix.UI.Controls.Charting
 
 		public string Label { get; private set; }
 
-		public double Value { get; private set; }
+		public double? Value { get; private set; }
 
 		public string Format { get; private set; }
 

@@ -19,6 +19,7 @@ namespace NorbeTix.UI.Controls.Charting
 		{
 			{ ChartType.CounterChart, "Counter" },
 			{ ChartType.CountersChart, "Counters" },
+			{ ChartType.GaugeChart, "Gauge" },
 			{ ChartType.Pie, "Pie" },
 			{ ChartType.Doughnut, "Doughnut" }
 		};
@@ -100,6 +101,8 @@ namespace NorbeTix.UI.Controls.Charting
 					return new CounterChart();
 				case ChartType.CountersChart:
 					return new CountersChart();
+				case ChartType.GaugeChart:
+					return new GaugeChart();
 				case ChartType.Pie:
 				case ChartType.Doughnut:
 					return new PieChart();
@@ -170,10 +173,17 @@ namespace NorbeTix.UI.Controls.Charting
 				this.NavigateRequested(item);
 		}
 
+		/// <summary>
+		/// Browses the data of the matrix intersection behind a value (the value's Source).
+		/// </summary>
+		public Action<DecisionsFramework.Design.Report.Matrix.IntersectionData> BrowseDataAction { get; set; }
+
 		public void BrowseData(AggregatedDataItem item)
 		{
 			if (item != null && this.BrowseDataRequested != null)
 				this.BrowseDataRequested(item);
+			if (item != null && this.BrowseDataAction != null && item.Source is DecisionsFramework.Design.Report.Matrix.IntersectionData)
+				this.BrowseDataAction((DecisionsFramework.Design.Report.Matrix.IntersectionData)item.Source);
 		}
 	}
 }

@@ -35,14 +35,14 @@ namespace NorbeTix.UI.Controls.Charting
 		{
 			this.sectors.Clear();
 			this.LegendItems.Clear();
-			double total = this.DataSource.Sum(i => Math.Max(0, i.Value));
+			double total = this.DataSource.Sum(i => Math.Max(0, i.Value ?? 0));
 			if (total <= 0)
 				return;
 			Point center = new Point(this.Radius, this.Radius);
 			double angle = 0;
 			foreach (AggregatedDataItem item in this.DataSource.Where(i => i.Value > 0))
 			{
-				double share = item.Value / total;
+				double share = item.Value.Value / total;
 				double next = angle + share * 2 * Math.PI;
 				PieSector sector = new PieSector
 				{

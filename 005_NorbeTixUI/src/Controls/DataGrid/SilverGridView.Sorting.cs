@@ -20,6 +20,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 	public partial class SilverGridView
 	{
 		private readonly Dictionary<string, Predicate<object>> filters = new Dictionary<string, Predicate<object>>();
+		private readonly List<Predicate<object>> rowFilters = new List<Predicate<object>>();
 
 		/// <summary>
 		/// Called after the user changed the layout in a way that needs the data reloaded.
@@ -107,8 +108,33 @@ namespace NorbeTix.UI.Controls.DataGrid
 						: Convert.ToString(value, CultureInfo.CurrentCulture);
 					return text.IndexOf(filterText, StringComparison.CurrentCultureIgnoreCase) >= 0;
 				};
+			ApplyFilters();
+		}
+
+		/// <summary>
+		/// Shows only the rows the predicate accepts, beside the column filters.
+		/// </summary>
+		public void SetFilter(Predicate<object> filter)
+		{
+			if (filter != null && !rowFilters.Contains(filter))
+				rowFilters.Add(filter);
+			ApplyFilters();
+		}
+
+		/// <summary>
+		/// Takes back a predicate given to SetFilter.
+		/// </summary>
+		public void RemoveFilter(Predicate<object> filter)
+		{
+			rowFilters.Remove(filter);
+			ApplyFilters();
+		}
+
+		private void ApplyFilters()
+		{
 			if (CollectionView != null && CollectionView.CanFilter)
-				CollectionView.Filter = filters.Count == 0 ? null : (Predicate<object>)(item => filters.Values.All(f => f(item)));
+				CollectionView.Filter = filters.Count == 0 && rowFilters.Count == 0 ? null
+					: (Predicate<object>)(item => filters.Values.All(f => f(item)) && rowFilters.All(f => f(item)));
 		}
 
 		/// <summary>

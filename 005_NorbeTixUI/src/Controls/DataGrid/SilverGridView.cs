@@ -349,10 +349,18 @@ namespace NorbeTix.UI.Controls.DataGrid
 			}
 		}
 
+		/// <summary>
+		/// The grid's cell style as the theme sets it; subclasses switch back to it after using another one.
+		/// </summary>
+		protected Style defaultCellStyle;
+
 		protected virtual void UpdateStyleKey(string styleKey)
 		{
 			if (grid != null)
+			{
 				ThemeManager.SetStyleKey(grid, styleKey);
+				defaultCellStyle = grid.CellStyle;
+			}
 		}
 
 		protected virtual void SubscribeToGridEvents(WpfDataGrid grid)

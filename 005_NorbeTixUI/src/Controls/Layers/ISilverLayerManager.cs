@@ -21,6 +21,11 @@ namespace NorbeTix.UI.Controls.Layers
 		void RemoveLayer(string layerId);
 
 		/// <summary>
+		/// The layers shown under the group id (the LayerGroupId they were shown with).
+		/// </summary>
+		SilverLayer[] GetLayers(string layerGroupId);
+
+		/// <summary>
 		/// Raises the layer with the given id above the other layers.
 		/// </summary>
 		void BringLayerToFront(string layerId);

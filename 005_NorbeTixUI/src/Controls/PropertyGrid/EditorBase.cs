@@ -168,6 +168,23 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 		}
 
 		protected T GetValue<T>() {
+			return GetValue<T>(true);
+		}
+
+		/// <summary>
+		/// The value as T (default(T) for null or another type); with reportErrors false a failed read
+		/// is only logged, not shown on the editor.
+		/// </summary>
+		protected T GetValue<T>(bool reportErrors) {
+			if (!reportErrors) {
+				try {
+					object current = context.ContextProvider.GetValue(context.PropertyPath);
+					return current is T ? (T)current : default(T);
+				} catch (Exception ex) {
+					log.LogError(this, ex, "Could not get value.");
+					return default(T);
+				}
+			}
 			try {
 				object value = this.GetValue();
 				// A value of another type, or null, yields default(T) instead of a cast exception.

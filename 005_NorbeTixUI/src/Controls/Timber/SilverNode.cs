@@ -27,6 +27,23 @@ namespace NorbeTix.UI.Controls.Timber
 	[TemplateVisualState( Name = "Collapsed", GroupName = "Expansion" )]
 	public sealed class SilverNode : ContentControl, INotifyPropertyChanged
 	{
+		/// <summary>
+		/// Raised (with true) when the node leaves its tree for good: its model node was removed,
+		/// or the nodes above it were disposed.
+		/// </summary>
+		public event System.Action<SilverNode, bool> Disposing;
+
+		/// <summary>
+		/// Tells the Disposing handlers, then disposes the child nodes.
+		/// </summary>
+		public void Dispose()
+		{
+			if ( this.Disposing != null )
+				this.Disposing( this, true );
+			if ( presenter != null )
+				presenter.Dispose();
+		}
+
 		private ISilverNodeModel node;
 		private SilverNode parentNode;
 		private SilverTree parentTree;

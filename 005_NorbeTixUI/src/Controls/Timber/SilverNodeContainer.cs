@@ -152,6 +152,7 @@ namespace NorbeTix.UI.Controls.Timber
 			this.OnPropertyChanged("Nodes");
 			if (tree != null)
 				tree.OnTreeNodeRemoved(view);
+			view.Dispose();
 		}
 
 		private void Detach()
@@ -173,7 +174,10 @@ namespace NorbeTix.UI.Controls.Timber
 			this.Detach();
 			this.model = null;
 			this.owner = null;
+			SilverNode[] nodes = this.Children.OfType<SilverNode>().ToArray();
 			this.Children.Clear();
+			foreach (SilverNode node in nodes)
+				node.Dispose();
 		}
 
 		private void OnPropertyChanged(string propertyName)

@@ -11,6 +11,11 @@ namespace NorbeTix.UI.Core.FormDesignerModel
         Unknown,
 		Design,
 		Runtime,
-		Preview = 4
+		/// <summary>
+		/// Shown in a portal page view.
+		/// </summary>
+		PageView = 3,
+		Preview = 4,
+		RunTime = Runtime
 	}
 }

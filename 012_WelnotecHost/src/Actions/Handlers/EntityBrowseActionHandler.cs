@@ -13,7 +13,6 @@ using DecisionsFramework.Design.ConfigurationStorage.Impl;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Design.Properties;
 using DecisionsFramework.TypeConversion;
-using Researcher.Designers.Rules;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using DecisionsFramework.Design.Report;

@@ -6,7 +6,6 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using Welnotec.Host.Actions.UI;
 using Welnotec.Core.Helpers;
 using Welnotec.Core;
-using Welnotec.Host.Configuration;
 using Welnotec.Host.LocalServices;
 
 

@@ -11,7 +11,6 @@ namespace Welnotec.Host.Actions.Handlers
 
     using Welnotec.Host.LocalServices;
 
-    using EntryPoint = Welnotec.Host.Views.EntryPoint;
 
     /// <summary>
     /// Action handler that logs out through the navigation service; it does not signal execution

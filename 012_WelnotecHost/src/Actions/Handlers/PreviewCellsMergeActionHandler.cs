@@ -3,7 +3,6 @@ using NorbeTix.UI.Controls.Layers;
 using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Utilities;
-using Welnotec.Controls.Services;
 using Welnotec.Designers.TextMerge;
 
 namespace Welnotec.Host.Actions.Handlers

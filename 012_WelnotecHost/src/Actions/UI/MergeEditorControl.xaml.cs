@@ -5,6 +5,7 @@ using DecisionsFramework.Design.Properties;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.MergeEditor;
+using DecisionsFramework;
 using DecisionsFramework.SL;
 using NorbeTix.UI;
 namespace Welnotec.Host.Actions.UI

@@ -9,7 +9,6 @@ using NorbeTix.UI.Controls;
 using System.Xml;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using Welnotec.Editors.Controls;
-using Welnotec.Controls.PropertyEditors;
 using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer.Services.ResourceProvider.SQL.Model;
 using DecisionsFramework.ServiceLayer.Services.Folder;

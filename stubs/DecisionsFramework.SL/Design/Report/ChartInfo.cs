@@ -80,6 +80,7 @@ namespace DecisionsFramework.Design.Report
             {
                 case ChartType.CounterChart: info = new CounterChartInfo(); break;
                 case ChartType.CountersChart: info = new CountersChartInfo(); break;
+                case ChartType.GaugeChart: info = new GaugeChartInfo(); break;
                 default: info = new ChartInfo(); break;
             }
             info.ChartType = chartType;

@@ -177,11 +177,14 @@ namespace DecisionsFramework
 {
     public static partial class StringUtils
     {
-        /// <summary>Splits a name at each capital that follows a lower-case letter or digit: "FromSteps" gives "From Steps".</summary>
-        public static string SplitCamelCaseString(string value)
+        /// <summary>
+        /// Splits a name at each capital that follows a lower-case letter (or a digit, unless splitAfterDigits
+        /// is false): "FromSteps" gives "From Steps", "Step2Go" gives "Step2 Go" (or "Step2Go").
+        /// </summary>
+        public static string SplitCamelCaseString(this string value, bool splitAfterDigits = true)
         {
             if (string.IsNullOrEmpty(value)) return value;
-            return System.Text.RegularExpressions.Regex.Replace(value, "(?<=[a-z0-9])(?=[A-Z])", " ");
+            return System.Text.RegularExpressions.Regex.Replace(value, splitAfterDigits ? "(?<=[a-z0-9])(?=[A-Z])" : "(?<=[a-z])(?=[A-Z])", " ");
         }
     }
 }

@@ -68,7 +68,11 @@ namespace DecisionsFramework.ServiceLayer.Actions
     public enum NavigateType
     {
         NewWindow,
-        Popup
+        Popup,
+        /// <summary>Opens the folder in a window: the same as Popup, which the portal's handler opens in a window.</summary>
+        Window = Popup,
+        /// <summary>Navigates inside the current folder view.</summary>
+        Folder
     }
 
     /// <summary>The header of an action that opens a folder.</summary>

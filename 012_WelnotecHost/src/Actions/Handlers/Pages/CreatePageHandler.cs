@@ -3,7 +3,6 @@ using DecisionsFramework.ServiceLayer.Actions;
 using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Utilities;
-using Welnotec.Components.Page.Designer;
 using Welnotec.Host.Actions.UI;
 using System;
 using DecisionsFramework.SL;

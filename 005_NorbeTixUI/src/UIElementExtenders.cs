@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using NorbeTix.UI.Themes;
+
+namespace NorbeTix.UI
+{
+	/// <summary>
+	/// Shorthands on elements and mouse events.
+	/// </summary>
+	public static class UIElementExtenders
+	{
+		/// <summary>
+		/// The mouse position in the root visual's coordinates.
+		/// </summary>
+		public static GlobalPoint GetRootVisualPoint(this MouseEventArgs e)
+		{
+			return new GlobalPoint(e).GetRootVisualPoint();
+		}
+
+		/// <summary>
+		/// The element's Canvas/Panel Z index.
+		/// </summary>
+		public static int GetZIndex(this UIElement element)
+		{
+			return Panel.GetZIndex(element);
+		}
+
+		/// <summary>
+		/// Styles the element with the current theme's style of the key.
+		/// </summary>
+		public static void SetStyleKey(this FrameworkElement element, string key)
+		{
+			ThemeManager.SetStyleKey(element, key);
+		}
+	}
+}
