@@ -25,5 +25,23 @@ namespace NorbeTix.UI
 			segmentPoint = start + t * segment;
 			return (point - segmentPoint).Length;
 		}
+
+		/// <summary>
+		/// The distance from the point to the segment from start to end.
+		/// </summary>
+		public static double DistanceToSegment(this Point point, Point start, Point end)
+		{
+			Point segmentPoint;
+			return point.DistanceToSegment(start, end, out segmentPoint);
+		}
+
+		/// <summary>
+		/// The point in polar coordinates around center (angle in radians from the X axis).
+		/// </summary>
+		public static PolarPoint ToPolar(this Point point, Point center)
+		{
+			Vector v = point - center;
+			return new PolarPoint(center, Math.Atan2(v.Y, v.X), v.Length);
+		}
 	}
 }

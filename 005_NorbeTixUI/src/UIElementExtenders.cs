@@ -19,6 +19,25 @@ namespace NorbeTix.UI
 		}
 
 		/// <summary>
+		/// The innermost element of type T inside root under the point (null when none).
+		/// </summary>
+		public static T GetElementOfType<T>(this UIElement root, GlobalPoint point) where T : class
+		{
+			if (root == null || point == null)
+				return null;
+			System.Windows.Media.HitTestResult hit = System.Windows.Media.VisualTreeHelper.HitTest(root, point.GetPoint(root));
+			for (DependencyObject current = hit == null ? null : hit.VisualHit; current != null; current = System.Windows.Media.VisualTreeHelper.GetParent(current))
+			{
+				T found = current as T;
+				if (found != null)
+					return found;
+				if (current == root)
+					break;
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The element's Canvas/Panel Z index.
 		/// </summary>
 		public static int GetZIndex(this UIElement element)

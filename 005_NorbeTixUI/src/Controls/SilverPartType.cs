@@ -8,6 +8,10 @@ namespace NorbeTix.UI.Controls
 		BaseContent,
 		Container,
 		Child,
-		Chromeless
+		Chromeless,
+		/// <summary>
+		/// A part placed as the content of a page (e.g. a report on a report page).
+		/// </summary>
+		PageContent
 	}
 }

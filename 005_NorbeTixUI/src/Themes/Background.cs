@@ -8,6 +8,10 @@ namespace NorbeTix.UI.Themes
         Unset,
         Light,
         Dark,
-        Alternate
+        Alternate,
+        /// <summary>
+        /// Panels that keep one look whatever surrounds them (e.g. a designer's sidebar).
+        /// </summary>
+        Static
     }
 }

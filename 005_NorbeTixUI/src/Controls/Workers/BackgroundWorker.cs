@@ -40,6 +40,30 @@ namespace NorbeTix.UI.Controls.Workers
 				this.window.Title = title;
 		}
 
+		/// <summary>
+		/// Sets the title made from the format and its arguments.
+		/// </summary>
+		public void SetWindowTitle(string format, params object[] args)
+		{
+			this.SetWindowTitle(args == null || args.Length == 0 ? format : string.Format(format, args));
+		}
+
+		/// <summary>
+		/// Whether the progress window is open.
+		/// </summary>
+		public bool IsShown
+		{
+			get { return this.window != null; }
+		}
+
+		/// <summary>
+		/// The dispatcher of the UI thread the worker's window belongs to.
+		/// </summary>
+		public System.Windows.Threading.Dispatcher Dispatcher
+		{
+			get { return this.ui.Dispatcher; }
+		}
+
 		public bool IsRunning
 		{
 			get { return this.ui.IsRunning; }

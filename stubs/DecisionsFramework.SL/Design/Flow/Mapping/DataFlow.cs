@@ -8,9 +8,10 @@ namespace DecisionsFramework.Design.Flow.Mapping
         OutcomeScenarioData[] OutcomeScenarios { get; }
     }
 
-    /// <summary>Takes data.</summary>
+    /// <summary>Takes data: InputData describes what it takes.</summary>
     public partial interface IDataConsumer
     {
+        DataDescription[] InputData { get; }
     }
 
     /// <summary>A piece of data a form takes as custom input.</summary>
