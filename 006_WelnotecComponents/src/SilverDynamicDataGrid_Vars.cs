@@ -45,7 +45,7 @@ namespace Welnotec.Components
         private bool showPreview;
         private string entityIDField;
 
-        private PreviewDisplayMode previewMode = PreviewDisplayMode.AllFields;
+        private PreviewDisplayMode previewMode = PreviewDisplayMode.Inline;
 
         /// <summary>
         /// New grids start in OutputOnly, which needs no DataName or outcome paths.

@@ -122,6 +122,49 @@ namespace NorbeTix.UI.Themes
 			this.RefreshBrushes();
 		}
 
+		/// <summary>
+		/// Gives the color of the name the designer color's value.
+		/// </summary>
+		public void UpdateThemeColor(string name, NorbeTix.UI.Utilities.DesignerColor value)
+		{
+			SilverThemeColor color = this.GetThemeColor(name);
+			if (color == null || value == null)
+				return;
+			color.DesignerColor = value;
+			this.UpdateThemeColor(color);
+		}
+
+		/// <summary>
+		/// Gives the gradient of the name the designer color's gradient.
+		/// </summary>
+		public void UpdateThemeGradient(string name, NorbeTix.UI.Utilities.DesignerColor value)
+		{
+			SilverThemeGradient gradient = this.GetThemeGradient(name);
+			if (gradient == null || value == null)
+				return;
+			gradient.DesignerColor = value;
+			this.UpdateThemeGradient(gradient);
+		}
+
+		/// <summary>
+		/// False while another color, a gradient (or one of its breaks) or a brush names the color.
+		/// </summary>
+		public bool CanRemoveColor(string name)
+		{
+			Func<string, bool> names = v => string.Equals(v, name, StringComparison.OrdinalIgnoreCase);
+			return !this.colors.Any(c => !names(c.Name) && names(c.Color))
+				&& !this.gradients.Any(g => names(g.Color) || (g.Gradients ?? new ThemeGradientBreak[0]).Any(b => b != null && names(b.Color)))
+				&& !this.brushes.Any(b => names(b.Color));
+		}
+
+		/// <summary>
+		/// False while a brush uses the gradient.
+		/// </summary>
+		public bool CanRemoveGradient(string name)
+		{
+			return !this.brushes.Any(b => string.Equals(b.Gradient, name, StringComparison.OrdinalIgnoreCase));
+		}
+
 		public void RemoveThemeGradient(SilverThemeGradient gradient)
 		{
 			this.gradients.Remove(gradient);

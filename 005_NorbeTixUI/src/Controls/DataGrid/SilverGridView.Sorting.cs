@@ -98,6 +98,10 @@ namespace NorbeTix.UI.Controls.DataGrid
 			if (string.IsNullOrEmpty(path))
 				return;
 			if (string.IsNullOrEmpty(filterText))
+				filterTexts.Remove(path);
+			else
+				filterTexts[path] = filterText;
+			if (string.IsNullOrEmpty(filterText))
 				filters.Remove(path);
 			else
 				filters[path] = item =>
@@ -179,7 +183,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 				Grid.SelectedItems.Remove(item);
 		}
 
-		protected SortOrder GetColumnSortMode(DataGridColumn column)
+		public SortOrder GetColumnSortMode(DataGridColumn column)
 		{
 			string path = column.GetColumnFieldName();
 			if (CollectionView != null && !string.IsNullOrEmpty(path))
@@ -253,6 +257,15 @@ namespace NorbeTix.UI.Controls.DataGrid
 		{
 			Binding binding = column == null ? null : column.Binding as Binding;
 			return binding != null && binding.Path != null ? binding.Path.Path : null;
+		}
+
+		/// <summary>
+		/// The binding path of a bound column; null for other columns.
+		/// </summary>
+		public static string GetPathFromBinding(this DataGridColumn column)
+		{
+			DataGridBoundColumn bound = column as DataGridBoundColumn;
+			return bound == null ? null : bound.GetPathFromBinding();
 		}
 
 		/// <summary>

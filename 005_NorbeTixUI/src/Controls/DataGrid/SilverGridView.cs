@@ -391,6 +391,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 
 		protected virtual void OnGroupingChanged()
 		{
+			OnPropertyChanged("HasGroups");
 			RaiseGridSettingsChanged();
 		}
 
@@ -515,6 +516,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 		private void OnGridMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			mouseOperationInProgress = true;
+			RaiseMouseOperationProgressChanged();
 			if (HandleMouseLeftButtonDown(e))
 				e.Handled = true;
 		}
@@ -522,6 +524,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 		private void OnGridMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
 			mouseOperationInProgress = false;
+			RaiseMouseOperationProgressChanged();
 			if (HandleMouseLeftButtonUp(e))
 				e.Handled = true;
 		}
