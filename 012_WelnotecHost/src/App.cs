@@ -74,6 +74,11 @@ namespace Welnotec.Host
             get { return LocalServices.TranslationService.Instance; }
         }
 
+        public override ILocalHintsService HintService
+        {
+            get { return LocalServices.HintsService.Instance; }
+        }
+
         public override IThreadPool ThreadPool
         {
             get { return ApplicationThreadPool.Instance.ThreadPool; }

@@ -12,7 +12,7 @@ namespace NorbeTix.UI.Core
 	/// service call, so the provider is used off the UI thread (IsAsync). A persistent context is
 	/// kept on the server after the editor is done with it.
 	/// </summary>
-	public class RemoteContextProvider : IContextProvider
+	public partial class RemoteContextProvider : IContextProvider
 	{
 		private static ContextProviderServiceClient client;
 

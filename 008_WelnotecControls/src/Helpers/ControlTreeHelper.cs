@@ -18,7 +18,7 @@ namespace Welnotec.Controls.Helpers
 		/// <returns>
 		///   <c>true</c> if the specified control is a descendant of the ancestor in the visual tree; otherwise, <c>false</c>.
 		/// </returns>
-		public static bool IsInControlTree(UIElement parentControl, UIElement childControl)
+		public static bool IsInControlTree(this UIElement parentControl, UIElement childControl)
 		{
 			// An element never counts as its own descendant, and a null child gives false. The
 			// loop walks visual parents up to the ancestor or the root.
@@ -44,7 +44,7 @@ namespace Welnotec.Controls.Helpers
 		/// </summary>
 		/// <param name="parent">The parent.</param>
 		/// <param name="controlType">Type of the control.</param>
-		public static FrameworkElement[] FindDownInTree(FrameworkElement parent, Type controlType)
+		public static FrameworkElement[] FindDownInTree(this FrameworkElement parent, Type controlType)
 		{
 			List<FrameworkElement> lstElem = new List<FrameworkElement>();
 			FindDownInTree(lstElem, parent, controlType);

@@ -74,7 +74,7 @@ namespace Welnotec.Designers.Forms.Toolbox
                 // trailing space is still appended.
                 return base.Label + " " + (string.IsNullOrEmpty(NodePath) ? string.Empty : "[" + NodePath + "]");
             }
-            set
+            protected set
             {
                 base.Label = value;
             }

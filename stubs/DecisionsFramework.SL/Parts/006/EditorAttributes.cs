@@ -77,12 +77,19 @@ namespace DecisionsFramework.Design.Properties.Attributes
         }
     }
 
+    /// <summary>Picks a date; hands the editor whether the property holds a Date and whether it takes null.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class DateEditorAttribute : PropertyEditorAttribute
+    public class DateEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public DateEditorAttribute()
             : base(ClientEditors.Name("DatePickerEditor"))
         {
+        }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            Type type = member.MemberType;
+            return new Dictionary<string, object> { { "IsDate", type == typeof(DecisionsFramework.Data.DataTypes.Date) }, { "IsNullable", !type.IsValueType || Nullable.GetUnderlyingType(type) != null } };
         }
     }
 
