@@ -121,7 +121,7 @@ namespace Welnotec.Components.Page
         private void grid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {            
                 NorbeTix.UI.Dialogs.MessageDialog.Show
-                    ("Confirm", "Do you want to change the image?", MessageDialogButton.Yes | MessageDialogButton.No, MessageDialogIcon.Question, OnConfirmDialogClosed, "");
+                    ("Confirm", "Do you want to change the image?", MessageDialogButton.Yes | MessageDialogButton.No, MessageDialogIcon.Question, OnConfirmDialogClosed);
         }
 
         private void OnConfirmDialogClosed(MessageDialogBase dialog, NorbeTix.UI.Dialogs.MessageDialogEventArgs args)

@@ -142,7 +142,7 @@ namespace Welnotec.Components.Page
 		private void txtTextToSearch_TextChanged(object sender, SilverSearchBox.TextItemChangedEventArgs e)
 		{
 			// Echoes the event text back into SearchText before searching on it.
-			txtTextToSearch.SearchText = e.Data.ToString();
+			txtTextToSearch.Text = e.Data.ToString();
 			SearchItems(e.Data.ToString());
 		}
 

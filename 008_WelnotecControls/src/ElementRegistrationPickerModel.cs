@@ -19,6 +19,16 @@ namespace Welnotec.Controls
         {
 
         }
+        /// <summary>
+        /// Limits a search to the picker's folder scope: below the root folder when one is given,
+        /// else below the current folder; with neither, nothing is added.
+        /// </summary>
+        public static void AddFolderSearchCriterias(System.Collections.Generic.List<BaseElementRegistrationFilter> filters, string rootFolderId, string currentFolderId)
+        {
+            string folderId = string.IsNullOrEmpty(rootFolderId) ? currentFolderId : rootFolderId;
+            if (!string.IsNullOrEmpty(folderId))
+                filters.Add(new ParentFolderFilter { ParentFolderId = folderId, TypeOfSearch = FolderSearchType.Down });
+        }
         private static DecisionsFramework.Design.Properties.Attributes.EntityPickerSettings BuildPickerSettings(string currentFolderId)
         {
             // Changes the returned object in place, so any later reader of that object also sees

@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Welnotec.Editors.Pickers;
+using Welnotec.Controls;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.UI;

@@ -36,7 +36,7 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         private ReportPickerEditorAttribute(string rootFolderId, SystemFolder? rootFolder)
-            : this(typeof(ElementRegistrationPickerEditor).AssemblyQualifiedName, rootFolderId, rootFolder)
+            : this(typeof(Welnotec.Editors.ElementRegistrationPicker).AssemblyQualifiedName, rootFolderId, rootFolder)
         {
         }
 

@@ -234,7 +234,7 @@ namespace Welnotec.Components.Page.ReportViewer
 				AllowSort = columnInfo.CanUserSort,
 				AllowFilter = columnInfo.CanUserFilter,
 				Width = columnInfo.Width,
-				SortingOrder = columnInfo.SortOrder,
+				SortingOrder = columnInfo.SortOrder == null ? DecisionsFramework.Design.Report.SortOrder.None : columnInfo.SortOrder == System.ComponentModel.ListSortDirection.Ascending ? DecisionsFramework.Design.Report.SortOrder.Ascending : DecisionsFramework.Design.Report.SortOrder.Descending,
 				IsHidden = columnInfo.IsHidden,
 				IsVisible = columnInfo.IsVisible,
 				Wrapping = columnInfo.Wrapping,

@@ -19,6 +19,9 @@ namespace Welnotec.Controls.ReportDesigner
 		[Description("In New Window")]
 		Window = 2,
 		[Description("Portal Navigation")]
-		Portal = 3
+		Portal = 3,
+		Normal = 4,
+		NormalSingleNonViewerTarget = 5,
+		NormalMultipleNonViewerTargets = 6
 	}
 }

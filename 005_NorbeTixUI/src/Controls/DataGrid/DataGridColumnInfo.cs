@@ -7,7 +7,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 	/// looks (width, position, visibility, wrapping, alignment, formats) and what the user may do
 	/// with it (sort, group, filter).
 	/// </summary>
-	public class DataGridColumnInfo
+	public partial class DataGridColumnInfo
 	{
 		public DataGridColumnInfo()
 		{
