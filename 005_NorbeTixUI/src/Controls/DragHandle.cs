@@ -19,6 +19,8 @@ namespace NorbeTix.UI.Controls
 
 		public event DragHandleEventHandler DragMove;
 
+		public event DragHandleEventHandler Drag { add { DragMove += value; } remove { DragMove -= value; } }
+
 		public event DragHandleEventHandler DragEnd;
 
 		public bool IsDragging

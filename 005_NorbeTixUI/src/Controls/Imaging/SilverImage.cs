@@ -49,10 +49,19 @@ namespace NorbeTix.UI.Controls.Imaging
 			this.VerticalContentAlignment = VerticalAlignment.Stretch;
 		}
 
+		public static readonly DependencyProperty StretchProperty = DependencyProperty.Register("Stretch", typeof(Stretch), typeof(SilverImage),
+			new PropertyMetadata(Stretch.Uniform, (d, e) => ((SilverImage)d).image.Stretch = (Stretch)e.NewValue));
+
+		public Stretch Stretch
+		{
+			get { return (Stretch)GetValue(StretchProperty); }
+			set { SetValue(StretchProperty, value); }
+		}
+
 		public Stretch ImageStretch
 		{
-			get { return this.image.Stretch; }
-			set { this.image.Stretch = value; }
+			get { return this.Stretch; }
+			set { this.Stretch = value; }
 		}
 
 		public ImageSource Source

@@ -98,6 +98,12 @@ namespace DecisionsFramework.Design.Properties.Attributes
         {
         }
 
+        public FolderPickerEditorAttribute(DecisionsFramework.ServiceLayer.Services.Folder.SystemFolder rootSystemFolder)
+            : this()
+        {
+            RootSystemFolder = rootSystemFolder;
+        }
+
         public FolderPickerEditorAttribute(string rootFolderId, PickerFolderVisibility visibility)
             : this()
         {
@@ -121,6 +127,7 @@ namespace DecisionsFramework.Design.Properties.Attributes
 
         public string EntityTypeName { get; set; }
         public string RootFolderId { get; set; }
+        public DecisionsFramework.ServiceLayer.Services.Folder.SystemFolder? RootSystemFolder { get; set; }
         public string FolderType { get; set; }
         public PickerFolderVisibility Visibility { get; set; }
     }

@@ -7,7 +7,7 @@ namespace Welnotec.Components.Page.ReportViewer
     /// Lists the text (rich text) or cell outputs of a report in the report viewer; each output is
     /// shown with the list's ItemTemplate.
     /// </summary>
-    public class ReportOutputListView : ItemsControl
+    public class CellsViewListBox : ListBox
     {
         public IEnumerable DataSource
         {
