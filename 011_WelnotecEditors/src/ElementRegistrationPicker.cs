@@ -15,6 +15,8 @@ using NorbeTix.UI.Providers;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.Design.Properties.Attributes;
+using DecisionsFramework.ServiceLayer.Services.Folder;
+using NorbeTix.UI;
 
 namespace Welnotec.Editors
 {
@@ -86,6 +88,9 @@ namespace Welnotec.Editors
             var createDialog = provider.GetEditorConfigurationValue<Boolean>(context.NodePath, "CanViewCreateLink");
             var behavior = provider.GetEditorConfigurationValue<String>(context.NodePath, "ElementRegistrationBehavior");
             var createFolder = provider.GetEditorConfigurationValue<String>(context.NodePath, "FolderToCreateElementRegistration");
+            var rootFolderId = provider.GetEditorConfigurationValue<String>(context.NodePath, "RootFolderId");
+            var rootFolder = provider.GetEditorConfigurationValue<SystemFolder?>(context.NodePath, "RootFolder");
+            var showShared = provider.GetEditorConfigurationValue<Boolean>(context.NodePath, "ShowShared");
             selector = new Welnotec.Editors.Controls.ElementRegistrationSelector()
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
@@ -96,8 +101,22 @@ namespace Welnotec.Editors
                 DialogWidth = 250,
                 CanViewCreateLink = createDialog,
                 ElementRegistrationBehavior = behavior,
-                FolderToCreateElementRegistration = createFolder
+                FolderToCreateElementRegistration = createFolder,
+                RootFolderId = rootFolderId
             };
+            // A system folder root and the shared folder are known by id on the server only; they
+            // are looked up off the UI thread; if that fails the tree keeps the current folder.
+            if ((string.IsNullOrWhiteSpace(rootFolderId) && rootFolder.HasValue) || showShared)
+            {
+                var target = selector;
+                DecisionsFramework.SL.SilverDispatcher.StartSafeThread(() =>
+                {
+                    string rootId = string.IsNullOrWhiteSpace(rootFolderId) && rootFolder.HasValue
+                        ? SilverServices.FolderService.GetSystemFolderID(SilverServices.Context, rootFolder.Value) : rootFolderId;
+                    string sharedId = showShared ? SilverServices.FolderService.GetSystemFolderID(SilverServices.Context, SystemFolder.Shared) : null;
+                    DecisionsFramework.SL.SilverDispatcher.Send(() => { target.RootFolderId = rootId; target.SharedFolderId = sharedId; });
+                });
+            }
             // The raw registration id is stored; the subclass stores a typed reference instead.
             selector.SelectedElementChanged += (object sender, Controls.ElementSelectedArgs e) =>
             {

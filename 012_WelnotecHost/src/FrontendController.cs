@@ -116,6 +116,21 @@ namespace Welnotec.Host
                 NavigateToFolder.OpenFolder(bookmark.FolderId, bookmark.PageName);
             else if (!this.IgnoreDefaultFolderAtStartup)
                 this.GoHome();
+            this.ShowStartupDialog(info);
+        }
+
+        /// <summary>
+        /// Opens the portal's start-up page in a popup while the user has start-up assignments to
+        /// do; the dialog closes itself once none are left.
+        /// </summary>
+        private void ShowStartupDialog(UserPortalSetupInfo info)
+        {
+            PopUpFolderPage page = info == null || info.PortalSettings == null ? null : info.PortalSettings.StartupPopUpPage;
+            if (page == null || string.IsNullOrEmpty(page.FolderID))
+                return;
+            if (DecisionsFramework.Utilities.ArrayUtilities.IsEmpty(SilverServices.AssignmentService.GetMyStartupAssignments(SilverServices.Context)))
+                return;
+            SilverDispatcher.Send(() => new StartupDialog(page).Show());
         }
 
         /// <summary>

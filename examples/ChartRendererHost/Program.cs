@@ -1,6 +1,7 @@
 // Example host for the 001 chart renderer plug-in: it does what the server does. It starts the
 // plug-in, takes the renderer back from ChartRendererRepository for each chart type, renders
-// rows it builds, and writes the PNGs to the folder given on the command line.
+// rows it builds, and writes the PNGs to the folder given on the command line. With --serve <url>
+// it renders the charts the client's print/export calls post to it instead (ChartServer).
 using System;
 using System.IO;
 using System.Linq;
@@ -15,12 +16,13 @@ namespace ChartRendererHost
     {
         private static int Main(string[] args)
         {
-            if (args.Length != 1)
+            bool serve = args.Length == 3 && args[0] == "--serve";
+            if (args.Length != 1 && !serve)
             {
-                Console.Error.WriteLine("usage: ChartRendererHost.exe <output folder>");
+                Console.Error.WriteLine("usage: ChartRendererHost.exe [--serve http://localhost:<port>/] <output folder>");
                 return 1;
             }
-            Directory.CreateDirectory(args[0]);
+            Directory.CreateDirectory(args[args.Length - 1]);
 
             new JaltaTec.ChartRenderer.ChartRenderer().Initialize();
 
@@ -31,6 +33,8 @@ namespace ChartRendererHost
                 { "ReverseLowAndHighStyles", false }, { "LabelBehavior", CounterChartLabelBehavior.BottomWrap },
                 { "LabelWidth", 120d }, { "PieIsDonut", false }
             };
+            if (serve)
+                return ChartServer.Serve(args[1], args[2], settings);
             string[] months = { "Jan", "Feb", "Mar", "Apr", "May" };
             string[] regions = { "North", "South", "West" };
             var rows = (from s in Enumerable.Range(0, regions.Length)

@@ -9,7 +9,7 @@ using System.Windows.Threading;
 
 namespace System.Windows.Interop
 {
-    public class SilverlightHost
+    public partial class SilverlightHost
     {
         private readonly Content content = new Content();
         private readonly Settings settings = new Settings();

@@ -4,5 +4,15 @@ namespace System.Windows.Controls
 {
     public class LayoutTransformer : ContentControl
     {
+        /// <summary>
+        /// Lays the content out again at once with the current LayoutTransform, after the transform's values
+        /// (e.g. a ScaleTransform's ScaleX) have changed: WPF's measure and arrange passes apply it.
+        /// </summary>
+        public void ApplyLayoutTransform()
+        {
+            InvalidateMeasure();
+            InvalidateArrange();
+            UpdateLayout();
+        }
     }
 }

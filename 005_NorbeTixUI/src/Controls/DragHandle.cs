@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -14,6 +15,18 @@ namespace NorbeTix.UI.Controls
 		private GlobalPoint initialLocation;
 		private GlobalPoint lastLocation;
 		private bool dragging;
+
+		/// <summary>The element named "handle" in the template, once it has been applied.</summary>
+		protected FrameworkElement handle;
+
+		/// <summary>When set, a drag cut short by losing the mouse capture still ends with DragEnd.</summary>
+		public bool ForceDragEnd { get; set; }
+
+		public override void OnApplyTemplate()
+		{
+			base.OnApplyTemplate();
+			handle = GetTemplateChild("handle") as FrameworkElement;
+		}
 
 		public event DragHandleCancelableEventHandler DragStart;
 
@@ -75,7 +88,14 @@ namespace NorbeTix.UI.Controls
 		protected override void OnLostMouseCapture(MouseEventArgs e)
 		{
 			base.OnLostMouseCapture(e);
+			if (!dragging)
+				return;
 			dragging = false;
+			if (ForceDragEnd && DragEnd != null)
+			{
+				GlobalPoint current = new GlobalPoint(e);
+				DragEnd(this, new DragHandleEventArgs(initialLocation, lastLocation, lastLocation.GetRootVisualPoint(), current));
+			}
 		}
 	}
 }

@@ -148,7 +148,7 @@ namespace NorbeTix.UI.Controls
         /// items. No children and no additions gives an empty array, which the view treats as
         /// having no pop-up.
         /// </summary>
-        internal ContextMenuItem[] BuildSubMenuItems()
+        public ContextMenuItem[] BuildSubMenuItems()
         {
             var items = new List<ContextMenuItem>();
             foreach (var item in subItems)

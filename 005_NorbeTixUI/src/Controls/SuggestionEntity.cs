@@ -28,6 +28,20 @@ namespace NorbeTix.UI.Controls
 		}
 
 		/// <summary>
+		/// The entry for a folder a path search found.
+		/// </summary>
+		public SuggestionEntity(SubFolderData data)
+		{
+			if (data == null)
+				return;
+			this.EntityName = data.FolderName;
+			this.EntityId = data.FolderId;
+			this.FolderId = data.FolderId;
+			this.IsFolder = true;
+			this.Tag = data;
+		}
+
+		/// <summary>
 		/// The entry for a found entity, with the tags it carries.
 		/// </summary>
 		public SuggestionEntity(PlatformEntityData data, string[] tags)

@@ -61,6 +61,11 @@ namespace NorbeTix.UI.Dialogs
 			return dialog;
 		}
 
+		public static MessageDialog Show(string title, string format, MessageDialogButton buttonSet, MessageDialogIcon icon, MessageDialogClosedEvent messageClosed, params object[] args)
+		{
+			return Show(title, string.Format(format, args), buttonSet, icon, messageClosed);
+		}
+
 		public static MessageDialog Warn(string message)
 		{
 			return Show(ApplicationName, message, MessageDialogButton.OK, MessageDialogIcon.Warning, null);
@@ -89,6 +94,17 @@ namespace NorbeTix.UI.Dialogs
 		public static MessageDialog Question(string title, string message, MessageDialogButton buttons, MessageDialogClosedEvent closed)
 		{
 			return Show(title, message, buttons, MessageDialogIcon.Question, closed);
+		}
+
+		/// <summary>
+		/// As Question(title, message, buttons, closed); canClose false leaves the window without its close button, so
+		/// only the buttons answer it.
+		/// </summary>
+		public static MessageDialog Question(string title, string message, MessageDialogButton buttons, MessageDialogClosedEvent closed, bool canClose)
+		{
+			MessageDialog dialog = Question(title, message, buttons, closed);
+			if (dialog.Window != null) dialog.Window.CanClose = canClose;
+			return dialog;
 		}
 	}
 }

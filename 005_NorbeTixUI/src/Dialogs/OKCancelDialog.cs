@@ -112,6 +112,14 @@ namespace NorbeTix.UI.Dialogs
 		}
 
 		/// <summary>
+		/// Confirms the dialog as the OK button does (e.g. on Enter in its content).
+		/// </summary>
+		protected void DialogConfirmed()
+		{
+			this.panel.AcceptDialog();
+		}
+
+		/// <summary>
 		/// Asked when OK is pressed; a dialog that returns false stays open.
 		/// </summary>
 		public virtual bool IsAccepted()

@@ -11,6 +11,8 @@ namespace NorbeTix.UI.Export
 		Html,
 		PDF,
     XLS,
-    CSV
+    CSV,
+		HTML = Html,
+		Excel = XLS
 	}
 }

@@ -13,8 +13,8 @@ namespace NorbeTix.UI.LocalServices
     /// </summary>
     public interface ICachingService
     {
-        Folder GetFolder(string folderId);
-        void StoreFolder(Folder folder);
+        FolderForTree GetFolder(string folderId);
+        void StoreFolder(FolderForTree folder);
 
         FolderViewData GetFolderViewData(string folderId);
         void StoreFolderViewData(string folderId, FolderViewData folderViewData);

@@ -68,6 +68,14 @@ namespace NorbeTix.UI.Logging
             Log.LoggingLevel = LogSeverity.Error | LogSeverity.Fatal;
         }
 
+        /// <summary>
+        /// Drops the entries logged in this session from memory (the log viewer shows none until new ones come).
+        /// </summary>
+        public static void ClearSessionLogs()
+        {
+            entriesList.Clear();
+        }
+
         public static string ReadPersistentLog()
         {
             if (fileLogWriter == null)

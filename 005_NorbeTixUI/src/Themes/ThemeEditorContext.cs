@@ -1,20 +1,26 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using DecisionsFramework.Design.Properties;
 using DecisionsFramework.ServiceLayer.Services.Theme;
+using NorbeTix.UI.Utilities;
 
 namespace NorbeTix.UI.Themes
 {
 	/// <summary>
 	/// A theme being viewed or edited: its colors, gradients and brushes as editable objects. A
 	/// color may name another color of the theme instead of a value; Resolve follows such names
-	/// to the value.
+	/// to the value. Fonts, images and constants (defaults) are edited in place in the theme data;
+	/// the device profiles through DevicesEditorContext. ThemeData gives the theme as edited.
 	/// </summary>
 	public class ThemeEditorContext
 	{
-		private readonly List<SilverThemeColor> colors;
-		private readonly List<SilverThemeGradient> gradients;
+		private readonly ObservableCollection<SilverThemeColor> colors;
+		private readonly ObservableCollection<SilverThemeGradient> gradients;
 		private readonly List<SilverThemeBrush> brushes;
+		private readonly ThemeData themeData;
+		private readonly ThemeDevicesContextProvider devicesEditorContext;
 
 		public ThemeEditorContext(ThemeData themeData)
 			: this(themeData, false)
@@ -25,14 +31,40 @@ namespace NorbeTix.UI.Themes
 		{
 			if (themeData == null)
 				throw new ArgumentNullException("themeData");
-			this.ThemeData = themeData;
+			this.themeData = themeData;
 			this.ReadOnly = readOnly;
-			this.colors = (themeData.Colors ?? new ThemeColor[0]).Select(c => new SilverThemeColor(this, c)).ToList();
-			this.gradients = (themeData.Gradients ?? new ThemeGradient[0]).Select(g => new SilverThemeGradient(this, g)).ToList();
+			this.colors = new ObservableCollection<SilverThemeColor>((themeData.Colors ?? new ThemeColor[0]).Select(c => new SilverThemeColor(this, c)));
+			this.gradients = new ObservableCollection<SilverThemeGradient>((themeData.Gradients ?? new ThemeGradient[0]).Select(g => new SilverThemeGradient(this, g)));
 			this.brushes = (themeData.Brushes ?? new ThemeBrush[0]).Select(b => new SilverThemeBrush(this, b)).ToList();
+			this.devicesEditorContext = new ThemeDevicesContextProvider(themeData);
 		}
 
-		public ThemeData ThemeData { get; private set; }
+		/// <summary>
+		/// The theme as edited: the colors, gradients and brushes of this context and the device
+		/// profiles of DevicesEditorContext are written into the theme data given at the start.
+		/// </summary>
+		public ThemeData ThemeData
+		{
+			get
+			{
+				this.themeData.Colors = this.colors.Select(c => c.ThemeColor).ToArray();
+				this.themeData.Gradients = this.gradients.Select(g => g.ThemeGradient).ToArray();
+				this.themeData.Brushes = this.brushes.Select(b => b.ThemeBrush).ToArray();
+				this.devicesEditorContext.WriteTo(this.themeData);
+				return this.themeData;
+			}
+		}
+
+		/// <summary>
+		/// The device profiles (desktop, mobile, slate) of the theme as an editable context.
+		/// </summary>
+		public IContextProvider DevicesEditorContext { get { return this.devicesEditorContext; } }
+
+		public IEnumerable<ThemeFont> Fonts { get { return this.themeData.Fonts ?? new ThemeFont[0]; } }
+
+		public IEnumerable<ThemeImage> Images { get { return this.themeData.Images ?? new ThemeImage[0]; } }
+
+		public IEnumerable<ThemeDefault> Defaults { get { return this.themeData.Defaults ?? new ThemeDefault[0]; } }
 
 		public bool ReadOnly { get; private set; }
 
@@ -111,6 +143,69 @@ namespace NorbeTix.UI.Themes
 			this.RefreshBrushes();
 		}
 
+		/// <summary>
+		/// Adds the designer color as a new color of the theme, named "C-" and the first free number.
+		/// </summary>
+		public SilverThemeColor AddThemeColor(DesignerColor value)
+		{
+			if (value == null)
+				return null;
+			SilverThemeColor color = new SilverThemeColor(this, new ThemeColor { Name = this.NewName("C-"), Color = value.ColorName });
+			this.AddThemeColor(color);
+			return color;
+		}
+
+		public void RemoveThemeColor(string name)
+		{
+			SilverThemeColor color = this.GetThemeColor(name);
+			if (color != null)
+				this.RemoveThemeColor(color);
+		}
+
+		/// <summary>
+		/// Adds the designer color's gradient as a new gradient of the theme, named "G-" and the
+		/// first free number; a gradient without points runs from top to bottom.
+		/// </summary>
+		public SilverThemeGradient AddThemeGradient(DesignerColor value)
+		{
+			ThemeGradient themeGradient = value.ConvertToThemeGradient();
+			if (themeGradient == null)
+				return null;
+			themeGradient.Name = this.NewName("G-");
+			themeGradient.StartPoint = themeGradient.StartPoint ?? "0.5,0";
+			themeGradient.EndPoint = themeGradient.EndPoint ?? "0.5,1";
+			SilverThemeGradient gradient = new SilverThemeGradient(this, themeGradient);
+			this.AddThemeGradient(gradient);
+			return gradient;
+		}
+
+		public void RemoveThemeGradient(string name)
+		{
+			SilverThemeGradient gradient = this.GetThemeGradient(name);
+			if (gradient != null)
+				this.RemoveThemeGradient(gradient);
+		}
+
+		/// <summary>
+		/// Points the brush at the color or gradient of the name (a gradient when the theme has a
+		/// gradient of that name).
+		/// </summary>
+		public void UpdateThemeBrush(SilverThemeBrush brush, string colorOrGradient)
+		{
+			if (brush == null)
+				return;
+			bool gradient = this.GetThemeGradient(colorOrGradient) != null;
+			brush.Update(new SilverThemeBrush(this, new ThemeBrush { Color = gradient ? null : colorOrGradient, Gradient = gradient ? colorOrGradient : null }));
+		}
+
+		private string NewName(string prefix)
+		{
+			int number = 1;
+			while (this.GetThemeColor(prefix + number) != null || this.GetThemeGradient(prefix + number) != null)
+				number++;
+			return prefix + number;
+		}
+
 		public void AddThemeGradient(SilverThemeGradient gradient)
 		{
 			this.gradients.Add(gradient);
@@ -142,7 +237,10 @@ namespace NorbeTix.UI.Themes
 			SilverThemeGradient gradient = this.GetThemeGradient(name);
 			if (gradient == null || value == null)
 				return;
+			string startPoint = gradient.StartPoint, endPoint = gradient.EndPoint;
 			gradient.DesignerColor = value;
+			gradient.StartPoint = gradient.StartPoint ?? startPoint;
+			gradient.EndPoint = gradient.EndPoint ?? endPoint;
 			this.UpdateThemeGradient(gradient);
 		}
 

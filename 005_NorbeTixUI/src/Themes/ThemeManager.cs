@@ -10,50 +10,70 @@ namespace NorbeTix.UI.Themes
 	/// Applies the current theme to elements. An element names the theme resources it wants through
 	/// the attached StyleKey, TemplateKey and ImageKey properties, and the background it sits on
 	/// through Flavour; whenever a theme is loaded, every keyed element still alive gets its
-	/// resources again from ThemeDefinition.
+	/// resources again from ThemeDefinition. The theme in use is one for the whole application:
+	/// Instance, and any ThemeManager placed in markup around themed content, read and set it.
 	/// </summary>
-	public sealed class ThemeManager
+	public sealed class ThemeManager : System.Windows.Controls.ContentControl
 	{
-		private static readonly ThemeManager instance = new ThemeManager();
-		private readonly List<WeakReference> keyedElements = new List<WeakReference>();
-		private string currentTheme;
+		private static readonly object instanceLock = new object();
+		private static ThemeManager instance;
+		private static readonly List<WeakReference> keyedElements = new List<WeakReference>();
+		private static string currentTheme;
 
-		private ThemeManager()
+		static ThemeManager()
 		{
-			ThemeDefinition.ThemesInitalized += this.OnThemeLoaded;
-			ThemeDefinition.ThemeLoaded += this.OnThemeLoaded;
+			// ThemeDefinition may have loaded its first theme before this class is first used.
+			currentTheme = ThemeDefinition.LoadedThemes.FirstOrDefault();
+			ThemeDefinition.ThemesInitalized += OnThemeLoaded;
+			ThemeDefinition.ThemeLoaded += OnThemeLoaded;
+		}
+
+		public ThemeManager()
+		{
 		}
 
 		public static ThemeManager Instance
 		{
-			get { return instance; }
-		}
-
-		/// <summary>
-		/// The name of the theme in use; null until ThemeDefinition has loaded one.
-		/// </summary>
-		public string CurrentTheme
-		{
-			get { return this.currentTheme; }
-			set
+			get
 			{
-				if (this.currentTheme == value)
-					return;
-				this.currentTheme = value;
-				this.ApplyToKeyedElements();
-				if (this.ThemeChanged != null)
-					this.ThemeChanged(this, EventArgs.Empty);
+				lock (instanceLock)
+					return instance ?? (instance = new ThemeManager());
 			}
 		}
 
 		/// <summary>
-		/// Raised after CurrentTheme changed and the keyed elements were themed again.
+		/// The name of the theme in use; null until ThemeDefinition has loaded one. A theme not
+		/// loaded yet is loaded first, and is in use once ThemeDefinition reports it loaded.
 		/// </summary>
-		public event EventHandler ThemeChanged;
-
-		private void OnThemeLoaded(string themeName)
+		public string CurrentTheme
 		{
-			this.CurrentTheme = themeName;
+			get { return currentTheme; }
+			set { SetCurrentTheme(value); }
+		}
+
+		private static void SetCurrentTheme(string value)
+		{
+			if (currentTheme == value)
+				return;
+			if (value != null && !ThemeDefinition.LoadedThemes.Contains(value))
+			{
+				ThemeDefinition.LoadThemeDefinition(value);
+				return;
+			}
+			currentTheme = value;
+			ApplyToKeyedElements();
+			if (ThemeChanged != null)
+				ThemeChanged(instance, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Raised after the theme in use changed and the keyed elements were themed again.
+		/// </summary>
+		public static event EventHandler ThemeChanged;
+
+		private static void OnThemeLoaded(string themeName)
+		{
+			SetCurrentTheme(themeName);
 		}
 
 		#region Attached properties
@@ -61,7 +81,7 @@ namespace NorbeTix.UI.Themes
 		public static readonly DependencyProperty StyleKeyProperty = DependencyProperty.RegisterAttached("StyleKey", typeof(string), typeof(ThemeManager), new PropertyMetadata(null, OnKeyChanged));
 		public static readonly DependencyProperty TemplateKeyProperty = DependencyProperty.RegisterAttached("TemplateKey", typeof(string), typeof(ThemeManager), new PropertyMetadata(null, OnKeyChanged));
 		public static readonly DependencyProperty ImageKeyProperty = DependencyProperty.RegisterAttached("ImageKey", typeof(string), typeof(ThemeManager), new PropertyMetadata(null, OnKeyChanged));
-		public static readonly DependencyProperty FlavourProperty = DependencyProperty.RegisterAttached("Flavour", typeof(Background), typeof(ThemeManager), new PropertyMetadata(Background.Unset, OnKeyChanged));
+		public static readonly DependencyProperty FlavourProperty = DependencyProperty.RegisterAttached("Flavour", typeof(Background), typeof(ThemeManager), new PropertyMetadata(Themes.Background.Unset, OnKeyChanged));
 
 		public static void SetStyleKey(DependencyObject element, string key) { element.SetValue(StyleKeyProperty, key); }
 		public static string GetStyleKey(DependencyObject element) { return (string)element.GetValue(StyleKeyProperty); }
@@ -74,36 +94,36 @@ namespace NorbeTix.UI.Themes
 
 		private static void OnKeyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			instance.Track(d);
-			instance.Apply(d);
+			Track(d);
+			Apply(d);
 		}
 
 		#endregion
 
-		private void Track(DependencyObject element)
+		private static void Track(DependencyObject element)
 		{
-			lock (this.keyedElements)
+			lock (keyedElements)
 			{
-				this.keyedElements.RemoveAll(w => !w.IsAlive);
-				if (!this.keyedElements.Any(w => w.Target == element))
-					this.keyedElements.Add(new WeakReference(element));
+				keyedElements.RemoveAll(w => !w.IsAlive);
+				if (!keyedElements.Any(w => w.Target == element))
+					keyedElements.Add(new WeakReference(element));
 			}
 		}
 
-		private void ApplyToKeyedElements()
+		private static void ApplyToKeyedElements()
 		{
 			DependencyObject[] elements;
-			lock (this.keyedElements)
+			lock (keyedElements)
 			{
-				this.keyedElements.RemoveAll(w => !w.IsAlive);
-				elements = this.keyedElements.Select(w => w.Target as DependencyObject).Where(o => o != null).ToArray();
+				keyedElements.RemoveAll(w => !w.IsAlive);
+				elements = keyedElements.Select(w => w.Target as DependencyObject).Where(o => o != null).ToArray();
 			}
 			foreach (DependencyObject element in elements)
 			{
 				if (element.CheckAccess())
-					this.Apply(element);
+					Apply(element);
 				else
-					element.Dispatcher.BeginInvoke(new Action<DependencyObject>(this.Apply), element);
+					element.Dispatcher.BeginInvoke(new Action<DependencyObject>(Apply), element);
 			}
 		}
 
@@ -111,14 +131,14 @@ namespace NorbeTix.UI.Themes
 		/// Puts the keyed resources of the current theme on the element. A key the theme does not
 		/// define leaves the element as it is.
 		/// </summary>
-		private void Apply(DependencyObject element)
+		private static void Apply(DependencyObject element)
 		{
 			Background flavour = GetFlavour(element);
 			string styleKey = GetStyleKey(element);
 			FrameworkElement fe = element as FrameworkElement;
 			if (fe != null && !string.IsNullOrEmpty(styleKey))
 			{
-				Style style = this.GetResource<Style>(styleKey, flavour);
+				Style style = GetResource<Style>(styleKey, flavour);
 				if (style != null && (style.TargetType == null || style.TargetType.IsAssignableFrom(fe.GetType())))
 					fe.Style = style;
 			}
@@ -126,7 +146,7 @@ namespace NorbeTix.UI.Themes
 			System.Windows.Controls.Control control = element as System.Windows.Controls.Control;
 			if (control != null && !string.IsNullOrEmpty(templateKey))
 			{
-				System.Windows.Controls.ControlTemplate template = this.GetResource<System.Windows.Controls.ControlTemplate>(templateKey, flavour);
+				System.Windows.Controls.ControlTemplate template = GetResource<System.Windows.Controls.ControlTemplate>(templateKey, flavour);
 				if (template != null)
 					control.Template = template;
 			}
@@ -134,17 +154,17 @@ namespace NorbeTix.UI.Themes
 			System.Windows.Controls.Image image = element as System.Windows.Controls.Image;
 			if (image != null && !string.IsNullOrEmpty(imageKey))
 			{
-				string uri = this.GetThemedImageByKey(imageKey);
+				string uri = GetImageUri(imageKey);
 				if (!string.IsNullOrEmpty(uri))
 					image.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(uri, UriKind.RelativeOrAbsolute));
 			}
 		}
 
-		private T GetResource<T>(string key, Background background) where T : class
+		private static T GetResource<T>(string key, Background background) where T : class
 		{
-			if (background == Background.Unset)
-				return ThemeDefinition.GetResource<T>(this.CurrentTheme, key);
-			return ThemeDefinition.GetResource<T>(this.CurrentTheme, key, background);
+			if (background == Themes.Background.Unset)
+				return ThemeDefinition.GetResource<T>(currentTheme, key);
+			return ThemeDefinition.GetResource<T>(currentTheme, key, background);
 		}
 
 		/// <summary>
@@ -161,7 +181,12 @@ namespace NorbeTix.UI.Themes
 		/// </summary>
 		public string GetThemedImageByKey(string key)
 		{
-			object resource = ThemeDefinition.GetResource<object>(this.CurrentTheme, key);
+			return GetImageUri(key);
+		}
+
+		private static string GetImageUri(string key)
+		{
+			object resource = ThemeDefinition.GetResource<object>(currentTheme, key);
 			if (resource is string)
 				return (string)resource;
 			System.Windows.Media.Imaging.BitmapImage bitmap = resource as System.Windows.Media.Imaging.BitmapImage;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Threading;
 
 using NorbeTix.UI;
@@ -248,11 +249,14 @@ namespace Welnotec.Components.Page.Charts
         #region IPrintExport
 
         /// <summary>
-        /// The chart is printed as an image the server renders from the same report and chart
-        /// settings, at the part's size.
+        /// The chart is printed as an image the server renders from the same chart settings and
+        /// the values shown (the top level of the output, or the report's total), at the part's
+        /// size, read on the UI thread (export runs on a worker thread).
         /// </summary>
         public ExportElement Export(PrintExportContext context)
         {
+            int width = 0, height = 0;
+            SilverDispatcher.Send(() => { width = (int)ActualWidth; height = (int)ActualHeight; });
             return new ExportChartView
             {
                 ComponentId = ComponentId.ToString(),
@@ -260,9 +264,22 @@ namespace Welnotec.Components.Page.Charts
                 ReportId = ReportId,
                 ChartInfo = ChartInfo,
                 Series = chartSource == null ? null : chartSource.Series,
-                Width = (int)ActualWidth,
-                Height = (int)ActualHeight
+                Width = width,
+                Height = height,
+                Items = GetExportItems()
             };
+        }
+
+        private ChartDataItem[] GetExportItems()
+        {
+            if (output != null)
+                return new NorbeTix.UI.Controls.Charting.ChartSource(output).GetItems(new string[0])
+                    .SelectMany(series => series.Value.Where(item => item.Value.HasValue)
+                        .Select(item => new ChartDataItem { Series = series.Key, Label = item.Label, Value = item.Value.Value, Format = item.Format }))
+                    .ToArray();
+            if (contextInfo != null)
+                return new[] { new ChartDataItem { Series = "Total", Label = "Total", Value = contextInfo.RowCount } };
+            return new ChartDataItem[0];
         }
 
         #endregion

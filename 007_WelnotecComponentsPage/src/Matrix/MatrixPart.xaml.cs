@@ -753,6 +753,7 @@ namespace Welnotec.Components.Page.Matrix
             NotificationBusUtils.AddListener<RefreshReportByFolderAndKeysMessage>(this, KnownNotificationBuses.RefreshReportNotificationBus, OnRefreshReportByFolderOrKey, MessageThreadOption.UIThread);
             NotificationBusUtils.AddListener<RuntimeFiltersChangedMessage>(this, KnownNotificationBuses.RefreshReportNotificationBus, OnRuntimeFilterValueChanged, MessageThreadOption.UIThread);
             NotificationBusUtils.AddListener<ChangeReportValuesEvent>(this, KnownNotificationBuses.FolderNotificationBus, OnRuntimeFilterValueChanged, MessageThreadOption.UIThread);
+            ReportClientEvents.Register();
         }
 
         private void OnSelectedReportChanged(object sender, ReportSelectedEventArgs e)

@@ -9,7 +9,8 @@ namespace Welnotec.Components.Page.Matrix
 {
     /// <summary>
     /// Wizard step that adds a row or column (context.IsRow) to the matrix: the user picks a report
-    /// field and the kind of dimension; "Add" hands both to context.AddDimensionHandler.
+    /// field, then one of the kinds of dimension the server offers for the field's type
+    /// (DimensionContextId); "Add" hands both to context.AddDimensionHandler.
     /// </summary>
     public class FieldPickerStep : ContentStepBase
     {
@@ -23,11 +24,9 @@ namespace Welnotec.Components.Page.Matrix
             NextStepButtons = new[] { "Add" };
             if (context.Fields == null && context.FieldInitializer != null)
                 context.Fields = context.FieldInitializer();
-            if (context.Dimensions == null && context.DimensionInitializer != null)
-                context.Dimensions = context.DimensionInitializer(context.DimensionContextId);
             fieldList.ItemsSource = context.Fields ?? new ReportFieldInfo[0];
             dimensionList.ItemsSource = context.Dimensions ?? new AbstractDimension[0];
-            fieldList.SelectionChanged += (s, e) => { context.SelectedField = fieldList.SelectedItem as ReportFieldInfo; UpdateIsValid(); };
+            fieldList.SelectionChanged += (s, e) => { context.SelectedField = fieldList.SelectedItem as ReportFieldInfo; LoadDimensions(); UpdateIsValid(); };
             dimensionList.SelectionChanged += (s, e) => { context.SelectedDimension = dimensionList.SelectedItem as AbstractDimension; UpdateIsValid(); };
             StackPanel panel = new StackPanel();
             panel.Children.Add(new TextBlock { Text = context.IsRow ? "Add Row: field" : "Add Column: field" });
@@ -35,6 +34,16 @@ namespace Welnotec.Components.Page.Matrix
             panel.Children.Add(new TextBlock { Text = "Dimension" });
             panel.Children.Add(dimensionList);
             Content = panel;
+        }
+
+        private void LoadDimensions()
+        {
+            var type = context.SelectedField == null || context.SelectedField.DecisionsType == null ? null : context.SelectedField.DecisionsType.GetNativeType();
+            context.DimensionContextId = type == null ? null : type.FullName;
+            context.SelectedDimension = null;
+            if (context.DimensionInitializer != null)
+                context.Dimensions = context.DimensionContextId == null ? null : context.DimensionInitializer(context.DimensionContextId);
+            dimensionList.ItemsSource = context.Dimensions ?? new AbstractDimension[0];
         }
 
         private void UpdateIsValid()

@@ -72,6 +72,7 @@ namespace Welnotec.Components.Page.ReportViewer
             this.AddListener<RefreshReportByFolderAndKeysMessage>( KnownNotificationBuses.RefreshReportNotificationBus, OnRefreshReportByFolderOrKey );
             this.AddListener<RuntimeFiltersChangedMessage>( KnownNotificationBuses.RefreshReportNotificationBus, OnRuntimeFilterValueChanged );
             this.AddListener<ChangeReportValuesEvent>( KnownNotificationBuses.FolderNotificationBus, OnFilterValueChanged );
+            ReportClientEvents.Register();
         }
 
         private void OnReportViewContextLoaded(object sender, EventArgs e)

@@ -399,7 +399,7 @@ namespace Welnotec.Controls.ReportDesigner {
         /// Columns must exist before data is attached, and grouping, sorting and filtering are
         /// applied inside one deferred refresh so the view is rebuilt once.
         /// </summary>
-        public void InitializeGrid(ReportColumnInfo[] columns, IEnumerable<ReportRow> rows, string folderId, string[] grouping = null,
+        public void InitializeGrid(ReportColumnInfo[] columns, IEnumerable<ReportRow> rows, string folderId = null, string[] grouping = null,
                                    SubCalcFieldDefinition[] subTotals = null, string[] sorting = null) {
             this.folderId = folderId;
 
@@ -1498,8 +1498,10 @@ namespace Welnotec.Controls.ReportDesigner {
                     else if (this.NavigateBehavior == NavigateBehavior.Portal) {
                         navigate.NavigationType = DecisionsFramework.ServiceLayer.Actions.NavigateType.Folder;
                     }
-                    else if (this.NavigateBehavior == NavigateBehavior.Default) {
-                        // Standalone applications and windowed content navigate inside the folder.
+                    else if (this.NavigateBehavior == NavigateBehavior.Default || this.NavigateBehavior == NavigateBehavior.Normal
+                        || this.NavigateBehavior == NavigateBehavior.NormalSingleNonViewerTarget || this.NavigateBehavior == NavigateBehavior.NormalMultipleNonViewerTargets) {
+                        // Standalone applications and windowed content navigate inside the folder; the Normal
+                        // behaviours (drill-down viewers widen theirs to NormalMultipleNonViewerTargets) navigate the same way.
                         if (LocalServicesHelper.SilverApplication != null && !LocalServicesHelper.SilverApplication.RunInPortal)
                             navigate.NavigationType = DecisionsFramework.ServiceLayer.Actions.NavigateType.Folder;
                         else if (this.GetProvidedStuff<NorbeTix.UI.Controls.Layers.SilverWindowContent>() != null)

@@ -130,15 +130,25 @@ namespace Welnotec.Designers.Common
 
         public DesignerInformation DesignerInformation { get; set; }
 
-        /// <summary>Bus of the designer's ValidationWatcher; the messages sidebar listens on it.</summary>
+        /// <summary>
+        /// Bus of the designer's ValidationWatcher; the messages sidebar listens on it (a designer
+        /// that sets it gets a messages panel when its sidebars hold none).
+        /// </summary>
         public string ValidationNotificationBusId
         {
             get { return validationNotificationBusId; }
             set
             {
                 validationNotificationBusId = value;
-                if (sidebarMessages != null)
-                    SilverDispatcher.Send(() => sidebarMessages.List.NotificationBusId = validationNotificationBusId);
+                SilverDispatcher.Send(() =>
+                {
+                    if (sidebarMessages == null)
+                    {
+                        sidebarMessages = new SidebarMessages(OnValidationSourceSelected);
+                        sidebarItems.Add(sidebarMessages);
+                    }
+                    sidebarMessages.List.NotificationBusId = validationNotificationBusId;
+                });
             }
         }
 
@@ -182,21 +192,20 @@ namespace Welnotec.Designers.Common
         }
 
         /// <summary>
-        /// Builds the sidebars on the UI thread. With validation, the messages panel follows the
-        /// designer's ValidationWatcher (its bus id is set right after).
+        /// Builds the sidebars on the UI thread. The toolbox tree is loaded now unless the designer
+        /// loads it later itself (InitializeToolbox).
         /// </summary>
-        protected virtual void InitializeModels(IBackgroundWorker worker, bool withValidation = false)
+        protected virtual void InitializeModels(IBackgroundWorker worker, bool initializeToolbox = true)
         {
             worker.ShowMessage("Loading designer tools");
             SilverDispatcher.Send(() =>
             {
                 sidebarItems.AddRange(BuildPrimarySidebarGroupItems());
                 sidebarItems.AddRange(BuildSecondarySidebarGroupItems());
-                if (withValidation && !sidebarItems.OfType<SidebarMessages>().Any())
-                    sidebarItems.Add(new SidebarMessages(OnValidationSourceSelected));
                 sidebarMessages = sidebarItems.OfType<SidebarMessages>().FirstOrDefault();
-                foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
-                    toolbox.Initialize(() => ToolboxModel);
+                if (initializeToolbox)
+                    foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
+                        toolbox.Initialize(() => ToolboxModel);
             });
         }
 
@@ -209,9 +218,13 @@ namespace Welnotec.Designers.Common
 
         #region Sidebar
 
+        /// <summary>
+        /// Whether the designer shows a toolbox panel; its tree may come later (InitializeToolbox),
+        /// once the designer's model that supplies it is ready. Designers without one override it.
+        /// </summary>
         public virtual bool HasToolboxModel
         {
-            get { return ToolboxModel != null; }
+            get { return true; }
         }
 
         protected virtual ISilverNodeModel ToolboxModel
@@ -320,6 +333,14 @@ namespace Welnotec.Designers.Common
 
             StackPanel toolbar = new StackPanel { Orientation = Orientation.Horizontal };
             CreateToolbar(toolbar);
+            // With a messages panel, validation can be run again from the toolbar.
+            if (sidebarMessages != null)
+            {
+                Button refreshValidation = new Button { Content = "Refresh Validation", VerticalAlignment = VerticalAlignment.Center };
+                NorbeTix.UI.Themes.ThemeManager.SetStyleKey(refreshValidation, "DesignerHeaderButton");
+                refreshValidation.Click += OnRefreshValidationButtonClick;
+                toolbar.Children.Add(refreshValidation);
+            }
             Grid.SetColumnSpan(toolbar, 3);
             view.Children.Add(toolbar);
 
@@ -574,21 +595,22 @@ namespace Welnotec.Designers.Common
 
         /// <summary>
         /// Renders the designer to PNG images for the element's preview and its thumbnail (at most
-        /// 150 pixels on the longer side). Both are null when a source has no size yet.
+        /// 150 pixels on the longer side). The thumbnail draws the given views one over another (the
+        /// preview source when none is given). Both are null when a source has no size yet.
         /// </summary>
-        protected void GetPreviewAndThumbnail(UIElement previewSource, out byte[] thumbnail, out byte[] preview, UIElement thumbnailSource = null)
+        protected void GetPreviewAndThumbnail(UIElement previewSource, out byte[] thumbnail, out byte[] preview, params UIElement[] views)
         {
-            thumbnailSource = thumbnailSource ?? previewSource;
-            preview = Render(previewSource, 1d);
-            Size size = thumbnailSource == null ? Size.Empty : thumbnailSource.RenderSize;
+            UIElement[] thumbnailSources = views == null || views.Length == 0 ? new[] { previewSource } : views;
+            preview = Render(new[] { previewSource }, 1d);
+            Size size = thumbnailSources[0] == null ? Size.Empty : thumbnailSources[0].RenderSize;
             double scale = size.IsEmpty || size.Width <= 0 || size.Height <= 0 ? 1d : Math.Min(1d, ThumbnailSize / Math.Max(size.Width, size.Height));
-            thumbnail = Render(thumbnailSource, scale);
+            thumbnail = Render(thumbnailSources, scale);
         }
 
-        private static byte[] Render(UIElement source, double scale)
+        private static byte[] Render(UIElement[] sources, double scale)
         {
-            if (source == null) return null;
-            Size size = source.RenderSize;
+            if (sources[0] == null) return null;
+            Size size = sources[0].RenderSize;
             int width = (int)Math.Ceiling(size.Width * scale), height = (int)Math.Ceiling(size.Height * scale);
             if (width <= 0 || height <= 0) return null;
 
@@ -596,7 +618,9 @@ namespace Welnotec.Designers.Common
             using (DrawingContext context = visual.RenderOpen())
             {
                 context.PushTransform(new ScaleTransform(scale, scale));
-                context.DrawRectangle(new VisualBrush(source), null, new Rect(size));
+                foreach (UIElement source in sources)
+                    if (source != null)
+                        context.DrawRectangle(new VisualBrush(source), null, new Rect(source.RenderSize));
             }
             RenderTargetBitmap bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);

@@ -161,6 +161,25 @@ namespace Welnotec.Designers.Flows
             this.DataContext = this;
             this.InitializeComponent();
             this.btnCloseWindow.Click += this.OnCloseWindowButtonClick;
+            // WPF hooks no XAML events up for a layout loaded without x:Class, so they are hooked here.
+            ((Button)this.FindName("btnStart")).Click += this.OnStartButtonClick;
+            ((Button)this.FindName("btnPause")).Click += this.OnPauseButtonClick;
+            ((Button)this.FindName("btnStop")).Click += this.OnStopButtonClick;
+            this.StartFlowButton.Click += this.OnStartButtonClick;
+            this.Close.Click += this.Close_Click;
+            this.comboBoxSessions.SelectionChanged += this.SelectedSessionChanged;
+            this.tabControls.SelectionChanged += this.OnTabControlsSelectionChanged;
+            this.eventsList.SelectionChanged += this.OnCurrentMessageChanged;
+            this.chkStepRunDisplay.Checked += this.OnStepRunDisplayChanged;
+            this.chkStepRunDisplay.Unchecked += this.OnStepRunDisplayChanged;
+            this.chkStepOutcomeDisplay.Checked += this.OnStepOutcomeDisplayChanged;
+            this.chkStepOutcomeDisplay.Unchecked += this.OnStepOutcomeDisplayChanged;
+            this.chkStepCommentDisplay.Checked += this.OnStepCommentDisplayChanged;
+            this.chkStepCommentDisplay.Unchecked += this.OnStepCommentDisplayChanged;
+            this.chkStepPauseDisplay.Checked += this.OnStepPauseDisplayChanged;
+            this.chkStepPauseDisplay.Unchecked += this.OnStepPauseDisplayChanged;
+            this.chkStepExceptionDisplay.Checked += this.OnStepExceptionDisplayChanged;
+            this.chkStepExceptionDisplay.Unchecked += this.OnStepExceptionDisplayChanged;
 
             // Breakpoints are loaded once in Initialize and are not refreshed while the window is
             // open. A failed load shows an empty list and logs the error instead of stopping

@@ -185,10 +185,10 @@ namespace Welnotec.Designers.Flows
         {
             // Ignores folder nodes and any other node data. Only an element registration counts as
             // a saved input set.
-            if (args == null || args.Node == null || !(args.Node.NodeData is ElementRegistrationNode))
+            ElementSelectorDialog.NodeModel node = args == null || args.Node == null ? null : args.Node.NodeData as ElementSelectorDialog.NodeModel;
+            if (node == null || !node.IsElement)
                 return;
-            ElementRegistrationNode node = (ElementRegistrationNode)(object)args.Node.NodeData;
-            OnInputSelected(node.ElementRegistrationID, node.Label);
+            OnInputSelected(node.Id, node.Label);
         }
 
         public EditFlowInputDialogResult Result

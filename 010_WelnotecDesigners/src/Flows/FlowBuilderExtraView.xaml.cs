@@ -87,7 +87,7 @@ namespace Welnotec.Designers.Flows {
 			if(modal) {
 				window.ShowOverlay = true;
 				window.AutoClose = true;
-				window.OverlayStyle = Solution.Instance.Styles.GetStyle<SilverFrameStyleBase>("silverpickerextraoverlay");
+				window.OverlayStyle = NorbeTix.UI.Themes.ThemeManager.Instance.GetStyle("silverpickerextraoverlay");
 			}
 			window.Show();
 		}

@@ -305,12 +305,12 @@ namespace Welnotec.Designers.Flows {
 
 		void CreateZoomDisplay() {
 			AddRightViewControl("Diagram", zoom = new ZoomWindow(designer.contentContainer, new FrameworkElement[] { designer.annotationLayer, designer.presenter, designer.linkLayer }));
-			zoom.SetBinding(ZoomWindow.ViewLeftProperty, new System.Windows.Data.Binding("HorizontalOffset") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.TwoWay });
-			zoom.SetBinding(ZoomWindow.ViewTopProperty, new System.Windows.Data.Binding("VerticalOffset") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.TwoWay });
-			zoom.SetBinding(ZoomWindow.ViewWidthProperty, new System.Windows.Data.Binding("ViewportWidth") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.TwoWay });
-			zoom.SetBinding(ZoomWindow.ViewHeightProperty, new System.Windows.Data.Binding("ViewportHeight") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.TwoWay });
-			zoom.SetBinding(ZoomWindow.DiagramWidthProperty, new System.Windows.Data.Binding("ExtentWidth") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.TwoWay });
-			zoom.SetBinding(ZoomWindow.DiagramHeightProperty, new System.Windows.Data.Binding("ExtentHeight") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.TwoWay });
+			zoom.SetBinding(ZoomWindow.ViewLeftProperty, new System.Windows.Data.Binding("HorizontalOffset") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.OneWay });
+			zoom.SetBinding(ZoomWindow.ViewTopProperty, new System.Windows.Data.Binding("VerticalOffset") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.OneWay });
+			zoom.SetBinding(ZoomWindow.ViewWidthProperty, new System.Windows.Data.Binding("ViewportWidth") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.OneWay });
+			zoom.SetBinding(ZoomWindow.ViewHeightProperty, new System.Windows.Data.Binding("ViewportHeight") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.OneWay });
+			zoom.SetBinding(ZoomWindow.DiagramWidthProperty, new System.Windows.Data.Binding("ExtentWidth") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.OneWay });
+			zoom.SetBinding(ZoomWindow.DiagramHeightProperty, new System.Windows.Data.Binding("ExtentHeight") { Source = designer.scrollView, Mode = System.Windows.Data.BindingMode.OneWay });
 			zoom.UpdateViewAction = (x, y) => {
 				designer.scrollView.ScrollToHorizontalOffset(x);
 				designer.scrollView.ScrollToVerticalOffset(y);

@@ -205,8 +205,11 @@ namespace Welnotec.Designers.Flows
 			}
 		}
 
+		/// <summary>The current adorner manager builds its adorners again, e.g. once a new link takes a loose end.</summary>
 		private void RefreshAdorned()
 		{
+			if (this.adorner != null)
+				this.adorner.RefreshAdorners();
 		}
 
 		private void OnAdornedComponentPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -20,7 +20,7 @@ using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using System.ComponentModel;
 using System.Windows.Browser;
-using SilverTreeNode = NorbeTix.UI.Controls.TreeView.SilverTreeNode;
+using SilverTreeNode = NorbeTix.UI.Controls.Timber.SilverNode;
 using DecisionsFramework.ServiceLayer.Services.Context;
 using NorbeTix.UI.Themes;
 using DecisionsFramework.Design.Properties.Attributes;

@@ -97,12 +97,24 @@ namespace Welnotec.Editors.Controls
 
         public string FolderToCreateElementRegistration { get; set; }
 
+        /// <summary>The folder the picker's settings root the tree at; when empty, the current folder.</summary>
+        public string RootFolderId { get; set; }
+
+        /// <summary>The shared folder, shown beside the root when the picker's settings ask for it.</summary>
+        public string SharedFolderId { get; set; }
+
         /// <summary>
-        /// Folders the tree starts from: the current folder when one is known, else all folders.
+        /// Folders the tree starts from: the root folder (or the current folder) when one is known,
+        /// with the shared folder beside it when set; else all folders.
         /// </summary>
         public string[] FoldersToLookup
         {
-            get { return string.IsNullOrWhiteSpace(CurrentFolderId) ? null : new string[] { CurrentFolderId }; }
+            get
+            {
+                string root = string.IsNullOrWhiteSpace(RootFolderId) ? CurrentFolderId : RootFolderId;
+                if (string.IsNullOrWhiteSpace(root)) return null;
+                return string.IsNullOrWhiteSpace(SharedFolderId) || SharedFolderId == root ? new string[] { root } : new string[] { root, SharedFolderId };
+            }
         }
 
         /// <summary>

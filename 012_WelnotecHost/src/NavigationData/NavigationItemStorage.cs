@@ -240,14 +240,14 @@ namespace Welnotec.Host.NavigationData
         }
 
         /// <summary>
-        /// The folder's pages, in the folder's order.
+        /// The folder's pages meant for the content width, in the folder's order.
         /// </summary>
         public static IEnumerable<ViewPageData> GetPortalPages(string folderId, double contentWidth)
         {
             FolderViewData data = CachingService.Instance.GetFolderViewData(folderId);
             if (data == null || data.Pages == null)
                 return new ViewPageData[0];
-            return data.Pages.Where(p => p != null).ToArray();
+            return data.Pages.Where(p => p != null).FilterByContentSize(contentWidth).ToArray();
         }
 
         /// <summary>

@@ -16,6 +16,7 @@ using Welnotec.Host.NavigationData;
 using DecisionsFramework.ServiceLayer.Actions;
 using NorbeTix.UI.Actions;
 using DecisionsFramework.Utilities.Extensions;
+using FavoriteEntityType = DecisionsFramework.ServiceLayer.Services.FavoriteReferenceType;
 
 namespace Welnotec.Host.Views
 {

@@ -15,7 +15,9 @@ namespace DecisionsFramework.Utilities
         Added = Add,
         Addition = Add,
         Changed = Change,
-        Difference = Change
+        Difference = Change,
+        FirstOnly = Add,
+        SecondOnly = Remove
     }
 
     /// <summary>One edit: First/FirstIndex refer to the old list, Second/SecondIndex to the new one.</summary>
@@ -120,6 +122,12 @@ namespace DecisionsFramework.Utilities
         public static IEnumerable<Difference<T>> GetDifferences<T>(this IEnumerable<T> first, IEnumerable<T> second, Func<T, T, bool> same)
         {
             return ArrayUtilities.GetDifferences(first, second, same, (a, b) => false);
+        }
+
+        /// <summary>The edits between two sequences matched by <paramref name="same"/>; matched pairs for which <paramref name="changed"/> holds are changes.</summary>
+        public static IEnumerable<Difference<T>> GetDifferences<T>(this IEnumerable<T> first, IEnumerable<T> second, Func<T, T, bool> same, Func<T, T, bool> changed)
+        {
+            return ArrayUtilities.GetDifferences(first, second, same, changed);
         }
     }
 }

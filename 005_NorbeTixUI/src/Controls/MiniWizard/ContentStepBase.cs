@@ -49,6 +49,36 @@ namespace NorbeTix.UI.Controls.MiniWizard
 			}
 		}
 
+		public const string NextButtonName = "Next";
+		public const string AdvancedButtonName = "Advanced";
+		public const string FinishButtonName = "Finish";
+
+		private bool hasNextStep;
+		private bool hasAdvancedButton;
+
+		/// <summary>
+		/// Setting HasNextStep or HasAdvancedButton rebuilds NextStepButtons: Advanced (if any)
+		/// first, then Next when a step follows, else Finish.
+		/// </summary>
+		public bool HasNextStep
+		{
+			get { return hasNextStep; }
+			set { hasNextStep = value; UpdateNextButtons(); }
+		}
+
+		public bool HasAdvancedButton
+		{
+			get { return hasAdvancedButton; }
+			set { hasAdvancedButton = value; UpdateNextButtons(); }
+		}
+
+		private void UpdateNextButtons()
+		{
+			NextStepButtons = hasAdvancedButton
+				? new[] { AdvancedButtonName, hasNextStep ? NextButtonName : FinishButtonName }
+				: new[] { hasNextStep ? NextButtonName : FinishButtonName };
+		}
+
 		public abstract void Submit(string button);
 
 		/// <summary>

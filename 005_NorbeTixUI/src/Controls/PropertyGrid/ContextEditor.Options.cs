@@ -118,6 +118,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				grid.Initialize(null, current, null);
 				view = grid;
 			}
+			view.IsEnabled = !this.IsReadOnly;
 			return view;
 		}
 

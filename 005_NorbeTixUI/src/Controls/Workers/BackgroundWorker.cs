@@ -99,6 +99,11 @@ namespace NorbeTix.UI.Controls.Workers
 
 		public event EventHandler Completed;
 
+		/// <summary>
+		/// True closes the progress window by itself once the work has completed or crashed.
+		/// </summary>
+		public bool AutoClose { get; set; }
+
 		public event EventHandler<BackgroundWorkerCrashedArgs> Crashed;
 
 		/// <summary>
@@ -143,6 +148,8 @@ namespace NorbeTix.UI.Controls.Workers
 						this.ui.Exception = ex;
 						if (this.Crashed != null)
 							this.Crashed(this, new BackgroundWorkerCrashedArgs(ex));
+						if (this.AutoClose)
+							this.Close();
 					});
 					return;
 				}
@@ -151,6 +158,8 @@ namespace NorbeTix.UI.Controls.Workers
 					this.ui.IsRunning = false;
 					if (this.Completed != null)
 						this.Completed(this, EventArgs.Empty);
+					if (this.AutoClose)
+						this.Close();
 				});
 			});
 		}

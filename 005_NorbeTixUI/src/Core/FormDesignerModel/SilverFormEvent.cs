@@ -16,6 +16,14 @@ namespace NorbeTix.UI.Core.FormDesignerModel
 
 		public string Name { get; private set; }
 
+		/// <summary>
+		/// True for the event that tells of a changed value (SilverFormEvents.ValueChanged).
+		/// </summary>
+		public bool ValueChanged
+		{
+			get { return this.Name == "ValueChanged"; }
+		}
+
 		public override bool Equals(object obj)
 		{
 			SilverFormEvent other = obj as SilverFormEvent;

@@ -28,6 +28,9 @@ namespace Welnotec.Designers.Flows.Executioner
         private bool showBorder;
         private bool showBackground;
 
+        // The controller is a resource of the XAML; Silverlight made a field of its x:Name.
+        private FormRunSurfaceController controller { get { return (FormRunSurfaceController)Resources["controller"]; } }
+
         #endregion
 
         #region Constructor
@@ -35,6 +38,8 @@ namespace Welnotec.Designers.Flows.Executioner
         public FormRunSurfaceBrowser(IDictionary<string, string> parameters)
         {
             InitializeComponent();
+            // The controller shows each form of the run as its content, inside the form host.
+            this.formHost.Children.Add(this.controller);
 
             configuredLocation = DisplayLocation.Center;
 

@@ -154,7 +154,7 @@ namespace Welnotec.Designers.Forms.QuickAdd
         }
 
         /// <summary>
-        /// Chooses the button class from the link target: a folder becomes a NavigateButton with
+        /// Chooses the button class from the link target: a folder becomes a NavigateToFolder with
         /// its id, and a URL becomes an OpenURL.
         /// </summary>
         private ISilverFormComponent CreateButton(LinkCreationInfo info)
@@ -165,9 +165,9 @@ namespace Welnotec.Designers.Forms.QuickAdd
             // that before building the info.
             if (info.IsLinkToFolder)
             {
-                button = new NavigateButton
+                button = new NavigateToFolder
                 {
-                    FolderId = info.Folder.FolderID
+                    Folder = info.Folder.FolderID
                 };
             }
             else

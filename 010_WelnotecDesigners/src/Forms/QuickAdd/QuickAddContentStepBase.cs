@@ -14,7 +14,7 @@ namespace Welnotec.Designers.Forms.QuickAdd
     public abstract class QuickAddContentStepBase : ContentStepBase
     {
         /// <summary>
-        /// "Other" opens the advanced step to edit properties before adding; any other button adds
+        /// Advanced opens the advanced step to edit properties before adding; any other button adds
         /// the component at once and completes with that button.
         /// </summary>
         internal virtual void AddComponent(String button, FormQuickAddContext context, ISilverFormComponent component)
@@ -22,7 +22,7 @@ namespace Welnotec.Designers.Forms.QuickAdd
             if (component == null) throw new ArgumentNullException("component");
             if (context == null) throw new ArgumentNullException("context");
 
-            if (button == "Other")
+            if (button == AdvancedButtonName)
             {
                 InvokeMoveNext(new AdvancedStep(context, component));
             }

@@ -47,6 +47,12 @@ namespace Welnotec.Designers.Reports.Controls
         public const string CalendarSummaryTabHeader = "Calendar";
         public const string TileTabHeader = "Tiles";
 
+        // The views resource of the XAML (Silverlight names a field after a resource's x:Name, WPF doesn't).
+        private ReportDesignerViews designerViews
+        {
+            get { return (ReportDesignerViews)Resources["designerViews"]; }
+        }
+
         public ReportLayout()
         {
             InitializeComponent();

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Shapes;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.XamlConverters;
+using BooleanToVisibilityConverter = NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter;
 using Welnotec.Designers.Rules.Models;
 
 namespace Welnotec.Designers.Rules.Containers {

@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.XamlConverters;
+using BooleanToVisibilityConverter = NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter;
 using Welnotec.Core;
 using Welnotec.Designers.Rules.Models;
 

@@ -9,6 +9,7 @@ using NorbeTix.UI;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.XamlConverters;
+using BooleanToVisibilityConverter = NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter;
 using NorbeTix.UI.Providers;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;

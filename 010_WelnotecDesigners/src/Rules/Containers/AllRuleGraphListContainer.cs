@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using NorbeTix.UI.XamlConverters;
+using BooleanToVisibilityConverter = NorbeTix.UI.XamlConverters.BooleanToVisibilityConverter;
 using Welnotec.Designers.Rules.Models;
 using System.Linq;
 using NorbeTix.UI.Themes;

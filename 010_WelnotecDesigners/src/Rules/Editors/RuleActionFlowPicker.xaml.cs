@@ -11,6 +11,7 @@ using NorbeTix.UI.Tree;
 using DecisionsFramework.Design.Flow.Service;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.SL;
+using Welnotec.Designers.Common;
 using Welnotec.Designers.Rules.Models;
 
 namespace Welnotec.Designers.Rules.Editors

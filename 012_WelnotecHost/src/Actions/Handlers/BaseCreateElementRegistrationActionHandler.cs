@@ -57,7 +57,7 @@ namespace Welnotec.Host.Actions.Handlers
             // passed as null.
             if (createAction is CreateElementWithBehaviorAction)
             {
-                behaviorType = ((CreateElementWithBehaviorAction)createAction).BehaviorType;
+                behaviorType = ((CreateElementWithBehaviorAction)(CreateElementAction)createAction).BehaviorType;
             }
 
             CreateElementDialog dlg = new CreateElementDialog(folderId, this.elementType, ProcessInvoker, createAction.PreselectedTemplateId, behaviorType, this.subElementType, createAction.BaseName) { WindowTitle = createAction.CreateDialogTitle };

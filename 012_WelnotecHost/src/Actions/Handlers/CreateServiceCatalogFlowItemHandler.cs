@@ -17,6 +17,7 @@ using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.SL;
 using System.Windows.Controls;
 using NorbeTix.UI.Controls.Layers;
+using Welnotec.Editors.Attributes;
 
 /// <summary>
 /// Handles the create action by asking for flow and catalog details in a dialog, then building a

@@ -5,6 +5,7 @@ using DecisionsFramework.ServiceLayer.Actions.Common;
 using DecisionsFramework.ServiceLayer.Utilities;
 using DecisionsFramework.Design.Properties.Attributes;
 using Welnotec.Controls;
+using NorbeTix.UI.Actions;
 using NorbeTix.UI.Actions.Interfaces;
 using DecisionsFramework.Utilities.Messaging;
 using Welnotec.Core.Helpers;

@@ -10,7 +10,7 @@ using DecisionsFramework;
 namespace Welnotec.Host.Actions.Handlers
 {
     /// <summary>
-    /// Shows a WelnotecDialog for a SilverlightAction; nothing is sent back when it closes.
+    /// Shows a WelnotecDialog for a SilverlightAction; closing it with OK completes the action.
     /// </summary>
     public class WelnotecDialogHandler : BaseActionHandler
     {
@@ -42,7 +42,7 @@ namespace Welnotec.Host.Actions.Handlers
         {
             if ( dialog.DialogResult.HasValue && dialog.DialogResult.Value )
             {
-
+                OnExecutionCompleted();
             }
         }
         WelnotecDialog dialog;

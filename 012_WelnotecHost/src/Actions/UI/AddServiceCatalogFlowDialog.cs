@@ -2,6 +2,7 @@ namespace Welnotec.Host.Actions.UI
 {
 	using System;
 	using NorbeTix.UI.Controls;
+	using PropertyGrid = NorbeTix.UI.Controls.PropertyGrid;
 	using DecisionsFramework.Design.Properties;
     using DecisionsFramework.ServiceLayer.Services.ServiceCatalog;
     using Welnotec.Host.Actions.Handlers;

@@ -8,6 +8,7 @@ namespace Welnotec.Host.Actions.UI
     using System.Windows;
     using System.Linq;
     using NorbeTix.UI.Controls.PropertyGrid;
+    using PropertyGrid = NorbeTix.UI.Controls.PropertyGrid;
     using System.Windows.Input;
     using System;
     using System.Collections.Generic;
@@ -62,8 +63,9 @@ namespace Welnotec.Host.Actions.UI
                 this.ContextID = contextId;
             this.WindowTitle = title;
             this.EditorType = editorType;
-            // Unlike the first constructor, a null defaultSize is passed on as is.
-            this.DefaultWindowSize = defaultSize;
+            // Unlike the first constructor, a null defaultSize is passed on (as an empty size, which
+            // leaves the window at its own size).
+            this.DefaultWindowSize = defaultSize.GetValueOrDefault();
 
             this.Closing += this.OnDialogClosing;
 
@@ -88,7 +90,7 @@ string title, Size? defaultSize)
                 this.editor.SetContextBuilder(contextBuilder);
             this.WindowTitle = title;
             this.EditorType = editorType;
-            this.DefaultWindowSize = defaultSize;
+            this.DefaultWindowSize = defaultSize.GetValueOrDefault();
 
             this.Closing += this.OnDialogClosing;
 

@@ -1,6 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): contract of the server's
 // PrintExportService (the operations the client calls) and its client, which reaches the implementation registered
-// with ServiceClientFactory (no server here).
+// with ServiceClientFactory; with none and a server address set, chart exports go to the chart renderer
+// (Parts/007/ChartRendererPrintExport.cs).
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Actions.Common;
@@ -22,6 +23,11 @@ namespace DecisionsFramework.Design.Page
 
     public partial class PrintExportServiceClient : ServiceClientBase<IPrintExportServiceContract>
     {
+        public PrintExportServiceClient()
+        {
+            ChartRendererPrintExport.RegisterWhenServerSet();
+        }
+
         public void SendExportedFileInEmail(AbstractUserContext userContext, string exportFolderId, SimpleEmail mail)
         {
             Invoke("SendExportedFileInEmail", s => s.SendExportedFileInEmail(userContext, exportFolderId, mail));

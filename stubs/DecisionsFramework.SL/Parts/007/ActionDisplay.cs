@@ -15,7 +15,6 @@ namespace DecisionsFramework.ServiceLayer.Actions
 
     public partial class ActionHeader
     {
-        public ActionDisplayType DisplayType { get; set; }
     }
 
     public partial class BaseActionType

@@ -44,7 +44,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Notifications
         public bool isnotDefault { get; set; }
     }
 
-    public interface INotificationServiceContract
+    public partial interface INotificationServiceContract
     {
         NotificationType[] GetNotificationTypes(AbstractUserContext userContext);
         Notification GetNotification(AbstractUserContext userContext, string notificationId);
@@ -54,7 +54,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Notifications
         Notification[] GetNotificationsInFolderByTypes(AbstractUserContext userContext, string folderId, string[] notificationTypes);
     }
 
-    public class NotificationServiceClient : ServiceClientBase<INotificationServiceContract>
+    public partial class NotificationServiceClient : ServiceClientBase<INotificationServiceContract>
     {
         public NotificationType[] GetNotificationTypes(AbstractUserContext userContext)
         {

@@ -87,6 +87,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
     public class SubFolderData
     {
         public string FolderId { get; set; }
+        public string FolderName { get; set; }
     }
 }
 

@@ -386,7 +386,7 @@ namespace DecisionsFramework.Design.Hints.Flow
 
 namespace DecisionsFramework.ServiceLayer.Services
 {
-    public enum FavoriteReferenceType { Element, FlowStep, ReusableStep }
+    public enum FavoriteReferenceType { Element, FlowStep, ReusableStep, Folder }
 }
 
 namespace DecisionsFramework.ServiceLayer.Services.Folder

@@ -11,12 +11,12 @@ namespace Decisions.OAuth
         public string EntityName { get; set; }
     }
 
-    public interface IOAuthTokenService
+    public partial interface IOAuthTokenService
     {
         OAuthToken[] GetAllTokens();
     }
 
-    public class OAuthTokenServiceClient : ServiceClientBase<IOAuthTokenService>
+    public partial class OAuthTokenServiceClient : ServiceClientBase<IOAuthTokenService>
     {
         public OAuthToken[] GetAllTokens()
         {

@@ -17,7 +17,11 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
 
 namespace DecisionsFramework.ServiceLayer.Services.Relations
 {
-    public partial class ViewRelationsAction : BaseActionType { }
+    /// <summary>Shows the entities related to the one the action runs on (the server fills Relations in).</summary>
+    public partial class ViewRelationsAction : BaseActionType
+    {
+        public global::DecisionsFramework.Data.ORMapper.EntityHeaderData[] Relations { get; set; }
+    }
 }
 
 namespace DecisionsFramework.Design.DataStructure

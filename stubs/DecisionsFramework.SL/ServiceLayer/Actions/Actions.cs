@@ -30,18 +30,12 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public bool RequiresLeaseCheck { get; set; }
     }
 
-    /// <summary>The short form of an action the server lists for an entity.</summary>
-    public partial class ActionHeader
+    /// <summary>The short form of an action the server lists for an entity (an action type itself, so handlers take it as one).</summary>
+    public partial class ActionHeader : BaseActionType
     {
-        public string Name { get; set; }
-        public string Category { get; set; }
-        public int Order { get; set; }
-        public bool AllowSingleActions { get; set; }
-        public bool IsDefaultGridAction { get; set; }
         public bool IsViewElementPreviewAction { get; set; }
         public bool IsAddRootFolderWithBehavior { get; set; }
         public bool IsAddSubFolderWithBehavior { get; set; }
-        public string ActionUniqueName { get; set; }
     }
 
     /// <summary>An entity an action runs on, as the server takes it.</summary>

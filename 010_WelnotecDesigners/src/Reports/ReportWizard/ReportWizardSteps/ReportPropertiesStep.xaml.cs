@@ -163,7 +163,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                 return;
             }
 
-            var wb = new WriteableBitmap(width, height);
+            var wb = new WriteableBitmap(width, height, 96, 96, PixelFormats.Pbgra32, null);
             var bg = new Rectangle
             {
                 Fill = new SolidColorBrush(Colors.White),
@@ -191,7 +191,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             // empty bitmap instead.
             if (img.PixelWidth == 0 || img.PixelHeight == 0)
             {
-                wb = new WriteableBitmap(0, 0);
+                wb = new WriteableBitmap(0, 0, 96, 96, PixelFormats.Pbgra32, null);
             }
             else
             {
@@ -235,7 +235,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     tg.Children.Add(matrix);
                     transform = tg;
                 }
-                wb = new WriteableBitmap(Convert.ToInt32(thumbWidth), Convert.ToInt32(thumbHeight));
+                wb = new WriteableBitmap(Convert.ToInt32(thumbWidth), Convert.ToInt32(thumbHeight), 96, 96, PixelFormats.Pbgra32, null);
                 var bgThumb = new Rectangle
                 {
                     Width = thumbWidth,

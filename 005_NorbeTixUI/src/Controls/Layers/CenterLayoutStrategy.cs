@@ -1,0 +1,21 @@
+using System;
+using System.Windows;
+
+namespace NorbeTix.UI.Controls.Layers
+{
+	/// <summary>
+	/// Places the layer's content at its desired size in the middle of the layer; content larger
+	/// than the layer is shrunk to it.
+	/// </summary>
+	public class CenterLayoutStrategy : ISilverLayerLayoutStrategy
+	{
+		public Rect ArrangeContent(FrameworkElement content, Size finalSize)
+		{
+			double width = Math.Min(content.DesiredSize.Width, finalSize.Width);
+			double height = Math.Min(content.DesiredSize.Height, finalSize.Height);
+			Rect r = new Rect((finalSize.Width - width) / 2, (finalSize.Height - height) / 2, width, height);
+			content.Arrange(r);
+			return r;
+		}
+	}
+}
