@@ -14,6 +14,21 @@ namespace Welnotec.PropertyEditorHost
         public App()
         {
             this.ApplicationName = "Welnotec";
+            // The portal's (012) local services: startup reads the settings, caches the libraries
+            // in the storage and sets the session's actions through the account service.
+            this.AccountService = Welnotec.Host.LocalServices.AccountService.Instance;
+            this.ApplicationLifetimeObjects.Add(Welnotec.Host.LocalServices.LocalSettingsService.Instance);
+            this.ApplicationLifetimeObjects.Add(Welnotec.Host.LocalServices.LocalStorageService.Instance);
+        }
+
+        public override NorbeTix.UI.LocalServices.ILocalStorageService LocalStorageService
+        {
+            get { return Welnotec.Host.LocalServices.LocalStorageService.Instance; }
+        }
+
+        public override NorbeTix.UI.LocalServices.ILocalSettingsService LocalSettingsService
+        {
+            get { return Welnotec.Host.LocalServices.LocalSettingsService.Instance; }
         }
 
         protected override void CreateRootVisual(Action<UIElement> createRootVisualCallback)

@@ -24,7 +24,7 @@ namespace Welnotec.Host.LocalServices
     /// Holds the signed-in account, the accounts it may impersonate and the ids impersonated
     /// earlier this session. One instance serves the whole application.
     /// </summary>
-    internal sealed class AccountService : IAccountService
+    public sealed class AccountService : IAccountService
     {
         private string listenerId;
         private Account account;
@@ -241,7 +241,7 @@ namespace Welnotec.Host.LocalServices
             // application, the account and the cleared caches all match the user being switched
             // to.
             UserPortalSetupInfo info = psc.GetPortalSetupInfo(context);
-            ((App)Core.SilverApplication.Current).UserPortalSetupInfo = info;
+            Core.SilverApplication.Current.UserPortalSetupInfo = info;
             account = info.UserAccount;
             // Cached folders and form data belong to the previous user and are dropped before the
             // restart.

@@ -409,7 +409,7 @@ namespace Welnotec.Host.LocalServices
             {
                 // Storage is off whenever the application disables isolated storage, even if a
                 // store was opened.
-                if (((App)Application.Current).UseIsolatedStorage == false)
+                if (((Welnotec.Core.SilverApplication)Application.Current).UseIsolatedStorage == false)
                     return false;
 
                 return storage != null ? true : false;

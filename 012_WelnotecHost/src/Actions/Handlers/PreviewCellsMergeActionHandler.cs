@@ -33,7 +33,7 @@ namespace Welnotec.Host.Actions.Handlers
             if (registrationAction is PreviewCellsMergeAction)
                 TextMergePreviewHelper.PreviewCells(textMergeId);
             else if (registrationAction is PreviewCellsMergeAsHTMLAction)
-                TextMergePreviewHelper.PreviewCellsAsHTML(textMergeId);
+                TextMergePreviewHelper.OpenCellsViewInMVCPortal(textMergeId);
         }
     }
 }

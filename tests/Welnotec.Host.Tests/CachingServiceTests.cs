@@ -1,0 +1,41 @@
+using System;
+using System.Threading;
+using NorbeTix.UI.LocalServices;
+using Welnotec.Host.LocalServices;
+using Xunit;
+
+namespace Welnotec.Host.Tests
+{
+    /// <summary>
+    /// The portal's generic cache (designer thumbnails are kept there): values live for their keep
+    /// time since the last read, a null value removes the key, and a value of another type is an
+    /// error, not a miss.
+    /// </summary>
+    public class CachingServiceTests
+    {
+        private readonly ICachingService cache = CachingService.Instance;
+
+        [Fact]
+        public void StoredValueIsReadBackUntilRemovedByNull()
+        {
+            byte[] thumb = { 1, 2, 3 };
+            cache.StoreData("thumb-1", thumb);
+            Assert.Same(thumb, cache.GetData<byte[]>("thumb-1"));
+
+            cache.StoreData<byte[]>("thumb-1", null);
+            Assert.Null(cache.GetData<byte[]>("thumb-1"));
+        }
+
+        [Fact]
+        public void ExpiredValueIsPurgedAndWrongTypeThrows()
+        {
+            cache.StoreData("short", "value", TimeSpan.FromMilliseconds(1));
+            Thread.Sleep(20);
+            Assert.Null(cache.GetData<string>("short"));
+
+            cache.StoreData("typed", "text");
+            Assert.Throws<InvalidOperationException>(() => cache.GetData<byte[]>("typed"));
+            Assert.Throws<ArgumentNullException>(() => cache.GetData<string>(" "));
+        }
+    }
+}
