@@ -14,24 +14,6 @@ namespace NorbeTix.UI
 		private static readonly object sync = new object();
 		private static AbstractUserContext context;
 
-		private static DecisionsFramework.ServiceLayer.Services.Folder.FolderServiceClient folderService;
-		private static DecisionsFramework.ServiceLayer.Actions.Common.CommonActionServiceClient commonActionService;
-		private static DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageServiceClient configService;
-		private static DecisionsFramework.ServiceLayer.Services.Tagging.TaggingServiceClient taggingService;
-		private static DecisionsFramework.ServiceLayer.Services.ClientEvents.ClientEventsServiceClient clientEventsService;
-		private static DecisionsFramework.ServiceLayer.Services.Accounts.AccountServiceClient accountService;
-		private static DecisionsFramework.ServiceLayer.Services.Assignments.AssignmentServiceClient assignmentService;
-		private static DecisionsFramework.Design.Text.TextMergeEditServiceClient textMergeEditService;
-		private static DecisionsFramework.ServiceLayer.Services.Reporting.ReportingServiceClient reportingService;
-		private static DecisionsFramework.ServiceLayer.Services.FullTextSearch.FullTextSearchServiceClient fullTextSearchService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.AddressServiceClient addressService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.PhoneServiceClient phoneService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.EmailAddressServiceClient emailAddressService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.InstantMessengerServiceClient instantMessengerService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.OtherContactServiceClient otherContactService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.OtherContactTypeServiceClient otherContactTypeService;
-		private static DecisionsFramework.ServiceLayer.Services.Organization.ContactInfoServiceClient contactInfoService;
-
 		/// <summary>
 		/// The base address of the server, from the host parameter "baseURL"; set by Initialize.
 		/// </summary>
@@ -48,23 +30,6 @@ namespace NorbeTix.UI
 			{
 				BaseUrl = SilverUtils.GetHostParameter("baseURL", BaseUrl);
 				DecisionsFramework.SL.ServiceClientFactory.BaseUrl = BaseUrl;
-				folderService = null;
-				commonActionService = null;
-				configService = null;
-				taggingService = null;
-				clientEventsService = null;
-				accountService = null;
-				assignmentService = null;
-				textMergeEditService = null;
-				reportingService = null;
-				fullTextSearchService = null;
-				addressService = null;
-				phoneService = null;
-				emailAddressService = null;
-				instantMessengerService = null;
-				otherContactService = null;
-				otherContactTypeService = null;
-				contactInfoService = null;
 				clients.Clear();
 			}
 		}
@@ -105,36 +70,26 @@ namespace NorbeTix.UI
 		{
 			lock (sync)
 			{
-				clientEventsService = null;
+				clients.Remove(typeof(DecisionsFramework.ServiceLayer.Services.ClientEvents.ClientEventsServiceClient));
 			}
 		}
 
-		private static T Get<T>(ref T client) where T : class, new()
-		{
-			lock (sync)
-			{
-				if (client == null)
-					client = new T();
-				return client;
-			}
-		}
-
-		public static DecisionsFramework.ServiceLayer.Services.Folder.FolderServiceClient FolderService { get { return Get(ref folderService); } }
-		public static DecisionsFramework.ServiceLayer.Actions.Common.CommonActionServiceClient CommonActionService { get { return Get(ref commonActionService); } }
-		public static DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageServiceClient ConfigSerivce { get { return Get(ref configService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Tagging.TaggingServiceClient TaggingService { get { return Get(ref taggingService); } }
-		public static DecisionsFramework.ServiceLayer.Services.ClientEvents.ClientEventsServiceClient ClientEventsService { get { return Get(ref clientEventsService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Accounts.AccountServiceClient AccountService { get { return Get(ref accountService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Assignments.AssignmentServiceClient AssignmentService { get { return Get(ref assignmentService); } }
-		public static DecisionsFramework.Design.Text.TextMergeEditServiceClient TextMergeEditService { get { return Get(ref textMergeEditService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Reporting.ReportingServiceClient ReportingService { get { return Get(ref reportingService); } }
-		public static DecisionsFramework.ServiceLayer.Services.FullTextSearch.FullTextSearchServiceClient FullTextSearchService { get { return Get(ref fullTextSearchService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.AddressServiceClient AddressService { get { return Get(ref addressService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.PhoneServiceClient PhoneService { get { return Get(ref phoneService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.EmailAddressServiceClient EmailAddressService { get { return Get(ref emailAddressService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.InstantMessengerServiceClient InstantMessengerService { get { return Get(ref instantMessengerService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.OtherContactServiceClient OtherContactService { get { return Get(ref otherContactService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.OtherContactTypeServiceClient OtherContactTypeService { get { return Get(ref otherContactTypeService); } }
-		public static DecisionsFramework.ServiceLayer.Services.Organization.ContactInfoServiceClient ContactInfoService { get { return Get(ref contactInfoService); } }
+		public static DecisionsFramework.ServiceLayer.Services.Folder.FolderServiceClient FolderService { get { return Client<DecisionsFramework.ServiceLayer.Services.Folder.FolderServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Actions.Common.CommonActionServiceClient CommonActionService { get { return Client<DecisionsFramework.ServiceLayer.Actions.Common.CommonActionServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageServiceClient ConfigSerivce { get { return Client<DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.ConfigurationStorageServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Tagging.TaggingServiceClient TaggingService { get { return Client<DecisionsFramework.ServiceLayer.Services.Tagging.TaggingServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.ClientEvents.ClientEventsServiceClient ClientEventsService { get { return Client<DecisionsFramework.ServiceLayer.Services.ClientEvents.ClientEventsServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Accounts.AccountServiceClient AccountService { get { return Client<DecisionsFramework.ServiceLayer.Services.Accounts.AccountServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Assignments.AssignmentServiceClient AssignmentService { get { return Client<DecisionsFramework.ServiceLayer.Services.Assignments.AssignmentServiceClient>(); } }
+		public static DecisionsFramework.Design.Text.TextMergeEditServiceClient TextMergeEditService { get { return Client<DecisionsFramework.Design.Text.TextMergeEditServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Reporting.ReportingServiceClient ReportingService { get { return Client<DecisionsFramework.ServiceLayer.Services.Reporting.ReportingServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.FullTextSearch.FullTextSearchServiceClient FullTextSearchService { get { return Client<DecisionsFramework.ServiceLayer.Services.FullTextSearch.FullTextSearchServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.AddressServiceClient AddressService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.AddressServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.PhoneServiceClient PhoneService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.PhoneServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.EmailAddressServiceClient EmailAddressService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.EmailAddressServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.InstantMessengerServiceClient InstantMessengerService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.InstantMessengerServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.OtherContactServiceClient OtherContactService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.OtherContactServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.OtherContactTypeServiceClient OtherContactTypeService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.OtherContactTypeServiceClient>(); } }
+		public static DecisionsFramework.ServiceLayer.Services.Organization.ContactInfoServiceClient ContactInfoService { get { return Client<DecisionsFramework.ServiceLayer.Services.Organization.ContactInfoServiceClient>(); } }
 	}
 }

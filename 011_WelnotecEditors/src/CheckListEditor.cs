@@ -1,7 +1,4 @@
 using System.Linq;
-using System.Windows.Controls;
-using DecisionsFramework.Design.Properties;
-using NorbeTix.UI.Controls.PropertyGrid;
 using Welnotec.Controls.Editors;
 
 namespace Welnotec.Editors
@@ -10,48 +7,22 @@ namespace Welnotec.Editors
     /// Check list for a string-array property: every choice of the "values" editor configuration
     /// is a check box, and the checked ones, in list order, are the value.
     /// </summary>
-    public class CheckListEditor : LabeledEditorBase
+    public class CheckListEditor : ChoiceListEditor
     {
-        private readonly CheckedListBox list;
-        private bool isReading;
+        public CheckListEditor() : base(new CheckedListBox()) { }
 
-        public CheckListEditor()
+        protected override void ReadChoices()
         {
-            list = new CheckedListBox();
-            list.SelectionChanged += OnSelectionChanged;
-            Content = list;
-        }
-
-        public override void Initialize(IContextProvider provider, PropertyNodeInformation context)
-        {
-            list.ItemsSource = provider.GetEditorConfigurationValue<string[]>(context.NodePath, "values");
-            base.Initialize(provider, context);
-        }
-
-        public override void ReadValue()
-        {
-            if (IsDuringSet)
-                return;
             string[] value = GetValue<string[]>() ?? new string[0];
-            isReading = true;
-            try
-            {
-                list.SelectedItems.Clear();
-                foreach (object item in list.Items)
-                    if (value.Contains(item as string))
-                        list.SelectedItems.Add(item);
-            }
-            finally
-            {
-                isReading = false;
-            }
+            List.SelectedItems.Clear();
+            foreach (object item in List.Items)
+                if (value.Contains(item as string))
+                    List.SelectedItems.Add(item);
         }
 
-        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        protected override void WriteChoices()
         {
-            if (isReading)
-                return;
-            SetValue(list.Items.Cast<object>().Where(i => list.SelectedItems.Contains(i)).Select(i => i as string).ToArray());
+            SetValue(List.Items.Cast<object>().Where(i => List.SelectedItems.Contains(i)).Select(i => i as string).ToArray());
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Welnotec.Editors
         {
             // Adds a value of the item type at the path in the parent context and receives the
             // context for that new item.
-            IContextProvider newContext = NorbeTix.UI.Controls.PropertyGrid.ContextProviderExtenders.AddValueAndCreateContext(ParentContext, path, itemType);
+            IContextProvider newContext = ParentContext.AddValueAndCreateContext(path, itemType);
             this.OnContextCreated(newContext);
         }
     }

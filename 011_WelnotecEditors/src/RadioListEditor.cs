@@ -9,21 +9,34 @@ namespace Welnotec.Editors
     /// Radio button list for a string property: one button per choice of the "values" editor
     /// configuration; the chosen one is the value.
     /// </summary>
-    public class RadioListEditor : LabeledEditorBase
+    public class RadioListEditor : ChoiceListEditor
     {
-        private readonly RadioButtonList list;
+        public RadioListEditor() : base(new RadioButtonList()) { }
+
+        protected override void ReadChoices() { List.SelectedItem = GetValue<string>(); }
+
+        protected override void WriteChoices() { SetValue(List.SelectedItem as string); }
+    }
+
+    /// <summary>
+    /// A list editor whose items are the choices of the "values" editor configuration; ReadChoices
+    /// shows the value, WriteChoices sets it from the user's selection.
+    /// </summary>
+    public abstract class ChoiceListEditor : LabeledEditorBase
+    {
+        protected readonly ListBox List;
         private bool isReading;
 
-        public RadioListEditor()
+        protected ChoiceListEditor(ListBox list)
         {
-            list = new RadioButtonList();
-            list.SelectionChanged += OnSelectionChanged;
+            List = list;
+            list.SelectionChanged += (sender, e) => { if (!isReading) WriteChoices(); };
             Content = list;
         }
 
         public override void Initialize(IContextProvider provider, PropertyNodeInformation context)
         {
-            list.ItemsSource = provider.GetEditorConfigurationValue<string[]>(context.NodePath, "values");
+            List.ItemsSource = provider.GetEditorConfigurationValue<string[]>(context.NodePath, "values");
             base.Initialize(provider, context);
         }
 
@@ -34,7 +47,7 @@ namespace Welnotec.Editors
             isReading = true;
             try
             {
-                list.SelectedItem = GetValue<string>();
+                ReadChoices();
             }
             finally
             {
@@ -42,11 +55,8 @@ namespace Welnotec.Editors
             }
         }
 
-        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (isReading)
-                return;
-            SetValue(list.SelectedItem as string);
-        }
+        protected abstract void ReadChoices();
+
+        protected abstract void WriteChoices();
     }
 }

@@ -13,7 +13,7 @@ namespace Welnotec.Editors
     /// RestrictTypes only fields whose type is one of AllowedTypes (full type names) are offered.
     /// The service calls block, so the selector calls the loader off the UI thread.
     /// </summary>
-    public sealed class TextMergeFieldSelectorDataLoader : IMergeDataLoader
+    public sealed class TextMergeFieldSelectorDataLoader : AbstractDataDescriptionsLoader
     {
         private readonly string textMergeSessionId;
 
@@ -23,24 +23,23 @@ namespace Welnotec.Editors
             this.textMergeSessionId = textMergeSessionId;
         }
 
-        public bool RestrictTypes { get; set; }
-
-        public string[] AllowedTypes { get; set; }
-
-        public bool IsLoadingAsync
+        public override bool IsLoadingAsync
         {
             get { return true; }
         }
 
-        public string[] LoadData(string path)
+        public override DataDescription[] LoadDataDescriptions(string path)
         {
             if (SilverDispatcher.IsOnUIThread) throw new InvalidOperationException("This method can't be called on the UI thread.");
 
-            DataDescription[] descriptions = (string.IsNullOrWhiteSpace(path)
+            return (string.IsNullOrWhiteSpace(path)
                 ? SilverServices.TextMergeEditService.GetInputDataDescriptions(SilverServices.Context, textMergeSessionId)
                 : SilverServices.TextMergeEditService.GetInputSubDataDescriptions(SilverServices.Context, textMergeSessionId, path)) ?? new DataDescription[0];
+        }
 
-            var shown = descriptions.Where(dd => !dd.IsHiddenForMerge && IsTypeAllowed(dd));
+        public override string[] LoadData(string path)
+        {
+            var shown = LoadDataDescriptions(path).Where(dd => !dd.IsHiddenForMerge && (!RestrictTypes || (dd.Type != null && IsTypeAllowed(dd.Type.GetNativeType().FullName))));
             // Inputs are listed by display name, sub fields in their own order.
             shown = string.IsNullOrEmpty(path) ? shown.OrderBy(dd => dd.DisplayName ?? dd.Name) : shown.OrderBy(dd => dd.SortIndex);
             return shown.Select(dd => dd.Name).ToArray();
@@ -49,17 +48,10 @@ namespace Welnotec.Editors
         /// <summary>
         /// The field's display name, or null to let the tree show its cleaned-up name.
         /// </summary>
-        public string GetLabel(string path)
+        public override string GetLabel(string path)
         {
             DataDescription description = SilverServices.TextMergeEditService.GetInputDataDescriptionByPath(SilverServices.Context, textMergeSessionId, path);
             return description == null || string.IsNullOrEmpty(description.DisplayName) ? null : description.DisplayName;
-        }
-
-        private bool IsTypeAllowed(DataDescription description)
-        {
-            if (!RestrictTypes)
-                return true;
-            return AllowedTypes != null && description.Type != null && AllowedTypes.Contains(description.Type.GetNativeType().FullName);
         }
     }
 }

@@ -16,22 +16,13 @@ namespace Welnotec.Host
     /// starts it (settings, session, libraries); this class hands it the portal's local services
     /// and its root: the Page with the Frontend, or a single hosted element.
     /// </summary>
-    public class App : SilverApplication
+    public class App : WelnotecApplication
     {
         public App()
         {
-            this.ApplicationName = "Welnotec";
             this.RunInPortal = true;
-            this.AccountService = LocalServices.AccountService.Instance;
             this.NavigationService = LocalServices.NavigationService.Instance;
-            this.CachingService = LocalServices.CachingService.Instance;
             this.PortalSettingsService = LocalServices.PortalSettingsService.Instance;
-
-            // Started with the application and stopped on exit (settings and storage are written
-            // back there).
-            this.ApplicationLifetimeObjects.Add(ApplicationThreadPool.Instance);
-            this.ApplicationLifetimeObjects.Add(LocalServices.LocalSettingsService.Instance);
-            this.ApplicationLifetimeObjects.Add(LocalServices.LocalStorageService.Instance);
         }
 
         /// <summary>
@@ -39,64 +30,13 @@ namespace Welnotec.Host
         /// </summary>
         public IFrontendController FrontendController { get; private set; }
 
-        public override IDesignerService DesignerService
+        /// <summary>
+        /// The portal's content view, where layers and dialogs are placed; empty before the
+        /// Frontend is built.
+        /// </summary>
+        public override Rect GetApplicationContentRect()
         {
-            get { return LocalServices.DesignerService.Instance; }
-        }
-
-        public override IEditObjectService EditObjectService
-        {
-            get { return LocalServices.EditObjectService.Instance; }
-        }
-
-        public override ILocalStorageService LocalStorageService
-        {
-            get { return LocalServices.LocalStorageService.Instance; }
-        }
-
-        public override ILocalSettingsService LocalSettingsService
-        {
-            get { return LocalServices.LocalSettingsService.Instance; }
-        }
-
-        public override ILocalPagesService LocalPagesService
-        {
-            get { return LocalServices.LocalPagesService.Instance; }
-        }
-
-        public override IFormsCacheService FormsCacheService
-        {
-            get { return LocalServices.FormsCacheService.Instance; }
-        }
-
-        public override ILocalTranslationService TranslationService
-        {
-            get { return LocalServices.TranslationService.Instance; }
-        }
-
-        public override ILocalHintsService HintService
-        {
-            get { return LocalServices.HintsService.Instance; }
-        }
-
-        public override IThreadPool ThreadPool
-        {
-            get { return ApplicationThreadPool.Instance.ThreadPool; }
-        }
-
-        public override IThreadPool ReportingThreadPool
-        {
-            get { return ApplicationThreadPool.Instance.ReportingThreadPool; }
-        }
-
-        public override IThreadPool RemoteContextPool
-        {
-            get { return ApplicationThreadPool.Instance.RemoteContextPool; }
-        }
-
-        public override IThreadPool GetNamedPool(string poolName)
-        {
-            return ApplicationThreadPool.Instance.GetNamedPool(poolName);
+            return this.FrontendController == null ? Rect.Empty : this.FrontendController.GetContentViewRect();
         }
 
         /// <summary>
@@ -118,13 +58,14 @@ namespace Welnotec.Host
         /// </summary>
         protected override void CreateHostedRootVisual(Action<UIElement> createRootVisualCallback)
         {
+            // FlowRun.aspx?flowId=... (the run-flow links) hosts the flow run page.
+            if (this.InitParameters.ContainsKey("flowId"))
+            {
+                createRootVisualCallback(new Welnotec.Designers.Flows.Executioner.FormRunSurfaceBrowser(this.InitParameters));
+                return;
+            }
             string elementType = SilverUtils.GetHostParameter("elementType", string.Empty);
             createRootVisualCallback(new CustomHostContent(elementType, this.InitParameters));
-        }
-
-        protected override void OnApplicationInitialized()
-        {
-            this.PortalInitializationCompleted = true;
         }
 
         private DisconnectedLayer disconnectedLayer;

@@ -261,24 +261,8 @@ namespace Welnotec.Host
             SilverDispatcher.StartSafeThread(() =>
             {
                 EntityHeaderData[] found = SilverServices.FolderService.SearchEntitiesWithFilters(SilverServices.Context, types, folderId, search.TextToSearch ?? string.Empty, search.Tags ?? new string[0]) ?? new EntityHeaderData[0];
-                view.FolderBrowser.LoadEntitiesAsync(FilterSearchResults(found, search, AccountService.Instance.Account == null ? null : AccountService.Instance.Account.AccountID, DateTime.Now).ToArray());
+                view.FolderBrowser.LoadEntitiesAsync(search.Filter(found, AccountService.Instance.Account == null ? null : AccountService.Instance.Account.AccountID).ToArray());
             });
-        }
-
-        /// <summary>
-        /// The search conditions the server doesn't apply: creation and update dates, and the
-        /// entities the user created or last updated.
-        /// </summary>
-        internal static IEnumerable<EntityHeaderData> FilterSearchResults(IEnumerable<EntityHeaderData> entities, SearchItem search, string accountId, DateTime now)
-        {
-            return entities.Where(e =>
-                (!search.ExcludeHidden || !e.Hidden)
-                && (!search.OlderThan.HasValue || e.CreatedOnDate < search.OlderThan.Value)
-                && (!search.NewerThan.HasValue || e.CreatedOnDate > search.NewerThan.Value)
-                && (!search.UpdatedWithinDays.HasValue || e.ModifiedDate >= search.UpdatedWithinDays.Value)
-                && (!search.NotUpdatedWithinDays.HasValue || e.ModifiedDate < search.NotUpdatedWithinDays.Value)
-                && (!search.CreatedByMe || string.Equals(e.CreatedBy, accountId, StringComparison.OrdinalIgnoreCase))
-                && (!search.LastUpdatedByMe || string.Equals(e.ModifiedBy, accountId, StringComparison.OrdinalIgnoreCase)));
         }
 
         public List<ContextMenuItem> GetFrontendActionsMenu(NavigationItem item, ActionHeader[] currentItemActions)

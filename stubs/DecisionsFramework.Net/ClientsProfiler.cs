@@ -1,6 +1,6 @@
-// Stand-in for the outside framework's client call profiler (DecisionsFramework.ClientsProfiler): each
-// generated client call registers itself, marks when it goes out and when it is done; the time of each
-// finished call is logged at debug level.
+// Stand-in for the outside framework's client call profiler (DecisionsFramework.ClientsProfiler), built into both
+// DecisionsFramework.Net and DecisionsFramework.SL: each generated client call registers itself, marks when it goes
+// out and when it is done; the time of each finished call is logged at debug level.
 using System;
 using System.Collections.Generic;
 using System.Threading;

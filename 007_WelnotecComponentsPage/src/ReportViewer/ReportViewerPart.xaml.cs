@@ -752,25 +752,30 @@ namespace Welnotec.Components.Page.ReportViewer
             this.reportContextInfo.Configuration.SaveGridSettings = this.SaveGridSettingsMode != SettingsSaveMode.No;
             this.reportContextInfo.Configuration.SaveGridSettingsForAnyFolder = this.SaveGridSettingsMode == SettingsSaveMode.CurrentView;
             ReportTextOutputType outputType = GetTextOutputType(this.currentView);
+            RunReportingAsync(() => this.reportContextInfo.LoadReportViewInfoAsync(pageIndex, outputType), () =>
+            {
+                this.ReportViewerContext.IsFavorite = this.reportContextInfo.IsReportFavorite;
+                this.reportContextInfo.FireReportViewContextLoaded();
+            });
+        }
 
+        /// <summary>
+        /// Runs work on the reporting pool while the viewer shows busy, then done on the UI thread;
+        /// an error ends the busy state and is shown, a cancelled run ends there.
+        /// </summary>
+        private void RunReportingAsync(Action work, Action done)
+        {
             SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.LoadReportViewInfoAsync(pageIndex, outputType),
-                (args) =>
+            LocalServicesHelper.ReportingThreadPool.RunAsync(work, (args) =>
+            {
+                if (args.Error != null)
                 {
-                    if (args.Error != null)
-                    {
-                        SetIsBusy(false);
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled) return;
-                    SilverDispatcher.BeginInvoke(this, () =>
-                    {
-                        this.ReportViewerContext.IsFavorite = this.reportContextInfo.IsReportFavorite;
-                        this.reportContextInfo.FireReportViewContextLoaded();
-                    });
-                });
+                    SetIsBusy(false);
+                    HandleException(args.Error);
+                }
+                else if (!args.Cancelled)
+                    SilverDispatcher.BeginInvoke(this, done);
+            });
         }
 
         /// <summary>
@@ -782,23 +787,12 @@ namespace Welnotec.Components.Page.ReportViewer
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             long timeStamp = DateTime.UtcNow.Ticks;
             ReportTextOutputType outputType = GetTextOutputType(this.currentView);
-
-            SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.UpdateReportViewInfoAsync(pageIndex, timeStamp, outputType),
-                (args) =>
-                {
-                    if (args.Error != null)
-                    {
-                        SetIsBusy(false);
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled) return;
-                    // An older response that finishes last is dropped.
-                    if (timeStamp != this.reportContextInfo.timeStamp) return;
-                    SilverDispatcher.BeginInvoke(this, () => this.reportContextInfo.FireReportViewContextRefreshed(fullRefresh));
-                });
+            RunReportingAsync(() => this.reportContextInfo.UpdateReportViewInfoAsync(pageIndex, timeStamp, outputType), () =>
+            {
+                // An older response that finishes last is dropped.
+                if (timeStamp == this.reportContextInfo.timeStamp)
+                    this.reportContextInfo.FireReportViewContextRefreshed(fullRefresh);
+            });
         }
 
         /// <summary>Loads the rows of another page or view of the current report context.</summary>
@@ -807,21 +801,7 @@ namespace Welnotec.Components.Page.ReportViewer
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             OnBeforeLoadingData();
             ReportTextOutputType outputType = GetTextOutputType(this.currentView);
-
-            SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.LoadReportDataAsync(pageIndex, outputType),
-                (args) =>
-                {
-                    if (args.Error != null)
-                    {
-                        SetIsBusy(false);
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled) return;
-                    SilverDispatcher.BeginInvoke(this, this.reportContextInfo.FireReportViewContextDataLoaded);
-                });
+            RunReportingAsync(() => this.reportContextInfo.LoadReportDataAsync(pageIndex, outputType), this.reportContextInfo.FireReportViewContextDataLoaded);
         }
 
         /// <summary>Reruns the report on the server for the current page and view.</summary>
@@ -830,27 +810,13 @@ namespace Welnotec.Components.Page.ReportViewer
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             int pageIndex = this.reportContextInfo.ReportViewContext.PageIndex;
             ReportTextOutputType outputType = GetTextOutputType(this.currentView);
-
-            SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.RefreshReportDataAsync(pageIndex, outputType),
-                (args) =>
-                {
-                    if (args.Error != null)
-                    {
-                        SetIsBusy(false);
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled) return;
-                    SilverDispatcher.BeginInvoke(this, () =>
-                    {
-                        if (fullRefresh)
-                            this.reportContextInfo.FireReportViewContextRefreshed(true);
-                        else
-                            this.reportContextInfo.FireReportViewContextDataRefreshed();
-                    });
-                });
+            RunReportingAsync(() => this.reportContextInfo.RefreshReportDataAsync(pageIndex, outputType), () =>
+            {
+                if (fullRefresh)
+                    this.reportContextInfo.FireReportViewContextRefreshed(true);
+                else
+                    this.reportContextInfo.FireReportViewContextDataRefreshed();
+            });
         }
 
         /// <summary>
@@ -875,50 +841,26 @@ namespace Welnotec.Components.Page.ReportViewer
         private void LoadReportIntersectionData(int pageIndex, ReportTextOutputType outputType)
         {
             if (this.reportContextInfo == null) return;
-
-            SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () =>
-                {
-                    if (this.drillTileId != null)
-                        this.reportContextInfo.LoadReportTileDataAsync(this.drillTileId, this.drillTileName, pageIndex, outputType);
-                    else if (this.drillDateStart.HasValue)
-                        this.reportContextInfo.LoadReportCalendarDataAsync(this.drillDateStart.Value, this.drillDateEnd.GetValueOrDefault(this.drillDateStart.Value), outputType);
-                    else
-                        this.reportContextInfo.LoadReportIntersectionDataAsync(this.drillIntersection, this.drillUseMatrix, pageIndex, outputType);
-                },
-                (args) =>
-                {
-                    if (args.Error != null)
-                    {
-                        SetIsBusy(false);
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled) return;
-                    SilverDispatcher.BeginInvoke(this, this.reportContextInfo.FireReportViewContextLoaded);
-                });
+            RunReportingAsync(() =>
+            {
+                if (this.drillTileId != null)
+                    this.reportContextInfo.LoadReportTileDataAsync(this.drillTileId, this.drillTileName, pageIndex, outputType);
+                else if (this.drillDateStart.HasValue)
+                    this.reportContextInfo.LoadReportCalendarDataAsync(this.drillDateStart.Value, this.drillDateEnd.GetValueOrDefault(this.drillDateStart.Value), outputType);
+                else
+                    this.reportContextInfo.LoadReportIntersectionDataAsync(this.drillIntersection, this.drillUseMatrix, pageIndex, outputType);
+            }, this.reportContextInfo.FireReportViewContextLoaded);
         }
 
         private void LoadMatrixOutputAsync()
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             long timeStamp = DateTime.UtcNow.Ticks;
-
-            SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.UpdateReportViewInfoAsync(0, timeStamp, ReportTextOutputType.CellHierarchy),
-                (args) =>
-                {
-                    SetIsBusy(false);
-                    if (args.Error != null)
-                    {
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled || timeStamp != this.reportContextInfo.timeStamp) return;
-                    SilverDispatcher.BeginInvoke(this, RenderMatrixView);
-                });
+            RunReportingAsync(() => this.reportContextInfo.UpdateReportViewInfoAsync(0, timeStamp, ReportTextOutputType.CellHierarchy), () =>
+            {
+                SetIsBusy(false);
+                if (timeStamp == this.reportContextInfo.timeStamp) RenderMatrixView();
+            });
         }
 
         /// <summary>Tiles come with the report context; they are requested again after a data reload.</summary>
@@ -926,21 +868,11 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             long timeStamp = DateTime.UtcNow.Ticks;
-
-            SetIsBusy(true);
-            LocalServicesHelper.ReportingThreadPool.RunAsync(
-                () => this.reportContextInfo.UpdateReportViewInfoAsync(this.reportContextInfo.ReportViewContext.PageIndex, timeStamp),
-                (args) =>
-                {
-                    SetIsBusy(false);
-                    if (args.Error != null)
-                    {
-                        HandleException(args.Error);
-                        return;
-                    }
-                    if (args.Cancelled || timeStamp != this.reportContextInfo.timeStamp) return;
-                    SilverDispatcher.BeginInvoke(this, ShowTiles);
-                });
+            RunReportingAsync(() => this.reportContextInfo.UpdateReportViewInfoAsync(this.reportContextInfo.ReportViewContext.PageIndex, timeStamp), () =>
+            {
+                SetIsBusy(false);
+                if (timeStamp == this.reportContextInfo.timeStamp) ShowTiles();
+            });
         }
 
         #endregion

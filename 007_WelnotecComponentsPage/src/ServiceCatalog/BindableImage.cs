@@ -1,9 +1,7 @@
-using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Imaging;
 using DecisionsFramework.ServiceLayer.Services.Image;
+using NorbeTix.UI;
 
 namespace Welnotec.Components.Page.ServiceCatalog
 {
@@ -31,28 +29,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
 
         private static void OnImageInfoChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((BindableImage)d).ShowImage(e.NewValue as ImageInfo);
-        }
-
-        private void ShowImage(ImageInfo info)
-        {
-            image.Source = null;
-            if (info == null)
-                return;
-
-            if (info.RawData != null && info.RawData.Length > 0)
-            {
-                BitmapImage bitmap = new BitmapImage();
-                bitmap.BeginInit();
-                bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                bitmap.StreamSource = new MemoryStream(info.RawData);
-                bitmap.EndInit();
-                image.Source = bitmap;
-            }
-            else if (!string.IsNullOrEmpty(info.ImageUrl))
-            {
-                image.Source = new BitmapImage(new Uri(info.ImageUrl, UriKind.RelativeOrAbsolute));
-            }
+            ((BindableImage)d).image.SetSource(e.NewValue as ImageInfo);
         }
     }
 }

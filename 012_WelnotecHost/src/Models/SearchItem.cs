@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
+using DecisionsFramework.Data.ORMapper;
 
 namespace Welnotec.Host.Models
 {
@@ -43,5 +46,21 @@ namespace Welnotec.Host.Models
         /// Same defaults as Empty, but descriptions are searched as well.
         /// </summary>
         public static SearchItem TextSearchItem { get { return new SearchItem() { SearchDescription = true }; } }
+
+        /// <summary>
+        /// The search conditions the server doesn't apply: hidden entities, creation and update
+        /// dates, and the entities the user (accountId) created or last updated.
+        /// </summary>
+        internal IEnumerable<EntityHeaderData> Filter(IEnumerable<EntityHeaderData> entities, string accountId)
+        {
+            return entities.Where(e =>
+                (!this.ExcludeHidden || !e.Hidden)
+                && (!this.OlderThan.HasValue || e.CreatedOnDate < this.OlderThan.Value)
+                && (!this.NewerThan.HasValue || e.CreatedOnDate > this.NewerThan.Value)
+                && (!this.UpdatedWithinDays.HasValue || e.ModifiedDate >= this.UpdatedWithinDays.Value)
+                && (!this.NotUpdatedWithinDays.HasValue || e.ModifiedDate < this.NotUpdatedWithinDays.Value)
+                && (!this.CreatedByMe || string.Equals(e.CreatedBy, accountId, StringComparison.OrdinalIgnoreCase))
+                && (!this.LastUpdatedByMe || string.Equals(e.ModifiedBy, accountId, StringComparison.OrdinalIgnoreCase)));
+        }
     }
 }

@@ -79,28 +79,22 @@ namespace NorbeTix.UI.Controls.Timber
 
 		private void OnModelInitialized(object sender, EventArgs e)
 		{
-			SilverDispatcher.Send(() =>
-			{
-				ISilverTreeAsyncModel asyncModel = (ISilverTreeAsyncModel)sender;
-				asyncModel.Initialized -= this.OnModelInitialized;
-				asyncModel.InitializeError -= this.OnModelInitializeError;
-				if (this.owner != null)
-					this.owner.IsExpanding = false;
-				if (sender == this.model)
-					this.Realize();
-			});
+			SilverDispatcher.Send(() => this.EndInitialize((ISilverTreeAsyncModel)sender, sender == this.model));
 		}
 
 		private void OnModelInitializeError(object sender, SilverTreeAsyncModelErrorArgs e)
 		{
-			SilverDispatcher.Send(() =>
-			{
-				ISilverTreeAsyncModel asyncModel = (ISilverTreeAsyncModel)sender;
-				asyncModel.Initialized -= this.OnModelInitialized;
-				asyncModel.InitializeError -= this.OnModelInitializeError;
-				if (this.owner != null)
-					this.owner.IsExpanding = false;
-			});
+			SilverDispatcher.Send(() => this.EndInitialize((ISilverTreeAsyncModel)sender, false));
+		}
+
+		private void EndInitialize(ISilverTreeAsyncModel asyncModel, bool realize)
+		{
+			asyncModel.Initialized -= this.OnModelInitialized;
+			asyncModel.InitializeError -= this.OnModelInitializeError;
+			if (this.owner != null)
+				this.owner.IsExpanding = false;
+			if (realize)
+				this.Realize();
 		}
 
 		private void Realize()

@@ -24,12 +24,6 @@ namespace DecisionsFramework.Design.Properties
             return Editable(provider).GetEditorConfiguration(path);
         }
 
-        /// <summary>Adds a new item of the named type to the list at <paramref name="path"/> and gives the context of the item.</summary>
-        public static IContextProvider AddValueAndCreateContext(this IContextProvider provider, string[] path, string itemType)
-        {
-            return Editable(provider).AddValueAndCreateContext(path, itemType);
-        }
-
         public static void RemoveValue(this IContextProvider provider, string[] path, int index)
         {
             Editable(provider).RemoveValue(path, index);

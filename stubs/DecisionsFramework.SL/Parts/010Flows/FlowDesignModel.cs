@@ -214,8 +214,8 @@ namespace DecisionsFramework.Design.Flow.Annotations
         }
     }
 
-    /// <summary>A plain text note.</summary>
-    public partial class SimpleAnnotation : FlowAnnotation
+    /// <summary>A plain text note, in a box drawn like a rectangle annotation's.</summary>
+    public partial class SimpleAnnotation : RectangleAnnotation
     {
         private string text;
 
