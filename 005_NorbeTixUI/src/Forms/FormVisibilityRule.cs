@@ -21,11 +21,14 @@ namespace NorbeTix.UI.Forms
 	[Writable]
 	[ValidationRules]
 	[CategoryClassification(0, "Rule Data")]
-	public class FormVisibilityRule : FormRuleWithInputs, IFormRule, IValidationSource
+	public class FormVisibilityRule : IFormRule, IBeforeRead, IReadComplete, INotifyPropertyChanged, IValidationSource
 	{
+		private bool isReading = false;
 		private string ruleName;
+		private string ruleId;
 		private FormVisibilityRuleType behavior = FormVisibilityRuleType.HideShow;
 		private string[] applyToControls;
+		private FormCustomRuleInput[] inputs;
 		private string[] triggers;
 
 		FormCustomRuleInput[] IFormRule.RuleInputs { get { return this.Inputs; } }
@@ -42,6 +45,24 @@ namespace NorbeTix.UI.Forms
 		{
 			get { return this.ruleName; }
 			set { this.ruleName = value; this.OnPropertyChanged("RuleName"); }
+		}
+
+		[WritableValue]
+		[FormRulePickerEditor]
+		[PropertyClassification(1, "Rule", "Rule Data")]
+		[EmptyStringRule()]
+		public string RuleId
+		{
+			get { return this.ruleId; }
+			set
+			{
+				if (this.ruleId == value)
+					return;
+				this.ruleId = value;
+				this.OnPropertyChanged("RuleId");
+				if (!this.isReading)
+					FormRuleInputsLoader.Load(value, this.Inputs ?? new FormCustomRuleInput[0], loaded => this.Inputs = loaded);
+			}
 		}
 
 		[WritableValue]
@@ -62,6 +83,15 @@ namespace NorbeTix.UI.Forms
 		}
 
 		[WritableValue]
+		[ArrayTypeEditor(true, true, false, true)]
+		[PropertyClassification(new string[] { "Rule Data" }, 4)]
+		public FormCustomRuleInput[] Inputs
+		{
+			get { return this.inputs; }
+			set { this.inputs = value; this.OnPropertyChanged("Inputs"); }
+		}
+
+		[WritableValue]
 		[PropertyEditor("NorbeTix.UI.Forms.FormRuleTriggerEventSelector,Decisions.SL.UI, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null")]
 		[PropertyClassification(30, "Triggers", "Rule Data")]
 		public string[] Triggers
@@ -70,9 +100,27 @@ namespace NorbeTix.UI.Forms
 			set { this.triggers = value; this.OnPropertyChanged("Triggers"); }
 		}
 
+		public void BeforeRead()
+		{
+			this.isReading = true;
+		}
+
+		public void ReadComplete()
+		{
+			this.isReading = false;
+		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		private void OnPropertyChanged(string propertyName)
+		{
+			if (this.PropertyChanged != null)
+				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+		}
+
 		public ValidationIssue[] GetValidationIssues()
 		{
-			return FormRuleInputsLoader.GetInputIssues(this, this.Inputs);
+			return FormRuleInputsLoader.GetInputIssues(this, this.inputs);
 		}
 
 		public override string ToString()
@@ -164,15 +212,7 @@ namespace NorbeTix.UI.Forms
 	/// One rule of an outcome rule group with its inputs.
 	/// </summary>
 	[Writable]
-	public class FormOutcomeRule : FormRuleWithInputs
-	{
-	}
-
-	/// <summary>
-	/// A rule chosen by id, with its inputs: choosing the rule loads the inputs it declares (inputs
-	/// already set up keep their settings), except while the object is read back.
-	/// </summary>
-	public abstract class FormRuleWithInputs : IBeforeRead, IReadComplete, INotifyPropertyChanged
+	public class FormOutcomeRule : IBeforeRead, IReadComplete, INotifyPropertyChanged
 	{
 		private bool isReading = false;
 		private string ruleId;
@@ -180,8 +220,7 @@ namespace NorbeTix.UI.Forms
 
 		[WritableValue]
 		[FormRulePickerEditor]
-		[PropertyClassification(1, "Rule", "Rule Data")]
-		[EmptyStringRule()]
+		[PropertyClassification(0, "Rule", "Rule Data")]
 		public string RuleId
 		{
 			get { return this.ruleId; }
@@ -198,7 +237,7 @@ namespace NorbeTix.UI.Forms
 
 		[WritableValue]
 		[ArrayTypeEditor(true, true, false, true)]
-		[PropertyClassification(new string[] { "Rule Data" }, 4)]
+		[PropertyClassification(new string[] { "Rule Data" }, 1)]
 		public FormCustomRuleInput[] Inputs
 		{
 			get { return this.inputs; }
@@ -217,7 +256,7 @@ namespace NorbeTix.UI.Forms
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		protected void OnPropertyChanged(string propertyName)
+		private void OnPropertyChanged(string propertyName)
 		{
 			if (this.PropertyChanged != null)
 				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));

@@ -761,18 +761,18 @@ namespace Welnotec.Components.Page.ReportViewer
 
         /// <summary>
         /// Runs work on the reporting pool while the viewer shows busy, then done on the UI thread;
-        /// an error ends the busy state and is shown, a cancelled run ends there.
+        /// an error ends the busy state and is shown, a cancelled run ends there. With endBusy the
+        /// busy state ends as soon as the work does, whatever its outcome.
         /// </summary>
-        private void RunReportingAsync(Action work, Action done)
+        private void RunReportingAsync(Action work, Action done, bool endBusy = false)
         {
             SetIsBusy(true);
             LocalServicesHelper.ReportingThreadPool.RunAsync(work, (args) =>
             {
-                if (args.Error != null)
-                {
+                if (endBusy || args.Error != null)
                     SetIsBusy(false);
+                if (args.Error != null)
                     HandleException(args.Error);
-                }
                 else if (!args.Cancelled)
                     SilverDispatcher.BeginInvoke(this, done);
             });
@@ -801,7 +801,7 @@ namespace Welnotec.Components.Page.ReportViewer
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             OnBeforeLoadingData();
             ReportTextOutputType outputType = GetTextOutputType(this.currentView);
-            RunReportingAsync(() => this.reportContextInfo.LoadReportDataAsync(pageIndex, outputType), this.reportContextInfo.FireReportViewContextDataLoaded);
+            RunReportingAsync(() => this.reportContextInfo.LoadReportDataAsync(pageIndex, outputType), () => this.reportContextInfo.FireReportViewContextDataLoaded());
         }
 
         /// <summary>Reruns the report on the server for the current page and view.</summary>
@@ -849,7 +849,7 @@ namespace Welnotec.Components.Page.ReportViewer
                     this.reportContextInfo.LoadReportCalendarDataAsync(this.drillDateStart.Value, this.drillDateEnd.GetValueOrDefault(this.drillDateStart.Value), outputType);
                 else
                     this.reportContextInfo.LoadReportIntersectionDataAsync(this.drillIntersection, this.drillUseMatrix, pageIndex, outputType);
-            }, this.reportContextInfo.FireReportViewContextLoaded);
+            }, () => this.reportContextInfo.FireReportViewContextLoaded());
         }
 
         private void LoadMatrixOutputAsync()
@@ -858,9 +858,8 @@ namespace Welnotec.Components.Page.ReportViewer
             long timeStamp = DateTime.UtcNow.Ticks;
             RunReportingAsync(() => this.reportContextInfo.UpdateReportViewInfoAsync(0, timeStamp, ReportTextOutputType.CellHierarchy), () =>
             {
-                SetIsBusy(false);
                 if (timeStamp == this.reportContextInfo.timeStamp) RenderMatrixView();
-            });
+            }, true);
         }
 
         /// <summary>Tiles come with the report context; they are requested again after a data reload.</summary>
@@ -870,9 +869,8 @@ namespace Welnotec.Components.Page.ReportViewer
             long timeStamp = DateTime.UtcNow.Ticks;
             RunReportingAsync(() => this.reportContextInfo.UpdateReportViewInfoAsync(this.reportContextInfo.ReportViewContext.PageIndex, timeStamp), () =>
             {
-                SetIsBusy(false);
                 if (timeStamp == this.reportContextInfo.timeStamp) ShowTiles();
-            });
+            }, true);
         }
 
         #endregion
