@@ -13,18 +13,12 @@ namespace Welnotec.Host
 {
     /// <summary>
     /// The portal's application class, the one the package manifest names. SilverApplication
-    /// starts it (settings, session, libraries); this class hands it the portal's local services
-    /// and its root: the Page with the Frontend, or a single hosted element.
+    /// starts it (settings, session, libraries), WelnotecApplication hands it the portal's local
+    /// services, and this class gives it its root: the Page with the Frontend, or a single hosted
+    /// element.
     /// </summary>
     public class App : WelnotecApplication
     {
-        public App()
-        {
-            this.RunInPortal = true;
-            this.NavigationService = LocalServices.NavigationService.Instance;
-            this.PortalSettingsService = LocalServices.PortalSettingsService.Instance;
-        }
-
         /// <summary>
         /// The controller of the portal's main window; null in a hosted plug-in.
         /// </summary>
@@ -45,6 +39,8 @@ namespace Welnotec.Host
         /// </summary>
         protected override void CreateRootVisual(Action<UIElement> createRootVisualCallback)
         {
+            // Only the full portal has the main view that navigation opens pages in.
+            this.RunInPortal = true;
             Page page = new Page();
             this.FrontendController = new FrontendController(page);
             // A restart (impersonation) initializes the same page again for the new user.

@@ -1,9 +1,11 @@
 using System.Windows;
+using NorbeTix.UI;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Core;
 using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Workers;
 using DecisionsFramework.SL;
+using DecisionsFramework.ServiceLayer.Services.Portal;
 using Welnotec.Core;
 using Welnotec.Host.LocalServices;
 
@@ -13,8 +15,8 @@ namespace Welnotec.Host
     /// What the portal (App) and the small hosts (action host, property editor host, theme tester)
     /// share on SilverApplication: the portal's local services. Startup reads the settings, caches
     /// the libraries in the storage and sets the session's actions through the account service; the
-    /// action handlers, designers and editors the hosts show reach the others (designers, caches,
-    /// hints, thread pools) through LocalServicesHelper.
+    /// action handlers, designers and editors the hosts show reach the others (designers and their
+    /// settings, portal settings, navigation, caches, hints, thread pools) through LocalServicesHelper.
     /// </summary>
     public abstract class WelnotecApplication : SilverApplication
     {
@@ -26,6 +28,9 @@ namespace Welnotec.Host
             this.ApplicationLifetimeObjects.Add(LocalServices.LocalStorageService.Instance);
             this.ApplicationLifetimeObjects.Add(ApplicationThreadPool.Instance);
             this.CachingService = LocalServices.CachingService.Instance;
+            this.NavigationService = LocalServices.NavigationService.Instance;
+            this.PortalSettingsService = LocalServices.PortalSettingsService.Instance;
+            this.DesignerSettingsService = LocalServices.DesignerSettingsService.Instance;
         }
 
         public override IDesignerService DesignerService
@@ -89,12 +94,14 @@ namespace Welnotec.Host
         }
 
         /// <summary>
-        /// ActionHelper sends a finished action's message on its actions bus and broadcasts it to
-        /// the other sessions under its event id; here that event id is mapped to the same bus, so
-        /// the actions bus listeners also hear of actions finished in other sessions.
+        /// Loads the user's portal set-up, which the designer settings are read from. ActionHelper
+        /// sends a finished action's message on its actions bus and broadcasts it to the other
+        /// sessions under its event id; here that event id is mapped to the same bus, so the actions
+        /// bus listeners also hear of actions finished in other sessions.
         /// </summary>
         protected override void InitializeFurther(IBackgroundWorker worker)
         {
+            this.UserPortalSetupInfo = new PortalSettingsServiceClient().GetPortalSetupInfo(SilverServices.Context);
             ClientEventsHandler.Register(ActionHelper.ACTIONS_EVENT_ID, ActionHelper.ACTIONS_NOTIFICATION_BUS);
             base.InitializeFurther(worker);
         }

@@ -7,5 +7,8 @@ namespace DecisionsFramework.ServiceLayer.Services.Portal
     public partial class UserPortalSetupInfo
     {
         public Account UserAccount { get; set; }
+
+        /// <summary>The settings the designers are shown with.</summary>
+        public DecisionsFramework.Design.DesignerSettings DesignerSettings { get; set; }
     }
 }
