@@ -264,11 +264,12 @@ namespace Welnotec.Core
         }
 
         /// <summary>
-        /// True while the host page's bridge is there, i.e. the application runs inside its page.
+        /// True when the host page's isHosted parameter says so: a plug-in hosted in another page,
+        /// which shows the hosted root.
         /// </summary>
         public virtual bool IsHosted
         {
-            get { return HtmlPage.IsEnabled; }
+            get { return this.isHosted; }
         }
 
         #endregion

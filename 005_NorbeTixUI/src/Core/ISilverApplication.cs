@@ -55,7 +55,8 @@ namespace NorbeTix.UI.Core
 		bool RunInPortal { get; }
 
 		/// <summary>
-		/// True when the application runs inside its host page (so it can reload the page's URL).
+		/// True for a plug-in hosted in another page (the isHosted host parameter), which reloads
+		/// its page's URL instead of restarting the portal.
 		/// </summary>
 		bool IsHosted { get; }
 
