@@ -77,8 +77,8 @@ namespace Welnotec.Host
             NavigationItemStorage.Initialize();
             this.globalActions = SilverServices.CommonActionService.GetGlobalActionHeaders(SilverServices.Context, new EntityActionType[1]) ?? new ActionHeader[0];
 
-            if (!this.started)
-                this.notifications.Initialize();
+            // A restart cleared the bus listeners and client-event registrations: subscribe again.
+            this.notifications.Initialize();
 
             worker.ShowMessage("Building portal.");
             NavigationBookmark bookmark = null;

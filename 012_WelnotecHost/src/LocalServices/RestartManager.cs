@@ -1,6 +1,7 @@
 using System;
 using DecisionsFramework.ServiceLayer.Utilities;
 using NorbeTix.UI;
+using NorbeTix.UI.Actions;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Core;
 using DecisionsFramework.SL;
@@ -37,6 +38,9 @@ namespace Welnotec.Host.LocalServices
       CachingService.Instance.ClearCaches();
       SilverServices.Context = context;
       ClientEventsHandler.Initialize();
+      // The registrations went with the old session: other sessions' finished actions reach the
+      // actions bus again (the notifications register again when the UI is rebuilt).
+      ClientEventsHandler.Register(ActionHelper.ACTIONS_EVENT_ID, ActionHelper.ACTIONS_NOTIFICATION_BUS);
       if (enabled)
       {
         ClientEventsHandler.StartPolling();
