@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using DecisionsFramework.ServiceLayer.Services.ContextData;
 
 namespace Welnotec.Core.IsolatedCache
 {
@@ -29,12 +30,14 @@ namespace Welnotec.Core.IsolatedCache
 		}
 
 		/// <summary>
-		/// Starts from no learnt types (a new application run).
+		/// Starts from no learnt types (a new application run); from now on the framework's known
+		/// types (DataPair.GetKnownTypes) include those learnt.
 		/// </summary>
 		public static void DoInitialize()
 		{
 			lock (sync)
 				typesByFile.Clear();
+			DataPair.LearntKnownTypes = () => KnownTypes;
 		}
 
 		/// <summary>
