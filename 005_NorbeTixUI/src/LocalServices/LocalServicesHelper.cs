@@ -39,11 +39,12 @@ namespace NorbeTix.UI.LocalServices
 		public static ApplicationManifestInfo ApplicationManifest { get { return Get(a => a.ApplicationManifest); } }
 
 		/// <summary>
-		/// Whether the application is connected to its server (the shared-memory channel is up).
+		/// Whether the application still runs in its page: it has started and is not shutting down
+		/// (the log writers write to the isolated storage only then).
 		/// </summary>
 		public static bool IsApplicationConnected
 		{
-			get { return SilverUtils.IsSHMAvailable; }
+			get { return SilverApplication != null && !SilverUtils.IsApplicationShutingDown; }
 		}
 	}
 }

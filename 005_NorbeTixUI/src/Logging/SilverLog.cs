@@ -378,8 +378,8 @@ namespace NorbeTix.UI.Logging
         private static object lockObject = new object();
 
         /// <summary>
-        /// Nothing is written while the application is disconnected, so those entries are dropped
-        /// and not queued.
+        /// Nothing is written once the application no longer runs in its page (it is shutting
+        /// down), so those entries are dropped and not queued.
         /// </summary>
         public void Write(LogData obj)
         {
