@@ -264,8 +264,8 @@ namespace Welnotec.Core
         }
 
         /// <summary>
-        /// True when the host page's isHosted parameter says so: a plug-in hosted in another page,
-        /// which shows the hosted root.
+        /// The host page's isHosted parameter: a plug-in hosted in another page, which shows the
+        /// hosted root unless it is a running page.
         /// </summary>
         public virtual bool IsHosted
         {
