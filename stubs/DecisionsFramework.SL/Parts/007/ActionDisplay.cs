@@ -15,10 +15,6 @@ namespace DecisionsFramework.ServiceLayer.Actions
 
     public partial class ActionHeader
     {
-    }
-
-    public partial class BaseActionType
-    {
         public ActionDisplayType DisplayType { get; set; }
     }
 }

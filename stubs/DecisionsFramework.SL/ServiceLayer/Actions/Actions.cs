@@ -13,7 +13,8 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public string ClassName { get; set; }
     }
 
-    public partial class BaseActionType
+    /// <summary>The short form of an action the server lists for an entity; every action type is one, so handlers may take an action as its header.</summary>
+    public partial class ActionHeader
     {
         public string Name { get; set; }
         public string Category { get; set; }
@@ -28,14 +29,13 @@ namespace DecisionsFramework.ServiceLayer.Actions
         public string ActionUniqueName { get; set; }
         public RefreshScope RefreshScope { get; set; }
         public bool RequiresLeaseCheck { get; set; }
-    }
-
-    /// <summary>The short form of an action the server lists for an entity (an action type itself, so handlers take it as one).</summary>
-    public partial class ActionHeader : BaseActionType
-    {
         public bool IsViewElementPreviewAction { get; set; }
         public bool IsAddRootFolderWithBehavior { get; set; }
         public bool IsAddSubFolderWithBehavior { get; set; }
+    }
+
+    public partial class BaseActionType : ActionHeader
+    {
     }
 
     /// <summary>An entity an action runs on, as the server takes it.</summary>

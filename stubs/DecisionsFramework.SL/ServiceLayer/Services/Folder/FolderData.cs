@@ -15,7 +15,7 @@ namespace DecisionsFramework.ServiceLayer.Services.Folder
         public ViewPageData[] Pages { get; set; }
         /// <summary>The folders above this one, nearest first.</summary>
         public ParentFolderData[] Parents { get; set; }
-        public DecisionsFramework.ServiceLayer.Actions.ActionHeader[] FolderActions { get; set; }
+        public DecisionsFramework.ServiceLayer.Actions.BaseActionType[] FolderActions { get; set; }
     }
 
     /// <summary>A page a folder can be viewed with.</summary>
