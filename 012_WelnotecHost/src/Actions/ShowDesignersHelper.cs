@@ -19,6 +19,10 @@ using Welnotec.Designers.Common;
 using Welnotec.Designers.Flows;
 using Welnotec.Designers.Flows.Executioner;
 using Welnotec.Designers.Forms;
+using Welnotec.Designers.Forms.Containers;
+using Welnotec.Components.Page.ReportViewer;
+using NorbeTix.UI.Core;
+using NorbeTix.UI.Core.FormDesignerModel;
 using Welnotec.Designers.Reports;
 using Welnotec.Designers.Reports.Controls;
 using Welnotec.Designers.Reports.Preview;
@@ -152,7 +156,10 @@ namespace Welnotec.Host.Actions
 			ShowPreview(new PreviewSurface("page", pageData, registrationId), windowTitle);
 		}
 
-		/// <summary>The report is previewed on a page of the folder, with the parameters as page data.</summary>
+		/// <summary>
+		/// The report is previewed on a page of the folder, with the parameters as page data: the
+		/// page holds one report viewer, configured with the report's id.
+		/// </summary>
 		public static void ShowReportPreview(string folderId, string reportId, DataPair[] parameters)
 		{
 			Dictionary<string, object> surfaceParameters = new Dictionary<string, object>();
@@ -164,6 +171,13 @@ namespace Welnotec.Host.Actions
 			ReportPreviewWindow window = new ReportPreviewWindow(surface);
 			RunThenShow(surface.Initialize, () =>
 			{
+				SilverGrid page = new SilverGrid();
+				ReportViewerPart viewer = new ReportViewerPart();
+				((IConfigurableComponent)viewer).Configure(surface, new Dictionary<string, object> { { "ReportId", reportId } });
+				page.AddChild(viewer, viewer, 0, 0, 1, 1);
+				surface.RootContainer = page;
+				foreach (ISilverFormComponent component in surface.GetComponents())
+					component.Initialize();
 				window.Title = surface.ReportName;
 				window.Show();
 			});
