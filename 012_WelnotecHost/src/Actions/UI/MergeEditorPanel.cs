@@ -97,18 +97,19 @@ namespace Welnotec.Host.Actions.UI
                 if (node is ContextCategoryNode)
                 {
                     foreach (ContextNode child in deleteContext.GetChildrenNodes(new[] { node.Name }) ?? new ContextNode[0])
-                        AddRow(keepContext, child);
+                        AddRow(keepContext, child, new[] { node.Name, child.Name });
                 }
                 else
                 {
-                    AddRow(keepContext, node);
+                    AddRow(keepContext, node, new[] { node.Name });
                 }
             }
         }
 
-        private void AddRow(IContextProvider keepContext, ContextNode node)
+        /// <summary>The path is the property's full path in both contexts, its category first.</summary>
+        private void AddRow(IContextProvider keepContext, ContextNode node, string[] path)
         {
-            ComparisonRow row = new ComparisonRow(keepContext, deleteContext, node);
+            ComparisonRow row = new ComparisonRow(keepContext, deleteContext, node, path);
             rows.Add(row);
             comparisonRows.Children.Add(row.View);
             row.UpdateVisibility(matchingVisibility);
@@ -120,11 +121,11 @@ namespace Welnotec.Host.Actions.UI
             private readonly IContextProvider deleteContext;
             private readonly string[] path;
 
-            public ComparisonRow(IContextProvider keepContext, IContextProvider deleteContext, ContextNode node)
+            public ComparisonRow(IContextProvider keepContext, IContextProvider deleteContext, ContextNode node, string[] path)
             {
                 this.keepContext = keepContext;
                 this.deleteContext = deleteContext;
-                this.path = new[] { node.Name };
+                this.path = path;
 
                 Grid view = new Grid { Margin = new Thickness(2) };
                 view.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
