@@ -4,13 +4,17 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using DecisionsFramework.ServiceLayer.Services.Accounts;
+using DecisionsFramework.SL;
+using NorbeTix.UI;
 
 namespace Welnotec.Editors.Controls
 {
     /// <summary>
     /// Picks accounts: lists the chosen ones, adds an account by its id and removes the selected
     /// one. Each add or remove raises OnItemAdded / OnItemRemoved with the account as sender (a
-    /// group editor writes it to the group at once). ShowSearch shows a box that filters the list.
+    /// group editor writes it to the group at once). ShowSearch shows a box that filters the list;
+    /// with a GroupID the group service is asked again for the group's accounts matching it, since
+    /// the list then holds only the first of them.
     /// </summary>
     public class AccountsPickerControl : UserControl
     {
@@ -29,7 +33,7 @@ namespace Welnotec.Editors.Controls
             Button remove = new Button { Content = "Remove", MinWidth = 60, Margin = new Thickness(0, 4, 0, 0), HorizontalAlignment = HorizontalAlignment.Right };
             add.Click += (s, e) => this.AddAccount(this.newAccountBox.Text);
             remove.Click += (s, e) => this.RemoveAccount(this.list.SelectedItem as Account);
-            this.filterBox.TextChanged += (s, e) => this.RefreshList();
+            this.filterBox.TextChanged += (s, e) => this.OnFilterChanged();
             this.list.DisplayMemberPath = "AccountID";
 
             DockPanel addRow = new DockPanel { Margin = new Thickness(0, 4, 0, 0) };
@@ -92,10 +96,27 @@ namespace Welnotec.Editors.Controls
             if (this.OnItemRemoved != null) this.OnItemRemoved(account, EventArgs.Empty);
         }
 
+        private void OnFilterChanged()
+        {
+            if (string.IsNullOrEmpty(this.GroupID))
+            {
+                this.RefreshList();
+                return;
+            }
+            string groupId = this.GroupID;
+            string filter = this.filterBox.Text.Trim();
+            SilverDispatcher.StartThread(() =>
+            {
+                Account[] found = SilverServices.GroupService.GetLimitedAccountsForGroup(SilverServices.Context, groupId, filter, 100);
+                SilverDispatcher.Send(() => this.Accounts = found);
+            });
+        }
+
+        /// <summary>A group's accounts come filtered by the group service, so only others are filtered here.</summary>
         private void RefreshList()
         {
             string filter = this.filterBox.Text;
-            this.list.ItemsSource = string.IsNullOrWhiteSpace(filter)
+            this.list.ItemsSource = string.IsNullOrWhiteSpace(filter) || !string.IsNullOrEmpty(this.GroupID)
                 ? this.accounts.ToArray()
                 : this.accounts.Where(a => (a.AccountID ?? string.Empty).IndexOf(filter.Trim(), StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
         }
