@@ -134,12 +134,15 @@ namespace Welnotec.Host
         }
 
         /// <summary>
-        /// Records each move of the main view: the address bar (bookmark) follows it, and it is
-        /// added to the history unless it was made by going back or forward.
+        /// Records each move of the main view: the address bar (bookmark) follows it, the top bar's
+        /// page menu and breadcrumbs are rebuilt for the new folder, and it is added to the history
+        /// unless it was made by going back or forward. Runs on the navigation's worker thread.
         /// </summary>
         private void OnAfterNavigating(object sender, NavigateToFolderEventArgs e)
         {
             this.navigationState.UpdateNavigationState(new NavigationBookmark { FolderId = e.NewFolderId, PageName = e.NewPageName });
+            if (this.Content != null)
+                this.Content.UpdateMenuItems(e.NewFolderId);
             if (this.movingInHistory)
                 return;
             NavigationHistoryEntry entry = new NavigationHistoryEntry { FolderId = e.NewFolderId, PageName = e.NewPageName };
