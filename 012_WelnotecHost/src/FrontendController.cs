@@ -10,11 +10,13 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.Portal;
 using DecisionsFramework.SL;
+using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
+using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Workers;
 using Welnotec.Core;
@@ -42,11 +44,13 @@ namespace Welnotec.Host
         private ToolbarMode toolbarMode = ToolbarMode.Navigation;
         private string defaultLogoKey;
         private ActionHeader[] globalActions = new ActionHeader[0];
+        private WindowContentView folderWindow;
 
         public FrontendController(Page page)
         {
             this.page = page;
             NavigateToFolder.AfterNavigating += this.OnAfterNavigating;
+            NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, this.OnNavigationCompleted, MessageThreadOption.BackgroundThread);
             this.navigationState.ChromeChanged += (s, e) => this.RaiseChromeSettingChanged();
         }
 
@@ -152,6 +156,39 @@ namespace Welnotec.Host
             this.history.RemoveRange(this.historyIndex + 1, this.history.Count - this.historyIndex - 1);
             this.history.Add(entry);
             this.historyIndex = this.history.Count - 1;
+        }
+
+        /// <summary>
+        /// A move meant for a window (open in window, folders that always open in a new window)
+        /// opens the folder in a WindowContentView. While that window is open it follows each
+        /// navigation itself, so no second one is opened.
+        /// </summary>
+        private void OnNavigationCompleted(NavigationCompletedMessage message)
+        {
+            if (message.ShowInWindow)
+                SilverDispatcher.Send(() => this.ShowFolderWindow(message));
+        }
+
+        /// <summary>The window loads the folder on a worker and is shown once that has finished.</summary>
+        private void ShowFolderWindow(NavigationCompletedMessage message)
+        {
+            if (this.folderWindow != null)
+                return;
+            WindowContentView window = new WindowContentView(message);
+            window.Closed += (s, e) =>
+            {
+                window.Dispose();
+                this.folderWindow = null;
+            };
+            NorbeTix.UI.Controls.Workers.BackgroundWorker worker = new NorbeTix.UI.Controls.Workers.BackgroundWorker { CanCloseWhenCrashed = true };
+            worker.Completed += (s, e) => SilverDispatcher.Send(() =>
+            {
+                worker.Close();
+                this.folderWindow = window;
+                window.Show();
+            });
+            worker.Show();
+            worker.Start(window.Initialize);
         }
 
         private void MoveInHistory(int step)
