@@ -20,6 +20,7 @@ using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Workers;
 using Welnotec.Core;
+using Welnotec.Host.Actions;
 using Welnotec.Host.LocalServices;
 using Welnotec.Host.Models;
 using Welnotec.Host.NavigationData;
@@ -52,6 +53,8 @@ namespace Welnotec.Host
             NavigateToFolder.AfterNavigating += this.OnAfterNavigating;
             NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, this.OnNavigationCompleted, MessageThreadOption.BackgroundThread);
             this.navigationState.ChromeChanged += (s, e) => this.RaiseChromeSettingChanged();
+            this.navigationState.DesignerInfoChanged += this.OnDesignerInfoChanged;
+            ShowDesignersHelper.DesignerClosed += this.OnDesignerClosed;
         }
 
         /// <summary>
@@ -189,6 +192,51 @@ namespace Welnotec.Host
             });
             worker.Show();
             worker.Start(window.Initialize);
+        }
+
+        /// <summary>
+        /// A designer or run link in the address (FlowId, RuleId, FormId, PageId or ReportId, with
+        /// Action=Edit or Run) opens the element's designer, or runs it as the action handlers do:
+        /// a flow is run (asking for its inputs), a form, page or report previewed. A run leaves no
+        /// designer in the address; an open designer stays in it until its window closes.
+        /// </summary>
+        private void OnDesignerInfoChanged(object sender, EventArgs e)
+        {
+            DesignerInfo info = this.navigationState.DesignerInfo;
+            if (info == null)
+                return;
+            // The link's folder is opened on its own; the previews take the element's folder.
+            string id = info.RegistrationId;
+            if (info.DesignerAction == DesignerAction.Edit)
+            {
+                if (info.DesignerToShow == DesignerToShow.Flow)
+                    ShowDesignersHelper.ShowFlowDesigner(id);
+                else if (info.DesignerToShow == DesignerToShow.Rule)
+                    ShowDesignersHelper.ShowRuleDesigner(id, null);
+                else if (info.DesignerToShow == DesignerToShow.Form)
+                    ShowDesignersHelper.ShowFormDesigner(id);
+                else if (info.DesignerToShow == DesignerToShow.Page)
+                    ShowDesignersHelper.ShowPageDesigner(null, id, null);
+                else if (info.DesignerToShow == DesignerToShow.Report)
+                    ShowDesignersHelper.ShowReportDesigner(id, null);
+                return;
+            }
+            if (info.DesignerToShow == DesignerToShow.Flow)
+                ShowDesignersHelper.ShowRunFlowFromInput(id);
+            else if (info.DesignerToShow == DesignerToShow.Form)
+                ShowDesignersHelper.ShowFormPreview(id);
+            else if (info.DesignerToShow == DesignerToShow.Page)
+                ShowDesignersHelper.ShowPagePreview(null, id);
+            else if (info.DesignerToShow == DesignerToShow.Report)
+                ShowDesignersHelper.ShowReportPreview(null, id, null);
+            this.navigationState.ResetDesignerNavigationState();
+        }
+
+        private void OnDesignerClosed(string registrationId)
+        {
+            DesignerInfo info = this.navigationState.DesignerInfo;
+            if (info != null && info.RegistrationId == registrationId)
+                this.navigationState.ResetDesignerNavigationState();
         }
 
         private void MoveInHistory(int step)

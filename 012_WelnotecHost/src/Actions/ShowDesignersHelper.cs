@@ -42,6 +42,9 @@ namespace Welnotec.Host.Actions
 		private const string RegistrationIdKey = "registrationId";
 		private const string FolderIdKey = "folderId";
 
+		/// <summary>Raised on the UI thread with the registration id when a designer window closes.</summary>
+		internal static event Action<string> DesignerClosed;
+
 		#region Designers
 
 		public static void ShowFormDesigner(string formId, IDictionary<string, string> parameters = null)
@@ -116,6 +119,11 @@ namespace Welnotec.Host.Actions
 
 			DesignerContext context = createDesigner(designerParameters);
 			DesignerWindow window = new DesignerWindow(context);
+			window.AfterClose += (s, e) =>
+			{
+				if (DesignerClosed != null)
+					DesignerClosed(registrationId);
+			};
 			RunThenShow(context.Initialize, window.Show);
 		}
 
