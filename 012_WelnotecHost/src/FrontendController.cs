@@ -10,14 +10,17 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using DecisionsFramework.ServiceLayer.Services.Portal;
 using DecisionsFramework.SL;
+using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI.Contexts;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.Layers;
+using NorbeTix.UI.LocalServices;
 using NorbeTix.UI.Themes;
 using NorbeTix.UI.Workers;
 using Welnotec.Core;
+using Welnotec.Host.Actions;
 using Welnotec.Host.LocalServices;
 using Welnotec.Host.Models;
 using Welnotec.Host.NavigationData;
@@ -42,12 +45,16 @@ namespace Welnotec.Host
         private ToolbarMode toolbarMode = ToolbarMode.Navigation;
         private string defaultLogoKey;
         private ActionHeader[] globalActions = new ActionHeader[0];
+        private WindowContentView folderWindow;
 
         public FrontendController(Page page)
         {
             this.page = page;
             NavigateToFolder.AfterNavigating += this.OnAfterNavigating;
+            NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, this.OnNavigationCompleted, MessageThreadOption.BackgroundThread);
             this.navigationState.ChromeChanged += (s, e) => this.RaiseChromeSettingChanged();
+            this.navigationState.DesignerInfoChanged += this.OnDesignerInfoChanged;
+            ShowDesignersHelper.DesignerClosed += this.OnDesignerClosed;
         }
 
         /// <summary>
@@ -134,12 +141,15 @@ namespace Welnotec.Host
         }
 
         /// <summary>
-        /// Records each move of the main view: the address bar (bookmark) follows it, and it is
-        /// added to the history unless it was made by going back or forward.
+        /// Records each move of the main view: the address bar (bookmark) follows it, the top bar's
+        /// page menu and breadcrumbs are rebuilt for the new folder, and it is added to the history
+        /// unless it was made by going back or forward. Runs on the navigation's worker thread.
         /// </summary>
         private void OnAfterNavigating(object sender, NavigateToFolderEventArgs e)
         {
             this.navigationState.UpdateNavigationState(new NavigationBookmark { FolderId = e.NewFolderId, PageName = e.NewPageName });
+            if (this.Content != null)
+                this.Content.UpdateMenuItems(e.NewFolderId);
             if (this.movingInHistory)
                 return;
             NavigationHistoryEntry entry = new NavigationHistoryEntry { FolderId = e.NewFolderId, PageName = e.NewPageName };
@@ -149,6 +159,84 @@ namespace Welnotec.Host
             this.history.RemoveRange(this.historyIndex + 1, this.history.Count - this.historyIndex - 1);
             this.history.Add(entry);
             this.historyIndex = this.history.Count - 1;
+        }
+
+        /// <summary>
+        /// A move meant for a window (open in window, folders that always open in a new window)
+        /// opens the folder in a WindowContentView. While that window is open it follows each
+        /// navigation itself, so no second one is opened.
+        /// </summary>
+        private void OnNavigationCompleted(NavigationCompletedMessage message)
+        {
+            if (message.ShowInWindow)
+                SilverDispatcher.Send(() => this.ShowFolderWindow(message));
+        }
+
+        /// <summary>The window loads the folder on a worker and is shown once that has finished.</summary>
+        private void ShowFolderWindow(NavigationCompletedMessage message)
+        {
+            if (this.folderWindow != null)
+                return;
+            WindowContentView window = new WindowContentView(message);
+            window.Closed += (s, e) =>
+            {
+                window.Dispose();
+                this.folderWindow = null;
+            };
+            NorbeTix.UI.Controls.Workers.BackgroundWorker worker = new NorbeTix.UI.Controls.Workers.BackgroundWorker { CanCloseWhenCrashed = true };
+            worker.Completed += (s, e) => SilverDispatcher.Send(() =>
+            {
+                worker.Close();
+                this.folderWindow = window;
+                window.Show();
+            });
+            worker.Show();
+            worker.Start(window.Initialize);
+        }
+
+        /// <summary>
+        /// A designer or run link in the address (FlowId, RuleId, FormId, PageId or ReportId, with
+        /// Action=Edit or Run) opens the element's designer, or runs it as the action handlers do:
+        /// a flow is run (asking for its inputs), a form, page or report previewed. A run leaves no
+        /// designer in the address; an open designer stays in it until its window closes.
+        /// </summary>
+        private void OnDesignerInfoChanged(object sender, EventArgs e)
+        {
+            DesignerInfo info = this.navigationState.DesignerInfo;
+            if (info == null)
+                return;
+            // The link's folder is opened on its own; the previews take the element's folder.
+            string id = info.RegistrationId;
+            if (info.DesignerAction == DesignerAction.Edit)
+            {
+                if (info.DesignerToShow == DesignerToShow.Flow)
+                    ShowDesignersHelper.ShowFlowDesigner(id);
+                else if (info.DesignerToShow == DesignerToShow.Rule)
+                    ShowDesignersHelper.ShowRuleDesigner(id, null);
+                else if (info.DesignerToShow == DesignerToShow.Form)
+                    ShowDesignersHelper.ShowFormDesigner(id);
+                else if (info.DesignerToShow == DesignerToShow.Page)
+                    ShowDesignersHelper.ShowPageDesigner(null, id, null);
+                else if (info.DesignerToShow == DesignerToShow.Report)
+                    ShowDesignersHelper.ShowReportDesigner(id, null);
+                return;
+            }
+            if (info.DesignerToShow == DesignerToShow.Flow)
+                ShowDesignersHelper.ShowRunFlowFromInput(id);
+            else if (info.DesignerToShow == DesignerToShow.Form)
+                ShowDesignersHelper.ShowFormPreview(id);
+            else if (info.DesignerToShow == DesignerToShow.Page)
+                ShowDesignersHelper.ShowPagePreview(null, id);
+            else if (info.DesignerToShow == DesignerToShow.Report)
+                ShowDesignersHelper.ShowReportPreview(null, id, null);
+            this.navigationState.ResetDesignerNavigationState();
+        }
+
+        private void OnDesignerClosed(string registrationId)
+        {
+            DesignerInfo info = this.navigationState.DesignerInfo;
+            if (info != null && info.RegistrationId == registrationId)
+                this.navigationState.ResetDesignerNavigationState();
         }
 
         private void MoveInHistory(int step)
