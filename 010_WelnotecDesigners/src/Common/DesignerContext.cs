@@ -66,6 +66,7 @@ namespace Welnotec.Designers.Common
         private IBackgroundWorkItem currentWorkItem;
         private readonly List<IDisposable> cleanupItems = new List<IDisposable>();
         private ContextBuilder pendingContextBuilder;
+        private readonly List<Action<ContextEditor>> pendingEditorActions = new List<Action<ContextEditor>>();
         private ContextEditor contextEditor;
         private SidebarMessages sidebarMessages;
         private readonly List<SidebarItem> sidebarItems = new List<SidebarItem>();
@@ -251,6 +252,9 @@ namespace Welnotec.Designers.Common
         private void OnContextEditorCreated(ContextEditor editor)
         {
             contextEditor = editor;
+            foreach (Action<ContextEditor> action in pendingEditorActions)
+                action(editor);
+            pendingEditorActions.Clear();
             if (pendingContextBuilder != null)
                 editor.SetContextBuilder(pendingContextBuilder);
         }
@@ -295,6 +299,20 @@ namespace Welnotec.Designers.Common
         public ContextEditor ContextEditor
         {
             get { return contextEditor; }
+        }
+
+        /// <summary>
+        /// Runs the action on the property editor (on the UI thread); kept until the editor exists
+        /// when called early, such as while the designer initializes.
+        /// </summary>
+        protected internal void WithContextEditor(Action<ContextEditor> action)
+        {
+            if (!SilverDispatcher.IsOnUIThread)
+                SilverDispatcher.Send(() => WithContextEditor(action));
+            else if (contextEditor != null)
+                action(contextEditor);
+            else
+                pendingEditorActions.Add(action);
         }
 
         /// <summary>

@@ -372,8 +372,7 @@ namespace Welnotec.Designers.Flows {
 			get { return flowId; }
 		}
 		internal void AddContextCreatedHandler(ContextCreatedEventHandler handler) {
-			if (ContextEditor != null)
-				ContextEditor.ContextCreated += handler;
+			WithContextEditor(editor => editor.ContextCreated += handler);
 		}
 		internal IContextProvider GetContextProvider() {
 			return ContextEditor.Context;

@@ -287,8 +287,7 @@ namespace Welnotec.Designers.Forms
             base.InitializeModels(worker, initializeToolbox);
 
             // add form surface to editor
-            if (this.ContextEditor != null)
-                this.ContextEditor.AddProvidedObject(this.designer.presenter as ISilverFormSurface);
+            WithContextEditor(editor => editor.AddProvidedObject(this.designer.presenter as ISilverFormSurface));
         }
 
         /// <summary>
