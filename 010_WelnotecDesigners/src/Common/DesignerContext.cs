@@ -204,6 +204,13 @@ namespace Welnotec.Designers.Common
                 sidebarItems.AddRange(BuildPrimarySidebarGroupItems());
                 sidebarItems.AddRange(BuildSecondarySidebarGroupItems());
                 sidebarMessages = sidebarItems.OfType<SidebarMessages>().FirstOrDefault();
+                // Dragging a toolbox node reports to the designer, which drops it on its surface.
+                foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
+                {
+                    toolbox.ToolboxTree.DragStart += (s, e) => ToolboxNodeDragStart(e.NodeModel, e.GetCurrentLocation(this));
+                    toolbox.ToolboxTree.DragMove += (s, e) => ToolboxNodeDragMove(e.GetCurrentLocation(this));
+                    toolbox.ToolboxTree.DragEnd += (s, e) => ToolboxNodeDragEnd(e.GetCurrentLocation(this));
+                }
                 if (initializeToolbox)
                     foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
                         toolbox.Initialize(() => ToolboxModel);

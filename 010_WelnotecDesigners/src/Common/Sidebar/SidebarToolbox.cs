@@ -8,7 +8,7 @@ namespace Welnotec.Designers.Common.Sidebar
 {
     /// <summary>
     /// The toolbox panel: the designer's toolbox tree (with a search box when the designer allows
-    /// searching). Dragging a node reports to the designer, which drops it on its surface.
+    /// searching). The designer hooks the tree's drag events (DesignerContext.InitializeModels).
     /// </summary>
     public sealed class SidebarToolbox : SidebarItem, IToolboxTreeProvider
     {
@@ -62,9 +62,6 @@ namespace Welnotec.Designers.Common.Sidebar
 
             tree = new SilverTree();
             Grid.SetRow(tree, 1);
-            tree.DragStart += (s, e) => owner.ToolboxNodeDragStart(e.NodeModel, e.GetCurrentLocation(owner));
-            tree.DragMove += (s, e) => owner.ToolboxNodeDragMove(e.GetCurrentLocation(owner));
-            tree.DragEnd += (s, e) => owner.ToolboxNodeDragEnd(e.GetCurrentLocation(owner));
             view.Children.Add(tree);
             return view;
         }
