@@ -328,7 +328,7 @@ namespace Welnotec.Designers.Forms
             VisibilityRules = stream.GetValue<FormVisibilityRule[]>("VisibilityRules", null);
             OutcomeRuleGroups = stream.GetValue<FormOutcomeRuleGroup[]>("OutcomeRuleGroups", null);
             RunOutcomeRulesAtStartup = stream.GetValue<string[]>("RunOutcomeRulesAtStartup", null);
-            formBackgroundId = stream.GetValue<string>("FormBackgroundId", null);
+            FormBackgroundId = stream.GetValue<string>("FormBackgroundId", null);
             formTitle = stream.GetValue<string>("FormTitle", null);
             ISilverFormContainer root = stream.GetValue<ISilverFormContainer>("RootContainer", null);
             if (root != null)
