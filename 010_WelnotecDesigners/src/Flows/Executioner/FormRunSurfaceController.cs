@@ -84,22 +84,26 @@ namespace Welnotec.Designers.Flows.Executioner
 		}
 
 		/// <summary>
-		/// Starts the flow named by "flowId" (with the "FolderId" and "PageName" it runs for). The
-		/// callback gets the instruction that ends the run.
+		/// Starts the flow named by "flowId": with the inputs of the run link's "editingContext" when
+		/// it has one, else for the "FolderId" and "PageName" it runs for. The callback gets the
+		/// instruction that ends the run.
 		/// </summary>
 		public void Initialize(IDictionary<string, string> parameters, Action<FlowExecutionStateInstruction> callback)
 		{
-			string flowId, folderId, pageName;
+			string flowId, folderId, pageName, editingContext;
 			parameters.TryGetValue("flowId", out flowId);
 			parameters.TryGetValue("FolderId", out folderId);
 			parameters.TryGetValue("PageName", out pageName);
+			parameters.TryGetValue("editingContext", out editingContext);
 			if (string.IsNullOrWhiteSpace(flowId)) throw new ArgumentException("No flow to run (flowId).", "parameters");
 
 			this.Reset(callback);
 			SilverDispatcher.StartSafeThread(() =>
 			{
 				FlowExecutionServiceClient client = new FlowExecutionServiceClient();
-				this.OnReceiveResult(client.StartFlow(SilverServices.Context, flowId, folderId ?? string.Empty, pageName ?? string.Empty));
+				this.OnReceiveResult(string.IsNullOrEmpty(editingContext)
+					? client.StartFlow(SilverServices.Context, flowId, folderId ?? string.Empty, pageName ?? string.Empty)
+					: client.StartFlowWithEditingContext(SilverServices.Context, flowId, editingContext));
 			});
 		}
 
