@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the kinds of designer
-// elements the configuration storage holds.
+// elements the configuration storage holds. A name parsed without regard to case gives the first member
+// that matches, so the upper-case names come after the ones the designers parse ("form" is Form).
 namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
 {
     public enum ElementType
@@ -12,10 +13,6 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         Role,
         Rule,
         Validation,
-        FLOW,
-        FORM,
-        REPORT,
-        RULES,
         TRUTHTABLE,
         Agent,
         DecisionTable,
@@ -48,6 +45,8 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         ReportPage,
         FormBackground,
         FormBackgroundElement,
+        FormElement,
+        PageElement,
         EndFormElement,
         None,
         IsTemplate,
@@ -56,6 +55,10 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         AgentFlow,
         CellsMerge,
         EntityAction,
+        FLOW,
+        FORM,
+        REPORT,
+        RULES,
         HTML,
         PAGE,
         ReportDefinition,
