@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using DecisionsFramework.ServiceLayer.Services.Comment;
 using DecisionsFramework.SL;
 using NorbeTix.UI;
 using NorbeTix.UI.Adorners;
@@ -220,10 +221,21 @@ namespace Welnotec.Designers.Common
         {
         }
 
-        /// <summary>"Create Checkpoint": saves the element with a comment, like Save.</summary>
+        /// <summary>
+        /// "Create Checkpoint": asks for the checkpoint's name and description, saves the element
+        /// and, once saved, adds the checkpoint to the element's history folder.
+        /// </summary>
         protected void DefaultSaveBackupButtonClickHandler(object sender, RoutedEventArgs e)
         {
-            StartSaveProcess(true, null);
+            if (!CanSave()) return;
+            SaveBackupDialog dialog = new SaveBackupDialog { WindowTitle = "Create Checkpoint" };
+            dialog.Closed += (s, a) =>
+            {
+                if (dialog.DialogResult != true) return;
+                Comment checkpoint = new Comment { CommentName = dialog.SpecifiedName, CommentDescription = dialog.SpecifiedDescription, Type = CommentType.Normal };
+                Save(true, null, () => SilverDispatcher.StartSafeThread(() => SilverServices.CommentService.AddComment(SilverServices.Context, historyFolderId, checkpoint)));
+            };
+            dialog.Show();
         }
 
         /// <summary>

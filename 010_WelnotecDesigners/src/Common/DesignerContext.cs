@@ -60,6 +60,7 @@ namespace Welnotec.Designers.Common
         private bool isBusy;
         private string windowTitle;
         private string validationNotificationBusId;
+        private string historyFolderId;
         private readonly List<IPageView> pageViews = new List<IPageView>();
         private readonly Queue<IBackgroundWorkItem> workItems = new Queue<IBackgroundWorkItem>();
         private bool workerRunning;
@@ -180,6 +181,7 @@ namespace Welnotec.Designers.Common
         protected void InitializePageViews(IBackgroundWorker worker, string folderId, string historyFolderId, ElementRegistration registration)
         {
             worker.ShowMessage("Loading pages");
+            this.historyFolderId = historyFolderId;
             pageViews.Clear();
             if (!string.IsNullOrWhiteSpace(folderId))
             {
