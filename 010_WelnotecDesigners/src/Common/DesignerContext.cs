@@ -51,7 +51,6 @@ namespace Welnotec.Designers.Common
 
         private const int ThumbnailSize = 150;
 
-        private readonly Log log = new Log(typeof(DesignerContext));
         protected readonly IDictionary<string, string> parameters;
         protected bool canSave;
         protected bool canClose;
@@ -566,12 +565,13 @@ namespace Welnotec.Designers.Common
         }
 
         /// <summary>
-        /// Ends a save that reached the server: the designer is clean again and afterSave runs on
-        /// the UI thread.
+        /// Ends a save that reached the server (called off the UI thread): the save comment goes to
+        /// the element's history, the designer is clean again and afterSave runs on the UI thread.
         /// </summary>
         protected void CompleteSave(string elementId, string comment, Action afterSave)
         {
-            log.LogDebug(this, string.Format("Saved {0}: {1}", elementId, comment));
+            if (!string.IsNullOrWhiteSpace(comment))
+                SilverServices.CommentService.AddQuickComment(SilverServices.Context, elementId, comment);
             IsDirty = false;
             if (afterSave != null)
                 SilverDispatcher.Send(afterSave);
