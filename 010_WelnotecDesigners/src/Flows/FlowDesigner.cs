@@ -895,6 +895,10 @@ namespace Welnotec.Designers.Flows {
 				// Coordinates and sizes are truncated to int for the service call, so 10.9 becomes
 				// 10.
 				var createdComponent = client.AddStepWithAdditionalInfo(SilverServices.Context, flowSessionId, info.StepConfigNodes, info.StepConfigId, (int)info.X, (int)info.Y, (int)info.Width, (int)info.Height, info.AdditionalData);
+				if (!string.IsNullOrWhiteSpace(info.StepName) && createdComponent.StepDisplayData != null) {
+					createdComponent.StepDisplayData.StepName = info.StepName;
+					client.SetStepDisplayData(SilverServices.Context, flowSessionId, new[] { createdComponent.StepDisplayData });
+				}
 				// For a step placed on a link, the old connection is removed only after the new
 				// step exists, so a failed add leaves the original link in place.
 				if (!string.IsNullOrWhiteSpace(info.LinkToReplaceId)) {
@@ -980,6 +984,8 @@ namespace Welnotec.Designers.Flows {
 			public string LinkToStepId { get; set; }
 			public int LinkToStepPort { get; set; }
 			public StepCreationInfo AdditionalData { get; set; }
+			/// <summary>Replaces the step's default name when set (the name typed in quick add).</summary>
+			public string StepName { get; set; }
 			public FlowStepCreateInformation() {
 				LinkToStepPort = -1;
 			}

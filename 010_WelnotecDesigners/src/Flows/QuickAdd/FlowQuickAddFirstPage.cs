@@ -71,16 +71,22 @@ namespace Welnotec.Designers.Flows.QuickAdd
 		}
 
 		/// <summary>
-		/// The step is the one of the node the view belongs to, or else the tree's selected node.
-		/// It is created off the UI thread; the host then goes on with the button.
+		/// The step is the one of the node the view belongs to, or else the tree's selected node,
+		/// named as typed in the node's name box (its default name when the box is empty). It is
+		/// created off the UI thread; the host then goes on with the button.
 		/// </summary>
 		public override void Submit(string button, UIElement view)
 		{
-			FlowStepToolboxInformation information = GetStepInformation(view);
+			object nodeData = GetNodeData(view);
+			IFlowStepInformationNode stepNode = nodeData as IFlowStepInformationNode;
+			FlowStepToolboxInformation information = stepNode == null ? null : stepNode.Information;
 			if (information == null || information.ItemType != FlowStepToolboxItemType.Step) return;
 
 			FlowDesigner designer = this.context.Designer.GetProvidedStuff<FlowDesigner>();
 			if (designer == null) return;
+
+			IFlowStepNameOverrideNode namedNode = nodeData as IFlowStepNameOverrideNode;
+			this.context.StepName = namedNode == null ? null : namedNode.OverrideName;
 
 			FlowDesigner.FlowStepCreateInformation info = new FlowDesigner.FlowStepCreateInformation()
 			{
@@ -91,7 +97,8 @@ namespace Welnotec.Designers.Flows.QuickAdd
 				LinkFromStepId = this.context.FromStepId,
 				LinkFromStepPath = this.context.FromStepPath,
 				LinkFromStepPort = this.context.FromStepPort,
-				AdditionalData = information.AdditionalData
+				AdditionalData = information.AdditionalData,
+				StepName = this.context.StepName
 			};
 			FlowQuickAddContext quickAddContext = this.context;
 			SilverDispatcher.StartSafeThread(() =>
@@ -108,14 +115,13 @@ namespace Welnotec.Designers.Flows.QuickAdd
 			});
 		}
 
-		private FlowStepToolboxInformation GetStepInformation(UIElement view)
+		private object GetNodeData(UIElement view)
 		{
 			DependencyObject current = view;
 			while (current != null && !(current is SilverNode))
 				current = System.Windows.Media.VisualTreeHelper.GetParent(current);
 			SilverNode node = (current as SilverNode) ?? this.tree.SelectedNode;
-			IFlowStepInformationNode stepNode = node == null ? null : node.NodeData as IFlowStepInformationNode;
-			return stepNode == null ? null : stepNode.Information;
+			return node == null ? null : node.NodeData;
 		}
 
 		public void Dispose()
