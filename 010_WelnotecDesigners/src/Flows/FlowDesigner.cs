@@ -237,7 +237,7 @@ namespace Welnotec.Designers.Flows {
 									// Opens the quick-add page as if the user were dragging a
 									// connection from the empty path, 200 units to the right of
 									// the step.
-									connector.FakeQuickAddConnection(emptyPath, new GlobalPoint(designer, new Point(currentParent.DisplayData.X + 200, currentParent.DisplayData.Y)), new FlowQuickAddFirstPage(true));
+									connector.FakeQuickAddConnection(emptyPath, new GlobalPoint(designer, new Point(currentParent.DisplayData.X + 200, currentParent.DisplayData.Y)), new FlowQuickAddFirstPage());
 									// Stops only the walk of the current step; the break exits the
 									// while loop so one quick-add prompt is shown at most.
 									break;

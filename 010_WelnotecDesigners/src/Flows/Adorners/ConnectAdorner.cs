@@ -127,13 +127,13 @@ namespace Welnotec.Designers.Flows.Adorners
 			if (target != null && target.First != null)
 				this.designer.AddFlowComponentLink(this.component, fromPort.Id, path.Label, target.First, target.Second);
 			else
-				this.OpenQuickAdd(path.Label, fromPort.Id, args.CurrentPosition, new FlowQuickAddFirstPage(false));
+				this.OpenQuickAdd(path.Label, fromPort.Id, args.CurrentPosition, new FlowQuickAddFirstPage());
 		}
 
 		private void OnQuickAddClick(LoosePath path, FlowComponentPort fromPort)
 		{
 			if (path == null) return;
-			this.OpenQuickAdd(path.Label, fromPort.Id, new GlobalPoint(this.designer, new Point(this.component.DisplayData.X + 200, this.component.DisplayData.Y)), new FlowQuickAddFirstPage(false));
+			this.OpenQuickAdd(path.Label, fromPort.Id, new GlobalPoint(this.designer, new Point(this.component.DisplayData.X + 200, this.component.DisplayData.Y)), new FlowQuickAddFirstPage());
 		}
 
 		/// <summary>
@@ -143,7 +143,7 @@ namespace Welnotec.Designers.Flows.Adorners
 		public void FakeQuickAddConnection(string pathName, GlobalPoint target, IQuickAddStep firstPage)
 		{
 			FlowComponentPort port = this.component.ConnectionPoints.FirstOrDefault(p => p != null && p.AllowOutbound);
-			this.OpenQuickAdd(pathName, port == null ? 0 : port.Id, target, firstPage ?? new FlowQuickAddFirstPage(false));
+			this.OpenQuickAdd(pathName, port == null ? 0 : port.Id, target, firstPage ?? new FlowQuickAddFirstPage());
 		}
 
 		private void OpenQuickAdd(string pathName, int fromPort, GlobalPoint target, IQuickAddStep firstPage)

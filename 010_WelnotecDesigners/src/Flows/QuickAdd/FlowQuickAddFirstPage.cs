@@ -24,10 +24,8 @@ namespace Welnotec.Designers.Flows.QuickAdd
 		private readonly TextBox searchBox;
 		private IQuickAddToolboxModel model;
 
-		/// <param name="autoShown">True when the designer opened quick add by itself (an unconnected path of a new flow).</param>
-		public FlowQuickAddFirstPage(bool autoShown)
+		public FlowQuickAddFirstPage()
 		{
-			this.AutoShown = autoShown;
 			this.searchBox = new TextBox();
 			this.searchBox.KeyUp += (s, e) => { if (e.Key == System.Windows.Input.Key.Enter) this.Search(this.searchBox.Text); };
 			this.tree = new SilverTree();
@@ -35,12 +33,6 @@ namespace Welnotec.Designers.Flows.QuickAdd
 			this.Content = new DockPanel { LastChildFill = true, Children = { this.searchBox, this.tree } };
 			this.IsValid = true;
 		}
-
-		public FlowQuickAddFirstPage() : this(false)
-		{
-		}
-
-		public bool AutoShown { get; private set; }
 
 		protected override void Reset()
 		{
