@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using NorbeTix.UI.Providers;
 using NorbeTix.UI.Themes;
 using Welnotec.Designers.Rules.Containers;
 using Welnotec.Designers.Rules.Models;
@@ -138,10 +139,14 @@ namespace Welnotec.Designers.Rules.TruthTable
 		}
 
 		/// <summary>
-		/// The row result is edited through the first cell's step.
+		/// The row result is edited through the first cell's step; the designer's property editor
+		/// shows the row's own edit context meanwhile.
 		/// </summary>
 		private void OnResultLabelClick(RuleBuilderItemText source)
 		{
+			RuleDesigner designer = this.grid.GetProvidedStuff<RuleDesigner>();
+			if (designer != null && this.row != null)
+				designer.SetContextBuilder(new TruthTableRowContextBuilder(this.model.RuleSessionId, this.row.Id));
 			TruthTableCell first = this.Cells.FirstOrDefault(c => Grid.GetColumn(c) == 0);
 			if (first != null && first.Step != null)
 				first.OnLabelClick(source, true);
