@@ -51,7 +51,6 @@ namespace Welnotec.Designers.Common
 
         private const int ThumbnailSize = 150;
 
-        private readonly Log log = new Log(typeof(DesignerContext));
         protected readonly IDictionary<string, string> parameters;
         protected bool canSave;
         protected bool canClose;
@@ -60,12 +59,14 @@ namespace Welnotec.Designers.Common
         private bool isBusy;
         private string windowTitle;
         private string validationNotificationBusId;
+        private string historyFolderId;
         private readonly List<IPageView> pageViews = new List<IPageView>();
         private readonly Queue<IBackgroundWorkItem> workItems = new Queue<IBackgroundWorkItem>();
         private bool workerRunning;
         private IBackgroundWorkItem currentWorkItem;
         private readonly List<IDisposable> cleanupItems = new List<IDisposable>();
         private ContextBuilder pendingContextBuilder;
+        private readonly List<Action<ContextEditor>> pendingEditorActions = new List<Action<ContextEditor>>();
         private ContextEditor contextEditor;
         private SidebarMessages sidebarMessages;
         private readonly List<SidebarItem> sidebarItems = new List<SidebarItem>();
@@ -179,6 +180,7 @@ namespace Welnotec.Designers.Common
         protected void InitializePageViews(IBackgroundWorker worker, string folderId, string historyFolderId, ElementRegistration registration)
         {
             worker.ShowMessage("Loading pages");
+            this.historyFolderId = historyFolderId;
             pageViews.Clear();
             if (!string.IsNullOrWhiteSpace(folderId))
             {
@@ -203,6 +205,13 @@ namespace Welnotec.Designers.Common
                 sidebarItems.AddRange(BuildPrimarySidebarGroupItems());
                 sidebarItems.AddRange(BuildSecondarySidebarGroupItems());
                 sidebarMessages = sidebarItems.OfType<SidebarMessages>().FirstOrDefault();
+                // Dragging a toolbox node reports to the designer, which drops it on its surface.
+                foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
+                {
+                    toolbox.ToolboxTree.DragStart += (s, e) => ToolboxNodeDragStart(e.NodeModel, e.GetCurrentLocation(this));
+                    toolbox.ToolboxTree.DragMove += (s, e) => ToolboxNodeDragMove(e.GetCurrentLocation(this));
+                    toolbox.ToolboxTree.DragEnd += (s, e) => ToolboxNodeDragEnd(e.GetCurrentLocation(this));
+                }
                 if (initializeToolbox)
                     foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
                         toolbox.Initialize(() => ToolboxModel);
@@ -251,6 +260,9 @@ namespace Welnotec.Designers.Common
         private void OnContextEditorCreated(ContextEditor editor)
         {
             contextEditor = editor;
+            foreach (Action<ContextEditor> action in pendingEditorActions)
+                action(editor);
+            pendingEditorActions.Clear();
             if (pendingContextBuilder != null)
                 editor.SetContextBuilder(pendingContextBuilder);
         }
@@ -295,6 +307,20 @@ namespace Welnotec.Designers.Common
         public ContextEditor ContextEditor
         {
             get { return contextEditor; }
+        }
+
+        /// <summary>
+        /// Runs the action on the property editor (on the UI thread); kept until the editor exists
+        /// when called early, such as while the designer initializes.
+        /// </summary>
+        protected internal void WithContextEditor(Action<ContextEditor> action)
+        {
+            if (!SilverDispatcher.IsOnUIThread)
+                SilverDispatcher.Send(() => WithContextEditor(action));
+            else if (contextEditor != null)
+                action(contextEditor);
+            else
+                pendingEditorActions.Add(action);
         }
 
         /// <summary>
@@ -539,12 +565,13 @@ namespace Welnotec.Designers.Common
         }
 
         /// <summary>
-        /// Ends a save that reached the server: the designer is clean again and afterSave runs on
-        /// the UI thread.
+        /// Ends a save that reached the server (called off the UI thread): the save comment goes to
+        /// the element's history, the designer is clean again and afterSave runs on the UI thread.
         /// </summary>
         protected void CompleteSave(string elementId, string comment, Action afterSave)
         {
-            log.LogDebug(this, string.Format("Saved {0}: {1}", elementId, comment));
+            if (!string.IsNullOrWhiteSpace(comment))
+                SilverServices.CommentService.AddQuickComment(SilverServices.Context, elementId, comment);
             IsDirty = false;
             if (afterSave != null)
                 SilverDispatcher.Send(afterSave);
