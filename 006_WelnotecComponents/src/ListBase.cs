@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using NorbeTix.UI;
+using NorbeTix.UI.Controls;
 using NorbeTix.UI.Core.FormDesignerModel;
 using DecisionsFramework;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
@@ -40,10 +42,40 @@ namespace Welnotec.Components
         private string[] requiredOnOutputs;
         private string[] optionalOnOutputs;
         private string[] outcomePaths;
+        private bool consuming;
 
         protected ListBase(Size defaultSize)
             : base(defaultSize)
         {
+        }
+
+        /// <summary>
+        /// At run time a selection the user makes raises ValueChanged and SelectionChanged to the
+        /// form, so the rules it triggers run.
+        /// </summary>
+        public override void Initialize()
+        {
+            base.Initialize();
+            if (!IsInRuntimeMode)
+                return;
+            var selector = TypedContent as Selector;
+            if (selector != null)
+            {
+                selector.SelectionChanged -= OnSelectionChanged;
+                selector.SelectionChanged += OnSelectionChanged;
+            }
+            var combo = TypedContent as SilverComboBox;
+            if (combo != null)
+            {
+                combo.SelectionChanged -= OnSelectionChanged;
+                combo.SelectionChanged += OnSelectionChanged;
+            }
+        }
+
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!consuming)
+                SilverFormEvents.RaiseSilverFormEvents(this, SilverFormEvents.ValueChanged, SilverFormEvents.SelectionChanged);
         }
 
         /// <summary>
@@ -263,22 +295,20 @@ namespace Welnotec.Components
 
         public virtual OutcomeScenarioData[] OutcomeScenarios
         {
-            get
-            {
-                if (Type == null || string.IsNullOrWhiteSpace(SelectedItemDataName))
-                    return new OutcomeScenarioData[0];
-                var required = RequiredOnOutputs ?? new string[0];
-                var optional = (OptionalOnOutputs ?? new string[0]).Except(required);
-                return required.Select(path => new OutcomeScenarioData(path, new[] { new DataDescription(Type, SelectedItemDataName, !IsSingleSelect, true, false) }))
-                    .Concat(optional.Select(path => new OutcomeScenarioData(path, new[] { new DataDescription(Type, SelectedItemDataName, !IsSingleSelect, true, true) })))
-                    .ToArray();
-            }
+            get { return ListOutputs.GetOutcomeScenarios(Type, SelectedItemDataName, !IsSingleSelect, RequiredOnOutputs, OptionalOnOutputs); }
         }
 
         /// <summary>
         /// Fills the list from the static items or the bound list, then selects the default items.
         /// </summary>
         public virtual void ConsumeData(IDictionary<string, object> data)
+        {
+            consuming = true;
+            try { FillFrom(data); }
+            finally { consuming = false; }
+        }
+
+        private void FillFrom(IDictionary<string, object> data)
         {
             Tuple<string, object>[] source;
             object value;
