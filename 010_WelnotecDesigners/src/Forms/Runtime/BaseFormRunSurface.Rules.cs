@@ -10,9 +10,8 @@ namespace Welnotec.Designers.Forms.Runtime
     public abstract partial class BaseFormRunSurface
     {
         /// <summary>
-        /// Picks the form's rules to run and runs them on a background thread. At startup (no
-        /// component) these are the visibility rules, the data flows and the custom rules marked
-        /// to run when the form shows; afterwards the rules whose triggers name the component.
+        /// Picks the form's rules to run (FormRuleHandlerFactory.RulesToRun) and runs them on a
+        /// background thread, asking only the producers whose data the rules read.
         /// </summary>
         private void CheckRulesToBeRun(ISilverFormComponent component, SilverFormEvent[] events, bool isStartup)
         {
@@ -25,30 +24,20 @@ namespace Welnotec.Designers.Forms.Runtime
                 .Concat(DataFlows ?? new FormDataFlow[0])
                 .Concat(OutcomeRuleGroups ?? new FormOutcomeRuleGroup[0]);
 
-            IFormRule[] toRun = rules.Where(r => r != null && (isStartup ? RunsAtStartup(r) : (r.Triggers ?? new string[0]).Contains(componentName))).ToArray();
+            // "Run Rules On Change": the custom rules the component names run when its value changes
+            // (a file upload tells of a new file as a selection change).
+            string[] onValueChange = component is IRuntimeValidationRulesProvider
+                && (events ?? new SilverFormEvent[0]).Any(e => e != null && (e.ValueChanged || e.Equals(SilverFormEvents.SelectionChanged)))
+                ? ((IRuntimeValidationRulesProvider)component).RunCustomRulesOnValueChange : null;
+
+            IFormRule[] toRun = FormRuleHandlerFactory.RulesToRun(rules, componentName, onValueChange, isStartup);
             if (toRun.Length == 0)
                 return;
 
             IFormRuleHandler[] handlers = toRun.Select(FormRuleHandlerFactory.GetHandler).ToArray();
-
-            // Only the producers whose controls the rules read are asked for their data.
-            HashSet<string> inputNames = new HashSet<string>(handlers
-                .SelectMany(h => h.Inputs ?? new FormCustomRuleInput[0])
-                .Where(i => i != null && !string.IsNullOrWhiteSpace(i.FormInputName))
-                .Select(i => i.FormInputName));
-            ISilverFormDataProducer[] involvedProducers = this.producers
-                .Where(p => p is ISilverFormComponent && inputNames.Contains(((ISilverFormComponent)p).ComponentName))
-                .ToArray();
+            ISilverFormDataProducer[] involvedProducers = FormRuleHandlerFactory.InvolvedProducers(this.producers, handlers);
 
             SilverDispatcher.StartSafeThread(() => ProcessFormRules(involvedProducers, handlers));
-        }
-
-        private static bool RunsAtStartup(IFormRule rule)
-        {
-            FormCustomRule custom = rule as FormCustomRule;
-            if (custom != null)
-                return custom.ProcessOnFormShow;
-            return rule is FormVisibilityRule || rule is FormDataFlow;
         }
     }
 }

@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using DecisionsFramework;
+using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Utilities;
+using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
+
+[assembly: InternalsVisibleTo("Welnotec.Designer.Tests")]
 
 namespace Welnotec.Designers.Forms.Runtime {
     internal static class FormRuleHandlerFactory {
@@ -20,6 +25,39 @@ namespace Welnotec.Designers.Forms.Runtime {
                 return new OutcomeRuleHandler((FormOutcomeRuleGroup)rule);
             else
                 throw new InvalidOperationException(string.Format("Unknow form rule type: '{0}'.", rule.GetType().Name));
+        }
+
+        /// <summary>
+        /// At startup (no component): the visibility rules, the data flows marked Run at Startup
+        /// and the custom rules marked to run when the form shows. Afterwards: the rules whose
+        /// triggers name the component, and the custom rules named in onValueChange.
+        /// </summary>
+        internal static IFormRule[] RulesToRun(IEnumerable<IFormRule> rules, string componentName, string[] onValueChange, bool isStartup) {
+            return rules.Where(r => r != null && (isStartup ? RunsAtStartup(r)
+                : (r.Triggers ?? new string[0]).Contains(componentName)
+                    || (r is FormCustomRule && (onValueChange ?? new string[0]).Contains(((FormCustomRule)r).RuleName)))).ToArray();
+        }
+
+        private static bool RunsAtStartup(IFormRule rule) {
+            if (rule is FormCustomRule)
+                return ((FormCustomRule)rule).ProcessOnFormShow;
+            if (rule is FormDataFlow)
+                return ((FormDataFlow)rule).RunAtStartup;
+            return rule is FormVisibilityRule;
+        }
+
+        /// <summary>
+        /// The producers whose outputs carry the control data (FormDataName) that the rules'
+        /// inputs read; the form's input data needs no producer.
+        /// </summary>
+        internal static ISilverFormDataProducer[] InvolvedProducers(IEnumerable<ISilverFormDataProducer> producers, IFormRuleHandler[] handlers) {
+            HashSet<string> dataNames = new HashSet<string>(handlers
+                .SelectMany(h => h.Inputs ?? new FormCustomRuleInput[0])
+                .Where(i => i != null && i.InputType == FormCustomRuleInputType.FormData && !string.IsNullOrWhiteSpace(i.FormDataName))
+                .Select(i => i.FormDataName));
+            return producers.Where(p => (p.OutcomeScenarios ?? new OutcomeScenarioData[0])
+                .Any(s => s != null && (s.OutputData ?? new DataDescription[0]).Any(dd => dd != null && dataNames.Contains(dd.Name))))
+                .ToArray();
         }
 
         /// <summary>
