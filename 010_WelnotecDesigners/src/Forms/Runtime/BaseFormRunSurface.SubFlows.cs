@@ -11,7 +11,8 @@ namespace Welnotec.Designers.Forms.Runtime
     {
         /// <summary>
         /// Gathers the form's current data on a background thread and hands the given inputs, as
-        /// data pairs named like the inputs, to the callback (a sub flow started from a form control).
+        /// data pairs named like the inputs, to the callback on the UI thread (a sub flow started
+        /// from a form control opens its window there).
         /// </summary>
         public void GetInputData(FormCustomRuleInput[] inputs, Action<DataPair[]> callback)
         {
@@ -21,7 +22,7 @@ namespace Welnotec.Designers.Forms.Runtime
             SilverDispatcher.StartSafeThread(() =>
             {
                 var formData = this.GetFormData(this.producers.ToArray(), true, true);
-                callback(BaseFormRuleHandler.GetInputData(formData, inputs ?? new FormCustomRuleInput[0]));
+                SilverDispatcher.Send(callback, BaseFormRuleHandler.GetInputData(formData, inputs ?? new FormCustomRuleInput[0]));
             });
         }
 
