@@ -1014,7 +1014,9 @@ namespace Welnotec.Designers.Forms.Runtime
                 else
                     validationAdorner = validationAdorners[component.ComponentId];
 
-                validationAdorner.HasErrors = issues.Any(vi => vi.Level == BreakLevel.Break);
+                // Any issue but a warning is marked as an error, whatever its level (missing
+                // required data is Fatal, a failed rule run Error, a failed rule its own level).
+                validationAdorner.HasErrors = issues.Any(vi => vi.Level != BreakLevel.Warning);
                 validationAdorner.HasWarnings = issues.Any(vi => vi.Level == BreakLevel.Warning);
 
                 // A new handler pair is added every time issues change for an existing adorner, so
