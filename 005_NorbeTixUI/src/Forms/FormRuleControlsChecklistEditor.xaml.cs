@@ -18,7 +18,7 @@ namespace NorbeTix.UI.Forms
 		/// Defaults to true when the editor configuration gives no bool value, so only data
 		/// producers are listed unless configured otherwise.
 		/// </summary>
-		private bool showOnlyDataProviders = true;
+		protected bool showOnlyDataProviders = true;
 		public FormRuleControlsChecklistEditor()
 		{
 			InitializeComponent();
