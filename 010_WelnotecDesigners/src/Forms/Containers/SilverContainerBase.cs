@@ -13,8 +13,9 @@ namespace Welnotec.Designers.Forms.Containers
 {
     /// <summary>
     /// Base of the form layout containers (canvas, split panels, wizard): keeps the children's
-    /// Container link, raises ComponentAdded/ComponentRemoved, and saves and reads the children
-    /// listed in ChildrenInfo under the keys "child_count" and "child_{i}_type/_body".
+    /// Container link, raises ComponentAdded/ComponentRemoved (its own and, passed up, its nested
+    /// containers'), and saves and reads the children listed in ChildrenInfo under the keys
+    /// "child_count" and "child_{i}_type/_body".
     /// </summary>
     public abstract class SilverContainerBase : SilverFormComponentBase, ISilverFormContainer
     {
@@ -46,9 +47,31 @@ namespace Welnotec.Designers.Forms.Containers
                 return false;
 
             child.Container = this;
+            ISilverFormContainer nested = child as ISilverFormContainer;
+            if (nested != null)
+            {
+                // A nested container's additions and removals are passed up under its own sender,
+                // so the surface, which listens to the root only, hears of them at any depth.
+                nested.ComponentAdded -= OnNestedComponentAdded;
+                nested.ComponentAdded += OnNestedComponentAdded;
+                nested.ComponentRemoved -= OnNestedComponentRemoved;
+                nested.ComponentRemoved += OnNestedComponentRemoved;
+            }
             if (ComponentAdded != null)
                 ComponentAdded(this, new SilverFormContainerEventArgs(child));
             return true;
+        }
+
+        private void OnNestedComponentAdded(ISilverFormContainer sender, SilverFormContainerEventArgs args)
+        {
+            if (ComponentAdded != null)
+                ComponentAdded(sender, args);
+        }
+
+        private void OnNestedComponentRemoved(ISilverFormContainer sender, SilverFormContainerEventArgs args)
+        {
+            if (ComponentRemoved != null)
+                ComponentRemoved(sender, args);
         }
 
         /// <summary>
@@ -66,6 +89,12 @@ namespace Welnotec.Designers.Forms.Containers
 
             if (child.Container == this)
                 child.Container = null;
+            ISilverFormContainer nested = child as ISilverFormContainer;
+            if (nested != null)
+            {
+                nested.ComponentAdded -= OnNestedComponentAdded;
+                nested.ComponentRemoved -= OnNestedComponentRemoved;
+            }
             if (ComponentRemoved != null)
                 ComponentRemoved(this, new SilverFormContainerEventArgs(child));
         }
