@@ -60,6 +60,9 @@ namespace Welnotec.Designers.Forms.Toolbox
             {
                 FrameworkElement element = Activator.CreateInstance(componentType) as FrameworkElement;
                 PropertyInfo dataName = componentType.GetProperty("DataName", BindingFlags.Public | BindingFlags.Instance);
+                // A label shows its DataName only with "Text from Data Name" on.
+                if (element is SilverLabel)
+                    ((SilverLabel)element).DataNameRequired = true;
                 if (element != null && dataName != null && dataName.CanWrite)
                     dataName.SetValue(element, dataPath, null);
                 return element;
