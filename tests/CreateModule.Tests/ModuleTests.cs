@@ -43,10 +43,15 @@ namespace CreateModule.Tests
                 Assert.Equal(Environment.MachineName, (string)module.Element("CompiledOnServer"));
                 Assert.True(DateTime.Now - (DateTime)module.Element("CompiledOnDate") < TimeSpan.FromMinutes(10));
 
-                XElement component = XElement.Parse(Read(zip, "SilverlightDlls/Components.xml")).Element("SilverComponent");
-                Assert.Equal("Greeting Box", (string)component.Element("Name"));
-                Assert.Equal("Acme", (string)component.Element("Category"));
-                Assert.StartsWith("Acme.SL.GreetingBox, Acme.SL", (string)component.Element("ClassName"));
+                var components = XElement.Parse(Read(zip, "SilverlightDlls/Components.xml")).Elements("SilverComponent")
+                    .ToDictionary(c => (string)c.Element("Type"));
+                Assert.Equal(2, components.Count);
+                Assert.Equal("Greeting Box", (string)components["FormComponent"].Element("Name"));
+                Assert.Equal("Acme", (string)components["FormComponent"].Element("Category"));
+                Assert.StartsWith("Acme.SL.GreetingBox, Acme.SL", (string)components["FormComponent"].Element("ClassName"));
+                Assert.Equal("Greeting Part", (string)components["SilverPart"].Element("Name"));
+                Assert.Equal("Acme", (string)components["SilverPart"].Element("Category"));
+                Assert.StartsWith("Acme.SL.GreetingPart, Acme.SL", (string)components["SilverPart"].Element("ClassName"));
             }
         }
 
