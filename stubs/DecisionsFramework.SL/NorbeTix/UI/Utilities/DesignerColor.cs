@@ -1,7 +1,7 @@
 // Value classes of the client's NorbeTix.UI.Utilities namespace that data classes of the framework's client
 // assembly (DecisionsFramework.SL) carry: CellTemplateStyle's Border/Background are DesignerColor and its
 // TextAttributes a LabelAttributes. They must therefore live in this assembly, below the client; the
-// namespace stays the one the client code names. (Written by the client-part helper; moved here.)
+// namespace stays the one the client code names.
 using System;
 using System.Linq;
 using DecisionsFramework.ServiceLayer.Services.Theme;

@@ -1,5 +1,5 @@
 // Value class of the client's NorbeTix.UI.Utilities namespace carried by the framework's CellTemplateStyle
-// (TextAttributes), so it lives in this assembly, below the client. (Written by the client-part helper; moved here.)
+// (TextAttributes), so it lives in this assembly, below the client.
 namespace NorbeTix.UI.Utilities
 {
 	/// <summary>
