@@ -106,15 +106,6 @@ namespace C1.Silverlight.RichTextBox
             return document.ContentStart;
         }
 
-        /// <summary>Raises ClipboardPasting; true when a handler took over the paste.</summary>
-        public bool OnClipboardPasting()
-        {
-            ClipboardEventArgs args = new ClipboardEventArgs();
-            if (ClipboardPasting != null)
-                ClipboardPasting(this, args);
-            return args.Handled;
-        }
-
         private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1RichTextBox box = (C1RichTextBox)d;

@@ -1,5 +1,5 @@
 // Stands in for ComponentOne's C1.Silverlight.RichTextBox HTML filter: the HTML node classes and the conversion
-// events that let callers replace how a node or element is converted. The stand-in raises them only when asked to.
+// events that let callers replace how a node or element is converted. The stand-in converts plainly and raises none.
 using System;
 using System.Collections.Generic;
 using C1.Silverlight.RichTextBox.Documents;
@@ -106,27 +106,5 @@ namespace C1.Silverlight.RichTextBox
         public event EventHandler<ConvertingHtmlNodeEventArgs> ConvertingHtmlNode;
         public event EventHandler<ConvertingTextElementEventArgs> ConvertingTextElement;
         public event EventHandler<ConvertedTextElementEventArgs> ConvertedTextElement;
-
-        /// <summary>Raises ConvertingHtmlNode; true when a handler took over the node.</summary>
-        public bool OnConvertingHtmlNode(ConvertingHtmlNodeEventArgs e)
-        {
-            if (ConvertingHtmlNode != null)
-                ConvertingHtmlNode(this, e);
-            return e.Handled;
-        }
-
-        /// <summary>Raises ConvertingTextElement; true when a handler took over the element.</summary>
-        public bool OnConvertingTextElement(ConvertingTextElementEventArgs e)
-        {
-            if (ConvertingTextElement != null)
-                ConvertingTextElement(this, e);
-            return e.Handled;
-        }
-
-        public void OnConvertedTextElement(ConvertedTextElementEventArgs e)
-        {
-            if (ConvertedTextElement != null)
-                ConvertedTextElement(this, e);
-        }
     }
 }

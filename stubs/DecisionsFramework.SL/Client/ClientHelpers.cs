@@ -1,7 +1,6 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): client-side helpers the
 // application sets up at start: the culture the user interface runs in, the resolver of user-defined data
 // types, and the client-side part of approval chains.
-using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using DecisionsFramework.Utilities;
@@ -32,14 +31,11 @@ namespace DecisionsFramework.Client
         }
     }
 
-    /// <summary>Keeps the metadata of user-defined data types the client has looked up, by type name.</summary>
+    /// <summary>Resolves user-defined data types for the client; the stand-in looks none up, so it keeps nothing to forget.</summary>
     public partial class DefinedTypeMetadataResolver : IDefinedTypeResolver
     {
-        private readonly Dictionary<string, object> metadata = new Dictionary<string, object>();
-
         public void Invalidate(string typeName)
         {
-            lock (metadata) metadata.Remove(typeName ?? string.Empty);
         }
     }
 
