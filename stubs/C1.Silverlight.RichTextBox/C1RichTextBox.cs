@@ -1,6 +1,9 @@
 // Stands in for ComponentOne's C1.Silverlight.RichTextBox.C1RichTextBox editor control. It holds the HTML and text it is
-// given, a document tree, a selection and the settings; it neither parses HTML nor lays out or draws anything.
+// given, a document tree that follows the HTML plainly (a paragraph of text per block), a selection and the settings;
+// it neither lays out nor draws anything.
 using System;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -31,7 +34,6 @@ namespace C1.Silverlight.RichTextBox
 
         public C1RichTextBox()
         {
-            document.Children.Add(new C1Paragraph());
             selection = new C1TextRange(document.ContentStart, document.ContentStart);
         }
 
@@ -109,8 +111,30 @@ namespace C1.Silverlight.RichTextBox
         private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1RichTextBox box = (C1RichTextBox)d;
+            if (e.Property == HtmlProperty)
+                box.LoadHtml((string)e.NewValue);
             if (box.TextChanged != null)
                 box.TextChanged(box, new C1TextChangedEventArgs());
+        }
+
+        /// <summary>
+        /// Rebuilds the document from the HTML: each block (paragraph, div, heading, list item, table row or
+        /// line break) with text becomes a paragraph holding that text; HTML without text leaves no blocks.
+        /// </summary>
+        private void LoadHtml(string html)
+        {
+            document.Children.Clear();
+            string body = Regex.Replace(html ?? string.Empty, @"<(head|style|script)\b.*?</\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            foreach (string block in Regex.Split(body, @"<\s*/?\s*(?:p|div|h[1-6]|li|tr|br)\b[^>]*>", RegexOptions.IgnoreCase))
+            {
+                string text = Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(block, "<[^>]*>", string.Empty)), @"\s+", " ").Trim();
+                if (text.Length == 0)
+                    continue;
+                C1Paragraph paragraph = new C1Paragraph();
+                paragraph.Inlines.Add(new C1Run { Text = text });
+                document.Blocks.Add(paragraph);
+            }
+            selection = new C1TextRange(document.ContentStart, document.ContentStart);
         }
     }
 
