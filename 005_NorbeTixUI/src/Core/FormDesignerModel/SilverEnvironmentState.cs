@@ -11,11 +11,11 @@ namespace NorbeTix.UI.Core.FormDesignerModel
         Unknown,
 		Design,
 		Runtime,
-		/// <summary>
-		/// Shown in a portal page view.
-		/// </summary>
-		PageView = 3,
 		Preview = 4,
+		/// <summary>
+		/// Shown in a portal page view: pages show in the preview surface, so this is Preview.
+		/// </summary>
+		PageView = Preview,
 		RunTime = Runtime
 	}
 }
