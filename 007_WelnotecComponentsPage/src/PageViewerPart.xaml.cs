@@ -230,7 +230,8 @@ namespace Welnotec.Components.Page
         }
         private void GetPageDataAndLoadView(string folderID, string pageID)
         {
-            LocalServicesHelper.DesignerService.ShowPageData(this.pageHolder, folderID, pageID);
+            // Runs on the worker thread from GetData; the page's surface is built on the UI thread.
+            SilverDispatcher.Send(() => LocalServicesHelper.DesignerService.ShowPageData(this.pageHolder, folderID, pageID));
         }
 
         #endregion
