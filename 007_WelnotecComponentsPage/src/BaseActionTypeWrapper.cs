@@ -64,9 +64,9 @@ namespace Welnotec.Components.Page {
 	    {
             get
             {
-                // BaseAction keeps the action's own style; Label and Image map directly, and any
-                // other override type shows both image and label.
-                return (Override == null || !Override.OverrideDisplayInfo || Override.OverridedType == ActionButtonOverrideType.KeepOriginal) ? ((GroupAction != null) ? GroupAction.Action.DisplayType : Action.DisplayType) : ((Override.OverridedType == ActionButtonOverrideType.Primary) ? ActionDisplayType.Label : ((Override.OverridedType == ActionButtonOverrideType.Secondary) ? ActionDisplayType.Image : ActionDisplayType.ImageAndLabel));
+                // KeepOriginal keeps the action's own style; Primary makes a primary button, and any
+                // other override type a secondary one showing both image and label.
+                return (Override == null || !Override.OverrideDisplayInfo || Override.OverridedType == ActionButtonOverrideType.KeepOriginal) ? ((GroupAction != null) ? GroupAction.Action.DisplayType : Action.DisplayType) : ((Override.OverridedType == ActionButtonOverrideType.Primary) ? ActionDisplayType.Primary : ActionDisplayType.ImageAndLabel);
             }
 	    }
     }
