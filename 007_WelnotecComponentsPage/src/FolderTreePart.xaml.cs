@@ -22,17 +22,17 @@ namespace Welnotec.Components.Page
         {
             base.InitializePart(context);
 
-            // In the designer the tree shows a bare root node and ignores input;
-            // otherwise it loads the dummy root and expands every node.
-            if ((this.EnvironmentState & (NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Design
-                | NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Unknown)) != 0)
+            // At run time and in preview the tree shows the real folders from a bare root node;
+            // otherwise (the designer) it loads the dummy root, expands every node and ignores input.
+            if ((this.EnvironmentState & (NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Runtime
+                | NorbeTix.UI.Core.FormDesignerModel.SilverEnvironmentState.Preview)) != 0)
             {
-                this.LayoutRoot.IsHitTestVisible = false;
                 // The root node is built from an empty id with the "[root]" label.
                 this.tree.RootModelNode = new FolderNodeModel(string.Empty, "[root]");
             }
             else
             {
+                this.LayoutRoot.IsHitTestVisible = false;
                 this.tree.RootModelNode = new FolderDummyRootNode();
                 this.tree.ExpandAll();
             }
