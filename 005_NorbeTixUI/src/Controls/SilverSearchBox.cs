@@ -57,6 +57,14 @@ namespace NorbeTix.UI.Controls
 			set { this.textBox.Text = value; }
 		}
 
+		/// <summary>
+		/// The text field, under which suggestions are shown.
+		/// </summary>
+		internal TextBox TextBox
+		{
+			get { return this.textBox; }
+		}
+
 		public event EventHandler<SearchEventArgs> Search;
 		public event EventHandler<SearchEventArgs> SearchButtonClick;
 		public event EventHandler Clear;

@@ -110,7 +110,8 @@ namespace NorbeTix.UI.Controls
 
 		private static void OnAttachedSuggestionBoxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			TextBox box = d as TextBox;
+			// A search box is attached through its text field.
+			TextBox box = d is SilverSearchBox ? ((SilverSearchBox)d).TextBox : d as TextBox;
 			if (box == null)
 				return;
 			SilverSuggestionBox old = e.OldValue as SilverSuggestionBox;
