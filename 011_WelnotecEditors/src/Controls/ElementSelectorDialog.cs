@@ -102,7 +102,9 @@ namespace Welnotec.Editors.Controls
                     true, // Always show the favorites node.
                     true, // Always show empty folders
                     Owner.ElementRegistrationTypes,
-                    Owner.Query);
+                    // The picker's behaviour narrows the tree as it does the Create dialog.
+                    string.IsNullOrEmpty(Owner.ElementRegistrationBehavior) ? Owner.Query
+                        : new IntersectFilter { FilterList = new[] { Owner.Query, new ElementBehaviorTypeFilter { BehaviorTypeName = Owner.ElementRegistrationBehavior } } });
             }
         }
 

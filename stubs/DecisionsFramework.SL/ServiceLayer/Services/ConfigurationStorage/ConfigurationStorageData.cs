@@ -27,6 +27,12 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
     {
         public string SubElementType { get; set; }
     }
+
+    /// <summary>Selects registrations whose element has the behaviour of the named type.</summary>
+    public partial class ElementBehaviorTypeFilter : BaseElementRegistrationFilter
+    {
+        public string BehaviorTypeName { get; set; }
+    }
 }
 
 namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
