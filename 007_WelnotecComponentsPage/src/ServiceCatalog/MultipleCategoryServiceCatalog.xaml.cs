@@ -18,6 +18,8 @@ using DecisionsFramework.ServiceLayer;
 using NorbeTix.UI.LocalServices;
 using System.ComponentModel;
 using Welnotec.Editors;
+using DecisionsFramework.Data.ORMapper;
+using DecisionsFramework.ServiceLayer.Services.ServiceCatalog;
 
 namespace Welnotec.Components.Page.ServiceCatalog
 {
@@ -99,6 +101,9 @@ namespace Welnotec.Components.Page.ServiceCatalog
         }
 
         SubFolderViewData[] subFolders;
+
+        /// <summary>The catalog items of each category, loaded with the categories.</summary>
+        Dictionary<SubFolderViewData, ServiceCatalogItem[]> catalogItems = new Dictionary<SubFolderViewData, ServiceCatalogItem[]>();
         #endregion
 
         #region SilverPart
@@ -167,6 +172,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
                     // The field is written on the worker thread and read later by Bind on the
                     // dispatcher; a missing catalog folder leaves an empty array, never null.
                     this.subFolders = data != null ? data.SubFolders : new SubFolderViewData[0];
+                    this.catalogItems = this.subFolders.Distinct().ToDictionary(folder => folder, folder => LoadCatalogItems(folder.FolderId));
                 },
                 delegate(System.ComponentModel.RunWorkerCompletedEventArgs args)
                 {
@@ -260,6 +266,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
                             panel.Tag = this.subFolders[folderIndex];
                             panel.Margin = new Thickness(5, 5, 2, 2);
                             panel.UseOldStyle = this.UseOldStyle;
+                            panel.ShowCatalogItems(ItemsOf(this.subFolders[folderIndex]));
                         }
                         else
                         {
@@ -268,6 +275,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
                             panel.MinWidth = 300;
                             panel.Tag = this.subFolders[folderIndex];
                             panel.UseOldStyle = this.UseOldStyle;
+                            panel.ShowCatalogItems(ItemsOf(this.subFolders[folderIndex]));
                             panel.UseCompactStyle = true;
                             panel.SetValue(NameProperty, string.Format("pnl_{0}", tmpLengthCalc));
                         }
@@ -311,9 +319,28 @@ namespace Welnotec.Components.Page.ServiceCatalog
                     panel.MinWidth = 300;
                     panel.Tag = subFolders[i];
                     panel.UseOldStyle = this.UseOldStyle;
+                    panel.ShowCatalogItems(ItemsOf(subFolders[i]));
                     stackServiceCatalog.Children.Add(panel);
                 }                             
             }
+        }
+
+        /// <summary>
+        /// The catalog items of a category folder, loaded as the workflow catalog loads them: the
+        /// folder's item headers, then each item (with its icon). Runs on the worker.
+        /// </summary>
+        private static ServiceCatalogItem[] LoadCatalogItems(string folderId)
+        {
+            return (SilverServices.ServiceCatalogService.GetHeadersForCatalogItems(SilverServices.Context, folderId) ?? new EntityHeaderData[0])
+                .Select(header => SilverServices.ServiceCatalogService.GetByID(SilverServices.Context, header.Id))
+                .Where(item => item != null)
+                .ToArray();
+        }
+
+        private ServiceCatalogItem[] ItemsOf(SubFolderViewData category)
+        {
+            ServiceCatalogItem[] items;
+            return catalogItems.TryGetValue(category, out items) ? items : new ServiceCatalogItem[0];
         }
 
         /// <summary>
