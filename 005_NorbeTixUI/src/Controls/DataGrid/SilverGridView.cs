@@ -32,11 +32,6 @@ namespace NorbeTix.UI.Controls.DataGrid
 		private bool mouseOperationInProgress;
 		private string styleKey;
 
-		public SilverGridView()
-		{
-			CanEditColumns = true;
-		}
-
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		/// <summary>
@@ -152,11 +147,6 @@ namespace NorbeTix.UI.Controls.DataGrid
 				OnPropertyChanged("HideSelection");
 			}
 		}
-
-		/// <summary>
-		/// Whether the user may edit or delete columns through the column menu.
-		/// </summary>
-		public bool CanEditColumns { get; set; }
 
 		/// <summary>
 		/// True between a mouse press on the grid and its release.
