@@ -36,7 +36,8 @@ namespace Welnotec.Components.Editors
             {
                 ShowOkCancelButtons = true,
                 HideFirstLevel = true,
-                EditorType = PropertyEditorType.SimpleProperties
+                EditorType = PropertyEditorType.SimpleProperties,
+                AcceptedEditType = EditCompleteType.Complete
             };
 
             Content = editor;

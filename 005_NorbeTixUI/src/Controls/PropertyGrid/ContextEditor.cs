@@ -33,6 +33,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public PropertyEditorType EditorType { get; set; }
 
 		/// <summary>
+		/// How an accepted edit is reported to the context (OK unless the host's context listens
+		/// for another type, as the row dialogs do for Complete).
+		/// </summary>
+		public EditCompleteType AcceptedEditType { get; set; } = EditCompleteType.OK;
+
+		/// <summary>
 		/// How the edit ended: true accepted, false cancelled, null not ended.
 		/// </summary>
 		public bool? DialogResult { get; set; }
@@ -54,8 +60,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public event EventHandler EditedContextGotDirty;
 
 		/// <summary>
-		/// Ends the edit: the context is told how it ended (an accepted edit, OK, is submitted to
-		/// it; a cancelled one is not) and its AfterEditComplete handlers hear it; then
+		/// Ends the edit: the context is told how it ended (an accepted edit, AcceptedEditType, is
+		/// submitted to it; a cancelled one is not) and its AfterEditComplete handlers hear it; then
 		/// EditComplete is raised.
 		/// </summary>
 		public void EndEdit(bool confirmed)
@@ -70,12 +76,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				{
 					SilverDispatcher.StartThread(() =>
 					{
-						context.EditComplete(EditCompleteType.OK);
+						context.EditComplete(this.AcceptedEditType);
 						SilverDispatcher.Send(this.OnEditComplete);
 					});
 					return;
 				}
-				context.EditComplete(EditCompleteType.OK);
+				context.EditComplete(this.AcceptedEditType);
 			}
 			else if (context != null)
 				context.EditComplete(EditCompleteType.Cancel);
