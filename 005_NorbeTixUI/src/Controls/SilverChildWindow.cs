@@ -136,9 +136,7 @@ namespace NorbeTix.UI.Controls
 			this.window.CanMaximize = this.CanMaximize;
 			this.window.CanClose = this.CanClose && this.HasCloseButton;
 			this.window.LayerGroupId = KnownSilverLayerGroups.DialogLayers;
-			SilverWindow movable = this.window as SilverWindow;
-			if (movable != null)
-				movable.CanMove = this.CanMove;
+			this.window.CanMove = this.CanMove;
 			this.window.Show();
 		}
 

@@ -12,7 +12,6 @@ namespace NorbeTix.UI.Dialogs
 	/// </summary>
 	public class MessageDialogBase : UserControl
 	{
-		private readonly TextBlock titleText = new TextBlock();
 		private readonly TextBlock messageText = new TextBlock();
 		private readonly TextBlock iconText = new TextBlock();
 		private readonly StackPanel buttonsPanel = new StackPanel();
@@ -21,8 +20,6 @@ namespace NorbeTix.UI.Dialogs
 
 		public MessageDialogBase()
 		{
-			this.titleText.FontWeight = FontWeights.Bold;
-			this.titleText.Margin = new Thickness(5);
 			this.messageText.TextWrapping = TextWrapping.Wrap;
 			this.messageText.Margin = new Thickness(5);
 			this.iconText.Margin = new Thickness(5);
@@ -36,7 +33,6 @@ namespace NorbeTix.UI.Dialogs
 			body.Children.Add(this.messageText);
 
 			StackPanel root = new StackPanel { MinWidth = 250, MaxWidth = 600 };
-			root.Children.Add(this.titleText);
 			root.Children.Add(body);
 			root.Children.Add(this.buttonsPanel);
 			this.Content = root;
@@ -58,15 +54,13 @@ namespace NorbeTix.UI.Dialogs
 
 		public MessageDialogButton MessageDialogResult { get; set; }
 
+		/// <summary>
+		/// The title, shown on the window's frame.
+		/// </summary>
 		public string Title
 		{
-			get { return this.titleText.Text; }
-			set
-			{
-				this.titleText.Text = value;
-				this.titleText.Visibility = string.IsNullOrEmpty(value) ? Visibility.Collapsed : Visibility.Visible;
-				this.Window.Title = value;
-			}
+			get { return this.Window.Title; }
+			set { this.Window.Title = value; }
 		}
 
 		public string Message
@@ -119,14 +113,12 @@ namespace NorbeTix.UI.Dialogs
 				button.Click += this.OnButtonClick;
 				this.buttonsPanel.Children.Add(button);
 			}
-			// Until a button is pressed the result is the first offered one.
+			// Until a button is pressed the result is the last offered one (Cancel or No where
+			// offered), which closing the window by its close button answers.
 			foreach (MessageDialogButton flag in Enum.GetValues(typeof(MessageDialogButton)))
 			{
 				if ((this.buttons & flag) == flag && ((int)flag & ((int)flag - 1)) == 0)
-				{
 					this.MessageDialogResult = flag;
-					break;
-				}
 			}
 		}
 

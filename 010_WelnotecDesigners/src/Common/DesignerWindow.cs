@@ -52,7 +52,9 @@ namespace Welnotec.Designers.Common
     {
         public Rect ArrangeContent(FrameworkElement content, Size finalSize)
         {
-            return new Rect(new Point(0, 0), finalSize);
+            Rect r = new Rect(new Point(0, 0), finalSize);
+            content.Arrange(r);
+            return r;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace NorbeTix.UI.Controls.Layers
 {
 	/// <summary>
 	/// A layer shown above the application: an optional overlay covering everything below, and the
-	/// content, placed by the layout strategy (centred without one). Show hands the layer to the
+	/// content (in its frame, for windows), placed by the layout strategy (centred without one). Show hands the layer to the
 	/// layer manager (the root visual) under LayerGroupId; Close takes it away again.
 	/// </summary>
 	public class SilverLayer : Panel
@@ -17,6 +17,7 @@ namespace NorbeTix.UI.Controls.Layers
 		private static readonly Brush OverlayFill = new SolidColorBrush(Color.FromArgb(0x40, 0, 0, 0));
 		private readonly Rectangle overlay = new Rectangle();
 		private FrameworkElement content;
+		private FrameworkElement presenter;
 		private bool showOverlay = true;
 		private bool autoClose;
 
@@ -38,12 +39,22 @@ namespace NorbeTix.UI.Controls.Layers
 			{
 				if (this.content == value)
 					return;
-				if (this.content != null)
-					this.Children.Remove(this.content);
+				if (this.presenter != null)
+					this.Children.Remove(this.presenter);
 				this.content = value;
-				if (this.content != null)
-					this.Children.Add(this.content);
+				this.presenter = this.Frame(value);
+				if (this.presenter != null)
+					this.Children.Add(this.presenter);
 			}
+		}
+
+		/// <summary>
+		/// The element laid out for the content: the content itself, or a frame around it (null
+		/// without content).
+		/// </summary>
+		protected virtual FrameworkElement Frame(FrameworkElement content)
+		{
+			return content;
 		}
 
 		/// <summary>
@@ -131,7 +142,7 @@ namespace NorbeTix.UI.Controls.Layers
 		private void OnRootMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			DependencyObject source = e.OriginalSource as DependencyObject;
-			while (source != null && source != this.content)
+			while (source != null && source != this.presenter)
 				source = VisualTreeHelper.GetParent(source) ?? (source is FrameworkElement ? ((FrameworkElement)source).Parent : null);
 			if (source == null)
 				this.Close(e.OriginalSource);
@@ -233,24 +244,24 @@ namespace NorbeTix.UI.Controls.Layers
 		protected override Size MeasureOverride(Size availableSize)
 		{
 			this.overlay.Measure(availableSize);
-			if (this.content != null)
-				this.content.Measure(availableSize);
-			double width = double.IsInfinity(availableSize.Width) ? (this.content == null ? 0 : this.content.DesiredSize.Width) : availableSize.Width;
-			double height = double.IsInfinity(availableSize.Height) ? (this.content == null ? 0 : this.content.DesiredSize.Height) : availableSize.Height;
+			if (this.presenter != null)
+				this.presenter.Measure(availableSize);
+			double width = double.IsInfinity(availableSize.Width) ? (this.presenter == null ? 0 : this.presenter.DesiredSize.Width) : availableSize.Width;
+			double height = double.IsInfinity(availableSize.Height) ? (this.presenter == null ? 0 : this.presenter.DesiredSize.Height) : availableSize.Height;
 			return new Size(width, height);
 		}
 
 		protected override Size ArrangeOverride(Size finalSize)
 		{
 			this.overlay.Arrange(new Rect(new Point(0, 0), finalSize));
-			if (this.content != null)
+			if (this.presenter != null)
 			{
 				if (this.LayoutStrategy != null)
-					this.LayoutStrategy.ArrangeContent(this.content, finalSize);
+					this.LayoutStrategy.ArrangeContent(this.presenter, finalSize);
 				else
 				{
-					Size desired = this.content.DesiredSize;
-					this.content.Arrange(new Rect(Math.Max(0, (finalSize.Width - desired.Width) / 2), Math.Max(0, (finalSize.Height - desired.Height) / 2), desired.Width, desired.Height));
+					Size desired = this.presenter.DesiredSize;
+					this.presenter.Arrange(new Rect(Math.Max(0, (finalSize.Width - desired.Width) / 2), Math.Max(0, (finalSize.Height - desired.Height) / 2), desired.Width, desired.Height));
 				}
 			}
 			return finalSize;

@@ -15,8 +15,6 @@ namespace NorbeTix.UI.Controls.Layers
 			this.LayerGroupId = KnownSilverLayerGroups.WindowLayers;
 		}
 
-		public bool CanMove { get; set; }
-
 		public SilverWindowContent GetProvidedStuff()
 		{
 			return new SilverWindowContent(this);
@@ -42,7 +40,10 @@ namespace NorbeTix.UI.Controls.Layers
 				window.WindowState = SilverWindowState.Normal;
 		}
 
-		private static SilverWindowBase FindWindow(DependencyObject element)
+		/// <summary>
+		/// The window that shows the element (the nearest above it).
+		/// </summary>
+		internal static SilverWindowBase FindWindow(DependencyObject element)
 		{
 			while (element != null && !(element is SilverWindowBase))
 				element = VisualTreeHelper.GetParent(element) ?? (element is FrameworkElement ? ((FrameworkElement)element).Parent : null);

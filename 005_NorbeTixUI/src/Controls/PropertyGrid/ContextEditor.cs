@@ -11,8 +11,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// <summary>
 	/// Edits the context a ContextBuilder makes: once the builder reports it, a property grid for
 	/// it is shown. Enter accepts (submitting the context) and Escape cancels the edit
-	/// (DialogResult true / false); then EditComplete is raised and a window showing the editor is
-	/// closed. Changes to the context are reported by EditedContextGotDirty.
+	/// (DialogResult true / false); then EditComplete is raised and the window or dialog whose
+	/// content the editor is closes with that result. Changes to the context are reported by EditedContextGotDirty.
 	/// </summary>
 	public partial class ContextEditor : ContentControl
 	{
@@ -137,9 +137,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		{
 			if (this.EditComplete != null)
 				this.EditComplete(this, EventArgs.Empty);
-			NorbeTix.UI.Controls.Layers.SilverWindowBase window = System.Windows.Media.VisualTreeHelper.GetParent(this) as NorbeTix.UI.Controls.Layers.SilverWindowBase;
+			ISilverWindow window = this.Parent as SilverChildWindow;
+			if (window == null)
+			{
+				NorbeTix.UI.Controls.Layers.SilverWindowBase layer = NorbeTix.UI.Controls.Layers.SilverWindow.FindWindow(this);
+				window = layer != null && layer.Content == this ? layer : null;
+			}
 			if (window != null)
-				window.Close();
+				window.Close(this.DialogResult);
 		}
 	}
 }
