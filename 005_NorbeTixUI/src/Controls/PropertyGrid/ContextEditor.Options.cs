@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using DecisionsFramework;
 using DecisionsFramework.Design.Properties;
+using DecisionsFramework.SL;
+using NorbeTix.UI.Providers;
 
 namespace NorbeTix.UI.Controls.PropertyGrid
 {
@@ -49,8 +51,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public bool DisplayFirstLevelAsWizard { get; set; }
 
 		/// <summary>
-		/// Whether object editors are offered beside the properties (the hosts that edit single
-		/// values turn this off).
+		/// Whether object editors are offered beside the properties: the edited context's object
+		/// editors show as links above them, each opening its editor on the context (the hosts that
+		/// edit single values turn this off).
 		/// </summary>
 		public bool DisplayObjectEditors { get; set; } = true;
 
@@ -99,7 +102,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		private void ShowContext(IContextProvider current)
 		{
 			FrameworkElement view = this.WithSearch(this.WrapForView(current), this.CreateContextView(this.WrapForView(current)));
-			this.ShowView(view);
+			this.ShowView(this.WithObjectEditors(current, view));
 			this.RaiseContextCreated(current);
 		}
 
@@ -120,6 +123,35 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			}
 			view.IsEnabled = !this.IsReadOnly;
 			return view;
+		}
+
+		/// <summary>
+		/// The context's object editors are read off the UI thread (a remote context asks the
+		/// server) and added as links above the view once known.
+		/// </summary>
+		private FrameworkElement WithObjectEditors(IContextProvider current, FrameworkElement view)
+		{
+			if (!this.DisplayObjectEditors)
+				return view;
+			StackPanel links = new StackPanel { Orientation = Orientation.Horizontal };
+			SilverDispatcher.StartSafeThread(() =>
+			{
+				EditorInformation[] editors = current.GetObjectEditors().Editors ?? new EditorInformation[0];
+				SilverDispatcher.Send(() =>
+				{
+					foreach (EditorInformation information in editors)
+					{
+						HyperlinkButton link = new HyperlinkButton { Content = information.Name, Margin = new Thickness(4, 2, 4, 2) };
+						link.Click += (s, e) => NorbeTix.UI.Core.ObjectEditorHelper.Execute(information, this.GetProvidedStuff<NorbeTix.UI.Contexts.ISilverContext>(), current);
+						links.Children.Add(link);
+					}
+				});
+			});
+			DockPanel panel = new DockPanel();
+			DockPanel.SetDock(links, Dock.Top);
+			panel.Children.Add(links);
+			panel.Children.Add(view);
+			return panel;
 		}
 
 		private void ShowView(FrameworkElement view)

@@ -9,13 +9,13 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 {
 	/// <summary>
 	/// Shows the editor of a property grid node beside or above the property's label, as the
-	/// editor's LabelPlacement asks. The editor is the class the node's EditorClassName names,
+	/// editor's LabelPlacement asks (always above it in an embedded grid, labelAbove). The editor is the class the node's EditorClassName names,
 	/// resolved through EditorFactory. A context popup the editor asks for is shown as a context
 	/// editor in an OK/Cancel dialog, and its end is handed back to the editor.
 	/// </summary>
 	public class EditorHost : ContentControl
 	{
-		public EditorHost(IEditorHostNode node)
+		public EditorHost(IEditorHostNode node, bool labelAbove = false)
 		{
 			this.Node = node;
 			this.IsTabStop = false;
@@ -23,7 +23,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			this.Editor = CreateEditor(node.NodeInformation.PropertyNode.EditorClassName);
 			this.Editor.ContextPopup += this.OnEditorContextPopup;
 			this.Editor.Initialize(node.ContextProvider, node.NodeInformation);
-			this.Content = this.Layout((UIElement)this.Editor, this.Editor.LabelPlacement);
+			PropertyEditorLabelPlacement placement = this.Editor.LabelPlacement;
+			this.Content = this.Layout((UIElement)this.Editor, labelAbove && placement != PropertyEditorLabelPlacement.None ? PropertyEditorLabelPlacement.Top : placement);
 			node.SetEditor(this);
 		}
 

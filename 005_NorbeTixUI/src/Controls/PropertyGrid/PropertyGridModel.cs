@@ -26,9 +26,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		}
 
 		/// <summary>
-		/// The grid is embedded in another editor (its editors take less room).
+		/// The grid is embedded in another editor: its editors take less room, with their labels
+		/// above them rather than beside them.
 		/// </summary>
-		public bool IsEmbedded { get; set; }
+		public bool IsEmbedded
+		{
+			get { return this.Model.IsEmbedded; }
+			set { this.Model.IsEmbedded = value; }
+		}
 	}
 
 	/// <summary>
@@ -49,6 +54,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public IContextProvider ContextProvider { get; private set; }
 
 		public string[] Path { get; private set; }
+
+		/// <summary>
+		/// Whether the nodes belong to an embedded grid (handed on to the nodes made here).
+		/// </summary>
+		public bool IsEmbedded { get; set; }
 
 		public ISilverNodeModel[] Nodes
 		{
@@ -98,8 +108,10 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		{
 			string[] path = this.Path.Concat(new[] { node.Name }).ToArray();
 			if (node is ContextPropertyNode)
-				return new ContextPropertyNodeModel(this.ContextProvider, path, (ContextPropertyNode)node);
-			return new ContextCategoryNodeModel(this.ContextProvider, path, node);
+				return new ContextPropertyNodeModel(this.ContextProvider, path, (ContextPropertyNode)node) { IsEmbedded = this.IsEmbedded };
+			ContextCategoryNodeModel category = new ContextCategoryNodeModel(this.ContextProvider, path, node);
+			category.Model.IsEmbedded = this.IsEmbedded;
+			return category;
 		}
 
 		/// <summary>
@@ -211,6 +223,11 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public PropertyNodeInformation NodeInformation { get; private set; }
 
 		/// <summary>
+		/// The property is shown in an embedded grid: its editor's label goes above it.
+		/// </summary>
+		public bool IsEmbedded { get; set; }
+
+		/// <summary>
 		/// The host of the property's editor (set by the host when the view makes it).
 		/// </summary>
 		public EditorHost Editor { get; private set; }
@@ -236,7 +253,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		/// </summary>
 		public void SetView(System.Windows.UIElement element)
 		{
-			((System.Windows.Controls.ContentControl)element).Content = new EditorHost(this);
+			((System.Windows.Controls.ContentControl)element).Content = new EditorHost(this, this.IsEmbedded);
 		}
 
 		public void NodeRemoved()
