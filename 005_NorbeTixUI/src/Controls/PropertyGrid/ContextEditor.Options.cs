@@ -10,8 +10,8 @@ using NorbeTix.UI.Providers;
 namespace NorbeTix.UI.Controls.PropertyGrid
 {
 	/// <summary>
-	/// How the context is shown: as a property tree (without its top level group when
-	/// HideFirstLevel) or, with DisplayFirstLevelAsWizard, as wizard steps; with
+	/// How the context is shown: in the view its EditorType names (ContextEditor.Views) or, with
+	/// DisplayFirstLevelAsWizard, as wizard steps; with
 	/// ShowOkCancelButtons, OK and Cancel below it end the edit.
 	/// </summary>
 	public partial class ContextEditor : NorbeTix.UI.Providers.IProviderContainer
@@ -65,21 +65,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			List<ValidationIssue> issues = new List<ValidationIssue>();
 			IContextProvider current = this.Context;
 			if (current != null)
-				CollectIssues(current, new string[0], current.GetRootNodes(), issues);
+				VisitProperties(current, new string[0], current.GetRootNodes(), true, (path, node) => issues.AddRange((current.GetInvalidReasons(path) ?? new ValidationIssue[0]).Where(i => i != null)));
 			return issues.ToArray();
-		}
-
-		private static void CollectIssues(IContextProvider provider, string[] parentPath, ContextNode[] nodes, List<ValidationIssue> issues)
-		{
-			foreach (ContextNode node in nodes ?? new ContextNode[0])
-			{
-				if (node == null)
-					continue;
-				string[] path = parentPath.Concat(new[] { node.Name }).ToArray();
-				if (node is ContextPropertyNode)
-					issues.AddRange((provider.GetInvalidReasons(path) ?? new ValidationIssue[0]).Where(i => i != null));
-				CollectIssues(provider, path, provider.GetChildrenNodes(path), issues);
-			}
 		}
 
 		/// <summary>
@@ -116,11 +103,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				view = wizard;
 			}
 			else
-			{
-				PropertyGridTree grid = new PropertyGridTree { HideTopLevelGroup = this.HideFirstLevel };
-				grid.Initialize(null, current, null);
-				view = grid;
-			}
+				view = this.CreateTypedView(current);
 			view.IsEnabled = !this.IsReadOnly;
 			return view;
 		}
