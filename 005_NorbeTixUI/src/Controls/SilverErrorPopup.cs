@@ -84,7 +84,8 @@ namespace NorbeTix.UI.Controls
 		{
 			if (this.window != null)
 				return;
-			this.window = new SilverWindowBase(this) { Title = this.Title, LayerGroupId = KnownSilverLayerGroups.DialogLayers, CanMaximize = false };
+			// The popup shows its own title and close button, so the window has no frame.
+			this.window = new SilverWindowBase(this) { LayerGroupId = KnownSilverLayerGroups.DialogLayers, CanMaximize = false, CanClose = false };
 			this.window.Show();
 		}
 

@@ -36,8 +36,6 @@ namespace NorbeTix.UI.Controls.Workers
 		public void SetWindowTitle(string title)
 		{
 			this.Title = title;
-			if (this.window != null)
-				this.window.Title = title;
 		}
 
 		/// <summary>
@@ -113,7 +111,8 @@ namespace NorbeTix.UI.Controls.Workers
 		{
 			if (this.window != null)
 				return;
-			this.window = new SilverWindowBase(this.ui) { Title = this.Title, CanClose = false, CanResize = false, CanMaximize = false, ShowOverlay = this.modal, LayerGroupId = KnownSilverLayerGroups.DialogLayers };
+			// The progress view shows its own title and close button, so the window has no frame.
+			this.window = new SilverWindowBase(this.ui) { CanClose = false, CanResize = false, CanMaximize = false, ShowOverlay = this.modal, LayerGroupId = KnownSilverLayerGroups.DialogLayers };
 			this.window.Show();
 		}
 
