@@ -12,7 +12,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// Edits the context a ContextBuilder makes: once the builder reports it, a property grid for
 	/// it is shown. Enter accepts (submitting the context) and Escape cancels the edit
 	/// (DialogResult true / false); then EditComplete is raised and the window or dialog whose
-	/// content the editor is closes with that result. Changes to the context are reported by EditedContextGotDirty.
+	/// content the editor is closes with that result. Changes to the context are reported by
+	/// EditedContextGotDirty.
 	/// </summary>
 	public partial class ContextEditor : ContentControl
 	{
