@@ -4,12 +4,14 @@ using System.Windows;
 using System.Windows.Controls;
 using DecisionsFramework;
 using DecisionsFramework.Design.Properties;
+using DecisionsFramework.SL;
+using NorbeTix.UI.Providers;
 
 namespace NorbeTix.UI.Controls.PropertyGrid
 {
 	/// <summary>
-	/// How the context is shown: as a property tree (without its top level group when
-	/// HideFirstLevel) or, with DisplayFirstLevelAsWizard, as wizard steps; with
+	/// How the context is shown: in the view its EditorType names (ContextEditor.Views) or, with
+	/// DisplayFirstLevelAsWizard, as wizard steps; with
 	/// ShowOkCancelButtons, OK and Cancel below it end the edit.
 	/// </summary>
 	public partial class ContextEditor : NorbeTix.UI.Providers.IProviderContainer
@@ -49,8 +51,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public bool DisplayFirstLevelAsWizard { get; set; }
 
 		/// <summary>
-		/// Whether object editors are offered beside the properties (the hosts that edit single
-		/// values turn this off).
+		/// Whether object editors are offered beside the properties: the edited context's object
+		/// editors show as links above them, each opening its editor on the context (the hosts that
+		/// edit single values turn this off).
 		/// </summary>
 		public bool DisplayObjectEditors { get; set; } = true;
 
@@ -62,21 +65,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			List<ValidationIssue> issues = new List<ValidationIssue>();
 			IContextProvider current = this.Context;
 			if (current != null)
-				CollectIssues(current, new string[0], current.GetRootNodes(), issues);
+				VisitProperties(current, new string[0], current.GetRootNodes(), true, (path, node) => issues.AddRange((current.GetInvalidReasons(path) ?? new ValidationIssue[0]).Where(i => i != null)));
 			return issues.ToArray();
-		}
-
-		private static void CollectIssues(IContextProvider provider, string[] parentPath, ContextNode[] nodes, List<ValidationIssue> issues)
-		{
-			foreach (ContextNode node in nodes ?? new ContextNode[0])
-			{
-				if (node == null)
-					continue;
-				string[] path = parentPath.Concat(new[] { node.Name }).ToArray();
-				if (node is ContextPropertyNode)
-					issues.AddRange((provider.GetInvalidReasons(path) ?? new ValidationIssue[0]).Where(i => i != null));
-				CollectIssues(provider, path, provider.GetChildrenNodes(path), issues);
-			}
 		}
 
 		/// <summary>
@@ -99,7 +89,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		private void ShowContext(IContextProvider current)
 		{
 			FrameworkElement view = this.WithSearch(this.WrapForView(current), this.CreateContextView(this.WrapForView(current)));
-			this.ShowView(view);
+			this.ShowView(this.WithObjectEditors(current, view));
 			this.RaiseContextCreated(current);
 		}
 
@@ -113,13 +103,38 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				view = wizard;
 			}
 			else
-			{
-				PropertyGridTree grid = new PropertyGridTree { HideTopLevelGroup = this.HideFirstLevel };
-				grid.Initialize(null, current, null);
-				view = grid;
-			}
+				view = this.CreateTypedView(current);
 			view.IsEnabled = !this.IsReadOnly;
 			return view;
+		}
+
+		/// <summary>
+		/// The context's object editors are read off the UI thread (a remote context asks the
+		/// server) and added as links above the view once known.
+		/// </summary>
+		private FrameworkElement WithObjectEditors(IContextProvider current, FrameworkElement view)
+		{
+			if (!this.DisplayObjectEditors)
+				return view;
+			StackPanel links = new StackPanel { Orientation = Orientation.Horizontal };
+			SilverDispatcher.StartSafeThread(() =>
+			{
+				EditorInformation[] editors = current.GetObjectEditors().Editors ?? new EditorInformation[0];
+				SilverDispatcher.Send(() =>
+				{
+					foreach (EditorInformation information in editors)
+					{
+						HyperlinkButton link = new HyperlinkButton { Content = information.Name, Margin = new Thickness(4, 2, 4, 2) };
+						link.Click += (s, e) => NorbeTix.UI.Core.ObjectEditorHelper.Execute(information, this.GetProvidedStuff<NorbeTix.UI.Contexts.ISilverContext>(), current);
+						links.Children.Add(link);
+					}
+				});
+			});
+			DockPanel panel = new DockPanel();
+			DockPanel.SetDock(links, Dock.Top);
+			panel.Children.Add(links);
+			panel.Children.Add(view);
+			return panel;
 		}
 
 		private void ShowView(FrameworkElement view)

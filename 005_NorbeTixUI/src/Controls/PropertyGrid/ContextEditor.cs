@@ -11,8 +11,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// <summary>
 	/// Edits the context a ContextBuilder makes: once the builder reports it, a property grid for
 	/// it is shown. Enter accepts (submitting the context) and Escape cancels the edit
-	/// (DialogResult true / false); then EditComplete is raised and a window showing the editor is
-	/// closed. Changes to the context are reported by EditedContextGotDirty.
+	/// (DialogResult true / false); then EditComplete is raised and the window or dialog whose
+	/// content the editor is closes with that result. Changes to the context are reported by
+	/// EditedContextGotDirty.
 	/// </summary>
 	public partial class ContextEditor : ContentControl
 	{
@@ -31,6 +32,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		}
 
 		public PropertyEditorType EditorType { get; set; }
+
+		/// <summary>
+		/// How an accepted edit is reported to the context (OK unless the host's context listens
+		/// for another type, as the row dialogs do for Complete).
+		/// </summary>
+		public EditCompleteType AcceptedEditType { get; set; } = EditCompleteType.OK;
 
 		/// <summary>
 		/// How the edit ended: true accepted, false cancelled, null not ended.
@@ -54,8 +61,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		public event EventHandler EditedContextGotDirty;
 
 		/// <summary>
-		/// Ends the edit: the context is told how it ended (an accepted edit, OK, is submitted to
-		/// it; a cancelled one is not) and its AfterEditComplete handlers hear it; then
+		/// Ends the edit: the context is told how it ended (an accepted edit, AcceptedEditType, is
+		/// submitted to it; a cancelled one is not) and its AfterEditComplete handlers hear it; then
 		/// EditComplete is raised.
 		/// </summary>
 		public void EndEdit(bool confirmed)
@@ -70,12 +77,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				{
 					SilverDispatcher.StartThread(() =>
 					{
-						context.EditComplete(EditCompleteType.OK);
+						context.EditComplete(this.AcceptedEditType);
 						SilverDispatcher.Send(this.OnEditComplete);
 					});
 					return;
 				}
-				context.EditComplete(EditCompleteType.OK);
+				context.EditComplete(this.AcceptedEditType);
 			}
 			else if (context != null)
 				context.EditComplete(EditCompleteType.Cancel);
@@ -131,9 +138,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		{
 			if (this.EditComplete != null)
 				this.EditComplete(this, EventArgs.Empty);
-			NorbeTix.UI.Controls.Layers.SilverWindowBase window = System.Windows.Media.VisualTreeHelper.GetParent(this) as NorbeTix.UI.Controls.Layers.SilverWindowBase;
+			ISilverWindow window = this.Parent as SilverChildWindow;
+			if (window == null)
+			{
+				NorbeTix.UI.Controls.Layers.SilverWindowBase layer = NorbeTix.UI.Controls.Layers.SilverWindow.FindWindow(this);
+				window = layer != null && layer.Content == this ? layer : null;
+			}
 			if (window != null)
-				window.Close();
+				window.Close(this.DialogResult);
 		}
 	}
 }
