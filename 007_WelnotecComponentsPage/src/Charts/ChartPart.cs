@@ -172,7 +172,7 @@ namespace Welnotec.Components.Page.Charts
             else
                 contextInfo.LoadReportViewInfoAsync(0);
 
-            output = contextInfo.ReportViewContext == null ? null : contextInfo.ReportViewContext.MatrixOutput;
+            output = chartSource.OutputOf(contextInfo.ReportViewContext);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace Welnotec.Components.Page.Charts
             SetIsBusy(false);
 
             if (output != null)
-                chartHost.Setup(new NorbeTix.UI.Controls.Charting.ChartSource(output));
+                chartHost.Setup(new NorbeTix.UI.Controls.Charting.ChartSource(output), chartSource.SeriesNames(), chartSource.DefaultSeries);
             else if (contextInfo != null)
                 chartHost.Setup(contextInfo.RowCount);
             chartHost.DrawChart();
