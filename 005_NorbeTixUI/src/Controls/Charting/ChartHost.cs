@@ -21,7 +21,18 @@ namespace NorbeTix.UI.Controls.Charting
 			{ ChartType.CountersChart, "Counters" },
 			{ ChartType.GaugeChart, "Gauge" },
 			{ ChartType.Pie, "Pie" },
-			{ ChartType.Doughnut, "Doughnut" }
+			{ ChartType.Doughnut, "Doughnut" },
+			{ ChartType.BarChart, "Bars" },
+			{ ChartType.SimpleBarChart, "Simple Bars" },
+			{ ChartType.StackedBarChart, "Stacked Bars" },
+			{ ChartType.MixedBarChart, "Mixed Bars" },
+			{ ChartType.WinLossChart, "Win/Loss Bars" },
+			{ ChartType.BulletChart, "Bullets" },
+			{ ChartType.ColumnChart, "Columns" },
+			{ ChartType.LineChart, "Lines" },
+			{ ChartType.AreaChart, "Areas" },
+			{ ChartType.DotChart, "Dots" },
+			{ ChartType.BubbleChart, "Bubbles" }
 		};
 
 		private readonly Grid area = new Grid();
@@ -107,7 +118,7 @@ namespace NorbeTix.UI.Controls.Charting
 				case ChartType.Doughnut:
 					return new PieChart();
 				default:
-					return null;
+					return type == ChartType.Table ? null : new SeriesChart();
 			}
 		}
 
@@ -127,12 +138,21 @@ namespace NorbeTix.UI.Controls.Charting
 		/// </summary>
 		public void Setup(ChartSource source)
 		{
+			this.Setup(source, null, null);
+		}
+
+		/// <summary>
+		/// As Setup(source), reading only the given series (all when null), with defaultSeries
+		/// (the source's first when null) for a single series chart.
+		/// </summary>
+		public void Setup(ChartSource source, IEnumerable<string> seriesNames, string defaultSeries)
+		{
 			if (source == null || this.chart == null)
 				return;
-			Dictionary<string, List<AggregatedDataItem>> items = source.GetItems(new string[0]);
+			Dictionary<string, List<AggregatedDataItem>> items = seriesNames == null ? source.GetItems(new string[0]) : source.GetItems(new string[0], seriesNames);
 			if (this.chart is IChartSingleSeries)
 			{
-				string series = source.GetDefaultSeries();
+				string series = defaultSeries ?? source.GetDefaultSeries();
 				List<AggregatedDataItem> values;
 				((IChartSingleSeries)this.chart).DataSource = series != null && items.TryGetValue(series, out values) ? values : items.Values.FirstOrDefault();
 			}
@@ -155,6 +175,18 @@ namespace NorbeTix.UI.Controls.Charting
 				return;
 			this.chart.BuildChartElements();
 			this.chart.Show(this.area);
+		}
+
+		/// <summary>
+		/// Puts a chart into the area, taking it from any previous one.
+		/// </summary>
+		internal static void Place(FrameworkElement chart, Panel area)
+		{
+			Panel previous = chart.Parent as Panel;
+			if (previous != null && previous != area)
+				previous.Children.Remove(chart);
+			if (area != null && !area.Children.Contains(chart))
+				area.Children.Add(chart);
 		}
 
 		/// <summary>

@@ -72,11 +72,7 @@ namespace NorbeTix.UI.Controls.Charting
 		/// </summary>
 		public virtual void Show(Panel area)
 		{
-			Panel previous = this.Parent as Panel;
-			if (previous != null && previous != area)
-				previous.Children.Remove(this);
-			if (area != null && !area.Children.Contains(this))
-				area.Children.Add(this);
+			ChartHost.Place(this, area);
 		}
 
 		public abstract void BuildChartElements();
