@@ -3,7 +3,8 @@
 // stubs/DecisionsFramework.SL) posts a chart to <prefix>ChartRenderer/ (prefix = the client's baseURL, a
 // setting that points at this machine): chart type, size, label type and settings in the query, one line per
 // data point in the body ("series<TAB>label<TAB>value<TAB>format", each field URL-escaped). The host renders
-// it through ChartRendererRepository, stores the PNGs in <output folder>/<job id>/ and answers the job id.
+// it through ChartRendererRepository, stores the PNGs in <output folder>/<job id>/ and answers the job id; a
+// request that names a job ("job=<id>", the further charts of a printed page) adds its PNGs to that job.
 using System;
 using System.Globalization;
 using System.IO;
@@ -80,11 +81,14 @@ namespace ChartRendererHost
                 return null;
 
             var images = (renderer.RenderChart(data) ?? Enumerable.Empty<byte[]>()).ToList();
-            string jobId = Guid.NewGuid().ToString("N");
+            // A later chart of the same print names its job and is stored after the earlier ones.
+            Guid job;
+            string jobId = Guid.TryParse(request.QueryString["job"], out job) ? job.ToString("N") : Guid.NewGuid().ToString("N");
             string folder = Path.Combine(outputFolder, jobId);
             Directory.CreateDirectory(folder);
-            for (int n = 0; n < images.Count; n++)
-                File.WriteAllBytes(Path.Combine(folder, n == 0 ? "chart.png" : "chart_" + n + ".png"), images[n]);
+            int first = Directory.GetFiles(folder, "chart*.png").Length;
+            for (int n = first; n < first + images.Count; n++)
+                File.WriteAllBytes(Path.Combine(folder, n == 0 ? "chart.png" : "chart_" + n + ".png"), images[n - first]);
             return jobId;
         }
 
@@ -99,7 +103,7 @@ namespace ChartRendererHost
             var settings = new DynamicDataRow();
             foreach (var pair in defaults)
                 settings.Add(pair.Key, pair.Value);
-            foreach (string key in query.AllKeys.Where(k => k != null && k != "type" && k != "labels" && k != "width" && k != "height"))
+            foreach (string key in query.AllKeys.Where(k => k != null && k != "type" && k != "labels" && k != "width" && k != "height" && k != "job"))
                 settings.Add(key, ParseSetting(key, query[key]));
 
             var rows = body.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)

@@ -14,6 +14,7 @@ using DecisionsFramework.ServiceLayer;
 using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Controls;
@@ -89,14 +90,9 @@ namespace NorbeTix.UI.Export
 
                 PrintExportContext context = new PrintExportContext(this.folderId, selectedView);
                 context.CollectRuntimeData(root);
-                ExportElement result = null;
-                // A root that is not IPrintExport yields no result, so no job is started and only
+                // A root with nothing printable yields no result, so no job is started and only
                 // cleanup and "done." follow.
-                if (root is IPrintExport)
-                {
-                    IPrintExport printableRoot = (IPrintExport)root;
-                    result = printableRoot.Export(context);
-                }
+                ExportElement result = Export(root, context);
 
                 // This local holds the job result, shadowing the field; it stays empty if no
                 // export ran.
@@ -200,6 +196,22 @@ namespace NorbeTix.UI.Export
                 // and shows one error popup.
                 SilverDispatcher.Send<IInteractiveBackgroundWorker, Exception>(ShowError, worker, ex);
             }
+        }
+
+        /// <summary>
+        /// The export of a component: its own when it is IPrintExport, else (a page's layout
+        /// container) the exports of its printable components, in order; null when nothing in it
+        /// prints.
+        /// </summary>
+        internal static ExportElement Export(ISilverFormComponent component, PrintExportContext context)
+        {
+            if (component is IPrintExport)
+                return ((IPrintExport)component).Export(context);
+            ISilverFormContainer container = component as ISilverFormContainer;
+            if (container == null || container.Children == null)
+                return null;
+            ExportElement[] children = container.Children.Select(child => Export(child, context)).Where(e => e != null).ToArray();
+            return children.Length == 0 ? null : new ExportContainer { Children = children };
         }
 
         private void ShowLink(IInteractiveBackgroundWorker worker, string folderId)

@@ -5,6 +5,7 @@ using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.Design.ConfigurationStorage.Attributes;
 using DecisionsFramework.Design.Report.SubcalcFields;
 using DecisionsFramework.Design.Report.Matrix;
+using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.Design.Report.Service.Comunication;
 
 namespace Welnotec.Components.Page.Charts
@@ -43,6 +44,22 @@ namespace Welnotec.Components.Page.Charts
         public string[] SeriesNames()
         {
             return Series == null || Series.Length == 0 ? null : Series.Select(s => s.OutputName).ToArray();
+        }
+
+        /// <summary>
+        /// The values the chart exports: the top level of the picked series of the output, or,
+        /// with no output, the report's total (none when that is not known either).
+        /// </summary>
+        public ChartDataItem[] ExportItems(Output output, int? total)
+        {
+            if (output != null)
+                return new NorbeTix.UI.Controls.Charting.ChartSource(output).GetItems(new string[0], SeriesNames())
+                    .SelectMany(series => series.Value.Where(item => item.Value.HasValue)
+                        .Select(item => new ChartDataItem { Series = series.Key, Label = item.Label, Value = item.Value.Value, Format = item.Format }))
+                    .ToArray();
+            if (total.HasValue)
+                return new[] { new ChartDataItem { Series = "Total", Label = "Total", Value = total.Value } };
+            return new ChartDataItem[0];
         }
 
         /// <summary>

@@ -251,10 +251,13 @@ namespace Welnotec.Components.Page.Charts
         /// <summary>
         /// The chart is printed as an image the server renders from the same chart settings and
         /// the values shown (the top level of the output, or the report's total), at the part's
-        /// size, read on the UI thread (export runs on a worker thread).
+        /// size, read on the UI thread (export runs on a worker thread, where a part printed
+        /// before its data has arrived loads it).
         /// </summary>
         public ExportElement Export(PrintExportContext context)
         {
+            if (!IsDataLoaded && !string.IsNullOrEmpty(ReportId))
+                LoadReportData();
             int width = 0, height = 0;
             SilverDispatcher.Send(() => { width = (int)ActualWidth; height = (int)ActualHeight; });
             return new ExportChartView
@@ -266,20 +269,16 @@ namespace Welnotec.Components.Page.Charts
                 Series = chartSource == null ? null : chartSource.Series,
                 Width = width,
                 Height = height,
-                Items = GetExportItems()
+                Items = chartSource == null ? new ChartDataItem[0] : chartSource.ExportItems(output, LoadedTotal)
             };
         }
 
-        private ChartDataItem[] GetExportItems()
+        /// <summary>
+        /// The report's total as last loaded (null before a load).
+        /// </summary>
+        protected virtual int? LoadedTotal
         {
-            if (output != null)
-                return new NorbeTix.UI.Controls.Charting.ChartSource(output).GetItems(new string[0])
-                    .SelectMany(series => series.Value.Where(item => item.Value.HasValue)
-                        .Select(item => new ChartDataItem { Series = series.Key, Label = item.Label, Value = item.Value.Value, Format = item.Format }))
-                    .ToArray();
-            if (contextInfo != null)
-                return new[] { new ChartDataItem { Series = "Total", Label = "Total", Value = contextInfo.RowCount } };
-            return new ChartDataItem[0];
+            get { return contextInfo == null ? (int?)null : contextInfo.RowCount; }
         }
 
         #endregion

@@ -104,6 +104,11 @@ namespace Welnotec.Components.Page.Charts
 
             UpdateRefreshTimer();
         }
+
+        protected override int? LoadedTotal
+        {
+            get { return reportSummary == null ? (int?)null : reportSummary.TotalRows; }
+        }
         
     }
 }

@@ -149,7 +149,7 @@ namespace NorbeTix.UI.Controls.Charting
 		{
 			if (source == null || this.chart == null)
 				return;
-			Dictionary<string, List<AggregatedDataItem>> items = seriesNames == null ? source.GetItems(new string[0]) : source.GetItems(new string[0], seriesNames);
+			Dictionary<string, List<AggregatedDataItem>> items = source.GetItems(new string[0], seriesNames);
 			if (this.chart is IChartSingleSeries)
 			{
 				string series = defaultSeries ?? source.GetDefaultSeries();

@@ -72,10 +72,12 @@ namespace NorbeTix.UI.Controls.Charting
         }
         /// <summary>
         /// Collects items one level below path: for ["A"] that means keys like ["A","B"], not
-        /// ["A","B","C"]. An empty path selects the one-fragment root keys instead.
+        /// ["A","B","C"]. An empty path selects the one-fragment root keys instead. Null series
+        /// means every series.
         /// </summary>
         public Dictionary<string, List<AggregatedDataItem>> GetItems(IEnumerable<string> path, IEnumerable<string> series)
         {
+            series = series ?? this.series;
             Dictionary<string, List<AggregatedDataItem>> result = new Dictionary<string, List<AggregatedDataItem>>();
             List<PathInfo> keys = new List<PathInfo>();
             PathInfo testPath = new PathInfo(path);

@@ -2,8 +2,9 @@
 // print/export calls for a chart. With no print/export implementation registered and a server address set
 // (ServiceClientFactory.BaseUrl, from the "baseURL" host parameter), PrintExportServiceClient hands a chart
 // export to the chart renderer at <BaseUrl>ChartRenderer/ (examples/ChartRendererHost --serve <BaseUrl>),
-// which renders it with part 001 and stores the PNGs under the job id it answers. The job is done when the
-// answer arrives, so its result is that id (the export folder the client links to). Other exports and
+// which renders it with part 001 and stores the PNGs under the job id it answers. The charts of a container
+// (a printed page) go to the same job: the first answers the id, the others name it. The job is done when
+// the answers arrive, so its result is that id (the export folder the client links to). Other exports and
 // calls have no server here and fail as before.
 using System;
 using System.Globalization;
@@ -100,13 +101,29 @@ namespace DecisionsFramework.Design.Page
 
         private static string StartJob(ExportElement element)
         {
-            var chart = element as ExportChartView;
-            if (chart == null)
+            var charts = Charts(element).ToArray();
+            if (charts.Length == 0)
                 throw NoServer(element == null ? "no export element" : element.GetType().Name);
-            string body;
-            string url = ServiceClientFactory.BaseUrl.TrimEnd('/') + "/" + BuildRequest(chart, out body);
-            using (var client = new WebClient { Encoding = Encoding.UTF8 })
-                return client.UploadString(url, body);
+            string jobId = null;
+            foreach (ExportChartView chart in charts)
+            {
+                string body;
+                string url = ServiceClientFactory.BaseUrl.TrimEnd('/') + "/" + BuildRequest(chart, out body);
+                if (jobId != null)
+                    url += "&job=" + Uri.EscapeDataString(jobId);
+                using (var client = new WebClient { Encoding = Encoding.UTF8 })
+                    jobId = client.UploadString(url, body);
+            }
+            return jobId;
+        }
+
+        private static System.Collections.Generic.IEnumerable<ExportChartView> Charts(ExportElement element)
+        {
+            var container = element as ExportContainer;
+            if (container != null)
+                return (container.Children ?? new ExportElement[0]).SelectMany(Charts);
+            var chart = element as ExportChartView;
+            return chart == null ? Enumerable.Empty<ExportChartView>() : new[] { chart };
         }
     }
 }

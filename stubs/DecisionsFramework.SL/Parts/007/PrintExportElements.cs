@@ -1,6 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the export elements the
-// printable page parts hand to the print/export service (HTML text, image, page data field, page break)
-// with their place and size on the printed page. Data classes only.
+// printable page parts hand to the print/export service (HTML text, image, page data field, page break,
+// and a container of the exports of a page's parts) with their place and size on the printed page.
+// Data classes only.
 using DecisionsFramework.ServiceLayer.Services.Image;
 
 namespace DecisionsFramework.Design.Page.Layouts
@@ -53,6 +54,12 @@ namespace DecisionsFramework.Design.Page.Layouts
 
     public class ExportPageBreak : ExportElement
     {
+    }
+
+    /// <summary>The exports of the printable parts of a container (e.g. a page), in order.</summary>
+    public class ExportContainer : ExportElement
+    {
+        public ExportElement[] Children { get; set; }
     }
 
     /// <summary>A value of the printed page filled in at print time (page number, date...).</summary>
