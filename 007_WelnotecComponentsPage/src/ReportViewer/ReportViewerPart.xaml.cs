@@ -244,11 +244,40 @@ namespace Welnotec.Components.Page.ReportViewer
             BindToContext(this.reportViewSelector);
             this.incrementalSearch = this.actionBar.incrementalSearch;
             this.toggleExpandGroups = this.actionBar.toggleExpandGroups;
+            HookActionBar(this.actionBar);
             this.reportViewSelector.ReportSelectorLoaded += OnReportSelectorLoaded;
             this.reportViewSelector.SetBinding(UIElement.VisibilityProperty, new Binding("IsReportSelectorVisible"));
             if (this.reportViewSelector.ReportSelector != null)
                 OnReportSelectorLoaded(this.reportViewSelector, EventArgs.Empty);
             this.loadToolbarLayout = true;
+        }
+
+        /// <summary>
+        /// The toolbar's buttons run the part's actions; each is shown as its visibility property
+        /// (from the Show* settings) says.
+        /// </summary>
+        private void HookActionBar(ActionViewBar bar)
+        {
+            HookButton(bar.btnExport, "IsExportButtonVisible", delegate { Export(); });
+            HookButton(bar.bnRefresh, "IsRefreshButtonVisible", delegate { RefreshData(); });
+            HookButton(bar.bnEdit, "IsRTEButtonVisible", delegate { ShowRTEFilters(); });
+            bar.bnEdit.SetBinding(RVSPHeaderButton.CountProperty, new Binding("RuntimeFiltersCount") { Source = this });
+            HookButton(bar.btnSave, "IsSaveReportButtonVisible", delegate { SaveReportDefinition(); });
+            HookButton(bar.bnClearSettings, "ClearSettingsVisibility", delegate { DiscardReportChanged(); });
+            HookButton(bar.bnSaveSnapshot, "IsSaveSnapshotButtonVisible", delegate { SaveSnapshot(); });
+            HookButton(bar.btnAddChart, "IsAddChartButtonVisible", OnAddChartClick);
+            HookButton(bar.btnRemoveChart, "IsRemoveChartButtonVisible", OnRemoveChartClick);
+            bar.chartButtonsPanel.SetBinding(UIElement.VisibilityProperty, new Binding("AreChartButtonsVisible") { Source = this });
+            HookButton(bar.toggleExpandGroups, "IsGroupExpanderButtonVisible", delegate { ToggleGridGroups(); });
+            bar.toggleSelection.SetBinding(UIElement.VisibilityProperty, new Binding("IsGroupActionsButtonVisible") { Source = this });
+            bar.toggleSelection.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding("AllowGroupActions") { Source = this, Mode = BindingMode.TwoWay });
+            bar.toggleSelection.SetBinding(ToolTipService.ToolTipProperty, new Binding("ToggleSelectionToolTipText") { Source = this });
+        }
+
+        private void HookButton(System.Windows.Controls.Primitives.ButtonBase button, string visibilityProperty, RoutedEventHandler click)
+        {
+            button.Click += click;
+            button.SetBinding(UIElement.VisibilityProperty, new Binding(visibilityProperty) { Source = this });
         }
 
         private static void BindToContext(ReportViewerContextControl control)
@@ -1255,7 +1284,7 @@ namespace Welnotec.Components.Page.ReportViewer
             new ContextMenuView(items).ShowAtRight(this.menuTarget ?? this);
         }
 
-        private void ChangeFavoritesAsync()
+        internal void ChangeFavoritesAsync()
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             if (SilverDispatcher.IsOnUIThread)

@@ -3,6 +3,7 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
     using System;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Data;
 
     using DecisionsFramework.ServiceLayer.Utilities;
 
@@ -98,6 +99,11 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
             // field null, and every later use of these fields checks for null.
             this.reportSelector = this.GetTemplateChild(ReportSelectorPartName) as IReportSelector;
             this.btnFavorite = this.GetTemplateChild(FavoriteButtonPartName) as Button;
+            if (this.btnFavorite != null)
+            {
+                this.btnFavorite.Click += OnFavoriteClick;
+                this.btnFavorite.SetBinding(VisibilityProperty, new Binding("IsFavoriteButtonVisible"));
+            }
             this.pathStar = this.GetTemplateChild(FavoritePathPartName) as Path;
             // Captures the star's fill from the template so that un-favoriting can restore it; the
             // favorite brush only overwrites Fill and never replaces this saved value.
@@ -117,6 +123,12 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
                 if (this.ReportSelectorLoaded != null)
                     this.ReportSelectorLoaded(this, EventArgs.Empty);
             }
+        }
+
+        private void OnFavoriteClick(object sender, RoutedEventArgs e)
+        {
+            if (this.part != null)
+                this.part.ChangeFavoritesAsync();
         }
 
         protected override void OnFavoriteStateChanged(object sender, FavoriteStateChangedEventArgs e)
