@@ -954,20 +954,20 @@ namespace Welnotec.Components.Page.ReportViewer
         }
 
         /// <summary>
-        /// Lists the calendar items of the report; picking a day drills into the rows of that day.
+        /// Shows the calendar items of the report in the calendar view its settings describe;
+        /// picking a day drills into the rows of that day.
         /// </summary>
         private void RenderCalendarView()
         {
-            CalendarItem[] items = this.reportContextInfo.CalendarItems;
-            this.calendarItemsList.ItemsSource = items;
-            if (items.Length > 0)
-                this.calendarView.DisplayDate = items.Min(item => item.StartDate);
+            this.calendarView.Layout.Configure(CalendarViewModes, DefaultCalendarView, CalendarTimeInterval, CalendarStartHour, CalendarEndHour, WorkingCalendarDays);
+            this.calendarView.IsNavigationBarVisible = IsCalendarNavigationBarVisible;
+            this.calendarView.Show(this.reportContextInfo.CalendarItems);
         }
 
-        private void OnCalendarSelectedDatesChanged(object sender, SelectionChangedEventArgs e)
+        private void OnCalendarSelectedDayChanged(object sender, Calendar.DayChangedEventArgs e)
         {
-            if (this.reportContextInfo == null || !this.calendarView.SelectedDate.HasValue) return;
-            DateTime day = this.calendarView.SelectedDate.Value.Date;
+            if (this.reportContextInfo == null || !e.NewDay.HasValue) return;
+            DateTime day = e.NewDay.Value.Date;
             DataDrillDown.ShowData(this.reportContextInfo, day, day.AddDays(1), day.ToShortDateString(), this.DataDrillView, this.GridModeNavigateBehavior);
         }
 
