@@ -530,10 +530,9 @@ namespace Welnotec.Components.Page.ReportViewer {
       get {
         CalendarViewMode result;
         // Yields a view only when the stored name is non-empty, parses as a CalendarViewMode, and
-        // is one of the configured modes; otherwise null. For example, "Week" with modes {Day,
-        // Month} gives null. If CalendarViewModes is null while a parseable name is set, the
-        // Contains call receives a null source.
-        return !string.IsNullOrEmpty(this.DefaultCalendarViewName) && Enum.TryParse<CalendarViewMode>(this.DefaultCalendarViewName, out result) && this.CalendarViewModes.Contains<CalendarViewMode>(result) ? new CalendarViewMode?(result) : new CalendarViewMode?();
+        // is one of the configured modes (any, when none is configured); otherwise null. For
+        // example, "Week" with modes {Day, Month} gives null.
+        return !string.IsNullOrEmpty(this.DefaultCalendarViewName) && Enum.TryParse<CalendarViewMode>(this.DefaultCalendarViewName, out result) && (this.CalendarViewModes == null || this.CalendarViewModes.Contains<CalendarViewMode>(result)) ? new CalendarViewMode?(result) : new CalendarViewMode?();
       }
     }
     [WritableValue]

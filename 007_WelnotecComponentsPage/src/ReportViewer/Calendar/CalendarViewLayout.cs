@@ -7,19 +7,19 @@ namespace Welnotec.Components.Page.ReportViewer.Calendar
 {
     /// <summary>
     /// What the report viewer's calendar view shows from its settings: the view modes offered and
-    /// the current one, the days of the current day, week (working days only) or month, the time
-    /// slots of the working hours, and the report's items on a day and in a slot. Moving goes a
-    /// day, a week or a month at a time from the model's CurrentDay.
+    /// the current one (a month when nothing is set), the days of the current day, week (working
+    /// days only) or month, the time slots of the working hours, and the report's items on a day
+    /// and in a slot. Moving goes a day, a week or a month at a time from the model's CurrentDay.
     /// </summary>
     public class CalendarViewLayout
     {
-        private static readonly CalendarViewMode[] allModes = { CalendarViewMode.Day, CalendarViewMode.Week, CalendarViewMode.Month };
+        private static readonly CalendarViewMode[] allModes = { CalendarViewMode.Month, CalendarViewMode.Week, CalendarViewMode.Day };
+        private CalendarViewMode? mode;
 
         public CalendarViewLayout(CalendarModel model)
         {
             Model = model;
             Modes = allModes;
-            Mode = CalendarViewMode.Month;
             TimeInterval = 30;
             StartHour = 8;
             EndHour = 18;
@@ -29,7 +29,14 @@ namespace Welnotec.Components.Page.ReportViewer.Calendar
 
         public CalendarViewMode[] Modes { get; private set; }
 
-        public CalendarViewMode Mode { get; set; }
+        /// <summary>
+        /// The mode picked, else the first offered.
+        /// </summary>
+        public CalendarViewMode Mode
+        {
+            get { return mode ?? Modes[0]; }
+            set { mode = value; }
+        }
 
         public int TimeInterval { get; private set; }
 
@@ -40,14 +47,14 @@ namespace Welnotec.Components.Page.ReportViewer.Calendar
         public DayOfWeek[] WorkingDays { get; private set; }
 
         /// <summary>
-        /// Takes the viewer's settings: the modes offered (all when none is set); the current mode
-        /// stays when still offered, else the default view, else the first mode.
+        /// Takes the viewer's settings: the modes offered (all when none is set); the mode picked
+        /// stays when still offered, else the default view is shown.
         /// </summary>
         public void Configure(CalendarViewMode[] modes, CalendarViewMode? defaultMode, int timeInterval, int startHour, int endHour, DayOfWeek[] workingDays)
         {
             Modes = modes == null || modes.Length == 0 ? allModes : modes;
-            if (!Modes.Contains(Mode))
-                Mode = defaultMode ?? Modes[0];
+            if (mode == null || !Modes.Contains(mode.Value))
+                mode = defaultMode;
             TimeInterval = timeInterval;
             StartHour = startHour;
             EndHour = endHour;
