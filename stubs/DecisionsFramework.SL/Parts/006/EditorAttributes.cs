@@ -50,11 +50,12 @@ namespace DecisionsFramework.Design.Properties.Attributes
         public bool AllowHtml { get; set; }
     }
 
+    /// <summary>Picks a date and a time (the client's DateAndTimeEditor).</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class DateTimeEditorAttribute : PropertyEditorAttribute
     {
         public DateTimeEditorAttribute()
-            : base(ClientEditors.Name("DateTimeEditor"))
+            : base(ClientEditors.Name("DateAndTimeEditor"))
         {
         }
     }
