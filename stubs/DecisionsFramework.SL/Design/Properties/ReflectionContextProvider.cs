@@ -3,7 +3,8 @@
 // named by the attribute's categories ([CategoryClassification] on the class orders them); [PropertyHidden],
 // [PropertyHiddenByValue] and [BooleanPropertyHidden] keep a property out while they apply. Values are read
 // and written through reflection (enums by name); a write that shows or hides other properties raises
-// NodeAdded/NodeRemoved. Each property node names its editor and hands on its editor data (PropertyEditorNames).
+// NodeAdded/NodeRemoved. Each property node names its editor and hands on its editor data (PropertyEditorNames);
+// a list property's node holds its item labels, raised again when an item's context changes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -108,7 +109,15 @@ namespace DecisionsFramework.Design.Properties
             List<object> items = ReadList(property);
             items.Add(item);
             WriteList(property, items, path);
-            return new ReflectionContextProvider(item);
+            return CreateItemContext(item, path);
+        }
+
+        /// <summary>The context of one item of the list at <paramref name="path"/>: a change in it relabels the list.</summary>
+        private IContextProvider CreateItemContext(object item, string[] path)
+        {
+            var context = new ReflectionContextProvider(item);
+            context.NodeChanged += (sender, args) => OnNodeChanged(ContextProviderEventType.NodeChanged, path, CreatePropertyNode(GetProperty(path)));
+            return context;
         }
 
         public void RemoveValue(string[] path, int index)
@@ -189,7 +198,7 @@ namespace DecisionsFramework.Design.Properties
 
         public IContextProvider CreateContextForProperty(string[] path, int index)
         {
-            return new ReflectionContextProvider(((IList)GetValue(path))[index]);
+            return CreateItemContext(((IList)GetValue(path))[index], path);
         }
 
         public void Submit()
@@ -209,16 +218,22 @@ namespace DecisionsFramework.Design.Properties
             return property;
         }
 
+        /// <summary>
+        /// A list (any enumerable but a string or a byte array, which is file content) gets a list node that holds
+        /// the label (ToString) of each item, which the array editors show.
+        /// </summary>
         private ContextPropertyNode CreatePropertyNode(PropertyInfo property)
         {
             var classification = (PropertyClassificationAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyClassificationAttribute));
-            return new ContextPropertyNode
-            {
-                Name = property.Name,
-                DisplayName = classification.DisplayName ?? property.Name,
-                Order = classification.Order,
-                EditorClassName = PropertyEditorNames.Of(property)
-            };
+            Type type = property.PropertyType;
+            ContextPropertyNode node = type != typeof(string) && type != typeof(byte[]) && typeof(IEnumerable).IsAssignableFrom(type)
+                ? new ContextListPropertyNode { ItemLabels = ReadList(property).Select(item => item == null ? string.Empty : item.ToString()).ToArray() }
+                : new ContextPropertyNode();
+            node.Name = property.Name;
+            node.DisplayName = classification.DisplayName ?? property.Name;
+            node.Order = classification.Order;
+            node.EditorClassName = PropertyEditorNames.Of(property);
+            return node;
         }
 
         private int GetCategoryIndex(string[] categoryPath)
