@@ -1,7 +1,8 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the context provider of a dynamic
 // object (an object of a user-defined type). Its fields (Data) are property nodes under one category named after the
 // object's type, so each field's path is [category, field name]. Values are read from and written to the fields in
-// place; a field that holds an object opens a context of its own.
+// place; a field that holds an object opens a context of its own. Each field gets the editor (and editor data) of its
+// value's type, text for an empty field.
 using System.Collections;
 using System.Linq;
 using DecisionsFramework.Design.Flow.Mapping;
@@ -52,7 +53,13 @@ namespace DecisionsFramework.Design.Properties
                 return GetRootNodes();
             if (path.Length > 1)
                 return new ContextNode[0];
-            return Fields.Select((d, i) => (ContextNode)new ContextPropertyNode { Name = d.Name, DisplayName = d.Name, Order = i }).ToArray();
+            return Fields.Select((d, i) => (ContextNode)new ContextPropertyNode { Name = d.Name, DisplayName = d.Name, Order = i, EditorClassName = PropertyEditorNames.OfType(FieldType(d)) }).ToArray();
+        }
+
+        /// <summary>A field's type is that of its value; an empty field is edited as text.</summary>
+        private static System.Type FieldType(DataPair field)
+        {
+            return field.OutputValue == null ? typeof(string) : field.OutputValue.GetType();
         }
 
         private DataPair GetField(string[] path)
@@ -81,12 +88,15 @@ namespace DecisionsFramework.Design.Properties
 
         public object GetEditorConfigurationValue(string[] path, string key)
         {
-            return null;
+            System.Collections.Generic.Dictionary<string, object> data = PropertyEditorNames.DataOfType(FieldType(GetField(path)));
+            object value;
+            return data != null && data.TryGetValue(key, out value) ? value : null;
         }
 
         public T GetEditorConfigurationValue<T>(string[] path, string key)
         {
-            return default(T);
+            object value = GetEditorConfigurationValue(path, key);
+            return value is T ? (T)value : default(T);
         }
 
         private static IContextProvider ContextFor(object value)

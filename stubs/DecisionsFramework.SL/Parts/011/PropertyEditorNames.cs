@@ -66,7 +66,6 @@ namespace DecisionsFramework.Design.Properties
             var member = new MemberInformation(property);
             var provider = (PropertyEditorDataProviderAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorDataProviderAttribute));
             if (provider != null) return provider.GetEditorData(target, member);
-            Type plain = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
             var select = (SelectStringEditorAttribute)Attribute.GetCustomAttribute(property, typeof(SelectStringEditorAttribute));
             if (select != null) return new Dictionary<string, object> { { "values", select.GetSelectableValues(target, member) } };
             var options = (EditableDropDownEditorAttribute)Attribute.GetCustomAttribute(property, typeof(EditableDropDownEditorAttribute));
@@ -76,6 +75,13 @@ namespace DecisionsFramework.Design.Properties
             var array = (ArrayTypeEditorAttribute)Attribute.GetCustomAttribute(property, typeof(ArrayTypeEditorAttribute));
             if (array != null)
                 return new Dictionary<string, object> { { "canAdd", array.CanAdd }, { "canDelete", array.CanRemove }, { "canMove", array.CanReorder }, { "canEdit", array.CanEdit }, { "sortOrder", array.DesiredSortOrder } };
+            return DataOfType(property.PropertyType);
+        }
+
+        /// <summary>The editor data of a value of this type when no attribute gives any; null when it has none.</summary>
+        public static Dictionary<string, object> DataOfType(Type type)
+        {
+            Type plain = Nullable.GetUnderlyingType(type) ?? type;
             if (plain.IsEnum) return new Dictionary<string, object> { { "values", Enum.GetNames(plain) } };
             int numeric = Array.IndexOf(NumericTypes, plain);
             if (numeric >= 0) return new Dictionary<string, object> { { "NumericType", numeric } };
