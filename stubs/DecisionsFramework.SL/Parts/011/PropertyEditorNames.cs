@@ -1,9 +1,10 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): which client editor the
 // property grid creates for a property, and the editor data handed to it. An editor attribute that names its
 // class (PropertyEditorAttribute and its kinds) wins; the framework's marker attributes map to the editor
-// names the client registers (EditorFactory's "default:..." names or Welnotec.Editors classes); a property
-// without one gets the editor of its type. The data is what the client editors read by key ("values",
-// "NumericType", "Height", "canAdd"/"canDelete"/"canMove"/"canEdit"/"sortOrder").
+// names the client registers (EditorFactory's "default:..." names or Welnotec.Editors classes); a [StringList]
+// property is checked from the list its source property holds; a property without one gets the editor of its
+// type. The data is what the client editors read by key ("values", "NumericType", "Height",
+// "canAdd"/"canDelete"/"canMove"/"canEdit"/"sortOrder").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +25,7 @@ namespace DecisionsFramework.Design.Properties
         {
             var named = (PropertyEditorAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorAttribute));
             if (named != null && !string.IsNullOrEmpty(named.EditorClassName)) return named.EditorClassName;
+            if (Attribute.IsDefined(property, typeof(Attributes.StringListAttribute))) return "default:checklist";
             if (Attribute.IsDefined(property, typeof(ReadonlyEditorAttribute))) return "default:readonly";
             if (Attribute.IsDefined(property, typeof(BooleanEditorAttribute))) return "default:check";
             if (Attribute.IsDefined(property, typeof(NumericEditorAttribute))) return "default:digits";
@@ -66,6 +68,9 @@ namespace DecisionsFramework.Design.Properties
             var member = new MemberInformation(property);
             var provider = (PropertyEditorDataProviderAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorDataProviderAttribute));
             if (provider != null) return provider.GetEditorData(target, member);
+            var stringList = (Attributes.StringListAttribute)Attribute.GetCustomAttribute(property, typeof(Attributes.StringListAttribute));
+            if (stringList != null)
+                return new Dictionary<string, object> { { "values", target.GetType().GetProperty(stringList.SourcePropertyName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target, null) } };
             var select = (SelectStringEditorAttribute)Attribute.GetCustomAttribute(property, typeof(SelectStringEditorAttribute));
             if (select != null) return new Dictionary<string, object> { { "values", select.GetSelectableValues(target, member) } };
             var options = (EditableDropDownEditorAttribute)Attribute.GetCustomAttribute(property, typeof(EditableDropDownEditorAttribute));
