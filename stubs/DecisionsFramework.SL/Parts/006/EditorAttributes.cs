@@ -1,9 +1,11 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): editor attributes the form
 // components of part 006 put on their properties. Each names the client editor class that the property grid
-// creates for the property (EditorClassName) and keeps its arguments; where the client has no editor of that
-// kind the name is left empty and the grid's default editor for the property type is used.
+// creates for the property (EditorClassName) and keeps its arguments, handing on (GetEditorData) the settings its
+// editor reads; where the client has no editor of that kind the name is left empty and the grid's default editor
+// for the property type is used.
 using System;
 using System.Collections.Generic;
+using DecisionsFramework.ServiceLayer.Services.Folder;
 
 namespace DecisionsFramework.Design.Properties.Attributes
 {
@@ -33,21 +35,32 @@ namespace DecisionsFramework.Design.Properties.Attributes
         }
     }
 
+    /// <summary>
+    /// Edits rich text inline (Height high) or, with UseDialog, through a button that opens a dialog; hands both on.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class RichTextInputEditorAttribute : PropertyEditorAttribute
+    public class RichTextInputEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public RichTextInputEditorAttribute()
             : this(false)
         {
         }
 
-        public RichTextInputEditorAttribute(bool allowHtml)
+        public RichTextInputEditorAttribute(bool useDialog)
             : base(ClientEditors.Name("RichTextInputEditor"))
         {
-            AllowHtml = allowHtml;
+            UseDialog = useDialog;
+            Height = 100;
         }
 
-        public bool AllowHtml { get; set; }
+        public bool UseDialog { get; set; }
+
+        public int Height { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "UseDialog", UseDialog }, { "Height", Height } };
+        }
     }
 
     /// <summary>Picks a date and a time (the client's DateAndTimeEditor).</summary>
