@@ -88,10 +88,11 @@ namespace DecisionsFramework.Design.Properties.Attributes
 
     /// <summary>
     /// Edits a folder id property with the folder picker (Welnotec.Editors.FolderPickerEditor); keeps the entity type
-    /// the folder must hold, the root folder, the folder's role and which folders are shown.
+    /// the folder must hold, the root folder, the folder's role and which folders are shown. The editor is handed the
+    /// root ("rootFolderId", else "rootSystemFolder"), the one setting the client's folder picker takes.
     /// </summary>
     [System.AttributeUsage(System.AttributeTargets.Property | System.AttributeTargets.Field, AllowMultiple = false)]
-    public class FolderPickerEditorAttribute : PropertyEditorAttribute
+    public class FolderPickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FolderPickerEditorAttribute()
             : base(ClientEditors.Name("FolderPickerEditor"))
@@ -130,6 +131,11 @@ namespace DecisionsFramework.Design.Properties.Attributes
         public DecisionsFramework.ServiceLayer.Services.Folder.SystemFolder? RootSystemFolder { get; set; }
         public string FolderType { get; set; }
         public PickerFolderVisibility Visibility { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "rootFolderId", RootFolderId }, { "rootSystemFolder", RootSystemFolder } };
+        }
     }
 }
 
