@@ -17,10 +17,19 @@ namespace DecisionsFramework.Design.Properties.Attributes
         }
     }
 
-    /// <summary>Picks a framework or user-defined type; ConvertOnClient is handed to the editor.</summary>
+    /// <summary>
+    /// Picks a framework or user-defined type. The editor is handed ConvertOnClient, the data type entities it
+    /// picks from ("types": data structures, enumerations and native types, as the server names them), no search
+    /// filters, and the folders of its "User Defined Types" root: one per user-defined type entity
+    /// ("userDefinedTypeFolders"). No "settings": the picker's defaults apply.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class DecisionsTypePickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
+        private const string DataStructureType = "DecisionsFramework.Design.DataStructure.DefinedDataStructure";
+        private const string EnumType = "DecisionsFramework.Design.DataStructure.EnumDataType";
+        private const string NativeType = "DecisionsFramework.Design.DataStructure.NativeDataType";
+
         public DecisionsTypePickerEditorAttribute(bool convertOnClient)
             : base(ClientEditors.Name("DecisionsTypePickerEditor"))
         {
@@ -31,7 +40,18 @@ namespace DecisionsFramework.Design.Properties.Attributes
 
         public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
         {
-            return new Dictionary<string, object> { { "convertOnClient", ConvertOnClient } };
+            var folders = new Dictionary<EntityTypeInfo, string>
+            {
+                { new EntityTypeInfo { EntityTypeName = DataStructureType }, "Data Structures" },
+                { new EntityTypeInfo { EntityTypeName = EnumType }, "Enumerations" }
+            };
+            return new Dictionary<string, object>
+            {
+                { "convertOnClient", ConvertOnClient },
+                { "types", new[] { DataStructureType, EnumType, NativeType } },
+                { "filters", new string[0] },
+                { "userDefinedTypeFolders", folders }
+            };
         }
     }
 
