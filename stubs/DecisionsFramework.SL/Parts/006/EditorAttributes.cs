@@ -133,27 +133,39 @@ namespace DecisionsFramework.Design.Properties.Attributes
     {
     }
 
-    /// <summary>Picks a file of the given kind.</summary>
+    /// <summary>Picks a file (FileData: name and content) of the given kind with the client's FilePickerEditor.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FilePickerEditorAttribute : PropertyEditorAttribute
+    public class FilePickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FilePickerEditorAttribute(FileType fileType)
+            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "fileType", FileType }, { "contentOnly", false } };
+        }
     }
 
-    /// <summary>Picks a file of the given kind and keeps its content.</summary>
+    /// <summary>Picks a file of the given kind with the client's FilePickerEditor and keeps only its content (bytes).</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FileContentPickerEditorAttribute : PropertyEditorAttribute
+    public class FileContentPickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FileContentPickerEditorAttribute(FileType fileType)
+            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "fileType", FileType }, { "contentOnly", true } };
+        }
     }
 }
