@@ -1,9 +1,11 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): editor attributes the form
 // components of part 006 put on their properties. Each names the client editor class that the property grid
-// creates for the property (EditorClassName) and keeps its arguments; where the client has no editor of that
-// kind the name is left empty and the grid's default editor for the property type is used.
+// creates for the property (EditorClassName) and keeps its arguments, handing on (GetEditorData) the settings its
+// editor reads; where the client has no editor of that kind the name is left empty and the grid's default editor
+// for the property type is used.
 using System;
 using System.Collections.Generic;
+using DecisionsFramework.ServiceLayer.Services.Folder;
 
 namespace DecisionsFramework.Design.Properties.Attributes
 {
@@ -15,10 +17,19 @@ namespace DecisionsFramework.Design.Properties.Attributes
         }
     }
 
-    /// <summary>Picks a framework or user-defined type; ConvertOnClient is handed to the editor.</summary>
+    /// <summary>
+    /// Picks a framework or user-defined type. The editor is handed ConvertOnClient, the data type entities it
+    /// picks from ("types": data structures, enumerations and native types, as the server names them), no search
+    /// filters, and the folders of its "User Defined Types" root: one per user-defined type entity
+    /// ("userDefinedTypeFolders"). No "settings": the picker's defaults apply.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class DecisionsTypePickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
+        private const string DataStructureType = "DecisionsFramework.Design.DataStructure.DefinedDataStructure";
+        private const string EnumType = "DecisionsFramework.Design.DataStructure.EnumDataType";
+        private const string NativeType = "DecisionsFramework.Design.DataStructure.NativeDataType";
+
         public DecisionsTypePickerEditorAttribute(bool convertOnClient)
             : base(ClientEditors.Name("DecisionsTypePickerEditor"))
         {
@@ -29,32 +40,55 @@ namespace DecisionsFramework.Design.Properties.Attributes
 
         public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
         {
-            return new Dictionary<string, object> { { "convertOnClient", ConvertOnClient } };
+            var folders = new Dictionary<EntityTypeInfo, string>
+            {
+                { new EntityTypeInfo { EntityTypeName = DataStructureType }, "Data Structures" },
+                { new EntityTypeInfo { EntityTypeName = EnumType }, "Enumerations" }
+            };
+            return new Dictionary<string, object>
+            {
+                { "convertOnClient", ConvertOnClient },
+                { "types", new[] { DataStructureType, EnumType, NativeType } },
+                { "filters", new string[0] },
+                { "userDefinedTypeFolders", folders }
+            };
         }
     }
 
+    /// <summary>
+    /// Edits rich text inline (Height high) or, with UseDialog, through a button that opens a dialog; hands both on.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class RichTextInputEditorAttribute : PropertyEditorAttribute
+    public class RichTextInputEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public RichTextInputEditorAttribute()
             : this(false)
         {
         }
 
-        public RichTextInputEditorAttribute(bool allowHtml)
+        public RichTextInputEditorAttribute(bool useDialog)
             : base(ClientEditors.Name("RichTextInputEditor"))
         {
-            AllowHtml = allowHtml;
+            UseDialog = useDialog;
+            Height = 100;
         }
 
-        public bool AllowHtml { get; set; }
+        public bool UseDialog { get; set; }
+
+        public int Height { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "UseDialog", UseDialog }, { "Height", Height } };
+        }
     }
 
+    /// <summary>Picks a date and a time (the client's DateAndTimeEditor).</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
     public class DateTimeEditorAttribute : PropertyEditorAttribute
     {
         public DateTimeEditorAttribute()
-            : base(ClientEditors.Name("DateTimeEditor"))
+            : base(ClientEditors.Name("DateAndTimeEditor"))
         {
         }
     }
@@ -99,27 +133,39 @@ namespace DecisionsFramework.Design.Properties.Attributes
     {
     }
 
-    /// <summary>Picks a file of the given kind.</summary>
+    /// <summary>Picks a file (FileData: name and content) of the given kind with the client's FilePickerEditor.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FilePickerEditorAttribute : PropertyEditorAttribute
+    public class FilePickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FilePickerEditorAttribute(FileType fileType)
+            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "fileType", FileType }, { "contentOnly", false } };
+        }
     }
 
-    /// <summary>Picks a file of the given kind and keeps its content.</summary>
+    /// <summary>Picks a file of the given kind with the client's FilePickerEditor and keeps only its content (bytes).</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FileContentPickerEditorAttribute : PropertyEditorAttribute
+    public class FileContentPickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FileContentPickerEditorAttribute(FileType fileType)
+            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "fileType", FileType }, { "contentOnly", true } };
+        }
     }
 }
