@@ -133,39 +133,27 @@ namespace DecisionsFramework.Design.Properties.Attributes
     {
     }
 
-    /// <summary>Picks a file (FileData: name and content) of the given kind with the client's FilePickerEditor.</summary>
+    /// <summary>Picks a file of the given kind.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FilePickerEditorAttribute : PropertyEditorDataProviderAttribute
+    public class FilePickerEditorAttribute : PropertyEditorAttribute
     {
         public FilePickerEditorAttribute(FileType fileType)
-            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
-
-        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
-        {
-            return new Dictionary<string, object> { { "fileType", FileType }, { "contentOnly", false } };
-        }
     }
 
-    /// <summary>Picks a file of the given kind with the client's FilePickerEditor and keeps only its content (bytes).</summary>
+    /// <summary>Picks a file of the given kind and keeps its content.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FileContentPickerEditorAttribute : PropertyEditorDataProviderAttribute
+    public class FileContentPickerEditorAttribute : PropertyEditorAttribute
     {
         public FileContentPickerEditorAttribute(FileType fileType)
-            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
-
-        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
-        {
-            return new Dictionary<string, object> { { "fileType", FileType }, { "contentOnly", true } };
-        }
     }
 }
