@@ -2,7 +2,9 @@
 // components of part 006 put on their properties. Each names the client editor class that the property grid
 // creates for the property (EditorClassName) and keeps its arguments, handing on (GetEditorData) the settings its
 // editor reads; where the client has no editor of that kind the name is left empty and the grid's default editor
-// for the property type is used.
+// for the property type is used. The two file pickers name none: the client's one file editor,
+// MultiFilePickerEditor, holds a list of files (FileData[]), not the one file or byte[] these properties
+// keep, and FileUploadControl is a control, not a property editor.
 using System;
 using System.Collections.Generic;
 using DecisionsFramework.ServiceLayer.Services.Folder;
