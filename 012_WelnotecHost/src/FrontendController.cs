@@ -241,6 +241,12 @@ namespace Welnotec.Host
 
         private void MoveInHistory(int step)
         {
+            // On a worker the navigation and its after-event finish before the flag is cleared.
+            if (SilverDispatcher.IsOnUIThread)
+            {
+                SilverDispatcher.StartSafeThread(() => this.MoveInHistory(step));
+                return;
+            }
             int index = this.historyIndex + step;
             if (index < 0 || index >= this.history.Count)
                 return;
