@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using DecisionsFramework.Design.Page;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
+using NorbeTix.UI.Core.FormDesignerModel;
 
 namespace NorbeTix.UI.Export
 {
@@ -38,7 +39,7 @@ namespace NorbeTix.UI.Export
         public IDictionary<string, DataPair[]> RuntimeData { get; private set; } = new Dictionary<string, DataPair[]>();
 
         /// <summary>
-        /// Takes the runtime data of root and of the components on it.
+        /// Takes the runtime data of root and of the components on it (a surface's, or a page's layout container's).
         /// </summary>
         internal void CollectRuntimeData(NorbeTix.UI.Core.FormDesignerModel.ISilverFormComponent root)
         {
@@ -48,6 +49,9 @@ namespace NorbeTix.UI.Export
             NorbeTix.UI.Core.FormDesignerModel.ISilverFormSurface surface = root as NorbeTix.UI.Core.FormDesignerModel.ISilverFormSurface;
             if (surface != null)
                 sources.AddRange(surface.FilterChildren(c => c is IPrintExportEx).OfType<IPrintExportEx>());
+            ISilverFormContainer container = root as ISilverFormContainer;
+            if (container != null)
+                sources.AddRange(container.EnumerateChildrenAndSelf().OfType<IPrintExportEx>());
             foreach (IPrintExportEx source in sources)
             {
                 if (!string.IsNullOrEmpty(source.ComponentId))
