@@ -70,6 +70,10 @@ namespace NorbeTix.UI.Core
                     throw new InvalidOperationException("IObjectEditor is not an UIElement.");
                 
                 SilverWindow wnd = new SilverWindow((FrameworkElement)editor) { CanResize = true, Title = information.Name };
+                // The editor raises no Completed of its own; closing its window (the frame's X)
+                // completes it, which its caller takes as a cancel.
+                if (completedCallback != null)
+                    wnd.Closed += (s, a) => completedCallback(editor);
                 // Initialize runs after the window wraps the editor but before it is shown.
                 editor.Initialize(context, provider, information);
                 wnd.Show();

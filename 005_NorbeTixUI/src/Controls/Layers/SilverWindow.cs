@@ -4,7 +4,9 @@ using System.Windows.Media;
 namespace NorbeTix.UI.Controls.Layers
 {
 	/// <summary>
-	/// A movable window showing an element, in the window layers.
+	/// A movable window showing an element, in the window layers. Content that is an
+	/// ISilverWindowContent gives the window its title and whether it moves and closes (a null
+	/// preference keeps the window's own); the caller's settings after construction come last.
 	/// </summary>
 	public class SilverWindow : SilverWindowBase, NorbeTix.UI.Providers.IProvider<SilverWindowContent>
 	{
@@ -12,6 +14,13 @@ namespace NorbeTix.UI.Controls.Layers
 			: base(content)
 		{
 			this.CanMove = true;
+			ISilverWindowContent preferences = content as ISilverWindowContent;
+			if (preferences != null)
+			{
+				this.Title = preferences.WindowTitle;
+				this.CanMove = preferences.CanMove ?? this.CanMove;
+				this.CanClose = preferences.CanClose ?? this.CanClose;
+			}
 			this.LayerGroupId = KnownSilverLayerGroups.WindowLayers;
 		}
 
