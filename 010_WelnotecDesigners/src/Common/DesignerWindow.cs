@@ -19,7 +19,8 @@ namespace Welnotec.Designers.Common
             this.context = context;
             this.CanResize = true;
             this.CanMaximize = true;
-            this.CanClose = true;
+            // No frame close button: the designer's own Close asks about unsaved changes first.
+            this.CanClose = false;
             this.LayoutStrategy = new DesignerWindowLayoutStrategy();
             context.WindowTitleChanged += (s, e) => UpdateTitle();
             context.IsDirtyChanged += (s, e) => UpdateTitle();
