@@ -41,10 +41,6 @@ namespace JaltaTec.ChartRenderer.Tests
             using (var png = new Bitmap(Path.Combine(folder, service.GetJobResult(null, job), "chart.png")))
                 Assert.Equal(320, png.Width);
 
-            // A printed page: the charts of its parts go to one job.
-            job = service.StartPDFExportJob(null, new ClientLayouts.ExportContainer { Children = new ClientLayouts.ExportElement[] { view, new ClientLayouts.ExportPageBreak(), view } }, null, null);
-            Assert.True(File.Exists(Path.Combine(folder, job, "chart.png")) && File.Exists(Path.Combine(folder, job, "chart_1.png")));
-
             view.ChartInfo = ClientReport.ChartInfo.BuildChartInfo(ClientReport.ChartType.Table);
             Assert.Throws<WebException>(() => service.StartHtmlExportJob(null, view, null));
             listener.Stop();

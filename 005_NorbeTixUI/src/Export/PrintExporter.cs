@@ -208,9 +208,12 @@ namespace NorbeTix.UI.Export
             if (component is IPrintExport)
                 return ((IPrintExport)component).Export(context);
             ISilverFormContainer container = component as ISilverFormContainer;
-            if (container == null || container.Children == null)
+            if (container == null)
                 return null;
-            ExportElement[] children = container.Children.Select(child => Export(child, context)).Where(e => e != null).ToArray();
+            // The export runs on a worker; the layout's children are read on the UI thread.
+            ISilverFormComponent[] parts = null;
+            SilverDispatcher.Send(() => parts = container.Children == null ? new ISilverFormComponent[0] : container.Children.ToArray());
+            ExportElement[] children = parts.Select(child => Export(child, context)).Where(e => e != null).ToArray();
             return children.Length == 0 ? null : new ExportContainer { Children = children };
         }
 

@@ -19,7 +19,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
 		/// </summary>
 		public int MutipleCatergoryColoumSize { get; set; }
 
-		/// <summary>The items show their icons when set.</summary>
+		/// <summary>The catalog's "Always Show Icons" setting, handed on to the item panels.</summary>
 		public bool AlwaysShowIcons { get; set; }
 
 		/// <summary>The old catalog style: the icon sits right of the text.</summary>

@@ -62,7 +62,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
 			var item = Tag as ServiceCatalogItem;
 			DataContext = item;
 
-			if (item != null && item.ImageInfo != null && AlwaysShowIcons)
+			if (item != null && item.ImageInfo != null)
 			{
 				switch (item.ImageInfo.ImageType)
 				{
