@@ -51,7 +51,6 @@ namespace Welnotec.Host
         {
             this.page = page;
             NavigateToFolder.AfterNavigating += this.OnAfterNavigating;
-            NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, this.OnNavigationCompleted, MessageThreadOption.BackgroundThread);
             this.navigationState.ChromeChanged += (s, e) => this.RaiseChromeSettingChanged();
             this.navigationState.DesignerInfoChanged += this.OnDesignerInfoChanged;
             ShowDesignersHelper.DesignerClosed += this.OnDesignerClosed;
@@ -86,6 +85,7 @@ namespace Welnotec.Host
 
             // A restart cleared the bus listeners and client-event registrations: subscribe again.
             this.notifications.Initialize();
+            NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, this.OnNavigationCompleted, MessageThreadOption.BackgroundThread);
 
             worker.ShowMessage("Building portal.");
             NavigationBookmark bookmark = null;
@@ -187,9 +187,9 @@ namespace Welnotec.Host
             worker.Completed += (s, e) => SilverDispatcher.Send(() =>
             {
                 worker.Close();
-                this.folderWindow = window;
                 window.Show();
             });
+            this.folderWindow = window;
             worker.Show();
             worker.Start(window.Initialize);
         }

@@ -94,7 +94,7 @@ namespace Welnotec.Host
         }
 
         /// <summary>
-        /// Loads the user's portal set-up, which the designer settings are read from. ActionHelper
+        /// Loads the user's portal set-up, which the portal and designer settings are read from. ActionHelper
         /// sends a finished action's message on its actions bus and broadcasts it to the other
         /// sessions under its event id; here that event id is mapped to the same bus, so the actions
         /// bus listeners also hear of actions finished in other sessions.
@@ -102,6 +102,7 @@ namespace Welnotec.Host
         protected override void InitializeFurther(IBackgroundWorker worker)
         {
             this.UserPortalSetupInfo = new PortalSettingsServiceClient().GetPortalSetupInfo(SilverServices.Context);
+            LocalServices.PortalSettingsService.Instance.Load(this.UserPortalSetupInfo);
             ClientEventsHandler.Register(ActionHelper.ACTIONS_EVENT_ID, ActionHelper.ACTIONS_NOTIFICATION_BUS);
             base.InitializeFurther(worker);
         }

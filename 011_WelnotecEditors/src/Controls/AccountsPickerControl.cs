@@ -108,7 +108,12 @@ namespace Welnotec.Editors.Controls
             SilverDispatcher.StartThread(() =>
             {
                 Account[] found = SilverServices.GroupService.GetLimitedAccountsForGroup(SilverServices.Context, groupId, filter, 100);
-                SilverDispatcher.Send(() => this.Accounts = found);
+                SilverDispatcher.Send(() =>
+                {
+                    // A slower answer to an older filter doesn't replace a newer one.
+                    if (filter == this.filterBox.Text.Trim())
+                        this.Accounts = found;
+                });
             });
         }
 

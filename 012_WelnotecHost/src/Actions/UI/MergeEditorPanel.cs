@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using DecisionsFramework.Design.Properties;
@@ -92,17 +93,19 @@ namespace Welnotec.Host.Actions.UI
 
             rows.Clear();
             comparisonRows.Children.Clear();
-            foreach (ContextNode node in deleteContext.GetRootNodes() ?? new ContextNode[0])
+            AddRows(keepContext, deleteContext.GetRootNodes(), new string[0]);
+        }
+
+        /// <summary>A row per property, under categories at any depth (a category's path leads to its children).</summary>
+        private void AddRows(IContextProvider keepContext, ContextNode[] nodes, string[] parentPath)
+        {
+            foreach (ContextNode node in nodes ?? new ContextNode[0])
             {
+                string[] path = parentPath.Concat(new[] { node.Name }).ToArray();
                 if (node is ContextCategoryNode)
-                {
-                    foreach (ContextNode child in deleteContext.GetChildrenNodes(new[] { node.Name }) ?? new ContextNode[0])
-                        AddRow(keepContext, child, new[] { node.Name, child.Name });
-                }
+                    AddRows(keepContext, deleteContext.GetChildrenNodes(path), path);
                 else
-                {
-                    AddRow(keepContext, node, new[] { node.Name });
-                }
+                    AddRow(keepContext, node, path);
             }
         }
 
