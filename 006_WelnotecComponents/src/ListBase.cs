@@ -295,7 +295,17 @@ namespace Welnotec.Components
 
         public virtual OutcomeScenarioData[] OutcomeScenarios
         {
-            get { return ListOutputs.GetOutcomeScenarios(Type, SelectedItemDataName, !IsSingleSelect, RequiredOnOutputs, OptionalOnOutputs); }
+            get
+            {
+                if (Type == null || string.IsNullOrWhiteSpace(SelectedItemDataName))
+                    return new OutcomeScenarioData[0];
+                // On a required path the selection can't be empty; on an optional one it can.
+                var required = RequiredOnOutputs ?? new string[0];
+                var optional = (OptionalOnOutputs ?? new string[0]).Except(required);
+                return required.Select(path => new OutcomeScenarioData(path, new[] { new DataDescription(Type, SelectedItemDataName, !IsSingleSelect, false, false) }))
+                    .Concat(optional.Select(path => new OutcomeScenarioData(path, new[] { new DataDescription(Type, SelectedItemDataName, !IsSingleSelect, true, true) })))
+                    .ToArray();
+            }
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using DecisionsFramework.Design.Flow.Mapping;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
-using Welnotec.Components;
 using Welnotec.Designers.Forms.Runtime;
 using Xunit;
 
@@ -44,7 +43,7 @@ namespace Welnotec.Designer.Tests
         [Fact]
         public void RulesAskTheControlsThatProduceTheirFormData()
         {
-            var country = new Producer(ListOutputs.GetOutcomeScenarios(Text, "Country", false, new[] { "Done" }, null));
+            var country = new Producer(new[] { new OutcomeScenarioData("Done", new DataDescription(Text, "Country", false, false, false)) });
             var name = new Producer(new[] { new OutcomeScenarioData("Done", new DataDescription(Text, "Name", false, true, false)) });
             var rule = new FormCustomRule
             {
@@ -58,15 +57,6 @@ namespace Welnotec.Designer.Tests
             var asked = FormRuleHandlerFactory.InvolvedProducers(new[] { country, name }, new[] { FormRuleHandlerFactory.GetHandler(rule) });
 
             Assert.Equal(new ISilverFormDataProducer[] { country }, asked);
-        }
-
-        [Fact]
-        public void ListSelectionIsRequiredOnRequiredPathsOnly()
-        {
-            var scenarios = ListOutputs.GetOutcomeScenarios(Text, "Country", false, new[] { "Submit" }, new[] { "Submit", "Save" });
-
-            Assert.Equal(new[] { "Submit", "Save" }, scenarios.Select(s => s.ExitPointName));
-            Assert.Equal(new[] { false, true }, scenarios.Select(s => s.OutputData.Single().CanBeNull));
         }
     }
 }

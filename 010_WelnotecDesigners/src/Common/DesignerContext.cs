@@ -570,11 +570,12 @@ namespace Welnotec.Designers.Common
         /// </summary>
         protected void CompleteSave(string elementId, string comment, Action afterSave)
         {
-            if (!string.IsNullOrWhiteSpace(comment))
-                SilverServices.CommentService.AddQuickComment(SilverServices.Context, elementId, comment);
             IsDirty = false;
             if (afterSave != null)
                 SilverDispatcher.Send(afterSave);
+            // The element is saved: a comment that fails to post doesn't turn the save into a failure.
+            if (!string.IsNullOrWhiteSpace(comment))
+                SilverDispatcher.StartSafeThread(() => SilverServices.CommentService.AddQuickComment(SilverServices.Context, elementId, comment));
         }
 
         /// <summary>Raised when the designer asks its window to close.</summary>
