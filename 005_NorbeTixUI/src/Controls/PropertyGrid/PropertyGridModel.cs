@@ -115,6 +115,15 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		}
 
 		/// <summary>
+		/// The path of the parent of an event's node (providers give the node's own path or its
+		/// parent's).
+		/// </summary>
+		internal static string[] GetParentPath(ContextProviderEventArgs args)
+		{
+			return args.Path.Length > 0 && args.Path[args.Path.Length - 1] == args.Node.Name ? args.Path.Take(args.Path.Length - 1).ToArray() : args.Path;
+		}
+
+		/// <summary>
 		/// A node added to or removed from this model's path (events for other paths are left to
 		/// the models of those paths).
 		/// </summary>
@@ -122,8 +131,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		{
 			if (args.Node == null || args.Path == null)
 				return;
-			string[] parent = args.Path.Length > 0 && args.Path[args.Path.Length - 1] == args.Node.Name ? args.Path.Take(args.Path.Length - 1).ToArray() : args.Path;
-			if (!parent.SequenceEqual(this.Path, StringComparer.OrdinalIgnoreCase))
+			if (!GetParentPath(args).SequenceEqual(this.Path, StringComparer.OrdinalIgnoreCase))
 				return;
 			if (args.EventType == ContextProviderEventType.NodeAdded)
 			{
