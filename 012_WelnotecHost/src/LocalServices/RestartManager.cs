@@ -38,9 +38,13 @@ namespace Welnotec.Host.LocalServices
       CachingService.Instance.ClearCaches();
       SilverServices.Context = context;
       ClientEventsHandler.Initialize();
-      // The registrations went with the old session: other sessions' finished actions reach the
-      // actions bus again (the notifications register again when the UI is rebuilt).
+      // The registrations went with the old session: other sessions' finished actions, and the
+      // type and culture changes the start registered, reach their buses again (the notifications
+      // register again when the UI is rebuilt).
       ClientEventsHandler.Register(ActionHelper.ACTIONS_EVENT_ID, ActionHelper.ACTIONS_NOTIFICATION_BUS);
+      ClientEventsHandler.Register("DataTypeChanged", "UpdateTypeBus");
+      ClientEventsHandler.Register("DataTypeRemoved", "UpdateTypeBus");
+      ClientEventsHandler.Register("UserCultureChanged", "UpdateCultureBus");
       if (enabled)
       {
         ClientEventsHandler.StartPolling();
