@@ -41,6 +41,7 @@ namespace Welnotec.Host
         private readonly List<NavigationHistoryEntry> history = new List<NavigationHistoryEntry>();
         private int historyIndex = -1;
         private bool movingInHistory;
+        private int historyTarget;
         private bool started;
         private ToolbarMode toolbarMode = ToolbarMode.Navigation;
         private string defaultLogoKey;
@@ -151,7 +152,11 @@ namespace Welnotec.Host
             if (this.Content != null)
                 this.Content.UpdateMenuItems(e.NewFolderId);
             if (this.movingInHistory)
+            {
+                // The history moves only when the navigation happened (a listener may cancel it).
+                this.historyIndex = this.historyTarget;
                 return;
+            }
             NavigationHistoryEntry entry = new NavigationHistoryEntry { FolderId = e.NewFolderId, PageName = e.NewPageName };
             if (this.historyIndex >= 0 && this.history[this.historyIndex].FolderId == entry.FolderId && this.history[this.historyIndex].PageName == entry.PageName)
                 return;
@@ -250,7 +255,7 @@ namespace Welnotec.Host
             int index = this.historyIndex + step;
             if (index < 0 || index >= this.history.Count)
                 return;
-            this.historyIndex = index;
+            this.historyTarget = index;
             NavigationHistoryEntry entry = this.history[index];
             this.movingInHistory = true;
             try
