@@ -68,13 +68,16 @@ namespace Welnotec.Host
         public event EventHandler<ChromeSettingEventArgs> ChromeSettingChanged;
 
         /// <summary>
-        /// Runs on a worker thread: loads the user's portal set-up, then builds the views on the UI
-        /// thread and opens the start location. Called again after a restart for another user.
+        /// Runs on a worker thread: takes the user's portal set-up (the start has loaded it; a
+        /// restart loads it again), then builds the views on the UI thread and opens the start
+        /// location. Called again after a restart for another user.
         /// </summary>
         public void Initialize(IBackgroundWorker worker)
         {
             worker.ShowMessage("Loading portal settings.");
-            UserPortalSetupInfo info = new PortalSettingsServiceClient().GetPortalSetupInfo(SilverServices.Context);
+            UserPortalSetupInfo info = this.started || SilverApplication.Current.UserPortalSetupInfo == null
+                ? new PortalSettingsServiceClient().GetPortalSetupInfo(SilverServices.Context)
+                : SilverApplication.Current.UserPortalSetupInfo;
             SilverApplication.Current.UserPortalSetupInfo = info;
             LocalServices.AccountService.Instance.InitializeService(info);
             PortalSettingsService.Instance.Load(info);
