@@ -1,5 +1,6 @@
 // Stands in for ComponentOne's C1.Silverlight.RichTextBox HTML filter: the HTML node classes and the conversion
-// events that let callers replace how a node or element is converted. The stand-in converts plainly and raises none.
+// events that let callers replace how a node or element is converted. The stand-in raises none (the rich text box
+// turns its HTML into plain paragraphs itself).
 using System;
 using System.Collections.Generic;
 using C1.Silverlight.RichTextBox.Documents;

@@ -205,16 +205,15 @@ namespace Welnotec.Designers.Common
                 sidebarItems.AddRange(BuildPrimarySidebarGroupItems());
                 sidebarItems.AddRange(BuildSecondarySidebarGroupItems());
                 sidebarMessages = sidebarItems.OfType<SidebarMessages>().FirstOrDefault();
-                // Dragging a toolbox node reports to the designer, which drops it on its surface.
                 foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
                 {
+                    // Dragging a toolbox node reports to the designer, which drops it on its surface.
                     toolbox.ToolboxTree.DragStart += (s, e) => ToolboxNodeDragStart(e.NodeModel, e.GetCurrentLocation(this));
                     toolbox.ToolboxTree.DragMove += (s, e) => ToolboxNodeDragMove(e.GetCurrentLocation(this));
                     toolbox.ToolboxTree.DragEnd += (s, e) => ToolboxNodeDragEnd(e.GetCurrentLocation(this));
-                }
-                if (initializeToolbox)
-                    foreach (IToolboxTreeProvider toolbox in sidebarItems.OfType<IToolboxTreeProvider>())
+                    if (initializeToolbox)
                         toolbox.Initialize(() => ToolboxModel);
+                }
             });
         }
 

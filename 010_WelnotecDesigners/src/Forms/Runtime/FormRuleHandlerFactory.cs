@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using DecisionsFramework;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Utilities;
 using NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
-
-[assembly: InternalsVisibleTo("Welnotec.Designer.Tests")]
 
 namespace Welnotec.Designers.Forms.Runtime {
     internal static class FormRuleHandlerFactory {
