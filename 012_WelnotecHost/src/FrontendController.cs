@@ -197,6 +197,11 @@ namespace Welnotec.Host
                 worker.Close();
                 window.Show();
             });
+            worker.Crashed += (s, e) =>
+            {
+                window.Dispose();
+                this.folderWindow = null;
+            };
             this.folderWindow = window;
             worker.Show();
             worker.Start(window.Initialize);

@@ -89,7 +89,8 @@ namespace NorbeTix.UI.Export
                 worker.ShowMessage("generating " + this.settings.ExportType.ToString().ToLower() + "...");
 
                 PrintExportContext context = new PrintExportContext(this.folderId, selectedView);
-                context.CollectRuntimeData(root);
+                // The parts are read on the UI thread, as Export does.
+                SilverDispatcher.Send(() => context.CollectRuntimeData(root));
                 // A root with nothing printable yields no result, so no job is started and only
                 // cleanup and "done." follow.
                 ExportElement result = Export(root, context);

@@ -170,7 +170,9 @@ namespace Welnotec.Core.IsolatedCache {
                         }
                     }
                 } else {
-                    StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(fileInfo.FileName, UriKind.Relative));
+                    StreamResourceInfo resourceInfo = null;
+                    // A file that isn't in the package is null, as in Silverlight (WPF throws).
+                    try { resourceInfo = Application.GetResourceStream(new Uri(fileInfo.FileName, UriKind.Relative)); } catch (IOException) { }
                     if (resourceInfo != null) {
                         DynamicKnownTypesHelper.UpdateKnownType(fileInfo.FileName, resourceInfo.Stream);
                         if (worker != null) worker.ShowMessage("{0} loaded from xap.", fileInfo.FileName);

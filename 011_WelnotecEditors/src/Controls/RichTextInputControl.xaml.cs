@@ -87,7 +87,9 @@ namespace Welnotec.Editors.Controls
         private void btnOpenEditor_Click(object sender, RoutedEventArgs e)
         {
             // A new window is created per click but the same content instance is reused, so the
-            // editor keeps its text between openings.
+            // editor keeps its text between openings; it leaves the last window's frame first.
+            if (window != null)
+                window.Content = null;
             window = new SilverWindow(content)
             {
                 Title = "Rich Text Input",
