@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Properties;
+using NorbeTix.UI.Controls.PropertyGrid;
 using NorbeTix.UI.Forms;
 using Xunit;
 
@@ -10,7 +11,7 @@ namespace NorbeTix.UI.Tests
 {
 	/// <summary>
 	/// What the property grid's editors are handed: the item labels of a form rule's list (which the
-	/// array editors show, again after an add or an item's edit).
+	/// array editors show, again after an add, made as their Add makes it, or an item's edit).
 	/// </summary>
 	public class PropertyGridContextTests
 	{
@@ -25,7 +26,7 @@ namespace NorbeTix.UI.Tests
 
 			var labels = new List<string[]>();
 			provider.NodeChanged += (sender, args) => { if (args.Path.SequenceEqual(path)) labels.Add(((ContextListPropertyNode)args.Node).ItemLabels); };
-			IContextProvider added = provider.AddValueAndCreateContext(path, null);
+			IContextProvider added = ((IContextProvider)provider).AddValueAndCreateContext(path, null);
 			Assert.Equal(2, rule.Inputs.Length);
 			Assert.Equal(rule.Inputs.Select(i => i.ToString()), labels.Last());
 

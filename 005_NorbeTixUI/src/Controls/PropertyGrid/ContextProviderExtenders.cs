@@ -11,12 +11,15 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	{
 		/// <summary>
 		/// Adds a new item of the type named itemType at the end of the list property at path and
-		/// returns the context that edits the new item.
+		/// returns the context that edits the new item. A provider that edits its own lists adds it
+		/// (a null itemType there means the list's element type).
 		/// </summary>
 		public static IContextProvider AddValueAndCreateContext(this IContextProvider context, string[] path, string itemType)
 		{
 			if (context == null)
 				throw new ArgumentNullException("context");
+			if (context is IEditableContextProvider)
+				return ((IEditableContextProvider)context).AddValueAndCreateContext(path, itemType);
 			Type type = TypeUtilities.FindTypeByFullName(itemType);
 			if (type == null)
 				throw new ArgumentException("Unknown type " + itemType, "itemType");

@@ -39,7 +39,7 @@ namespace DecisionsFramework.Design.Properties
             Editable(provider).MoveValueDown(path, index);
         }
 
-        private static IEditableContextProvider Editable(IContextProvider provider)
+        internal static IEditableContextProvider Editable(IContextProvider provider)
         {
             if (provider == null) throw new ArgumentNullException("provider");
             IEditableContextProvider editable = provider as IEditableContextProvider;

@@ -10,7 +10,7 @@ using DecisionsFramework.ServiceLayer.Services.ContextData;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public partial class DynamicObjectContextProvider : IContextProvider
+    public partial class DynamicObjectContextProvider : IContextProvider, IEditableContextProvider
     {
         public DynamicObjectContextProvider(DynamicObject target)
         {
@@ -97,6 +97,32 @@ namespace DecisionsFramework.Design.Properties
         {
             object value = GetEditorConfigurationValue(path, key);
             return value is T ? (T)value : default(T);
+        }
+
+        public System.Collections.Generic.IDictionary<string, object> GetEditorConfiguration(string[] path)
+        {
+            return PropertyEditorNames.DataOfType(FieldType(GetField(path)));
+        }
+
+        /// <summary>A field's list is not edited item by item (a row dialog shows no list fields).</summary>
+        public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
+        {
+            throw new System.NotSupportedException("DynamicObjectContextProvider does not support this operation.");
+        }
+
+        public void RemoveValue(string[] path, int index)
+        {
+            throw new System.NotSupportedException("DynamicObjectContextProvider does not support this operation.");
+        }
+
+        public void MoveValueUp(string[] path, int index)
+        {
+            throw new System.NotSupportedException("DynamicObjectContextProvider does not support this operation.");
+        }
+
+        public void MoveValueDown(string[] path, int index)
+        {
+            throw new System.NotSupportedException("DynamicObjectContextProvider does not support this operation.");
         }
 
         private static IContextProvider ContextFor(object value)

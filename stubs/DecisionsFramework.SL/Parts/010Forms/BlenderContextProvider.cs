@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public partial class BlenderContextProvider : IContextProvider
+    public partial class BlenderContextProvider : IContextProvider, IEditableContextProvider
     {
         private readonly List<IContextProvider> providers = new List<IContextProvider>();
 
@@ -88,6 +88,32 @@ namespace DecisionsFramework.Design.Properties
         {
             IContextProvider owner = Owner(path);
             return owner == null ? null : owner.CreateContextForProperty(path, index);
+        }
+
+        public IDictionary<string, object> GetEditorConfiguration(string[] path)
+        {
+            IContextProvider owner = Owner(path);
+            return owner == null ? null : owner.GetEditorConfigurationValue(path);
+        }
+
+        public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
+        {
+            return ContextProviderExtenders.Editable(Owner(path)).AddValueAndCreateContext(path, itemType);
+        }
+
+        public void RemoveValue(string[] path, int index)
+        {
+            Owner(path).RemoveValue(path, index);
+        }
+
+        public void MoveValueUp(string[] path, int index)
+        {
+            Owner(path).MoveValueUp(path, index);
+        }
+
+        public void MoveValueDown(string[] path, int index)
+        {
+            Owner(path).MoveValueDown(path, index);
         }
 
         public void Submit()

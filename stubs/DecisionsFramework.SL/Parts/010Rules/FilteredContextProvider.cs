@@ -1,12 +1,13 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): a context provider that
 // shows another provider's context with some of its properties hidden. The filter is asked for each node
-// path; values, validation and submitting go to the wrapped provider.
+// path; values, validation, list edits and submitting go to the wrapped provider.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public partial class FilteredContextProvider : IContextProvider
+    public partial class FilteredContextProvider : IContextProvider, IEditableContextProvider
     {
         private readonly Func<IContextProvider, string[], bool> filter;
         private readonly IContextProvider provider;
@@ -110,6 +111,31 @@ namespace DecisionsFramework.Design.Properties
         public IContextProvider CreateContextForProperty(string[] path, int index)
         {
             return this.WrapSubContext(path, this.provider.CreateContextForProperty(path, index));
+        }
+
+        public IDictionary<string, object> GetEditorConfiguration(string[] path)
+        {
+            return this.provider.GetEditorConfigurationValue(path);
+        }
+
+        public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
+        {
+            return this.WrapSubContext(path, ContextProviderExtenders.Editable(this.provider).AddValueAndCreateContext(path, itemType));
+        }
+
+        public void RemoveValue(string[] path, int index)
+        {
+            this.provider.RemoveValue(path, index);
+        }
+
+        public void MoveValueUp(string[] path, int index)
+        {
+            this.provider.MoveValueUp(path, index);
+        }
+
+        public void MoveValueDown(string[] path, int index)
+        {
+            this.provider.MoveValueDown(path, index);
         }
 
         private IContextProvider WrapSubContext(string[] path, IContextProvider context)
