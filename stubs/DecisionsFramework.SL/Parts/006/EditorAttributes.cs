@@ -2,9 +2,7 @@
 // components of part 006 put on their properties. Each names the client editor class that the property grid
 // creates for the property (EditorClassName) and keeps its arguments, handing on (GetEditorData) the settings its
 // editor reads; where the client has no editor of that kind the name is left empty and the grid's default editor
-// for the property type is used. The two file pickers name none: the client's one file editor,
-// MultiFilePickerEditor, holds a list of files (FileData[]), not the one file or byte[] these properties
-// keep, and FileUploadControl is a control, not a property editor.
+// for the property type is used.
 using System;
 using System.Collections.Generic;
 using DecisionsFramework.ServiceLayer.Services.Folder;
@@ -135,27 +133,39 @@ namespace DecisionsFramework.Design.Properties.Attributes
     {
     }
 
-    /// <summary>Picks a file of the given kind.</summary>
+    /// <summary>Picks a file of the given kind (a FileData); hands the kind on.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FilePickerEditorAttribute : PropertyEditorAttribute
+    public class FilePickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FilePickerEditorAttribute(FileType fileType)
+            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "FileType", FileType } };
+        }
     }
 
-    /// <summary>Picks a file of the given kind and keeps its content.</summary>
+    /// <summary>Picks a file of the given kind and keeps its content (a byte[]); hands the kind on, with ContentOnly.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false)]
-    public class FileContentPickerEditorAttribute : PropertyEditorAttribute
+    public class FileContentPickerEditorAttribute : PropertyEditorDataProviderAttribute
     {
         public FileContentPickerEditorAttribute(FileType fileType)
+            : base(ClientEditors.Name("FilePickerEditor"))
         {
             FileType = fileType;
         }
 
         public FileType FileType { get; set; }
+
+        public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
+        {
+            return new Dictionary<string, object> { { "FileType", FileType }, { "ContentOnly", true } };
+        }
     }
 }
