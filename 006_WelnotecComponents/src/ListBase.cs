@@ -127,6 +127,7 @@ namespace Welnotec.Components
         [WritableValue]
         [PropertyClassification(2, "Type", "Input Data")]
         [PropertyHiddenByValue("StaticListItems", true, true)]
+        [DecisionsTypePickerEditor(true)]
         public virtual DecisionsType Type
         {
             get { return type; }

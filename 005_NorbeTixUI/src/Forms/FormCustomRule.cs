@@ -348,7 +348,7 @@ namespace NorbeTix.UI.Forms
                     {
                         issues.Add(new ValidationIssue(this, "Input Not Valid: " + c.InputName, null, BreakLevel.Break, "Inputs"));
                     }
-                    if (c.InputType == FormCustomRuleInputType.Form && c.FormInputName != null)
+                    if (c.InputType == FormCustomRuleInputType.InputData && c.FormInputName != null)
                     {
                         if (inputTypes.ContainsKey(c.FormInputName))
                         {

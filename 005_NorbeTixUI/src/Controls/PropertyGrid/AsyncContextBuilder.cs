@@ -6,7 +6,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 {
 	/// <summary>
 	/// A builder that derives its context from a parent context. The work may block on the
-	/// server, so when started on the UI thread it runs on a background thread.
+	/// server, so when started on the UI thread it runs on a background thread; a local parent
+	/// (not IsAsync) is worked on the UI thread, where its components' listeners run.
 	/// </summary>
 	public abstract class AsyncContextBuilder : ContextBuilder
 	{
@@ -19,7 +20,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 		public override void CreateContext()
 		{
-			if (SilverDispatcher.IsOnUIThread)
+			if (SilverDispatcher.IsOnUIThread && (this.ParentContext == null || this.ParentContext.IsAsync))
 				SilverDispatcher.StartThread(() => this.CreateContext(true));
 			else
 				this.CreateContext(false);

@@ -26,6 +26,10 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			this.VerticalContentAlignment = VerticalAlignment.Stretch;
 			this.KeyUp += (s, e) =>
 			{
+				// Enter in a multi-line text box is a new line there.
+				TextBox multiLine = e.OriginalSource as TextBox;
+				if (e.Key == System.Windows.Input.Key.Enter && multiLine != null && multiLine.AcceptsReturn)
+					return;
 				if (e.Key == System.Windows.Input.Key.Enter || e.Key == System.Windows.Input.Key.Escape)
 					this.EndEdit(e.Key == System.Windows.Input.Key.Enter);
 			};

@@ -100,8 +100,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 					this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(ex));
 				return;
 			}
+			// Raised on the UI thread, as the tree's other models do.
 			if (this.Initialized != null)
-				this.Initialized(this, EventArgs.Empty);
+				SilverDispatcher.Send(() => this.Initialized(this, EventArgs.Empty));
 		}
 
 		private ISilverNodeModel CreateNode(ContextNode node)

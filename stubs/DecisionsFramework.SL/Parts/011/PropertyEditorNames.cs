@@ -53,6 +53,7 @@ namespace DecisionsFramework.Design.Properties
                 case "System.Windows.Thickness": return Client("ThicknessEditor");
                 case "System.Windows.CornerRadius": return Client("CornerRadiusEditor");
                 case "NorbeTix.UI.Utilities.DesignerColor": return Client("ColorEditor");
+                case "NorbeTix.UI.Utilities.LabelAttributes": return Client("LabelAttributesEditor");
                 case "DecisionsFramework.ServiceLayer.Services.Image.ImageInfo": return Client("ImagePicker.ImageInfoEditor");
             }
             if (type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type)) return "default:array";
