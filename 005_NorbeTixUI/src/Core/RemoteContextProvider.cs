@@ -12,7 +12,7 @@ namespace NorbeTix.UI.Core
 	/// service call, so the provider is used off the UI thread (IsAsync). A persistent context is
 	/// kept on the server after the editor is done with it.
 	/// </summary>
-	public partial class RemoteContextProvider : IContextProvider
+	public partial class RemoteContextProvider : IContextProvider, IEditableContextProvider
 	{
 		private static ContextProviderServiceClient client;
 
@@ -105,6 +105,35 @@ namespace NorbeTix.UI.Core
 		{
 			object value = this.GetEditorConfigurationValue(path, key);
 			return value is T ? (T)value : default(T);
+		}
+
+		public System.Collections.Generic.IDictionary<string, object> GetEditorConfiguration(string[] path)
+		{
+			return Client.GetEditorConfiguration(SilverServices.Context, this.ContextID, path);
+		}
+
+		/// <summary>
+		/// The server adds the item (of the list's own type when itemType is empty) and registers
+		/// its context.
+		/// </summary>
+		public IContextProvider AddValueAndCreateContext(string[] path, string itemType)
+		{
+			return new RemoteContextProvider(Client.AddValueAndCreateContext(SilverServices.Context, this.ContextID, path, itemType), this.Persistent);
+		}
+
+		public void RemoveValue(string[] path, int index)
+		{
+			Client.RemoveValue(SilverServices.Context, this.ContextID, path, index);
+		}
+
+		public void MoveValueUp(string[] path, int index)
+		{
+			Client.MoveValueUp(SilverServices.Context, this.ContextID, path, index);
+		}
+
+		public void MoveValueDown(string[] path, int index)
+		{
+			Client.MoveValueDown(SilverServices.Context, this.ContextID, path, index);
 		}
 
 		/// <summary>

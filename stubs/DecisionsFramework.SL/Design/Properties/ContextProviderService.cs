@@ -17,6 +17,11 @@ namespace DecisionsFramework.Design.Properties
         void SetValue(AbstractUserContext userContext, string contextId, string[] path, object value);
         ValidationIssue[] GetInvalidReasons(AbstractUserContext userContext, string contextId, string[] path);
         object GetEditorConfigurationValue(AbstractUserContext userContext, string contextId, string[] path, string key);
+        System.Collections.Generic.Dictionary<string, object> GetEditorConfiguration(AbstractUserContext userContext, string contextId, string[] path);
+        string AddValueAndCreateContext(AbstractUserContext userContext, string contextId, string[] path, string itemType);
+        void RemoveValue(AbstractUserContext userContext, string contextId, string[] path, int index);
+        void MoveValueUp(AbstractUserContext userContext, string contextId, string[] path, int index);
+        void MoveValueDown(AbstractUserContext userContext, string contextId, string[] path, int index);
         string CreateContextForProperty(AbstractUserContext userContext, string contextId, string[] path);
         string CreateContextForPropertyItem(AbstractUserContext userContext, string contextId, string[] path, int index);
         void Submit(AbstractUserContext userContext, string contextId);
@@ -57,6 +62,31 @@ namespace DecisionsFramework.Design.Properties
         public object GetEditorConfigurationValue(AbstractUserContext userContext, string contextId, string[] path, string key)
         {
             return Invoke("GetEditorConfigurationValue", s => s.GetEditorConfigurationValue(userContext, contextId, path, key));
+        }
+
+        public System.Collections.Generic.Dictionary<string, object> GetEditorConfiguration(AbstractUserContext userContext, string contextId, string[] path)
+        {
+            return Invoke("GetEditorConfiguration", s => s.GetEditorConfiguration(userContext, contextId, path));
+        }
+
+        public string AddValueAndCreateContext(AbstractUserContext userContext, string contextId, string[] path, string itemType)
+        {
+            return Invoke("AddValueAndCreateContext", s => s.AddValueAndCreateContext(userContext, contextId, path, itemType));
+        }
+
+        public void RemoveValue(AbstractUserContext userContext, string contextId, string[] path, int index)
+        {
+            Invoke("RemoveValue", s => s.RemoveValue(userContext, contextId, path, index));
+        }
+
+        public void MoveValueUp(AbstractUserContext userContext, string contextId, string[] path, int index)
+        {
+            Invoke("MoveValueUp", s => s.MoveValueUp(userContext, contextId, path, index));
+        }
+
+        public void MoveValueDown(AbstractUserContext userContext, string contextId, string[] path, int index)
+        {
+            Invoke("MoveValueDown", s => s.MoveValueDown(userContext, contextId, path, index));
         }
 
         public string CreateContextForProperty(AbstractUserContext userContext, string contextId, string[] path)
