@@ -151,7 +151,8 @@ namespace Welnotec.Host
         /// </summary>
         private void OnAfterNavigating(object sender, NavigateToFolderEventArgs e)
         {
-            this.navigationState.UpdateNavigationState(new NavigationBookmark { FolderId = e.NewFolderId, PageName = e.NewPageName });
+            // The browser's address is written on the UI thread.
+            SilverDispatcher.Send(() => this.navigationState.UpdateNavigationState(new NavigationBookmark { FolderId = e.NewFolderId, PageName = e.NewPageName }));
             if (this.Content != null)
                 this.Content.UpdateMenuItems(e.NewFolderId);
             if (this.movingInHistory)
@@ -361,6 +362,8 @@ namespace Welnotec.Host
             if (search == null || this.Content == null)
                 return;
             ContentView view = this.Content.ContentView;
+            // The shown folder is forgotten, so opening it again replaces the results.
+            view.ShowEmptyContent();
             view.ShowBrowser(view.FolderBrowser == null, true, false);
             view.FolderBrowser.ShowHidden = !search.ExcludeHidden;
             string folderId = (search.SearchInCurrentFolderOnly || search.SearchInCurrentFolderAndSubFolder) ? this.CurrentFolderId : null;
@@ -376,7 +379,8 @@ namespace Welnotec.Host
         {
             if (item == null)
                 return this.GetPortalActionsMenu();
-            return ContextMenuItemsBuilder.BuildFolderActions(currentItemActions ?? new ActionHeader[0], item.EntityClassName, item.EntityId, item.ParentId).ToList();
+            // The global actions come with the folder's own, as in the tree's menus.
+            return ContextMenuItemsBuilder.BuildFolderActions(this.GlobalActions.Union(currentItemActions ?? new ActionHeader[0]).ToArray(), item.EntityClassName, item.EntityId, item.ParentId).ToList();
         }
 
         public List<ContextMenuItem> GetPortalActionsMenu()

@@ -103,6 +103,7 @@ namespace Welnotec.Host
         {
             this.UserPortalSetupInfo = new PortalSettingsServiceClient().GetPortalSetupInfo(SilverServices.Context);
             LocalServices.PortalSettingsService.Instance.Load(this.UserPortalSetupInfo);
+            LocalServices.AccountService.Instance.InitializeService(this.UserPortalSetupInfo);
             ClientEventsHandler.Register(ActionHelper.ACTIONS_EVENT_ID, ActionHelper.ACTIONS_NOTIFICATION_BUS);
             base.InitializeFurther(worker);
         }

@@ -1,5 +1,7 @@
 using System;
 using System.Threading;
+using DecisionsFramework.ServiceLayer.Services.Folder;
+using DecisionsFramework.Utilities.Messaging;
 using NorbeTix.UI.LocalServices;
 using Welnotec.Host.LocalServices;
 using Xunit;
@@ -36,6 +38,16 @@ namespace Welnotec.Host.Tests
             cache.StoreData("typed", "text");
             Assert.Throws<InvalidOperationException>(() => cache.GetData<byte[]>("typed"));
             Assert.Throws<ArgumentNullException>(() => cache.GetData<string>(" "));
+        }
+
+        /// <summary>Refresh stores the reloaded folder data with a notification: the views showing the folder hear of it.</summary>
+        [Fact]
+        public void FolderDataStoredByRefreshNotifiesTheFolderBus()
+        {
+            string heard = null;
+            NotificationBusRepository.GetBus(KnownNotificationBuses.FolderNotificationBus).AddListener<FolderChangedMessage>(m => heard = m.FolderId, MessageThreadOption.ImmediateMessageThread);
+            CachingService.Instance.StoreFolderViewData("folder-1", new FolderViewData { Pages = new ViewPageData[0] }, true);
+            Assert.Equal("folder-1", heard);
         }
     }
 }

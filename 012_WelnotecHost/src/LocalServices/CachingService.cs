@@ -219,6 +219,8 @@ namespace Welnotec.Host.LocalServices
                 PatchFolderViewData(folderViewData);
                 folderViewDataCache[folderId] = new StoredItem<FolderViewData>() {Data = folderViewData};
             }
+            if (sendNotificationMessage)
+                NotificationBusRepository.GetBus(KnownNotificationBuses.FolderNotificationBus).Send(new FolderChangedMessage() { FolderId = folderId });
         }
 
         public void RemoveFolderViewData(string folderId)

@@ -185,10 +185,13 @@ namespace Welnotec.Host.NavigationData
             {
                 if (!itemsById.ContainsKey(folderId))
                     itemsById[folderId] = new NavigationItem(folderId, folderViewData);
-                foreach (ParentFolderData parent in folderViewData.Parents ?? new ParentFolderData[0])
+                // Parents[0] is the direct parent; each parent's own parent follows it.
+                ParentFolderData[] parents = folderViewData.Parents ?? new ParentFolderData[0];
+                for (int i = 0; i < parents.Length; i++)
                 {
+                    ParentFolderData parent = parents[i];
                     if (parent != null && !string.IsNullOrEmpty(parent.FolderId) && !itemsById.ContainsKey(parent.FolderId))
-                        itemsById[parent.FolderId] = new NavigationItem(parent);
+                        itemsById[parent.FolderId] = new NavigationItem(parent) { ParentId = i + 1 < parents.Length && parents[i + 1] != null ? parents[i + 1].FolderId : string.Empty };
                 }
             }
         }

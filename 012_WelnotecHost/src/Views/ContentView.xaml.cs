@@ -77,7 +77,8 @@ namespace Welnotec.Host.Views
 
         private void OnFolderChanged(FolderChangedMessage message)
         {
-            if (message.FolderId == currentFolderId)
+            // The folder browser refreshes itself on this message.
+            if (message.FolderId == currentFolderId && !inBrowseMode)
                 UpdateContent(message.FolderId);
         }
 
