@@ -109,8 +109,8 @@ namespace Welnotec.Designers.Flows
 			this.lastDisplayData = data.Clone();
 			Canvas.SetLeft(this, data.X);
 			Canvas.SetTop(this, data.Y);
-			if (data.Width > 0) this.Width = data.Width;
-			if (data.Height > 0) this.Height = data.Height;
+			this.Width = data.Width;
+			this.Height = data.Height;
 			this.ToolTip = string.IsNullOrEmpty(data.StepDescription) ? null : data.StepDescription;
 			OnPropertyChanged("DisplayData");
 			OnPropertyChanged("Label");

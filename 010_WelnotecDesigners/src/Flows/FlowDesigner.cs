@@ -61,6 +61,7 @@ namespace Welnotec.Designers.Flows {
 		internal ZoomTools zoomTools;
 		Button btnSave, btnCreateCheckPoint, btnCloseDesigner, btnToggleSelectionLayer;
 		Button btnCopy = null, btnCut = null, btnPaste = null;
+		bool pasteEnabled;
 		
 		public FlowDesigner(IDictionary<string, string> parameters) : base(parameters) {
 			designer = new FlowDesignerContent(this);
@@ -298,9 +299,10 @@ namespace Welnotec.Designers.Flows {
 			OnCopyPasteDataNotificationReceived(new FlowServiceCopyPasteDataNotification() { FlowId = string.Empty, HasCopyPasteData = canPaste, NotificationType = FlowServiceNotificationType.ClipboardStatus });
 		}
 		private void OnCopyPasteDataNotificationReceived(FlowServiceCopyPasteDataNotification notification) {
-			// btnPaste is only created in CreateToolbar, so this assumes the toolbar was built
-			// before any notification comes in.
-			btnPaste.IsEnabled = notification.HasCopyPasteData;
+			// btnPaste is only created in CreateToolbar, which may run after the first notification;
+			// the state is kept for it.
+			pasteEnabled = notification.HasCopyPasteData;
+			if (btnPaste != null) btnPaste.IsEnabled = pasteEnabled;
 		}
 
 		void CreateZoomDisplay() {
@@ -538,10 +540,9 @@ namespace Welnotec.Designers.Flows {
 
 			toolbar.Children.Add(FormDesigner.CreateButtonSeparator());
 
-			// Copy and cut stay off until a step is selected, and paste until the clipboard status
-			// arrives.
+			// Copy and cut stay off until a step is selected; paste follows the last clipboard status.
 			btnCopy.IsEnabled = btnCut.IsEnabled = false;
-			btnPaste.IsEnabled = false;
+			btnPaste.IsEnabled = pasteEnabled;
 
 		}
 		

@@ -1137,18 +1137,19 @@ namespace Welnotec.Designers.Forms
         }
 
         /// <summary>
-        /// Adorner layers are looked up by Name among LayoutRoot's children and created on first
-        /// request. The same id always gives back the same layer.
+        /// Adorner layers are looked up by id among LayoutRoot's children and created on first
+        /// request. The id is kept in Tag, as "selection layer" is no valid WPF Name.
+        /// The same id always gives back the same layer.
         /// </summary>
         public IAdornerLayer GetAdornerLayer(string id)
         {
-            AdornerLayer al = LayoutRoot.Children.OfType<AdornerLayer>().FirstOrDefault(a => a.Name == id);
+            AdornerLayer al = LayoutRoot.Children.OfType<AdornerLayer>().FirstOrDefault(a => Equals(a.Tag, id));
             if (al == null)
             {
                 al = new AdornerLayer();
                 al.HorizontalAlignment = HorizontalAlignment.Stretch;
                 al.VerticalAlignment = VerticalAlignment.Stretch;
-                al.Name = id;
+                al.Tag = id;
                 LayoutRoot.Children.Add(al);
             }
             return al;

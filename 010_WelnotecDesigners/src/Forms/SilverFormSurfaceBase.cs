@@ -263,16 +263,17 @@ namespace Welnotec.Designers.Forms
         }
 
         /// <summary>
-        /// Layers are found by name among the surface's children and created on first request.
+        /// Layers are found by id (kept in Tag, as ids like "selection layer" are no valid WPF
+        /// name) among the surface's children and created on first request.
         /// </summary>
         public IAdornerLayer GetAdornerLayer(string id)
         {
-            var layer = Children.OfType<FrameworkElement>().FirstOrDefault(ui => ui is IAdornerLayer && ui.Name == id) as IAdornerLayer;
+            var layer = Children.OfType<FrameworkElement>().FirstOrDefault(ui => ui is IAdornerLayer && Equals(ui.Tag, id)) as IAdornerLayer;
             if (layer == null)
             {
                 var ui = new AdornerLayer
                 {
-                    Name = id,
+                    Tag = id,
                     VerticalAlignment = VerticalAlignment.Stretch,
                     HorizontalAlignment = HorizontalAlignment.Stretch,
                     Width = double.NaN,

@@ -396,8 +396,9 @@ namespace Welnotec.Designers.Forms.Containers
             SilverCanvasPanel.SetLeft(childElement, snapZone.Left);
             SilverCanvasPanel.SetTop(childElement, snapZone.Top);
 
-            // Each child gets a new GUID name, so names never collide inside the panel.
-            childElement.SetValue(FrameworkElement.NameProperty, Guid.NewGuid().ToString());
+            // Each child gets a new GUID name, so names never collide inside the panel; the letter
+            // and the hyphen-free form keep it a name WPF accepts.
+            childElement.SetValue(FrameworkElement.NameProperty, "c" + Guid.NewGuid().ToString("N"));
 
             panel.Children.Add(childElement);
 

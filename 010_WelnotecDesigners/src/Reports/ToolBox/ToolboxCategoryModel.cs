@@ -17,7 +17,7 @@ namespace Welnotec.Designers.Reports.ToolBox
     /// elements of the designer tree for filters, and the calculated column types. With a category
     /// only that category's nodes are built; with none, all of them.
     /// </summary>
-    public class ToolboxCategoryModel : ISilverTreeAsyncModel, IRefreshable
+    public class ToolboxCategoryModel : ISilverTreeAsyncModel, ISilverTreeDynamicModel, IRefreshable
     {
         private readonly ReportingCategoryType? categoryType;
         private readonly string folderId;

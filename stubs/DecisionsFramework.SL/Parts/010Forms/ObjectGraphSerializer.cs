@@ -185,7 +185,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
         private static object ReadObject(BinaryReader reader, object instance, List<IReadComplete> completed)
         {
             Type type = FindType(reader.ReadString());
-            object result = instance != null && type.IsInstanceOfType(instance) ? instance : Activator.CreateInstance(type, true);
+            object result = instance ?? Activator.CreateInstance(type, true);
 
             if (result is IBeforeRead)
                 ((IBeforeRead)result).BeforeRead();
