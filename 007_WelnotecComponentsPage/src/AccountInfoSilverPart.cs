@@ -57,6 +57,12 @@ namespace Welnotec.Components.Page {
         /// </summary>
         public AccountInfoSilverPart() {
             this.InitializeComponent();
+            // The layout has no x:Class, so its handlers are hooked up here.
+            foreach (TextBox tb in new[] { tbFirstName, tbMiddleInitial, tbLastName, tbAddress1, tbAddress2, tbCity, tbState, tbCountry, tbPostalCode, tbTwitterID })
+                tb.LostFocus += this.textBox_LostFocus;
+            tbEmailAddress.LostFocus += this.tbEmailAddress_LostFocus;
+            tbEmailAddress.TextChanged += this.tbEmailAddress_TextChanged;
+            btnSave.Click += this.btnSave_Click;
         }
         
 

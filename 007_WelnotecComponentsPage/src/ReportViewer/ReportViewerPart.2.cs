@@ -307,6 +307,9 @@ namespace Welnotec.Components.Page.ReportViewer
 				case Views.Calendar: DisplayCalendarView(); break;
 				case Views.Charts: DisplayChartView(); break;
 			}
+			// The view's tab is selected now; the data loads of most views don't select it.
+			if (reportContextInfo?.ReportViewContext != null)
+				UpdateTabsVisibility();
 		}
 
 		private void DisplayDataView()

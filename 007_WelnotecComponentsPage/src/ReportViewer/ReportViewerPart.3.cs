@@ -202,7 +202,7 @@ namespace Welnotec.Components.Page.ReportViewer
                     }));
 
                 if (((Views.Matrix & ReportViewerContext.AvailableViews) == Views.Matrix))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Matrix"), (cmi) => { this.DisplayMatrixView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Matrix"), (cmi) => { this.DisplayView(Views.Matrix); }));
 
                 if (((Views.Charts & ReportViewerContext.AvailableViews) == Views.Charts))
                 {
@@ -226,19 +226,19 @@ namespace Welnotec.Components.Page.ReportViewer
                 }
 
                 if (((Views.Tiles & ReportViewerContext.AvailableViews) == Views.Tiles))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Tiles"), (cmi) => { this.DisplayTilesView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Tiles"), (cmi) => { this.DisplayView(Views.Tiles); }));
 
                 if (((Views.Blurb & ReportViewerContext.AvailableViews) == Views.Blurb))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Rich Text"), (cmi) => { this.DisplayBlurbView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Rich Text"), (cmi) => { this.DisplayView(Views.Blurb); }));
 
                 if (((Views.Text & ReportViewerContext.AvailableViews) == Views.Text))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Text List"), (cmi) => { this.DisplayTextView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Text List"), (cmi) => { this.DisplayView(Views.Text); }));
 
                 if (((Views.Cells & ReportViewerContext.AvailableViews) == Views.Cells))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Layout Based View"), (cmi) => { this.DisplayCellsView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Layout Based View"), (cmi) => { this.DisplayView(Views.Cells); }));
 
                 if (((Views.Calendar & ReportViewerContext.AvailableViews) == Views.Calendar))
-                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Calendar"), (cmi) => { this.DisplayCalendarView(); }));
+                    menuItems.Add(new ContextMenuItem(String.Format("View Mode: {0}", "Calendar"), (cmi) => { this.DisplayView(Views.Calendar); }));
 
                 if(insertLocation < menuItems.Count)
                     menuItems.Insert(insertLocation, ContextMenuItem.SeparatorItem);

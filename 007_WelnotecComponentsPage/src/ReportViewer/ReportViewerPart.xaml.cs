@@ -663,6 +663,8 @@ namespace Welnotec.Components.Page.ReportViewer
                 UpdateDesignTimeReportInfo();
                 return;
             }
+            // A drill-down viewer is set up by InitializeDrillDownMode; its context shares the parent's configuration.
+            if (this.isInDrillDownMode) return;
 
             // The header layout depends on the filter mode read from the page definition.
             if (this.showFiltersMode != ShowFiltersMode.Form)
@@ -776,6 +778,7 @@ namespace Welnotec.Components.Page.ReportViewer
             this.isReportLoaded = true;
             this.dataSourcePageIndex = pageIndex;
             ResetReport();
+            InitializeViews();
             this.reportContextInfo.Configuration.ComponentId = this.settingsIdPart;
             this.reportContextInfo.Configuration.PageId = this.PageId;
             this.reportContextInfo.Configuration.SaveGridSettings = this.SaveGridSettingsMode != SettingsSaveMode.No;
@@ -829,6 +832,8 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             if (this.reportContextInfo == null || this.reportContextInfo.ReportViewContext == null) return;
             OnBeforeLoadingData();
+            // The data load replaces only the result; the page shown is kept here for the pager.
+            this.reportContextInfo.ReportViewContext.PageIndex = pageIndex;
             ReportTextOutputType outputType = GetTextOutputType(this.currentView);
             RunReportingAsync(() => this.reportContextInfo.LoadReportDataAsync(pageIndex, outputType), () => this.reportContextInfo.FireReportViewContextDataLoaded());
         }
