@@ -19,6 +19,9 @@ namespace ZenreLia.Tests
     {
         [OperationContract]
         string Echo(string text);
+
+        [OperationContract]
+        int Length(byte[] data);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
@@ -29,6 +32,11 @@ namespace ZenreLia.Tests
             if (text == "")
                 throw new ArgumentException("text cannot be empty", "text");
             return text;
+        }
+
+        public int Length(byte[] data)
+        {
+            return data.Length;
         }
     }
 
@@ -84,11 +92,32 @@ namespace ZenreLia.Tests
                 Assert.Equal("hello", client.Echo("hello"));
                 var fault = Assert.Throws<FaultException<FrameworkFault>>(() => client.Echo(""));
                 Assert.Equal(2, fault.Detail.ErrorCode);
+                Assert.Equal(3, client.Length(new byte[] { 1, 2, 3 }));
                 factory.Abort();
             }
             finally
             {
                 manager.UnRegisterService(contract);
+            }
+        }
+
+        [Fact]
+        public void JsonRestCallReachesTheService()
+        {
+            WCFServiceManager manager = WCFServiceManager.GetInstance();
+            int port = FreePort();
+            manager.RegisterService("EchoService", new EchoService(), typeof(IEchoService), new EndPointDefinition[] { new WebHTTPBindingEndPointDefinition { HostName = "127.0.0.1", Port = port } }, false);
+            try
+            {
+                using (WebClient web = new WebClient())
+                {
+                    web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    Assert.Equal("{\"EchoResult\":\"hello\"}", web.UploadString("http://127.0.0.1:" + port + "/EchoService/Echo", "{\"text\":\"hello\"}"));
+                }
+            }
+            finally
+            {
+                manager.UnRegisterService(typeof(IEchoService).FullName);
             }
         }
 

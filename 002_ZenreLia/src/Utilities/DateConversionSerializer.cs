@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using DecisionsFramework.ServiceLayer;
 
 namespace ZenreLia.Utilities
@@ -9,8 +11,17 @@ namespace ZenreLia.Utilities
     /// Operation behavior whose serializers are wrapped in InterceptorSerializer, converting dates
     /// unless the operation opts out.
     /// </summary>
-    public class DateConversionSerializer : DataContractSerializerOperationBehavior
+    public class DateConversionSerializer : DataContractSerializerOperationBehavior, IOperationBehavior
     {
+        // A formatter already set (WebHttpBehavior's on a REST endpoint) is kept, as .NET's base
+        // does; Mono's base replaces it with its SOAP formatter.
+        void IOperationBehavior.ApplyDispatchBehavior(OperationDescription operation, DispatchOperation dispatch)
+        {
+            if (dispatch.Formatter == null)
+                typeof(DataContractSerializerOperationBehavior).GetInterfaceMap(typeof(IOperationBehavior)).TargetMethods
+                    .First(m => m.Name.EndsWith("ApplyDispatchBehavior")).Invoke(this, new object[] { operation, dispatch });
+        }
+
         public DateConversionSerializer(OperationDescription operation) : base(operation)
         {
             

@@ -47,5 +47,10 @@ namespace ZenreLia.Utilities
         public override bool Read() { return realReader.Read(); }
         public override bool ReadAttributeValue() { return realReader.ReadAttributeValue(); }
         public override void ResolveEntity() { realReader.ResolveEntity(); }
+        public override bool CanReadBinaryContent { get { return realReader.CanReadBinaryContent; } }
+        public override int ReadContentAsBase64(byte[] buffer, int index, int count) { return realReader.ReadContentAsBase64(buffer, index, count); }
+        public override int ReadElementContentAsBase64(byte[] buffer, int index, int count) { return realReader.ReadElementContentAsBase64(buffer, index, count); }
+        public override int ReadContentAsBinHex(byte[] buffer, int index, int count) { return realReader.ReadContentAsBinHex(buffer, index, count); }
+        public override int ReadElementContentAsBinHex(byte[] buffer, int index, int count) { return realReader.ReadElementContentAsBinHex(buffer, index, count); }
     }
 }

@@ -705,7 +705,8 @@ namespace ZenreLia.Utilities
 
                 XmlDictionaryReader xdr = JsonReaderWriterFactory.CreateJsonReader(origStream, XmlDictionaryReaderQuotas.Max);
 
-                Message newMessage = Message.CreateMessage(xdr, int.MaxValue, message.Version);
+                Message newMessage = Message.CreateMessage(message.Version, message.Headers.Action, xdr);
+                newMessage.Headers.CopyHeadersFrom(message);
                 // Properties are copied so the body format property and other request state
                 // survive on the new message.
                 newMessage.Properties.CopyProperties(message.Properties);

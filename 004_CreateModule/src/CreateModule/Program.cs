@@ -724,7 +724,7 @@ namespace CreateModule {
 
 		/// <summary>
 		/// Turns each dependency into a directory: zip files are unpacked into dependenciesTempDir
-		/// and directories are used as given. Duplicate zip names are skipped. DependsOn records
+		/// and directories are used by their full path. Duplicate zip names are skipped. DependsOn records
 		/// every distinct module name.
 		/// </summary>
 		private static void SetupDependencies(CreateModuleInfo createInfo, DirectoryInfo dependenciesTempDir ) {
@@ -771,7 +771,7 @@ namespace CreateModule {
 						var info = new DirectoryInfo(moduleLoc);
 						moduleName = info.Name;
 
-						resultDependis.Add(moduleLoc);
+						resultDependis.Add(info.FullName);
 					}
 					else
 						throw new Exception(String.Format("module '{0}' was not found", moduleLoc) );

@@ -16,6 +16,7 @@ namespace Acme.Services
     public interface IGreetingService
     {
         [OperationContract]
+        [MethodRetrySafe]
         Greeting Greet(string name);
     }
 

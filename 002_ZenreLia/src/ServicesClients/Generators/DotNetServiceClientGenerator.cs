@@ -249,9 +249,9 @@ namespace ZenreLia.ServicesClients.Generators
             string invokeRetryPre = "int attemptsMade = 0;" + Environment.NewLine + "do { "+ Environment.NewLine + "try {" + Environment.NewLine + "attemptsMade++;" + Environment.NewLine;
             // The contract and method names are written into the generated code as string
             // literals, so MustRetry and Done receive them exactly as they appear here.
-            string invokeRetryPost = "} catch(Exception cex) { if (SL.Utilities.CallRetryController.Instance.MustRetry(cex, attemptsMade, \"" + contractTypeName + "\", \"" + method.Name + "\") == false) throw;  }" + Environment.NewLine
+            string invokeRetryPost = "} catch(Exception cex) { if (global::DecisionsFramework.SL.Utilities.CallRetryController.Instance.MustRetry(cex, attemptsMade, \"" + contractTypeName + "\", \"" + method.Name + "\") == false) throw;  }" + Environment.NewLine
                 + "} while (true); " + Environment.NewLine;
-            string invokeRetryDone = "SL.Utilities.CallRetryController.Instance.Done(\"" + contractTypeName + "\", \"" + method.Name + "\");" + Environment.NewLine;
+            string invokeRetryDone = "global::DecisionsFramework.SL.Utilities.CallRetryController.Instance.Done(\"" + contractTypeName + "\", \"" + method.Name + "\");" + Environment.NewLine;
 
             string clientInit;
             // The compressed variant sends an APIKey address header with empty name and namespace
