@@ -96,7 +96,15 @@ namespace Welnotec.Editors
             dialog.Closed += (s, args) =>
             {
                 if (dialog.DialogResult == true && dialog.PickedItem != null)
-                    SetValue(model.GetValueFromPickedItem(dialog.PickedItem));
+                {
+                    // The value may come from the server: it is read off the UI thread.
+                    var picked = dialog.PickedItem;
+                    SilverDispatcher.StartSafeThread(() =>
+                    {
+                        object value = model.GetValueFromPickedItem(picked);
+                        SilverDispatcher.Send(() => SetValue(value));
+                    });
+                }
             };
             dialog.Show();
         }

@@ -13,6 +13,7 @@ using DecisionsFramework.Design.Flow.Mapping;
 using DecisionsFramework.Design.Flow.Service.Execution;
 using DecisionsFramework.Design.Report.Matrix.IntersectionTemplate;
 using DecisionsFramework.Design.Report.Service.Comunication;
+using DecisionsFramework.ServiceLayer.Services.ConfigurationStorage;
 using DecisionsFramework.ServiceLayer.Services.ContextData;
 using DecisionsFramework.SL;
 using Welnotec.Designers.Common;
@@ -131,11 +132,11 @@ namespace Welnotec.Host.Actions
 
 		#region Previews
 
+		/// <summary>The form's saved data is read as its designer reads it (the page loader takes pages and controls only).</summary>
 		public static void ShowFormPreview(string formId)
 		{
-			Dictionary<string, string> parameters = new Dictionary<string, string>();
-			parameters[RegistrationIdKey] = formId;
-			ShowFormPreview(new FormPreviewSurface(parameters));
+			byte[] data = null;
+			RunThenShow(w => data = LoadElementData(formId), () => ShowFormPreview(new FormPreviewSurface(data, formId)));
 		}
 
 		public static void ShowFormPreview(byte[] formData, string registrationId, string windowTitle)
@@ -146,9 +147,14 @@ namespace Welnotec.Host.Actions
 
 		public static void ShowEndFormPreview(string endFormId)
 		{
-			Dictionary<string, string> parameters = new Dictionary<string, string>();
-			parameters[RegistrationIdKey] = endFormId;
-			ShowPreview(new PreviewSurface("endform", parameters), null);
+			byte[] data = null;
+			RunThenShow(w => data = LoadElementData(endFormId), () => ShowPreview(new PreviewSurface("endform", data, endFormId), null));
+		}
+
+		private static byte[] LoadElementData(string registrationId)
+		{
+			ConfigurationStorageServiceClient client = new ConfigurationStorageServiceClient();
+			return client.GetConfigurationData(SilverServices.Context, client.GetByID(SilverServices.Context, registrationId).ComponentRegistrationId);
 		}
 
 		public static void ShowPagePreview(string folderId, string pageId)
@@ -284,13 +290,13 @@ namespace Welnotec.Host.Actions
 		/// <summary>Starts the flow with the data given as its named inputs.</summary>
 		public static void ShowRunFlowWithData(string flowId, DataPair[] data, bool testForInputs)
 		{
-			ShowRunFlowWithInputs(flowId, data, testForInputs, c => c.StartFlowWithData(SilverServices.Context, flowId, data));
+			ShowRunFlowWithInputs(flowId, data, testForInputs, false, c => c.StartFlowWithData(SilverServices.Context, flowId, data));
 		}
 
 		/// <summary>Starts the flow with the data given as its inputs in order.</summary>
 		public static void ShowRunFlowWithPositionalData(string flowId, DataPair[] data, bool testForInputs)
 		{
-			ShowRunFlowWithInputs(flowId, data, testForInputs, c => c.StartFlowWithPositionalData(SilverServices.Context, flowId, data));
+			ShowRunFlowWithInputs(flowId, data, testForInputs, true, c => c.StartFlowWithPositionalData(SilverServices.Context, flowId, data));
 		}
 
 		/// <summary>Shows the form a running flow waits on, and follows the flow from there.</summary>
@@ -307,8 +313,9 @@ namespace Welnotec.Host.Actions
 		/// <summary>
 		/// With testForInputs, a flow whose inputs are not all in the data asks the user for them
 		/// (the input dialog then supplies all of the flow's inputs); otherwise the data is passed.
+		/// Positional data gives the inputs in order, so there only their number counts.
 		/// </summary>
-		private static void ShowRunFlowWithInputs(string flowId, DataPair[] data, bool testForInputs, Func<FlowExecutionServiceClient, FlowExecutionStateInstruction> start)
+		private static void ShowRunFlowWithInputs(string flowId, DataPair[] data, bool testForInputs, bool positional, Func<FlowExecutionServiceClient, FlowExecutionStateInstruction> start)
 		{
 			if (!testForInputs)
 			{
@@ -320,7 +327,7 @@ namespace Welnotec.Host.Actions
 			{
 				DataDescription[] inputs = new FlowExecutionServiceClient().GetFlowInputs(SilverServices.Context, flowId) ?? new DataDescription[0];
 				string[] given = (data ?? new DataPair[0]).Select(x => x.Name).ToArray();
-				if (inputs.All(x => given.Contains(x.Name)))
+				if (positional ? inputs.Length <= given.Length : inputs.All(x => given.Contains(x.Name)))
 					StartFlow(start, null);
 				else
 					ShowRunFlow(flowId, null, true);
@@ -385,7 +392,8 @@ namespace Welnotec.Host.Actions
 		/// <summary>Runs the work on a BackgroundWorker, then the UI part on the UI thread.</summary>
 		private static void RunThenShow(Action<IBackgroundWorker> work, Action show)
 		{
-			BackgroundWorker worker = new BackgroundWorker();
+			// The worker's window shows the progress, and an error until the user closes it.
+			BackgroundWorker worker = new BackgroundWorker { CanCloseWhenCrashed = true };
 			worker.Completed += (s, a) =>
 			{
 				SilverDispatcher.Send(() =>
@@ -394,6 +402,7 @@ namespace Welnotec.Host.Actions
 					worker.Close();
 				});
 			};
+			worker.Show();
 			worker.Start(work);
 		}
 	}

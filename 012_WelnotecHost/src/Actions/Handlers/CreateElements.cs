@@ -131,8 +131,8 @@ namespace Welnotec.Host.Actions.Handlers
                 byte[] data = configurationStorageClient.GetConfigurationData(SilverServices.Context, formBackgroundId);
                 var dummyBackgroundFormData = new DummyBackgroundFormData();
                 // Fills only the fields that DummyBackgroundFormData declares as writable
-                // (designer width and height).
-                Design.ObjectGraphSerializer.Deserialize(data, dummyBackgroundFormData);
+                // (designer width and height); the stored controls are built on the UI thread.
+                SL.SilverDispatcher.Send(() => Design.ObjectGraphSerializer.Deserialize(data, dummyBackgroundFormData));
                 byte[] dataForm = Design.ObjectGraphSerializer.Serialize(new DummyFormWithBackground(formBackgroundId, dummyBackgroundFormData));
                 configurationStorageClient.SaveWithConfigurationData(SilverServices.Context, elementRegister, dataForm);
 
@@ -142,13 +142,16 @@ namespace Welnotec.Host.Actions.Handlers
             }
             catch (Exception error)
             {
-                // This popup is built on the worker thread, not sent through the dispatcher.
+                // The popup is built on the UI thread.
+                SL.SilverDispatcher.Send(() =>
+                {
                 SilverErrorPopup popup = new SilverErrorPopup();
                 popup.HasCloseButton = true;
                 popup.Title = "Form with Background";
                 popup.Description = "Error while creating Form with Background";
                 popup.Content = string.Format("{0}\n{1}", error.Message, error.StackTrace);
                 popup.Show();
+                });
             }
         }
 
