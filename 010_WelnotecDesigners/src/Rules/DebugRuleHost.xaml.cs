@@ -104,11 +104,10 @@ namespace Welnotec.Designers.Rules
 			// Hook into notifications
 			this.notificationBusId = "rule.debugger." + Guid.NewGuid().ToString();
 			// Each window gets a unique bus id, so two debugger windows never receive each other's
-			// events. ImmediateMessageThread dispatches each event on the thread that publishes
-			// it.
+			// events. The events reach the bound list on the UI thread.
 			this.notificationListenerId = NotificationBusRepository
 				.GetBus(notificationBusId)
-				.AddListener<RuleDebugEvent>(NotificationSink, MessageThreadOption.ImmediateMessageThread);
+				.AddListener<RuleDebugEvent>(NotificationSink, MessageThreadOption.UIThread);
 
 			if (null != this.window)
 			{

@@ -126,7 +126,7 @@ namespace Welnotec.Designers.Rules
 			{
 				NotificationBusRepository.GetBus(this.clientEventsBusName).AddListener<RuleServiceStepNotification>(
 						this.OnRuleServiceNotificationReceived,
-						DecisionsFramework.Utilities.Messaging.MessageThreadOption.SpecificThread)
+						DecisionsFramework.Utilities.Messaging.MessageThreadOption.UIThread)
 			};
 			// The session is registered with the client events handler so its events go to the
 			// named bus; Dispose unregisters it.

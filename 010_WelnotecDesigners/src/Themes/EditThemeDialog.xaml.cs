@@ -157,6 +157,9 @@ namespace Welnotec.Designers.Themes
         /// </summary>
         void OnTabControlSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The lists and combo boxes in the tabs raise SelectionChanged too (it bubbles in WPF).
+            if (e.OriginalSource != sender)
+                return;
             if (btnAdd != null)
             {
                 btnAdd.Visibility = Visibility.Collapsed;

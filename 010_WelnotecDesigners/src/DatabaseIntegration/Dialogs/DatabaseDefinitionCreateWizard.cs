@@ -77,7 +77,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Dialogs
             MinHeight = 300;
 
             //Subscribe to the events
-            listenerId = NotificationBusRepository.GetBus(DATABASE_NOTIFICATION_BUS).AddListener<DefinitionServices.Comunication.DefinitionSaved>(OnDefinitionSaved, MessageThreadOption.AnyThread);
+            listenerId = NotificationBusRepository.GetBus(DATABASE_NOTIFICATION_BUS).AddListener<DefinitionServices.Comunication.DefinitionSaved>(OnDefinitionSaved, MessageThreadOption.UIThread);
         }
 
         ~DatabaseDefinitionCreateWizard()

@@ -858,6 +858,9 @@ namespace Welnotec.Designers.Reports.Controls
 
         private void TabControl_OnSelectionChanged( object sender, SelectionChangedEventArgs e )
         {
+            // Selectors inside the tabs raise SelectionChanged too (it bubbles in WPF).
+            if ( e.OriginalSource != sender )
+                return;
             var tabControl = sender as TabControl;
             if ( tabControl == null )
                 return;

@@ -67,6 +67,7 @@ namespace Welnotec.Designers.Rules.TruthTable
 			if (step == this.Step) return; // This does happen
 			if (this.Step != null) this.Step.PropertyChanged -= this.OnStepPropertyChanged;
 			this.Step = step;
+			this.Visibility = Visibility.Visible; // shown again once its step has arrived
 			if (this.Step != null) this.Step.PropertyChanged += this.OnStepPropertyChanged;
 
 			this.UpdateLabel();
