@@ -57,6 +57,8 @@ namespace NorbeTix.UI
 					}
 					image.Source = bitmap;
 				}
+				else if (!string.IsNullOrEmpty(imageInfo.ImageId) || !string.IsNullOrEmpty(imageInfo.DocumentId))
+					SetSourceFromLibrary(image, imageInfo);
 				else if (container != null)
 					container.ImageNotFound();
 			}
@@ -81,7 +83,12 @@ namespace NorbeTix.UI
 				image.SetSource(null);
 				return;
 			}
-			ImageInfo stored = new ImageInfo { ImageId = imageId, ImageType = ImageInfoType.LibraryImage };
+			SetSourceFromLibrary(image, new ImageInfo { ImageId = imageId, ImageType = ImageInfoType.LibraryImage });
+		}
+
+		/// <summary>A library image or document: its bytes are fetched off the UI thread.</summary>
+		private static void SetSourceFromLibrary(Image image, ImageInfo stored)
+		{
 			DecisionsFramework.SL.SilverDispatcher.StartThread(() =>
 			{
 				byte[] bytes = null;
@@ -91,7 +98,7 @@ namespace NorbeTix.UI
 				}
 				catch (Exception ex)
 				{
-					log.LogError(null, ex, "Stored image {0} could not be loaded: {1}", imageId, ex.Message);
+					log.LogError(null, ex, "Stored image {0} could not be loaded: {1}", stored.ImageId ?? stored.DocumentId, ex.Message);
 				}
 				DecisionsFramework.SL.SilverDispatcher.Send(() => image.SetSource(bytes == null ? null : new ImageInfo { RawData = bytes }));
 			});

@@ -371,10 +371,11 @@ namespace Welnotec.Host.Actions
 					window.Title = controller.WindowTitle;
 				else if (e.PropertyName == "WindowSize" && controller.WindowSize != Size.Empty)
 				{
-					if (!double.IsInfinity(controller.WindowSize.Width))
-						window.Width = controller.WindowSize.Width;
-					if (!double.IsInfinity(controller.WindowSize.Height))
-						window.Height = controller.WindowSize.Height;
+					// The form is sized, not the window's layer; as in the form preview, a zero or
+					// infinite size sizes that axis to the form's content.
+					Size size = controller.WindowSize;
+					controller.Width = (!double.IsInfinity(size.Width) && size.Width != 0) ? size.Width : double.NaN;
+					controller.Height = (!double.IsInfinity(size.Height) && size.Height != 0) ? size.Height : double.NaN;
 				}
 				else if (e.PropertyName == "IsComplete" && controller.IsComplete && window.IsShown)
 					window.Close();

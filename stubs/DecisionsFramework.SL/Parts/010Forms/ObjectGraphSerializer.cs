@@ -1,7 +1,8 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the object graph serializer
 // that saves designer objects (forms, components, settings) to bytes and reads them back. An object's values
 // are its [WritableValue] properties plus what its IWritable.Save writes; IBeforeWrite, IBeforeRead and
-// IReadComplete are called around writing and reading. Simple values are kept as invariant strings.
+// IReadComplete are called around writing and reading. Simple values are kept as invariant strings; an object
+// met twice in the graph is written once and read back as the same instance.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,14 +19,14 @@ namespace DecisionsFramework.Design.ConfigurationStorage
 {
     public static class ObjectGraphSerializer
     {
-        private const byte NullTag = 0, StringTag = 1, SimpleTag = 2, ArrayTag = 3, ObjectTag = 4, ListTag = 5;
+        private const byte NullTag = 0, StringTag = 1, SimpleTag = 2, ArrayTag = 3, ObjectTag = 4, ListTag = 5, RefTag = 6;
 
         public static byte[] Serialize(object graph)
         {
             using (var memory = new MemoryStream())
             {
                 using (var writer = new BinaryWriter(memory, Encoding.UTF8))
-                    WriteValue(writer, graph);
+                    WriteValue(writer, graph, new System.Runtime.Serialization.ObjectIDGenerator());
                 return memory.ToArray();
             }
         }
@@ -51,7 +52,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
             var completed = new List<IReadComplete>();
             object result;
             using (var reader = new BinaryReader(new MemoryStream(data), Encoding.UTF8))
-                result = ReadValue(reader, instance, completed);
+                result = ReadValue(reader, instance, completed, new List<object>());
 
             // Children are read before their parents, so each object's parts are complete first.
             foreach (var item in completed)
@@ -80,7 +81,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 .Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.IsDefined(typeof(WritableValueAttribute), true));
         }
 
-        private static void WriteValue(BinaryWriter writer, object value)
+        private static void WriteValue(BinaryWriter writer, object value, System.Runtime.Serialization.ObjectIDGenerator written)
         {
             if (value == null)
             {
@@ -107,7 +108,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 writer.Write(type.GetElementType().AssemblyQualifiedName);
                 writer.Write(array.Length);
                 foreach (object item in array)
-                    WriteValue(writer, item);
+                    WriteValue(writer, item, written);
             }
             else if (value is IList)
             {
@@ -116,10 +117,19 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 writer.Write(type.AssemblyQualifiedName);
                 writer.Write(list.Count);
                 foreach (object item in list)
-                    WriteValue(writer, item);
+                    WriteValue(writer, item, written);
             }
             else
             {
+                // An object met again in the graph is written as a reference to its first writing.
+                bool first;
+                long id = written.GetId(value, out first);
+                if (!first)
+                {
+                    writer.Write(RefTag);
+                    writer.Write(id);
+                    return;
+                }
                 if (value is IBeforeWrite)
                     ((IBeforeWrite)value).BeforeWrite();
 
@@ -140,12 +150,12 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 foreach (var pair in values)
                 {
                     writer.Write(pair.Key);
-                    WriteValue(writer, pair.Value);
+                    WriteValue(writer, pair.Value, written);
                 }
             }
         }
 
-        private static object ReadValue(BinaryReader reader, object instance, List<IReadComplete> completed)
+        private static object ReadValue(BinaryReader reader, object instance, List<IReadComplete> completed, List<object> read)
         {
             byte tag = reader.ReadByte();
             switch (tag)
@@ -164,7 +174,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                     Type elementType = FindType(reader.ReadString());
                     Array array = Array.CreateInstance(elementType, reader.ReadInt32());
                     for (int i = 0; i < array.Length; i++)
-                        array.SetValue(ConvertTo(ReadValue(reader, null, completed), elementType), i);
+                        array.SetValue(ConvertTo(ReadValue(reader, null, completed, read), elementType), i);
                     return array;
                 }
                 case ListTag:
@@ -172,20 +182,24 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                     IList list = (IList)Activator.CreateInstance(FindType(reader.ReadString()), true);
                     int count = reader.ReadInt32();
                     for (int i = 0; i < count; i++)
-                        list.Add(ReadValue(reader, null, completed));
+                        list.Add(ReadValue(reader, null, completed, read));
                     return list;
                 }
                 case ObjectTag:
-                    return ReadObject(reader, instance, completed);
+                    return ReadObject(reader, instance, completed, read);
+                case RefTag:
+                    return read[(int)reader.ReadInt64() - 1];
                 default:
                     throw new InvalidDataException("Unknown value tag " + tag + " in serialized object graph.");
             }
         }
 
-        private static object ReadObject(BinaryReader reader, object instance, List<IReadComplete> completed)
+        private static object ReadObject(BinaryReader reader, object instance, List<IReadComplete> completed, List<object> read)
         {
             Type type = FindType(reader.ReadString());
             object result = instance ?? Activator.CreateInstance(type, true);
+            // Objects are numbered from 1 in the order they are first met, as when written.
+            read.Add(result);
 
             if (result is IBeforeRead)
                 ((IBeforeRead)result).BeforeRead();
@@ -195,7 +209,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
             for (int i = 0; i < count; i++)
             {
                 string name = reader.ReadString();
-                values[name] = ReadValue(reader, null, completed);
+                values[name] = ReadValue(reader, null, completed, read);
             }
 
             foreach (PropertyInfo property in WritableProperties(result.GetType()))
