@@ -37,7 +37,7 @@ namespace Welnotec.Components.Page
             DependencyProperty.RegisterAttached(
             "IsFixed",
             typeof(bool),
-            typeof(UIElement),
+            typeof(ActionBarPanel),
             new PropertyMetadata(
                 false,
                 IsFixedPropertyChanged

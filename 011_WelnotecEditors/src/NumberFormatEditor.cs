@@ -24,8 +24,9 @@ namespace Welnotec.Editors
             };
 
             // An attached property bound to the control's FormatString, whose change callback
-            // writes the value back whenever the format changes.
-            DependencyProperty listener = System.Windows.DependencyProperty.RegisterAttached("ListenAttachedFormatString", typeof(string), typeof(NumberFormatEditor),
+            // writes the value back whenever the format changes. Each editor registers its own
+            // (a name is registered once per owner type).
+            DependencyProperty listener = System.Windows.DependencyProperty.RegisterAttached("ListenAttachedFormatString" + System.Guid.NewGuid().ToString("N"), typeof(string), typeof(NumberFormatEditor),
             new PropertyMetadata((d, args) =>
             {
                 this.WriteValue();

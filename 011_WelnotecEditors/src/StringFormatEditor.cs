@@ -24,8 +24,9 @@ namespace Welnotec.Editors {
             // control's FormatString changes; every change, including those made by ReadValue,
             // writes the value back.
             Binding binding = new Binding("FormatString") { Source = this.control };
-            // RegisterAttached runs once per editor instance with the same name and owner type.
-            var dependencyProp = DependencyProperty.RegisterAttached("ListenAttachedFormatString", typeof(string), typeof(StringFormatEditor), new PropertyMetadata((d, args) => this.WriteValue()));
+            // RegisterAttached runs once per editor instance, each under its own name (a name is
+            // registered once per owner type).
+            var dependencyProp = DependencyProperty.RegisterAttached("ListenAttachedFormatString" + System.Guid.NewGuid().ToString("N"), typeof(string), typeof(StringFormatEditor), new PropertyMetadata((d, args) => this.WriteValue()));
             this.control.SetBinding(dependencyProp, binding);
         }
 

@@ -528,7 +528,7 @@ namespace NorbeTix.UI.Controls
             // Without a provided PageContext, one is built from the host parameters, with the page
             // id defaulting to an empty string and the folder id to null.
             if ( context == null )
-                context = new PageContext ( SilverUtils.GetHostParameter ( SilverUtils.SilverApplication.ElementRegistrationIdKey, string.Empty ), SilverUtils.GetHostParameter ( SilverUtils.SilverApplication.FolderIdKey, null ) ); // This is testing mode
+                context = new PageContext ( SilverUtils.GetHostParameter ( SilverUtils.SilverApplication.ElementRegistrationIdKey, string.Empty ), SilverUtils.GetHostParameter ( SilverUtils.SilverApplication.FolderIdKey, null ) ) { UserContext = SilverServices.Context }; // This is testing mode
             
             // When DelayedInitialization is set, the owner must call InitializePart itself. Until
             // then, no style key or portal settings are applied.

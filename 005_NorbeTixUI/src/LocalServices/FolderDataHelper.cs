@@ -57,6 +57,8 @@ namespace NorbeTix.UI.LocalServices
 					changed[folderId] = folderChanges = new Dictionary<string, DataPair>(StringComparer.OrdinalIgnoreCase);
 				folderChanges[pair.Name ?? string.Empty] = pair;
 			}
+			// The folder's data parts and its Save button follow the change.
+			DecisionsFramework.Utilities.Messaging.NotificationBusRepository.GetBus(KnownNotificationBuses.FolderNotificationBus).Send(new DecisionsFramework.ServiceLayer.Services.Folder.FolderDataChangedMessage { FolderId = folderId });
 		}
 
 		/// <summary>

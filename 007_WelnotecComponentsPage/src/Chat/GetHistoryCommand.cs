@@ -91,7 +91,9 @@ namespace Welnotec.Components.Page.Chat
                 this.IsHistoryAvailable = false;
                 return false;
             }
-            // The parameter must be a boxed int, or the cast throws.
+            // Asked again once the button's CommandParameter (a boxed int) is bound.
+            if (!(parameter is int))
+                return false;
             int daysCount = (int)parameter;
             if (daysCount == fromBeginning)
             {

@@ -30,10 +30,10 @@ namespace Welnotec.Components.Page.Components
     public abstract class ConfigurableButton : ContentBase<Button>, IElementLinkProvider, IReadComplete
     {
         /// <summary>
-        /// Instance field holding a registration of the SelectedButtonType property; the default is
+        /// The SelectedButtonType property, registered once for all buttons; the default is
         /// PrimaryActionButton, and every change runs UpdateType.
         /// </summary>
-        DependencyProperty buttonType = DependencyProperty.Register("SelectedButtonType", typeof(ButtonType), typeof(ConfigurableButton), new PropertyMetadata(ButtonType.PrimaryActionButton, OnButtonTypeChanged));
+        static readonly DependencyProperty buttonType = DependencyProperty.Register("SelectedButtonType", typeof(ButtonType), typeof(ConfigurableButton), new PropertyMetadata(ButtonType.PrimaryActionButton, OnButtonTypeChanged));
         ImageInfo tempImageInfo = null;
         public ConfigurableButton()
             : base(new Size(100, 20))

@@ -34,7 +34,7 @@ namespace Welnotec.Components.Page.FolderData
         }
 
         public static readonly DependencyProperty CanBeDeletedProperty =
-            DependencyProperty.Register("CanBeDeleted", typeof(bool), typeof(FolderDataSilverPart), new PropertyMetadata(null));
+            DependencyProperty.Register("CanBeDeleted", typeof(bool), typeof(FolderDataSilverPart), new PropertyMetadata(false));
 
         [PropertyClassification(1, "Can Be Deleted", "Data Settings")]
         [WritableValue]
@@ -45,7 +45,7 @@ namespace Welnotec.Components.Page.FolderData
         }
 
         public static readonly DependencyProperty IsReadOnlyProperty =
-            DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(FolderDataSilverPart), new PropertyMetadata(null));
+            DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(FolderDataSilverPart), new PropertyMetadata(false));
 
         [WritableValue]
         [PropertyClassification(2, "Read Only", "Data Settings")]

@@ -134,7 +134,7 @@ namespace Welnotec.Components.Page.ImageFolder
                 return; //We are the sender
 
             if (message.FolderId == this.folderId)
-                this.InitializeRuntime(this.folderId);
+                SilverDispatcher.StartThread<string>(this.InitializeRuntime, this.folderId);
         }
 
         private void OnFolderChanged(FolderChangedMessage message)
@@ -145,7 +145,7 @@ namespace Welnotec.Components.Page.ImageFolder
                 return;
 
             if (message.FolderId == this.folderId)
-                this.InitializeRuntime(this.folderId);
+                SilverDispatcher.StartThread<string>(this.InitializeRuntime, this.folderId);
         }
     }
 }

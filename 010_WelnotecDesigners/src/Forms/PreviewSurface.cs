@@ -515,7 +515,7 @@ namespace Welnotec.Designers.Forms
             if(pageContext == null)
             {
 
-                pageContext = new PageContext(registrationId, folderId);
+                pageContext = new PageContext(registrationId, folderId) { UserContext = SilverServices.Context };
 
                 // The two id keys are excluded because they go into the constructor, not into
                 // Data.

@@ -16,11 +16,11 @@ namespace Welnotec.Designers.Rules.Containers
 	public class AllRuleGraphListContainer : AllRuleContainerBase<AnyRuleGraphContainer, RuleStepGraphView>
 	{
 		/// <summary>
-		/// Registered with AllRuleGraphContainer as owner, and the accessors below read that
-		/// class's field, not this one.
+		/// Registered with this class as owner (AllRuleGraphContainer registers its own); the
+		/// accessors below read that class's field, not this one.
 		/// </summary>
 		public static DependencyProperty AnyBlockHasRightConnectorProperty =
-			DependencyProperty.Register("AnyBlockHasRightConnector", typeof(bool), typeof(AllRuleGraphContainer), new PropertyMetadata(false));
+			DependencyProperty.Register("AnyBlockHasRightConnector", typeof(bool), typeof(AllRuleGraphListContainer), new PropertyMetadata(false));
 
 		private AnyInfoBlock anyBlock = null;
 		private Rectangle topLine = null;
