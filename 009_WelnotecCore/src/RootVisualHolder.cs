@@ -10,8 +10,9 @@ namespace Welnotec.Core
 {
 	/// <summary>
 	/// The application's root visual: the page (RootVisual) with the layer groups above it, in the
-	/// order window, notification, dialog, top most, disconnect, and the lock window's group on
-	/// top. It is the layer manager the layers show themselves through.
+	/// order window (dialogs share it, stacked in the order shown, so a window opened from a dialog
+	/// is above it), notification, top most, disconnect, and the lock window's group on top. It is
+	/// the layer manager the layers show themselves through.
 	/// </summary>
 	public sealed class RootVisualHolder : Grid, ISilverLayerManager
 	{
@@ -21,7 +22,6 @@ namespace Welnotec.Core
 		{
 			KnownSilverLayerGroups.WindowLayers,
 			KnownSilverLayerGroups.NotificationLayers,
-			KnownSilverLayerGroups.DialogLayers,
 			KnownSilverLayerGroups.TopMostLayers,
 			KnownSilverLayerGroups.DisconnectLayers,
 			LockGroup

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DecisionsFramework;
+using DecisionsFramework.SL;
 
 namespace NorbeTix.UI.Core
 {
@@ -32,6 +33,12 @@ namespace NorbeTix.UI.Core
 		/// </summary>
 		public static void RegisterAllPendingEvents()
 		{
+			// A blocking service call: off the UI thread, as the other calls here.
+			if (SilverDispatcher.IsOnUIThread)
+			{
+				SilverDispatcher.StartThread(RegisterAllPendingEvents);
+				return;
+			}
 			string[] registeredEvents;
 			lock (ClientEventsHandler.registerLock)
 				registeredEvents = ClientEventsHandler.eventRegister.Keys.ToArray();

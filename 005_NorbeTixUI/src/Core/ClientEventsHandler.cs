@@ -388,9 +388,9 @@ namespace NorbeTix.UI.Core
 				}
 				catch (Exception ex)
 				{
-					// Fetch failures are rethrown on the UI thread, so they surface there instead
-					// of ending the worker thread silently.
-					SilverDispatcher.Send(delegate
+					// Fetch failures are rethrown on the UI thread, so they surface there (the
+					// application's unhandled-error handler) instead of ending the worker thread.
+					SilverDispatcher.BeginInvoke(null, delegate
 					{
 						throw ex;
 					});

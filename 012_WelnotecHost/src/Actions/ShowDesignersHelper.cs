@@ -206,7 +206,8 @@ namespace Welnotec.Host.Actions
 			parameters[RegistrationIdKey] = pageId;
 			parameters[FolderIdKey] = folderId;
 			PreviewSurface surface = new PreviewSurface("page", parameters);
-			RunThenShow(surface.Initialize, () => pageHolder.Content = surface);
+			// An embedded page loads without a progress window over the application.
+			RunThenShow(surface.Initialize, () => pageHolder.Content = surface, false);
 		}
 
 		private static FormPreviewWindow ShowFormPreview(FormPreviewSurface surface)
@@ -390,20 +391,23 @@ namespace Welnotec.Host.Actions
 
 		#endregion
 
-		/// <summary>Runs the work on a BackgroundWorker, then the UI part on the UI thread.</summary>
-		private static void RunThenShow(Action<IBackgroundWorker> work, Action show)
+		/// <summary>
+		/// Runs the work on a BackgroundWorker, then the UI part on the UI thread. A shown worker's
+		/// window shows the progress, and an error until the user closes it.
+		/// </summary>
+		private static void RunThenShow(Action<IBackgroundWorker> work, Action show, bool showWorker = true)
 		{
-			// The worker's window shows the progress, and an error until the user closes it.
 			BackgroundWorker worker = new BackgroundWorker { CanCloseWhenCrashed = true };
 			worker.Completed += (s, a) =>
 			{
 				SilverDispatcher.Send(() =>
 				{
-					show();
-					worker.Close();
+					try { show(); }
+					finally { worker.Close(); }
 				});
 			};
-			worker.Show();
+			if (showWorker)
+				worker.Show();
 			worker.Start(work);
 		}
 	}

@@ -101,8 +101,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				return;
 			}
 			// Raised on the UI thread, as the tree's other models do.
-			if (this.Initialized != null)
-				SilverDispatcher.Send(() => this.Initialized(this, EventArgs.Empty));
+			SilverDispatcher.Send(() =>
+			{
+				EventHandler handler = this.Initialized;
+				if (handler != null)
+					handler(this, EventArgs.Empty);
+			});
 		}
 
 		private ISilverNodeModel CreateNode(ContextNode node)
