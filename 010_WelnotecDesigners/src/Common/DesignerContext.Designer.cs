@@ -213,6 +213,13 @@ namespace Welnotec.Designers.Common
                 Children.Add(rightViews);
             }
             rightViews.Children.Add(new TextBlock { Text = label });
+            // A tool that sizes itself to nothing (the zoom window's empty image) gets a small box.
+            FrameworkElement element = control as FrameworkElement;
+            if (element != null && double.IsNaN(element.Width) && double.IsNaN(element.Height))
+            {
+                element.Width = 200;
+                element.Height = 150;
+            }
             rightViews.Children.Add(control);
         }
 

@@ -114,6 +114,16 @@ namespace Welnotec.Designers.Flows
 			this.ToolTip = string.IsNullOrEmpty(data.StepDescription) ? null : data.StepDescription;
 			OnPropertyChanged("DisplayData");
 			OnPropertyChanged("Label");
+			this.RefreshLinks();
+		}
+
+		/// <summary>The links to and from the step follow its place and size.</summary>
+		private void RefreshLinks()
+		{
+			IFlowComponentHolder holder = this.GetProvidedStuff<IFlowComponentHolder>();
+			if (holder != null)
+				foreach (FlowComponentLink link in holder.GetLinksForComponent(this.FlowStepId, FlowComponentLinkDirection.All) ?? new FlowComponentLink[0])
+					link.RefreshPoints();
 		}
 
 		/// <summary>New data from the server replaces the local state; the step is clean afterwards.</summary>
@@ -186,6 +196,7 @@ namespace Welnotec.Designers.Flows
 			Canvas.SetTop(this, top);
 			if (!markDirty) this.lastDisplayData = this.CurrentDisplayData;
 			OnPropertyChanged("Location");
+			this.RefreshLinks();
 		}
 
 		public void Resize(double width, double height)
@@ -201,6 +212,7 @@ namespace Welnotec.Designers.Flows
 			this.displayData.Height = height;
 			if (!markDirty) this.lastDisplayData = this.CurrentDisplayData;
 			OnPropertyChanged("Size");
+			this.RefreshLinks();
 		}
 
 		double IResizableComponent.Left { get { return this.X; } }

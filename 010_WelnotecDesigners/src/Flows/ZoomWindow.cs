@@ -229,6 +229,9 @@ namespace Welnotec.Designers.Flows
         {
             int width = (int)Math.Floor(ActualWidth);
             int height = (int)Math.Floor(ActualHeight);
+            // WPF makes no bitmap of no size (before the first layout).
+            if (width <= 0 || height <= 0)
+                return;
 
             image.Source = bitmap = new WriteableBitmap(width, height, 96, 96, PixelFormats.Pbgra32, null);
 
