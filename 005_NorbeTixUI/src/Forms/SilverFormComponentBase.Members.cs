@@ -8,7 +8,7 @@ using DecisionsFramework.Design.ConfigurationStorage;
 
 namespace NorbeTix.UI.Forms
 {
-    public abstract partial class SilverFormComponentBase : IBeforeWrite
+    public abstract partial class SilverFormComponentBase : IBeforeWrite, IWritable
     {
         /// <summary>
         /// The text attributes a component draws with: the form's default font when useFormFont is

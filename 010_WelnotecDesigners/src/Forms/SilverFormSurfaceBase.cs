@@ -221,6 +221,11 @@ namespace Welnotec.Designers.Forms
 
         protected virtual void OnComponentAdded(ISilverFormContainer source, SilverFormContainerEventArgs args)
         {
+            // A new component is named by its kind (GetDefaultName), the name a data component
+            // follows its data name from.
+            foreach (ISilverFormComponent item in args.Target.EnumerateChildrenAndSelf())
+                if (string.IsNullOrEmpty(item.ComponentName))
+                    item.ComponentName = item.GetDefaultName();
             if (ComponentAdded != null)
                 ComponentAdded(source, args);
         }

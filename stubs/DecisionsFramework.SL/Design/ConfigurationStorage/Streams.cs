@@ -46,9 +46,11 @@ namespace DecisionsFramework.Design.ConfigurationStorage
             this.values = new Dictionary<string, object>(values ?? new Dictionary<string, object>());
         }
 
+        /// <summary>Whether a value (not null) is stored under the name.</summary>
         public bool ContainsValue(string name)
         {
-            return values.ContainsKey(name);
+            object value;
+            return values.TryGetValue(name, out value) && value != null;
         }
 
         public T GetValue<T>(string name)

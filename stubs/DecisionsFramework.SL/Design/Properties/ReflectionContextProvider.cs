@@ -261,7 +261,7 @@ namespace DecisionsFramework.Design.Properties
         {
             if (Attribute.IsDefined(property, typeof(PropertyHiddenAttribute))) return true;
             foreach (BooleanPropertyHiddenAttribute hidden in Attribute.GetCustomAttributes(property, typeof(BooleanPropertyHiddenAttribute)))
-                if (ReadOther(hidden.PropertyName) is bool && (bool)ReadOther(hidden.PropertyName)) return true;
+                if (ReadOther(hidden.PropertyName) is bool && (bool)ReadOther(hidden.PropertyName) == hidden.HideWhenValue) return true;
             foreach (PropertyHiddenByValueAttribute hidden in Attribute.GetCustomAttributes(property, typeof(PropertyHiddenByValueAttribute)))
                 if (object.Equals(ReadOther(hidden.PropertyName), hidden.Value) == hidden.HiddenWhenEqual) return true;
             return false;

@@ -2,7 +2,8 @@
 // that saves designer objects (forms, components, settings) to bytes and reads them back. An object's values
 // are its [WritableValue] properties plus what its IWritable.Save writes; IBeforeWrite, IBeforeRead and
 // IReadComplete are called around writing and reading. Simple values are kept as invariant strings; an object
-// met twice in the graph is written once and read back as the same instance.
+// met twice in the graph is written once and read back as the same instance. A plain value class without
+// [WritableValue] keeps its public read/write properties; dictionaries keep their entries.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +20,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
 {
     public static class ObjectGraphSerializer
     {
-        private const byte NullTag = 0, StringTag = 1, SimpleTag = 2, ArrayTag = 3, ObjectTag = 4, ListTag = 5, RefTag = 6;
+        private const byte NullTag = 0, StringTag = 1, SimpleTag = 2, ArrayTag = 3, ObjectTag = 4, ListTag = 5, RefTag = 6, DictionaryTag = 7;
 
         public static byte[] Serialize(object graph)
         {
@@ -75,10 +76,26 @@ namespace DecisionsFramework.Design.ConfigurationStorage
             return converter.CanConvertTo(typeof(string)) && converter.CanConvertFrom(typeof(string));
         }
 
+        /// <summary>
+        /// The [WritableValue] properties; a plain value class with none (not an element) keeps its
+        /// public read/write properties. Base classes' values come first (a derived setter may read them).
+        /// </summary>
         private static IEnumerable<PropertyInfo> WritableProperties(Type type)
         {
-            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.IsDefined(typeof(WritableValueAttribute), true));
+            PropertyInfo[] readable = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0).ToArray();
+            PropertyInfo[] marked = readable.Where(p => p.IsDefined(typeof(WritableValueAttribute), true)).ToArray();
+            if (marked.Length == 0 && !typeof(System.Windows.DependencyObject).IsAssignableFrom(type))
+                marked = readable.Where(p => p.GetSetMethod() != null).ToArray();
+            return marked.OrderBy(p => Depth(p.DeclaringType));
+        }
+
+        private static int Depth(Type type)
+        {
+            int depth = 0;
+            for (; type != null; type = type.BaseType)
+                depth++;
+            return depth;
         }
 
         private static void WriteValue(BinaryWriter writer, object value, System.Runtime.Serialization.ObjectIDGenerator written)
@@ -109,6 +126,18 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 writer.Write(array.Length);
                 foreach (object item in array)
                     WriteValue(writer, item, written);
+            }
+            else if (value is IDictionary)
+            {
+                IDictionary dictionary = (IDictionary)value;
+                writer.Write(DictionaryTag);
+                writer.Write(type.AssemblyQualifiedName);
+                writer.Write(dictionary.Count);
+                foreach (DictionaryEntry entry in dictionary)
+                {
+                    WriteValue(writer, entry.Key, written);
+                    WriteValue(writer, entry.Value, written);
+                }
             }
             else if (value is IList)
             {
@@ -184,6 +213,17 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                     for (int i = 0; i < count; i++)
                         list.Add(ReadValue(reader, null, completed, read));
                     return list;
+                }
+                case DictionaryTag:
+                {
+                    IDictionary dictionary = (IDictionary)Activator.CreateInstance(FindType(reader.ReadString()), true);
+                    int count = reader.ReadInt32();
+                    for (int i = 0; i < count; i++)
+                    {
+                        object key = ReadValue(reader, null, completed, read);
+                        dictionary[key] = ReadValue(reader, null, completed, read);
+                    }
+                    return dictionary;
                 }
                 case ObjectTag:
                     return ReadObject(reader, instance, completed, read);

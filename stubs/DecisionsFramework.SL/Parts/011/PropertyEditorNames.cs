@@ -32,6 +32,9 @@ namespace DecisionsFramework.Design.Properties
             if (Attribute.IsDefined(property, typeof(StringEditorAttribute))) return "default:string";
             if (Attribute.IsDefined(property, typeof(LongTextPropertyEditorAttribute))) return "default:longtext";
             if (Attribute.IsDefined(property, typeof(EditableDropDownEditorAttribute))) return Client("EditableDropDownEditor");
+            var select = (SelectStringEditorAttribute)Attribute.GetCustomAttribute(property, typeof(SelectStringEditorAttribute));
+            // The kinds that take typed text besides the listed values.
+            if (select != null && (select.EditorType == SelectStringEditorType.UserEntry || select.EditorType == SelectStringEditorType.Editable || select.EditorType == SelectStringEditorType.Combobox || select.EditorType == SelectStringEditorType.AdhocDropDown)) return Client("EditableDropDownEditor");
             if (Attribute.IsDefined(property, typeof(SelectStringEditorAttribute)) || Attribute.IsDefined(property, typeof(EnumEditorAttribute))) return "default:combo";
             if (Attribute.IsDefined(property, typeof(ArrayTypeEditorAttribute))) return "default:array";
             return OfType(property.PropertyType);
@@ -47,6 +50,7 @@ namespace DecisionsFramework.Design.Properties
             if (plain.IsEnum) return "default:combo";
             if (NumericTypes.Contains(plain)) return "default:digits";
             if (plain == typeof(DateTime)) return "default:datetime";
+            if (plain == typeof(TimeSpan)) return "default:timespan";
             if (type == typeof(Type)) return "default:type";
             switch (plain.FullName)
             {

@@ -47,7 +47,19 @@ namespace DecisionsFramework.Design.Flow.Mapping
             NativeType = type;
         }
 
+        /// <summary>For reading a saved type back (see TypeName).</summary>
+        private DecisionsNativeType()
+        {
+        }
+
         public System.Type NativeType { get; private set; }
+
+        /// <summary>The type's assembly-qualified name: what a saved form keeps of it.</summary>
+        public string TypeName
+        {
+            get { return NativeType == null ? null : NativeType.AssemblyQualifiedName; }
+            set { NativeType = value == null ? null : DecisionsFramework.Utilities.TypeUtilities.FindTypeByFullName(value); }
+        }
 
         public override System.Type GetNativeType()
         {
