@@ -30,7 +30,7 @@ namespace Welnotec.Controls.ReportDesigner
             // the top of the application content area, so the panel lines up with that content
             // area.
             var contTop = 0D;
-            var gridTopLeft = grid.TransformToVisual(null).Transform(new Point(0, 0));
+            var gridTopLeft = grid.TransformToVisual(Application.Current.RootVisual).Transform(new Point(0, 0));
             var croot = ((ISilverApplication) Application.Current).GetApplicationContentRect();
             if (croot != Rect.Empty)
             {

@@ -9,6 +9,7 @@ using DecisionsFramework.ServiceLayer.Services.ContentManagement.Data.Search;
 using DecisionsFramework.ServiceLayer.Services.MetaData;
 using NorbeTix.UI.Tree;
 using DecisionsFramework.ServiceLayer.Services.Folder;
+using DecisionsFramework.ServiceLayer.Services.ServiceCatalog;
 
 namespace Welnotec.Host.WorkflowCatalog
 {
@@ -19,6 +20,15 @@ namespace Welnotec.Host.WorkflowCatalog
     public class WorkflowCatalogPickerModel : BaseEntityPickerModel
     {
         private WorkflowCatalogDataLoader dataLoader;
+
+        /// <summary>
+        /// The catalog item type's default settings, which the data loader and the tree read.
+        /// </summary>
+        public WorkflowCatalogPickerModel()
+        {
+            settings = EntityPickerSettingsRegistry.GetDefault(typeof(ServiceCatalogItem).FullName);
+        }
+
         public override bool HasSearch
         {
             get { return false; }

@@ -102,10 +102,18 @@ namespace NorbeTix.UI.Controls.Timber
 			this.realized = true;
 			this.Children.Clear();
 			ISilverNodeModel[] nodes = this.model.Nodes ?? new ISilverNodeModel[0];
+			SilverTree tree = this.owner == null ? null : this.owner.Tree;
 			foreach (ISilverNodeModel node in nodes)
 			{
-				if (node != null)
-					this.Children.Add(new SilverNode(node, this.owner));
+				if (node == null)
+					continue;
+				SilverNode view = new SilverNode(node, this.owner);
+				this.Children.Add(view);
+				// A model may say that its node starts open or selected.
+				if (node is ISilverNodeExpandedModel && ((ISilverNodeExpandedModel)node).IsExpanded)
+					view.Expanded = true;
+				if (tree != null && node is ISilverNodeSelectedModel && ((ISilverNodeSelectedModel)node).IsSelected)
+					tree.SelectNode(view);
 			}
 			this.OnPropertyChanged("Nodes");
 		}

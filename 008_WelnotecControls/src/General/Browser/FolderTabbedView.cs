@@ -47,8 +47,8 @@ namespace Welnotec.Controls.General.Browser
             foreach (var t in tabsToAdd)
             {
                 // A fresh GUID name ties each tab to this view, since headers can repeat and
-                // cannot identify ownership.
-                t.Name = Guid.NewGuid().ToString();
+                // cannot identify ownership (WPF names take no hyphens nor a leading digit).
+                t.Name = "t" + Guid.NewGuid().ToString("N");
                 this.ownedTabs.Add(t.Name);
                 TabsHost.Items.Add(t);
             }
@@ -107,6 +107,9 @@ namespace Welnotec.Controls.General.Browser
 
         private void OnSelectedTabChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Selectors inside the tabs raise SelectionChanged too (it bubbles in WPF).
+            if (e.OriginalSource != TabsHost)
+                return;
             // Leaving a tab disposes and drops its content to free memory; it is rebuilt when the
             // tab is selected again.
             foreach (TabItem tabItem in e.RemovedItems.Cast<TabItem>())
