@@ -284,6 +284,8 @@ namespace NorbeTix.UI.Controls
         /// </summary>
         void OnTabControlSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The selectors inside the tabs raise SelectionChanged too (it bubbles in WPF).
+            if (e.OriginalSource != sender) return;
             if (e.AddedItems.Count == 0) return;
             TabItem tab = (TabItem)e.AddedItems[0];
             if (tab == null) return;
