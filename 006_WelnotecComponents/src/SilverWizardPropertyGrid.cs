@@ -53,7 +53,7 @@ namespace Welnotec.Components
             
             if(stream.ContainsValue("WizardNextButton"))
             {
-                wizardNextButtonName = stream.GetValue<Welnotec.Components.SilverWizardNextButton>("WizardNextButton").NextCaption;
+                wizardNextButtonName = stream.GetValue<Welnotec.Components.SilverWizardNextButton>("WizardNextButton").ComponentName;
             }
             wizardPreviousButtonName = stream.GetValue<string>("PreviousButton");
            

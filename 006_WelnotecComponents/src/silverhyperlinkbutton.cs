@@ -30,6 +30,7 @@ namespace Welnotec.Components
         ContentButtonBase<HyperlinkButton>,
         ISilverFormOutcomePathProvider, 
         IReadComplete,
+        IBeforeRead,
         ISilverFormCustomDefaultName
     {
         private bool useFormFont = false;
@@ -312,6 +313,12 @@ namespace Welnotec.Components
             }
         }
       
+
+        /// <summary>Text and outcome are read unsynced; Read then restores the saved sync.</summary>
+        void IBeforeRead.BeforeRead()
+        {
+            this.syncTextAndPath = false;
+        }
 
         public override void Read(ReadStream stream)
         {

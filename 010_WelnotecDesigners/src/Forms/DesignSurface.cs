@@ -54,7 +54,8 @@ namespace Welnotec.Designers.Forms
                 if (dori != null)
                     isDirty = dori.IsDirty;
                 root.Initialize();
-                foreach (ISilverFormComponent component in root.EnumerateChildren())
+                // The root's own children: OnComponentAdded walks each one's subtree.
+                foreach (ISilverFormComponent component in root.Children)
                     OnComponentAdded(component.Container, new SilverFormContainerEventArgs(component));
                 UpdateSize();
                 if (dori != null && isDirty.HasValue)

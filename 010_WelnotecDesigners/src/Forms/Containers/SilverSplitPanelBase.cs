@@ -294,7 +294,7 @@ namespace Welnotec.Designers.Forms.Containers
         public double InitialPercent
         {
             get { return initialPercent; }
-            set { ChangeProperty(ref initialPercent, value); }
+            set { ChangeProperty(ref initialPercent, value, "InitialPercent"); }
         }
 
         protected override void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

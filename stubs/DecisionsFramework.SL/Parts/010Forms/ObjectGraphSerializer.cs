@@ -20,7 +20,7 @@ namespace DecisionsFramework.Design.ConfigurationStorage
 {
     public static class ObjectGraphSerializer
     {
-        private const byte NullTag = 0, StringTag = 1, SimpleTag = 2, ArrayTag = 3, ObjectTag = 4, ListTag = 5, RefTag = 6, DictionaryTag = 7;
+        private const byte NullTag = 0, StringTag = 1, SimpleTag = 2, ArrayTag = 3, ObjectTag = 4, ListTag = 5, RefTag = 6, DictionaryTag = 7, BytesTag = 8;
 
         public static byte[] Serialize(object graph)
         {
@@ -118,6 +118,12 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 writer.Write(type.AssemblyQualifiedName);
                 writer.Write(ToInvariantString(value));
             }
+            else if (value is byte[])
+            {
+                writer.Write(BytesTag);
+                writer.Write(((byte[])value).Length);
+                writer.Write((byte[])value);
+            }
             else if (type.IsArray)
             {
                 Array array = (Array)value;
@@ -214,6 +220,8 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                         list.Add(ReadValue(reader, null, completed, read));
                     return list;
                 }
+                case BytesTag:
+                    return reader.ReadBytes(reader.ReadInt32());
                 case DictionaryTag:
                 {
                     IDictionary dictionary = (IDictionary)Activator.CreateInstance(FindType(reader.ReadString()), true);
