@@ -40,8 +40,8 @@ namespace Welnotec.Components
         , ISilverFormDataProducer, IDataProducer, ISilverFormDataConsumer, IDataConsumer, IRuntimeValidationProvider, ISilverFormAsyncDataProducer, IConfigurableComponent
     {
         /// <summary>
-        /// On load, the next-button name comes from the stored button component's NextCaption, and
-        /// is read only when that key exists. The previous-button name comes from a plain string
+        /// On load, the next-button name comes from the stored button component's name, and is
+        /// read only when that key exists. The previous-button name comes from a plain string
         /// key.
         /// </summary>
         public override void Read(DecisionsFramework.Design.ConfigurationStorage.ReadStream stream)

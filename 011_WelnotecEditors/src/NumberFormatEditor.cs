@@ -24,16 +24,21 @@ namespace Welnotec.Editors
             };
 
             // An attached property bound to the control's FormatString, whose change callback
-            // writes the value back whenever the format changes. Each editor registers its own
-            // (a name is registered once per owner type).
-            DependencyProperty listener = System.Windows.DependencyProperty.RegisterAttached("ListenAttachedFormatString" + System.Guid.NewGuid().ToString("N"), typeof(string), typeof(NumberFormatEditor),
-            new PropertyMetadata((d, args) =>
-            {
-                this.WriteValue();
-            }));
-
+            // writes the value back whenever the format changes.
+            editors.Add(control, this);
             control.SetBinding(listener, b);
         }
+
+        // The listener is registered once (a name is registered once per owner type); its callback
+        // finds the editor of the control that changed.
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, NumberFormatEditor> editors = new System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, NumberFormatEditor>();
+        private static readonly DependencyProperty listener = System.Windows.DependencyProperty.RegisterAttached("ListenAttachedFormatString", typeof(string), typeof(NumberFormatEditor),
+            new PropertyMetadata((d, args) =>
+            {
+                NumberFormatEditor editor;
+                if (editors.TryGetValue(d, out editor))
+                    editor.WriteValue();
+            }));
 
         public override void ReadValue()
         {

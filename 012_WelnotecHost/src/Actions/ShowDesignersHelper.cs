@@ -408,6 +408,8 @@ namespace Welnotec.Host.Actions
 			};
 			if (showWorker)
 				worker.Show();
+			else
+				worker.Crashed += (s, a) => worker.Show();
 			worker.Start(work);
 		}
 	}

@@ -46,16 +46,16 @@ namespace DecisionsFramework.Design.ConfigurationStorage
             this.values = new Dictionary<string, object>(values ?? new Dictionary<string, object>());
         }
 
-        /// <summary>Whether a value (not null) is stored under the name.</summary>
         public bool ContainsValue(string name)
         {
-            object value;
-            return values.TryGetValue(name, out value) && value != null;
+            return values.ContainsKey(name);
         }
 
+        /// <summary>The value stored under the name; the type's default when none is.</summary>
         public T GetValue<T>(string name)
         {
-            return (T)values[name];
+            object value;
+            return values.TryGetValue(name, out value) ? (T)value : default(T);
         }
     }
 }

@@ -260,14 +260,17 @@ namespace DecisionsFramework.Design.ConfigurationStorage
                 values[name] = ReadValue(reader, null, completed, read);
             }
 
-            foreach (PropertyInfo property in WritableProperties(result.GetType()))
+            PropertyInfo[] properties = WritableProperties(result.GetType()).ToArray();
+            foreach (PropertyInfo property in properties)
             {
                 object value;
                 if (property.CanWrite && values.TryGetValue(property.Name, out value))
                     property.SetValue(result, ConvertTo(value, property.PropertyType), null);
             }
+            // Read is given what Save wrote and the properties that hold a value (a property's
+            // null is no stored value).
             if (result is IWritable)
-                ((IWritable)result).Read(new ReadStream(values));
+                ((IWritable)result).Read(new ReadStream(values.Where(pair => pair.Value != null || !properties.Any(p => p.Name == pair.Key)).ToDictionary(pair => pair.Key, pair => pair.Value)));
 
             if (result is IReadComplete)
                 completed.Add((IReadComplete)result);
