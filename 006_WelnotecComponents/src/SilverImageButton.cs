@@ -22,8 +22,8 @@ using DecisionsFramework.Design;
 namespace Welnotec.Components
 {
     /// <summary>
-    /// Image button that selects the outcome path named by ComponentName. It is clickable only in
-    /// Preview.
+    /// Image button that selects the outcome path named by ComponentName. It is clickable only on
+    /// a running form.
     /// </summary>
     [SilverComponent("ImageButton")]
     public sealed class SilverImageButton : ContentBase<Image>, ISilverFormOutcomePathProvider, IElementLinkProvider, IReadComplete, IConfigurableComponent, ISilverImageContainer
@@ -43,7 +43,7 @@ namespace Welnotec.Components
 		{
 			// The handler unhooks itself so a reload cannot attach the click twice.
 			Loaded -= SilverImageButton_Loaded;
-			if (EnvironmentState == SilverEnvironmentState.Preview)
+			if (EnvironmentState == SilverEnvironmentState.Runtime)
 				TypedContent.MouseLeftButtonDown += OnButtonClick;
 		}
 
@@ -266,7 +266,7 @@ namespace Welnotec.Components
 
 		void OnButtonClick(object sender, RoutedEventArgs args)
 		{
-			if (EnvironmentState != SilverEnvironmentState.Preview)
+			if (EnvironmentState != SilverEnvironmentState.Runtime)
 				return;
 
 			var runtimeForm = this.GetProvidedStuff<ISilverRuntimeFormSurface>();

@@ -17,7 +17,7 @@ namespace Welnotec.Components
 {
     /// <summary>
     /// Image button that closes the runtime form, with optional confirmation. It is clickable only
-    /// in Preview.
+    /// on a running form.
     /// </summary>
     public class SilverImageCloseButton : ContentBase<Image>, IElementLinkProvider, IReadComplete
     {
@@ -116,14 +116,14 @@ namespace Welnotec.Components
         void SilverImageButton_Loaded(object sender, RoutedEventArgs e)
         {
             Loaded -= SilverImageButton_Loaded;
-            if (EnvironmentState == SilverEnvironmentState.Preview)
+            if (EnvironmentState == SilverEnvironmentState.Runtime)
                 TypedContent.MouseLeftButtonDown += OnButtonClick;
         }
 
         void OnButtonClick(object sender, RoutedEventArgs e)
         {
             // we can close the form
-            if (EnvironmentState != SilverEnvironmentState.Preview)
+            if (EnvironmentState != SilverEnvironmentState.Runtime)
                 return;
 
             // A blank confirmation message closes without asking.

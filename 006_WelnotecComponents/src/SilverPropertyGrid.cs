@@ -87,7 +87,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(1, "ContextProviderId Data Name", new string[] { "Input Data" })]
-        [PropertyHiddenByValue("InputDataFrom", DataFrom.ContextProviderId)]
+        [PropertyHiddenByValue("InputDataFrom", DataFrom.ContextProviderId, false)]
         public string ContextProviderIdDataName
         {
             get
@@ -105,7 +105,7 @@ namespace Welnotec.Components
         [WritableValue]
         [PropertyClassification(1, "Type", new string[] { "Input Data" })]
         [DecisionsTypePickerEditor(true)]
-        [PropertyHiddenByValue("InputDataFrom", DataFrom.InputData)]
+        [PropertyHiddenByValue("InputDataFrom", DataFrom.InputData, false)]
         public DecisionsType Type
         {
             get { return this.type; }
@@ -120,7 +120,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(2, "Input Data Name", new string[] { "Input Data" })]
-        [PropertyHiddenByValue("InputDataFrom", DataFrom.InputData)]
+        [PropertyHiddenByValue("InputDataFrom", DataFrom.InputData, false)]
         public string InputDataName
         {
             get { return this.inputDataName; }
@@ -134,7 +134,7 @@ namespace Welnotec.Components
 
         [WritableValue]
         [PropertyClassification(0, "Output Data Name", new string[] { "Output Data" })]
-        [PropertyHiddenByValue("InputDataFrom", DataFrom.InputData)]
+        [PropertyHiddenByValue("InputDataFrom", DataFrom.InputData, false)]
         public string OutputDataName
         {
             get { return this.outputDataName; }

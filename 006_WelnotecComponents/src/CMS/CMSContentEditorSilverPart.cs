@@ -256,13 +256,14 @@ namespace Welnotec.Components.CMS
             foreach (CMSEditArea ea in editAreas)
             {
                 int area = ea.Number;
-                // The title has no raw-HTML flag.
-                if (area == 0) continue;
+                // The title and the description have no raw-HTML flag; content area n (Number n + 1)
+                // keeps its flag at n - 1, where ParseTextAreas reads it.
+                if (area < 2) continue;
                 bool value = ea.Data.ShowRawHtml;
                 // Only real changes set sendNewData, so folder data is committed only when a flag
                 // actually flipped.
-                if (this.showRawHtmlAreas[area - 1] == value) continue;
-                this.showRawHtmlAreas[area - 1] = value;
+                if (this.showRawHtmlAreas[area - 2] == value) continue;
+                this.showRawHtmlAreas[area - 2] = value;
                 sendNewData = true;
             }
 
