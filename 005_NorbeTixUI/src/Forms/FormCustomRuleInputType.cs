@@ -22,9 +22,10 @@ namespace NorbeTix.UI.Forms
 		/// </summary>
 		PostBackCollection,
 		// The names the form runtime gives the same kinds: a form control's data (FormDataName)
-		// and the form's input data (FormInputName).
+		// and the form's input data (FormInputName), which the designer declares as the form's
+		// inputs (POSTBACK: the data posted to the form).
 		FormData = Form,
 		FormField = InputData,
-		POSTBACK = PostBack
+		POSTBACK = InputData
 	}
 }

@@ -143,12 +143,22 @@ namespace NorbeTix.UI.Forms
 
 		[WritableValue]
 		[EmptyStringRule()]
-		[PropertyEditor("NorbeTix.UI.Forms.FormRuleOutcomeChecklistEditor,Decisions.SL.UI, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null")]
-		[PropertyClassification(0, "Outcome", "Rule Data")]
+		[PropertyHidden]
 		public string OutcomePath
 		{
 			get { return this.outcomePath; }
 			set { this.outcomePath = value; this.OnPropertyChanged("OutcomePath"); }
+		}
+
+		/// <summary>
+		/// OutcomePath as the outcome checklist edits it (a list of names): the last name picked wins.
+		/// </summary>
+		[PropertyEditor("NorbeTix.UI.Forms.FormRuleOutcomeChecklistEditor,Decisions.SL.UI, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null")]
+		[PropertyClassification(0, "Outcome", "Rule Data")]
+		public string[] Outcome
+		{
+			get { return this.outcomePath == null ? null : new[] { this.outcomePath }; }
+			set { this.OutcomePath = value == null ? null : value.LastOrDefault(); }
 		}
 
 		[WritableValue]

@@ -1483,7 +1483,7 @@ namespace Welnotec.Designers.Forms
             byte[] thumb;
             // This also renders the preview image and the thumbnail, so it has to run on the UI
             // thread.
-            GetPreviewAndThumbnail(designer.presenterGrid, out buffer, out thumb, designer.presenter);
+            GetPreviewAndThumbnail(designer.presenterGrid, out thumb, out buffer, designer.presenter);
 
             return new Storage<byte[][], DataDescription[], OutcomeScenarioData[]>(
                 new byte[][] { ObjectGraphSerializer.Serialize(designer.presenter), buffer, thumb },

@@ -75,18 +75,18 @@ namespace Welnotec.Designers.Forms
         [PropertyHidden]
         public FormInputDataDescription[] InputData { get; set; }
 
-        [PropertyHidden]
+        [PropertyClassification(0, "Validation Rules", "Rules")]
         public FormCustomRule[] CustomRules { get; set; }
 
-        [PropertyHidden]
+        [PropertyClassification(3, "Data Flows", "Rules")]
         public FormDataFlow[] DataFlows { get; set; }
 
         /// <summary>Rules that show/hide or enable/disable controls of the running form.</summary>
-        [PropertyHidden]
+        [PropertyClassification(1, "Visibility Rules", "Rules")]
         public FormVisibilityRule[] VisibilityRules { get; set; }
 
         /// <summary>Rule groups that pick an outcome of the running form when all their rules pass.</summary>
-        [PropertyHidden]
+        [PropertyClassification(2, "Outcome Rules", "Rules")]
         public FormOutcomeRuleGroup[] OutcomeRuleGroups { get; set; }
 
         /// <summary>The outcomes whose validation runs as soon as the form shows.</summary>

@@ -27,6 +27,15 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			this.providedObjects[typeof(T)] = value;
 		}
 
+		/// <summary>
+		/// Hands another context editor (a popup's) every object this one provides.
+		/// </summary>
+		internal void CopyProvidedObjectsTo(ContextEditor other)
+		{
+			foreach (KeyValuePair<System.Type, object> pair in this.providedObjects)
+				other.providedObjects[pair.Key] = pair.Value;
+		}
+
 		public bool HasProvidedObject(System.Type type)
 		{
 			return this.providedObjects.ContainsKey(type);

@@ -11,7 +11,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 	/// Shows the editor of a property grid node beside or above the property's label, as the
 	/// editor's LabelPlacement asks (always above it in an embedded grid, labelAbove). The editor is the class the node's EditorClassName names,
 	/// resolved through EditorFactory. A context popup the editor asks for is shown as a context
-	/// editor in an OK/Cancel dialog, and its end is handed back to the editor.
+	/// editor in an OK/Cancel dialog (with the provided objects of the grid holding this host), and
+	/// its end is handed back to the editor.
 	/// </summary>
 	public class EditorHost : ContentControl
 	{
@@ -75,6 +76,10 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 		private void OnEditorContextPopup(IPropertyEditor editor, ContextPopupArgs args)
 		{
 			var contextEditor = new ContextEditor();
+			// The popup is outside this grid's tree: its editors get the objects this grid provides.
+			ContextEditor parent = Extenders.GetProvidedStuff<ContextEditor>(this);
+			if (parent != null)
+				parent.CopyProvidedObjectsTo(contextEditor);
 			contextEditor.SetContextBuilder(args.ContextBuilder);
 			var dialog = new OKCancelDialog();
 			dialog.SetupDialog(this.Label, null, contextEditor);

@@ -4,10 +4,12 @@
 // [PropertyHiddenByValue] and [BooleanPropertyHidden] keep a property out while they apply. Values are read
 // and written through reflection (enums by name); a write that shows or hides other properties raises
 // NodeAdded/NodeRemoved. Each property node names its editor and hands on its editor data (PropertyEditorNames);
-// a list property's node holds its item labels, raised again when an item's context changes.
+// a list property's node holds its item labels, raised again when an item's context changes. A change the
+// object itself tells of (INotifyPropertyChanged, as a rule filling its inputs on a worker) raises NodeChanged too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 
@@ -16,11 +18,22 @@ namespace DecisionsFramework.Design.Properties
     public partial class ReflectionContextProvider : IContextProvider, IEditableContextProvider
     {
         private Dictionary<string, string[]> visiblePaths;
+        /// <summary>The property SetValue is writing: its change is raised once, by SetValue.</summary>
+        private string setting;
 
         public ReflectionContextProvider(object target)
         {
             Target = target;
             visiblePaths = BuildVisiblePaths();
+            if (target is INotifyPropertyChanged)
+                ((INotifyPropertyChanged)target).PropertyChanged += OnTargetPropertyChanged;
+        }
+
+        private void OnTargetPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            string[] path;
+            if (e.PropertyName != null && e.PropertyName != setting && visiblePaths.TryGetValue(e.PropertyName, out path))
+                OnNodeChanged(ContextProviderEventType.NodeChanged, path, CreatePropertyNode(GetProperty(path)));
         }
 
         public object Target { get; private set; }
@@ -72,7 +85,9 @@ namespace DecisionsFramework.Design.Properties
             PropertyInfo property = GetProperty(path);
             Type enumType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
             if (value is string && enumType.IsEnum) value = Enum.Parse(enumType, (string)value);
+            setting = property.Name;
             property.SetValue(Target, value, null);
+            setting = null;
             Refresh(path);
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): describes a piece of data
-// a flow, rule or form takes or gives (its type, name, and whether it is a list or may be null).
+// a flow, rule or form takes or gives (its type, name, and whether it is a list or may be null). Its text is
+// its name (a form rule input shows it and is matched by it).
 namespace DecisionsFramework.Design.Flow.Mapping
 {
     public partial class DataDescription
@@ -27,6 +28,11 @@ namespace DecisionsFramework.Design.Flow.Mapping
         public bool IsList { get; set; }
         public bool CanBeNull { get; set; }
         public bool IsOptional { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 
     /// <summary>The type of a piece of data, as the flow engine names it.</summary>
