@@ -77,7 +77,8 @@ namespace Welnotec.Host
             base.OnDrop(e);
             try
             {
-                FileInfo[] fi = e.Data.GetData(DataFormats.FileDrop) as FileInfo[];
+                // Silverlight hands the files; WPF their paths.
+                FileInfo[] fi = e.Data.GetData(DataFormats.FileDrop) as FileInfo[] ?? (e.Data.GetData(DataFormats.FileDrop) as string[] ?? new string[0]).Select(p => new FileInfo(p)).ToArray();
                 var file = (fi ?? new FileInfo[] { }).FirstOrDefault();
                 if (file != null)
                     this.DropFile(file);
@@ -199,7 +200,8 @@ namespace Welnotec.Host
 
         private void OnLayerManagerShouldShowInlinePageDesigner(object sender, EventArgs e)
         {
-            if (this.ContentView != null)
+            // A portal left by a restart (no controller) opens no designer.
+            if (this.controller != null && this.ContentView != null)
                 this.ContentView.ShowInlineDesigner();
         }
 

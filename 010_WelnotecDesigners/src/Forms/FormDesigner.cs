@@ -405,8 +405,14 @@ namespace Welnotec.Designers.Forms
 
         private void OnComponentAdded(ISilverFormContainer sender, SilverFormContainerEventArgs args)
         {
+            // The components inside an added container are watched too (a reopened form adds its
+            // containers whole).
             if(args.Target != null)
-                args.Target.PropertyChanged += OnComponentPropertyChanged;
+                foreach (ISilverFormComponent component in args.Target.EnumerateChildrenAndSelf())
+                {
+                    component.PropertyChanged -= OnComponentPropertyChanged;
+                    component.PropertyChanged += OnComponentPropertyChanged;
+                }
 
             if (zoom != null)
                 zoom.UpdateImage();

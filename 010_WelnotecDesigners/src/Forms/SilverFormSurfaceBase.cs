@@ -221,10 +221,10 @@ namespace Welnotec.Designers.Forms
 
         protected virtual void OnComponentAdded(ISilverFormContainer source, SilverFormContainerEventArgs args)
         {
-            // A new component is named by its kind (GetDefaultName), the name a data component
-            // follows its data name from.
+            // A new data component is named by its kind (GetDefaultName), the name it follows its
+            // data name from. Others (an image button, whose name is its outcome) stay unnamed.
             foreach (ISilverFormComponent item in args.Target.EnumerateChildrenAndSelf())
-                if (string.IsNullOrEmpty(item.ComponentName))
+                if (item is ISilverFormDataProducer && string.IsNullOrEmpty(item.ComponentName))
                     item.ComponentName = item.GetDefaultName();
             if (ComponentAdded != null)
                 ComponentAdded(source, args);

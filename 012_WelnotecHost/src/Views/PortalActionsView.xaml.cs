@@ -56,6 +56,9 @@ namespace Welnotec.Host.Views
 
 		private void OnNavigationCompleted(NavigationCompletedMessage message)
 		{
+			// A view of a portal left by a restart has no controller and shows nothing.
+			if (this.Controller == null)
+				return;
 			this.ShowGlobalActions(message.FolderId);
 		}
 

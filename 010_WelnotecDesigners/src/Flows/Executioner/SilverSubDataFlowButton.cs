@@ -219,8 +219,8 @@ namespace Welnotec.Designers.Flows.Executioner
                     subDataFlowControl.FlowInputs = (inputData ?? new DataDescription[0]).Select(
                         dd =>
                         {
-                            // Inputs match on the description's ToString() while outputs match on
-                            // Name, so these two rules can differ for the same description.
+                            // Inputs match on the description's ToString(), which is its Name, as
+                            // outputs match on Name.
                             var oldInput = oldInputs.FirstOrDefault(oi => oi.InputName == dd.ToString());
                             return oldInput ?? new FormCustomRuleInput() { InputDescription = dd };
                         }).ToArray();

@@ -49,8 +49,8 @@ namespace DecisionsFramework.Utilities.Messaging
         UsePosting = SyncronizationContext,
         /// <summary>On a background thread (the listener takes any thread).</summary>
         AnyThead = BackgroundThread,
-        /// <summary>On the thread that sends the message, before Send returns.</summary>
-        CurrentThread = ImmediateMessageThread,
+        /// <summary>Posted to the synchronization context current when the listener was added (the subscriber's thread).</summary>
+        CurrentThread = SyncronizationContext,
         /// <summary>On the thread that sends the message, before Send returns.</summary>
         Synchronous = ImmediateMessageThread,
         /// <summary>On the UI thread.</summary>
