@@ -214,6 +214,15 @@ namespace Welnotec.Designers.Reports.Controls
         }
 
         /// <summary>
+        /// The layout's own list of views, for this control is only a resource and gets no template.
+        /// </summary>
+        internal void SetViewsList(ListBox list)
+        {
+            viewsList = list;
+            viewsList.SelectionChanged += OnSelectedViewChanged;
+        }
+
+        /// <summary>
         /// Refresh views
         /// </summary>
         public void RefreshViews()

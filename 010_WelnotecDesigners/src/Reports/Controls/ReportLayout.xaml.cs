@@ -56,6 +56,9 @@ namespace Welnotec.Designers.Reports.Controls
         public ReportLayout()
         {
             InitializeComponent();
+            designerViews.SetViewsList(tabbedViews);
+            // WPF selects the first tab only once its containers are built; the preview reads it before that.
+            tabDesignerTabs.SelectedIndex = 0;
             reportGrid.ShouldDeleteColumn      += ShouldDeleteColumn;
             reportGrid.ShouldEditColumn        += ShouldEditColumn;
             reportGrid.ShouldGroupColumns      += ShouldGroupColumns;
@@ -77,7 +80,7 @@ namespace Welnotec.Designers.Reports.Controls
             // filter works wherever inside it the user clicks.
             dataSourceFilter.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnDataSourcesMouseButtonDown), true);
             dataSourceFilter.AddHandler(MouseLeftButtonUpEvent,   new MouseButtonEventHandler(OnDataSourcesMouseButtonUp), true);
-            dataSourceFilter.MouseRightButtonDown += OnDataSourcesRightMouseButtonDown;
+            dataSourceFilter.AddHandler(MouseRightButtonDownEvent, new MouseButtonEventHandler(OnDataSourcesRightMouseButtonDown), true);
             dataSourceFilter.MouseRightButtonUp   += OnDataSourcesRightMouseButtonUp;
             
             // The default of 50 is assigned before ValueChanged is hooked, so it does not trigger

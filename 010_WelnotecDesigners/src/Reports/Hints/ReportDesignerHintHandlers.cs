@@ -44,7 +44,7 @@ namespace Welnotec.Designers.Reports.Hints
     {
         internal static bool Show(FrameworkElement target, DecisionsFramework.Design.Hints.AbstractHintData data)
         {
-            if (target == null || target.Visibility != Visibility.Visible || !target.IsLoaded)
+            if (target == null || target.Visibility != Visibility.Visible)
                 return false;
             LocalServicesHelper.HintService.ShowHint(target, data);
             return true;

@@ -308,7 +308,7 @@ namespace Welnotec.Designers.Reports.ReportWizard
         {
             if (context.Filters == null)
                 return;
-            SelectedFilters = new ObservableCollection<SilverReportElement>(context.Filters.Where(r => r.ElementType == ReportElementType.Filter).Select(rptInfo => new SilverReportElement(rptInfo) { Name = rptInfo.Name, ElementRegistrationID = rptInfo.ElementRegistrationID }));
+            SelectedFilters = new ObservableCollection<SilverReportElement>(context.Filters.Where(r => r.ElementType == ReportElementType.Filter).Select(rptInfo => new SilverReportElement(rptInfo) { ElementRegistrationID = rptInfo.ElementRegistrationID }));
             //Populating Necessary Related Elements in Dictionary
             SelectedFilters.ToList().ForEach((P => AddedFiltersContextStorage.Add(P.RemoteContextID ?? string.Empty, P.ElementRegistrationID ?? string.Empty)));
         }
@@ -320,7 +320,7 @@ namespace Welnotec.Designers.Reports.ReportWizard
         {
             if (context.Filters == null)
                 return;
-            SelectedDataSources = new ObservableCollection<SilverReportElement>(context.Filters.Where(r => r.ElementType == ReportElementType.Data).Select(rptInfo => new SilverReportElement(rptInfo) { Name = rptInfo.Name, ElementRegistrationID = rptInfo.ElementRegistrationID }));
+            SelectedDataSources = new ObservableCollection<SilverReportElement>(context.Filters.Where(r => r.ElementType == ReportElementType.Data).Select(rptInfo => new SilverReportElement(rptInfo) { ElementRegistrationID = rptInfo.ElementRegistrationID }));
             //Populating Necessary Related Elements in Dictionary
             SelectedDataSources.ToList().ForEach((P => AddedFiltersContextStorage.Add(P.RemoteContextID ?? string.Empty, P.ElementRegistrationID ?? string.Empty)));
         }

@@ -44,6 +44,7 @@ namespace Welnotec.Designers.Reports.Templates
                 // The designer edits a copy, so changes stay out of the caller's template until it
                 // reads TableTemplate back; a null value leaves a model with a null template.
                 this.model.Template = CloneTableTemplate(value);
+                this.tableTemplateView.Model = this.model;
             }
         }
 
@@ -57,6 +58,7 @@ namespace Welnotec.Designers.Reports.Templates
             set
             {
                 model = value;
+                this.tableTemplateView.Model = value;
                 OnPropertyChanged("Model");
             }
         }

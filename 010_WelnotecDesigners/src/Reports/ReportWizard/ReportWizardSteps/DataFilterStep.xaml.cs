@@ -155,7 +155,6 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 				if (reportElement != null)
 				{
 					SilverReportElement rptElement = new SilverReportElement(reportElement);
-					rptElement.Name = reportElement.Label;
 					// Storage maps remote context id to registration id, so checking the values
 					// keeps the same element type from being added twice.
 					if (!rptWizardScreen.AddedFiltersContextStorage.ContainsValue(rptElement.ElementRegistrationID))
@@ -229,7 +228,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 		(from p in rptWizardScreen.SelectedFilters
 		 select new ReportElementInfo()
 		 {
-			 Name = p.Name,
+			 Name = p.ComponentName,
 			 ElementRegistrationID = p.ElementRegistrationID,
 			 ElementType = ReportElementType.DataFilter,
              FilterContextID = p.RemoteContextID

@@ -178,9 +178,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                 DataSourceNode node = dsTree.SelectedNode.NodeData as DataSourceNode;
                 if (node != null)
                 {
-                    // Name is set from the tree label so the list shows what the user picked;
-                    // ComponentName is what is sent to the service.
-                    SilverReportElement element = new SilverReportElement(node) { Name = node.Label };
+                    // ComponentName (the tree label) is what the list shows and what is sent to the service.
+                    SilverReportElement element = new SilverReportElement(node);
 
                     // AddedFiltersContextStorage maps RemoteContextID to ElementRegistrationID;
                     // checking its values stops the same registered data source from being added
@@ -244,7 +243,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             // context id so the next step can address it on the server.
             rptWizardScreen.Context.Filters = rptWizardScreen.SelectedDataSources.Select(p => new ReportElementInfo()
             {
-                Name = p.Name,
+                Name = p.ComponentName,
                 ElementRegistrationID = p.ElementRegistrationID,
                 ElementType = ReportElementType.Filter,
                 FilterContextID = p.RemoteContextID

@@ -363,7 +363,6 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             {
                 string columnFieldName = nodeData.NodeData;
                 SilverReportColumnElement reportElement = new SilverReportColumnElement(nodeData);
-                reportElement.Name = nodeData.Label;
                 // The service call blocks, so it runs on a worker thread. The element is added to
                 // SelectedColumns only after RemoteContextID is assigned, so later lookups by
                 // context id can find it.

@@ -128,7 +128,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     SilverReportColumnElement col = this.rptWizardScreen.SelectedColumns.Where<SilverReportColumnElement>(p => p.RemoteContextID == info.ColumnContextId).FirstOrDefault();
                     if (col != null)
                     {
-                        col.Name = info.Title;
+                        col.SetTitle(info.Title);
                         this.RefreshReportFilterItem();
                     }
                 }
@@ -190,7 +190,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     SilverReportColumnElement col = this.rptWizardScreen.SelectedColumns.Where<SilverReportColumnElement>(p => p.RemoteContextID == info.ObjectContextId).FirstOrDefault();
                     if (col != null)
                     {
-                        col.Name = info.Title;
+                        col.SetTitle(info.Title);
                         this.RefreshReportFilterItem();
                     }
                 }
@@ -283,10 +283,10 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     if (info != null)
                     {
                         ComboBox cb = new ComboBox();
-                        // The box is named after its field. A named box means an existing
-                        // grouping, and the selection handler uses the name to tell it from the
+                        // The box is tagged with its field. A tagged box means an existing
+                        // grouping, and the selection handler uses the tag to tell it from the
                         // trailing empty box.
-                        cb.Name = info.FieldName;
+                        cb.Tag = info.FieldName;
                         cb.DropDownOpened += new EventHandler(cb_DropDownOpened);
                         cb.ItemsSource = this.reportDataLayout.ReportContext.Preview.Columns;
                         cb.DisplayMemberPath = "Title";
@@ -332,7 +332,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             {
                 // The field shown before the user opens the list is remembered, so a change can
                 // remove it from the grouping or the box can be restored after a duplicate pick.
-                // Only named boxes subscribe, so the trailing empty box leaves previousItem from
+                // Only tagged boxes subscribe, so the trailing empty box leaves previousItem from
                 // an earlier box.
                 if (((ComboBox)sender).SelectedItem != null)
                     this.previousItem = ((ReportColumnInfo)((ComboBox)sender).SelectedItem).FieldName;
@@ -439,9 +439,9 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                             box.SelectionChanged += new SelectionChangedEventHandler(cb_SelectionChanged);
                         }
                     }
-                    else if (String.IsNullOrEmpty(box.Name)) // if is initial selection
+                    else if (String.IsNullOrEmpty(box.Tag as string)) // if is initial selection
                     {
-                        // The box stays unnamed after this add, so changing it later still takes
+                        // The box stays untagged after this add, so changing it later still takes
                         // this branch and appends rather than replacing.
                         rptWizardScreen.GroupedColumns.Add(((ReportColumnInfo)box.SelectedItem).FieldName);
 
@@ -472,7 +472,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     }
                     else
                     {
-                        // A named box replaces the field it showed when its list was opened.
+                        // A tagged box replaces the field it showed when its list was opened.
                         rptWizardScreen.GroupedColumns.Remove(previousItem);
                         rptWizardScreen.GroupedColumns.Add(((ReportColumnInfo)box.SelectedItem).FieldName);
 
