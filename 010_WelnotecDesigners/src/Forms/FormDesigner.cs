@@ -423,7 +423,8 @@ namespace Welnotec.Designers.Forms
         private void OnComponentRemoved(ISilverFormContainer sender, SilverFormContainerEventArgs args)
         {
             if (args.Target != null)
-                args.Target.PropertyChanged -= OnComponentPropertyChanged;
+                foreach (ISilverFormComponent component in args.Target.EnumerateChildrenAndSelf())
+                    component.PropertyChanged -= OnComponentPropertyChanged;
 
             if (zoom != null)
                 zoom.UpdateImage();

@@ -75,18 +75,23 @@ namespace Welnotec.Designers.Forms
         [PropertyHidden]
         public FormInputDataDescription[] InputData { get; set; }
 
+        // The rules run on a running form only, so a page's surface doesn't show them.
         [PropertyClassification(0, "Validation Rules", "Rules")]
+        [BooleanPropertyHidden("IsPage")]
         public FormCustomRule[] CustomRules { get; set; }
 
         [PropertyClassification(3, "Data Flows", "Rules")]
+        [BooleanPropertyHidden("IsPage")]
         public FormDataFlow[] DataFlows { get; set; }
 
         /// <summary>Rules that show/hide or enable/disable controls of the running form.</summary>
         [PropertyClassification(1, "Visibility Rules", "Rules")]
+        [BooleanPropertyHidden("IsPage")]
         public FormVisibilityRule[] VisibilityRules { get; set; }
 
         /// <summary>Rule groups that pick an outcome of the running form when all their rules pass.</summary>
         [PropertyClassification(2, "Outcome Rules", "Rules")]
+        [BooleanPropertyHidden("IsPage")]
         public FormOutcomeRuleGroup[] OutcomeRuleGroups { get; set; }
 
         /// <summary>The outcomes whose validation runs as soon as the form shows.</summary>
@@ -221,10 +226,10 @@ namespace Welnotec.Designers.Forms
 
         protected virtual void OnComponentAdded(ISilverFormContainer source, SilverFormContainerEventArgs args)
         {
-            // A new data component is named by its kind (GetDefaultName), the name it follows its
-            // data name from. Others (an image button, whose name is its outcome) stay unnamed.
+            // A new data component, or one with a default name of its own, is named by its kind
+            // (GetDefaultName). Others (an image button, whose name is its outcome) stay unnamed.
             foreach (ISilverFormComponent item in args.Target.EnumerateChildrenAndSelf())
-                if (item is ISilverFormDataProducer && string.IsNullOrEmpty(item.ComponentName))
+                if ((item is ISilverFormDataProducer || item is ISilverFormCustomDefaultName) && string.IsNullOrEmpty(item.ComponentName))
                     item.ComponentName = item.GetDefaultName();
             if (ComponentAdded != null)
                 ComponentAdded(source, args);

@@ -26,7 +26,22 @@ namespace DecisionsFramework.Design.Properties
             Target = target;
             visiblePaths = BuildVisiblePaths();
             if (target is INotifyPropertyChanged)
-                ((INotifyPropertyChanged)target).PropertyChanged += OnTargetPropertyChanged;
+                Listen((INotifyPropertyChanged)target, new WeakReference<ReflectionContextProvider>(this));
+        }
+
+        /// <summary>The target holds the provider weakly: a provider no longer used stops listening.</summary>
+        private static void Listen(INotifyPropertyChanged target, WeakReference<ReflectionContextProvider> provider)
+        {
+            PropertyChangedEventHandler handler = null;
+            handler = (sender, e) =>
+            {
+                ReflectionContextProvider live;
+                if (provider.TryGetTarget(out live))
+                    live.OnTargetPropertyChanged(sender, e);
+                else
+                    target.PropertyChanged -= handler;
+            };
+            target.PropertyChanged += handler;
         }
 
         private void OnTargetPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -86,8 +101,8 @@ namespace DecisionsFramework.Design.Properties
             Type enumType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
             if (value is string && enumType.IsEnum) value = Enum.Parse(enumType, (string)value);
             setting = property.Name;
-            property.SetValue(Target, value, null);
-            setting = null;
+            try { property.SetValue(Target, value, null); }
+            finally { setting = null; }
             Refresh(path);
         }
 
