@@ -97,7 +97,7 @@ namespace Welnotec.Components.Page.ReportViewer
 			rvsp.SaveGridSettingsMode = SettingsSaveMode.No;
 			rvsp.ShowReportSaveButton = OptionShowMode.None;
 			rvsp.ShowRTEButton = OptionShowMode.None;
-			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Cells;
+			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Text | Views.Cells;
 			// Normal and NormalSingleNonViewerTarget are widened to
 			// NormalMultipleNonViewerTargets. Any other behaviour is passed through unchanged.
 			if (navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.Normal || navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalSingleNonViewerTarget)
@@ -120,7 +120,7 @@ namespace Welnotec.Components.Page.ReportViewer
 			rvsp.SaveGridSettingsMode = SettingsSaveMode.No;
 			rvsp.ShowReportSaveButton = OptionShowMode.None;
 			rvsp.ShowRTEButton = OptionShowMode.None;
-			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Cells;
+			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Text | Views.Cells;
 			if (navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.Normal || navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalSingleNonViewerTarget)
 				navigateBehavior = Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalMultipleNonViewerTargets;
 			rvsp.GridModeNavigateBehavior = navigateBehavior;
@@ -140,7 +140,7 @@ namespace Welnotec.Components.Page.ReportViewer
 			rvsp.SaveGridSettingsMode = SettingsSaveMode.No;
 			rvsp.ShowReportSaveButton = OptionShowMode.None;
 			rvsp.ShowRTEButton = OptionShowMode.None;
-			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Cells;
+			rvsp.ReportViews = Views.Data | Views.Matrix | Views.Blurb | Views.Text | Views.Cells;
 			if (navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.Normal || navigateBehavior == Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalSingleNonViewerTarget)
 				navigateBehavior = Welnotec.Controls.ReportDesigner.NavigateBehavior.NormalMultipleNonViewerTargets;
 			rvsp.GridModeNavigateBehavior = navigateBehavior;

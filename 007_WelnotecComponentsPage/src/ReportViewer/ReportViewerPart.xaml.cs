@@ -200,6 +200,8 @@ namespace Welnotec.Components.Page.ReportViewer
             this.grid.MouseOperationProgressChanged += OnGridMouseOperationProgressChanged;
             this.textModeGrid.SelectedRowChanged += OnGridSelectedRowChanged;
             this.tabReport.SelectionChanged += OnTabReportSelectionChanged;
+            // A matrix cell opens the rows behind it, as in the matrix part.
+            this.matrixOutputHost.CellDataLoader = i => DataDrillDown.ShowData(this.reportContextInfo, i, true, this.DataDrillView, this.GridModeNavigateBehavior);
 
             // Event driven refreshes are collapsed into one reload per IntervalBetweenEvents.
             this.temporizedRefreshAction = new TemporizedAction(RefreshData) { Interval = this.intervalBetweenEvents };
@@ -947,7 +949,10 @@ namespace Welnotec.Components.Page.ReportViewer
         private void RenderTextView(ReportGridView textGrid)
         {
             ReportViewResult result = this.reportContextInfo.ReportViewResult;
-            textGrid.DataSource = result != null ? result.TextOutput : null;
+            // The text outputs become the grid's columns and rows (ReportDataBuilder), as the grid
+            // makes no columns of its own.
+            var data = ReportDataBuilder.BuildReportData(result != null && result.TextOutput != null ? result.TextOutput : new ReportTextOutput[0], this.reportContextInfo.Columns);
+            textGrid.InitializeGrid(data.Item1, data.Item2, this.FolderId);
             textGrid.ShowLinkOnHover = this.TextModeShowLinkOnHover;
             textGrid.Visibility = Visibility.Visible;
         }
