@@ -46,7 +46,9 @@ namespace Welnotec.Editors {
 
             // A modifier key pressed on its own gives no key name; the modifiers are
             // recorded below from the keyboard state
-            string keyName = e.Key == Key.Alt || e.Key == Key.Shift || e.Key == Key.Ctrl ? string.Empty : e.Key.ToString();
+            // (WPF reports an Alt combination as Key.System, with the key in SystemKey.)
+            Key key = e.Key == Key.System ? e.SystemKey : e.Key;
+            string keyName = key == Key.Alt || key == Key.Shift || key == Key.Ctrl || key == Key.RightAlt || key == Key.RightShift || key == Key.RightCtrl ? string.Empty : key.ToString();
 
             // Each key press starts a fresh shortcut, so only the last key down before key up is
             // kept; modifier flags are reset here and set again from the live keyboard state.

@@ -12,7 +12,8 @@ namespace NorbeTix.UI.Controls
 		public static readonly DependencyProperty BrushProperty =
 			DependencyProperty.Register("Brush", typeof(Brush), typeof(BrushPreview), new PropertyMetadata(null, OnBrushChanged));
 
-		private readonly Border swatch = new Border { BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), MinWidth = 16, MinHeight = 16 };
+		// Transparent, not null, without a brush: WPF lets a null background take no clicks.
+		private readonly Border swatch = new Border { BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1), MinWidth = 16, MinHeight = 16, Background = Brushes.Transparent };
 
 		public BrushPreview()
 		{
@@ -27,7 +28,7 @@ namespace NorbeTix.UI.Controls
 
 		private static void OnBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			((BrushPreview)d).swatch.Background = (Brush)e.NewValue;
+			((BrushPreview)d).swatch.Background = (Brush)e.NewValue ?? Brushes.Transparent;
 		}
 	}
 }

@@ -13,5 +13,11 @@ namespace Welnotec.Editors.Pickers
             this.Label = label;
             this.Data = data;
         }
+
+        /// <summary>The label (what a list template bound to the item itself shows).</summary>
+        public override string ToString()
+        {
+            return this.Label;
+        }
     }
 }
