@@ -45,14 +45,13 @@ namespace Welnotec.Host.Views
 
         public void SubscribeToNotifications()
         {
-            // Page-presented messages arrive dispatched, while cancel and complete run
-            // synchronously on the sender's thread. OnPagePresented therefore marshals its own
-            // work, and the other two run on whatever thread sends.
+            // All three arrive dispatched to the UI thread: the navigation's messages are sent from
+            // its worker, and the handlers select the submenu's item views.
             this.listenerIds = new string[] 
             {
                 NotificationsHelper.Instance.SubscribeToNotificationBus<PagePresentedMessage>(NavigateToFolder.FrontendNotificationBus, OnPagePresented, MessageThreadOption.Dispatched),
-                NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCanceledMessage>(KnownNotificationBuses.NavigationNotificationBus, OnNavigationCanceled, MessageThreadOption.Synchronous),
-                NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, OnNavigationCompleted, MessageThreadOption.Synchronous), 
+                NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCanceledMessage>(KnownNotificationBuses.NavigationNotificationBus, OnNavigationCanceled, MessageThreadOption.Dispatched),
+                NotificationsHelper.Instance.SubscribeToNotificationBus<NavigationCompletedMessage>(KnownNotificationBuses.NavigationNotificationBus, OnNavigationCompleted, MessageThreadOption.Dispatched), 
             };
         }
         public void UnsubscribeFromNotifications()

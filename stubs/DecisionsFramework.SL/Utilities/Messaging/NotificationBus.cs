@@ -31,8 +31,8 @@ namespace DecisionsFramework.Utilities.Messaging
         Asynchronous = BackgroundThread,
         /// <summary>On a background thread.</summary>
         Callback = BackgroundThread,
-        /// <summary>On the thread that sends the message, before Send returns.</summary>
-        ImmediateMessageThread,
+        /// <summary>On the thread that sends the message, before Send returns (a value of its own, not AnySeparateThread's).</summary>
+        ImmediateMessageThread = Background + 1,
         /// <summary>Posted to the synchronization context current when the listener was added (inline without one).</summary>
         SpecificThread = SyncronizationContext,
         /// <summary>On a background thread.</summary>
