@@ -45,6 +45,8 @@ namespace Welnotec.Components.Page.Charts
             ComponentName = "Chart";
             chartHost = new ChartHost();
             Content = chartHost;
+            // A value's "Browse" opens the rows behind it, as in the report viewer.
+            chartHost.BrowseDataAction = i => DataDrillDown.ShowData(contextInfo, i, chartSource != null && chartSource.Mode == ChartDataSourceMode.Matrix, Views.Data, Welnotec.Controls.ReportDesigner.NavigateBehavior.Default);
         }
 
         #region Properties

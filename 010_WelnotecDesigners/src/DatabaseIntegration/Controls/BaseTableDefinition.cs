@@ -64,7 +64,8 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
             for (int i = 0; i < 4; i++)
                 grSteps.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
-            fieldSelector.SelectedKeys += s => OnPropertyChanged("IsKeyDefined");
+            // Both run after the key's binding has set it (the selector raises them on Checked).
+            fieldSelector.SelectedKeys += s => SilverDispatcher.BeginInvoke(this, () => OnPropertyChanged("IsKeyDefined"));
             fieldSelector.UnselectedKeys += s => SilverDispatcher.BeginInvoke(this, () => OnPropertyChanged("IsKeyDefined"));
             Content = root;
         }

@@ -78,6 +78,8 @@ namespace Welnotec.Designers.DatabaseIntegration.Dialogs
 
             //Subscribe to the events
             listenerId = NotificationBusRepository.GetBus(DATABASE_NOTIFICATION_BUS).AddListener<DefinitionServices.Comunication.DefinitionSaved>(OnDefinitionSaved, MessageThreadOption.UIThread);
+            // A closed wizard stops listening (the bus holds its listeners, so the finalizer doesn't run).
+            Closed += (s, e) => NotificationBusRepository.GetBus(DATABASE_NOTIFICATION_BUS).RemoveListener(listenerId);
         }
 
         ~DatabaseDefinitionCreateWizard()

@@ -1,4 +1,5 @@
-// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): definition of a sub-total field of a report.
+// Stand-in for the outside framework's client assembly (DecisionsFramework.SL): definition of a sub-total field of a report
+// (shown by its output name).
 namespace DecisionsFramework.Design.Report.SubcalcFields
 {
     public partial class SubCalcFieldDefinition
@@ -6,5 +7,10 @@ namespace DecisionsFramework.Design.Report.SubcalcFields
         /// <summary>Name of the field the sub-total is shown as.</summary>
         public string OutputName { get; set; }
         public string Format { get; set; }
+
+        public override string ToString()
+        {
+            return OutputName;
+        }
     }
 }
