@@ -23,8 +23,11 @@ namespace Welnotec.Components.Page.Charts
         [WritableValue]
         public SubCalcFieldDefinition[] Series { get; set; }
         
+        // Saved with the page, as the part reads them when it runs.
+        [WritableValue]
         public ChartDataSourceMode Mode { get; set; }
 
+        [WritableValue]
         public string DefaultSeries { get; set; }
 
         /// <summary>

@@ -72,10 +72,10 @@ namespace Welnotec.Host.LocalServices
                 return;
 
             this.InitializeLanguageData();
-            // Re-sending the portal settings prompts listeners on the portal bus to redraw with
-            // the reloaded strings.
+            // Announcing the portal settings again (PortalSettingsChanged, which the top bar hears)
+            // prompts listeners on the portal bus to redraw with the reloaded strings.
             NotificationBusRepository.GetBus(KnownNotificationBuses.WelnotecNotificationBus).Send(
-                LocalServicesHelper.PortalSettingsService.PortalSettings);
+                new PortalSettingsChanged { PortalSettings = LocalServicesHelper.PortalSettingsService.PortalSettings });
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Welnotec.Host.LocalServices
             this.userLanguage = message.Language;
             this.InitializeLanguageData();
             NotificationBusRepository.GetBus(KnownNotificationBuses.WelnotecNotificationBus).Send(
-                LocalServicesHelper.PortalSettingsService.PortalSettings);
+                new PortalSettingsChanged { PortalSettings = LocalServicesHelper.PortalSettingsService.PortalSettings });
         }
 
         #endregion
