@@ -187,22 +187,20 @@ namespace Welnotec.Host
             if (this.folderWindow != null)
                 return;
             WindowContentView window = new WindowContentView(message);
-            window.Closed += (s, e) =>
+            // A closed window, or one whose open failed, is let go so the next request opens one.
+            EventHandler release = (s, e) =>
             {
                 window.Dispose();
                 this.folderWindow = null;
             };
+            window.Closed += release;
             NorbeTix.UI.Controls.Workers.BackgroundWorker worker = new NorbeTix.UI.Controls.Workers.BackgroundWorker { CanCloseWhenCrashed = true };
             worker.Completed += (s, e) => SilverDispatcher.Send(() =>
             {
                 worker.Close();
                 window.Show();
             });
-            worker.Crashed += (s, e) =>
-            {
-                window.Dispose();
-                this.folderWindow = null;
-            };
+            worker.Crashed += (s, e) => release(s, e);
             this.folderWindow = window;
             worker.Show();
             worker.Start(window.Initialize);

@@ -35,7 +35,7 @@ namespace DecisionsFramework.Design.Properties
             var select = (SelectStringEditorAttribute)Attribute.GetCustomAttribute(property, typeof(SelectStringEditorAttribute));
             // The kinds that take typed text besides the listed values.
             if (select != null && (select.EditorType == SelectStringEditorType.UserEntry || select.EditorType == SelectStringEditorType.Editable || select.EditorType == SelectStringEditorType.Combobox || select.EditorType == SelectStringEditorType.AdhocDropDown)) return Client("EditableDropDownEditor");
-            if (Attribute.IsDefined(property, typeof(SelectStringEditorAttribute)) || Attribute.IsDefined(property, typeof(EnumEditorAttribute))) return "default:combo";
+            if (select != null || Attribute.IsDefined(property, typeof(EnumEditorAttribute))) return "default:combo";
             if (Attribute.IsDefined(property, typeof(ArrayTypeEditorAttribute))) return "default:array";
             return OfType(property.PropertyType);
         }
