@@ -25,20 +25,8 @@ namespace Welnotec.Editors
 
             // An attached property bound to the control's FormatString, whose change callback
             // writes the value back whenever the format changes.
-            editors.Add(control, this);
-            control.SetBinding(listener, b);
+            FormatStringListener.Listen(control, b, this.WriteValue);
         }
-
-        // The listener is registered once (a name is registered once per owner type); its callback
-        // finds the editor of the control that changed.
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, NumberFormatEditor> editors = new System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, NumberFormatEditor>();
-        private static readonly DependencyProperty listener = System.Windows.DependencyProperty.RegisterAttached("ListenAttachedFormatString", typeof(string), typeof(NumberFormatEditor),
-            new PropertyMetadata((d, args) =>
-            {
-                NumberFormatEditor editor;
-                if (editors.TryGetValue(d, out editor))
-                    editor.WriteValue();
-            }));
 
         public override void ReadValue()
         {

@@ -24,19 +24,8 @@ namespace Welnotec.Editors {
             // control's FormatString changes; every change, including those made by ReadValue,
             // writes the value back.
             Binding binding = new Binding("FormatString") { Source = this.control };
-            editors.Add(this.control, this);
-            this.control.SetBinding(dependencyProp, binding);
+            FormatStringListener.Listen(this.control, binding, this.WriteValue);
         }
-
-        // The listener is registered once (a name is registered once per owner type); its callback
-        // finds the editor of the control that changed.
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, StringFormatEditor> editors = new System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, StringFormatEditor>();
-        private static readonly DependencyProperty dependencyProp = DependencyProperty.RegisterAttached("ListenAttachedFormatString", typeof(string), typeof(StringFormatEditor), new PropertyMetadata((d, args) =>
-        {
-            StringFormatEditor editor;
-            if (editors.TryGetValue(d, out editor))
-                editor.WriteValue();
-        }));
 
         /// <summary>
         /// Used to disable databinding if the user has control focus
