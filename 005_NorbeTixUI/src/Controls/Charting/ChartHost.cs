@@ -39,6 +39,10 @@ namespace NorbeTix.UI.Controls.Charting
 		private readonly TextBlock noDataMessage = new TextBlock { Text = "No data to display.", HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
 		private ChartInfo chartInfo;
 		private IChart chart;
+		private ChartSource source;
+		private IEnumerable<string> seriesNames;
+		private string defaultSeries;
+		private readonly List<string> path = new List<string>();
 
 		public ChartHost()
 		{
@@ -143,16 +147,28 @@ namespace NorbeTix.UI.Controls.Charting
 
 		/// <summary>
 		/// As Setup(source), reading only the given series (all when null), with defaultSeries
-		/// (the source's first when null) for a single series chart.
+		/// (the source's first when null) for a single series chart. Starts again at the top level.
 		/// </summary>
 		public void Setup(ChartSource source, IEnumerable<string> seriesNames, string defaultSeries)
 		{
-			if (source == null || this.chart == null)
+			this.source = source;
+			this.seriesNames = seriesNames;
+			this.defaultSeries = defaultSeries;
+			this.path.Clear();
+			this.SetupLevel();
+		}
+
+		/// <summary>
+		/// Feeds the chart the source's values one level below the shown path.
+		/// </summary>
+		private void SetupLevel()
+		{
+			if (this.source == null || this.chart == null)
 				return;
-			Dictionary<string, List<AggregatedDataItem>> items = source.GetItems(new string[0], seriesNames);
+			Dictionary<string, List<AggregatedDataItem>> items = this.source.GetItems(this.path, this.seriesNames);
 			if (this.chart is IChartSingleSeries)
 			{
-				string series = defaultSeries ?? source.GetDefaultSeries();
+				string series = this.defaultSeries ?? this.source.GetDefaultSeries();
 				List<AggregatedDataItem> values;
 				((IChartSingleSeries)this.chart).DataSource = series != null && items.TryGetValue(series, out values) ? values : items.Values.FirstOrDefault();
 			}
@@ -199,9 +215,20 @@ namespace NorbeTix.UI.Controls.Charting
 		/// </summary>
 		public event Action<AggregatedDataItem> BrowseDataRequested;
 
+		/// <summary>
+		/// Shows the values one level below a navigable value.
+		/// </summary>
 		public void NavigateTo(AggregatedDataItem item)
 		{
-			if (item != null && item.Navigable && this.NavigateRequested != null)
+			if (item == null || !item.Navigable)
+				return;
+			if (this.source != null)
+			{
+				this.path.Add(item.Label);
+				this.SetupLevel();
+				this.DrawChart();
+			}
+			if (this.NavigateRequested != null)
 				this.NavigateRequested(item);
 		}
 
