@@ -27,6 +27,7 @@ namespace Welnotec.Host
             this.ApplicationLifetimeObjects.Add(LocalServices.LocalSettingsService.Instance);
             this.ApplicationLifetimeObjects.Add(LocalServices.LocalStorageService.Instance);
             this.ApplicationLifetimeObjects.Add(ApplicationThreadPool.Instance);
+            this.ApplicationLifetimeObjects.Add(PortalStateCheck.Instance);
             this.CachingService = LocalServices.CachingService.Instance;
             this.NavigationService = LocalServices.NavigationService.Instance;
             this.PortalSettingsService = LocalServices.PortalSettingsService.Instance;
