@@ -1066,10 +1066,22 @@ namespace Welnotec.Components.Page.ReportViewer
             OnPropertyChanged("IsRemoveChartButtonVisible");
         }
 
+        /// <summary>
+        /// A tab the user picks shows its view; the tabs that UpdateTabsVisibility selects are
+        /// already the current view's.
+        /// </summary>
         private void OnTabReportSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (this.tabReport.SelectedItem != null && ChartTabPredicate(this.tabReport.SelectedItem) && this.currentView != Views.Charts)
+            if (e.OriginalSource != this.tabReport)
+                return;
+            object tab = this.tabReport.SelectedItem;
+            Views view = tab == null ? Views.None : ChartTabPredicate(tab) ? Views.Charts : tab == tiGrid ? Views.Data : tab == tiMatrix ? Views.Matrix
+                : tab == tiBlurbView ? Views.Blurb : tab == tiTextView ? Views.Text : tab == tiStackedView ? Views.Tiles
+                : tab == tiCalendarView ? Views.Calendar : tab == tiCellsView ? Views.Cells : Views.None;
+            if (view == Views.Charts && this.currentView != Views.Charts)
                 DisplayChartView();
+            else if (view != Views.None && view != Views.Charts && view != this.currentView)
+                DisplayView(view);
             OnPropertyChanged("IsRemoveChartButtonVisible");
         }
 
