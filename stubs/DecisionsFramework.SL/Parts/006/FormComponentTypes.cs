@@ -56,32 +56,31 @@ namespace DecisionsFramework.Design.Properties.Attributes
 {
     /// <summary>
     /// Edits an array as a list of links (Welnotec.Editors.LinkArrayEditor); the editor reads canAdd, canDelete,
-    /// canMove, canEdit and sortOrder from the editor data.
+    /// canMove and sortOrder from the editor data, and edits by default. The fifth argument is not "can edit" (every
+    /// caller passes false, the data grid's Columns among them, which only editing changes), so it is not handed on.
     /// </summary>
     [System.AttributeUsage(System.AttributeTargets.Property | System.AttributeTargets.Field, AllowMultiple = false)]
     public class LinkArrayEditorAttribute : PropertyEditorDataProviderAttribute
     {
-        public LinkArrayEditorAttribute(bool canAdd, bool canRemove, bool canReorder, ArraySortOrder sortOrder, bool canEdit)
+        public LinkArrayEditorAttribute(bool canAdd, bool canRemove, bool canReorder, ArraySortOrder sortOrder, bool fifthArgument)
             : base(ClientEditors.Name("LinkArrayEditor"))
         {
             CanAdd = canAdd;
             CanRemove = canRemove;
             CanReorder = canReorder;
             SortOrder = sortOrder;
-            CanEdit = canEdit;
         }
 
         public bool CanAdd { get; set; }
         public bool CanRemove { get; set; }
         public bool CanReorder { get; set; }
         public ArraySortOrder SortOrder { get; set; }
-        public bool CanEdit { get; set; }
 
         public override Dictionary<string, object> GetEditorData(object target, MemberInformation member)
         {
             return new Dictionary<string, object>
             {
-                { "canAdd", CanAdd }, { "canDelete", CanRemove }, { "canMove", CanReorder }, { "sortOrder", SortOrder }, { "canEdit", CanEdit }
+                { "canAdd", CanAdd }, { "canDelete", CanRemove }, { "canMove", CanReorder }, { "sortOrder", SortOrder }
             };
         }
     }
