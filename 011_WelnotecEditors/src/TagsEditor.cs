@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Windows;
+using DecisionsFramework.ServiceLayer.Services.Tagging;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Controls.PropertyGrid;
 
@@ -37,7 +39,7 @@ namespace Welnotec.Editors {
             // unchanged.
             object value = GetValue();
             if (value is string[])
-                editor.SetTags(value as string[]);
+                editor.SetTagsData((value as string[]).Select(t => new TagData() { Tag = t }).ToArray());
         }
     }
 }

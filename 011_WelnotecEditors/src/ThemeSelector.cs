@@ -13,6 +13,7 @@ namespace Welnotec.Editors {
         /// </summary>
         ComboBox themesCombo;
         ObservableCollection<string> themesCollection;
+        bool themesLoaded;
 
         /// <summary>
         /// Initializes the combo box
@@ -31,7 +32,7 @@ namespace Welnotec.Editors {
 
             // Theme definitions are read on a background thread; the list is filled back on the UI
             // thread.
-            SilverDispatcher.StartThread(InitializeThemesAsync);
+            SilverDispatcher.StartSafeThread(InitializeThemesAsync);
         }
 
         /// <summary>
@@ -40,13 +41,15 @@ namespace Welnotec.Editors {
         public override void ReadValue() {
             base.ReadValue();
             string existingTheme = GetValue<string>();
-            // An empty stored value, or one naming a theme not yet loaded, falls back to the
+            // An empty stored value, or one naming a theme not in the loaded list, falls back to the
             // current theme; setting the selection then writes that theme back through the
-            // selection handler.
+            // selection handler. Before the list has loaded, such a value waits for it.
             if (string.IsNullOrEmpty(existingTheme))
                 existingTheme = ThemeManager.Instance.CurrentTheme;
-            if (!themesCollection.Contains(existingTheme))
+            if (!themesCollection.Contains(existingTheme)) {
+                if (!themesLoaded) return;
                 existingTheme = ThemeManager.Instance.CurrentTheme;
+            }
             themesCombo.SelectedItem = existingTheme;
         }
 
@@ -66,7 +69,7 @@ namespace Welnotec.Editors {
 
             string[] themes = ThemeDefinition.GetAvailableThemes();
 
-            SilverDispatcher.Send(() => UpdateAvailableThemes(themes));
+            SilverDispatcher.Send(() => { UpdateAvailableThemes(themes); themesLoaded = true; if (context != null) ReadValue(); });
         }
 
         /// <summary>

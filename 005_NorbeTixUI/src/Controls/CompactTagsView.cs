@@ -405,7 +405,7 @@ namespace NorbeTix.UI.Controls
                 if (tagContainer == null)
                     return;
 
-                DecisionsFramework.SL.SilverDispatcher.StartThread(() =>
+                DecisionsFramework.SL.SilverDispatcher.StartSafeThread(() =>
                 {
                     // Tag data is fetched from the server only when none was supplied and a single
                     // entity is set. Later refreshes reuse what was loaded.
@@ -860,7 +860,7 @@ namespace NorbeTix.UI.Controls
                 this.tagDatas = newList.ToArray();
             }
 
-            DecisionsFramework.SL.SilverDispatcher.StartThread(() =>
+            DecisionsFramework.SL.SilverDispatcher.StartSafeThread(() =>
             {
                 string tagNote = null;
 
@@ -1206,7 +1206,7 @@ namespace NorbeTix.UI.Controls
                     {
                         // With no single entity the note goes on the chip only. Each listed entity
                         // holding the tag is updated on the server below.
-                        tagView.TagNote = note;
+                        SilverDispatcher.Send(() => tagView.TagNote = note);
                     }
 
                     if (entities != null)
@@ -1273,7 +1273,7 @@ namespace NorbeTix.UI.Controls
 
 		private void InitializeTagList(string entityType)
 		{
-			DecisionsFramework.SL.SilverDispatcher.StartThread(() =>
+			DecisionsFramework.SL.SilverDispatcher.StartSafeThread(() =>
 			{
                 string[] results;
 
