@@ -464,7 +464,7 @@ namespace Welnotec.Components
             if (e.PropertyName == "Tags")
             {
                 // Pushes designer changes to the view, applying the current type restriction.
-                this.TypedContent.SetTags(this.Tags ?? new string[0], this.RestrictedTagsOnly, this.RestrictByType);
+                this.TypedContent.SetTagsData((this.Tags ?? new string[0]).Select(t => new TagData() { Tag = t }).ToArray(), this.RestrictedTagsOnly, this.RestrictByType);
             }
             else if (e.PropertyName == "TagsData")
             {
@@ -504,7 +504,7 @@ namespace Welnotec.Components
                 {
                     object input = data[DataName];
                     if (input != null)
-                        this.TypedContent.SetTags((string[]) input, this.RestrictedTagsOnly, this.RestrictByType);
+                        this.TypedContent.SetTagsData(((string[]) input).Select(t => new TagData() { Tag = t }).ToArray(), this.RestrictedTagsOnly, this.RestrictByType);
                 }
             }
         }
