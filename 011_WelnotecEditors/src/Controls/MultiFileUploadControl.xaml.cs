@@ -271,6 +271,9 @@ namespace Welnotec.Editors.Controls
 
                 if (!flag)
                 {
+                    // Resetting the source below shows every row checked again, so rows the user
+                    // unchecked (no longer in fileDatas) are dropped rather than shown as sent.
+                    fileDatasForNewStyle.RemoveAll(f => !fileDatas.Contains(f));
                     fileDatasForNewStyle.Add(fd);
                     fileDatas.Add(fd);
                     // The source is cleared first because setting the same List instance again
