@@ -288,9 +288,9 @@ namespace Welnotec.Components.Page.ReportViewer
                 return;
 
             bool foundInFavorites = false;
-            // Checks the favourites root's original data, not its node list, so favourites added
-            // at runtime are not seen here and the same report can be added twice.
-            foreach (ReportForTree curChild in favoriteRoot.Data.Children)
+            // Checks the favourites root's node list, so favourites added or removed at runtime
+            // are seen here and a report is listed once.
+            foreach (ReportNodeModel curChild in favoriteRoot.Children.Nodes.OfType<ReportNodeModel>())
             {
                 if (curChild.Id == reportId)
                 {
