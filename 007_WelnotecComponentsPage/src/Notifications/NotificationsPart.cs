@@ -94,9 +94,9 @@ namespace Welnotec.Components.Page.Notifications
 
         protected override void SubscribeToNotificationBusEvents()
         {
-            // A folder change reloads the list. LoadNotifications refreshes the cached "Notify"
-            // entry before rebinding.
-            NotificationBusUtils.AddListener<FolderChangedMessage>(this, KnownNotificationBuses.FolderNotificationBus, LoadNotifications);
+            // A folder change reloads the list off the UI thread. LoadNotifications refreshes the
+            // cached "Notify" entry before rebinding.
+            NotificationBusUtils.AddListener<FolderChangedMessage>(this, KnownNotificationBuses.FolderNotificationBus, message => SilverDispatcher.StartSafeThread(() => LoadNotifications(message)));
         }
 
         void notificationsListBox_SubItemClicked(object sender, RoutedEventArgs e)

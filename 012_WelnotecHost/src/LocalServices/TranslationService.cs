@@ -50,10 +50,10 @@ namespace Welnotec.Host.LocalServices
             userLanguage = a.LanguageName;
             NotificationBusRepository.GetBus("TRANSLATION_SERVICE_BUS").
                     AddListener<LanguageTranslationChangedEvent>(
-                        OnLanguageTranslationChanged, MessageThreadOption.PostOnUiThread);
+                        OnLanguageTranslationChanged, MessageThreadOption.BackgroundThread);
             NotificationBusRepository.GetBus("TRANSLATION_SERVICE_BUS").
                     AddListener<AccountLanguageChangedEvent>(
-                        OnLanguageTranslationChanged, MessageThreadOption.PostOnUiThread);
+                        OnLanguageTranslationChanged, MessageThreadOption.BackgroundThread);
 
             ClientEventsHandler.Register("TRANSLATION_SERVICE", "TRANSLATION_SERVICE_BUS");
             InitializeLanguageData();
@@ -105,8 +105,9 @@ namespace Welnotec.Host.LocalServices
         {
             TranslationServiceClient client = new TranslationServiceClient();
             // A fresh dictionary is built on every reload, which drops any placeholders added by
-            // GetTranslation; strings still missing after a reload are queued again.
-            data = new Dictionary<string, TranslationData>();
+            // GetTranslation; strings still missing after a reload are queued again. It is filled
+            // off the UI thread and only then replaces the one GetTranslation reads.
+            Dictionary<string, TranslationData> loaded = new Dictionary<string, TranslationData>();
             // A null result from the server is treated as an empty set, and entries with no
             // FromString are skipped because they could not be keyed.
             foreach (TranslationData d in (client.GetMyTranslations(SilverServices.Context) ?? new TranslationData[0]).
@@ -114,8 +115,9 @@ namespace Welnotec.Host.LocalServices
             {
                 // Assignment rather than Add, so a duplicate FromString replaces the earlier entry
                 // instead of throwing.
-                data[d.FromString] = d;
+                loaded[d.FromString] = d;
             }
+            data = loaded;
             NotificationBusRepository.GetBus("TRANSLATION_SERVICE_BUS").Send(new LanguageUpdateComplete());
         }
 

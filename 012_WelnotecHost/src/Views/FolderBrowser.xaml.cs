@@ -38,15 +38,16 @@ namespace Welnotec.Host.Views
 
         public void SubscribeToNotificationBusEvents()
         {
-            // All handlers run on the UI thread because they touch the grid view directly.
+            // The handlers run on a background thread: the grid view's Refresh loads the rows
+            // from the server there and hands them to the UI thread itself.
             listenerIds = new string[]
             {
                 NotificationsHelper.Instance.SubscribeToNotificationBus<EntityChangedMessage>( 
-                    KnownNotificationBuses.FolderNotificationBus, OnEntityChanged , MessageThreadOption.UIThread ),
+                    KnownNotificationBuses.FolderNotificationBus, OnEntityChanged , MessageThreadOption.BackgroundThread ),
                 NotificationsHelper.Instance.SubscribeToNotificationBus<FolderEntitiesChangedMessage>(
-                    KnownNotificationBuses.FolderNotificationBus, OnFolderEntitiesChanged, MessageThreadOption.UIThread),
+                    KnownNotificationBuses.FolderNotificationBus, OnFolderEntitiesChanged, MessageThreadOption.BackgroundThread),
                 NotificationsHelper.Instance.SubscribeToNotificationBus<FolderChangedMessage>(
-                    KnownNotificationBuses.FolderNotificationBus, OnFolderChanged, MessageThreadOption.UIThread)
+                    KnownNotificationBuses.FolderNotificationBus, OnFolderChanged, MessageThreadOption.BackgroundThread)
             };
         }
 

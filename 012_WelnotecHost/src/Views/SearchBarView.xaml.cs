@@ -76,7 +76,7 @@ namespace Welnotec.Host.Views
         public void SubscribeToNotifications()
         {
             // Keeps the text box in step with navigation done elsewhere while search mode is on.
-            this.AddListener<NavigationCompletedMessage>( KnownNotificationBuses.NavigationNotificationBus, OnNavigation );
+            this.AddListener<NavigationCompletedMessage>( KnownNotificationBuses.NavigationNotificationBus, OnNavigation, DecisionsFramework.Utilities.Messaging.MessageThreadOption.BackgroundThread );
 
             searchTextBox.KeyUp += OnSearchTextBoxKeyUp;
             searchTextBox.KeyDown += OnSearchTextBoxKeyDown;

@@ -146,7 +146,7 @@ namespace Welnotec.Host.Views
 			if (message == null)
 				return;
 
-			UpdateMenuItems(NavigationService.Instance.CurrentFolderId);
+			SilverDispatcher.StartSafeThread(() => UpdateMenuItems(NavigationService.Instance.CurrentFolderId));
 		}
 
 		#endregion
