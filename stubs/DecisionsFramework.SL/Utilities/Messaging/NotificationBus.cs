@@ -1,6 +1,6 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): named in-process message
 // buses. A message sent on a bus passes its converters, then goes to each listener whose type it is, on
-// the thread the listener asked for.
+// the thread the listener asked for (a background listener's fault is logged and shown, as StartSafeThread does).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -194,7 +194,7 @@ namespace DecisionsFramework.Utilities.Messaging
                         listener.Callback(message);
                         break;
                     default:
-                        SilverDispatcher.StartThread(() => listener.Callback(message));
+                        SilverDispatcher.StartSafeThread(() => listener.Callback(message));
                         break;
                 }
             }
