@@ -24,8 +24,9 @@ namespace Welnotec.Host
         {
             this.ApplicationName = "Welnotec";
             this.AccountService = LocalServices.AccountService.Instance;
-            this.ApplicationLifetimeObjects.Add(LocalServices.LocalSettingsService.Instance);
+            // The storage starts before the settings, which are read from it (and stops after them).
             this.ApplicationLifetimeObjects.Add(LocalServices.LocalStorageService.Instance);
+            this.ApplicationLifetimeObjects.Add(LocalServices.LocalSettingsService.Instance);
             this.ApplicationLifetimeObjects.Add(ApplicationThreadPool.Instance);
             this.ApplicationLifetimeObjects.Add(PortalStateCheck.Instance);
             this.CachingService = LocalServices.CachingService.Instance;
