@@ -766,7 +766,7 @@ namespace Welnotec.Core
             if (context != null)
             {
                 worker.ShowMessage("Initializing Page.");
-                SilverDispatcher.StartThread(delegate()
+                SilverDispatcher.StartSafeThread(delegate()
                     {
                         context.Initialize(worker);
                     });

@@ -90,7 +90,8 @@ namespace Welnotec.Host.LocalServices{
                     }
                     
 
-                    HtmlPage.Document.SetProperty("cookie", String.Join(";", cookies)); 
+                    // Written on the UI thread, as the cookies were read.
+                    SilverDispatcher.Send(() => HtmlPage.Document.SetProperty("cookie", String.Join(";", cookies)));
                 }
             }
             catch(Exception exc)

@@ -31,6 +31,8 @@ namespace Welnotec.Host.Views
 
             this.reconnectInSeconds = this.nextInterval = 2;
             this.Loaded += OnDisconnectedViewLoaded;
+            // A view whose layer closed (the connection came back) stops counting down.
+            this.Unloaded += (s, e) => this.updateUITimer.Stop();
         }
 
         void OnUpdateTick(object sender, EventArgs e)
