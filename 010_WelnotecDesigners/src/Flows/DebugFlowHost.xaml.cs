@@ -407,14 +407,18 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                SilverErrorPopup messageBox = new SilverErrorPopup();
+                // The popup is built on the UI thread; this runs on a worker thread.
+                SilverDispatcher.Send(() =>
+                {
+                    SilverErrorPopup messageBox = new SilverErrorPopup();
 
-                messageBox.HasCloseButton = true;
-                messageBox.Title = "Flow Error";
-                messageBox.Description = "Error while Executing the Flow";
-                messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
+                    messageBox.HasCloseButton = true;
+                    messageBox.Title = "Flow Error";
+                    messageBox.Description = "Error while Executing the Flow";
+                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
 
-                messageBox.Show();
+                    messageBox.Show();
+                });
             }
         }
 
@@ -525,14 +529,17 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                SilverErrorPopup messageBox = new SilverErrorPopup();
+                SilverDispatcher.Send(() =>
+                {
+                    SilverErrorPopup messageBox = new SilverErrorPopup();
 
-                messageBox.HasCloseButton = true;
-                messageBox.Title = "Flow Pause Error";
-                messageBox.Description = "Error while Flow is Paused";
-                messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
+                    messageBox.HasCloseButton = true;
+                    messageBox.Title = "Flow Pause Error";
+                    messageBox.Description = "Error while Flow is Paused";
+                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
 
-                messageBox.Show();
+                    messageBox.Show();
+                });
             }
         }
 
@@ -547,14 +554,17 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                SilverErrorPopup messageBox = new SilverErrorPopup();
+                SilverDispatcher.Send(() =>
+                {
+                    SilverErrorPopup messageBox = new SilverErrorPopup();
 
-                messageBox.HasCloseButton = true;
-                messageBox.Title = "Flow Resume Error";
-                messageBox.Description = "Error when Flow is Resumed";
-                messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
+                    messageBox.HasCloseButton = true;
+                    messageBox.Title = "Flow Resume Error";
+                    messageBox.Description = "Error when Flow is Resumed";
+                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
 
-                messageBox.Show();
+                    messageBox.Show();
+                });
             }
         }
 
@@ -580,14 +590,17 @@ namespace Welnotec.Designers.Flows
             {
                 if (displayErrors)
                 {
-                    SilverErrorPopup messageBox = new SilverErrorPopup();
+                        SilverDispatcher.Send(() =>
+                    {
+                        SilverErrorPopup messageBox = new SilverErrorPopup();
 
-                    messageBox.HasCloseButton = true;
-                    messageBox.Title = "Flow Debugging Error";
-                    messageBox.Description = "Error while Stopping the Flow Debugging";
-                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
+                        messageBox.HasCloseButton = true;
+                        messageBox.Title = "Flow Debugging Error";
+                        messageBox.Description = "Error while Stopping the Flow Debugging";
+                        messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
 
-                    messageBox.Show();
+                        messageBox.Show();
+                    });
                 }
                 NorbeTix.UI.Logging.Extenders.LogFatal(ex);
             }
@@ -1351,14 +1364,17 @@ namespace Welnotec.Designers.Flows
             if (isFatal && sessions != null && sessions.Contains(session)) // if the fault was fatal, close the session all together
                 sessions.Remove(session);
 
-            SilverErrorPopup messageBox = new SilverErrorPopup();
+                    SilverDispatcher.Send(() =>
+            {
+                SilverErrorPopup messageBox = new SilverErrorPopup();
 
-            messageBox.HasCloseButton = true;
-            messageBox.Title = "Error running flow";
-            messageBox.Description = string.Format("An error occured while debugging flow {0}", string.IsNullOrEmpty(flowId) ? string.Empty : flowId);
-            messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
+                messageBox.HasCloseButton = true;
+                messageBox.Title = "Error running flow";
+                messageBox.Description = string.Format("An error occured while debugging flow {0}", string.IsNullOrEmpty(flowId) ? string.Empty : flowId);
+                messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
 
-            messageBox.Show();
+                messageBox.Show();
+            });
         }
 
         private string BuildFlowDataText(DecisionsFramework.Design.Flow.Service.Debugging.Events.FlowDataUpdateEvent flowData)

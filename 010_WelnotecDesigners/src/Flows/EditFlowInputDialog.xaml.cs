@@ -278,14 +278,17 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                // On failure, all controls and the caption are restored so the user can retry or
-                // close.
-                this.SaveAndRunButton.IsEnabled = true;
-                this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
-                this.SaveAndRunButton.Tag = null;
-                this.RunButton.IsEnabled = true;
-                this.CloseButton.IsEnabled = true;
-                this.CanClose = true;
+                // On failure, all controls and the caption are restored (on the UI thread) so the
+                // user can retry or close.
+                SilverDispatcher.Send(() =>
+                {
+                    this.SaveAndRunButton.IsEnabled = true;
+                    this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
+                    this.SaveAndRunButton.Tag = null;
+                    this.RunButton.IsEnabled = true;
+                    this.CloseButton.IsEnabled = true;
+                    this.CanClose = true;
+                });
 
                 SilverErrorPopup.ShowExeption("Error saving input data.", ex);
             }
@@ -303,12 +306,15 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                this.SaveAndRunButton.IsEnabled = true;
-                this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
-                this.SaveAndRunButton.Tag = null;
-                this.RunButton.IsEnabled = true; 
-                this.CloseButton.IsEnabled = true;
-                this.CanClose = true;
+                SilverDispatcher.Send(() =>
+                {
+                    this.SaveAndRunButton.IsEnabled = true;
+                    this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
+                    this.SaveAndRunButton.Tag = null;
+                    this.RunButton.IsEnabled = true; 
+                    this.CloseButton.IsEnabled = true;
+                    this.CanClose = true;
+                });
 
                 SilverErrorPopup.ShowExeption("Error saving input data.", ex);
             }

@@ -672,8 +672,11 @@ namespace Welnotec.Designers.Flows
 			}
 			else if (notification.NotificationType == FlowServiceNotificationType.Delete && existing != null)
 			{
-				// Only the visual is removed, and the entry stays in the components dictionary.
+				// As a step the user removes: unselected, out of the components and the visual.
+				if (this.adornedComponent == existing) this.SetAdornedComponent(null, null);
+				this.components.Remove(existing.FlowStepId);
 				this.presenter.Children.Remove(existing);
+				if (this.FlowComponentRemoved != null) this.FlowComponentRemoved(existing);
 			}
 			else if (notification.NotificationType == FlowServiceNotificationType.Add)
 			{

@@ -74,13 +74,14 @@ namespace Welnotec.Designers.Flows.Diagram
 				catch (Exception ex)
 				{
 					ex.LogFatal();
-					new SilverErrorPopup()
+					// Shown on the UI thread; the load runs on a worker thread.
+					SilverDispatcher.Send(() => new SilverErrorPopup()
 					{
 						HasCloseButton = true,
 						Title = "Flow",
 						Description = "Error occured while editing Flow",
 						Content = String.Format("{0}\n{1}", ex.Message, ex.StackTrace)
-					}.Show();
+					}.Show());
 				}
 			}
 		}
