@@ -439,6 +439,8 @@ namespace Welnotec.Components
 		#region Private Instance Methods
         private void FileUploaded(object sender, FileUploadedEventArgs e)
         {
+            // A newly picked file is sent on the next submit, not the one cached from before.
+            this.AsyncDataDictionary = null;
             SilverFormEvents.RaiseSilverFormEvents((ISilverFormComponent)this, SilverFormEvents.SelectionChanged);
 
         }

@@ -483,7 +483,7 @@ namespace Welnotec.Components
                     // builder assignment is marshalled back through SilverDispatcher.Send. The
                     // editor id is assigned on the worker thread, so ProduceData or
                     // ProduceAsyncData called before the thread finishes see a null or stale id.
-                    SilverDispatcher.StartThread(() =>
+                    SilverDispatcher.StartSafeThread(() =>
                     {
                         FormEditServiceClient client = new FormEditServiceClient();
                         contextId = client.GetEditObjectContext(SilverServices.Context, new DataPair
@@ -511,7 +511,7 @@ namespace Welnotec.Components
                 // This cast throws when the value is not a string, and the indexer throws when
                 // ContextProviderIdDataName is missing from data.
                 String contextProviderId = (string)data[ContextProviderIdDataName];
-                SilverDispatcher.StartThread(() =>
+                SilverDispatcher.StartSafeThread(() =>
                     {
                         ContextProviderServiceClient serverClient = new ContextProviderServiceClient();
                         this.editorId = serverClient.RegisterEditor(SilverServices.Context, contextProviderId);

@@ -204,15 +204,19 @@ namespace Welnotec.Designers.Forms
                     if (type == ElementType.Page ||
                         type == ElementType.Control ||
                         type == ElementType.Template ||
-                        type == ElementType.LegacyControl)
+                        type == ElementType.LegacyControl ||
+                        type == ElementType.Form ||
+                        type == ElementType.FormBackground ||
+                        type == ElementType.EndForm)
                     {
                         isPageOrControl = true;
                         break;
                     }
                 }
             }
-            // Only pages, controls, templates and legacy controls can be previewed; a registration
-            // with no element attributes is rejected too.
+            // Pages, controls, templates, legacy controls and forms (with their backgrounds and end
+            // forms, which the forms cache and the page cache load here) are taken; a registration
+            // with no element attributes is rejected.
             if (!isPageOrControl) throw new InvalidOperationException("Incorrect element registration type.");
 
             byte[] result = null;

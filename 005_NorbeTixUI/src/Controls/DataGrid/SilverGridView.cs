@@ -496,6 +496,9 @@ namespace NorbeTix.UI.Controls.DataGrid
 
 		private void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
+			// A cell editor's selection (e.g. a drop-down's) bubbles here on WPF; only rows count.
+			if (e.OriginalSource != this.grid)
+				return;
 			foreach (SilverDataGridItem item in e.RemovedItems.OfType<SilverDataGridItem>())
 				item.IsSelected = false;
 			foreach (SilverDataGridItem item in e.AddedItems.OfType<SilverDataGridItem>())

@@ -66,7 +66,7 @@ namespace Welnotec.Designers.Flows.Executioner
             {
                 // Later forms are warmed into the cache on a separate thread, so this step does
                 // not wait for them.
-                SilverDispatcher.StartThread<PreloadFormInformation[]>(PreloadForms, instruction.PreloadFormList);
+                SilverDispatcher.StartSafeThread<PreloadFormInformation[]>(PreloadForms, instruction.PreloadFormList);
             }
         }
 
