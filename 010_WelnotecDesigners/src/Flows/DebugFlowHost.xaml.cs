@@ -830,7 +830,8 @@ namespace Welnotec.Designers.Flows
                 UpdateDisplayedEvents();
 
                 // set current diagram being displayed to the control and highlight last finished step
-                if (session.Messages != null && session.Messages.Count > 0 && session.Messages[session.Messages.Count - 1].DebugEvent.FlowID != diagram.FlowId)
+                if (session.Messages != null && session.Messages.Count > 0 && session.Messages[session.Messages.Count - 1].DebugEvent.FlowID != diagram.FlowId
+                    && !string.IsNullOrEmpty(session.Messages[session.Messages.Count - 1].DebugEvent.FlowID)) // a locally built exception event has no flow
                 {
                     diagram.Initialize(session.Messages[session.Messages.Count - 1].DebugEvent.FlowID);
                 }

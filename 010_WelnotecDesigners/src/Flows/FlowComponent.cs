@@ -56,14 +56,15 @@ namespace Welnotec.Designers.Flows
 			this.SetDisplayData(displayData);
 		}
 
-		/// <summary>Top, right, bottom and left middles; each takes links both ways.</summary>
+		/// <summary>Top, right, bottom and left middles; each takes links both ways. Each alignment faces
+		/// the step (the top port is Bottom-aligned), so loose ends and link anchors lie outside it.</summary>
 		private static FlowComponentPortCollection CreateDefaultPorts()
 		{
 			return new FlowComponentPortCollection {
-				new FlowComponentPort(0, "top", 0.5, 0, HorizontalAlignment.Center, VerticalAlignment.Top),
-				new FlowComponentPort(1, "right", 1, 0.5, HorizontalAlignment.Right, VerticalAlignment.Center),
-				new FlowComponentPort(2, "bottom", 0.5, 1, HorizontalAlignment.Center, VerticalAlignment.Bottom),
-				new FlowComponentPort(3, "left", 0, 0.5, HorizontalAlignment.Left, VerticalAlignment.Center)
+				new FlowComponentPort(0, "top", 0.5, 0, HorizontalAlignment.Center, VerticalAlignment.Bottom),
+				new FlowComponentPort(1, "right", 1, 0.5, HorizontalAlignment.Left, VerticalAlignment.Center),
+				new FlowComponentPort(2, "bottom", 0.5, 1, HorizontalAlignment.Center, VerticalAlignment.Top),
+				new FlowComponentPort(3, "left", 0, 0.5, HorizontalAlignment.Right, VerticalAlignment.Center)
 			};
 		}
 

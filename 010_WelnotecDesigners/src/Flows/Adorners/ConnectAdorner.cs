@@ -79,7 +79,7 @@ namespace Welnotec.Designers.Flows.Adorners
 
 				LoosePathContainer container = new LoosePathContainer(looseEnds, port.HorizontalAlignment, port.VerticalAlignment,
 					port.VerticalAlignment == VerticalAlignment.Top, port.VerticalAlignment == VerticalAlignment.Bottom,
-					port.HorizontalAlignment != HorizontalAlignment.Center, port.HorizontalAlignment == HorizontalAlignment.Left,
+					port.HorizontalAlignment != HorizontalAlignment.Center, port.HorizontalAlignment == HorizontalAlignment.Right,
 					this.component, hasConnections);
 				container.Visibility = this.pathsForced || this.selectionView == null ? Visibility.Visible : Visibility.Collapsed;
 				FlowComponentPort fromPort = port;
