@@ -251,6 +251,8 @@ namespace Welnotec.Components.Page.ApplicationStore
         /// </summary>
         void tabPages_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The lists' own SelectionChanged bubbles up to the tab control; only a tab change rebinds.
+            if (e.OriginalSource != tabPages) return;
             var tabControl = sender as TabControl;
 
             if (tabControl != null)

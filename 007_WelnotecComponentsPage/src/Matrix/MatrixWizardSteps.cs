@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Controls;
 using DecisionsFramework.Design.Report.Service.Comunication;
 using DecisionsFramework.Design.Report.Matrix;
+using DecisionsFramework.SL;
 using NorbeTix.UI.Controls.MiniWizard;
 
 namespace Welnotec.Components.Page.Matrix
@@ -22,9 +23,13 @@ namespace Welnotec.Components.Page.Matrix
         {
             this.context = context;
             NextStepButtons = new[] { "Add" };
-            if (context.Fields == null && context.FieldInitializer != null)
-                context.Fields = context.FieldInitializer();
             fieldList.ItemsSource = context.Fields ?? new ReportFieldInfo[0];
+            if (context.Fields == null && context.FieldInitializer != null)
+                SilverDispatcher.StartSafeThread(() =>
+                {
+                    ReportFieldInfo[] fields = context.FieldInitializer();
+                    SilverDispatcher.Send(() => { context.Fields = fields; fieldList.ItemsSource = fields ?? new ReportFieldInfo[0]; });
+                });
             dimensionList.ItemsSource = context.Dimensions ?? new AbstractDimension[0];
             fieldList.SelectionChanged += (s, e) => { context.SelectedField = fieldList.SelectedItem as ReportFieldInfo; LoadDimensions(); UpdateIsValid(); };
             dimensionList.SelectionChanged += (s, e) => { context.SelectedDimension = dimensionList.SelectedItem as AbstractDimension; UpdateIsValid(); };
@@ -41,9 +46,23 @@ namespace Welnotec.Components.Page.Matrix
             var type = context.SelectedField == null || context.SelectedField.DecisionsType == null ? null : context.SelectedField.DecisionsType.GetNativeType();
             context.DimensionContextId = type == null ? null : type.FullName;
             context.SelectedDimension = null;
+            string contextId = context.DimensionContextId;
             if (context.DimensionInitializer != null)
-                context.Dimensions = context.DimensionContextId == null ? null : context.DimensionInitializer(context.DimensionContextId);
+                context.Dimensions = null;
             dimensionList.ItemsSource = context.Dimensions ?? new AbstractDimension[0];
+            if (context.DimensionInitializer == null || contextId == null)
+                return;
+            SilverDispatcher.StartSafeThread(() =>
+            {
+                AbstractDimension[] dimensions = context.DimensionInitializer(contextId);
+                SilverDispatcher.Send(() =>
+                {
+                    // An answer for a field the user has since left is dropped.
+                    if (context.DimensionContextId != contextId) return;
+                    context.Dimensions = dimensions;
+                    dimensionList.ItemsSource = dimensions ?? new AbstractDimension[0];
+                });
+            });
         }
 
         private void UpdateIsValid()

@@ -306,6 +306,7 @@ namespace Welnotec.Components.Page.Resources
                 items.Add(new FolderActivityItem(reportRow, IdFieldName, ShortTypeNameFieldName, EntityFieldName));
             }
 
+            hlbShowHidden.Visibility = ShowHiddenLink ? Visibility.Visible : Visibility.Collapsed;
             // The active style marks the current filter, "All" or "Show Hidden".
             if (showHidden)
             {
