@@ -81,6 +81,8 @@ namespace Welnotec.Core.Layers {
             if (!SilverApplication.Current.IsSHMAvailable)
             {
                 ShowException(new Exception("Application is disconnected. It will automatically reconnect when server will be available."));
+                // As after a failed unlock, the user can try again (or log out).
+                UnlockWindow();
             }
             else
             {
