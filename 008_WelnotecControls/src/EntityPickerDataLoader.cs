@@ -338,6 +338,12 @@ namespace Welnotec.Controls
 
 		internal bool IsNeedToPickBlindly()
 		{
+			// A system folder root is resolved to its id here as RootFolder does, so the answer does
+			// not depend on RootFolder having been read first.
+			if (this.Settings.UseSystemFolderAsRoot && String.IsNullOrEmpty(this.Settings.RootFolderId))
+				this.Settings.RootFolderId = NorbeTix.UI.SilverServices.FolderService.GetSystemFolderID(
+					UserContext, this.Settings.RootSystemFolder);
+
 			// Without a root folder id, blind picking is never used. This check runs before the
 			// cache, so the server is not called in that case.
 			if (String.IsNullOrEmpty(this.Settings.RootFolderId))

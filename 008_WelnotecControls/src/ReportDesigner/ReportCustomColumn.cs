@@ -56,7 +56,12 @@ public class ReportCustomColumn : DataGridBoundColumn, ISilverDataGridColumn
 		if (this.Binding.Path != null && this.Binding.Path.Path != null) {
 			// The cell is enabled only when the bound value converts to true, so a cell can be
 			// disabled from its own data.
-			cell.SetBinding(Control.IsEnabledProperty, new Binding() { Source = Binding.Source, Path = Binding.Path, Converter = new ObjectToBooleanConverter() });
+			// Source is copied only when the column binding has one; an explicit null Source would
+			// bind to null instead of the row.
+			Binding enabledBinding = new Binding() { Path = Binding.Path, Converter = new ObjectToBooleanConverter() };
+			if (Binding.Source != null)
+				enabledBinding.Source = Binding.Source;
+			cell.SetBinding(Control.IsEnabledProperty, enabledBinding);
 		}
 		
 		contentPresenter.Loaded += OnViewElementLoaded;

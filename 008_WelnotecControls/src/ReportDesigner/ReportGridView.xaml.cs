@@ -1593,7 +1593,7 @@ namespace Welnotec.Controls.ReportDesigner {
                 item.RowActionHeaders = entityAction.ActionHeaders;
             }
 
-            if (!isDisplayingGroupActions) {
+            if (!isDisplayingGroupActions && item != null) {
                 if (item.HasGridAction || ShowLinkOnHover)
                     ShowRowHyperlink(item);
 
@@ -1607,7 +1607,7 @@ namespace Welnotec.Controls.ReportDesigner {
                 }
             }
 
-            if (previewControl != null) {
+            if (previewControl != null && item != null) {
                 UpdatePreview((ReportRowItem)targetItem);
             }
 

@@ -247,9 +247,9 @@ namespace Welnotec.Controls.General.Browser
         /// </summary>
         internal void InitAsync()
         {
-            // With no folder ID, the model always switches the root entry on, even if the caller
-            // asked for it off. GetDefaultFolders reads this flag later in the same run.
-            if (string.IsNullOrEmpty(this.folderID))
+            // With no folder ID and no system folder, the model always switches the root entry on,
+            // even if the caller asked for it off. GetDefaultFolders reads this flag later in the same run.
+            if (string.IsNullOrEmpty(this.folderID) && !this.folder.HasValue)
             {
                 this.ShowRootFolderNode = true;
             }

@@ -30,7 +30,7 @@ namespace Welnotec.Host.Actions.UI
         string invokedExtensionType;
         /// <summary>
         /// One column set is shared by both grids. Each FieldName must match a DataPair name in
-        /// ConvertToReportRow. ExtensionTypeName is carried in each row but has no column.
+        /// ConvertToReportRow.
         /// </summary>
         DecisionsFramework.Design.Report.Service.Comunication.ReportColumnInfo[] columns;
 
@@ -88,6 +88,13 @@ namespace Welnotec.Host.Actions.UI
                     FullTypeName = typeof(string).FullName,
                     IsVisible = false,
                     Title = "TypeName"
+                },
+                new ReportColumnInfo()
+                {
+                    FieldName = "ExtensionTypeName",
+                    FullTypeName = typeof(string).FullName,
+                    IsVisible = false,
+                    Title = "ExtensionTypeName"
                 }
             };
 
@@ -227,7 +234,7 @@ namespace Welnotec.Host.Actions.UI
                 var entities = (data ?? new EntityHeaderData[] { }).Select(ehd => ConvertToReportRow(ehd)).ToArray();
                 SilverInvoker.SafeExecuteUI(() =>
                 {
-                    gridSearch.DataSource = entities;
+                    gridSearch.InitializeGrid(columns, entities);
                 });
             }
         }
@@ -288,7 +295,8 @@ namespace Welnotec.Host.Actions.UI
         {
             if (tabSearch.IsSelected)
             {
-                var row = gridSearch.GetSelectedItem<ReportRow>();
+                var item = gridSearch.GetSelectedItem<ReportRowItem>();
+                ReportRow row = item != null ? ReportRowUtils.ToReportRow(item) : null;
                 if (row != null)
                 {
                     var data = new FolderEntityData();
