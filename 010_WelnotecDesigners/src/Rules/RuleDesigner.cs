@@ -636,8 +636,9 @@ namespace Welnotec.Designers.Rules
 
 		internal void SetCurrentRuleStep(String stepId)
 		{
-			// An id that matches nothing, including an empty string, clears the selection.
-			this.CurrentRuleStep = (this.host.Root != null ? this.host.Root.DescendantsAndSelf() : new IRuleItem[0]).FirstOrDefault(i => i != null && i.Id == stepId);
+			// An id that matches nothing, or an empty one (an actions group's Id is empty), clears
+			// the selection.
+			this.CurrentRuleStep = (this.host.Root != null ? this.host.Root.DescendantsAndSelf() : new IRuleItem[0]).FirstOrDefault(i => i != null && !String.IsNullOrEmpty(stepId) && i.Id == stepId);
 		}
 
 		#endregion

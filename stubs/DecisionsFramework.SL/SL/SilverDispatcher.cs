@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): runs work on the UI thread
 // (Send: blocking until done; inline when already there or when no UI dispatcher exists, as in a test) and
-// on background threads (StartThread; StartSafeThread and SafeSend log an exception instead of letting it
-// escape).
+// on background threads (StartThread, whose escaping exception goes to the application's UnhandledException on
+// the UI thread; StartSafeThread and SafeSend log an exception and show it instead).
 using System;
 using System.Threading;
 using System.Windows;
@@ -92,7 +92,22 @@ namespace DecisionsFramework.SL
 
         public static void StartThread(Action action)
         {
-            Thread thread = new Thread(() => action());
+            // As in Silverlight, an exception escaping the thread reaches the application's UnhandledException: it is
+            // raised again on the UI thread (without a UI dispatcher, as in a test, it stays on this thread).
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Dispatcher d = Dispatcher;
+                    if (d == null)
+                        throw;
+                    d.BeginInvoke(new Action(() => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex).Throw()));
+                }
+            });
             thread.IsBackground = true;
             thread.Start();
         }

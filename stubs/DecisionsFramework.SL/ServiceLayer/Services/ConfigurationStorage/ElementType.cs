@@ -62,6 +62,7 @@ namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage
         HTML,
         PAGE,
         ReportDefinition,
-        ServicesFlow
+        ServicesFlow,
+        PrintPageTemplateElement
     }
 }
