@@ -62,7 +62,7 @@ namespace Welnotec.Designers.Themes
             string key = Convert.ToString(e.Key);
             // Enter submits through the same validation as the OK button; the key event args stand
             // in as the routed args.
-            if (key == "Enter") OnOkButtonClick(this, e);
+            if (key == "Enter" || e.Key == Key.Enter) OnOkButtonClick(this, e);
             
         }
 

@@ -75,6 +75,7 @@ namespace Welnotec.Designers.Themes
             switch (key)
             {
                 case "Enter":
+                case "Return": // WPF's name for the same key
                     OnSaveButtonClick(this, e);
                     break;
             }

@@ -92,12 +92,16 @@ public class CreateServiceCatalogFlowItemHandler : BaseActionHandler
             {
                 // Any failure in the steps above leaves earlier steps in place; the subfolder or
                 // flow may already exist when this popup shows.
-                var childWindow = new SilverErrorPopup();
-                childWindow.HasCloseButton = true;
-                childWindow.Title = "ServiceCatalogFlow";
-                childWindow.Description = "Error while Creating Service Catalog Flow Item";
-                childWindow.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
-                childWindow.Show();
+                // Shown on the UI thread; this runs on a worker thread.
+                SilverDispatcher.Send(() =>
+                {
+                    var childWindow = new SilverErrorPopup();
+                    childWindow.HasCloseButton = true;
+                    childWindow.Title = "ServiceCatalogFlow";
+                    childWindow.Description = "Error while Creating Service Catalog Flow Item";
+                    childWindow.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
+                    childWindow.Show();
+                });
             }
 
             // Runs after both success and failure, so the action always completes once the thread

@@ -342,12 +342,13 @@ namespace Welnotec.Host.Actions.UI
             }            
         }
         /// <summary>
-        /// Returns false only for Key.Unknown, and when decimals are allowed only if the text has
-        /// no '.'; all other keys are blocked.
+        /// Returns false only for Key.Unknown (the main keyboard's '.' in Silverlight; Key.OemPeriod
+        /// in WPF), and when decimals are allowed only if the text has no '.'; all other keys are
+        /// blocked.
         /// </summary>
         private bool IsHandled(KeyEventArgs e)
         {
-            if (e.Key == Key.Unknown)
+            if (e.Key == Key.Unknown || e.Key == Key.OemPeriod)
             {
                 if (AllowDecimal)
                 {
