@@ -67,7 +67,7 @@ namespace Welnotec.Host.Actions.UI
             // only warns and keeps the dialog open.
             string key = Convert.ToString(e.Key);
 
-            if (key == "Enter")
+            if (key == "Enter" || e.Key == Key.Enter)
                 OnOkButtonClick(this, e);
         }
     }
