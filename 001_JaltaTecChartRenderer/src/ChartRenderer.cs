@@ -94,7 +94,7 @@ namespace JaltaTec.ChartRenderer
             if (row != null)
             {
                 var res = row.GetByName(key);
-                if (res.RawValue is T)
+                if (res != null && res.RawValue is T)
                     return (T)res.RawValue;
             }
 

@@ -54,6 +54,17 @@ namespace JaltaTec.ChartRenderer.Tests
             }
         }
 
+        /// <summary>A setting the host leaves out reads as its default (here: no label, no history).</summary>
+        [Fact]
+        public void CounterTile_RendersWithOnlyItsThresholds()
+        {
+            var settings = new DynamicDataRow { { "LowValue", 10d }, { "NormalValue", 50d }, { "HighValue", 90d } };
+            var data = new ChartOutputData { OutputType = ChartType.CounterChart, ExtraSettings = settings, ChartDataSource = new[] { Row(null, "Sales", 5d) } };
+
+            using (var tile = Render(data))
+                Assert.Equal(new Size(48, 48), tile.Size);
+        }
+
         [Fact]
         public void MultiSeriesChart_IsChartSizedWithEachSeriesColour()
         {
