@@ -57,7 +57,7 @@ namespace Welnotec.Core
 			bool raised;
 			try
 			{
-				using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+				using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly())
 					raised = store.Quota >= this.requestedQuota || store.IncreaseQuotaTo(this.requestedQuota);
 			}
 			catch (IsolatedStorageException ex)

@@ -17,6 +17,8 @@ namespace Welnotec.Host
             this.LayerGroupId = "Notifications";
             // Left false so a click elsewhere does not hide the notices.
             this.AutoHideContextMenu = false;
+            // Notices don't dim or block the portal below them.
+            this.ShowOverlay = false;
             
             notificationsHolder = new NotificationPanel();
             this.Content = this.notificationsHolder;

@@ -46,7 +46,7 @@ namespace NorbeTix.UI.Logging
                     // The log rolls over at 102400 bytes per file and keeps at most 5 files. The
                     // final 10 is passed as it stands.
                     fileLogWriter =
-                        new ToStringRollingWriter(IsolatedStorageFile.GetUserStoreForApplication(),
+                        new ToStringRollingWriter(IsolatedStorageFile.GetUserStoreForAssembly(),
                             LOGS_PATH,
                             LOGS_BASE_FILE_NAME,
                             102400, //Max size 100k
@@ -82,7 +82,7 @@ namespace NorbeTix.UI.Logging
                 return string.Empty;
 
             var result = new StringBuilder();
-            var store = IsolatedStorageFile.GetUserStoreForApplication();
+            var store = IsolatedStorageFile.GetUserStoreForAssembly();
             // This matches every file in the store that ends with the base name, so all the rolled
             // files are joined together with a banner line before each one.
             var files = store.GetFileNames(Path.Combine(LOGS_PATH, "*" + LOGS_BASE_FILE_NAME));

@@ -173,6 +173,9 @@ namespace Welnotec.Core.Dialogs
             var item = (e.AddedItems != null && e.AddedItems.Count > 0
                          ? e.AddedItems[0] as DesignerFolderItem
                          : null);
+            // A search result is picked as a tree item is.
+            if (item != null)
+                this.registrationId = item.EntityId;
 
             PreviewItem(item);
         }

@@ -489,7 +489,9 @@ namespace Welnotec.Host.LocalServices
             {
                 try
                 {
-                    storage = IsolatedStorageFile.GetUserStoreForApplication();
+                    // The user's store for this client (Silverlight's per-application store; on WPF
+                    // that call needs a ClickOnce identity, so the assembly's store is taken).
+                    storage = IsolatedStorageFile.GetUserStoreForAssembly();
                 }
                 catch (IsolatedStorageException)
                 {
