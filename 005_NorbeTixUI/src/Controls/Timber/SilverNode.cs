@@ -572,7 +572,7 @@ namespace NorbeTix.UI.Controls.Timber
 				Expanded = !Expanded;
 
 			expanderMouseDownLocation = null;
-			( (UIElement)( e.OriginalSource ) ).CaptureMouse();
+			( (UIElement)( e.OriginalSource ) ).ReleaseMouseCapture();
 		}
 
 
