@@ -1324,6 +1324,10 @@ namespace NorbeTix.UI.Controls
             {
                 this.actionHeaderButton.Click += OnActionHeaderButtonClick;
             }
+            if ( this.closeHeaderButton != null )
+            {
+                this.closeHeaderButton.Click += OnCloseHeaderButtonClick;
+            }
             if ( this.headerRoot != null )
             {
                 this.headerRoot.SizeChanged += this.OnHeaderRootSizeChanged;
@@ -1347,6 +1351,10 @@ namespace NorbeTix.UI.Controls
             if ( this.actionHeaderButton != null )
             {
                 this.actionHeaderButton.Click -= OnActionHeaderButtonClick;
+            }
+            if ( this.closeHeaderButton != null )
+            {
+                this.closeHeaderButton.Click -= OnCloseHeaderButtonClick;
             }
             if ( this.headerRoot != null )
             {
@@ -1765,6 +1773,11 @@ namespace NorbeTix.UI.Controls
         private void OnActionHeaderButtonClick ( object sender, RoutedEventArgs e )
         {
             ShowActionsMenu( this.actionHeaderButton );
+        }
+
+        private void OnCloseHeaderButtonClick ( object sender, RoutedEventArgs e )
+        {
+            Close();
         }
 
         #endregion // Event Handlers

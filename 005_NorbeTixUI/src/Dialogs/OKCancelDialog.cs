@@ -9,7 +9,7 @@ namespace NorbeTix.UI.Dialogs
 	/// OK closes it with DialogResult true once IsAccepted and the content's validation agree;
 	/// Cancel closes it with false.
 	/// </summary>
-	public class OKCancelDialog : SilverChildWindow
+	public class OKCancelDialog : SilverChildWindow, IPersistPopupSize
 	{
 		private readonly OKCancelPanel panel;
 

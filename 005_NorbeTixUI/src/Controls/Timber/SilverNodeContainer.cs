@@ -125,7 +125,13 @@ namespace NorbeTix.UI.Controls.Timber
 				SilverDispatcher.Send(this.OnModelNodeAdded, sender, args);
 				return;
 			}
-			if (!this.realized || args.Node == null)
+			// Not opened yet: no views to change, but the owner's leaf look may.
+			if (!this.realized)
+			{
+				this.OnPropertyChanged("Nodes");
+				return;
+			}
+			if (args.Node == null)
 				return;
 			int index = Math.Max(0, Math.Min(args.Index, this.Children.Count));
 			this.Children.Insert(index, new SilverNode(args.Node, this.owner));
@@ -143,7 +149,10 @@ namespace NorbeTix.UI.Controls.Timber
 				return;
 			}
 			if (!this.realized)
+			{
+				this.OnPropertyChanged("Nodes");
 				return;
+			}
 			SilverNode view = this.Nodes.FirstOrDefault(n => n.NodeData == args.Node);
 			if (view == null)
 				return;

@@ -73,6 +73,7 @@ namespace NorbeTix.UI.Controls.Timber
 			{
 				this.ClearSelection(false);
 				this.rootModelNode = value;
+				if (this.rootNode != null) this.rootNode.Dispose();
 				this.host.Children.Clear();
 				this.rootNode = value == null ? null : new SilverNode(value, this);
 				if (this.rootNode != null)
