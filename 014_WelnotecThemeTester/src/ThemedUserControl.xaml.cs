@@ -287,6 +287,8 @@ namespace Welnotec.ThemeTester
 
 			suggestionControl1.DataItems = items;
 			suggestionControl2.DataItems = items;
+			suggestionControl1.SetAttachedSearchControl(SB1TextBox, true, 0);
+			suggestionControl2.SetAttachedSearchControl(SB2TextBox, true, 0);
 			silverCombo1.ItemsSource = items;
 			silverCombo1.DisplayMemberPath = "EntityName";
 

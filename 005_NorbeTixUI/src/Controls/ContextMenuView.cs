@@ -469,10 +469,8 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 		private void RefreshVisualStyle()
 		{
 			string state = this.highlighted ? "Highlighted" : "Normal";
-			DependencyObject parent = VisualTreeHelper.GetParent(this);
-			// Embedded when the visual parent is not a Popup. Submenus, and menus with an open
-			// submenu, stay MouseOver.
-			string mouseState = parent != null && !(parent is Popup) ? "Embedded" : (this.mouseOver || this.child != null || this.parent != null) ? "MouseOver" : "MouseOut";
+			// Submenus, and menus with an open submenu, stay MouseOver.
+			string mouseState = this.IsEmbedded ? "Embedded" : (this.mouseOver || this.child != null || this.parent != null) ? "MouseOver" : "MouseOut";
 
 			if (this.lastVisualState != state)
 				VisualStateManager.GoToState(this, this.lastVisualState = state, true);
@@ -551,8 +549,8 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 				if (this.MenuItemClicked != null)
 					MenuItemClicked(this, item.ItemData);
 
-				// Only a menu without a visual parent closes itself on selection.
-				if (this.AutoCloseMenu && global::System.Windows.Media.VisualTreeHelper.GetParent(this) == null)
+				// Only a menu that is not embedded closes itself on selection.
+				if (this.AutoCloseMenu && !this.IsEmbedded)
 					this.Hide(item.ItemData);
 			}
 			finally
@@ -569,7 +567,7 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 
 			if (this.AutoCloseMenu)
 			{
-				if (global::System.Windows.Media.VisualTreeHelper.GetParent(this) == null)
+				if (!this.IsEmbedded)
 					this.Hide(item);
 				else
 				{
@@ -721,8 +719,7 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 			{
 				// Embedded menus are shown when Visible. Otherwise the menu must be the child of
 				// an open popup.
-				DependencyObject parentI = global::System.Windows.Media.VisualTreeHelper.GetParent(this);
-				if (parentI != null && !(parentI is Popup))
+				if (this.IsEmbedded)
 					return this.Visibility == Visibility.Visible;
 
 				return (this.selfPopup != null && this.selfPopup.Child == this && this.selfPopup.IsOpen) ||
@@ -730,6 +727,15 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 			}
 		}
 		public bool IsHidden { get { return !this.IsShown; } }
+
+		/// <summary>
+		/// In the visual tree other than as a popup's child (on WPF that child's visual parent is
+		/// the popup root, its logical parent the popup).
+		/// </summary>
+		private bool IsEmbedded
+		{
+			get { return global::System.Windows.Media.VisualTreeHelper.GetParent(this) != null && !(this.Parent is Popup); }
+		}
 
 		private HorizontalAlignment ActualHorizontalAlignment
 		{
@@ -1262,6 +1268,13 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 					// where we are in the world of the root visual...
 					left = Math.Max(area.Left, Math.Min(left, area.Width - this.DesiredSize.Width));
 					top = Math.Max(area.Top, Math.Min(top, area.Height - this.DesiredSize.Height));
+					// On WPF the popup is a window of the menu's size: the popup is placed there,
+					// relative to the root visual, and the menu is not moved inside it.
+					popup.Placement = PlacementMode.Relative;
+					popup.PlacementTarget = Application.Current.RootVisual;
+					popup.HorizontalOffset = Math.Round(left);
+					popup.VerticalOffset = Math.Round(top);
+					left = top = 0;
 				}
 
 				// The translation is rounded to whole pixels.
@@ -1378,10 +1391,9 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 			{
 				// i'm the "root" context menu, and if I'm currently a child in an embedded tree, then I need to
 				//  disappear but not dispose my popups
-				DependencyObject parent = global::System.Windows.Media.VisualTreeHelper.GetParent(this);
 				// Embedded root menus only collapse, and return before IsShown/IsHidden and
 				// MenuHidden are raised.
-				if (parent != null && !(parent is Popup))
+				if (this.IsEmbedded)
 				{
 					this.Visibility = Visibility.Collapsed;
 					return;

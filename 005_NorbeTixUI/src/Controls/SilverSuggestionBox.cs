@@ -30,6 +30,8 @@ namespace NorbeTix.UI.Controls
 			this.ShowOverlay = false;
 			this.AutoClose = true;
 			this.LayerGroupId = KnownSilverLayerGroups.TopMostLayers;
+			// Placed in a panel or template it takes no room and no clicks there until shown.
+			this.Visibility = Visibility.Collapsed;
 			this.list.MaxHeight = 200;
 			this.list.HorizontalAlignment = HorizontalAlignment.Left;
 			this.list.VerticalAlignment = VerticalAlignment.Top;
@@ -206,6 +208,23 @@ namespace NorbeTix.UI.Controls
 				this.LayoutStrategy = new AttachedLayoutStrategy(new GlobalRectangle(this.textBox), 0, double.NaN, double.NaN, this.verticalOffset, false, false);
 			}
 			this.Show();
+		}
+
+		/// <summary>
+		/// A box placed in a panel or template leaves it for the layer host (an element has one
+		/// parent); without a text box it opens under the place it left.
+		/// </summary>
+		public override void Show()
+		{
+			Panel place = this.IsShown ? null : System.Windows.Media.VisualTreeHelper.GetParent(this) as Panel;
+			if (place != null)
+			{
+				place.Children.Remove(this);
+				if (this.textBox == null)
+					this.LayoutStrategy = new AttachedLayoutStrategy(new GlobalRectangle(place), 0, double.NaN, double.NaN, 0, false, false);
+			}
+			this.Visibility = Visibility.Visible;
+			base.Show();
 		}
 
 		public void HideSuggestions()
