@@ -58,7 +58,8 @@ namespace NorbeTix.UI
 
 		/// <summary>
 		/// Maps a point from one element's coordinates to another's; null is the root visual.
-		/// Elements that are not connected to each other leave the point unchanged.
+		/// Elements in different visual trees (a popup's) are mapped through the screen; elements
+		/// not shown leave the point unchanged.
 		/// </summary>
 		internal static Point Transform(UIElement from, UIElement to, Point point)
 		{
@@ -72,7 +73,14 @@ namespace NorbeTix.UI
 			}
 			catch (InvalidOperationException)
 			{
-				return point;
+				try
+				{
+					return to.PointFromScreen(from.PointToScreen(point));
+				}
+				catch (InvalidOperationException)
+				{
+					return point;
+				}
 			}
 		}
 
