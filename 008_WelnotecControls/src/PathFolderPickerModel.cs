@@ -38,9 +38,9 @@ namespace Welnotec.Controls
 			if (value is string)
 			{
 				if( ((string)value) == string.Empty) return string.Empty;
-				// A string value is looked up as a folder id, and the label shown is that folder's
-				// full path.
-				Folder folder = NorbeTix.UI.SilverServices.FolderService.GetByID(UserContext, (string)value);
+				// A string value is the folder's full path (as picked), looked up by path, and the
+				// label shown is that folder's full path.
+				Folder folder = NorbeTix.UI.SilverServices.FolderService.GetFolderByPath(UserContext, (string)value);
 				if (folder == null) return "[not found]";
 				return folder.FullPath;
 			}

@@ -26,7 +26,8 @@ namespace Welnotec.Editors.Controls
 
         public DecisionsDatePicker()
         {
-            this.KeyDown += OnPickerKeyDown;
+            // Also for keys the picker's text box handled (WPF's DatePicker handles Enter there).
+            this.AddHandler(KeyDownEvent, new KeyEventHandler(OnPickerKeyDown), true);
         }
 
         /// <summary>

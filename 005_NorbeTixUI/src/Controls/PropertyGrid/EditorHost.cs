@@ -83,7 +83,23 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			contextEditor.SetContextBuilder(args.ContextBuilder);
 			var dialog = new OKCancelDialog();
 			dialog.SetupDialog(this.Label, null, contextEditor);
-			dialog.Closed += (s, e) => editor.ContextPopupClosed(dialog.IsConfirmed, contextEditor.Context);
+			// The edit ends in the content (Enter, Escape) or by OK (the context submits and its
+			// AfterEditComplete runs); then the editor hears of it and the dialog closes.
+			contextEditor.EditComplete += (s, e) =>
+			{
+				editor.ContextPopupClosed(contextEditor.DialogResult == true, contextEditor.Context);
+				if (dialog.IsOpen)
+					dialog.Close(contextEditor.DialogResult);
+			};
+			dialog.Closed += (s, e) =>
+			{
+				if (contextEditor.DialogResult != null)
+					return;
+				if (dialog.IsConfirmed)
+					contextEditor.EndEdit(true);
+				else
+					editor.ContextPopupClosed(false, contextEditor.Context);
+			};
 			dialog.Show();
 		}
 	}
