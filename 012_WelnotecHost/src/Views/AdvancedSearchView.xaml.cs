@@ -97,6 +97,7 @@ namespace Welnotec.Host.Views
         /// </summary>
         private void OnFindButtonClicked(object sender, RoutedEventArgs e)
         {
+            searchItem.TextToSearch = txtTextToSearch.Text;
             // package up search types.
             searchItem.EntityType = null;
             // Throws if the box is indeterminate, since Value is read without checking HasValue.

@@ -196,9 +196,8 @@ namespace Welnotec.Host.Views
 					SilverDispatcher.Send(() =>
 						{
 							this.pinnedList.ItemsSource = items;
-							// Setting SelectedItem raises SelectionChanged, which opens that
-							// folder again; it is matched to the folder already current so it does
-							// not leave it.
+							// Setting SelectedItem raises SelectionChanged; it is matched to the
+							// folder already current, which the handler does not open again.
 							this.pinnedList.SelectedItem = items
 								.FirstOrDefault(item => item.FolderId == NavigateToFolder.CurrentFolderId);
 							this.RefreshAddActionIndicator();
@@ -213,9 +212,10 @@ namespace Welnotec.Host.Views
 
 		private void OnPinnedListSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			// A null selection, for example after ItemsSource is replaced, opens nothing.
+			// A null selection, for example after ItemsSource is replaced, opens nothing; nor does
+			// the current folder, selected here after navigating to it.
 			NavigationItem item = this.pinnedList.SelectedItem as NavigationItem;
-			if (item != null)
+			if (item != null && item.FolderId != NavigateToFolder.CurrentFolderId)
 				NavigateToFolder.OpenFolder(item.FolderId);
 		}
 

@@ -449,6 +449,9 @@ namespace Welnotec.Host.Views
             }
 
             suggestionBox.DataItems = suggestions;
+            // Entity results come ordered by this view (description matches too); only path
+            // results are matched against the typed segment.
+            suggestionBox.FilterSuggestions = searchForPath;
 
             if( searchForPath )
             {
