@@ -33,6 +33,7 @@ namespace Welnotec.Components
     {
         public SilverHtmlDisplay() : base(new Size(300, 300))
         {
+            Loaded += OnLoaded;
         }
 
         #region Properties
@@ -50,8 +51,8 @@ namespace Welnotec.Components
         int popupWidth;
         string cssClass;
 
-        HyperlinkButton hyperLink;
-        C1RichTextBox htmlView;
+        HyperlinkButton hyperLink = new HyperlinkButton();
+        C1RichTextBox htmlView = new C1RichTextBox();
 
         [WritableValue]       
         [PropertyClassification(0, "Display Mode In Silverlight Portal", new string[] { DISPLAY_CATEGORY })]

@@ -246,12 +246,12 @@ namespace Welnotec.Components
             {
                 if (ImageInfo == null)
                 {
-                    issues.Add(new ValidationIssue(ImageInfo, "Image not selected", issueType: BreakLevel.Fatal, propertyName: "Image"));
+                    issues.Add(new ValidationIssue(ImageInfo, "Image not selected", issueType: BreakLevel.Fatal, propertyName: "ImageInfo"));
                 }
                 else
                 {
                     if (InvalidImage)
-                        issues.Add(new ValidationIssue(ImageInfo, "Image is invalid", issueType: BreakLevel.Fatal, propertyName: "Image"));
+                        issues.Add(new ValidationIssue(ImageInfo, "Image is invalid", issueType: BreakLevel.Fatal, propertyName: "ImageInfo"));
                 }
             }
 

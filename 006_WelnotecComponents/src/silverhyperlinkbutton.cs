@@ -420,6 +420,13 @@ namespace Welnotec.Components
                 // Raised so anything listening for the outcome list sees the rename.
                 this.OnPropertyChanged("PossibleOutcomeNames");
             }
+            else if (e.PropertyName == "ComponentName")
+            {
+                // A blank text and outcome fall back to the name.
+                if (this.isFontAttributesInitialized)
+                    UpdateTypedContent();
+                this.OnPropertyChanged("PossibleOutcomeNames");
+            }
             else if (e.PropertyName == "LabelAlignment")
             {
                 LabelAlignment newValue = this.LabelAlignment;
