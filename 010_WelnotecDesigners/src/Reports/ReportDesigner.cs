@@ -878,6 +878,8 @@ namespace Welnotec.Designers.Reports
                 {
                     // dropped from toolbox, but don't know the node
                     var droppedComponent = ((SilverReportElement)dragElement);
+                    // The drag view goes into the list; it was made click-through for dragging.
+                    droppedComponent.IsHitTestVisible = true;
                     designer.ProcessDropElement(droppedComponent);
                 }
                 else if (dragElement is SilverReportChartElement)

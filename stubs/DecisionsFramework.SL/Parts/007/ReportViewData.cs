@@ -22,9 +22,13 @@ namespace DecisionsFramework.Design.Report
         Text,
         Calendar,
         Cells,
+        [System.ComponentModel.Description("Rich Text")]
         BlurbSummaryFromMatrix,
+        [System.ComponentModel.Description("Text List")]
         TextSummaryFromMatrix,
+        [System.ComponentModel.Description("Layout Based View")]
         CellSummaryFromMatrix,
+        [System.ComponentModel.Description("Calendar")]
         CalendarSummaryFromMatrix
     }
 

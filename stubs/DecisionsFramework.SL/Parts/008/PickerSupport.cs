@@ -23,9 +23,13 @@ namespace DecisionsFramework.Utilities
             return Enum.GetNames(enumType);
         }
 
+        /// <summary>The member's [Description] when it has one, else its name.</summary>
         public static string GetName(Type enumType, object value)
         {
-            return Enum.GetName(enumType, value);
+            string name = Enum.GetName(enumType, value);
+            var field = name == null ? null : enumType.GetField(name);
+            var description = field == null ? null : (System.ComponentModel.DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(System.ComponentModel.DescriptionAttribute));
+            return description != null ? description.Description : name;
         }
 
         public static T GetValue<T>(string name)

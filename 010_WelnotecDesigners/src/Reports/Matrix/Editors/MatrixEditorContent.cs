@@ -223,7 +223,7 @@ namespace Welnotec.Designers.Reports.Matrix.Editors
                 return;
 
             if (this.editor.Context != null)
-                this.editor.Context.EditComplete(EditCompleteType.OK);
+                this.editor.EndEdit(true);
             else
                 if (Owner != null)
                     Owner.Close(false);
@@ -232,7 +232,7 @@ namespace Welnotec.Designers.Reports.Matrix.Editors
         void OnCancelChangesClick(object sender, RoutedEventArgs e)
         {
             if (this.editor.Context != null)
-                this.editor.Context.EditComplete(EditCompleteType.Cancel);
+                this.editor.EndEdit(false);
             else
                 if (Owner != null)
                     Owner.Close(false);

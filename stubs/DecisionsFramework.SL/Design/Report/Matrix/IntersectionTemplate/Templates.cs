@@ -44,6 +44,10 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
     }
 
     /// <summary>An item shown in a template cell.</summary>
+    [System.Runtime.Serialization.KnownType(typeof(CellTextTemplate))]
+    [System.Runtime.Serialization.KnownType(typeof(CellFieldTemplate))]
+    [System.Runtime.Serialization.KnownType(typeof(CellImageTemplate))]
+    [System.Runtime.Serialization.KnownType(typeof(CellSpacerTemplate))]
     public abstract partial class CellDataTemplate
     {
         public bool IsHidden { get; set; }
