@@ -586,7 +586,7 @@ namespace Welnotec.Designers.Common
         /// </summary>
         protected void CloseWindowButtonClickHandler(object sender, RoutedEventArgs e)
         {
-            if (!IsDirty || !CanSave())
+            if (!IsDirty || !canSave)
             {
                 RequestClose();
                 return;
@@ -594,7 +594,7 @@ namespace Welnotec.Designers.Common
             SaveDialog dialog = new SaveDialog("Save the changes before closing?", true) { WindowTitle = SaveDialogTitle, SimilarProjectsLabel = DuplicatesLabel };
             dialog.Closed += (s, a) =>
             {
-                if (dialog.MessageDialogResult == MessageDialogButton.Yes)
+                if (dialog.MessageDialogResult == MessageDialogButton.Yes && CanSave())
                     Save(true, dialog.SpecifiedComment, RequestClose);
                 else if (dialog.MessageDialogResult == MessageDialogButton.No)
                     RequestClose();

@@ -433,6 +433,8 @@ namespace Welnotec.Designers.Forms
 
         void OnComponentPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == "TabOrder")
+                this.IsDirty = true;
             if (zoom != null)
                 zoom.UpdateImage();
         }
@@ -1627,6 +1629,7 @@ namespace Welnotec.Designers.Forms
             if (e.OriginalSource is DependencyObject
                 && ((e.OriginalSource as DependencyObject).GetVisualAncestors().FirstOrDefault(d => d is ScrollBar) != null
                 || (e.OriginalSource as DependencyObject).GetVisualAncestors().FirstOrDefault(d => d == designer.resizeThumb) != null
+                || e.OriginalSource is DragHandle || (e.OriginalSource as DependencyObject).GetVisualAncestors().FirstOrDefault(d => d is DragHandle) != null
                 || IsMarkedToBeIgnored(e.OriginalSource)))
                 return;
 
@@ -1775,6 +1778,7 @@ namespace Welnotec.Designers.Forms
             if (component == null)
                 return;
 
+            this.designer.PresenterGrid.ReleaseMouseCapture();
             if (moveStarted)
             {
                 FrameworkElement element = component as FrameworkElement;
@@ -1782,7 +1786,6 @@ namespace Welnotec.Designers.Forms
                     return;
 
                 element.RenderTransform = null;
-                this.designer.PresenterGrid.ReleaseMouseCapture();
                 this.Surface.SetAdornedChild(null);
 
                 GlobalPoint location = ((GlobalPoint)e).GetPointOnElement(this);

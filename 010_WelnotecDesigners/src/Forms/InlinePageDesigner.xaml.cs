@@ -491,6 +491,7 @@ namespace Welnotec.Designers.Forms
             if (comp == null)
                 return;
 
+            surfaceHolder.ReleaseMouseCapture();
             if (moveStarted)
             {
                 FrameworkElement source = comp as FrameworkElement;
@@ -499,7 +500,6 @@ namespace Welnotec.Designers.Forms
                     return;
 
                 source.RenderTransform = null;
-                surfaceHolder.ReleaseMouseCapture();
                 surface.SetAdornedChild(null);
                 GlobalPoint loc = ((GlobalPoint)e).GetPointOnElement(this);
                 ISilverFormContainer container = null;

@@ -1,14 +1,14 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): a context provider that shows
 // several providers as one property grid (e.g. a form component's own properties plus the Left/Top its canvas
 // adds). Categories of the same name are merged; a property is read and written through the provider that
-// holds it, the first one added winning.
+// holds it, the first one added winning. The object editors offered are those of all the providers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace DecisionsFramework.Design.Properties
 {
-    public partial class BlenderContextProvider : IContextProvider, IEditableContextProvider
+    public partial class BlenderContextProvider : IContextProvider, IEditableContextProvider, IObjectEditorsProvider
     {
         private readonly List<IContextProvider> providers = new List<IContextProvider>();
 
@@ -114,6 +114,11 @@ namespace DecisionsFramework.Design.Properties
         public void MoveValueDown(string[] path, int index)
         {
             Owner(path).MoveValueDown(path, index);
+        }
+
+        public ObjectEditorInformation GetObjectEditors()
+        {
+            return new ObjectEditorInformation { Editors = providers.SelectMany(p => p.GetObjectEditors().Editors ?? new EditorInformation[0]).ToArray() };
         }
 
         public void Submit()

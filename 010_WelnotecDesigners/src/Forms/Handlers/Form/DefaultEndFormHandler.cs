@@ -7,11 +7,6 @@ namespace Welnotec.Designers.Forms.Handlers.Form
 {
     public class DefaultEndFormHandler : DefaultFormHandler
     {
-        /// <summary>
-        /// This hides the base field, so the base RefreshToolboxModel clears only the base cache,
-        /// not this one.
-        /// </summary>
-        protected new ISilverNodeModel toolboxModel = null;
         public override ISilverNodeModel ToolboxModel
         {
             get

@@ -6,11 +6,6 @@ namespace Welnotec.Designers.Forms.Handlers.Form
 {
     public class DefaultFormBackgroundHandler : DefaultFormHandler
     {
-        /// <summary>
-        /// This hides the base field, so the base RefreshToolboxModel clears only the base cache,
-        /// not this one.
-        /// </summary>
-        protected new ISilverNodeModel toolboxModel = null;
         public override ISilverNodeModel ToolboxModel
         {
             get
