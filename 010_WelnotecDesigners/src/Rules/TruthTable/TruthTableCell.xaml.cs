@@ -71,6 +71,7 @@ namespace Welnotec.Designers.Rules.TruthTable
 			if (this.Step != null) this.Step.PropertyChanged += this.OnStepPropertyChanged;
 
 			this.UpdateLabel();
+			this.lbl.Click -= this.OnLabelClick; // a cell that is initialized again keeps one handler
 			this.lbl.Click += this.OnLabelClick;
 			// The bottom separator line is drawn on every row except the last one.
 			this.border.Visibility = this.rowIndex < this.Rule.Model.Rows.Length - 1 ? Visibility.Visible : Visibility.Collapsed;

@@ -77,6 +77,9 @@ namespace Welnotec.Designers.Common.Mapping.Editors
             // OPEN THE MAPPING EDITOR
             mappingContext.CurrentStepId = null; // Temporarily switch
             MappingEditor editor = new MappingEditor(mappingContext, context) { WindowTitle = "Mapping Editor" };
+            // The editor drops its context when it closes (its own handler runs first), so the
+            // step is selected again through this one.
+            editor.Closed += (s, e) => mappingContext.CurrentStepId = mappingContext.InitialStepId;
             editor.Closed += new EventHandler(OnMappingEditorClosed);
             editor.Show();
         }
