@@ -333,9 +333,12 @@ namespace Welnotec.Components.Page.ReportViewer
             this.AutoPagingInfoHost.Visibility = Visibility.Collapsed;
 
             this.tabReport.Visibility = Visibility.Collapsed;
+            this.rebuildingTabs = true;
             this.tabReport.SelectedItem = null;
 
             this.tabReport.Items.RemoveAll(x => ChartTabPredicate(x));
+            this.tabReport.SelectedItem = null; // WPF selects a neighbour of a tab removed while none is selected
+            this.rebuildingTabs = false;
 
             this.tiGrid.Visibility = Visibility.Collapsed;
             this.tiMatrix.Visibility = Visibility.Collapsed;

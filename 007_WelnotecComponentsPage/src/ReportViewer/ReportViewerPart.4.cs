@@ -61,10 +61,13 @@ namespace Welnotec.Components.Page.ReportViewer
             //this is a hack to get datagrid to set its items, in case it was set to empty source before
             //it holds its last items source
             //its just a ui control
+            rebuildingTabs = true;
             tabReport.SelectedItem = null;
             // Chart tabs are rebuilt from the current charts on every render, so the old ones are
             // removed first.
             tabReport.Items.RemoveAll(ChartTabPredicate);
+            tabReport.SelectedItem = null; // WPF selects a neighbour of a tab removed while none is selected
+            rebuildingTabs = false;
 
             tiGrid.Visibility = Visibility.Visible;
             tiMatrix.Visibility = Visibility.Visible;
@@ -549,7 +552,10 @@ namespace Welnotec.Components.Page.ReportViewer
         /// </summary>
         void InitializeChartViews()
         {
+            // The tab WPF selects in place of a removed chart tab is not the user's pick.
+            rebuildingTabs = true;
             tabReport.Items.RemoveAll(ChartTabPredicate);
+            rebuildingTabs = false;
             if (!ArrayUtilities.IsEmpty(reportContextInfo.Charts))
             {
                 foreach (var chart in reportContextInfo.Charts.Where(item => !item.IsUserDefined))

@@ -1060,11 +1060,18 @@ namespace Welnotec.Components.Page.ReportViewer
             ChartHost host = tab.Content as ChartHost;
             if (host != null && this.reportContextInfo.UserCharts != null)
                 this.reportContextInfo.UserCharts = this.reportContextInfo.UserCharts.Where(c => c != host.ChartInfo).ToArray();
+            this.rebuildingTabs = true;
             this.tabReport.Items.Remove(tab);
+            this.rebuildingTabs = false;
             this.tabReport.SelectedItem = this.tabReport.Items.FirstOrDefault(ChartTabPredicate) ?? this.tiGrid;
             OnPropertyChanged("ChartsCount");
             OnPropertyChanged("IsRemoveChartButtonVisible");
         }
+
+        /// <summary>
+        /// Set while the code removes tabs, when WPF selects another tab by itself.
+        /// </summary>
+        private bool rebuildingTabs;
 
         /// <summary>
         /// A tab the user picks shows its view; the tabs that UpdateTabsVisibility selects are
@@ -1072,7 +1079,7 @@ namespace Welnotec.Components.Page.ReportViewer
         /// </summary>
         private void OnTabReportSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (e.OriginalSource != this.tabReport)
+            if (e.OriginalSource != this.tabReport || this.rebuildingTabs)
                 return;
             object tab = this.tabReport.SelectedItem;
             Views view = tab == null ? Views.None : ChartTabPredicate(tab) ? Views.Charts : tab == tiGrid ? Views.Data : tab == tiMatrix ? Views.Matrix

@@ -61,7 +61,7 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
             InitializeComponent();
 
             // If report selector visibility is set in hints we need to react to this dynamically on page models.
-            SetBinding(ReportSelectorVisibleProperty, new System.Windows.Data.Binding("IsReportSelectorVisible") { Source = DataContext });
+            SetBinding(ReportSelectorVisibleProperty, new System.Windows.Data.Binding("IsReportSelectorVisible")); // the inherited DataContext (an explicit null Source binds to nothing on WPF)
         }
 
         internal ActionViewBar ActionBar

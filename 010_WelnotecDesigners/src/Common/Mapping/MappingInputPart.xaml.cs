@@ -161,7 +161,9 @@ namespace Welnotec.Designers.Common.Mapping
             draglayer.DragStart(node, dragEnds, startIsLeftTree: false);
 
             // All future events to happen in the mapping tree, until we let go.
-            mappingTree.CaptureMouse();
+            // A node that took the capture keeps it (Silverlight refused a second capture; WPF grants it).
+            if (Mouse.Captured == null)
+                mappingTree.CaptureMouse();
         }
 
         private void OnMappingTreeMouseMove(object sender, MouseEventArgs args)
@@ -226,7 +228,9 @@ namespace Welnotec.Designers.Common.Mapping
 
             draglayer.DragStart(node, dragEnds, startIsLeftTree: true);
 
-            dataTree.CaptureMouse();
+            // A node that took the capture keeps it (Silverlight refused a second capture; WPF grants it).
+            if (Mouse.Captured == null)
+                dataTree.CaptureMouse();
         }
 
         private void OnDataTreeMouseMove(object sender, MouseEventArgs args)

@@ -107,7 +107,9 @@ namespace Welnotec.Designers.Common.Mapping {
 			((MappingLinkDragLayer)draglayer).DragStart(node, nodes, true);
 			// Capture keeps move and release events on the mapping tree while the pointer is over
 			// the other columns.
-			mappingTree.CaptureMouse();
+			// A node that took the capture keeps it (Silverlight refused a second capture; WPF grants it).
+			if (Mouse.Captured == null)
+				mappingTree.CaptureMouse();
 		}
 
 		void OnMappingTreeMouseMove(object sender, MouseEventArgs args) {
@@ -158,7 +160,9 @@ namespace Welnotec.Designers.Common.Mapping {
 			}
 			
 			((MappingLinkDragLayer)draglayer).DragStart(node, nodes, false);
-			((UIElement)dataTree).CaptureMouse();
+			// A node that took the capture keeps it (Silverlight refused a second capture; WPF grants it).
+			if (Mouse.Captured == null)
+				((UIElement)dataTree).CaptureMouse();
 		}
 
 		void OnDataTreeMouseMove(object sender, MouseEventArgs args) {
