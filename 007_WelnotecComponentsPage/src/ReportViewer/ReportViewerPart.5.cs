@@ -168,6 +168,10 @@ namespace Welnotec.Components.Page.ReportViewer
             {
                 RenderMatrixView();
             }
+            else if( currentView == Views.Tiles )
+            {
+                RenderTilesView();
+            }
 
             if( reportContextInfo.ReportViewResult != null )
             {
@@ -620,6 +624,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 if( reportSelector != null )
                 {
                     reportSelector.ReportSelected -= OnSelectedReportChanged;
+                    reportSelector.SnapshotSelected -= OnSelectedSnapshotChanged;
                 }
 
                 if ( reportContextInfo != null )

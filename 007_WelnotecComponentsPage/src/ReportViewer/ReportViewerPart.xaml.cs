@@ -1157,7 +1157,10 @@ namespace Welnotec.Components.Page.ReportViewer
         private void OnReportSelectorLoaded(object sender, EventArgs e)
         {
             if (this.reportSelector != null)
+            {
                 this.reportSelector.ReportSelected -= OnSelectedReportChanged;
+                this.reportSelector.SnapshotSelected -= OnSelectedSnapshotChanged;
+            }
             this.reportSelector = this.reportViewSelector.ReportSelector;
             if (this.reportSelector == null) return;
 
@@ -1166,14 +1169,27 @@ namespace Welnotec.Components.Page.ReportViewer
             this.reportSelector.DefaultFolderId = this.DefaultFolderID;
             this.reportSelector.ShowFavorites = true;
             this.reportSelector.ReportSelected += OnSelectedReportChanged;
+            this.reportSelector.SnapshotSelected += OnSelectedSnapshotChanged;
             if (this.reportSelector.IsInitializable)
                 this.reportSelector.Initialize();
         }
 
         private void OnSelectedReportChanged(object sender, ReportSelectedEventArgs e)
         {
-            if (this.reportContextInfo == null || this.reportContextInfo.ReportId == e.ReportId) return;
+            if (this.reportContextInfo == null || (this.reportContextInfo.ReportId == e.ReportId && !this.reportContextInfo.IsSnapshot)) return;
             this.reportContextInfo.ReportId = e.ReportId;
+            this.reportContextInfo.IsSnapshot = false;
+            this.reportContextInfo.ResetConfiguration();
+            LoadReport(0);
+        }
+
+        /// <summary>A snapshot is loaded by its report id and name (ReportContextInfo.SnapshotName).</summary>
+        private void OnSelectedSnapshotChanged(object sender, SnapshotSelectedEventArgs e)
+        {
+            if (this.reportContextInfo == null) return;
+            this.reportContextInfo.ReportId = e.ReportId;
+            this.reportContextInfo.ReportName = e.SnapshotName;
+            this.reportContextInfo.IsSnapshot = true;
             this.reportContextInfo.ResetConfiguration();
             LoadReport(0);
         }
@@ -1368,7 +1384,7 @@ namespace Welnotec.Components.Page.ReportViewer
 
         /// <summary>
         /// Shows the runtime filters of the report context in a dialog (Form mode) or inline above
-        /// the report; the report is updated when they are confirmed.
+        /// the report; the report is updated when they are confirmed (inline, also when a value changes or is applied).
         /// </summary>
         private void ShowRTEFilters()
         {
@@ -1403,6 +1419,7 @@ namespace Welnotec.Components.Page.ReportViewer
                 this.embeddedFilterEditor = null;
                 if (panel.Confirmend) UpdateReport(0, true);
             };
+            panel.Changed += (sender, e) => UpdateReport(0, true);
             this.embeddedFilterEditor = panel;
             this.filtersPanelHost.Content = panel;
             this.IsEmbeddedFilterEditorVisible = Visibility.Visible;

@@ -9,7 +9,13 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
     {
         // Using a DependencyProperty as the backing store for ShowViewsChangeControls.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty ShowViewsChangeControlsProperty =
-            DependencyProperty.Register("ShowViewsChangeControls", typeof(bool), typeof(PanelLayout), new PropertyMetadata(true));
+            DependencyProperty.Register("ShowViewsChangeControls", typeof(bool), typeof(PanelLayout), new PropertyMetadata(true, OnShowViewsChangeControlsChanged));
+
+        // The view switch buttons show only while ShowViewsChangeControls is true.
+        private static void OnShowViewsChangeControlsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((PanelLayout)d).viewChangeBar.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed;
+        }
 
 
         public PanelLayout()

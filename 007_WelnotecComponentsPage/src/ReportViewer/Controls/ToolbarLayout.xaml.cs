@@ -37,7 +37,13 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
                 "ShowViewsChangeControls",
                 typeof(bool),
                 typeof(ToolbarLayout),
-                new PropertyMetadata(true));
+                new PropertyMetadata(true, OnShowViewsChangeControlsChanged));
+
+        // The view switch buttons show only while ShowViewsChangeControls is true.
+        private static void OnShowViewsChangeControlsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ToolbarLayout)d).viewChangeBar.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed;
+        }
 
         public bool ShowViewsChangeControls
         {
