@@ -273,7 +273,7 @@ namespace NorbeTix.UI.Forms
                 {
                     if (!ValidationEngine.IsValid(i))
                     {
-                        issues.Add(new ValidationIssue(this, "Input Not Valid: " + i.InputName, null, BreakLevel.Fatal, "Inputs"));
+                        issues.Add(new ValidationIssue(this, "Input Not Valid: " + i.InputName, null, BreakLevel.Fatal, "FlowInputs"));
                     }
 
                     if (i.InputType == FormCustomRuleInputType.Form && i.FormInputName != null)
@@ -286,7 +286,7 @@ namespace NorbeTix.UI.Forms
                                 otherDD.IsList != dd.IsList ||
                                 otherDD.CanBeNull != dd.CanBeNull)
                             {
-                                issues.Add(new ValidationIssue(this, "Input has declared data that is of different type but same name as other inputs: " + i.InputName, null, BreakLevel.Fatal, "Inputs"));
+                                issues.Add(new ValidationIssue(this, "Input has declared data that is of different type but same name as other inputs: " + i.InputName, null, BreakLevel.Fatal, "FlowInputs"));
                             }
                         }
                         else

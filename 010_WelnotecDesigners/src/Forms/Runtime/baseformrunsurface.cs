@@ -1348,6 +1348,8 @@ namespace Welnotec.Designers.Forms.Runtime
                     if (rules != null)
                     {
                         var formData = this.GetFormData(new string[] { outcomeName }, involvedProducers: null, useAllInputData: true, forRules: true);
+                        // As for the rules run on a change: the postback inputs read the buttons pressed.
+                        formData["___postbackButtons"] = (this.postbackButtonsHistory == null ? new string[0] : this.postbackButtonsHistory.ToArray());
                         var handlers = rules.Select(r => FormRuleHandlerFactory.GetHandler(r)).ToArray();
                         FormRuleHandlerFactory.RunRules(handlers, this.FlowTrackingId, formData);
                         FormRuleHandlerFactory.ProcessRules(handlers, this);

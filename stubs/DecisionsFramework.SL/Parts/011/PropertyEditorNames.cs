@@ -92,7 +92,8 @@ namespace DecisionsFramework.Design.Properties
         public static Dictionary<string, object> DataOfType(Type type)
         {
             Type plain = Nullable.GetUnderlyingType(type) ?? type;
-            if (plain.IsEnum) return new Dictionary<string, object> { { "values", Enum.GetNames(plain) } };
+            // One name a value (an enum's aliases name values it already has), as its values read.
+            if (plain.IsEnum) return new Dictionary<string, object> { { "values", Enum.GetValues(plain).Cast<object>().Distinct().Select(v => v.ToString()).ToArray() } };
             int numeric = Array.IndexOf(NumericTypes, plain);
             if (numeric >= 0) return new Dictionary<string, object> { { "NumericType", numeric } };
             return null;
