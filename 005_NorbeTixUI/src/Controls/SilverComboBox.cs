@@ -583,9 +583,10 @@ namespace NorbeTix.UI.Controls
 
         #region "Editable textbox events"
 
-        protected override void OnKeyDown(KeyEventArgs e)
+        // On WPF the editable text box handles Down and Backspace itself, so they are seen before it.
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            base.OnKeyDown(e);
+            base.OnPreviewKeyDown(e);
 
             // F4 and Down open the list only while no suggestions are showing, so the arrow keys
             // can still move through visible suggestions.

@@ -177,8 +177,9 @@ namespace Welnotec.Components.Page.KnowledgeBase
         {
             // A click on bnOpen is excluded here so that bnOpen_Click can toggle the popup on its
             // own. Without this, the popup would close here and then reopen.
+            // The popup's tree is tested itself: on WPF its visual parents stop at the popup's root.
             if (this.popTree.IsOpen
-                    && !this.popTree.IsInControlTree(e.OriginalSource as UIElement)
+                    && e.OriginalSource != this.tree && !this.tree.IsInControlTree(e.OriginalSource as UIElement)
                     && !this.bnOpen.IsInControlTree(e.OriginalSource as UIElement))
             {
                 this.CloseTree();

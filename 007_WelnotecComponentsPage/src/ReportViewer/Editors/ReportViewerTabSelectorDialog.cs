@@ -133,9 +133,7 @@ namespace Welnotec.Components.Page.ReportViewer.Editors
 			{
 				try
 				{
-					this.isLoading = true;
-					this.FillList();
-
+					// Initialize marked the list loading and shows it, on the UI thread.
 					// build the report view info service client
 					var client = new DecisionsFramework.Design.Report.Service.ReportViewServiceClient();
 					DecisionsFramework.Design.Report.Service.Comunication.ReportViewInfo viewInfo = null;
