@@ -32,7 +32,7 @@ namespace Welnotec.Controls.General
 			// width 400, button 80, label 60 gives 400 − 155 = 245. This is skipped before layout,
 			// while ActualWidth is still 0.
 			if (ActualWidth > 0)
-				lbFileName.MaxWidth = ActualWidth - (bnUpload.ActualWidth + 15 + lbFileLabel.ActualWidth);
+				lbFileName.MaxWidth = Math.Max(0, ActualWidth - (bnUpload.ActualWidth + 15 + lbFileLabel.ActualWidth)); // WPF refuses a negative MaxWidth
 		}
 
 		void OnUploadButtonClick(object sender, System.Windows.RoutedEventArgs e)
@@ -134,7 +134,7 @@ namespace Welnotec.Controls.General
 				// Recomputed here because the label text, and therefore its width, may have just
 				// changed.
 				if (ActualWidth > 0)
-					lbFileName.MaxWidth = ActualWidth - (bnUpload.ActualWidth + 15 + lbFileLabel.ActualWidth);
+					lbFileName.MaxWidth = Math.Max(0, ActualWidth - (bnUpload.ActualWidth + 15 + lbFileLabel.ActualWidth)); // WPF refuses a negative MaxWidth
 
 				// Raised after the label and width are updated, so handlers see the finished
 				// display.

@@ -72,8 +72,7 @@ namespace Welnotec.Core.Dialogs
 
         private void BtPick_OnClick(object sender, RoutedEventArgs e)
         {
-            // Only set by a tree selection; picking a row in the search results previews it but
-            // leaves this value unchanged.
+            // Set by a tree selection or a row picked in the search results.
             string registrationId = this.pickCnt.RegistrationId;
             if (String.IsNullOrWhiteSpace(registrationId))
             {
