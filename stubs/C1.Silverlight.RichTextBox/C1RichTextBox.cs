@@ -2,6 +2,7 @@
 // given, a document tree that follows the HTML plainly (a paragraph of text per block), a selection and the settings;
 // it neither lays out nor draws anything.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -108,11 +109,20 @@ namespace C1.Silverlight.RichTextBox
             return document.ContentStart;
         }
 
+        private bool loadingHtml;
+
         private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1RichTextBox box = (C1RichTextBox)d;
+            if (box.loadingHtml)
+                return;
             if (e.Property == HtmlProperty)
-                box.LoadHtml((string)e.NewValue);
+            {
+                // The plain text follows the HTML (its paragraphs, one a line); one TextChanged is raised.
+                box.loadingHtml = true;
+                box.SetCurrentValue(TextProperty, box.LoadHtml((string)e.NewValue));
+                box.loadingHtml = false;
+            }
             if (box.TextChanged != null)
                 box.TextChanged(box, new C1TextChangedEventArgs());
         }
@@ -120,9 +130,11 @@ namespace C1.Silverlight.RichTextBox
         /// <summary>
         /// Rebuilds the document from the HTML: each block (paragraph, div, heading, list item, table row or
         /// line break) with text becomes a paragraph holding that text; HTML without text leaves no blocks.
+        /// Returns the paragraphs' texts, one a line.
         /// </summary>
-        private void LoadHtml(string html)
+        private string LoadHtml(string html)
         {
+            List<string> texts = new List<string>();
             document.Children.Clear();
             string body = Regex.Replace(html ?? string.Empty, @"<(head|style|script)\b.*?</\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (string block in Regex.Split(body, @"<\s*/?\s*(?:p|div|h[1-6]|li|tr|br)\b[^>]*>", RegexOptions.IgnoreCase))
@@ -133,8 +145,10 @@ namespace C1.Silverlight.RichTextBox
                 C1Paragraph paragraph = new C1Paragraph();
                 paragraph.Inlines.Add(new C1Run { Text = text });
                 document.Blocks.Add(paragraph);
+                texts.Add(text);
             }
             selection = new C1TextRange(document.ContentStart, document.ContentStart);
+            return string.Join(Environment.NewLine, texts);
         }
     }
 

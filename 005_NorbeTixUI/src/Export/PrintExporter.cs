@@ -204,7 +204,7 @@ namespace NorbeTix.UI.Export
         /// container) the exports of its printable components, in order; null when nothing in it
         /// prints.
         /// </summary>
-        internal static ExportElement Export(ISilverFormComponent component, PrintExportContext context)
+        public static ExportElement Export(ISilverFormComponent component, PrintExportContext context)
         {
             if (component is IPrintExport)
                 return ((IPrintExport)component).Export(context);

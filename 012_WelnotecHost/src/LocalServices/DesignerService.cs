@@ -153,9 +153,9 @@ namespace Welnotec.Host.LocalServices
 		public ExportElement PringPageTemplate(IBackgroundWorker worker, PrintExportContext context, string folderId, string templatePageId)
 		{
 			ISilverFormComponent container = LoadContainer(worker, string.Empty, Tuple.Create(templatePageId, folderId));
-			// Containers that do not implement IPrintExport give a null result, but they are still
-			// cleaned up below.
-			ExportElement exportedContent = (container as IPrintExport) == null ? null : ((IPrintExport)container).Export(context);
+			// The template's own export, or (its layout container) its printable components'; a
+			// container with nothing printable gives null, and is still cleaned up below.
+			ExportElement exportedContent = PrintExporter<object>.Export(container, context);
 			// LoadContainer opened an ExportHtmlLayer to host the surface, and that layer must be
 			// closed, or it stays open after the export.
 			if (container != null)

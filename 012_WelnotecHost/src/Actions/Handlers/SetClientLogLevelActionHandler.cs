@@ -26,7 +26,8 @@ namespace Welnotec.Host.Actions.Handlers
             if (DecisionsFramework.Log.GetErrorEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Error));
             if (DecisionsFramework.Log.GetFatalEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Fatal));
             if (DecisionsFramework.Log.GetInfoEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Info));
-            if (DecisionsFramework.Log.GetWarnEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Warn));
+            // "Warn" itself: the value is also named Warning, which GetName may give.
+            if (DecisionsFramework.Log.GetWarnEnabled()) listbox.SelectedItems.Add("Warn");
             
             dialog.SetupDialog("Enable/Disable Client Log Levels", "Enable/Disable", "Ok", listbox);
             dialog.Closed += (a, b) =>
