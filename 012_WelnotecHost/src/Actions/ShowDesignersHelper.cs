@@ -271,7 +271,7 @@ namespace Welnotec.Host.Actions
 				return;
 			}
 
-			FlowInputsHelper.GatherFlowInputs(false, null, flowId, (succeed, editingContext) =>
+			FlowInputsHelper.GatherFlowInputs(false, "Run", flowId, (succeed, editingContext) =>
 			{
 				if (!succeed)
 					return;

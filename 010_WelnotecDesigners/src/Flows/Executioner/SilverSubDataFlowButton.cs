@@ -193,7 +193,8 @@ namespace Welnotec.Designers.Flows.Executioner
                 // Without a lookup handler the lists are left as they are.
                 if (getFlow == null) return;
 
-                getFlow(registration =>
+                // The lookup answers on a worker; the component (and the designer hearing it) changes on the UI thread.
+                getFlow(registration => SilverDispatcher.Send(() =>
                 {
 
                     DataDescription[] inputData = null;
@@ -240,7 +241,7 @@ namespace Welnotec.Designers.Flows.Executioner
                                     FormDataName = String.Format("Flow: {0}", dd.Name)
                                 };
                         }).ToArray();
-                });
+                }));
             }
         }
 
