@@ -766,7 +766,7 @@ namespace Welnotec.Core
             if (context != null)
             {
                 worker.ShowMessage("Initializing Page.");
-                SilverDispatcher.StartSafeThread(delegate()
+                SilverDispatcher.StartThread(delegate()
                     {
                         context.Initialize(worker);
                     });

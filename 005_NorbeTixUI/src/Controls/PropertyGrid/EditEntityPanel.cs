@@ -59,6 +59,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 
 		private void OnButtonApplyClick(object sender, RoutedEventArgs e) {
 			if (editor.Context != null) editor.Context.Submit();
+			// The applied values are announced as a change, which the hosts reload on.
+			if (this.Changed != null) this.Changed(this, EventArgs.Empty);
 		}
 
 		private void OnButtonCloseClick(object sender, RoutedEventArgs e) {

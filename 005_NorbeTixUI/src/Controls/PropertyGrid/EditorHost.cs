@@ -96,7 +96,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				if (contextEditor.DialogResult != null)
 					return;
 				if (dialog.IsConfirmed)
+				{
 					contextEditor.EndEdit(true);
+					// An edit that refused to commit (its issues were shown) is not taken.
+					if (contextEditor.DialogResult == null)
+						editor.ContextPopupClosed(false, contextEditor.Context);
+				}
 				else
 					editor.ContextPopupClosed(false, contextEditor.Context);
 			};

@@ -1,6 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): named in-process message
 // buses. A message sent on a bus passes its converters, then goes to each listener whose type it is, on
-// the thread the listener asked for (a background listener's fault is logged and shown, as StartSafeThread does).
+// the thread the listener asked for (a background listener's fault reaches the application's UnhandledException, as
+// StartThread's do).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -194,7 +195,7 @@ namespace DecisionsFramework.Utilities.Messaging
                         listener.Callback(message);
                         break;
                     default:
-                        SilverDispatcher.StartSafeThread(() => listener.Callback(message));
+                        SilverDispatcher.StartThread(() => listener.Callback(message));
                         break;
                 }
             }
