@@ -131,6 +131,7 @@ namespace NorbeTix.UI.Controls.Charting
                 };
                 ContextMenuView contextMenuView = new ContextMenuView(contextMenuItems);
                 contextMenuView.AutoHideMenu = true;
+                contextMenuView.AutoCloseMenu = true; // a picked item closes the menu, as the pie chart's
                 contextMenuView.ShowAtRight(counter);
             }
             else
