@@ -133,14 +133,14 @@ namespace NorbeTix.UI.Controls
 			if (this.textBox != null)
 			{
 				this.textBox.TextChanged -= this.OnTextChanged;
-				this.textBox.KeyDown -= this.OnTextBoxKeyDown;
+				this.textBox.PreviewKeyDown -= this.OnTextBoxKeyDown;
 			}
 			this.textBox = textBox;
 			this.verticalOffset = verticalOffset;
 			if (this.textBox != null && listenToText)
 			{
 				this.textBox.TextChanged += this.OnTextChanged;
-				this.textBox.KeyDown += this.OnTextBoxKeyDown;
+				this.textBox.PreviewKeyDown += this.OnTextBoxKeyDown; // before WPF's text box handles the arrows
 			}
 		}
 

@@ -148,7 +148,7 @@ namespace Welnotec.Components.Page.ReportViewer
             chartSource = new ChartSource(reportContextInfo.ReportViewContext.ReportAggregationData);
 
             if (reportSelector != null)
-                reportSelector.RefreshSelection(reportContextInfo.ReportViewContext.ReportId, reportContextInfo.ReportViewContext.ReportName, false);
+                reportSelector.RefreshSelection(reportContextInfo.ReportViewContext.ReportId, reportContextInfo.ReportViewContext.ReportName, reportContextInfo.IsSnapshot);
 
             // A cells view without a cells template drops to the grid, but only when ReportViews
             // allows the grid; otherwise the cells view stays selected.

@@ -12,11 +12,12 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 		}
 
 		/// <summary>
-		/// Only this overload subscribes to the editor's events; a panel made with the
-		/// parameterless constructor never raises Closed or Changed. A null or empty id leaves the
-		/// context builder unset.
+		/// Only this overload subscribes to the editor's events and shows Apply and Close; a panel
+		/// made with the parameterless constructor (a layout's placeholder) never raises Closed or
+		/// Changed. A null or empty id leaves the context builder unset.
 		/// </summary>
 		public EditEntityPanel(string contextId) : this() {
+			this.buttons.Visibility = Visibility.Visible;
 			this.editor.EditComplete += this.OnEditorEditComplete;
 			this.editor.EditedContextGotDirty += this.OnEditorContextGotDirty;
 			if (!String.IsNullOrEmpty(contextId)) this.ContextID = contextId;
@@ -43,6 +44,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 		}
 
 		private void OnEditorContextGotDirty(object sender, EventArgs e) {
+			if (this.applying) return;
 			if (this.Changed != null) this.Changed(this, EventArgs.Empty);
 		}
 
@@ -57,9 +59,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 			}
 		}
 
+		private bool applying;
+
 		private void OnButtonApplyClick(object sender, RoutedEventArgs e) {
+			// The values the editors push while submitting are announced once, after the submit,
+			// as the change the hosts reload on.
+			this.applying = true;
 			if (editor.Context != null) editor.Context.Submit();
-			// The applied values are announced as a change, which the hosts reload on.
+			this.applying = false;
 			if (this.Changed != null) this.Changed(this, EventArgs.Empty);
 		}
 

@@ -21,7 +21,7 @@ namespace Welnotec.Host.Actions.Handlers
             // is case-sensitive.
             listbox.ItemsSource = new [] { "Fatal", "Error", "Debug", "Warn", "Info" };
 
-            // The checks use the enum names, so they line up with the list items above.
+            // The checks use the list items' names (the enum names).
             if (DecisionsFramework.Log.GetDebugEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Debug));
             if (DecisionsFramework.Log.GetErrorEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Error));
             if (DecisionsFramework.Log.GetFatalEnabled()) listbox.SelectedItems.Add(Enum.GetName(typeof(DecisionsFramework.LogSeverity), DecisionsFramework.LogSeverity.Fatal));
