@@ -272,13 +272,24 @@ namespace DecisionsFramework.Design.Properties.Internal
     {
         private readonly IContextProvider context;
         private readonly string[] path;
-        private readonly ContextPropertyNode node;
+        private ContextPropertyNode node;
 
         public WrapperPropertyGenerator(IContextProvider context, string[] path, ContextPropertyNode node)
         {
             this.context = context;
             this.path = path;
             this.node = node;
+            context.NodeChanged += OnContextNodeChanged;
+        }
+
+        /// <summary>A change of the wrapped property (e.g. a list's new labels) is a change of this one.</summary>
+        private void OnContextNodeChanged(IContextProvider sender, ContextProviderEventArgs args)
+        {
+            if (args.EventType != ContextProviderEventType.NodeChanged || args.Path == null || !args.Path.SequenceEqual(path) || Parent == null)
+                return;
+            if (args.Node is ContextPropertyNode)
+                node = (ContextPropertyNode)args.Node;
+            RaiseChanged(ContextProviderEventType.NodeChanged, GetPath(), args.Node);
         }
 
         public override string Name
