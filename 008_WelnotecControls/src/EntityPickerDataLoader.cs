@@ -59,17 +59,24 @@ namespace Welnotec.Controls
                 // returns null, the next read tries again.
                 if (rootFolder == null)
                 {
-                    // When no explicit root id is given, the system folder's id is stored into
-                    // settings, so later reads and IsNeedToPickBlindly use it.
-                    if (settings.UseSystemFolderAsRoot && String.IsNullOrEmpty(settings.RootFolderId))
-						settings.RootFolderId = NorbeTix.UI.SilverServices.FolderService.GetSystemFolderID(
-							UserContext, settings.RootSystemFolder);
+                    this.ResolveSystemRootFolderId();
 
                     if (!String.IsNullOrEmpty(settings.RootFolderId))
                         this.rootFolder = FetchFolder(settings.RootFolderId);
                 }
                 return this.rootFolder;
             }
+        }
+
+        /// <summary>
+        /// When no explicit root id is given, the system folder's id is stored into settings, so
+        /// later reads of RootFolder and IsNeedToPickBlindly use it.
+        /// </summary>
+        private void ResolveSystemRootFolderId()
+        {
+            if (settings.UseSystemFolderAsRoot && String.IsNullOrEmpty(settings.RootFolderId))
+                settings.RootFolderId = NorbeTix.UI.SilverServices.FolderService.GetSystemFolderID(
+                    UserContext, settings.RootSystemFolder);
         }
 
         private FolderForTree currentFolder;
@@ -338,11 +345,8 @@ namespace Welnotec.Controls
 
 		internal bool IsNeedToPickBlindly()
 		{
-			// A system folder root is resolved to its id here as RootFolder does, so the answer does
-			// not depend on RootFolder having been read first.
-			if (this.Settings.UseSystemFolderAsRoot && String.IsNullOrEmpty(this.Settings.RootFolderId))
-				this.Settings.RootFolderId = NorbeTix.UI.SilverServices.FolderService.GetSystemFolderID(
-					UserContext, this.Settings.RootSystemFolder);
+			// The answer does not depend on RootFolder having been read first.
+			this.ResolveSystemRootFolderId();
 
 			// Without a root folder id, blind picking is never used. This check runs before the
 			// cache, so the server is not called in that case.

@@ -407,18 +407,7 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                // The popup is built on the UI thread; this runs on a worker thread.
-                SilverDispatcher.Send(() =>
-                {
-                    SilverErrorPopup messageBox = new SilverErrorPopup();
-
-                    messageBox.HasCloseButton = true;
-                    messageBox.Title = "Flow Error";
-                    messageBox.Description = "Error while Executing the Flow";
-                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
-
-                    messageBox.Show();
-                });
+                ShowFlowError("Flow Error", "Error while Executing the Flow", ex);
             }
         }
 
@@ -529,17 +518,7 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                SilverDispatcher.Send(() =>
-                {
-                    SilverErrorPopup messageBox = new SilverErrorPopup();
-
-                    messageBox.HasCloseButton = true;
-                    messageBox.Title = "Flow Pause Error";
-                    messageBox.Description = "Error while Flow is Paused";
-                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
-
-                    messageBox.Show();
-                });
+                ShowFlowError("Flow Pause Error", "Error while Flow is Paused", ex);
             }
         }
 
@@ -554,17 +533,7 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                SilverDispatcher.Send(() =>
-                {
-                    SilverErrorPopup messageBox = new SilverErrorPopup();
-
-                    messageBox.HasCloseButton = true;
-                    messageBox.Title = "Flow Resume Error";
-                    messageBox.Description = "Error when Flow is Resumed";
-                    messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
-
-                    messageBox.Show();
-                });
+                ShowFlowError("Flow Resume Error", "Error when Flow is Resumed", ex);
             }
         }
 
@@ -590,17 +559,7 @@ namespace Welnotec.Designers.Flows
             {
                 if (displayErrors)
                 {
-                        SilverDispatcher.Send(() =>
-                    {
-                        SilverErrorPopup messageBox = new SilverErrorPopup();
-
-                        messageBox.HasCloseButton = true;
-                        messageBox.Title = "Flow Debugging Error";
-                        messageBox.Description = "Error while Stopping the Flow Debugging";
-                        messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
-
-                        messageBox.Show();
-                    });
+                    ShowFlowError("Flow Debugging Error", "Error while Stopping the Flow Debugging", ex);
                 }
                 NorbeTix.UI.Logging.Extenders.LogFatal(ex);
             }
@@ -1365,13 +1324,22 @@ namespace Welnotec.Designers.Flows
             if (isFatal && sessions != null && sessions.Contains(session)) // if the fault was fatal, close the session all together
                 sessions.Remove(session);
 
-                    SilverDispatcher.Send(() =>
+            ShowFlowError("Error running flow", string.Format("An error occured while debugging flow {0}", string.IsNullOrEmpty(flowId) ? string.Empty : flowId), ex);
+        }
+
+        /// <summary>
+        /// Shows a flow error with the exception's message and stack; the popup is built on the UI
+        /// thread (the callers run on worker threads).
+        /// </summary>
+        private static void ShowFlowError(string title, string description, Exception ex)
+        {
+            SilverDispatcher.Send(() =>
             {
                 SilverErrorPopup messageBox = new SilverErrorPopup();
 
                 messageBox.HasCloseButton = true;
-                messageBox.Title = "Error running flow";
-                messageBox.Description = string.Format("An error occured while debugging flow {0}", string.IsNullOrEmpty(flowId) ? string.Empty : flowId);
+                messageBox.Title = title;
+                messageBox.Description = description;
                 messageBox.Content = string.Format("{0}\n{1}", ex.Message, ex.StackTrace);
 
                 messageBox.Show();

@@ -278,20 +278,24 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                // On failure, all controls and the caption are restored (on the UI thread) so the
-                // user can retry or close.
-                SilverDispatcher.Send(() =>
-                {
-                    this.SaveAndRunButton.IsEnabled = true;
-                    this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
-                    this.SaveAndRunButton.Tag = null;
-                    this.RunButton.IsEnabled = true;
-                    this.CloseButton.IsEnabled = true;
-                    this.CanClose = true;
-                });
+                SilverDispatcher.Send(this.RestoreAfterFailedSave);
 
                 SilverErrorPopup.ShowExeption("Error saving input data.", ex);
             }
+        }
+
+        /// <summary>
+        /// After a failed save, all controls and the caption are restored so the user can retry or
+        /// close (on the UI thread; the saves run on a worker).
+        /// </summary>
+        private void RestoreAfterFailedSave()
+        {
+            this.SaveAndRunButton.IsEnabled = true;
+            this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
+            this.SaveAndRunButton.Tag = null;
+            this.RunButton.IsEnabled = true;
+            this.CloseButton.IsEnabled = true;
+            this.CanClose = true;
         }
 
         protected virtual void AddData(string name, string flowId)
@@ -306,15 +310,7 @@ namespace Welnotec.Designers.Flows
             }
             catch (Exception ex)
             {
-                SilverDispatcher.Send(() =>
-                {
-                    this.SaveAndRunButton.IsEnabled = true;
-                    this.SaveAndRunButton.Content = ((this.SaveAndRunButton.Tag ?? String.Empty)).ToString();
-                    this.SaveAndRunButton.Tag = null;
-                    this.RunButton.IsEnabled = true; 
-                    this.CloseButton.IsEnabled = true;
-                    this.CanClose = true;
-                });
+                SilverDispatcher.Send(this.RestoreAfterFailedSave);
 
                 SilverErrorPopup.ShowExeption("Error saving input data.", ex);
             }
