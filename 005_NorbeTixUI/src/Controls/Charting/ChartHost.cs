@@ -127,14 +127,13 @@ namespace NorbeTix.UI.Controls.Charting
 		}
 
 		/// <summary>
-		/// Feeds the chart the report's total (a single value) and draws it.
+		/// Feeds the chart the report's total (a single value).
 		/// </summary>
 		public void Setup(int totalRows)
 		{
 			IChartSingleSeries single = this.chart as IChartSingleSeries;
 			if (single != null)
 				single.DataSource = new List<AggregatedDataItem> { new AggregatedDataItem("Total", totalRows, false) };
-			this.DrawChart();
 		}
 
 		/// <summary>
@@ -148,8 +147,7 @@ namespace NorbeTix.UI.Controls.Charting
 
 		/// <summary>
 		/// As Setup(source), reading only the given series (all when null), with defaultSeries
-		/// (the source's first when null) for a single series chart. Starts again at the top level,
-		/// and draws it (the report designer's chart tabs draw nothing else).
+		/// (the source's first when null) for a single series chart. Starts again at the top level.
 		/// </summary>
 		public void Setup(ChartSource source, IEnumerable<string> seriesNames, string defaultSeries)
 		{
@@ -158,7 +156,6 @@ namespace NorbeTix.UI.Controls.Charting
 			this.defaultSeries = defaultSeries;
 			this.path.Clear();
 			this.SetupLevel();
-			this.DrawChart();
 		}
 
 		/// <summary>

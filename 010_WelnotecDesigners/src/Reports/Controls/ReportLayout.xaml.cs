@@ -374,6 +374,7 @@ namespace Welnotec.Designers.Reports.Controls
                 {
                     tab.Chart.Setup( this.chartSource );
                 }
+                tab.Chart.DrawChart(); // fed charts are drawn, as the viewer's are
                 tab.RemoveChartClick += this.OnRemoveChartClick;
             }
             
@@ -977,6 +978,7 @@ namespace Welnotec.Designers.Reports.Controls
             {
                 designerChartTabItem.Chart.Setup( this.chartSource );
             }
+            designerChartTabItem.Chart.DrawChart();
         }
 
         #region Data source filter
