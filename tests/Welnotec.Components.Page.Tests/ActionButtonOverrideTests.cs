@@ -1,6 +1,9 @@
 using DecisionsFramework.ServiceLayer.Actions;
 using Xunit;
 
+// Mono 6.8 at times crashes (SIGSEGV) when test classes load this part's types on parallel threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Welnotec.Components.Page.Tests
 {
     public class ActionButtonOverrideTests
