@@ -1,6 +1,6 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): a context provider whose
 // nodes come from a tree of generators (category generators holding property generators). Adding or
-// removing a generator raises NodeAdded/NodeRemoved on the provider.
+// removing a generator raises NodeAdded/NodeRemoved on the provider; Submit also commits the wrapped contexts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,10 +113,21 @@ namespace DecisionsFramework.Design.Properties
             return FindProperty(path).CreateContextForProperty(index);
         }
 
+        /// <summary>Lets the editors push their values, then commits the contexts its wrapper generators edit.</summary>
         public void Submit()
         {
             ContextProviderSubmitHandler handler = BeforeSubmit;
             if (handler != null) handler(this);
+            foreach (IContextProvider context in Wrapped(RootGenerator).Distinct())
+                context.Submit();
+        }
+
+        private static IEnumerable<IContextProvider> Wrapped(ContextGenerator generator)
+        {
+            WrapperPropertyGenerator wrapper = generator as WrapperPropertyGenerator;
+            if (wrapper != null)
+                return new[] { wrapper.Context };
+            return generator == null ? new IContextProvider[0] : generator.Children.SelectMany(Wrapped);
         }
 
         private ContextGenerator Find(string[] path)
@@ -301,6 +312,8 @@ namespace DecisionsFramework.Design.Properties.Internal
         {
             get { return node; }
         }
+
+        internal IContextProvider Context { get { return context; } }
 
         public override object GetValue() { return context.GetValue(path); }
         public override void SetValue(object value) { context.SetValue(path, value); }
