@@ -244,6 +244,8 @@ namespace Welnotec.Components.Page
 				// The box is fed only from TextChanged here, so it ignores the text box's own
 				// events.
 				suggestionBox.IgnoreTextBoxEvents = true;
+				// The server's matches (by description too) are shown as they come.
+				suggestionBox.FilterSuggestions = false;
 				txtTextToSearch.SetValue(SilverSuggestionBox.AttachedSuggestionBoxProperty, suggestionBox);
 			}
 

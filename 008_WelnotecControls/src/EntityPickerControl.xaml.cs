@@ -211,6 +211,7 @@ namespace Welnotec.Controls
 			}
 
 			int number = ++this.searchNumber;
+			this.tree.SelectedNode = null;
 			this.SetPickedItem(null);
 			this.tree.Visibility = Visibility.Collapsed;
 			this.lstSearchResults.ItemsSource = null;

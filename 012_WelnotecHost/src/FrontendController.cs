@@ -368,7 +368,8 @@ namespace Welnotec.Host
             EntityTypeInfo[] types = (search.EntityType ?? new string[0]).Select(t => new EntityTypeInfo { EntityTypeName = t }).ToArray();
             SilverDispatcher.StartSafeThread(() =>
             {
-                EntityHeaderData[] found = SilverServices.FolderService.SearchEntitiesWithFilters(SilverServices.Context, types, folderId, search.TextToSearch ?? string.Empty, search.Tags ?? new string[0]) ?? new EntityHeaderData[0];
+                EntityHeaderData[] found = SilverServices.CommonActionService.SearchEntities(SilverServices.Context, search.TextToSearch ?? string.Empty, types, !search.SearchInCurrentFolderOnly, false, null, null, false, !search.ExcludeHidden, null, null, search.Tags, folderId,
+                    search.SearchInCurrentFolderOnly ? DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.FolderSearchType.Current : DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.FolderSearchType.Down) ?? new EntityHeaderData[0];
                 view.FolderBrowser.LoadEntitiesAsync(search.Filter(found, AccountService.Instance.Account == null ? null : AccountService.Instance.Account.AccountID).ToArray());
             });
         }

@@ -548,6 +548,22 @@ namespace Welnotec.ThemeTester
 			if (null == this.menuView)
 				return;
 
+			// A hidden menu is disposed and can't be shown again: a new one takes its settings.
+			if (this.menuView.IsHidden)
+			{
+				ContextMenuView old = this.menuView;
+				this.CreateContextMenu();
+				this.menuView.HasLeftConnector = old.HasLeftConnector;
+				this.menuView.HasRightConnector = old.HasRightConnector;
+				this.menuView.HasTopConnector = old.HasTopConnector;
+				this.menuView.HasBottomConnector = old.HasBottomConnector;
+				this.menuView.HasCloseButton = old.HasCloseButton;
+				this.menuView.HasIcons = old.HasIcons;
+				this.menuView.HasTitle = old.HasTitle;
+				this.menuView.AutoHideMenu = old.AutoHideMenu;
+				this.menuView.Highlighted = old.Highlighted;
+			}
+
 			this.menuView.HorizontalAlignment = hAlign;
 			this.menuView.VerticalAlignment = vAlign;
 			this.menuView.StickTo = stick;

@@ -564,6 +564,9 @@ namespace Welnotec.Components.Page.KnowledgeBase
             GlobalPoint popupLocation = GlobalRelativePoint.Create(senderButton, -275, -5);
             Point childPopupLocation = popupLocation.GetPoint(Application.Current.RootVisual);
 
+            // On WPF a popup is placed against its target (else the screen): the root visual, as in Silverlight.
+            searchPopup.Placement = PlacementMode.Relative;
+            searchPopup.PlacementTarget = Application.Current.RootVisual;
             searchPopup.HorizontalOffset = childPopupLocation.X;
             searchPopup.VerticalOffset = childPopupLocation.Y;
             searchPopup.Child = this.searchPanel;
@@ -618,6 +621,8 @@ namespace Welnotec.Components.Page.KnowledgeBase
             GlobalPoint popupLocation = GlobalRelativePoint.Create(senderButton, -363, -138);
             Point childPopupLocation = popupLocation.GetPoint(Application.Current.RootVisual);
 
+            this.filterPopUp.Placement = PlacementMode.Relative;
+            this.filterPopUp.PlacementTarget = Application.Current.RootVisual;
             this.filterPopUp.HorizontalOffset = childPopupLocation.X;
             this.filterPopUp.VerticalOffset = childPopupLocation.Y;
             // The handler listens for mouse-up with handledEventsToo set to true. A click anywhere

@@ -203,7 +203,17 @@ namespace Welnotec.Editors.Controls
                 return;
             CreateElementDialog create = new CreateElementDialog(folderId, ElementRegistrationTypes[0], contextId =>
             {
-                string newId = SilverServices.ConfigSerivce.CreateElementRegistrationFromContext(SilverServices.Context, contextId);
+                string newId;
+                try
+                {
+                    newId = SilverServices.ConfigSerivce.CreateElementRegistrationFromContext(SilverServices.Context, contextId);
+                }
+                catch (Exception ex)
+                {
+                    // As the create handlers do: the error is shown and the dialog stays open for another try.
+                    SilverErrorPopup.ShowExeption("Create", ex);
+                    return false;
+                }
                 SilverDispatcher.Send(() =>
                 {
                     elementId = newId;
