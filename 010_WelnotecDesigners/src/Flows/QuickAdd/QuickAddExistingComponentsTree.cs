@@ -41,7 +41,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
             
             // Nodes are matched by FlowStepId and compared by Label, so a rename counts as Changed
             // rather than as a removal plus an addition.
-            var differences = ArrayUtilities.GetDifferences(this.nodes, newNodes, (a, b) => a.FlowStepId == b.FlowStepId, (a, b) => a.Label == b.Label);
+            var differences = ArrayUtilities.GetDifferences(this.nodes, newNodes, (a, b) => a.FlowStepId == b.FlowStepId, (a, b) => a.Label != b.Label);
             foreach (Difference<QuickAddExistingComponentLeafNode> diff in differences)
             {
                 if (diff.Type == DifferenceType.Added)

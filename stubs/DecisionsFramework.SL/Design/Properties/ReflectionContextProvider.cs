@@ -88,10 +88,12 @@ namespace DecisionsFramework.Design.Properties
             return nodes.ToArray();
         }
 
-        /// <summary>An enum value is handed out by name (the drop-down of names edits it).</summary>
+        /// <summary>An enum value (or list of them) is handed out by name (the drop-down or check list of names edits it).</summary>
         public object GetValue(string[] path)
         {
             object value = GetProperty(path).GetValue(Target, null);
+            if (value is Array && value.GetType().GetElementType().IsEnum)
+                return ((Array)value).Cast<object>().Select(v => v.ToString()).ToArray();
             return value is Enum ? value.ToString() : value;
         }
 
@@ -100,18 +102,25 @@ namespace DecisionsFramework.Design.Properties
             PropertyInfo property = GetProperty(path);
             Type enumType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
             if (value is string && enumType.IsEnum) value = Enum.Parse(enumType, (string)value);
+            if (value is string[] && property.PropertyType.IsArray && property.PropertyType.GetElementType().IsEnum)
+            {
+                string[] names = (string[])value;
+                Array values = Array.CreateInstance(property.PropertyType.GetElementType(), names.Length);
+                for (int i = 0; i < names.Length; i++) values.SetValue(Enum.Parse(values.GetType().GetElementType(), names[i]), i);
+                value = values;
+            }
             setting = property.Name;
             try { property.SetValue(Target, value, null); }
             finally { setting = null; }
             Refresh(path);
         }
 
+        /// <summary>The issues of the property: its rules ([RequiredProperty], ...) and those the object reports itself.</summary>
         public ValidationIssue[] GetInvalidReasons(string[] path)
         {
-            IValidationSource source = Target as IValidationSource;
-            if (source == null || path == null || path.Length == 0) return new ValidationIssue[0];
+            if (Target == null || path == null || path.Length == 0) return new ValidationIssue[0];
             string name = path[path.Length - 1];
-            return (source.GetValidationIssues() ?? new ValidationIssue[0]).Where(i => i != null && i.PropertyName == name).ToArray();
+            return ValidationEngine.RunRulesOnObject(Target).Where(i => i.PropertyName == name).ToArray();
         }
 
         public object GetEditorConfigurationValue(string[] path, string key)
@@ -294,6 +303,8 @@ namespace DecisionsFramework.Design.Properties
                 if (ReadOther(hidden.PropertyName) is bool && (bool)ReadOther(hidden.PropertyName) == hidden.HideWhenValue) return true;
             foreach (PropertyHiddenByValueAttribute hidden in Attribute.GetCustomAttributes(property, typeof(PropertyHiddenByValueAttribute)))
                 if (object.Equals(ReadOther(hidden.PropertyName), hidden.Value) == hidden.HiddenWhenEqual) return true;
+            foreach (PropertyHiddenByValueComparableAttribute hidden in Attribute.GetCustomAttributes(property, typeof(PropertyHiddenByValueComparableAttribute)))
+                if (object.Equals(ReadOther(hidden.PropertyName), hidden.Value)) return true;
             return false;
         }
 

@@ -8,10 +8,11 @@ namespace DecisionsFramework.Design.Properties
 {
     public partial class SelectStringEditorAttribute
     {
-        /// <summary>The values offered for the member of the target.</summary>
+        /// <summary>The values offered for the member of the target, sorted unless SortValues is off.</summary>
         public string[] GetSelectableValues(object target, MemberInformation member)
         {
-            return GetValues(target, member) ?? new string[0];
+            string[] values = GetValues(target, member) ?? new string[0];
+            return SortValues ? values.OrderBy(v => v, System.StringComparer.CurrentCulture).ToArray() : values;
         }
 
         protected virtual string[] GetValues(object target, MemberInformation member)

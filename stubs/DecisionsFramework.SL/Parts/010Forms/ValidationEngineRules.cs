@@ -1,9 +1,10 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): the issues of an object's
 // rules, as the form designer shows them beside each component: an [EmptyStringRule] property left empty on a
-// class marked [ValidationRules], and the issues the object reports itself (IValidationSource).
+// class marked [ValidationRules], a [RequiredProperty] left empty, and the issues the object reports itself (IValidationSource).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using DecisionsFramework.Design.Properties;
 using DecisionsFramework.Utilities.validation.Rules;
 
 namespace DecisionsFramework
@@ -23,6 +24,14 @@ namespace DecisionsFramework
                     if (rule != null && property.GetIndexParameters().Length == 0 && string.IsNullOrEmpty(property.GetValue(target, null) as string))
                         issues.Add(new ValidationIssue(target, rule.Message ?? string.Format("{0} must not be empty", property.Name), null, rule.BreakLevel, property.Name));
                 }
+
+            foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                RequiredPropertyAttribute required = (RequiredPropertyAttribute)Attribute.GetCustomAttribute(property, typeof(RequiredPropertyAttribute));
+                object value = required != null && property.GetIndexParameters().Length == 0 ? property.GetValue(target, null) : string.Empty;
+                if (value == null || "".Equals(value))
+                    issues.Add(new ValidationIssue(target, required.Message, null, BreakLevel.Fatal, property.Name));
+            }
 
             IValidationSource source = target as IValidationSource;
             if (source != null)

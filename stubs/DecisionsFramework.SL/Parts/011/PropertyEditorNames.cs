@@ -2,8 +2,8 @@
 // property grid creates for a property, and the editor data handed to it. An editor attribute that names its
 // class (PropertyEditorAttribute and its kinds) wins; the framework's marker attributes map to the editor
 // names the client registers (EditorFactory's "default:..." names or Welnotec.Editors classes); a [StringList]
-// property is checked from the list its source property holds; a property without one gets the editor of its
-// type. The data is what the client editors read by key ("values", "NumericType", "Height",
+// property is checked from the list its source property holds, an [EnumList] one from its enum's names; a
+// property without one gets the editor of its type. The data is what the client editors read by key ("values", "NumericType", "Height",
 // "canAdd"/"canDelete"/"canMove"/"canEdit"/"sortOrder").
 using System;
 using System.Collections;
@@ -25,7 +25,7 @@ namespace DecisionsFramework.Design.Properties
         {
             var named = (PropertyEditorAttribute)Attribute.GetCustomAttribute(property, typeof(PropertyEditorAttribute));
             if (named != null && !string.IsNullOrEmpty(named.EditorClassName)) return named.EditorClassName;
-            if (Attribute.IsDefined(property, typeof(Attributes.StringListAttribute))) return "default:checklist";
+            if (Attribute.IsDefined(property, typeof(Attributes.StringListAttribute)) || Attribute.IsDefined(property, typeof(Attributes.EnumListAttribute))) return "default:checklist";
             if (Attribute.IsDefined(property, typeof(ReadonlyEditorAttribute))) return "default:readonly";
             if (Attribute.IsDefined(property, typeof(BooleanEditorAttribute))) return "default:check";
             if (Attribute.IsDefined(property, typeof(NumericEditorAttribute))) return "default:digits";
@@ -76,6 +76,12 @@ namespace DecisionsFramework.Design.Properties
             var stringList = (Attributes.StringListAttribute)Attribute.GetCustomAttribute(property, typeof(Attributes.StringListAttribute));
             if (stringList != null)
                 return new Dictionary<string, object> { { "values", target.GetType().GetProperty(stringList.SourcePropertyName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target, null) } };
+            var enumList = (Attributes.EnumListAttribute)Attribute.GetCustomAttribute(property, typeof(Attributes.EnumListAttribute));
+            if (enumList != null)
+            {
+                string[] names = Enum.GetNames(enumList.EnumType);
+                return new Dictionary<string, object> { { "values", enumList.Sort ? names.OrderBy(n => n).ToArray() : names } };
+            }
             var select = (SelectStringEditorAttribute)Attribute.GetCustomAttribute(property, typeof(SelectStringEditorAttribute));
             if (select != null) return new Dictionary<string, object> { { "values", select.GetSelectableValues(target, member) } };
             var options = (EditableDropDownEditorAttribute)Attribute.GetCustomAttribute(property, typeof(EditableDropDownEditorAttribute));

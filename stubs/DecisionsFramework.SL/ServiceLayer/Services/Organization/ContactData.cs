@@ -72,7 +72,9 @@ namespace DecisionsFramework.ServiceLayer.Services.Organization
 
     public enum InstantMessengerNetwork
     {
-        Other
+        Other,
+        MSN,
+        GoogleTalk
     }
 
     public partial class InstantMessengerAddress : AbstractContactEntity

@@ -11,6 +11,8 @@ namespace DecisionsFramework.Design.Report.Matrix.IntersectionTemplate
 
     public enum TemplateVerticalAlignment
     {
-        Top
+        Top,
+        Center,
+        Bottom
     }
 }
