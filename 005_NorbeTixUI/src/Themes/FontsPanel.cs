@@ -41,7 +41,7 @@ namespace NorbeTix.UI.Themes
 		{
 			box.Margin = new Thickness(2);
 			box.Width = 200;
-			box.SetBinding(TextBox.TextProperty, new Binding(path) { Mode = BindingMode.TwoWay });
+			box.SetBinding(TextBox.TextProperty, new Binding(path) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
 			StackPanel row = new StackPanel { Orientation = Orientation.Horizontal };
 			row.Children.Add(new TextBlock { Text = label, Width = 60, VerticalAlignment = VerticalAlignment.Center });
 			row.Children.Add(box);

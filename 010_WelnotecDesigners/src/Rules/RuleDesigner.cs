@@ -198,6 +198,8 @@ namespace Welnotec.Designers.Rules
 			this.validationWatcher = new ValidationWatcher();
 			this.InitializeModels(worker, true);
 			this.ValidationNotificationBusId = this.validationWatcher.NotificationBusId;
+			// The steps' issues were published before the messages list listened: publish them again.
+			this.validationWatcher.RefreshValidation();
 		}
 
 		public override void Dispose(bool disposing)

@@ -34,7 +34,9 @@ namespace Welnotec.Designers.Rules.Containers {
 			this.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 			this.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-			this.SetBinding(VisibilityProperty, new Binding("IsVisible") {
+			// This class's IsVisible, not WPF's UIElement.IsVisible that the name alone finds first.
+			this.SetBinding(VisibilityProperty, new Binding {
+				Path = new PropertyPath("(0)", typeof(ActionsContainerBase).GetProperty("IsVisible", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly)),
 				Source = this,
 				Converter = new BooleanToVisibilityConverter()
 			});
