@@ -85,7 +85,8 @@ namespace DecisionsFramework.Design.Properties
                     ? (ContextNode)CreatePropertyNode(GetProperty(full))
                     : new ContextCategoryNode { Name = name, DisplayName = name, Index = GetCategoryIndex(full.Take(path.Length + 1).ToArray()) });
             }
-            return nodes.ToArray();
+            // In the order the classifications give (properties by Order, categories by Index).
+            return nodes.OrderBy(n => n is ContextPropertyNode ? ((ContextPropertyNode)n).Order : n.Index).ToArray();
         }
 
         /// <summary>An enum value (or list of them) is handed out by name (the drop-down or check list of names edits it).</summary>
