@@ -487,6 +487,9 @@ namespace Welnotec.Components {
         public DataContentBase(Size defaultSize) :
             base(defaultSize)
         {
+            // As in Silverlight, the focus leaving the inner control is the component's focus loss (WPF calls
+            // OnLostFocus only for the element that had the focus itself).
+            this.AddHandler(LostFocusEvent, new RoutedEventHandler((s, e) => { if (e.OriginalSource != this) CheckNewValue(SilverFormEvents.Exit); }), true);
         }
 
         // Data component processing

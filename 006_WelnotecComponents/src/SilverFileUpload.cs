@@ -62,6 +62,8 @@ namespace Welnotec.Components
         {
             // When a file is uploaded, the form is notified through a SelectionChanged event.
             this.TypedContent.FileUploaded += FileUploaded;
+            // A focus loss inside the control is the control's, as in Silverlight.
+            this.AddHandler(LostFocusEvent, new RoutedEventHandler((s, e) => OnLostFocus(e)), true);
         }
 
         public override void Initialize()

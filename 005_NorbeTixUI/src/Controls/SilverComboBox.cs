@@ -105,6 +105,17 @@ namespace NorbeTix.UI.Controls
         public SilverComboBox()
         {
             ThemeManager.SetStyleKey(this, "SilverComboBox");
+            // The inner text box's focus changes are the control's, as in Silverlight.
+            this.AddHandler(GotFocusEvent, new RoutedEventHandler((s, e) => this.UpdateControlState()), true);
+            this.AddHandler(LostFocusEvent, new RoutedEventHandler((s, e) =>
+            {
+                if (e.OriginalSource != this && !(FocusManager.GetFocusedElement() is SuggestionListBoxItem))
+                {
+                    if (this.IgnoreNulls)
+                        this.UpdateDisplayedText();
+                    this.UpdateControlState();
+                }
+            }), true);
         }
 
         #endregion

@@ -64,6 +64,9 @@ namespace Welnotec.Host.Views
         public SearchBarView()
         {
             InitializeComponent();
+            // The search box's focus changes reach OnGotFocus/OnLostFocus, as in Silverlight.
+            this.AddHandler(GotFocusEvent, new RoutedEventHandler((s, e) => OnGotFocus(e)), true);
+            this.AddHandler(LostFocusEvent, new RoutedEventHandler((s, e) => OnLostFocus(e)), true);
 
             timer = new System.Windows.Threading.DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds( 250 );

@@ -120,7 +120,9 @@ namespace Welnotec.Designers.Flows.Executioner
 
 		private void Reset(Action<FlowExecutionStateInstruction> callback)
 		{
-			this.completedCallback = callback;
+			// A flow started in the same window (no callback of its own) ends as the one it replaced.
+			if (callback != null)
+				this.completedCallback = callback;
 			this.isComplete = false;
 			this.wasFail = false;
 		}

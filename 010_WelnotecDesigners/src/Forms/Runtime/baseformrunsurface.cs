@@ -1234,6 +1234,9 @@ namespace Welnotec.Designers.Forms.Runtime
             tooltipLayer.Content = tooltip;
             tooltipLayer.ShowOverlay = false;
             tooltipLayer.AutoClose = true;
+            // The layer (and the overlay an AutoClose layer keeps) must not take the mouse from the marker, or
+            // its MouseLeave closes the tooltip at once.
+            tooltipLayer.IsHitTestVisible = false;
             return tooltipLayer;
         }
 

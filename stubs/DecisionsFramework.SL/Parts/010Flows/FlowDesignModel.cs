@@ -356,7 +356,6 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
 
     public partial class ExceptionResultInstruction : FlowExecutionStateInstruction
     {
-        public string FlowTrackingId { get; set; }
         public string ExceptionMessage { get; set; }
         public string ExceptionText { get; set; }
     }
@@ -410,7 +409,6 @@ namespace DecisionsFramework.Design.Flow.Service.Execution
 {
     public partial class BaseFormInSessionInstruction
     {
-        public string FlowTrackingId { get; set; }
         public string StepTrackingId { get; set; }
         public long? TimeStamp { get; set; }
         public long? BackgroundFormTimeStamp { get; set; }
