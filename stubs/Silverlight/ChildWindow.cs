@@ -1,5 +1,5 @@
 // Stands in for Silverlight's System.Windows.Controls.ChildWindow: a modal window shown over the page.
-// Show and Close only raise the events and keep the state; nothing is drawn here.
+// Here it is shown in a plain WPF window owned by the main window; closing that window closes it.
 using System;
 using System.ComponentModel;
 using System.Windows.Media;
@@ -63,9 +63,28 @@ namespace System.Windows.Controls
         public event EventHandler Closed;
         public event EventHandler<CancelEventArgs> Closing;
 
+        private Window window;
+
         public void Show()
         {
             IsOpen = true;
+            window = new Window { Content = this, Title = Convert.ToString(Title), SizeToContent = SizeToContent.WidthAndHeight, WindowStartupLocation = WindowStartupLocation.CenterOwner };
+            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow.IsVisible)
+                window.Owner = Application.Current.MainWindow;
+            window.Closing += (s, e) =>
+            {
+                if (window == null)
+                    return;
+                window = null;
+                Close();
+                if (IsOpen)
+                {
+                    e.Cancel = true;
+                    window = (Window)s;
+                }
+            };
+            window.Closed += (s, e) => ((Window)s).Content = null;
+            window.Show();
             OnOpened();
         }
 
@@ -76,6 +95,12 @@ namespace System.Windows.Controls
             if (args.Cancel)
                 return;
             IsOpen = false;
+            if (window != null)
+            {
+                Window shown = window;
+                window = null;
+                shown.Close();
+            }
             OnClosed(EventArgs.Empty);
         }
 

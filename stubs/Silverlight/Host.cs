@@ -17,7 +17,8 @@ namespace System.Windows.Interop
 
         public SilverlightHost()
         {
-            Source = new Uri("http://localhost/ClientBin/");
+            // The portal serves the client package under its "slui" folder, which the client reads its site root from.
+            Source = new Uri("http://localhost/slui/ClientBin/");
         }
 
         /// <summary>The address the application package was loaded from; set it to point the client at its server.</summary>

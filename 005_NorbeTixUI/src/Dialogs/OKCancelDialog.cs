@@ -17,6 +17,8 @@ namespace NorbeTix.UI.Dialogs
 		{
 			this.panel = new OKCancelPanel();
 			this.panel.Window = this;
+			// No dialog wires the panel's Copy Text (a string dialog that offers copying adds its own button).
+			this.panel.CopyTextButton.Visibility = Visibility.Collapsed;
 		}
 
 		/// <summary>

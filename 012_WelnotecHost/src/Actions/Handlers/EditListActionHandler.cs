@@ -30,7 +30,7 @@ namespace Welnotec.Host.Actions.Handlers
 			// receives only the finished array.
 			dialog.Closed += (a, b) =>
 				{
-					if (dialog.IsAccepted())
+					if (dialog.IsConfirmed)
 					{
 						string[] list = editor.Items;
 
