@@ -23,7 +23,7 @@ namespace NorbeTix.UI.Themes
 			name.SetBinding(TextBlock.TextProperty, new Binding("Name"));
 			FrameworkElementFactory value = new FrameworkElementFactory(typeof(TextBox));
 			value.SetValue(FrameworkElement.WidthProperty, 80.0);
-			value.SetBinding(TextBox.TextProperty, new Binding("Value") { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+			value.SetBinding(TextBox.TextProperty, new Binding("Value") { Mode = BindingMode.TwoWay });
 			row.AppendChild(name);
 			row.AppendChild(value);
 			this.list.ItemTemplate = new DataTemplate { VisualTree = row };

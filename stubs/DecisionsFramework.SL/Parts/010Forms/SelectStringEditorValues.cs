@@ -8,11 +8,10 @@ namespace DecisionsFramework.Design.Properties
 {
     public partial class SelectStringEditorAttribute
     {
-        /// <summary>The values offered for the member of the target, sorted unless SortValues is off.</summary>
+        /// <summary>The values offered for the member of the target.</summary>
         public string[] GetSelectableValues(object target, MemberInformation member)
         {
-            string[] values = GetValues(target, member) ?? new string[0];
-            return SortValues ? values.OrderBy(v => v, System.StringComparer.CurrentCulture).ToArray() : values;
+            return GetValues(target, member) ?? new string[0];
         }
 
         protected virtual string[] GetValues(object target, MemberInformation member)

@@ -28,7 +28,9 @@ namespace DecisionsFramework
             foreach (PropertyInfo property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 RequiredPropertyAttribute required = (RequiredPropertyAttribute)Attribute.GetCustomAttribute(property, typeof(RequiredPropertyAttribute));
-                object value = required != null && property.GetIndexParameters().Length == 0 ? property.GetValue(target, null) : string.Empty;
+                if (required == null || property.GetIndexParameters().Length != 0)
+                    continue;
+                object value = property.GetValue(target, null);
                 if (value == null || "".Equals(value))
                     issues.Add(new ValidationIssue(target, required.Message, null, BreakLevel.Fatal, property.Name));
             }
