@@ -1,5 +1,5 @@
 // Stands in for the Silverlight Toolkit's System.Windows.Controls.NumericUpDown: a number field with a range.
-// The value is kept inside Minimum..Maximum and rounded to DecimalPlaces; nothing is drawn.
+// The value is kept inside Minimum..Maximum and rounded to DecimalPlaces; it is shown as a text box of its value.
 using System;
 
 namespace System.Windows.Controls
@@ -20,6 +20,13 @@ namespace System.Windows.Controls
 
         public static readonly DependencyProperty DecimalPlacesProperty =
             DependencyProperty.Register("DecimalPlaces", typeof(int), typeof(NumericUpDown), new PropertyMetadata(0, OnRangeChanged));
+
+        public NumericUpDown()
+        {
+            FrameworkElementFactory box = new FrameworkElementFactory(typeof(TextBox));
+            box.SetBinding(TextBox.TextProperty, new Data.Binding("Value") { RelativeSource = Data.RelativeSource.TemplatedParent, Mode = Data.BindingMode.TwoWay });
+            Template = new ControlTemplate(typeof(NumericUpDown)) { VisualTree = box };
+        }
 
         public double Minimum
         {

@@ -30,19 +30,19 @@ namespace NorbeTix.UI.Controls
 		}
 
 		/// <summary>
-		/// Horizontal move since the press, measured on the root visual.
+		/// Horizontal move since the last move, measured on the root visual (the resizer adds it each move).
 		/// </summary>
 		public double RootedOffsetX
 		{
-			get { return this.CurrentLocation.GetPoint(null).X - this.InitialLocation.GetPoint(null).X; }
+			get { return this.CurrentLocation.GetPoint(null).X - this.LastLocation.GetPoint(null).X; }
 		}
 
 		/// <summary>
-		/// Vertical move since the press, measured on the root visual.
+		/// Vertical move since the last move, measured on the root visual.
 		/// </summary>
 		public double RootedOffsetY
 		{
-			get { return this.CurrentLocation.GetPoint(null).Y - this.InitialLocation.GetPoint(null).Y; }
+			get { return this.CurrentLocation.GetPoint(null).Y - this.LastLocation.GetPoint(null).Y; }
 		}
 	}
 

@@ -162,6 +162,8 @@ namespace NorbeTix.UI.Controls
 
 		private void OnWindowShown(object sender, SilverLayerEventArgs e)
 		{
+			// As Silverlight's child window, the dialog takes the keyboard (its Escape and Enter keys) when it opens.
+			this.Dispatcher.BeginInvoke(new Action(() => { if (!this.IsKeyboardFocusWithin) this.MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.First)); }), System.Windows.Threading.DispatcherPriority.Loaded);
 			this.OnOpened(EventArgs.Empty);
 		}
 

@@ -61,6 +61,14 @@ namespace NorbeTix.UI.Controls.DataGrid
 				if (grid != null)
 				{
 					SubscribeToGridEvents(grid);
+					// WPF's grid shows groups only through a group style: each group under a header with its value.
+					if (grid.GroupStyle.Count == 0)
+					{
+						FrameworkElementFactory header = new FrameworkElementFactory(typeof(TextBlock));
+						header.SetBinding(TextBlock.TextProperty, new Binding("Name"));
+						header.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
+						grid.GroupStyle.Add(new GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } });
+					}
 					grid.ItemsSource = collectionView;
 					ApplySelectionMode();
 					ApplyHideSelection();

@@ -5,8 +5,8 @@ namespace NorbeTix.UI.Controls.Layers
 {
 	/// <summary>
 	/// A movable window showing an element, in the window layers. Content that is an
-	/// ISilverWindowContent gives the window its title and whether it moves and closes (a null
-	/// preference keeps the window's own); the caller's settings after construction come last.
+	/// ISilverWindowContent gives the window its title, whether it moves and closes (a null
+	/// preference keeps the window's own) and its default size; the caller's settings after construction come last.
 	/// </summary>
 	public class SilverWindow : SilverWindowBase, NorbeTix.UI.Providers.IProvider<SilverWindowContent>
 	{
@@ -20,6 +20,12 @@ namespace NorbeTix.UI.Controls.Layers
 				this.Title = preferences.WindowTitle;
 				this.CanMove = preferences.CanMove ?? this.CanMove;
 				this.CanClose = preferences.CanClose ?? this.CanClose;
+				// The content's size for the window, where it sets none itself.
+				if (preferences.DefaultWindowSize.HasValue && double.IsNaN(content.Width) && double.IsNaN(content.Height))
+				{
+					content.Width = preferences.DefaultWindowSize.Value.Width;
+					content.Height = preferences.DefaultWindowSize.Value.Height;
+				}
 			}
 			this.LayerGroupId = KnownSilverLayerGroups.WindowLayers;
 		}
