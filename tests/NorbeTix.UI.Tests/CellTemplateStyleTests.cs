@@ -3,6 +3,9 @@ using NorbeTix.UI.Controls.Matrix;
 using NorbeTix.UI.Utilities;
 using Xunit;
 
+// Mono 6.8 at times crashes (SIGSEGV) when test classes load the client's types on parallel threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NorbeTix.UI.Tests
 {
 	/// <summary>

@@ -3,6 +3,9 @@ using DecisionsFramework.Design.Properties.Attributes;
 using DecisionsFramework.ServiceLayer.Services.Folder;
 using Xunit;
 
+// Mono 6.8 at times crashes (SIGSEGV) when test classes load the client's types on parallel threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Welnotec.Controls.Tests
 {
     /// <summary>

@@ -6,6 +6,9 @@ using NorbeTix.UI.Forms;
 using Welnotec.Designers.Forms.Runtime;
 using Xunit;
 
+// Mono 6.8 at times crashes (SIGSEGV) when test classes load the client's types on parallel threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Welnotec.Designer.Tests
 {
     /// <summary>
