@@ -84,11 +84,19 @@ namespace Welnotec.Components.Page.ReportViewer
         {
             if (dialog == null)
                 return;
+            // A host that never initialized the lookup (the matrix part) gets its tree built on the first open.
+            if (dialog.Owner == null)
+                ((IReportSelector)this).Initialize();
             double width = DialogWidth > 0 ? DialogWidth : ActualWidth;
             if (MakeSameWidth && ActualWidth > width)
                 width = ActualWidth;
             dialog.Width = width;
             dialog.EnsureSelection();
+        }
+
+        protected override void OnSelectedReportNameChanged()
+        {
+            ShowName();
         }
 
         private void ShowName()

@@ -144,6 +144,9 @@ namespace Welnotec.Components.Page.ReportViewer
 
     internal void UpdateSelection()
     {
+      // Before the drop-down first opens there is no tree yet; OnTreeLoaded selects then.
+      if (tree == null)
+        return;
       var folderNode = tree.FindNode(IsCurrentFolder);
       var node = tree.FindNode(IsCurrentNode);
 

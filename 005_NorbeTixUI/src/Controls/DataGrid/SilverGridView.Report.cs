@@ -36,7 +36,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 		}
 
 		/// <summary>
-		/// The sorts in order, each "path ASC" or "path DESC".
+		/// The sorted fields in order (each column keeps its direction in its sorting order).
 		/// </summary>
 		public string[] SortByColumns
 		{
@@ -45,7 +45,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 				if (CollectionView == null)
 					return new string[0];
 				return CollectionView.SortDescriptions
-					.Select(s => s.PropertyName + (s.Direction == ListSortDirection.Ascending ? " ASC" : " DESC"))
+					.Select(s => s.PropertyName)
 					.ToArray();
 			}
 		}

@@ -61,13 +61,17 @@ namespace NorbeTix.UI.Controls.DataGrid
 				if (grid != null)
 				{
 					SubscribeToGridEvents(grid);
-					// WPF's grid shows groups only through a group style: each group under a header with its value.
+					// WPF's grid shows groups only through a group style: each group in an expander headed by its
+					// value (ExpandGroups/CollapseGroups fold them).
 					if (grid.GroupStyle.Count == 0)
 					{
-						FrameworkElementFactory header = new FrameworkElementFactory(typeof(TextBlock));
-						header.SetBinding(TextBlock.TextProperty, new Binding("Name"));
-						header.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
-						grid.GroupStyle.Add(new GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } });
+						FrameworkElementFactory expander = new FrameworkElementFactory(typeof(Expander));
+						expander.SetBinding(HeaderedContentControl.HeaderProperty, new Binding("Name"));
+						expander.SetValue(Expander.IsExpandedProperty, true);
+						expander.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+						Style container = new Style(typeof(GroupItem));
+						container.Setters.Add(new Setter(Control.TemplateProperty, new ControlTemplate(typeof(GroupItem)) { VisualTree = expander }));
+						grid.GroupStyle.Add(new GroupStyle { ContainerStyle = container });
 					}
 					grid.ItemsSource = collectionView;
 					ApplySelectionMode();

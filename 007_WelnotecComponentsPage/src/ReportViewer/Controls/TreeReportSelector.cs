@@ -167,7 +167,12 @@ using NorbeTix.UI;
         public string SelectedReportName
         {
             get { return this.selectedReportName; }
-            set { this.selectedReportName = value; }
+            set { this.selectedReportName = value; OnSelectedReportNameChanged(); }
+        }
+
+        /// <summary>Lets a selector that shows the name (HybridReportLookup) show the new one.</summary>
+        protected virtual void OnSelectedReportNameChanged()
+        {
         }
 
         /// <summary>

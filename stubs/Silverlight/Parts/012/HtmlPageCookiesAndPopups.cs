@@ -7,12 +7,11 @@ namespace System.Windows.Browser
 {
     public partial class HtmlDocument
     {
-        private string cookies = string.Empty;
-
+        /// <summary>The page's "cookie" property, as document.cookie is in the browser.</summary>
         public string Cookies
         {
-            get { return cookies; }
-            set { cookies = value ?? string.Empty; }
+            get { return (GetProperty("cookie") as string) ?? string.Empty; }
+            set { SetProperty("cookie", value ?? string.Empty); }
         }
     }
 
