@@ -26,6 +26,8 @@ namespace System.Windows.Controls
             FrameworkElementFactory box = new FrameworkElementFactory(typeof(TextBox));
             box.SetBinding(TextBox.TextProperty, new Data.Binding("Value") { RelativeSource = Data.RelativeSource.TemplatedParent, Mode = Data.BindingMode.TwoWay });
             Template = new ControlTemplate(typeof(NumericUpDown)) { VisualTree = box };
+            // The keyboard goes to the text box.
+            Focusable = false;
         }
 
         public double Minimum

@@ -70,6 +70,7 @@ namespace NorbeTix.UI.Controls.DataGrid
 		{
 			if (Grid == null)
 				return;
+			Grid.UpdateLayout();
 			foreach (Expander expander in FindDescendants<Expander>(Grid))
 				expander.IsExpanded = true;
 		}

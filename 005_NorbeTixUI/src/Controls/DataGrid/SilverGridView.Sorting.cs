@@ -148,6 +148,8 @@ namespace NorbeTix.UI.Controls.DataGrid
 		{
 			if (Grid == null)
 				return;
+			// The group expanders exist once the grid is laid out (a fresh view has none yet).
+			Grid.UpdateLayout();
 			foreach (Expander expander in FindDescendants<Expander>(Grid))
 				expander.IsExpanded = false;
 		}
