@@ -1,8 +1,9 @@
 // Stands in for ComponentOne's C1.Silverlight.RichTextBox.C1RichTextBox editor control. It holds the HTML and text it is
-// given, a document tree that follows the HTML plainly (a paragraph of text per block), a selection and the settings;
-// it neither lays out nor draws anything.
+// given, a document tree that follows the HTML plainly (a paragraph of text per block), a selection and the settings.
+// It shows its plain text in a text box; typed text becomes the HTML (a paragraph a line). It lays out nothing else.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -36,6 +37,14 @@ namespace C1.Silverlight.RichTextBox
         public C1RichTextBox()
         {
             selection = new C1TextRange(document.ContentStart, document.ContentStart);
+            FrameworkElementFactory box = new FrameworkElementFactory(typeof(TextBox));
+            box.SetBinding(TextBox.TextProperty, new System.Windows.Data.Binding("Text") { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent, Mode = System.Windows.Data.BindingMode.TwoWay, UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged });
+            box.SetBinding(TextBox.IsReadOnlyProperty, new System.Windows.Data.Binding("IsReadOnly") { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent });
+            box.SetBinding(TextBox.TextWrappingProperty, new System.Windows.Data.Binding("TextWrapping") { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent });
+            box.SetValue(TextBox.AcceptsReturnProperty, true);
+            box.SetValue(ScrollViewer.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Auto);
+            Template = new ControlTemplate(typeof(C1RichTextBox)) { VisualTree = box };
+            Focusable = false;
         }
 
         public event EventHandler<C1TextChangedEventArgs> TextChanged;
@@ -121,6 +130,16 @@ namespace C1.Silverlight.RichTextBox
                 // The plain text follows the HTML (its paragraphs, one a line); one TextChanged is raised.
                 box.loadingHtml = true;
                 box.SetCurrentValue(TextProperty, box.LoadHtml((string)e.NewValue));
+                box.loadingHtml = false;
+            }
+            else if (e.Property == TextProperty)
+            {
+                // Typed text becomes the HTML: a paragraph a line.
+                string text = (string)e.NewValue ?? string.Empty;
+                string html = text.Length == 0 ? string.Empty : string.Concat(Regex.Split(text, "\r?\n").Select(line => "<p>" + WebUtility.HtmlEncode(line) + "</p>"));
+                box.loadingHtml = true;
+                box.SetCurrentValue(HtmlProperty, html);
+                box.LoadHtml(html);
                 box.loadingHtml = false;
             }
             if (box.TextChanged != null)

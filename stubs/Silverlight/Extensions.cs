@@ -38,7 +38,19 @@ public static class SilverlightApplicationExtensions
         public UIElement RootVisual
         {
             get { return states.GetOrCreateValue(app).RootVisual; }
-            set { states.GetOrCreateValue(app).RootVisual = value; }
+            set
+            {
+                states.GetOrCreateValue(app).RootVisual = value;
+                // The plug-in's area is the root visual's: its size changes resize the host's content.
+                FrameworkElement root = value as FrameworkElement;
+                if (root != null)
+                {
+                    SilverlightHost host = states.GetOrCreateValue(app).Host;
+                    root.SizeChanged += (s, e) => host.Content.Resize(e.NewSize.Width, e.NewSize.Height);
+                    if (root.ActualWidth > 0)
+                        host.Content.Resize(root.ActualWidth, root.ActualHeight);
+                }
+            }
         }
 
         /// <summary>The plug-in host of the application.</summary>
