@@ -69,11 +69,26 @@ namespace System.Windows.Controls
 {
     using System.Windows.Data;
 
-    /// <summary>Moves a PagedCollectionView between its pages (no template of its own here).</summary>
-    public class DataPager : Control
+    /// <summary>Moves a PagedCollectionView between its pages: previous and next buttons around "page / pages".</summary>
+    public class DataPager : ContentControl
     {
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register("Source", typeof(IEnumerable), typeof(DataPager), new PropertyMetadata(null));
+            DependencyProperty.Register("Source", typeof(IEnumerable), typeof(DataPager), new PropertyMetadata(null, OnSourceChanged));
+
+        private readonly TextBlock pageText = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 4, 0) };
+
+        public DataPager()
+        {
+            Button previous = new Button { Content = "<", MinWidth = 20 };
+            previous.Click += (s, e) => PageIndex = PageIndex - 1;
+            Button next = new Button { Content = ">", MinWidth = 20 };
+            next.Click += (s, e) => PageIndex = PageIndex + 1;
+            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Center };
+            panel.Children.Add(previous);
+            panel.Children.Add(pageText);
+            panel.Children.Add(next);
+            Content = panel;
+        }
 
         public IEnumerable Source
         {
@@ -85,6 +100,24 @@ namespace System.Windows.Controls
         {
             get { var view = Source as PagedCollectionView; return view == null ? -1 : view.PageIndex; }
             set { var view = Source as PagedCollectionView; if (view != null) view.MoveToPage(value); }
+        }
+
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            DataPager pager = (DataPager)d;
+            PagedCollectionView old = e.OldValue as PagedCollectionView;
+            if (old != null)
+                old.PageChanged -= pager.OnPageChanged;
+            PagedCollectionView view = e.NewValue as PagedCollectionView;
+            if (view != null)
+                view.PageChanged += pager.OnPageChanged;
+            pager.OnPageChanged(view, EventArgs.Empty);
+        }
+
+        private void OnPageChanged(object sender, EventArgs e)
+        {
+            PagedCollectionView view = Source as PagedCollectionView;
+            pageText.Text = view == null ? string.Empty : string.Format("{0} / {1}", view.PageIndex + 1, view.PageCount);
         }
     }
 }
