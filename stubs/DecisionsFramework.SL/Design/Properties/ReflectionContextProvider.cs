@@ -103,11 +103,12 @@ namespace DecisionsFramework.Design.Properties
             PropertyInfo property = GetProperty(path);
             Type enumType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
             if (value is string && enumType.IsEnum) value = Enum.Parse(enumType, (string)value);
-            if (value is string[] && property.PropertyType.IsArray && property.PropertyType.GetElementType().IsEnum)
+            Type itemType = property.PropertyType.GetElementType();
+            if (value is string[] && itemType != null && itemType.IsEnum)
             {
                 string[] names = (string[])value;
-                Array values = Array.CreateInstance(property.PropertyType.GetElementType(), names.Length);
-                for (int i = 0; i < names.Length; i++) values.SetValue(Enum.Parse(values.GetType().GetElementType(), names[i]), i);
+                Array values = Array.CreateInstance(itemType, names.Length);
+                for (int i = 0; i < names.Length; i++) values.SetValue(Enum.Parse(itemType, names[i]), i);
                 value = values;
             }
             setting = property.Name;
