@@ -43,8 +43,8 @@ namespace JaltaTec.ChartRenderer
         }
 
         /// <summary>
-        /// Vertical, vertical-stacked and horizontal bar types all render unstacked; only
-        /// BarChartHorizontalStacked sets the stacked flag. Returns null for a type this class does
+        /// Vertical and horizontal bar types render unstacked; BarChartHorizontalStacked and
+        /// BarChartVerticalStacked set the stacked flag. Returns null for a type this class does
         /// not handle.
         /// </summary>
         public IEnumerable<byte[]> RenderChart(ChartOutputData data)
@@ -62,10 +62,10 @@ namespace JaltaTec.ChartRenderer
 
 
             if (data.OutputType == ChartType.BarChartHorizontal
-                || data.OutputType == ChartType.BarChartVertical
-                || data.OutputType == ChartType.BarChartVerticalStacked)
+                || data.OutputType == ChartType.BarChartVertical)
                 return new BarsRenderer(false).Export(data);
-            if (data.OutputType == ChartType.BarChartHorizontalStacked)
+            if (data.OutputType == ChartType.BarChartHorizontalStacked
+                || data.OutputType == ChartType.BarChartVerticalStacked)
                 return new BarsRenderer(true).Export(data);
 
 
