@@ -92,7 +92,7 @@ namespace ZenreLia.ServicesClients.Generators
         private void ExcludeTypes(CodeCompileUnit codeUnit)
         {
             HashSet<string> excludedTypes = new HashSet<string>(this.KnownTypes ?? new string[0]);
-            if (excludedTypes.Count == 0)
+            if (excludedTypes.Count == 0 && this.beforeGenerate == null)
                 return;
 
             // The indices advance only when nothing is removed, because RemoveAt shifts later
