@@ -297,6 +297,11 @@ ClientsProfiler.CallingApi(callid);
 }} finally {{
     log.LogDebug(null, ""[CLIENT] [{1}] [END] : ""+Math.Round((DateTime.Now-start).TotalSeconds, 2)+""s"");
 ClientsProfiler.Done(callid);
+System.ServiceModel.ICommunicationObject clientChannel = client as System.ServiceModel.ICommunicationObject;
+if (clientChannel != null) {{
+  if (clientChannel.State == System.ServiceModel.CommunicationState.Faulted) clientChannel.Abort();
+  else {{ try {{ clientChannel.Close(); }} catch {{ clientChannel.Abort(); }} }}
+}}
 {8}}}
 ",
                 contractTypeName,
@@ -320,7 +325,7 @@ ClientsProfiler.Done(callid);
             sb.AppendFormat("{0}(", method.Name);
             foreach (CodeParameterDeclarationExpression param in method.Parameters)
             {
-                sb.AppendFormat("{0},", param.Name);
+                sb.AppendFormat("{0}{1},", param.Direction == FieldDirection.Out ? "out " : (param.Direction == FieldDirection.Ref ? "ref " : ""), param.Name);
             }
             // On the asynchronous path the trailing comma stays so the callback and state
             // arguments follow it. For parameters a and b this gives "Foo(a,b,null, null)"; with
