@@ -72,8 +72,8 @@ namespace ZenreLia.ServicesClients.Generators
                     nameof(outputDir) + " cannot be null nor empty", nameof(outputDir));
 
             this.log.LogDebug("looking for services contracts types");
-            // Unlike the assembly-based generator, duplicates are not removed here, so two
-            // services exposing the same interface make ToDictionary throw in GetContracts.
+            // Duplicates are not removed here; GetContracts keeps the first contract found for
+            // each interface.
             ContractType[] contractTypes = this.GetServicesContractsTypes();
 
             this.log.LogDebug("disabling dynamic known types mechanism");
@@ -197,7 +197,7 @@ namespace ZenreLia.ServicesClients.Generators
             IEnumerable<ContractType> contractsTypes, int? maxDegreeOfParallelism)
         {
             Dictionary<Type, ContractType> contratTypeByInterfaceType =
-            contractsTypes.ToDictionary(x => x.InterfaceType);
+            contractsTypes.GroupBy(x => x.InterfaceType).ToDictionary(g => g.Key, g => g.First());
 
             Dictionary<ContractType, ContractDescription> result = new Dictionary<ContractType, ContractDescription>();
             foreach (var contractTuple in
