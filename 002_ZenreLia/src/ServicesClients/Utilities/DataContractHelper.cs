@@ -40,10 +40,17 @@ namespace ZenreLia.ServicesClients.Utilities
 		/// </summary>
 		static void ParseKnownTypes(Type type, HashSet<Type> result)
 		{
-			// Generic types are neither added nor walked, so their type arguments are never
-			// collected.
+			// Generic types are not added, but their type arguments are walked.
 			if(type.IsGenericType)
+			{
+				foreach(Type argument in type.GetGenericArguments())
+				{
+					Type argumentToCheck = argument.IsArray ? argument.GetElementType() : argument;
+					if(!argumentToCheck.IsGenericParameter && argumentToCheck != typeof(object) && !result.Contains(argumentToCheck))
+						ParseKnownTypes(argumentToCheck, result);
+				}
 				return;
+			}
 			
 			result.Add(type);
 			if(type.IsEnum)
@@ -55,9 +62,8 @@ namespace ZenreLia.ServicesClients.Utilities
 			// are read only through their Type values.
 			if(attributes.Length == 1 && string.IsNullOrEmpty(attributes[0].MethodName) == false)
 			{
-				// GetMethod without flags finds only public methods, so a private provider is
-				// skipped.
-				MethodInfo method = type.GetMethod(attributes[0].MethodName);
+				// Public and non-public static provider methods are both found.
+				MethodInfo method = type.GetMethod(attributes[0].MethodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 				if(method != null && method.IsStatic)
 				{
 					object value = method.Invoke(null, new object[]{});
