@@ -25,10 +25,12 @@ namespace ZenreLia.Utilities
 
         /// <summary>
         /// Set per thread when a user context is read from the incoming message, so writers on the
-        /// same thread can translate times; it stays set until overwritten on that thread.
+        /// same thread can translate times; it is cleared when that thread writes for another operation.
         /// </summary>
         [ThreadStatic]
         internal static AbstractUserContext DeserializeUserContext = null;
+        [ThreadStatic]
+        private static OperationContext deserializeOperationContext = null;
         private System.Runtime.Serialization.XmlObjectSerializer realOne;
         private bool doDateTranslation;
         /// <summary>
@@ -134,7 +136,7 @@ namespace ZenreLia.Utilities
                             // Deduplication is by runtime type, so each type's properties are
                             // examined through the first instance seen only; nested values of
                             // later instances of the same type are not visited.
-                            if (!seenTypes.Contains(actualOjbect.GetType()))
+                            if (actualOjbect != null && !seenTypes.Contains(actualOjbect.GetType()))
                             {
                                 objectsToProcess.Enqueue(actualOjbect);
                                 seenTypes.Add(actualOjbect.GetType());
@@ -218,6 +220,8 @@ namespace ZenreLia.Utilities
             if (!compressStuff.HasValue)
                 compressStuff = DecisionsFramework.ServiceLayer.Settings.GetSettings().EnableCommunicationCompression;
 
+            if (deserializeOperationContext != OperationContext.Current)
+                DeserializeUserContext = null;
             InterceptorWriter tWriter = new InterceptorWriter(writer, doDateTranslation);
             
             // Compression is used only for non-null replies inside a service operation whose
@@ -312,6 +316,7 @@ namespace ZenreLia.Utilities
                 // The end operations, we set the deserialized user context on any interceptor write calls so that their
                 // times are translated
                 DeserializeUserContext = (AbstractUserContext)real;
+                deserializeOperationContext = OperationContext.Current;
             }
             return real;
         }
