@@ -690,11 +690,11 @@ namespace ZenreLia.Utilities
                     // The pattern matches almost any run of four digits followed by a month and
                     // day, so a non-date value such as an id can be matched; ProcessDateStrings
                     // only rewrites what DateTime.TryParse accepts.
-                    bool hasISODate = Regex.IsMatch(jsonString, ISODateRegex);
+                    bool hasISODate = Regex.IsMatch(jsonString, @"(?<=(?<!\\)"")" + ISODateRegex + @"(?="")");
                     if (hasISODate)
                     {
-                        // Here we will convert all ISODate strings to WCFDates
-                        jsonString = Regex.Replace(jsonString, ISODateRegex, new MatchEvaluator(ProcessDateStrings));
+                        // Here we will convert all ISODate strings that form a whole JSON string value to WCFDates
+                        jsonString = Regex.Replace(jsonString, @"(?<=(?<!\\)"")" + ISODateRegex + @"(?="")", new MatchEvaluator(ProcessDateStrings));
                     }
                 }
 
