@@ -127,7 +127,14 @@ namespace NorbeTix.UI.Actions
 
                             actionHandler.LayoutResized += new ActionLayoutResizeEvent(OnHandlerLayoutResized);
                             actionHandler.ExecutionCompleted += OnHandlerExecutionCompleted;
-                            actionHandler.Execute(user, action, entityID, entityClassName, folderID);
+                            if (string.IsNullOrEmpty(action.InvokeEntityId) || string.IsNullOrEmpty(action.InvokeEntityType))
+                            {
+                                actionHandler.Execute(user, action, entityID, entityClassName, folderID);
+                            }
+                            else
+                            {
+                                actionHandler.Execute(user, action, action.InvokeEntityId, action.InvokeEntityType, folderID);
+                            }
 
                             // Start lease break timer
                             LeaseActionTimer breakTimer = new LeaseActionTimer();
