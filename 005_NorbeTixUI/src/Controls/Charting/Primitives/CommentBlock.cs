@@ -81,6 +81,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
             base.OnApplyTemplate();
 
             textBlock = (TextBlock)GetTemplateChild(TextBlockElementName);
+            UpdateCommentText();
           
         }
 
