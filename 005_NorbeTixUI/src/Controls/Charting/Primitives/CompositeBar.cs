@@ -115,10 +115,10 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
 
                     seriesHost.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(width, GridUnitType.Star) });
 
-                    // SeriesColors must hold at least Series.Count entries here.
+                    // A segment without a colour in SeriesColors is left unfilled here.
                     var border = new Border
                                      {
-                                         Background = ColorUtilities.GetBrush(this.SeriesColors[i]),
+                                         Background = this.SeriesColors != null && i < this.SeriesColors.Length ? ColorUtilities.GetBrush(this.SeriesColors[i]) : null,
                                          CornerRadius = i == series.Count - 1 ? new CornerRadius(0, 3, 3, 0) : new CornerRadius(0)
                                      };
 
