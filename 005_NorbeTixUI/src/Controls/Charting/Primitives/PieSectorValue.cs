@@ -55,7 +55,7 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
         internal const string StateIsOutsideTheSector = "IsOutsideTheSector";
 
         private Point point;
-        private Panel root;
+        private FrameworkElement root;
         #endregion
 
         #region Constructors
@@ -80,9 +80,10 @@ namespace NorbeTix.UI.Controls.Charting.Primitives
         {
             base.OnApplyTemplate();
 
-            root = (Panel)GetTemplateChild(RootElementName);
+            root = (FrameworkElement)GetTemplateChild(RootElementName);
             // Applies the stored position now that the root part is known.
             Render(point);
+            VisualStateManager.GoToState(this, IsOutsideTheSector ? StateIsOutsideTheSector : StateIsInsideTheSector, false);
 
         }
         #endregion
