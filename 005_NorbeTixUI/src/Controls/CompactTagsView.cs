@@ -97,7 +97,7 @@ namespace NorbeTix.UI.Controls
             suggestionBox.SelectionAction = SilverSuggestionBoxLayer;
             this.suggestionBox.Clicked = SilverSuggestionBoxClicked;
 
-            // The listener id is static, so only the first instance ever subscribes to the tags
+            // The listener id is static, so only one instance at a time subscribes to the tags
             // bus. Later instances find it set and share that one subscription.
             if (string.IsNullOrEmpty(listenerId))
             {
@@ -173,6 +173,7 @@ namespace NorbeTix.UI.Controls
             {
 	            ClientEventsHandler.UnRegister(TAGS_EVENT_ID);
                 NotificationBusRepository.GetBus(TAGS_NOTIFICATION_BUS).RemoveListener(listenerId);
+                listenerId = null;
                 System.Diagnostics.Debug.WriteLine("CompactTagsView removed registration and listeners.");
             }
 
@@ -218,7 +219,9 @@ namespace NorbeTix.UI.Controls
 
         public string[] GetCurrentTags()
         {
-            return (this.tagDatas ?? new TagData[0]).Select(s => s.Tag).ToArray();
+            if (this.tagDatas == null)
+                return this.tags ?? new string[0];
+            return this.tagDatas.Select(s => s.Tag).ToArray();
         }
 
         public TagData[] GetCurrentTagDatas()
@@ -353,6 +356,7 @@ namespace NorbeTix.UI.Controls
             this.EntityTypeName = entityTypeName;
             this.EntityShortTypeName = entityShortTypeName;
             this.tags = tags;
+            this.tagDatas = null;
             this.OnPropertyChanged("ShowHint");
 
             UpdateTagViews();
@@ -379,7 +383,7 @@ namespace NorbeTix.UI.Controls
             this.EntityShortTypeName = entityShortTypeName;
 
             // Both the names and the full tag data are kept in step here. The other overloads set
-            // only the names and leave tagDatas as it was.
+            // only the names; the single-entity one also clears tagDatas so it is loaded again.
             this.tags = tags.Select(t => t.Tag).ToArray();
             this.tagDatas = tags;
             this.OnPropertyChanged("ShowHint");
@@ -420,9 +424,8 @@ namespace NorbeTix.UI.Controls
                         foreach (CompactTagView view in tagContainer.Children.OfType<CompactTagView>().ToArray())
                             tagContainer.Children.Remove(view);
 
-                        // GetCurrentTagDatas never returns null, so in practice only the TagData
-                        // loop runs.
-                        if (GetCurrentTagDatas() == null)
+                        // When no tag data is held, the supplied names are shown instead.
+                        if (tagDatas == null)
                         {
                             foreach (string tag in GetCurrentTags())
                             {
@@ -714,6 +717,12 @@ namespace NorbeTix.UI.Controls
                                     isUnconfirmedTag = false;
                                 });
                         }
+                        else
+                        {
+                            if (WindowClosed != null && this.isUnconfirmedTag)
+                                WindowClosed(txtNewTag.Text);
+                            isUnconfirmedTag = false;
+                        }
                     }
                     else
                     {
@@ -824,7 +833,7 @@ namespace NorbeTix.UI.Controls
                         // newTagData is the result from the last entity added. It stays null when
                         // every entity already had the tag.
                         if (newTagData != null)
-                            this.tagDatas = GetCurrentTagDatas().Concat(new TagData[] { newTagData }).ToArray();
+                            this.tagDatas = GetCurrentTagDatas().Where(t => t.Tag != tagName).Concat(new TagData[] { newTagData }).ToArray();
 
 
                         this.OnPropertyChanged("ShowHint");
@@ -1173,7 +1182,7 @@ namespace NorbeTix.UI.Controls
         {
             // The local note is updated, and TagDataChanged raised, before the argument check and
             // before the thread hop. This means it runs on the UI thread.
-            if (tagDatas != null && tagDatas.Any(a => a.Tag == tagView.TagName))
+            if (SilverDispatcher.IsOnUIThread && tagDatas != null && tagDatas.Any(a => a.Tag == tagView.TagName))
             {
                 foreach (TagData tag in tagDatas)
                 {
