@@ -70,14 +70,14 @@ namespace NorbeTix.UI.Controls
         public ContactEditor(string referenceId) : this()
         {
             // The constructor chain loads contacts right away, with IsReadonly at its default of
-            // false. The two-argument overload sets IsReadonly only after that load has started.
+            // false. The two-argument overload does not chain here and sets IsReadonly before loading.
             ReferenceID = referenceId;
             InitializeContacts(ReferenceID, IsReadonly);
         }
 
-        public ContactEditor(string referenceId, bool isReadonly) : this(referenceId)
+        public ContactEditor(string referenceId, bool isReadonly) : this()
         {
-            IsReadonly = isReadonly;
+            InitializeContactEditor(referenceId, isReadonly);
         }
 
         /// <summary>
