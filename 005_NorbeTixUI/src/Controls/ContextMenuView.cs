@@ -443,11 +443,10 @@ DependencyProperty.Register("ContextMenuMaxHeight", typeof(double), typeof(Conte
 
 			// Cleared so RefreshVisualStyle reapplies both state groups to the new template.
 			this.lastVisualState = this.lastMouseVisualState = string.Empty;
-			// The unset default is replaced with RootVisual's height minus 50; RootVisual must be
-			// a Panel here.
+			// The unset default is replaced with RootVisual's height minus 50.
 			if (double.IsPositiveInfinity(this.ContextMenuMaxHeight))
 			{
-				double newHeight = ((Panel)Application.Current.RootVisual).ActualHeight - 50;
+				double newHeight = Application.Current.RootVisual.RenderSize.Height - 50;
 				this.ContextMenuMaxHeight = newHeight;
 			}
 
