@@ -158,6 +158,8 @@ namespace NorbeTix.UI.Controls.Matrix
                 contentPanel.RenderAction = Render;
                 contentPanel.SizeChanged += OnContentPanelSizeChanged;
                 contentPanel.MouseLeftButtonUp += OnContentPanelMouseLeftButtonUp;
+                if (Data != null)
+                    PreRender();
             }
         }
 
@@ -251,7 +253,7 @@ namespace NorbeTix.UI.Controls.Matrix
                     UnmarkDataDimension(column.Dimension, column);
                     UnmarkDataDimension(row.Dimension, row);
 
-                    var format = GetCellFormatString(row.Dimension, column.Dimension);
+                    var format = GetCellFormatString(column.Dimension, row.Dimension);
 
                     var data = new CellInfo(intersection, format);
                     // A cell counts as a summary cell when either of its axes is a calculated row.
