@@ -107,9 +107,10 @@ namespace NorbeTix.UI.Controls
             get { return items; }
             set
             {
-                // The previously assigned list is emptied in place before being replaced. The new
+                // A different previously assigned list is emptied in place before being replaced. The new
                 // list must not be null, because BuildMenuItemViews enumerates it.
-                this.items.Clear();
+                if (!Object.ReferenceEquals(this.items, value))
+                    this.items.Clear();
                 this.items = value;
                 this.BuildMenuItemViews();
             }
