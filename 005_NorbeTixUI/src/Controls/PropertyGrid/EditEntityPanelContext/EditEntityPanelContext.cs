@@ -105,6 +105,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid.EditEntityPanelContext {
 				// Event paths may end with the added node's own name; trimming it yields the
 				// parent path before rewriting.
 				if (path != null && path.Length > 0 && path[path.Length - 1] == args.Node.Name) path = path.Take(path.Length - 1).ToArray();
+				string[] realPath = path;
 
 				path = this.HackPath(path);
 
@@ -112,7 +113,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid.EditEntityPanelContext {
 					this.EnsureGenericCategory(path.Concat(new[] { args.Node.Name }).ToArray(), ((ContextCategoryNode)args.Node).Index);
 				} else if (args.Node is ContextPropertyNode) {
 					var category = this.EnsureGenericCategory(path, 0);
-					category.AddGenerator(new WrapperPropertyGenerator(this.context, args.Path, (ContextPropertyNode)args.Node));
+					category.AddGenerator(new WrapperPropertyGenerator(this.context, realPath.Concat(new[] { args.Node.Name }).ToArray(), (ContextPropertyNode)args.Node));
 				}
 			} else if (args.EventType == ContextProviderEventType.NodeRemoved) {
 				string[] path = args.Path;
