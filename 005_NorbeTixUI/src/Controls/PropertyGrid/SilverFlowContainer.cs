@@ -162,7 +162,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 			// Columns follows from how many widest items fit, never more than there are items.
 			// With no visible items this is 0 and columnWidth becomes infinite.
-			Columns = (int)Math.Floor(requestedSize / (double)maxWidthColumn);
+			Columns = Math.Max(1, (int)Math.Floor(requestedSize / (double)maxWidthColumn));
 
 			if (Columns > uiNodeList.Count)
 			{
@@ -247,9 +247,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				double currentY = 0;
 				foreach (SilverNode child in Children.OfType<SilverNode>())
 				{
-					// Wrapping stops once columnsNeeded reaches Columns; items that still do not
+					// Wrapping stops at the last column; items that still do not
 					// fit are arranged at zero size, so they are hidden, not clipped.
-					if (currentY + child.DesiredSize.Height > finalSize.Height && columnsNeeded < Columns)
+					if (currentY + child.DesiredSize.Height > finalSize.Height && columnsNeeded < Columns - 1)
 					{
 						currentY = 0;
 						columnsNeeded++;
