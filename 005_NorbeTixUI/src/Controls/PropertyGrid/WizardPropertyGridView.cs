@@ -113,7 +113,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 			if (element != null)
 			{
-				var propertyGridtree = element.Children[0] as PropertyGridTree;
+				var propertyGridtree = element.Children.OfType<PropertyGridTree>().FirstOrDefault();
 				if (propertyGridtree != null)
 				{
 					// The grid is disposed before removal so its tree releases the node model.
@@ -126,7 +126,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 		void OnModelInitializeError(object sender, SilverTreeAsyncModelErrorArgs e)
 		{
-			if (sender != model.Model || !model.Model.IsInitialized)
+			if (sender != model.Model)
 				return;
 
 			SilverErrorPopup.ShowExeption("Error creating context provider model.", e.Error);
@@ -143,9 +143,9 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 				return;
 			}
 
-			// Rebuilding clears every step; index is not reset here, so it may point past the new
-			// children.
+			// Rebuilding clears every step and returns to the first one.
 			this.Children.Clear();
+			index = 0;
 
 			var nodes = model.Model.Nodes ?? new ISilverNodeModel[0];
 
