@@ -131,9 +131,11 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                     }
                     else // our weird stuff
                     {
-                        // The factory's result is not added to the paragraph, so such elements do
-                        // not show up in the document.
-                        RichUIElementFactory.Create(element);
+                        // The factory's result is added to the paragraph so such elements show up
+                        // in the document; unknown tags (null) add nothing.
+                        UIElement uiElement = RichUIElementFactory.Create(element);
+                        if (uiElement != null)
+                            paragraph.Inlines.Add(uiElement);
                     }
                 }
             }
