@@ -66,6 +66,8 @@ namespace NorbeTix.UI.Controls.RichText.Internal
         public void RunAction()
         {
             // launch a browser
+            if (LinkUri == null)
+                return;
             HtmlPage.Window.Navigate(new Uri(LinkUri), "_blank"); ;
         }
         public void ShowContextMenu()
