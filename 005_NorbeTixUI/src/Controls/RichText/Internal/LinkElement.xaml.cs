@@ -167,7 +167,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             	hyper.NavigateUri = new Uri(this.navigateUri);
             }
 			catch {}
-            hyper.Inlines.Add(new System.Windows.Documents.Run { Text = label });
+            hyper.Inlines.Add(new C1Run { Text = label });
         	return hyper;
         }
 
@@ -184,7 +184,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             	hyper.NavigateUri = new Uri(this.navigateUri);
             }
 			catch {}
-            hyper.Inlines.Add(new System.Windows.Documents.Run { Text = label });
+            hyper.Inlines.Add(new C1Run { Text = label });
         	return hyper;
         }
     }
