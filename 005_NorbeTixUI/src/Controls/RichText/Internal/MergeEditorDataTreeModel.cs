@@ -129,7 +129,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             {
                 // This probe issues the same loader calls as a full load only to count results;
                 // with an empty root path it covers plain, dynamic and factory data.
-                List<string> res = new List<string>(this.loader.LoadData(this.currentPath));
+                List<string> res = new List<string>(this.loader.LoadData(this.currentPath) ?? new string[0]);
                 if (this.loader is IMergeDynamicDataLoader)
                 {
                     IMergeDynamicDataLoader dynamicLoader = this.loader as IMergeDynamicDataLoader;
