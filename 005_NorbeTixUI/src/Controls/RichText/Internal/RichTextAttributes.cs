@@ -74,10 +74,10 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             object value;
 
             value = getter(Inline.FontFamilyProperty);
-            if (value == DependencyProperty.UnsetValue || !(value is string))
+            if (value == DependencyProperty.UnsetValue || !(value is System.Windows.Media.FontFamily))
                 attributes.FontFamily       = null;
             else
-                attributes.FontFamily       = (string)value;
+                attributes.FontFamily       = ((System.Windows.Media.FontFamily)value).Source;
 
             value = getter(Inline.FontSizeProperty);
             if (value == DependencyProperty.UnsetValue || !(value is double))
@@ -190,19 +190,12 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             // These become FontSize 12 and Color Red. Names are matched ignoring case. A token
             // with no colon becomes a name with an empty value.
             var tokens = styleString.Split(new []{';'}, StringSplitOptions.RemoveEmptyEntries);
-            Dictionary<string,string> map = new Dictionary<string, string>(
-                tokens.ToDictionary(
-                    s => {
-                        int i = s.IndexOf(':');
-                        return i == -1 ? s : s.Substring(0, i).Trim();
-                    },
-                    s => {
-                        int i = s.IndexOf(':');
-                        return i == -1 ? string.Empty : s.Substring(i + 1).Trim();
-                    }
-                ),
-                StringComparer.OrdinalIgnoreCase
-                );
+            Dictionary<string,string> map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (var s in tokens)
+            {
+                int i = s.IndexOf(':');
+                map[i == -1 ? s : s.Substring(0, i).Trim()] = i == -1 ? string.Empty : s.Substring(i + 1).Trim();
+            }
 
             RichTextAttributes attributes = new RichTextAttributes();
 
