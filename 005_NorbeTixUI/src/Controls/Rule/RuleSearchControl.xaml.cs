@@ -19,13 +19,14 @@ namespace NorbeTix.UI.Controls.Rule
 
         /// <summary>
         /// Inputs are read on the UI thread before the worker starts. Relevance text that
-        /// float.Parse rejects throws here, and no search runs.
+        /// float.TryParse rejects ends the click here, and no search runs.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             var resultList = new List<ElementRegistration>();
             string srchtxt = txtRuleText.Text ?? string.Empty;
-            float relvnce = float.Parse(txtRelevance.Text);
+            float relvnce;
+            if (!float.TryParse(txtRelevance.Text, out relvnce)) return;
 
             SilverDispatcher.StartThread(delegate()
             {
