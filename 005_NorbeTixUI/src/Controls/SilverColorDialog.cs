@@ -249,7 +249,7 @@ namespace NorbeTix.UI.Controls
             tabControl.ShowTabHeader = (count > 1);
             ShowPanelBorder = (count == 1);
 
-            tabControl.SelectedIndex = count;
+            tabControl.SelectedIndex = tabControl.Items.IndexOf(tabControl.Items.Cast<object>().FirstOrDefault(item => ((TabItem)item).Visibility == Visibility.Visible));
             colorPanel = GetTemplateChild("ColorPanel") as SilverColorPanel;
             if (colorPanel != null)
             {
@@ -395,7 +395,10 @@ namespace NorbeTix.UI.Controls
         void UpdateColorSelection()
         {
             bool selected = false;
-            if (this.designerColor.Type == ThemeGradientType.Color && ShowColors)
+            if (this.designerColor == null)
+            {
+            }
+            else if (this.designerColor.Type == ThemeGradientType.Color && ShowColors)
             {
                 if (tabColors != null) tabColors.IsSelected = selected = true;
             }
