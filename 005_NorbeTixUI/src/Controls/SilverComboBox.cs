@@ -519,6 +519,7 @@ namespace NorbeTix.UI.Controls
                 this.busyIndicator = new SilverSpinner();
                 ThemeManager.SetStyleKey(this.busyIndicator, "DesignerSilverSpinner");
                 this.indicatorHost.Children.Add(this.busyIndicator);
+                this.UpdateActivityIndicator();
             }
 
             #endregion
@@ -663,8 +664,8 @@ namespace NorbeTix.UI.Controls
 
         /// <summary>
         /// Commits the highlighted suggestion. The item is stored without a callback, so the index
-        /// stays as it was and the text is refreshed here instead. SelectionChanged then receives
-        /// the old and new display texts, not the items. searchSuggestion must exist, since it is
+        /// and the text are refreshed here instead. SelectionChanged then receives
+        /// the old and new items. searchSuggestion must exist, since it is
         /// hidden even when nothing was chosen.
         /// </summary>
         private void SuggestionBoxClicked()
@@ -680,10 +681,26 @@ namespace NorbeTix.UI.Controls
                 }
                 else
                 {
+                    Object oldItem = this.SelectedItem;
                     this.SetValueNoCallback(SelectedItemProperty, this.selectedSuggestion.Tag);
+
+                    Int32 index = -1;
+                    Int32 i = -1;
+                    foreach (Object item in this.ItemsSource ?? new IEnumerable[] { })
+                    {
+                        i += 1;
+
+                        if (Object.Equals(item, this.selectedSuggestion.Tag))
+                        {
+                            index = i;
+                            break;
+                        }
+                    }
+                    this.SetValueNoCallback(SelectedIndexProperty, index);
+
                     this.UpdateDisplayedText();
 
-                    this.RaiseSelectedItemsChanged(oldValue, newValue);
+                    this.RaiseSelectedItemsChanged(oldItem, this.selectedSuggestion.Tag);
                 }
 
                 this.selectedSuggestion = null;
