@@ -193,19 +193,12 @@ namespace NorbeTix.UI.Controls
             {
                 return ( bool )GetValue ( IsHeaderVisibleProperty );
             }
-            // The header rule is enforced through ShowActionsOnHeader, which is assigned before
+            // The header rule is enforced through ShowActionsOnHeader, which is assigned after
             // IsHeaderVisible itself changes.
             set
             {
-                if ( !value )
-                {
-                    ShowActionsOnHeader = false;
-                }
-                else
-                {
-                    ShowActionsOnHeader = this.desiredShowActionsOnHeader;
-                }
                 SetValue ( IsHeaderVisibleProperty, value );
+                ShowActionsOnHeader = this.desiredShowActionsOnHeader;
                 OnPropertyChanged( "IsHeaderVisible" );
             }
         }
