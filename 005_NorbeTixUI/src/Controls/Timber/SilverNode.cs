@@ -93,8 +93,9 @@ namespace NorbeTix.UI.Controls.Timber
 				weakPropertyChanged.OnEventAction = ( instance, source, eventArgs ) => instance.OnNodeModelPropertyChanged( source, eventArgs );
                 // The detach action unhooks the listener from the model's PropertyChanged, so a
                 // long-lived model does not hold this node alive through the handler.
-                weakPropertyChanged.OnDetachAction = weakEventListener => ( (INotifyPropertyChanged)this.node ).PropertyChanged -= weakEventListener.OnEvent;
-                ( (INotifyPropertyChanged)this.node ).PropertyChanged += weakPropertyChanged.OnEvent;
+                INotifyPropertyChanged notifyingModel = (INotifyPropertyChanged)this.node;
+                weakPropertyChanged.OnDetachAction = weakEventListener => notifyingModel.PropertyChanged -= weakEventListener.OnEvent;
+                notifyingModel.PropertyChanged += weakPropertyChanged.OnEvent;
             }
 
 			IsTabStop = false;
