@@ -77,8 +77,8 @@ namespace NorbeTix.UI.Export
         /// </summary>
         public void ShowDialog()
         {
-            // After the dialog is created, this field is never reset, so later calls on the same
-            // controller never reopen it.
+            // The field is cleared when the dialog closes, so later calls on the same
+            // controller open it again.
             if (this.dialog != null) return; // Dialog is already open.
 
             if (this.isPage)
@@ -88,6 +88,7 @@ namespace NorbeTix.UI.Export
 
             this.dialog.ShouldPrint += this.OnDialogShouldPrint;
             this.dialog.ShouldSendEmail += this.OnDialogShouldSendEmail;
+            this.dialog.Closed += (s, e) => this.dialog = null;
 
             this.dialog.Show();
         }
