@@ -90,11 +90,13 @@ namespace NorbeTix.UI.Export
             if (this.ShouldPrint != null)
             {                
                 PrintExporterType type = PrintExporterType.Html;                
-                // CSV has no branch here, so a checked CSV button is sent as Html.
+                // Html is used when no other format is checked.
                 if (rbPDF.IsChecked == true)
                     type = PrintExporterType.PDF;
                 else if (rbXLS.IsChecked == true)
                     type = PrintExporterType.XLS;
+                else if (rbCSV.IsChecked == true)
+                    type = PrintExporterType.CSV;
                 string selectedView = string.Empty;
                 Tuple<string, string> view = this.cmbView.SelectedItem as Tuple<string, string>;
                 if (view != null)
@@ -115,6 +117,8 @@ namespace NorbeTix.UI.Export
                     type = PrintExporterType.PDF;
                 else if (rbXLS.IsChecked == true)
                     type = PrintExporterType.XLS;
+                else if (rbCSV.IsChecked == true)
+                    type = PrintExporterType.CSV;
                 string selectedView = string.Empty;
                 Tuple<string, string> view = this.cmbView.SelectedItem as Tuple<string, string>;
                 if (view != null)
