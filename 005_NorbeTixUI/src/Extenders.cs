@@ -295,10 +295,10 @@ namespace NorbeTix.UI
                     // move down
                     height = height - scrollViewer.ViewportHeight;
                 }
-                else if (scrollViewer.VerticalOffset - scrollViewer.ViewportHeight > height)
+                else if (scrollViewer.VerticalOffset > height)
                 {
                     // move up
-                    height = height + scrollViewer.ViewportHeight;
+                    height = height - scrollViewer.ViewportHeight;
                 }
                 else
                 {
