@@ -73,7 +73,10 @@ namespace NorbeTix.UI.Logging
         /// </summary>
         public static void ClearSessionLogs()
         {
-            entriesList.Clear();
+            lock (entriesList)
+            {
+                entriesList.Clear();
+            }
         }
 
         public static string ReadPersistentLog()
@@ -215,7 +218,10 @@ namespace NorbeTix.UI.Logging
 
         public static LogData[] LogRead()
         {
-            return entriesList.ToArray();
+            lock (entriesList)
+            {
+                return entriesList.ToArray();
+            }
         }
 
         /// <summary>
@@ -343,7 +349,10 @@ namespace NorbeTix.UI.Logging
     {
         public void Write(LogData obj)
         {
-            SilverLog.entriesList.Add(obj);
+            lock (SilverLog.entriesList)
+            {
+                SilverLog.entriesList.Add(obj);
+            }
         }
     }
 
