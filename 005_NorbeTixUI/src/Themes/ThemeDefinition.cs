@@ -277,8 +277,8 @@ namespace NorbeTix.UI.Themes {
         /// </summary>
         public static IEnumerable<Tuple<string, Brush>> GetThemeSelectableResources(string themeName) {
             var resources = new List<Tuple<string, Brush>>();
-            resources.AddRange(GetThemeSolidBrushes(themeName));
-            resources.AddRange(GetThemeGradientsBrushes(themeName));
+            resources.AddRange(GetThemeSolidBrushes(themeName) ?? Enumerable.Empty<Tuple<string, Brush>>());
+            resources.AddRange(GetThemeGradientsBrushes(themeName) ?? Enumerable.Empty<Tuple<string, Brush>>());
             return resources;
         }
 
