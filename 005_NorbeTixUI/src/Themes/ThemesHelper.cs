@@ -101,9 +101,12 @@ namespace NorbeTix.UI.Themes {
 
 
 			if (null == xml) {
-				// A download failure leaves xml null, and the WriteTo call below then throws.
+				// A download failure leaves xml null, and no theme is returned.
 				xml = Load(requestUri, true, "theme.xml", themeName);
 			}
+
+			if (null == xml)
+				return null;
 
 			StringBuilder sb = new StringBuilder();
 			XmlWriterSettings ws = new XmlWriterSettings();
@@ -240,13 +243,16 @@ namespace NorbeTix.UI.Themes {
 					}
 
 					if (fromZip) {
-						StreamResourceInfo stream = new StreamResourceInfo(e.Result, null);
-						if (null != stream) {
-							StreamResourceInfo info = Application.GetResourceStream(stream, new Uri(resourceName, UriKind.Relative));
-							if (null != info && null != info.Stream) {
-								result = XElement.Load(new StreamReader(info.Stream));
+						try {
+							StreamResourceInfo stream = new StreamResourceInfo(e.Result, null);
+							if (null != stream) {
+								StreamResourceInfo info = Application.GetResourceStream(stream, new Uri(resourceName, UriKind.Relative));
+								if (null != info && null != info.Stream) {
+									result = XElement.Load(new StreamReader(info.Stream));
+								}
 							}
 						}
+						catch { result = null; }
 					}
 					else {
 						//try catch because throws an exception if themes.xml doesn't exist
@@ -272,9 +278,8 @@ namespace NorbeTix.UI.Themes {
 			WebClient wc = new WebClient();
 			AutoResetEvent asyncActiveEvent = new AutoResetEvent(false);
 			wc.OpenReadCompleted += (sender, e) => {
-				if (!(e.Cancelled) && (e.Error == null)) {
-					// If e.Result is null, the StreamReader constructor throws inside the callback
-					// and Set is never reached, so WaitOne blocks forever.
+				// A null e.Result is skipped, so Set is still reached and an empty timestamp is returned.
+				if (!(e.Cancelled) && (e.Error == null) && (e.Result != null)) {
 					using (StreamReader sr = new StreamReader(e.Result))
 						result = sr.ReadToEnd();
 				}
