@@ -595,7 +595,7 @@ namespace CSVModifier
         private void openExcelButton_Click(object sender, RoutedEventArgs e)
         {
             string[] header = null;
-            if (headerRow != null)
+            if (showHeaders && headerRow != null)
             {
                 header = headerRow.Select(item => item.StringItem).ToArray();
             }
@@ -743,8 +743,8 @@ namespace CSVModifier
                     // before the type and null checks run.
                     if(string.IsNullOrWhiteSpace(text))
                     {
-                        (cell.Content as TextBlock).Text = validator.DefaultValueIfNull;
-                        text = validator.DefaultValueIfNull;
+                        ((TextBox)e.EditingElement).Text = validator.DefaultValueIfNull;
+                        text = dataList[e.Row.GetIndex()].StringItems[e.Column.DisplayIndex].StringItem = validator.DefaultValueIfNull;
                     }
                     if (!ColumnValidator.IsConvertible(validator.TypeExpected, text)
                             || !ColumnValidator.PassesNullChecks(validator.NullsAllowed, text))
