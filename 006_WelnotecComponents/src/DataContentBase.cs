@@ -66,7 +66,7 @@ namespace Welnotec.Components {
         {
             // Keys must match those in Read, or saved selections are lost on reload.
             base.Save(stream);
-            stream.Add("RequiredOnOutputs", requiredOnOutputs);
+            stream.Add("RequiredOnOutputs", requiredPromoted ? consumedRequiredOnOutputs : requiredOnOutputs);
             stream.Add("OptionalOnOutputs", optionalOnOutputs);
         }
         
@@ -477,6 +477,8 @@ namespace Welnotec.Components {
         /// Set to false by the first ConsumeData, whichever branch it takes.
         /// </summary>
         private bool isFirstConsume = true;
+        private string[] consumedRequiredOnOutputs;
+        private bool requiredPromoted;
 
         /// <summary>The name the form designer gives a new component of this kind (GetDefaultName).</summary>
         private string defaultComponentName
@@ -535,6 +537,10 @@ namespace Welnotec.Components {
         /// <param name="data">Requested value.</param>
         public virtual void ConsumeData(IDictionary<string, object> data)
         {
+            if (requiredPromoted) {
+                requiredOnOutputs = consumedRequiredOnOutputs;
+                requiredPromoted = false;
+            }
             if (UseAdditionalOutputProperties && GetRequiredFromInputData) {
                 object value;
                 if (data.TryGetValue(VariableName, out value)) {
@@ -544,8 +550,10 @@ namespace Welnotec.Components {
                         // A true flag promotes every optional scenario to required for this run.
                         // The field is written directly, bypassing the RequiredOnOutputs setter,
                         // so no change notifications are raised and the optional list is left as
-                        // it is.
-                        requiredOnOutputs = (requiredOnOutputs ?? new string[0]).Concat(optionalOnOutputs ?? new string[0]).ToArray();
+                        // it is. The designed list is kept aside and restored on the next consume.
+                        consumedRequiredOnOutputs = requiredOnOutputs;
+                        requiredPromoted = true;
+                        requiredOnOutputs = (requiredOnOutputs ?? new string[0]).Concat((optionalOnOutputs ?? new string[0]).Except(requiredOnOutputs ?? new string[0])).ToArray();
                     }
                 }
             }
@@ -553,10 +561,6 @@ namespace Welnotec.Components {
             // Normal value consumption (no-static-input solution)
             if (!string.IsNullOrEmpty(DataName))
             { 
-                // Resetting the baseline first means any later comparison runs against default(DT)
-                // unless this consume sets a new value.
-                lastSetValue = default(DT);
-
                 object val;
                 if (data.TryGetValue(DataName, out val)) {
                     // Conduct proper type resolution for the object of the value
@@ -586,9 +590,8 @@ namespace Welnotec.Components {
                         else SetValue(lastSetValue);
                     } else {
                         // A null result keeps the control on the last value seen instead of
-                        // clearing it. Because lastSetValue was reset to default(DT) above, that
-                        // value is default(DT) here, so CheckNewValue sees a change whenever the
-                        // control held something else.
+                        // clearing it, so CheckNewValue sees a change only when the value differs
+                        // from that baseline.
                         SetValue(result == null ? lastSetValue : (DT)result);
 						CheckNewValue();
                     } 
