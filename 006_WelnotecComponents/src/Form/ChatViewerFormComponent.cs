@@ -150,6 +150,8 @@ namespace Welnotec.Components.Form
 
 
         private string localUserName;
+        private bool chatListenerAdded;
+        private string registeredChatId;
         /// <summary>
         /// Live messages are flagged as local when their username matches the current account's
         /// email address.
@@ -223,10 +225,17 @@ namespace Welnotec.Components.Form
                     });
                 });
 
-                // Each call adds another listener and registration, so consuming data twice can
-                // show each live message twice.
-                NotificationBusUtils.AddListener<ChatMessage>(this, "ChatBus", ChatChanged);
-                NorbeTix.UI.Core.ClientEventsHandler.Register((string)res, "ChatBus");
+                // The listener is added once, and a chat id is registered only when it changes.
+                if (!this.chatListenerAdded)
+                {
+                    NotificationBusUtils.AddListener<ChatMessage>(this, "ChatBus", ChatChanged);
+                    this.chatListenerAdded = true;
+                }
+                if (this.registeredChatId != (string)res)
+                {
+                    NorbeTix.UI.Core.ClientEventsHandler.Register((string)res, "ChatBus");
+                    this.registeredChatId = (string)res;
+                }
             }
         }
 
