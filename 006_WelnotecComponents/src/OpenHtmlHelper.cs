@@ -38,7 +38,9 @@ namespace Welnotec.Components
 
                 // Every call writes into the same window named SilverHtmlDisplay, so a second
                 // popup reuses the open window instead of making a new one.
+                script.AppendLine ("myWindow.document.open();");
                 script.AppendLine ("myWindow.document.write(html);");
+                script.AppendLine ("myWindow.document.close();");
 
                 script.AppendLine ("}");
 
