@@ -65,6 +65,7 @@ namespace Welnotec.Components.OpenURLComponents
     {
       // The click handler is attached only at run time, so clicking in the designer never opens
       // the link.
+      TypedContent.MouseLeftButtonDown -= OnButtonClick;
       if ( !IsInDesignMode )
         TypedContent.MouseLeftButtonDown += OnButtonClick;
     }
