@@ -285,20 +285,21 @@ namespace Welnotec.Components
         }
 
         /// <summary>
-        /// The text is parsed with Convert.ToDateTime under the current culture, so it depends on
-        /// dateTimeFormat being readable in that culture. Text that will not parse throws here.
+        /// The text is parsed under the current culture, or else with dateTimeFormat. Text that
+        /// will not parse gives null here, and runtime validation reports it.
         /// </summary>
         protected override DateTime? GetValue()
         {
-            if (string.IsNullOrEmpty(TypedContent.Text))
+            DateTime parsed;
+            if (string.IsNullOrEmpty(TypedContent.Text) || !TryParseText(out parsed))
                 return null;
             else
-                return Convert.ToDateTime(TypedContent.Text);
+                return parsed;
         }
 
         /// <summary>
-        /// A null value shows the default date if there is one; with no default the old text is
-        /// left in place.
+        /// A null value shows the default date if there is one; with no default the text is
+        /// cleared.
         /// </summary>
         protected override void SetValue(DateTime? value)
         {
@@ -306,6 +307,8 @@ namespace Welnotec.Components
                 TypedContent.Text = value.Value.ToString(dateTimeFormat);
             else if (DefaultValue.HasValue)
                 TypedContent.Text = DefaultValue.Value.ToString(dateTimeFormat);
+            else
+                TypedContent.Text = "";
         }
 
         
@@ -317,6 +320,12 @@ namespace Welnotec.Components
         private void SetDateTimeFormat()
         {
             dateTimeFormat = DecisionsDatePicker.GetDateFormat();
+        }
+
+        private bool TryParseText(out DateTime parsed)
+        {
+            return DateTime.TryParse(TypedContent.Text, out parsed)
+                || (dateTimeFormat != null && DateTime.TryParseExact(TypedContent.Text, dateTimeFormat, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out parsed));
         }
 
         private void UpdateTypedContent()
@@ -342,6 +351,11 @@ namespace Welnotec.Components
             // A null result from the base is treated as no issues.
             System.Collections.Generic.List<DecisionsFramework.ValidationIssue> issueList = new System.Collections.Generic.List<DecisionsFramework.ValidationIssue>(base.GetRuntimeValidationIssues() ?? new DecisionsFramework.ValidationIssue[0]);
             if (string.IsNullOrEmpty(TypedContent.Text) && !DecisionsFramework.Utilities.ArrayUtilities.IsEmpty(this.RequiredOnOutputs))
+            {
+                issueList.Add(new DecisionsFramework.ValidationIssue(this, GetRuntimeErrorMessage()));
+            }
+            DateTime parsed;
+            if (!string.IsNullOrEmpty(TypedContent.Text) && !TryParseText(out parsed))
             {
                 issueList.Add(new DecisionsFramework.ValidationIssue(this, GetRuntimeErrorMessage()));
             }
