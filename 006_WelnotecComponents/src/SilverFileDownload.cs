@@ -355,6 +355,8 @@ namespace Welnotec.Components
                 // to keep the form responsive.
                 SilverDispatcher.StartThread(() => //long call
                 {
+                    if (this.fileReference == null)
+                        return;
                     int chunkSize = 50000;
                     int offset = 0;
                     int count = this.fileReference.Size;
