@@ -60,7 +60,7 @@ namespace Welnotec.Components
 		public SilverFileUpload()
             : base(new Size(225, 25))
         {
-            // When a file is uploaded, the form is notified through a SelectionChanged event.
+            // When a file is uploaded, the form is notified through a ValueChanged event.
             this.TypedContent.FileUploaded += FileUploaded;
             // A focus loss inside the control is the control's, as in Silverlight.
             this.AddHandler(LostFocusEvent, new RoutedEventHandler((s, e) => OnLostFocus(e)), true);
@@ -443,7 +443,7 @@ namespace Welnotec.Components
         {
             // A newly picked file is sent on the next submit, not the one cached from before.
             this.AsyncDataDictionary = null;
-            SilverFormEvents.RaiseSilverFormEvents((ISilverFormComponent)this, SilverFormEvents.SelectionChanged);
+            SilverFormEvents.RaiseSilverFormEvents((ISilverFormComponent)this, SilverFormEvents.ValueChanged);
 
         }
         #endregion
