@@ -79,6 +79,7 @@ namespace Welnotec.Components
 
         private void SilverImagePreviousButton_Loaded(object sender, RoutedEventArgs e)
         {
+            TypedContent.MouseLeftButtonDown -= OnButtonClick;
             if (EnvironmentState == SilverEnvironmentState.Runtime)
                 TypedContent.MouseLeftButtonDown += OnButtonClick;
         }
