@@ -397,9 +397,13 @@ namespace Welnotec.Components
 
         private void TypedContent_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Single selection; only the first added item counts. An empty change passes null,
-            // which clears the selected item.
-            this.ProcessOutcome((e.AddedItems != null && e.AddedItems.Count > 0) ? e.AddedItems[0] as LinkListItem : null);
+            // Single selection; only the first added item counts. A change that adds no item only
+            // clears the selected item, so no outcome path is taken.
+            var link = (e.AddedItems != null && e.AddedItems.Count > 0) ? e.AddedItems[0] as LinkListItem : null;
+            if (link != null)
+                this.ProcessOutcome(link);
+            else
+                this.selectedItem = null;
         }
 
         private object selectedItem = null;
