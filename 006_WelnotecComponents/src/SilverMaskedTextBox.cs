@@ -150,6 +150,18 @@ namespace Welnotec.Components
             return TypedContent.Text;
         }
 
+        private static bool IsCustomMatch(string input, string pattern)
+        {
+            try
+            {
+                return Regex.IsMatch(input, pattern);
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
         protected override void SetValue(string value)
         {
             // An empty incoming value shows the default text instead.
@@ -170,19 +182,21 @@ namespace Welnotec.Components
                     issues.Add(new ValidationIssue(this, "Please Provide the valid custom mask", null, BreakLevel.Fatal, "CustomRegex"));
 
                 }
-                else if (!Regex.IsMatch(this.TypedContent.Text, this.CustomRegex))
+                else if (!string.IsNullOrEmpty(this.TypedContent.Text) && !IsCustomMatch(this.TypedContent.Text, this.CustomRegex))
                 {
                     issues.Add(new ValidationIssue(this, string.Format("Please enter valid Text"), null, BreakLevel.Fatal, "Text"));
                 }
             }
             else
             {
-                // Each type passes only when its pattern matches; any type without a branch here,
+                // Empty text passes here; otherwise each type passes only when its pattern matches; any type without a branch here,
                 // CustomRegex aside, is reported as invalid. Examples: Money accepts "$12" and
                 // "12.50" but not "12.5"; SSN needs "123-45-6789". The Email pattern has no
                 // anchors, so a match anywhere in the text passes. In the Decimal pattern the
                 // unescaped "." matches any character.
-                if (this.TextType == TextType.Integer && Regex.IsMatch(this.TypedContent.Text, "^\\d*[0-9]?$"))
+                if (string.IsNullOrEmpty(this.TypedContent.Text))
+                    validate = true;
+                else if (this.TextType == TextType.Integer && Regex.IsMatch(this.TypedContent.Text, "^\\d*[0-9]?$"))
                     validate = true;
                 else if (this.TextType == TextType.Email && Regex.IsMatch(this.TypedContent.Text, "\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*"))
                     validate = true;
@@ -218,7 +232,7 @@ namespace Welnotec.Components
             // run time instead.
             if (this.StaticInput == true)
             {
-                if (textType == TextType.CustomRegex && !string.IsNullOrEmpty(this.CustomRegex) && Regex.IsMatch(this.Text, this.CustomRegex))
+                if (textType == TextType.CustomRegex && !string.IsNullOrEmpty(this.CustomRegex) && IsCustomMatch(this.Text, this.CustomRegex))
                     validate = true;
                 else if (this.TextType == TextType.Integer && Regex.IsMatch(this.Text, "^\\d*[0-9]?$"))
                     validate = true;
