@@ -664,6 +664,8 @@ namespace Welnotec.Components
             SetFileNameAndExtenstion(fileReference.FileName);
             if (ShowSaveFileDialog(dialog) == true)
             {
+                SaveFileDialog saveDialog = dialog;
+                dialog = new SaveFileDialog();
                 // Fetching the file runs off the UI thread so large files do not freeze the form.
                 // The bytes are requested in chunks of at most 50000 and gathered in memory before
                 // anything is written.
@@ -706,7 +708,7 @@ namespace Welnotec.Components
                             // write is sent back through the dispatcher.
                             SilverDispatcher.Send(() =>
                             {
-                                using (Stream stream = dialog.OpenFile())
+                                using (Stream stream = saveDialog.OpenFile())
                                 {
                                     stream.Write(contents.ToArray(), 0, contents.Count);
                                     MessageDialog.Show("File saved!");
