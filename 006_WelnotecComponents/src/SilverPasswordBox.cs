@@ -193,7 +193,7 @@ namespace Welnotec.Components
             if ((TypedContent.Password ?? string.Empty).Length < MinimumLength)
                 result.Add(new ValidationIssue(this, string.Format("Password length cannot be less than {0}", MinimumLength)));
 
-            if ((TypedContent.Password ?? string.Empty).Length > MaximumLength)
+            if (MaximumLength > 0 && (TypedContent.Password ?? string.Empty).Length > MaximumLength)
                 result.Add(new ValidationIssue(this, string.Format("Password length cannot be greater than {0}", MaximumLength)));
 
             return result.ToArray();
