@@ -247,7 +247,7 @@ namespace Welnotec.Components
                     this.TypedContent.MouseLeftButtonUp -= this.TypedContent_MouseLeftButtonUp;
                     // Only the first returned value is shown; a failed call leaves result null and
                     // clears the display through DisplayFlowResult(null).
-                    if (result != null && result.ResultData != null)
+                    if (result != null && result.ResultData != null && result.ResultData.Length > 0)
                         this.DisplayFlowResult(result.ResultData[0].OutputValue);
                     else
                         this.DisplayFlowResult(null);
