@@ -198,8 +198,8 @@ namespace Welnotec.Components
 
         protected override TimeSpan GetValue()
         {
-            // Returns only the time of day; this assumes the picker holds a value.
-            return this.TypedContent.Value.Value.TimeOfDay;
+            // Returns only the time of day; an empty picker gives midnight, which stands for "no value".
+            return this.TypedContent.Value.HasValue ? this.TypedContent.Value.Value.TimeOfDay : TimeSpan.Zero;
         }
 
         protected override void SetValue(TimeSpan value)
