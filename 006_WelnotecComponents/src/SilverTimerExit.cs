@@ -166,6 +166,7 @@ namespace Welnotec.Components
             // Runtime wiring waits for Loaded, because the environment state and the configured
             // Time are only used from that point on.
             TypedContent.Loaded += new RoutedEventHandler(SilverTimerExit_Loaded);
+            TypedContent.Unloaded += new RoutedEventHandler(SilverTimerExit_Unloaded);
 
             absoluteTimer = new DispatcherTimer();
             messageTimer = new DispatcherTimer();
@@ -261,10 +262,12 @@ namespace Welnotec.Components
                 // Time is read here, on load, so later changes to Time do not alter a timer that
                 // is already running.
                 absoluteTimer.Interval = time;
+                absoluteTimer.Tick -= new EventHandler(timer_Tick);
                 absoluteTimer.Tick += new EventHandler(timer_Tick);
                 absoluteTimer.Start();
 
                 messageTimer.Interval = new TimeSpan(0, 0, 1);
+                messageTimer.Tick -= new EventHandler(inActivityTimer_Tick);
                 messageTimer.Tick += new EventHandler(inActivityTimer_Tick);
                 messageTimer.Start();
 
@@ -272,6 +275,14 @@ namespace Welnotec.Components
                 // absoluteTimer reaching its interval.
                 counter = time;
             }
+        }
+
+        private void SilverTimerExit_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (Application.Current == null || Application.Current.RootVisual == null) return;
+            Application.Current.RootVisual.KeyDown -= new KeyEventHandler(SilverTimerExit_KeyDown);
+            Application.Current.RootVisual.MouseLeftButtonDown -= new MouseButtonEventHandler(SilverTimerExit_MouseEnter);
+            Application.Current.RootVisual.MouseLeftButtonUp -= new MouseButtonEventHandler(SilverTimerExit_MouseEnter);
         }
 
         private void inActivityTimer_Tick(object sender, EventArgs e)
