@@ -73,7 +73,10 @@ namespace Welnotec.Components
             // The click handler is hooked up only at runtime, so clicks in the designer never
             // submit.
             if (this.EnvironmentState == SilverEnvironmentState.Runtime)
+            {
+                TypedContent.Click -= new RoutedEventHandler(OnButtonClick);
                 TypedContent.Click += new RoutedEventHandler(OnButtonClick);
+            }
         }
         
 
@@ -548,7 +551,10 @@ namespace Welnotec.Components
         private void OnSilverButtonLoaded(object sender, RoutedEventArgs e)
         {
             if (this.EnvironmentState == SilverEnvironmentState.Runtime)
+            {
+                TypedContent.Click -= new RoutedEventHandler(OnButtonClick);
                 TypedContent.Click += new RoutedEventHandler(OnButtonClick);
+            }
         }
 
         private void OnButtonClick(object sender, RoutedEventArgs e)
