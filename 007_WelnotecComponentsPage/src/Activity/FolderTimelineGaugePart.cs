@@ -33,9 +33,13 @@ namespace Welnotec.Components.Page.Activity
 
         private string folderId;
 
+        private Brush defaultEllipseFill;
+
         public FolderTimelineGaugePart()
         {
             InitializeComponent();
+
+            defaultEllipseFill = outerEllipse.Fill;
 
             NotificationBusUtils.AddListener<DecisionsFramework.ServiceLayer.Services.Folder.FolderChangedMessage>(this, KnownNotificationBuses.FolderNotificationBus, OnFolderChanged);
 
@@ -121,6 +125,7 @@ namespace Welnotec.Components.Page.Activity
                 Percentage = 100;
             if (Percentage < 0)
                 Percentage = 0;
+            outerEllipse.Fill = defaultEllipseFill;
             // At exactly 100 neither wedge is shown. The whole ellipse background is filled green
             // instead, because an arc from a point back to itself draws nothing.
             if (Percentage == 100)
