@@ -49,8 +49,8 @@ namespace Welnotec.Components.Page.Activity {
             DateTime endDate = timelineData.Last().CreatedOnDate;
             double startTime = GetTicks(timelineData.First().CreatedOnDate);
             // The end keeps its milliseconds while the start does not, so with one entry, or all
-            // entries in the same second, the divisor is 0 or under one second; 0/0 gives NaN and
-            // Math.Round then makes a string int.Parse rejects.
+            // entries in the same second, the divisor is 0 or under one second; a divisor of 0
+            // places the entries at 0.
             double endTime = endDate.Ticks;
             double currentTime = 0;
             DateTime lastUpdatedDate = timelineData.First().CreatedOnDate;
@@ -58,7 +58,7 @@ namespace Welnotec.Components.Page.Activity {
                 if (string.IsNullOrEmpty(eachData.Percentage) == true) {
                     currentTime = GetTicks(eachData.CreatedOnDate);
                     // Example: start 10:00, end 12:00, entry 10:30 gives 30 / 120 * 100 = 25.
-                    double percentage = ((currentTime - startTime) / (endTime - startTime)) * 100;
+                    double percentage = (endTime == startTime) ? 0 : ((currentTime - startTime) / (endTime - startTime)) * 100;
                     eachData.Percentage = Math.Round(percentage, 0) + string.Empty;
                 }
                 Canvas newControl = new Canvas();
