@@ -399,7 +399,7 @@ namespace Welnotec.Components.Page
 
 
         /// <summary>
-        /// Checks run in order: no file (message only), missing folder (throws), then title. The
+        /// Checks run in order: no file (message only), missing folder (message, then stops), then title. The
         /// upload starts only when a folder and a file name are both present.
         /// </summary>
         public void btnAdd_Click(object sender, RoutedEventArgs e)
@@ -414,7 +414,7 @@ namespace Welnotec.Components.Page
                 log.LogError("Folder id is null");
                 lbl_Message.Visibility = Visibility.Visible;
                 lbl_Message.Text = "Folder id has not been provided";
-                throw new ArgumentNullException(this._context.FolderId, "FolderID is has not been provided");
+                return;
             }  
             if  (this._context.FolderId != null && txt_doc.Text != "")
             {
@@ -453,8 +453,20 @@ namespace Welnotec.Components.Page
                     // thread to reset the form.
                     DecisionsFramework.SL.SilverDispatcher.StartThread(delegate
                     {
-                        NorbeTix.UI.SilverServices.DocumentService.AddDocument(this._context.UserContext, this._context.FolderId, data);
-                        SilverDispatcher.Send(() => Bind());
+                        try
+                        {
+                            NorbeTix.UI.SilverServices.DocumentService.AddDocument(this._context.UserContext, this._context.FolderId, data);
+                            SilverDispatcher.Send(() => Bind());
+                        }
+                        catch (Exception ex)
+                        {
+                            log.LogError(ex);
+                            SilverDispatcher.Send(() =>
+                            {
+                                lbl_Message.Text = "Document could not be added";
+                                lbl_Message.Visibility = Visibility.Visible;
+                            });
+                        }
                     });
                 }
                    
