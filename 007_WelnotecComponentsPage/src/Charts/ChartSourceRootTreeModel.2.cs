@@ -96,15 +96,18 @@ namespace Welnotec.Components.Page.Charts
         }
 
         /// <summary>
-        /// An error is reported only when someone subscribes to InitializeError; otherwise the
-        /// error is dropped and FillTree still runs on the UI thread.
+        /// An error is reported only when someone subscribes to InitializeError; FillTree runs on
+        /// the UI thread only after a successful load.
         /// </summary>
         private void OnLoadCompleted(System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             IsBusy = false;
 
-            if (e.Error != null && InitializeError != null)
-                InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+            if (e.Error != null)
+            {
+                if (InitializeError != null)
+                    InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+            }
             else SilverDispatcher.Send(FillTree);
         }
 
