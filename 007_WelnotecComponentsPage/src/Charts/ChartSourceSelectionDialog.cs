@@ -196,7 +196,8 @@ namespace Welnotec.Components.Page.Charts
             {
                 // Double-clicking a node that is not a selectable report toggles its expansion
                 // instead; a selectable report is handled by the click handler.
-                this.tree.SelectedNode.Expanded = !this.tree.SelectedNode.Expanded;
+                if (this.tree.SelectedNode != null)
+                    this.tree.SelectedNode.Expanded = !this.tree.SelectedNode.Expanded;
                 return;
             }
         }
