@@ -82,7 +82,7 @@ namespace Welnotec.Components.Page.Chat
                     var folder = SilverServices.FolderService.GetByID(SilverServices.Context, this.ChatId);
                     SilverDispatcher.Send(() =>
                     {
-                        this.isChat = string.Equals(folder.FolderTypeName, "Chat");
+                        this.isChat = folder != null && string.Equals(folder.FolderTypeName, "Chat");
                     });
                 });
 
@@ -344,7 +344,7 @@ namespace Welnotec.Components.Page.Chat
             if (post)
             {
                 post = false;
-                model.PostMessage(MessageText.XmlText);
+                model.PostMessage(MessageText.GetPortableText());
                 MessageText.ClearText();
             }
         }
