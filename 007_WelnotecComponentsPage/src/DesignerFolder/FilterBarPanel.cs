@@ -166,7 +166,7 @@ namespace Welnotec.Components.Page.DesignerFolder
 
             // Any finite width that is not MaxValue is taken in full, so the bar stretches across
             // its container. Only unbounded space shrinks it to the widest row.
-            if (!Double.IsNaN(availableSize.Width) && Math.Abs(Double.MaxValue - availableSize.Width) > Double.Epsilon)
+            if (!Double.IsNaN(availableSize.Width) && !Double.IsInfinity(availableSize.Width) && Math.Abs(Double.MaxValue - availableSize.Width) > Double.Epsilon)
             {
                 totalSize.Width = availableSize.Width;
             }
