@@ -276,7 +276,7 @@ namespace Welnotec.Components.Page
             // name "Delete" give "Manage Delete".
             if (SearchType == ActionSearchType.AnyAction && !String.IsNullOrEmpty(ShortActionName) && !SearchMore)
                 actionButton.Content = ShortActionName;
-            else if (SearchType == ActionSearchType.AnyAction && SearchMore)
+            else if (SearchType == ActionSearchType.AnyAction && SearchMore && searchOptionList != null && searchOptionList.Count > 0)
             {
                 // The caption comes from the entry whose key equals the action name. An action
                 // whose name matches no search text keeps an empty Content, so the button renders
