@@ -51,14 +51,14 @@ namespace Welnotec.Components.Page.FolderData
 					DataPair dataElement = FolderDataHelper.GetDataElement(context.FolderId, this.DataName);
 					// Reset first so a value with no match leaves no image from an earlier run.
 					this.imageContent = null;
-					if(dataElement != null)
+					if(dataElement != null && this.imageValuePairs != null)
 					{
 						// The first pair whose ValueToMatch equals the value wins; the string is
 						// compared with Equals on the raw value, so a non-string value never
 						// matches.
 						foreach(ImageValuePair ivp in this.imageValuePairs)
 						{
-							if(ivp.ValueToMatch.Equals(dataElement.OutputValue))
+							if(ivp.ValueToMatch != null && ivp.ValueToMatch.Equals(dataElement.OutputValue))
 							{
 								this.imageContent = ivp.ImageData;
 								break;
