@@ -94,19 +94,21 @@ namespace Welnotec.Components.Page.FolderData {
             // The commit and refresh run off the UI thread. Every control change goes back through
             // SilverDispatcher.Send.
             SilverDispatcher.StartThread(() => {
+                bool committed = false;
                 try {
                     NorbeTix.UI.SilverServices.FolderService.CommitAdditionalFolderData(base.Context.UserContext, base.Context.FolderId, FolderDataHelper.GetChangedData(base.Context.FolderId));
+                    committed = true;
                     FolderDataHelper.RefreshData(base.Context.FolderId);
                 }
                 catch (Exception ex) {
                     this.HandleException(ex);
                 }
                 finally {
-                    // This runs on success and failure alike. Either way the button comes back
-                    // disabled and stays so until a FolderDataChangedMessage for this folder
-                    // arrives.
+                    // This runs on success and failure alike. After a successful commit the button
+                    // comes back disabled and stays so until a FolderDataChangedMessage for this
+                    // folder arrives; after a failed commit it stays enabled so the save can be retried.
                     SilverDispatcher.Send(() => {
-                        this.btnSaveFolderData.IsEnabled = false;
+                        this.btnSaveFolderData.IsEnabled = !committed;
                         this.btnSaveFolderData.Visibility = Visibility.Visible;
                         this.saveSpinnerBack.IsSpinning = false;
                         this.saveSpinnerBack.Visibility = Visibility.Collapsed;
