@@ -101,9 +101,15 @@ namespace Welnotec.Components.Page.FolderModel
             }
             catch (Exception ex)
             {
-                // The error event is raised on the background thread. initThread stays set, so
-                // later Initialize calls do nothing.
-                OnInitializeError(ex);
+                // The error event is raised on the UI thread. initThread is cleared, so a
+                // later Initialize call tries again.
+                Action errorCallback = () =>
+                {
+                    initThread = null;
+                    this.OnInitializeError(ex);
+                };
+
+                SilverDispatcher.Send(errorCallback);
             }
         }
     }
