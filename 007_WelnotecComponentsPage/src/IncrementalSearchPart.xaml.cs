@@ -197,34 +197,46 @@ namespace Welnotec.Components.Page
 
 			}
 
+			EntityTypeInfo[] searchTypes = typesToSearch;
 			Core.Helpers.SilverInvoker.SafeExecuteAsync(() =>
 			{
 				// Empty text runs no query and leaves any open suggestion box as it was. It is not
 				// hidden.
 				if (!string.IsNullOrEmpty(searchText))
 				{
-					PlatformEntityData[] data = SilverServices.FolderService.SearchPlatformEntity(SilverServices.Context, searchText, typesToSearch, true, this.ShowDescription);
-					entityitems = new ObservableCollection<SuggestionEntity>();
+					PlatformEntityData[] data = SilverServices.FolderService.SearchPlatformEntity(SilverServices.Context, searchText, searchTypes, true, this.ShowDescription);
+					ObservableCollection<SuggestionEntity> results = new ObservableCollection<SuggestionEntity>();
 					for (int i = 0; i < data.Length; i++)
 					{
-						entityitems.Add(new SuggestionEntity(data[i]));
+						results.Add(new SuggestionEntity(data[i]));
 
 						// Suggestions are capped at ten. The check runs after each add, so at most
 						// ten results are wrapped even when the service returns more.
-						if (entityitems.Count == 10)
+						if (results.Count == 10)
 						{
 							break;
 						}
 					}
-					if (entityitems.Count == 0)
+					if (results.Count == 0)
 					{
 						// The service call runs off the UI thread, so every change to the
 						// suggestion box is sent back through the dispatcher.
-						SilverDispatcher.Send(() => HideSuggestionBox());
+						SilverDispatcher.Send(() =>
+						{
+							if (searchText == txtTextToSearch.Text)
+								HideSuggestionBox();
+						});
 					}
 					else
 					{
-						SilverDispatcher.Send(() => ShowItems());
+						SilverDispatcher.Send(() =>
+						{
+							if (searchText == txtTextToSearch.Text)
+							{
+								entityitems = results;
+								ShowItems();
+							}
+						});
 
 					}
 				}
