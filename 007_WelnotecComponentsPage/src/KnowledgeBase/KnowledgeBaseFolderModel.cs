@@ -115,8 +115,11 @@ namespace Welnotec.Components.Page.KnowledgeBase
             }
             catch (Exception ex) 
             {
-                // On failure initThread stays set, so later Initialize calls start no new load;
+                // On failure initThread is cleared, so a later Initialize call can start a new load;
                 // the error event is raised on the worker thread.
+                SilverDispatcher.Send(() => {
+                    initThread = null;
+                });
                 OnInitializeError(ex);
             }
         }
