@@ -126,9 +126,9 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 this.InvokeSelectedNodeChanged(new SilverTreeNodeEventArgs());
                 this.popTree.IsOpen = false;
                 var node = args.Node.NodeData as KnowledgeBaseNode;
-                // The cache key is the node's folder ID. A null ID would make the dictionary
-                // indexer throw.
-                cache[node.KnowledgeBaseFolderID] = this.tbKB.Text = node.Label;
+                // Shows the node's label. The folder-ID cache holds folder names only, so it is
+                // not written here.
+                this.tbKB.Text = node.Label;
             }
         }
         public event SilverTreeNodeEventHandler SelectedNodeChanged;
