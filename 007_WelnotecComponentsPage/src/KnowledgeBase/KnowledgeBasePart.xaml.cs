@@ -78,7 +78,6 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 if (lstPopularArticles.SelectedValue != null)
                 {
                     KnowledgeBaseContentView kbContentView = new KnowledgeBaseContentView();
-                    kbContentView.CloseViewWindow += new EventHandler(kbContentView_CloseViewWindow);
 
                     EntityHeaderData data = (EntityHeaderData)lstPopularArticles.SelectedValue;
                     // A popular entry only has header data, so a KnowledgeBaseResult is built from
@@ -125,9 +124,11 @@ namespace Welnotec.Components.Page.KnowledgeBase
                     }
 
                     kbContentView.Result = item1;
-                    // Only the newest window is kept in this field. CloseWindow and the view's
-                    // close event act on that one alone.
+                    // Only the newest window is kept in this field, and CloseWindow acts on that one
+                    // alone; the view's close event closes its own window.
                     this.window = new SilverWindow((FrameworkElement)kbContentView);
+                    SilverWindow openedWindow = this.window;
+                    kbContentView.CloseViewWindow += (s, a) => openedWindow.Close();
                     this.window.Title = data.ShortTypeName;
                     this.window.CanClose = true;
                     this.window.CanResize = true;
@@ -250,7 +251,6 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 if (lstArticles.SelectedValue != null)
                 {
                     KnowledgeBaseContentView kbContentView = new KnowledgeBaseContentView();
-                    kbContentView.CloseViewWindow += new EventHandler(kbContentView_CloseViewWindow);
 
                     string viewTitle = string.Empty;
                     kbContentView.Result = (KnowledgeBaseResult)lstArticles.SelectedValue;
@@ -314,6 +314,8 @@ namespace Welnotec.Components.Page.KnowledgeBase
                         }
 
                         this.window = new SilverWindow((FrameworkElement)kbContentView);
+                        SilverWindow openedWindow = this.window;
+                        kbContentView.CloseViewWindow += (s, a) => openedWindow.Close();
                         this.window.Title = viewTitle;
                         this.window.CanClose = true;
                         this.window.CanResize = true;
@@ -415,6 +417,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                     // The list is shown on the UI thread. On failure the list keeps its old items,
                     // and busy is cleared either way.
                     KnowledgeBaseResult[] items = SilverServices.KnowledgeBaseService.GetKnowledgeBaseItemsByFolder(Context.UserContext, id);
+                    this.Items = items;
                     SilverDispatcher.Send(() => showItems(items));
                 }
                 catch (Exception ex)
