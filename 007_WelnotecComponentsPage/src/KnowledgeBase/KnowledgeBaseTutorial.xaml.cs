@@ -16,7 +16,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
     public partial class KnowledgeBaseTutorial : UserControl
     {
         /// <summary>
-        /// Only the most recently opened window; the close handler closes this one.
+        /// Only the most recently opened window.
         /// </summary>
         private SilverWindow window;
         private bool isVisible;
@@ -68,7 +68,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
             if (point.IsInside(lsi))
             {
                 KnowledgeBaseContentView kbContentView = new KnowledgeBaseContentView();
-                kbContentView.CloseViewWindow += new EventHandler(kbContentView_CloseViewWindow);
+
                 // Items are the ThumbnailData dictionary entries, so each item is a key/value pair
                 // of document and thumbnail.
                 var selectedDoc = (KeyValuePair<Document, FileData>)lstThumb.SelectedItem;
@@ -86,6 +86,8 @@ namespace Welnotec.Components.Page.KnowledgeBase
                     CanResize = true,
                     CanMaximize = true
                 };
+                SilverWindow openedWindow = this.window;
+                kbContentView.CloseViewWindow += (s, args) => openedWindow.Close();
                 // Open the window as a window
                 window.Show();
             }
