@@ -1440,7 +1440,7 @@ namespace Welnotec.Components.Page.Matrix
                 ex.LogWarning();
                 // Errors are logged and shown in a popup instead of being thrown on the worker
                 // thread.
-                new SilverErrorPopup { Title = Title, Description = ex.Message, Content = ex.StackTrace, HasCloseButton = true }.Show();
+                SilverDispatcher.Send(() => { new SilverErrorPopup { Title = Title, Description = ex.Message, Content = ex.StackTrace, HasCloseButton = true }.Show(); });
             }
         }
 
