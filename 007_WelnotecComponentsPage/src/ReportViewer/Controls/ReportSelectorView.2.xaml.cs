@@ -159,7 +159,7 @@ namespace Welnotec.Components.Page.ReportViewer.Controls
             if (!(hint is DecisionsFramework.Design.Hints.ReportView.ReportViewSelectorHintData))
                 return false;
             FrameworkElement elem = this.reportSelector as FrameworkElement; 
-            if (elem != null && part.AllowReportSelection && elem != null && elem.Visibility == Visibility.Visible)
+            if (elem != null && this.part != null && this.part.AllowReportSelection && elem.Visibility == Visibility.Visible)
             {
                 LocalServicesHelper.HintService.ShowHint(elem, hint);
                 return true;
