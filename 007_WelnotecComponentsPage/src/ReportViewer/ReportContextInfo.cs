@@ -357,18 +357,25 @@ namespace Welnotec.Components.Page.ReportViewer
             if (IsLoading)
                 return;
             IsLoading = true;
-
-            ReportViewContext ctx = null;
-            if (ReportId != null)
+            try
             {
-                ctx = SilverServices.ReportViewService.BuildMatrixViewInfo(NorbeTix.UI.SilverServices.Context, ReportId, FolderId,
-                                                            ReportViewContext.ContextId,
-                                                            SnapshotName, Configuration);
+                ReportViewContext ctx = null;
+                if (ReportId != null)
+                {
+                    ctx = SilverServices.ReportViewService.BuildMatrixViewInfo(NorbeTix.UI.SilverServices.Context, ReportId, FolderId,
+                                                                ReportViewContext.ContextId,
+                                                                SnapshotName, Configuration);
+                }
+
+                if (ctx != null)
+                    ReportViewContext = ctx;
+                else
+                    ReportViewContext.ReportViewResult = null;
             }
-
-            ReportViewContext = ctx;
-
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         public void UpdateReportViewInfoAsync(int pageIndex, long timeStamp, ReportTextOutputType textOutputType = ReportTextOutputType.HTML)
@@ -407,11 +414,17 @@ namespace Welnotec.Components.Page.ReportViewer
                 return;
             IsLoading = true;
 
-            if (ReportViewContext.ContextId != null)
+            try
             {
-                ReportViewContext.ReportViewResult = SilverServices.ReportViewService.LoadReportData(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId, pageIndex, textOutputType);
+                if (ReportViewContext.ContextId != null)
+                {
+                    ReportViewContext.ReportViewResult = SilverServices.ReportViewService.LoadReportData(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId, pageIndex, textOutputType);
+                }
             }
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
         
 
@@ -420,17 +433,22 @@ namespace Welnotec.Components.Page.ReportViewer
             if (IsLoading)
                 return;
             IsLoading = true;
-
-            // The intersection, tile and calendar loads replace the whole context with whatever
-            // the service returns. The plain data load only replaces the result.
-            if (ReportViewContext.ContextId != null)
+            try
             {
-                ReportViewContext =
-                    SilverServices.ReportViewService.LoadReportIntersectionData(NorbeTix.UI.SilverServices.Context, 
-                                                                 ReportViewContext.ContextId, pageIndex, textOutputType, 
-                                                                 intersection, useMatrix);
+                // The intersection, tile and calendar loads replace the whole context with whatever
+                // the service returns. The plain data load only replaces the result.
+                if (ReportViewContext.ContextId != null)
+                {
+                    ReportViewContext =
+                        SilverServices.ReportViewService.LoadReportIntersectionData(NorbeTix.UI.SilverServices.Context, 
+                                                                     ReportViewContext.ContextId, pageIndex, textOutputType, 
+                                                                     intersection, useMatrix);
+                }
             }
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         public void LoadReportTileDataAsync(string tileId, string tileName, int pageIndex, ReportTextOutputType textOutputType = ReportTextOutputType.HTML)
@@ -438,15 +456,20 @@ namespace Welnotec.Components.Page.ReportViewer
             if (IsLoading)
                 return;
             IsLoading = true;
-
-            if (ReportViewContext.ContextId != null)
+            try
             {
-                ReportViewContext =
-                    SilverServices.ReportViewService.LoadReportTileData(NorbeTix.UI.SilverServices.Context,
-                                                         ReportViewContext.ContextId, pageIndex, textOutputType,
-                                                         tileId, tileName);
+                if (ReportViewContext.ContextId != null)
+                {
+                    ReportViewContext =
+                        SilverServices.ReportViewService.LoadReportTileData(NorbeTix.UI.SilverServices.Context,
+                                                             ReportViewContext.ContextId, pageIndex, textOutputType,
+                                                             tileId, tileName);
+                }
             }
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
         
         /// <summary>
@@ -459,18 +482,24 @@ namespace Welnotec.Components.Page.ReportViewer
                 return false;
             IsLoading = true;
 
-            ReportViewContext ctx = null;
-            if (ReportViewContext.ContextId != null)
+            try
             {
-                ctx = SilverServices.ReportViewService.RefreshReportData(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId, Configuration, pageIndex, textOutputType);
-            }
-            if (ctx != null)
-                ReportViewContext = ctx;
-            else
-                ReportViewContext.ReportViewResult = null;
+                ReportViewContext ctx = null;
+                if (ReportViewContext.ContextId != null)
+                {
+                    ctx = SilverServices.ReportViewService.RefreshReportData(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId, Configuration, pageIndex, textOutputType);
+                }
+                if (ctx != null)
+                    ReportViewContext = ctx;
+                else
+                    ReportViewContext.ReportViewResult = null;
 
-            UpdateChangedRuntimeFilters();
-            IsLoading = false;
+                UpdateChangedRuntimeFilters();
+            }
+            finally
+            {
+                IsLoading = false;
+            }
             return true;
         }
         public ReportViewResult GetReportViewMatrixIntersectionData(IntersectionData intersection) 
@@ -499,13 +528,18 @@ namespace Welnotec.Components.Page.ReportViewer
             if (IsLoading)
                 return;
             IsLoading = true;
-
-            if (ReportViewContext.ContextId != null)
+            try
             {
-                ReportViewContext =
-                    SilverServices.ReportViewService.DrillCalendar(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId, dateStart, dateEnd, textOutputType);
+                if (ReportViewContext.ContextId != null)
+                {
+                    ReportViewContext =
+                        SilverServices.ReportViewService.DrillCalendar(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId, dateStart, dateEnd, textOutputType);
+                }
             }
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         public void RefreshUserAccess()
@@ -557,8 +591,14 @@ namespace Welnotec.Components.Page.ReportViewer
             if (IsLoading)
                 return;
             IsLoading = true;
-            SilverServices.ReportViewService.DiscardChanges(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId);
-            IsLoading = false;
+            try
+            {
+                SilverServices.ReportViewService.DiscardChanges(NorbeTix.UI.SilverServices.Context, ReportViewContext.ContextId);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
         
         /// <summary>
