@@ -124,11 +124,12 @@ namespace Welnotec.Components.Page.ReportViewer
             // Cleared before the error or fill branch so a failed load leaves the model able to
             // retry Initialize.
             this.IsBusy = false;
-            // If an error occurs but nobody handles InitializeError, the else branch still runs
-            // FillTree; treeModel may then still be null and the foreach there would throw.
-            if (e.Error != null && InitializeError != null)
+            // If an error occurs, FillTree is not run; the error reaches InitializeError handlers
+            // when there are any.
+            if (e.Error != null)
             {
-                InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+                if (InitializeError != null)
+                    InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
             }
             else
             {
