@@ -349,15 +349,16 @@ namespace Welnotec.Components.Page.ReportViewer
 
             grid.RefreshCallback = SmartRefreshAction;
 
+            grid.LoadGroupActions -= OnGridLoadGroupActions;
             if (reportContextInfo.ReportViewContext != null)
             {
                 var groupAction = reportContextInfo.ReportViewContext.GroupActionBehavior;
                 
-                // This lambda is added on every grid render and never removed, so repeated renders
-                // of a flow report add another handler each time.
+                // The handler is detached above on every grid render, so repeated renders of a
+                // flow report keep exactly one handler.
                 if (ReportGroupActionBehavior.OpenFlow == groupAction)
                 {
-                    grid.LoadGroupActions += () => HandleFlowGroupAtion(grid);
+                    grid.LoadGroupActions += OnGridLoadGroupActions;
                 }
             }
 
@@ -403,6 +404,11 @@ namespace Welnotec.Components.Page.ReportViewer
                 parentActionItem.Items.Add(new ContextMenuItem("No Actions"));
 
             grid.DisplayActionItems(parentActionItem);
+        }
+
+        private void OnGridLoadGroupActions()
+        {
+            HandleFlowGroupAtion(grid);
         }
         
         /// <summary>
