@@ -19,14 +19,24 @@ namespace Welnotec.Components.Page.ReportViewer
             // Width 250, height 170.
             base.DefaultWindowSize = new Size(250, 170);
 
-            // Only the override option is watched; leaving it for another option raises Unchecked,
-            // so every mode change reaches UpdateSaveReportMode.
+            // The override and shared options are watched; leaving either for another option raises
+            // Unchecked, so every mode change reaches UpdateSaveReportMode.
             OverrideOption.Checked += (sender, args) =>
             {
                 UpdateSaveReportMode();
             };
 
             OverrideOption.Unchecked += (sender, args) =>
+            {
+                UpdateSaveReportMode();
+            };
+
+            SaveAsSharedOption.Checked += (sender, args) =>
+            {
+                UpdateSaveReportMode();
+            };
+
+            SaveAsSharedOption.Unchecked += (sender, args) =>
             {
                 UpdateSaveReportMode();
             };
