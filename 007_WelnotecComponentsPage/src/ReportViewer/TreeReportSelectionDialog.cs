@@ -85,7 +85,10 @@ namespace Welnotec.Components.Page.ReportViewer
       if (RootNodeModel.Model.IsInitialized)
         tree.Loaded += OnTreeLoaded;
       else
+      {
+        tree.Loaded += MarkTreeLoaded;
         RootNodeModel.Model.Initialized += OnRootTreeModelInitialized;
+      }
 
       tree.RootModelNode = RootNodeModel;
 
@@ -140,6 +143,12 @@ namespace Welnotec.Components.Page.ReportViewer
       tree.Loaded -= OnTreeLoaded;
       treeLoaded = true;
       UpdateSelection();
+    }
+
+    private void MarkTreeLoaded(object sender, RoutedEventArgs e)
+    {
+      ((SilverTree)sender).Loaded -= MarkTreeLoaded;
+      treeLoaded = true;
     }
 
     internal void UpdateSelection()
