@@ -114,8 +114,8 @@ namespace Welnotec.Components.Page
             // Folder id and page name go into the query string without escaping, and a null page
             // name gives an empty "pagename=" value.
             string finalUrl = string.Format("{0}{1}/?folderid={2}&pagename={3}", builtString, hPrefix, this.folderId, this.pageName);
-            // Built as a relative Uri even when builtString holds an absolute address.
-            Uri toNavigateTo = new Uri(finalUrl, UriKind.Relative);
+            // Built as an absolute Uri when builtString holds an absolute address, otherwise as a relative one.
+            Uri toNavigateTo = new Uri(finalUrl, UriKind.RelativeOrAbsolute);
 
             HtmlPage.Window.Navigate(toNavigateTo, "_blank");
         }
