@@ -118,7 +118,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
             // Reload only when the message concerns one of the listed categories or the page's own
             // folder; other folder traffic on the bus is ignored.
             if (this.SubFolders.FirstOrDefault(folder => folder.FolderId == message.FolderId) != null ||
-                this.Context.FolderId == message.FolderId)
+                (this.Context != null && this.Context.FolderId == message.FolderId))
             {
                 InitializeAsync();
             }
@@ -193,6 +193,8 @@ namespace Welnotec.Components.Page.ServiceCatalog
                 });
         }
   
+        private ColumnDefinition[] columnDefinitions;
+
         void Bind()
         {
             // The two layouts share the part and are switched by visibility: the five-column grid
@@ -208,9 +210,15 @@ namespace Welnotec.Components.Page.ServiceCatalog
                 stack3.Children.Clear();
                 stack4.Children.Clear();
 
+                if (columnDefinitions == null)
+                    columnDefinitions = main.ColumnDefinitions.ToArray();
+                main.ColumnDefinitions.Clear();
+                foreach (var column in columnDefinitions)
+                    main.ColumnDefinitions.Add(column);
+
                 // One column per 300 pixels of current width, e.g. 950 pixels gives 3 columns;
                 // 1500 or more is capped at 5 below.
-                int count = (int)(main.ActualWidth / 300);
+                int count = Math.Max(1, (int)(main.ActualWidth / 300));
                 int remove;
                 int index;
                 if (count < 5)
@@ -228,7 +236,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
                     }
 
                     // Columns are removed from the front, from index remove - 1 down to 0, and
-                    // removed definitions stay removed for later binds.
+                    // each bind starts again from the full set of columns.
                     for (index = remove - 1; index >= 0; index--)
                     {
                         if (this.main.ColumnDefinitions.Count != count || this.main.ColumnDefinitions.Count > count)
