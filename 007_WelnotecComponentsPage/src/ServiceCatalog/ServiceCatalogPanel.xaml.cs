@@ -190,9 +190,9 @@ namespace Welnotec.Components.Page.ServiceCatalog
 						else
 						{
 							// Clears each header's category before building the menu, so the menu
-							// lists the actions directly. This changes the shared headers stored
-							// in the tag.
+							// lists the actions directly. The categories are put back afterwards.
 							List<ActionHeader> actions = new List<ActionHeader>();
+							string[] categories = tuple.Item3.Select(h => h.Category).ToArray();
 
 							foreach (ActionHeader i in tuple.Item3)
 							{
@@ -201,6 +201,8 @@ namespace Welnotec.Components.Page.ServiceCatalog
 							}
 
 							var actionItems = ContextMenuItemsBuilder.BuildActions(actions, typeof(ServiceCatalogItem).Name, tuple.Item1, tuple.Item2);
+							for (int c = 0; c < categories.Length; c++)
+								tuple.Item3[c].Category = categories[c];
 							GlobalRectangle rect = new GlobalRectangle(button);
 							var point = new GlobalRelativePoint(rect, double.NaN, double.NaN, double.NaN, double.NaN);
 
@@ -408,11 +410,12 @@ namespace Welnotec.Components.Page.ServiceCatalog
 					else
 					{
 						// Uncategorised actions appear only for these two display types, each
-						// keyed by its own name. A second action with the same name as an earlier
-						// key makes Add throw.
+						// keyed by its own name. An action whose name matches an earlier key is
+						// added to that entry.
 						if (action.DisplayType == ActionDisplayType.AnyEntity || action.DisplayType == ActionDisplayType.EntityList)
 						{
-							dictActions.Add(action.Name, new Tuple<string, string, ActionHeader[], bool>(serviceCatalogItem.ServiceCatalogId, serviceCatalogItem.EntityFolderID, new[] { action }, true));
+							ActionHeader[] existing = dictActions.ContainsKey(action.Name) ? dictActions[action.Name].Item3 : new ActionHeader[0];
+							dictActions[action.Name] = new Tuple<string, string, ActionHeader[], bool>(serviceCatalogItem.ServiceCatalogId, serviceCatalogItem.EntityFolderID, existing.Concat(new[] { action }).ToArray(), true);
 						}
 					}
 				}
