@@ -53,9 +53,11 @@ namespace Welnotec.Components.Page.Tiles
             ExecuteFlow(Context.FolderId);
         }
 
+        private MouseButtonEventHandler entityClickHandler;
+
         /// <summary>
         /// Results of any other type are ignored, and the background is applied only inside this
-        /// branch. Each call with an entity adds one more click handler to tbText.
+        /// branch. Each call replaces the previous click handler on tbText.
         /// </summary>
         public override void DisplayFlowExecutionResult(TileReturn result)
         {
@@ -70,12 +72,18 @@ namespace Welnotec.Components.Page.Tiles
                 {
                     LayoutRoot.Background = NorbeTix.UI.Utilities.DesignerColorUtilities.ConvertToBrush(result.BackgroundColor);
                 }
+                if (entityClickHandler != null)
+                {
+                    tbText.MouseLeftButtonUp -= entityClickHandler;
+                    entityClickHandler = null;
+                }
                 if (!String.IsNullOrEmpty(result.EntityId) && !String.IsNullOrEmpty(result.EntityTypeName))
                 {
-                    tbText.MouseLeftButtonUp += (object sender, MouseButtonEventArgs args) =>
+                    entityClickHandler = (object sender, MouseButtonEventArgs args) =>
                     {
                         GetEntityActions(result, tbText);
                     };
+                    tbText.MouseLeftButtonUp += entityClickHandler;
                 }
             }
         }
