@@ -18,6 +18,9 @@ namespace Welnotec.Components.Page.Tiles
 {
     public partial class TilePart : AbstractMetroTileSilverPart
     {
+        private FrameworkElement addedElement;
+        private FrameworkElement clickTarget;
+        private MouseButtonEventHandler clickHandler;
         #region Constructor & initialization
 
         /// <summary>
@@ -70,13 +73,25 @@ namespace Welnotec.Components.Page.Tiles
         public override void DisplayFlowExecutionResult(TileReturn result)
         {
             FrameworkElement preparedEl = null;
-            // Rich text and label elements are added to LayoutRoot on every call and never
-            // removed, so a second result stacks on top of the first.
+            if (addedElement != null)
+            {
+                LayoutRoot.Children.Remove(addedElement);
+                addedElement = null;
+            }
+            if (clickTarget != null)
+            {
+                clickTarget.MouseLeftButtonUp -= clickHandler;
+                clickTarget = null;
+                clickHandler = null;
+            }
+            // Rich text and label elements are added to LayoutRoot on every call; the one from
+            // the previous call is removed first.
             if (result.TileDetails is TileHTMLText)
             {
                 TileHTMLText tile = result.TileDetails as TileHTMLText;
                 NorbeTix.UI.Controls.RichText.RichTextBlock rtb = new NorbeTix.UI.Controls.RichText.RichTextBlock();
                 preparedEl = rtb;
+                addedElement = rtb;
                 LayoutRoot.Children.Add(rtb);
 
                 rtb.BorderThickness = new Thickness(0);
@@ -92,6 +107,7 @@ namespace Welnotec.Components.Page.Tiles
                 TileLabel tile = result.TileDetails as TileLabel;
                 TextBlock tb = new TextBlock();
                 preparedEl = tb;
+                addedElement = tb;
                 LayoutRoot.Children.Add(tb);
                 tb.Text = tile.Text;
                 // FontFamily is used as given, with no null or empty check here, unlike the list
@@ -180,14 +196,16 @@ namespace Welnotec.Components.Page.Tiles
                 LayoutRoot.Background = NorbeTix.UI.Utilities.DesignerColorUtilities.ConvertToBrush(result.BackgroundColor);
             }
             // The click opens entity actions only when both the id and the type name are present.
-            // The handler captures this result, so each further call adds another handler to the
-            // same grid.
+            // The handler captures this result; the handler from the previous call is removed
+            // first.
             if (preparedEl != null && !String.IsNullOrEmpty(result.EntityId) && !String.IsNullOrEmpty(result.EntityTypeName))
             {
-                preparedEl.MouseLeftButtonUp += (object sender, MouseButtonEventArgs args) =>
+                clickHandler = (object sender, MouseButtonEventArgs args) =>
                 {
                     GetEntityActions(result, preparedEl);
                 };
+                clickTarget = preparedEl;
+                preparedEl.MouseLeftButtonUp += clickHandler;
             }
         }
 
