@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Welnotec.Components.Page.Tiles;
 using Smo = NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
@@ -8,6 +9,7 @@ namespace Welnotec.Components.Page.Tiles
 {
     public partial class TileSimpleTextSilverPart : AbstractMetroTileSilverPart
     {
+        private MouseButtonEventHandler entityClickHandler;
         /// <summary>
         /// Tile that runs a configured flow for the current folder and shows its TileSimpleText
         /// result as plain text.
@@ -66,16 +68,23 @@ namespace Welnotec.Components.Page.Tiles
                 var simpleText = result.TileDetails as DecisionsFramework.Design.Flow.CoreSteps.Metro.TileSimpleText;
                 tbText.Text = simpleText.Text;
 
+                if (entityClickHandler != null)
+                {
+                    LayoutRoot.MouseLeftButtonUp -= entityClickHandler;
+                    entityClickHandler = null;
+                }
+
                 // Clicking opens entity actions only when the result names both an entity id and a
                 // type.
                 if (!string.IsNullOrEmpty(result.EntityId) && !string.IsNullOrEmpty(result.EntityTypeName))
                 {
                     // Attached to LayoutRoot so the whole tile takes the click, not just the text;
-                    // every result adds another handler.
-                    LayoutRoot.MouseLeftButtonUp += (sender, args) =>
+                    // only the latest result's handler stays attached.
+                    entityClickHandler = (sender, args) =>
                     {
                         GetEntityActions(result, tbText);
                     };
+                    LayoutRoot.MouseLeftButtonUp += entityClickHandler;
                 }
             }
         }
