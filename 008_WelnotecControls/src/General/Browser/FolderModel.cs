@@ -289,10 +289,11 @@ namespace Welnotec.Controls.General.Browser
                 {
                     // When the model initializes a node and has no element types, it lists the
                     // resolved root folder followed by the special entries. CurrentRootFolder can
-                    // return null, and a null is added as it stands.
+                    // return null, and then only the special entries are listed.
                     if (this.isInitializeNode && ArrayUtilities.IsEmpty(this.elementTypes))
                     {
-                        allFolders.Add(CurrentRootFolder);
+                        if (CurrentRootFolder != null)
+                            allFolders.Add(CurrentRootFolder);
                         allFolders.AddRange(GetDefaultFolders());
                     }
                     else
@@ -408,7 +409,7 @@ namespace Welnotec.Controls.General.Browser
                         }));
                     this.nodes.Sort((node1, node2) => node1.Label.CompareTo(node2.Label));
                 }
-                else if (this.folderID == null && !ArrayUtilities.IsEmpty(this.elementTypes))
+                else if (string.IsNullOrEmpty(this.folderID) && !ArrayUtilities.IsEmpty(this.elementTypes))
                 {
                     this.nodes.AddRange(folders.Select(f => 
                         new FolderNode(
@@ -455,6 +456,7 @@ namespace Welnotec.Controls.General.Browser
             }
             catch (Exception ex)
             {
+                SilverDispatcher.SafeSend(() => initThread = null);
                 this.InvokeInitializeError(new SilverTreeAsyncModelErrorArgs(ex));
                 return;
             }
