@@ -59,7 +59,7 @@ namespace Welnotec.Controls.General.Browser
             if (PageName != null)
                 foreach (TabItem item in TabsHost.Items.Cast<TabItem>())
                 {
-                    if ((item.Header as string) == PageName)
+                    if ((item.Tag as SilverlightPortalPage)?.ViewPageName == PageName)
                     {
                         item.IsSelected = true;
                         break;
