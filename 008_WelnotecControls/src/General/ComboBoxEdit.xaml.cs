@@ -101,7 +101,7 @@ namespace Welnotec.Controls.General
             if (TextFromUser)
             {
                 // Prefix match is case-sensitive: typing "ab" keeps "abc" but not "Abc".
-                IEnumerable<string> result = from n in Items
+                IEnumerable<string> result = from n in Items ?? new string[0]
                                              where n.StartsWith(((TextBox)sender).Text)
                                              select n;
                 // Resetting ItemsSource before assigning forces the list to rebind even when the
