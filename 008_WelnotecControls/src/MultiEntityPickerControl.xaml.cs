@@ -297,6 +297,7 @@ namespace Welnotec.Controls
             EntityHeaderData temp = this.Entities[selectedIdx];
             this.Entities[selectedIdx] = this.Entities[selectedIdx - 1];
             this.Entities[selectedIdx - 1] = temp;
+            this.Entities = this.Entities.ToArray();
         }
 
         /// <summary>
@@ -307,6 +308,7 @@ namespace Welnotec.Controls
             EntityHeaderData temp = this.Entities[selectedIdx];
             this.Entities[selectedIdx] = this.Entities[selectedIdx + 1];
             this.Entities[selectedIdx + 1] = temp;
+            this.Entities = this.Entities.ToArray();
         }
 
         /// <summary>
