@@ -77,7 +77,7 @@ namespace Welnotec.Controls.ReportDesigner
             FrameworkElement element = BuildViewElement(dataItem);
             // Tags the cell with the bound path so cell-level handlers can tell which field the
             // cell shows.
-            cell.SetValue(FieldNameProperty, this.Binding.Path.Path);
+            cell.SetValue(FieldNameProperty, this.Binding != null ? this.Binding.Path.Path : null);
             cell.HorizontalContentAlignment = textAlignment;
             return element;
         }
