@@ -49,9 +49,8 @@ public class ReportCustomColumn : DataGridBoundColumn, ISilverDataGridColumn
 			Path = new PropertyPath("Template", new object[0])
 		});
 		
-		// This reads Binding.Path.Path before the null check below, so a binding without a path
-		// fails here first.
-		cell.SetValue(ReportColumn.FieldNameProperty, (object)this.Binding.Path.Path);
+		// A binding without a path leaves the field name null.
+		cell.SetValue(ReportColumn.FieldNameProperty, (object)this.Binding.Path?.Path);
 		
 		if (this.Binding.Path != null && this.Binding.Path.Path != null) {
 			// The cell is enabled only when the bound value converts to true, so a cell can be
