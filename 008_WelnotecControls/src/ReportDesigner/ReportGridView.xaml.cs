@@ -578,7 +578,8 @@ namespace Welnotec.Controls.ReportDesigner {
                     // the first entity action's ID and type name.
                     if (currentContextRowItem != null && rowContextMenu != null && rowContextMenu.IsShown) {
                         foreach (var item in e.OldItems.OfType<ReportRowItem>()) {
-                            if (item.EntityActions[0].EntityID == currentContextRowItem.EntityActions[0].EntityID
+                            if (item.EntityActions != null && item.EntityActions.Length != 0
+                                && item.EntityActions[0].EntityID == currentContextRowItem.EntityActions[0].EntityID
                                 && item.EntityActions[0].EntityTypeName == currentContextRowItem.EntityActions[0].EntityTypeName) {
                                 rowContextMenu.Hide();
                                 break;
@@ -1600,7 +1601,8 @@ namespace Welnotec.Controls.ReportDesigner {
                 // A reload of actions for the row whose menu is open rebuilds that menu with the
                 // fresh actions.
                 if (currentContextRowItem != null && rowContextMenu != null && rowContextMenu.IsShown) {
-                    if (item.EntityActions[0].EntityID == currentContextRowItem.EntityActions[0].EntityID
+                    if (item.EntityActions != null && item.EntityActions.Length != 0
+                        && item.EntityActions[0].EntityID == currentContextRowItem.EntityActions[0].EntityID
                         && item.EntityActions[0].EntityTypeName == currentContextRowItem.EntityActions[0].EntityTypeName) {
                         ShowRowContextMenu();
                     }
@@ -1630,7 +1632,7 @@ namespace Welnotec.Controls.ReportDesigner {
         public override void EditColumn(DataGridColumn column) {
             if (EditColumnHandler != null) {
                 var reportColumn = column as ReportColumn;
-                if (column != null) {
+                if (reportColumn != null) {
                     var path = column.GetColumnFieldName();
                     var title = GetColumnTitleByPath(path).ToString();
                     EditColumnHandler(reportColumn);
