@@ -299,8 +299,8 @@ namespace Welnotec.Controls.ReportDesigner
             FolderServiceClient fsc = new FolderServiceClient();
 
             // One row takes the per-row path, with preview and filtered actions. Several rows take
-            // a single group-actions call, and the category and name filters are not applied
-            // there.
+            // a single group-actions call, and the category and name filters are applied there
+            // too.
             if (rows.Length == 1)
             { //load for single row
                 Action dispatcherCode = null;
@@ -327,7 +327,8 @@ namespace Welnotec.Controls.ReportDesigner
                         foreach (EntityReportAction entityRow in row.EntityActions)
                             entities.Add(new EntityTypeAndId() { EntityId = entityRow.EntityID, EntityTypeName = entityRow.EntityTypeName });
 
-                var groupActions = fsc.GetGroupActionsForEntities(SilverServices.Context, new DecisionsFramework.ServiceLayer.Actions.EntityActionType[] { DecisionsFramework.ServiceLayer.Actions.EntityActionType.RuntimeControlsAction }, entities.ToArray());
+                GroupActionInfo groupInfo = LoadReportRowsActions(rows, filterRowActions, categoriesToShow, filterRowActionsByName, actionsToShow);
+                var groupActions = groupInfo != null ? groupInfo.Actions : null;
                 
                 // Group results go to the handler with null row actions and a null target item.
                 // Count is the number of entity links, not the number of rows.
