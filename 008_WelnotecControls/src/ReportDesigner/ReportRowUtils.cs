@@ -366,6 +366,7 @@ namespace Welnotec.Controls.ReportDesigner
         {
             private ModuleBuilder moduleBuilder;
             private TypeAttributes flags = TypeAttributes.Public | TypeAttributes.AutoClass | TypeAttributes.BeforeFieldInit;
+            private Dictionary<string, Type> typesByColumns = new Dictionary<string, Type>();
 
             public TypeBuilderRepository()
             {
@@ -390,19 +391,21 @@ namespace Welnotec.Controls.ReportDesigner
                 int hashCode = 0;
                 // XOR makes the name independent of column order: columns A,B and B,A map to one
                 // type. Rows are filled by property name, so order does not matter to them.
-                // GenerateType repeats this formula, and the two must stay identical or this
-                // lookup misses and the name is defined again.
+                // GenerateType repeats this formula. Types are looked up by the full column set,
+                // so column sets that share a hash still get their own types.
                 foreach (var item in columnInfoArray)
                     hashCode = hashCode ^ item.FieldName.GetHashCode() ^ item.FullTypeName.GetHashCode();
 
                 // The name is "GeneratedReportRow_<hash>", e.g. "GeneratedReportRow_-1534".
                 // CanConvertToReportRows relies on the prefix.
-                Type t = moduleBuilder.GetType(String.Format("{0}_{1}", GENERATED_TYPE_NAME_PREFIX, hashCode));
-                if (t == null)
+                string key = String.Concat(columnInfoArray.Select(item => item.FieldName.Length + ":" + item.FieldName + item.FullTypeName.Length + ":" + item.FullTypeName).OrderBy(s => s, StringComparer.Ordinal));
+                Type t;
+                if (!typesByColumns.TryGetValue(key, out t))
                 {
                     // Prepare to generate the type:
 
                     t = GenerateType(columnInfoArray);
+                    typesByColumns[key] = t;
                 }
                 return t;
             }
@@ -415,15 +418,19 @@ namespace Welnotec.Controls.ReportDesigner
 
                 // Deriving from ReportRowItem gives every generated row the shared row members and
                 // the OnPropertyChanged method the setters call.
-                TypeBuilder typeBuilder = moduleBuilder.DefineType(String.Format("{0}_{1}", GENERATED_TYPE_NAME_PREFIX, hashCode), flags, typeof(ReportRowItem));
+                string typeName = String.Format("{0}_{1}", GENERATED_TYPE_NAME_PREFIX, hashCode);
+                int suffix = 0;
+                while (moduleBuilder.GetType(typeName) != null)
+                    typeName = String.Format("{0}_{1}_{2}", GENERATED_TYPE_NAME_PREFIX, hashCode, ++suffix);
+                TypeBuilder typeBuilder = moduleBuilder.DefineType(typeName, flags, typeof(ReportRowItem));
                 foreach (var item in infos)
                 {
                     Type propertyType = GetColumnPropertyType( item.FullTypeName );
                     BuildProperty(typeBuilder, item.FieldName, propertyType);
                 }
 
-                // After CreateType no members can be added. Later lookups by the same name return
-                // this type.
+                // After CreateType no members can be added. Later lookups by the same column set
+                // return this type.
                 return typeBuilder.CreateType();
             }
 
