@@ -155,7 +155,10 @@ namespace Welnotec.Core.Remote
                     // Clears the in-progress flag on completion, whether the send succeeded or
                     // failed, so later flushes can proceed.
                     args.Completed += (sender, e) => Interlocked.Exchange(ref this.sendAsyncInProgress, 0);
-                this.socket.SendAsync(args);
+                if (!this.socket.SendAsync(args))
+                {
+                    Interlocked.Exchange(ref this.sendAsyncInProgress, 0);
+                }
             }
             catch (SocketException)
             {
@@ -209,9 +212,10 @@ namespace Welnotec.Core.Remote
                 // Zero bytes means the server closed the connection gracefully.
                 if (e.BytesTransferred > 0)
             {
-                    // Passes the whole 256-byte buffer, not only BytesTransferred bytes, so the
-                    // base class must bound the read itself.
-                    this.ProcessReceivedBytes(e.Buffer);
+                    // Passes only the BytesTransferred bytes of this read.
+                    byte[] received = new byte[e.BytesTransferred];
+                    Array.Copy(e.Buffer, e.Offset, received, 0, e.BytesTransferred);
+                    this.ProcessReceivedBytes(received);
                     if (this.socket.Connected)
                     {
                         bool willRaiseEvent = this.socket.ReceiveAsync(e);
@@ -235,6 +239,7 @@ namespace Welnotec.Core.Remote
             catch (Exception ex)
             {
                 this.logger.LogException(this, ex);
+                this.Disconnect();
             }
         }
     }
