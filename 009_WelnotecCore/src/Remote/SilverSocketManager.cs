@@ -140,9 +140,10 @@ namespace Welnotec.Core.Remote
             if (this.socket != null)
             {
                 // An existing socket is shut down first. This also sets shuttingDown, which is
-                // never cleared, so later disconnects are ignored.
+                // cleared again below for the new socket.
                 this.Shutdown();
             }
+            this.shuttingDown = false;
             this.socket = new SilverSocketClient();
 
             this.socket.InstanceName = instanceName;
