@@ -122,6 +122,10 @@ namespace Welnotec.Designers.Common.Mapping
         {
             List<ContextMenuItem> items = new List<ContextMenuItem>();
 
+            this.converterMappingTypes = (node.First.MappingTypes ?? new String[0]).
+                Where(s => s != null && (s.StartsWith("Select Value+Use Converter:") || s.StartsWith("Change Value+Use Converter:"))).
+                ToArray();
+
 			items.Add( new ContextMenuItem( "delete", OnDeleteLinkMenuClick ) { Tag = node.First } );
             
             if (this.converterMappingTypes != null && this.converterMappingTypes.Length > 0)
@@ -291,8 +295,8 @@ namespace Welnotec.Designers.Common.Mapping
                 this.InvalidateMeasure();
                 this.InvalidateArrange();
 				
-                // Only converter mapping types are kept for the menu. This field is overwritten by
-                // whichever link was updated last, so the menu shows that node's converters.
+                // Only converter mapping types are kept for the menu. This field is refreshed for
+                // whichever node's menu is opened, so the menu shows that node's converters.
                 this.converterMappingTypes = (storage.First.MappingTypes ?? new String[0]).
                     Where(s => s != null && (s.StartsWith("Select Value+Use Converter:") || s.StartsWith("Change Value+Use Converter:"))).
                     ToArray();
