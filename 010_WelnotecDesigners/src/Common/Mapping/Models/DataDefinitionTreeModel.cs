@@ -110,8 +110,8 @@ namespace Welnotec.Designers.Common.Mapping.Models
 					}).ToArray();
 				}
 
-				// Cleared only on success; after an error initThread stays set, so Initialize will
-				// not start another load.
+				// Cleared once the load finishes; after an error it is cleared too, so Initialize can
+				// start another load.
 				this.initThread = null;
 				if (this.Initialized != null)
 				{
@@ -121,6 +121,7 @@ namespace Welnotec.Designers.Common.Mapping.Models
             catch (Exception ex)
             {
                 ex.LogWarning();
+                this.initThread = null;
                 if (this.InitializeError != null)
                     SilverDispatcher.Send(() => this.InitializeError.Invoke(this, new SilverTreeAsyncModelErrorArgs(ex)));
             }
