@@ -50,9 +50,9 @@ namespace Welnotec.Designers.DatabaseIntegration.Component
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj == null || !(obj is DBTableInfo))
+            if (obj == null || !(obj is SilverDBTableInfo))
                 return false;
-            DBTableInfo other = obj as DBTableInfo;
+            SilverDBTableInfo other = obj as SilverDBTableInfo;
             return this.TableName.Equals(other.TableName) && this.SchemaName.Equals(other.SchemaName) && this.DatabaseName.Equals(other.DatabaseName);
         }
         /// <summary>
