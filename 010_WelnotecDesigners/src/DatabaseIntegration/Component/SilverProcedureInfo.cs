@@ -27,8 +27,8 @@ namespace Welnotec.Designers.DatabaseIntegration.Component
 
 
         /// <summary>
-        /// ReturnsData is not copied from the definition here, so a loaded procedure starts as not
-        /// returning data until it is set.
+        /// ReturnsData is copied from the definition here, so a loaded procedure keeps its stored
+        /// setting.
         /// </summary>
         public SilverProcedureInfo( DatabaseStoredProcedureDefinition procedure )
         {
@@ -36,6 +36,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Component
             this.SchemaName = procedure.SchemaName;
             this.ProcedureId = procedure.DefinitionId;
             this.Keys = procedure.Keys;
+            this.returnsData = procedure.ReturnsData;
             this.procedure = procedure;
         }
 
