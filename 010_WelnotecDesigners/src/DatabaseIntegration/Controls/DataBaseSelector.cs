@@ -292,7 +292,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
 				{
 					// Only the RecordUpdateFlow type requires a flow; for other types the trimmed
 					// connection string is written to the model only when the string check passes.
-					if ((DataContext as DatabaseSelectorModel).DatabaseType == DataBaseTypeEnum.RecordUpdateFlow && (DataContext as DatabaseSelectorModel).FlowId == null)
+					if ((DataContext as DatabaseSelectorModel).DatabaseType == DataBaseTypeEnum.RecordUpdateFlow && string.IsNullOrEmpty((DataContext as DatabaseSelectorModel).FlowId))
 					{
 						cbFlow.Focus();
 						errors.Add("Flow is required");
