@@ -149,12 +149,22 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
                 return; 
             }
             SetIsBusy(true);
-            // The callback runs off the UI thread because it may block. When it returns false the
-            // dialog stays busy with its buttons disabled.
+            // The callback runs off the UI thread because it may block. When it returns false or
+            // throws, the busy state is cleared so the dialog can be retried or cancelled.
             SilverDispatcher.StartThread(() =>
                 {
                     Action succesAction = null;
-                    if (callbackSave(createCnt.EditingContext))
+                    bool saved = false;
+                    try
+                    {
+                        saved = callbackSave(createCnt.EditingContext);
+                    }
+                    finally
+                    {
+                        if (!saved)
+                            SilverDispatcher.Send(() => SetIsBusy(false));
+                    }
+                    if (saved)
                     {
                         if (succesAction == null)
                             succesAction = () =>
