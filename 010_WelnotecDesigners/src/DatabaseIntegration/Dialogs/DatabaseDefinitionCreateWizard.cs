@@ -267,7 +267,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Dialogs
                 // The database id is registered on the notification bus before any part is added,
                 // so that DefinitionSaved messages for this id reach OnDefinitionSaved.
                 ClientEventsHandler.Register(databaseId, DATABASE_NOTIFICATION_BUS);
-                CountSavedParts++;
+                SilverDispatcher.Send(() => CountSavedParts++);
                 worker.ShowMessage("Saving the Database Definition is finished");
 
                 SaveTables(databaseId);
@@ -335,7 +335,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Dialogs
                     : new DatabaseStoredProcedureDefinition[0];
                 // When procedureList is null, an extra count is added here on top of the server
                 // confirmation for the AddProcedures call.
-                if (procedureList == null) CountSavedParts++;
+                if (procedureList == null) SilverDispatcher.Send(() => CountSavedParts++);
                 SilverServices.DatabaseService.AddProcedures(SilverServices.Context, databaseId, selectedProcedures);
             }
             ClientEventsHandler.GetNow();
@@ -371,7 +371,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Dialogs
                 catch (Exception ex)
                 {
                     log.LogError(this, ex);
-                    MessageDialog.Error(Title, ex.Message);
+                    ShowErrorMessage(ex);
                 }
             }
         }
