@@ -45,7 +45,7 @@ namespace Welnotec.Designers.Flows.AnnotationViews
             // An empty colour falls back to black here, while ArrowBrush falls back to blue when
             // the colour cannot be parsed.
             if (!string.IsNullOrEmpty(annotation.ArrowColor))
-                arrow.ArrowBackGround = new SolidColorBrush(ColorUtilities.GetColorFromString(annotation.ArrowColor));
+                arrow.ArrowBackGround = ArrowBrush;
             else
                 arrow.ArrowBackGround = new SolidColorBrush(Colors.Black);
         }
