@@ -193,6 +193,7 @@ namespace Welnotec.Designers.Flows.AnnotationViews
                 panel.InvalidateArrange();
             }
 
+            UpdateImage();
             OnPropertyChanged("ImageSource");
             OnPropertyChanged("ImageStretch");
         }
