@@ -327,8 +327,8 @@ namespace Welnotec.Designers.Flows.AnnotationViews
             OnPropertyChanged("AnnotationBorder");
             OnPropertyChanged("AnnotationShadowColor");
             OnPropertyChanged("AnnotationShadowDepth");
-            // Update raises "Text" rather than calling UpdateText.
-            OnPropertyChanged("Text");
+            // The rich text block has no bound property, so it is reloaded directly.
+            UpdateText();
             OnPropertyChanged("TextHorizontalAlignment");
             OnPropertyChanged("TextVerticalAlignment");
         }
