@@ -61,7 +61,7 @@ namespace Welnotec.Designers.Flows.Executioner
 
         [WritableValue]
         [PropertyClassification(1, "Flow ID", new[] { "Input Data" })]
-        [ElementRegistrationPickerEditor(new[] { ElementType.Rule }, BehaviorTypeName = "DecisionsFramework.Design.Flow.SubDialogDataFlowBehaviour")]
+        [ElementRegistrationPickerEditor(new[] { ElementType.FlowSubDialog }, BehaviorTypeName = "DecisionsFramework.Design.Flow.SubDialogDataFlowBehaviour")]
         [DecisionsFramework.Utilities.validation.Rules.EmptyStringRule]
         public string FlowId
         {
