@@ -43,10 +43,12 @@ namespace Welnotec.Designers.Flows
 			if(!inBackground)
 				throw new InvalidOperationException();
 
-			// A context that has already been built is raised again to the new caller. Afterwards
-			// the value is still true, so the check below lets the build run again.
-			if(this.contextCreated == true)
+			// A context that has already been built is raised again to the new caller, and no
+			// new build is started.
+			if(this.contextCreated == true){
 				this.OnContextCreated(this.Context);
+				return;
+			}
 
 			// False means a build is in flight, so a second call does not start another server
 			// round trip.
@@ -61,12 +63,22 @@ namespace Welnotec.Designers.Flows
 			if(threadPool != null){
 				threadPool.RunAsync(delegate
 				{
-					IContextProvider context = this.CreateFlowContext();
-					this.ContinueContextCreation(context);
+					this.BuildContext();
 				}, null);
 			} else {
+				this.BuildContext();
+			}
+		}
+
+		private void BuildContext()
+		{
+			try {
 				IContextProvider context = this.CreateFlowContext();
 				this.ContinueContextCreation(context);
+			} catch {
+				if(this.contextCreated != true)
+					this.contextCreated = null;
+				throw;
 			}
 		}
 
@@ -81,8 +93,8 @@ namespace Welnotec.Designers.Flows
 			this.OnContextCreated(context);
 
 
-			// This is set only after listeners have run. If the build throws, the flag stays false
-			// and later calls return without building.
+			// This is set only after listeners have run. If the build throws, the flag is cleared
+			// so a later call builds again.
 			this.contextCreated = true;
 		}
 
