@@ -44,10 +44,11 @@ namespace Welnotec.Designers.Flows
                 throw new InvalidOperationException();
 
             // Once a context exists, each later request reports the stored Context again, then
-            // returns through the true check below.
+            // returns without creating another session.
             if (this.contextCreated == true)
             {
                 this.OnContextCreated(this.Context);
+                return;
             }
 
             // False means creation is already running, so a second request starts no second
@@ -66,14 +67,30 @@ namespace Welnotec.Designers.Flows
             {
                 pool.RunAsync(() =>
                     {
-                        IContextProvider context = CreateFlowContext();
-                        ContinueContextCreation(context);
+                        BuildContext();
                     });
             }
             else
             {
+                BuildContext();
+            }
+        }
+
+        /// <summary>
+        /// If the build throws, the flag is cleared so a later request builds again.
+        /// </summary>
+        private void BuildContext()
+        {
+            try
+            {
                 IContextProvider context = CreateFlowContext();
                 ContinueContextCreation(context);
+            }
+            catch
+            {
+                if (this.contextCreated != true)
+                    this.contextCreated = null;
+                throw;
             }
         }
         /// <summary>
