@@ -217,7 +217,7 @@ namespace Welnotec.Designers.Flows {
 					// output path with no outbound link.
 					Queue<FlowComponent> calculatedPosition = new Queue<FlowComponent>();
 					List<string> visited = new List<string>();
-					foreach (var start in designer.GetComponents().Where(start => start.DisplayData != null && start.DisplayData.StepType == "Start Step"))
+					foreach (var start in (designer.GetComponents() ?? new FlowComponent[0]).Where(start => start.DisplayData != null && start.DisplayData.StepType == "Start Step"))
 						calculatedPosition.Enqueue(start);
 					while (calculatedPosition.Count > 0) {
 						var currentParent = calculatedPosition.Dequeue();
@@ -265,9 +265,9 @@ namespace Welnotec.Designers.Flows {
 			} else {
 				var client = new FlowEditServiceClient();
 				var issues = client.GetValidationIssues(SilverServices.Context, flowSessionId);
-				// When the service returns no issues, components keep whatever issues they showed
-				// before; they are only reset when some issue exists.
-				if (issues != null && issues.Length > 0) {
+				// Components are reset on every reply, so an empty issue list clears issues
+				// shown before.
+				if (issues != null) {
 					SilverDispatcher.BeginInvoke(this, validationIssues => {
 						// Issues are matched to steps by their Source cast to a string step id;
 						// components with no matching group get an empty array.
