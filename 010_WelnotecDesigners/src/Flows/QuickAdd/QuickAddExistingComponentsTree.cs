@@ -59,6 +59,18 @@ namespace Welnotec.Designers.Flows.QuickAdd
                     // Renamed steps keep their existing node object; only the label is replaced.
                     diff.First.UpdateLabel(diff.Second.Label);
                 }
+                else if (diff.Type == DifferenceType.Remove)
+                {
+                    int index = Array.IndexOf(this.nodes, diff.First);
+                    if (index >= 0)
+                    {
+                        List<QuickAddExistingComponentLeafNode> newNodesList = new List<QuickAddExistingComponentLeafNode>(this.nodes);
+                        newNodesList.RemoveAt(index);
+                        this.nodes = newNodesList.ToArray();
+                        if (this.NodeRemoved != null)
+                            this.NodeRemoved.Invoke(this, new SilverTreeModelEventArgs(diff.First, index));
+                    }
+                }
             }
         }
 
