@@ -369,7 +369,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
             bool doCreateAndSetup = button == "Create & Setup Step";
 
             // The step has a default editor
-            bool hasDefaultEditor = !ignoreDefaultEditor && !String.IsNullOrWhiteSpace(entity.StepDisplayData.DefaultEditorClass);
+            bool hasDefaultEditor = !ignoreDefaultEditor && entity.StepDisplayData != null && !String.IsNullOrWhiteSpace(entity.StepDisplayData.DefaultEditorClass);
 
             bool justAdd = button == "Add" || button == "Add Default";
 
@@ -383,7 +383,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
                 {
                     // A step with no output paths cannot be chained, so it is either edited or the
                     // panel simply closes.
-                    if (entity.StepDisplayData.OutputPaths == null || entity.StepDisplayData.OutputPaths.Length == 0)
+                    if (entity.StepDisplayData == null || entity.StepDisplayData.OutputPaths == null || entity.StepDisplayData.OutputPaths.Length == 0)
                     {
                         if (showFullEditorPage)
                         {
