@@ -100,6 +100,11 @@ namespace Welnotec.Designers.Flows.QuickAdd {
                 wrappedNode = null;
             }
 
+            if (wrappedTree != null) {
+                wrappedTree.Initialized -= OnWrapedTreeInitialized;
+                wrappedTree.InitializeError -= OnWrapedTreeInitializeError;
+            }
+
             contextGetter = null;
         }
 
