@@ -177,11 +177,20 @@ namespace Welnotec.Designers.Flows.Toolbox
 			// Only reloads after a successful load; if loading is still running or failed,
 			// initialized stays false and a refresh is ignored.
 			if (initialized.GetValueOrDefault() && initialized.HasValue)
-				SilverDispatcher.StartThread(this.InitializeAsync);
+				SilverDispatcher.StartThread(this.ReloadAsync);
+		}
+
+		private void ReloadAsync()
+		{
+			lock (reloadLock)
+			{
+				InitializeAsync();
+			}
 		}
 
 		private ObservableCollection<ISilverNodeModel> nodes = new ObservableCollection<ISilverNodeModel>();
 		private string flowSessionId;
 		private bool? initialized = null;
+		private readonly object reloadLock = new object();
 	}
 }
