@@ -149,14 +149,17 @@ namespace Welnotec.Designers.Flows.Toolbox
                         // Refresh reruns this loop over the existing nodes, so steps already
                         // listed are skipped rather than added twice; nodes are never removed
                         // here.
-                        if(this.nodes.Any(n => n is FlowToolboxStepNodeModel && ((FlowToolboxStepNodeModel)n).Information.StepId == toolbox.StepId))
+                        lock (this.nodesLock)
                         {
-                            continue; /* this toolbox item is already listed, so skip it */
-                        }
+                            if(this.nodes.Any(n => n is FlowToolboxStepNodeModel && ((FlowToolboxStepNodeModel)n).Information.StepId == toolbox.StepId))
+                            {
+                                continue; /* this toolbox item is already listed, so skip it */
+                            }
 
-                        // Adding raises CollectionChanged, which fires NodeAdded on this
-                        // background thread.
-                        this.nodes.Add(new FlowToolboxStepNodeModel(toolbox));
+                            // Adding raises CollectionChanged, which fires NodeAdded on this
+                            // background thread.
+                            this.nodes.Add(new FlowToolboxStepNodeModel(toolbox));
+                        }
                     }
                 }
 
@@ -184,6 +187,7 @@ namespace Welnotec.Designers.Flows.Toolbox
 
         private System.Nullable<bool> initialized = null;
         private readonly ObservableCollection<ISilverNodeModel> nodes = new ObservableCollection<ISilverNodeModel>();
+        private readonly object nodesLock = new object();
 
         #region Refresh
 
