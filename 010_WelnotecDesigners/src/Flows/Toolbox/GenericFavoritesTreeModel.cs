@@ -32,6 +32,7 @@ namespace Welnotec.Designers.Flows.Toolbox
 		/// </summary>
 		private bool? initialized = null;
 		private ObservableCollection<ISilverNodeModel> nodes = new ObservableCollection<ISilverNodeModel>();
+		private readonly object initializeLock = new object();
 		#endregion
 
 		#region Constructors
@@ -152,6 +153,7 @@ namespace Welnotec.Designers.Flows.Toolbox
 		}
 		private void InitializeAsync()
 		{
+			lock (initializeLock)
 			try
 			{
 				while (nodes.Count > 0) nodes.RemoveAt(0);
