@@ -219,7 +219,9 @@ namespace Welnotec.Designers.Flows
             int height = (int)Math.Floor(finalSize.Height);
             if (bitmap == null || bitmap.PixelWidth != width || bitmap.PixelHeight != height)
             {
+                arrangingSize = finalSize;
                 OnSourceLayoutUpdated(null, EventArgs.Empty);
+                arrangingSize = null;
             }
 
             return finalSize;
@@ -227,8 +229,8 @@ namespace Welnotec.Designers.Flows
 
         private void OnSourceLayoutUpdated(object sender, EventArgs e)
         {
-            int width = (int)Math.Floor(ActualWidth);
-            int height = (int)Math.Floor(ActualHeight);
+            int width = (int)Math.Floor(arrangingSize.HasValue ? arrangingSize.Value.Width : ActualWidth);
+            int height = (int)Math.Floor(arrangingSize.HasValue ? arrangingSize.Value.Height : ActualHeight);
             // WPF makes no bitmap of no size (before the first layout).
             if (width <= 0 || height <= 0)
                 return;
@@ -334,5 +336,6 @@ namespace Welnotec.Designers.Flows
 
         private Image image;
         private WriteableBitmap bitmap;
+        private Size? arrangingSize;
     }
 }
