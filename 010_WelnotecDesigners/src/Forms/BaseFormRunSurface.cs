@@ -58,6 +58,7 @@ namespace Welnotec.Designers.Forms {
         #region Fields
 
         private Dictionary<Guid, ValidationAdorner> validationAdorners = new Dictionary<Guid, ValidationAdorner>();
+        private Dictionary<Guid, ValidationIssue[]> validationAdornerIssues = new Dictionary<Guid, ValidationIssue[]>();
         private ISilverFormComponent formValidationComponent;
         private HashSet<ValidationIssue> formIssues = new HashSet<ValidationIssue>();
         private BaseFormInSessionInstruction currentInstruction = null;
@@ -522,6 +523,7 @@ namespace Welnotec.Designers.Forms {
                     ova.Tag = null;
                     al.RemoveAdorner(ova);
                     validationAdorners.Remove(component.ComponentId);
+                    validationAdornerIssues.Remove(component.ComponentId);
                 }
                 return;
             }
@@ -535,38 +537,40 @@ namespace Welnotec.Designers.Forms {
                     VerticalAlignment = VerticalAlignment.Center
                 };
                 validationAdorners.Add(component.ComponentId, adorner);
+                Guid componentId = component.ComponentId;
+                adorner.MouseEnter += (s, e) =>
+                {
+                    ValidationToolTipLayer toolTip = (ValidationToolTipLayer)adorner.Tag;
+                    if (toolTip != null)
+                    {
+                        if (toolTip.IsShown)
+                            toolTip.Close();
+                    }
+
+                    // A fresh tooltip is built on each hover from the issues last shown on this
+                    // badge.
+                    toolTip = GetToolTipFor(validationAdornerIssues[componentId]);
+                    adorner.Tag = toolTip;
+                    toolTip.Show(adorner);
+                };
+                adorner.MouseLeave += (s, e) =>
+                {
+                    ValidationToolTipLayer toolTip = (ValidationToolTipLayer)adorner.Tag;
+                    if (toolTip != null)
+                    {
+                        toolTip.Close();
+                        adorner.Tag = null;
+                    }
+                };
             }
             else
             {
                 adorner = validationAdorners[component.ComponentId];
             }
+            validationAdornerIssues[component.ComponentId] = issues;
             // One badge shows both levels at once; errors and warnings are set independently.
             adorner.HasErrors = issues.Any(vi => vi.Level == BreakLevel.Break);
             adorner.HasWarnings = issues.Any(vi => vi.Level == BreakLevel.Warn);
-            adorner.MouseEnter += (s, e) =>
-            {
-                ValidationToolTipLayer toolTip = (ValidationToolTipLayer)adorner.Tag;
-                if (toolTip != null)
-                {
-                    if (toolTip.IsShown)
-                        toolTip.Close();
-                }
-
-                // A fresh tooltip is built on each hover from the issues captured when the handler
-                // was attached.
-                toolTip = GetToolTipFor(issues);
-                adorner.Tag = toolTip;
-                toolTip.Show(adorner);
-            };
-            adorner.MouseLeave += (s, e) =>
-            {
-                ValidationToolTipLayer toolTip = (ValidationToolTipLayer)adorner.Tag;
-                if (toolTip != null)
-                {
-                    toolTip.Close();
-                    adorner.Tag = null;
-                }
-            };
             // Create and show the validation Adorner
             double relativeLeft = 1.0;
             double relativeTop = 0.5;
@@ -817,7 +821,7 @@ namespace Welnotec.Designers.Forms {
                     Dictionary<string, object> curData = new Dictionary<string, object>();
                     SilverDispatcher.Send(delegate(Dictionary<string, object> d, ISilverFormDataProducer p)
                     {
-                        foreach (var kvp in p.ProduceData(outcomePath))
+                        foreach (var kvp in p.ProduceData(outcomePath) ?? new Dictionary<string, object>())
                         {
                             d[kvp.Key] = kvp.Value;
                         }
@@ -828,7 +832,7 @@ namespace Welnotec.Designers.Forms {
                     }
                     if (producer is ISilverFormAsyncDataProducer)
                     {
-                        foreach (var kvp in (Dictionary<string, object>)((ISilverFormAsyncDataProducer)producer).ProduceAsyncData(outcomePath))
+                        foreach (var kvp in (Dictionary<string, object>)((ISilverFormAsyncDataProducer)producer).ProduceAsyncData(outcomePath) ?? new Dictionary<string, object>())
                         {
                             fd[kvp.Key] = kvp.Value;
                         }
