@@ -150,8 +150,8 @@ namespace Welnotec.Designers.Forms.Containers
             Rect source = new Rect(
                 SilverCanvasPanel.GetLeft(currentAdornedChild),
                 SilverCanvasPanel.GetTop(currentAdornedChild),
-                c == null ? currentAdornedChild.Width : c.RequestedWidth,
-                c == null ? currentAdornedChild.Height : c.RequestedHeight);
+                c == null ? currentAdornedChild.Width : Double.IsNaN(c.RequestedWidth) ? currentAdornedChild.ActualWidth : c.RequestedWidth,
+                c == null ? currentAdornedChild.Height : Double.IsNaN(c.RequestedHeight) ? currentAdornedChild.ActualHeight : c.RequestedHeight);
 
             Point initialLocation = args.InitialLocation.GetPoint(panel);
 
@@ -181,8 +181,8 @@ namespace Welnotec.Designers.Forms.Containers
             Rect source = new Rect(
                 SilverCanvasPanel.GetLeft(currentAdornedChild),
                 SilverCanvasPanel.GetTop(currentAdornedChild),
-                c == null ? currentAdornedChild.Width : c.RequestedWidth,
-                c == null ? currentAdornedChild.Height : c.RequestedHeight);
+                c == null ? currentAdornedChild.Width : Double.IsNaN(c.RequestedWidth) ? currentAdornedChild.ActualWidth : c.RequestedWidth,
+                c == null ? currentAdornedChild.Height : Double.IsNaN(c.RequestedHeight) ? currentAdornedChild.ActualHeight : c.RequestedHeight);
 
             Point location = args.CurrentLocation.GetPoint(panel);
             // dragOffset, captured at drag start, is added so the edge follows the pointer without
