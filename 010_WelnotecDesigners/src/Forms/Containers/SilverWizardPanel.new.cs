@@ -226,6 +226,21 @@ namespace Welnotec.Designers.Forms.Containers
 			{
 				this.wizardPosition = WizardPosition.Right;
 			}
+			switch (this.wizardPosition)
+			{
+				case WizardPosition.Left:
+					this.position = Dock.Left;
+					break;
+				case WizardPosition.Top:
+					this.position = Dock.Top;
+					break;
+				case WizardPosition.Bottom:
+					this.position = Dock.Bottom;
+					break;
+				default:
+					this.position = Dock.Right;
+					break;
+			}
 		}
 
 		/// <summary>
