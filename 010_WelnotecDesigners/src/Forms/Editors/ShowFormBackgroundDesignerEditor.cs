@@ -16,9 +16,9 @@ namespace Welnotec.Designers.Forms.Editors
         {
             DesignSurface surface = context.RootPanel.FindChild<DesignSurface>();
 
-            // Assumes a design surface is found; a surface that cannot have a background or has no
+            // A missing design surface, or a surface that cannot have a background or has no
             // id only gets the warning.
-            if (!surface.CanHaveFormBackground || string.IsNullOrEmpty(surface.FormBackgroundId))
+            if (surface == null || !surface.CanHaveFormBackground || string.IsNullOrEmpty(surface.FormBackgroundId))
             {
                 MessageDialog.Show("No form background information found.", MessageDialogIcon.Warning);
             }
