@@ -420,7 +420,7 @@ namespace Welnotec.Designers.Forms
                 if (root is IReadComplete) ((IReadComplete)root).ReadComplete();
 
                 // Add in scroll bars if needed.
-                if (!Double.IsNaN(root.RequestedMinWidth) && !Double.IsNaN(root.RequestedMinHeight))
+                if (!Double.IsNaN(root.RequestedMinWidth) || !Double.IsNaN(root.RequestedMinHeight))
                 {
                     // The root must be detached from Content before it can become the scroll
                     // viewer's content, since an element can have only one parent.
