@@ -21,9 +21,11 @@ namespace Welnotec.Designers.Forms.Runtime {
                 return x.FormInputName == y.FormInputName;
         }
         public Int32 GetHashCode(FormCustomRuleInput obj) {
-            // Hashes only the form data name, so inputs that match by input name may share a
-            // bucket.
-            return obj == null ? 0 : (obj.FormDataName ?? String.Empty).GetHashCode();
+            // Hashes the name that Equals compares for the input's type.
+            if (obj == null)
+                return 0;
+            String name = obj.InputType == FormCustomRuleInputType.FormData ? obj.FormDataName : obj.FormInputName;
+            return (name ?? String.Empty).GetHashCode();
         }
     }
 }
