@@ -237,8 +237,8 @@ namespace Welnotec.Designers.Reports.Controls
             foreach (var viewInfo in Views)
             {
                 // Views are matched to tabs by header text equal to the view label. Any view whose
-                // tab no longer exists is removed from the list.
-                if (null == viewsController.Items.OfType<TabItem>().FirstOrDefault(item => item.Header.Equals(viewInfo.Label)))
+                // tab no longer exists is removed from the list. Hidden views have no tab and stay.
+                if (!viewInfo.IsHidden && null == viewsController.Items.OfType<TabItem>().FirstOrDefault(item => item.Header.Equals(viewInfo.Label)))
                     removeViews.Add(viewInfo);
             }
             foreach (var viewInfo in removeViews)
