@@ -558,7 +558,7 @@ namespace Welnotec.Designers.Reports.Controls
                 catch ( Exception e )
                 {
                     // Throw the exception in the context of a RefreshPreviewCompleted
-                    RefreshPreviewCompleted( new RunWorkerCompletedEventArgs( null, e, false ) );
+                    SilverDispatcher.Send( () => RefreshPreviewCompleted( new RunWorkerCompletedEventArgs( null, e, false ) ) );
                 }
             }
         }
