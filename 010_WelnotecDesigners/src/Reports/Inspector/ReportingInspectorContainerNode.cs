@@ -60,19 +60,19 @@ namespace Welnotec.Designers.Reports.Inspector
         }
 
         /// <summary>
-        /// The index passed to the base is shifted up by one.
+        /// The index passed to the base is shifted up by two.
         /// </summary>
         protected override void OnNodeAdded(ISilverNodeModel node, int nodeIndex)
         {
-            base.OnNodeAdded(node, nodeIndex + 1);
+            base.OnNodeAdded(node, nodeIndex + 2);
         }
 
         /// <summary>
-        /// The same shift of one is applied when a node is removed as when one is added.
+        /// The same shift of two is applied when a node is removed as when one is added.
         /// </summary>
         protected override void OnNodeRemoved(ISilverNodeModel node, int nodeIndex)
         {
-            base.OnNodeRemoved(node, nodeIndex + 1);
+            base.OnNodeRemoved(node, nodeIndex + 2);
         }
     }
 
