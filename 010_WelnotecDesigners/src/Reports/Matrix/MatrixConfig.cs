@@ -43,6 +43,9 @@ namespace Welnotec.Designers.Reports.Matrix
             // The style is set in the constructor so that the template parts looked up in
             // OnApplyTemplate come from it.
             this.Style = MatrixResources.MatrixConfig;
+            this.Fields = new ObservableCollection<ReportFieldInfo>();
+            this.ColumnDimensionTypes = new ObservableCollection<AbstractDimension>();
+            this.RowDimensionTypes = new ObservableCollection<AbstractDimension>();
         }
         /// <summary>
         /// Gets or sets event for matrix definition changed
