@@ -67,7 +67,7 @@ namespace Welnotec.Designers.Reports.Matrix
             {
                 _ignorePropertyChange = false;
             }
-            else if (!(dockVal == Dock.Left || dockVal == Dock.Top || dockVal == Dock.Right || dockVal == Dock.Bottom))
+            else if (!(dockVal == null || dockVal == Dock.Left || dockVal == Dock.Top || dockVal == Dock.Right || dockVal == Dock.Bottom))
             {
                 // The flag must be set before SetValue, because SetValue re-enters this callback
                 // synchronously.
