@@ -100,8 +100,13 @@ namespace Welnotec.Designers.Reports
                 var prodctName = settings.ProductNameToShowInDesigners;
                 var windowTitle = $"{prodctName} Report Designer";
 
-                // registration is used here without a null check, although the window title above
-                // allows for a null registration. A null result from GetByID throws at this line.
+                // The window title above allows for a null registration. Without a registration
+                // loading stops here, as it does when no registration id was given.
+                if (registration == null)
+                {
+                    worker.ShowError("no element registration was found");
+                    return;
+                }
                 DesignerInformation = new DesignerInformation(windowTitle, registration.ComponentRegistrationId, registration.EntityFolderID, ElementType.Report, string.Empty);
 
                 InitializePageViews(worker, registration.EntityFolderID, registration.HistoryFolderID, registration);
