@@ -27,8 +27,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
     public partial class ReportWizardDataGrid
     {
         /// <summary>
-        /// Set before a preview request starts and cleared only in GetPreviewData's finally block,
-        /// so at most one preview fetch is in flight; requests made meanwhile are dropped rather
+        /// Set before a preview request starts and cleared in GetPreviewData's finally block or when
+        /// the fetch fails, so at most one preview fetch is in flight; requests made meanwhile are dropped rather
         /// than queued.
         /// </summary>
         private bool isUpdatingPreview = false;
@@ -80,12 +80,12 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
         }
 
         /// <summary>
-        /// Unlike the parameterless constructor, this one wires no grid or checkbox handlers and
-        /// ignores its argument; ReportContext must still be set separately.
+        /// Wires the same handlers as the parameterless constructor and uses its argument as the
+        /// report context.
         /// </summary>
-        public ReportWizardDataGrid(DesignReportContext designReportContext)
+        public ReportWizardDataGrid(DesignReportContext designReportContext) : this()
         {
-            InitializeComponent();
+            context = designReportContext;
         }
 
         public void RefreshPreview(DesignReportResultData preview)
@@ -111,7 +111,17 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
                     int? rowCount = LimitRows ? (int?)limitCount.Value : null;
                     SilverInvoker.SafeExecuteAsync(() =>
                        {
-                           GetPreviewData(SilverServices.ReportingService.GetDesignPreview(SilverServices.Context, null, contextId, rowCount));
+                           DesignReportResultData previewResult;
+                           try
+                           {
+                               previewResult = SilverServices.ReportingService.GetDesignPreview(SilverServices.Context, null, contextId, rowCount);
+                           }
+                           catch
+                           {
+                               isUpdatingPreview = false;
+                               throw;
+                           }
+                           GetPreviewData(previewResult);
                        });
                 }
             }
