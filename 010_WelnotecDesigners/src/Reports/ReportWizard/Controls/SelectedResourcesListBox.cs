@@ -46,7 +46,10 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
                 Button btnLaunchContext = answers[0] as Button;
 
                 if (btnLaunchContext != null)
+                {
+                    btnLaunchContext.Click -= editButton_Click;
                     btnLaunchContext.Click += editButton_Click;
+                }
             }
         }
 
