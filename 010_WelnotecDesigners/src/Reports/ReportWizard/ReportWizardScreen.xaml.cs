@@ -235,7 +235,7 @@ namespace Welnotec.Designers.Reports.ReportWizard
                     {
                         // Both calls add to AddedFiltersContextStorage, which is keyed by
                         // RemoteContextID. Two elements with the same RemoteContextID, or two with
-                        // none (both keyed by the empty string), make Dictionary.Add throw.
+                        // none (both keyed by the empty string), share one entry and the later one is kept.
                         SettingDataSource();
                         SettingDataFilter();
                     }
@@ -310,7 +310,7 @@ namespace Welnotec.Designers.Reports.ReportWizard
                 return;
             SelectedFilters = new ObservableCollection<SilverReportElement>(context.Filters.Where(r => r.ElementType == ReportElementType.Filter).Select(rptInfo => new SilverReportElement(rptInfo) { ElementRegistrationID = rptInfo.ElementRegistrationID }));
             //Populating Necessary Related Elements in Dictionary
-            SelectedFilters.ToList().ForEach((P => AddedFiltersContextStorage.Add(P.RemoteContextID ?? string.Empty, P.ElementRegistrationID ?? string.Empty)));
+            SelectedFilters.ToList().ForEach((P => AddedFiltersContextStorage[P.RemoteContextID ?? string.Empty] = P.ElementRegistrationID ?? string.Empty));
         }
         /// <summary>
         /// 07/18/2018 adding Context Data for filters on load
@@ -322,7 +322,7 @@ namespace Welnotec.Designers.Reports.ReportWizard
                 return;
             SelectedDataSources = new ObservableCollection<SilverReportElement>(context.Filters.Where(r => r.ElementType == ReportElementType.Data).Select(rptInfo => new SilverReportElement(rptInfo) { ElementRegistrationID = rptInfo.ElementRegistrationID }));
             //Populating Necessary Related Elements in Dictionary
-            SelectedDataSources.ToList().ForEach((P => AddedFiltersContextStorage.Add(P.RemoteContextID ?? string.Empty, P.ElementRegistrationID ?? string.Empty)));
+            SelectedDataSources.ToList().ForEach((P => AddedFiltersContextStorage[P.RemoteContextID ?? string.Empty] = P.ElementRegistrationID ?? string.Empty));
         }
 
         internal void SettingSelectedCharts()
