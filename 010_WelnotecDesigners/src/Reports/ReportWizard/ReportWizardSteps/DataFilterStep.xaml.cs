@@ -309,7 +309,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 		{
 			MessageDialog.Show("ReportWizard Cancellation", "Are you sure you want to cancel the ReportWizard", MessageDialogButton.YesNo, MessageDialogIcon.Question, (s, a) =>
 			{
-				if (a.MessageDialogResult == MessageDialogButton.No)
+				if (a.MessageDialogResult == MessageDialogButton.Yes)
 				{
 					this.rptWizardScreen.WindowCloseState = true;
 					this.rptWizardScreen.Close();
