@@ -373,6 +373,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     SilverDispatcher.Send((Action)(() =>
                         {
                             this.rptWizardScreen.SelectedColumns.Add(reportElement);
+                            this.EnableNextButton();
                             this.reportDataLayout.RefreshPreview(this.rptWizardScreen.ReportContextID);
                             // A merge text inline field opens its own editor window. Every other
                             // calculated column type opens the generic property editor on the new
@@ -425,7 +426,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
                     {
                         this.rptWizardScreen.SelectedColumns.Add(reportElement);
                         // Adding a column re-checks Next, since a chart with its first column may
-                        // now continue. The calculated column path does not re-check it here.
+                        // now continue.
                         this.EnableNextButton();
                         this.reportDataLayout.RefreshPreview(this.rptWizardScreen.ReportContextID);
                     }));
