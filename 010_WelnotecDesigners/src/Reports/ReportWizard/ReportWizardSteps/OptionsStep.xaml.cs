@@ -60,10 +60,11 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             // thread.
             SilverDispatcher.StartThread(() =>
                 {
-                    element = SilverServices.ConfigSerivce.GetByID(SilverServices.Context, rptWizardScreen.RegistrationId);
+                    ElementRegistration loaded = SilverServices.ConfigSerivce.GetByID(SilverServices.Context, rptWizardScreen.RegistrationId);
 
                     SilverDispatcher.Send(() =>
                         {
+                            element = loaded;
                             this.makeTemplate.IsChecked = element.ElementAttribute.Any(p => p == ElementType.IsTemplate);
                             // The list is filled only after the load returns, so a template toggle
                             // made earlier is added to, not replaced.
@@ -74,10 +75,13 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 
         void btnFinish_Click(object sender, RoutedEventArgs e)
         {
+            // Finish does nothing until the load in MakeTemplate has set element on the UI thread.
+            if (element == null)
+                return;
             // The window closes at once; both saves then run in the background after it.
             this.rptWizardScreen.WindowCloseState = true;
             this.rptWizardScreen.Close();
-            // Assumes the load in MakeTemplate has finished, since element is set there.
+            // The load in MakeTemplate has finished here, since element is set there.
             element.ElementAttribute = lstElementAttribute.ToArray();
             SilverDispatcher.StartThread(() =>
                                      {
