@@ -245,6 +245,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 
                 };
                 wb.Render(bgThumb, null);
+                wb.Render(container, transform);
 
                 foreach (FrameworkElement element in views)
                 {
@@ -379,10 +380,10 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 
         private void txtRowsPerPage_LostFocus(object sender, RoutedEventArgs e)
         {
-            // Blank input leaves the previous row count in place; text that is not a number throws
-            // from Convert.
-            if (!string.IsNullOrWhiteSpace(txtRowsPerPage.Text))
-                this.rptWizardScreen.Context.Preview.RowsPerPage = Convert.ToInt32(txtRowsPerPage.Text);
+            // Blank or non-numeric input leaves the previous row count in place.
+            int rowsPerPage;
+            if (int.TryParse(txtRowsPerPage.Text, out rowsPerPage))
+                this.rptWizardScreen.Context.Preview.RowsPerPage = rowsPerPage;
         }
 
         private void cbOrder_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -415,19 +416,25 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
 
         private void txtHours_LostFocus(object sender, RoutedEventArgs e)
         {
-            // The hour, minute and day boxes accept only 0 to 255; empty or non-numeric text makes
-            // Convert throw.
-            this.rptWizardScreen.Context.Preview.SnapshotScheduleHours = Convert.ToByte(txtHours.Text);
+            // The hour, minute and day boxes accept only 0 to 255; empty or non-numeric text leaves
+            // the previous value in place.
+            byte hours;
+            if (byte.TryParse(txtHours.Text, out hours))
+                this.rptWizardScreen.Context.Preview.SnapshotScheduleHours = hours;
         }
 
         private void txtMins_LostFocus(object sender, RoutedEventArgs e)
         {
-            this.rptWizardScreen.Context.Preview.SnapshotScheduleMinutes = Convert.ToByte(txtMins.Text);
+            byte mins;
+            if (byte.TryParse(txtMins.Text, out mins))
+                this.rptWizardScreen.Context.Preview.SnapshotScheduleMinutes = mins;
         }
 
         private void txtDays_LostFocus(object sender, RoutedEventArgs e)
         {
-            this.rptWizardScreen.Context.Preview.SnapshotScheduleDays = Convert.ToByte(txtDays.Text);
+            byte days;
+            if (byte.TryParse(txtDays.Text, out days))
+                this.rptWizardScreen.Context.Preview.SnapshotScheduleDays = days;
         }
 
         private void checkStartImmediately_Click(object sender, RoutedEventArgs e)
