@@ -37,13 +37,13 @@ namespace Welnotec.Designers.Reports.Templates
             }
             set
             {
-                // Assigning a template always builds a fresh model and never raises
-                // PropertyChanged, unlike the Model setter, so bindings to Model are not told of
-                // the swap.
+                // Assigning a template always builds a fresh model and raises PropertyChanged for
+                // Model once the copy is in place, so bindings to Model follow the swap.
                 this.model = new TableTemplateModel();
                 // The designer edits a copy, so changes stay out of the caller's template until it
                 // reads TableTemplate back; a null value leaves a model with a null template.
                 this.model.Template = CloneTableTemplate(value);
+                OnPropertyChanged("Model");
                 this.tableTemplateView.Model = this.model;
             }
         }
