@@ -81,10 +81,13 @@ namespace Welnotec.Designers.Reports.Templates.Views
                }
                else
                {
-                   // The reset branch leaves ItemWidth, ItemMinWidth, ItemHeight and TextMaxChars
-                   // as they were, so a model without an edit style shows the sizes of the model
-                   // that came before it.
+                   // The reset branch also clears ItemWidth, ItemMinWidth, ItemHeight and
+                   // TextMaxChars, so no sizes carry over from the model that came before it.
                    cfme.TextAttributes = new LabelAttributes();
+                   cfme.ItemWidth = null;
+                   cfme.ItemMinWidth = null;
+                   cfme.ItemHeight = null;
+                   cfme.TextMaxChars = null;
                    cfme.CellHorizontalAlignment = 0;
                    // This writes the backing field and skips the CellVerticalAlignment setter, so
                    // no change notification is raised for the reset value.
@@ -101,6 +104,18 @@ namespace Welnotec.Designers.Reports.Templates.Views
                     cfme.FieldName = newModel.FieldName;
                     cfme.FieldTitle = newModel.FieldTitle;
                 }
+
+                cfme.UpdateFieldSelector();
+                cfme.UpdateVerticalAlignmentPicker();
+                cfme.UpdateTextWrappingPicker();
+                // The width box takes the new model's cap first, so the new width is not cut to the
+                // previous model's percentage cap.
+                if (cfme.txtItemWidth != null)
+                {
+                    cfme.txtItemWidth.Maximum = cfme.WidthLengthType == LengthType.Percentage ? 100 : (decimal?)null;
+                    cfme.UpdateItemWidthControl();
+                }
+                cfme.UpdateLenghtEditor();
             }
         }
 
@@ -257,9 +272,9 @@ namespace Welnotec.Designers.Reports.Templates.Views
             set
             {
                 cellhorizontalAlignment = value;
-                // The notification name differs from the property name, so a binding to
-                // CellHorizontalAlignment is not told about changes made from code.
-                this.OnPropertyChanged("HorizontalTextAlignment");
+                // The notification carries the property name, so a binding to
+                // CellHorizontalAlignment is told about changes made from code.
+                this.OnPropertyChanged("CellHorizontalAlignment");
             }
         }
 
