@@ -184,9 +184,9 @@ namespace Welnotec.Designers.Reports.Templates.Views
             set
             {
                 cellhorizontalAlignment = value;
-                // The notification name is not the property name, so bindings to
-                // CellHorizontalAlignment are not told about changes.
-                this.OnPropertyChanged("HorizontalTextAlignment");
+                // The notification name is the property name, so bindings to
+                // CellHorizontalAlignment are told about changes.
+                this.OnPropertyChanged("CellHorizontalAlignment");
             }
         }
         #endregion TextAlignment
