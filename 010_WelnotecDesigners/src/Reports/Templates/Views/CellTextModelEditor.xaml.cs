@@ -85,14 +85,17 @@ namespace Welnotec.Designers.Reports.Templates.Views
                 {
                     editor.TextAttributes = new LabelAttributes();
                     editor.CellHorizontalAlignment = TemplateHorizontalAlignment.Left;
-                    // This writes the field directly, so no CellVerticalAlignment change is raised
-                    // and the picker keeps its earlier selection.
+                    // This writes the field directly, so no CellVerticalAlignment change is raised;
+                    // the pickers are refreshed below.
                     editor.cellVerticalAlignment = TemplateVerticalAlignment.Top;
-                    // Width, height and the character limit are not reset here, so they keep the
-                    // values from the previous model.
+                    editor.ItemWidth = null;
+                    editor.ItemHeight = null;
+                    editor.TextMaxChars = null;
                     editor.ElementBackground = null;
                     editor.TextWrapping = TextWrapping.NoWrap;
                 }
+                editor.UpdateVerticalAlignmentPicker();
+                editor.UpdateTextWrappingPicker();
             }
         }
 
@@ -143,10 +146,10 @@ namespace Welnotec.Designers.Reports.Templates.Views
             get { return cellhorizontalAlignment; }
             set
             {
-                // The event is raised as "HorizontalTextAlignment", so a binding to
-                // CellHorizontalAlignment by that name will not refresh on this change.
+                // The event is raised as "CellHorizontalAlignment", so a binding to
+                // CellHorizontalAlignment by that name refreshes on this change.
                 cellhorizontalAlignment = value; 
-                OnPropertyChanged("HorizontalTextAlignment");
+                OnPropertyChanged("CellHorizontalAlignment");
             }
         }
 
@@ -316,8 +319,9 @@ namespace Welnotec.Designers.Reports.Templates.Views
             if (verticalAlignmentPicker == null) return;
             if (Model == null) return;
 
+            var selectedName = System.Enum.GetName(typeof(TemplateVerticalAlignment), CellVerticalAlignment);
             verticalAlignmentPicker.ItemsSource = EnumUtility.GetNames(typeof(TemplateVerticalAlignment));
-            verticalAlignmentPicker.SelectedItem = System.Enum.GetName(typeof(TemplateVerticalAlignment), CellVerticalAlignment);
+            verticalAlignmentPicker.SelectedItem = selectedName;
         }
 
         /// <summary>
@@ -335,8 +339,9 @@ namespace Welnotec.Designers.Reports.Templates.Views
             if (textWrappingPicker == null) return;
             if (Model == null) return;
 
+            var selectedName = System.Enum.GetName(typeof(TextWrapping), TextWrapping);
             textWrappingPicker.ItemsSource = EnumUtility.GetNames(typeof(TextWrapping));
-            textWrappingPicker.SelectedItem = System.Enum.GetName(typeof(TextWrapping), TextWrapping);
+            textWrappingPicker.SelectedItem = selectedName;
         }
 
         private void OnTextWrappingPickerSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -367,7 +372,7 @@ namespace Welnotec.Designers.Reports.Templates.Views
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (targetType == typeof(string))
-                return value != null ? value.ToString() : "Auto";
+                return value != null ? System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : "Auto";
             else
                 return string.Empty;
         }
@@ -387,7 +392,7 @@ namespace Welnotec.Designers.Reports.Templates.Views
                 // lookahead rejects digits followed by 'x', so in "2x300" the match is 300.
                 System.Text.RegularExpressions.Regex pattern = new System.Text.RegularExpressions.Regex(@"(?<!(\^|\d|\.))?(\d+(\.\d+)?)(?!(x|\d|\.))");
                 System.Text.RegularExpressions.Match m = pattern.Match((string) value);
-                if (m.Success) result = System.Convert.ToDouble(m.Value);
+                if (m.Success) result = System.Convert.ToDouble(m.Value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return result;
