@@ -18,7 +18,8 @@ namespace Welnotec.Designers.Reports.Templates.Views
                                         new PropertyMetadata(false, OnIsDirtyChanged));
 
         public static readonly DependencyProperty TextProperty =
-            DependencyProperty.Register("Text", typeof (string), typeof (EditPropertiesButton), null);
+            DependencyProperty.Register("Text", typeof (string), typeof (EditPropertiesButton),
+                                        new PropertyMetadata(null, OnTextChanged));
 
         #endregion
 
@@ -36,6 +37,12 @@ namespace Welnotec.Designers.Reports.Templates.Views
         {
             var button = d as EditPropertiesButton;
             if (button != null) button.UpdateForeground();
+        }
+
+        private static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var button = d as EditPropertiesButton;
+            if (button != null) button.Content = string.Format(button.IsDirty ? "{0} *" : "{0}  ", button.Text);
         }
 
         public string Text
