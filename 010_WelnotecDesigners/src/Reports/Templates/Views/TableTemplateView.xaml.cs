@@ -168,9 +168,9 @@ namespace Welnotec.Designers.Reports.Templates.Views
                         cellModel.IsLastColumn = column == columnCount;
                         cellModel.IsFirst = cellModel.IsFirstRow && cellModel.IsFirstColumn;
                         cellModel.IsLast = cellModel.IsLastRow && cellModel.IsLastColumn;
-                        // Index is the number of children already in the grid, which is always
-                        // zero here because views are added only after the loops.
-                        cellModel.Index = this.templateArea.Children.Count;
+                        // Index is the number of views already built, which matches the view's
+                        // position among the grid's children once the views are added.
+                        cellModel.Index = views.Count;
                     }
 
                     CellTemplateView view = new CellTemplateView
