@@ -105,7 +105,8 @@ namespace Welnotec.Designers.Reports.ToolBox
                 // The normal "don't have the same logic in code a bunch of times" doesn't apply if I know that this won't
                 // be updated often enough for this to be a problem.
                 if (isExpandable)
-                    RefreshFields();
+                    lock (this.nodes)
+                        RefreshFields();
 
                 // IsInitialized is only set after the fields have loaded, so a failed load leaves
                 // the node uninitialized and Refresh stays a no-op.
@@ -138,7 +139,8 @@ namespace Welnotec.Designers.Reports.ToolBox
 
             // If this is an expandable node, we'll refresh its fields.
             if (this.isExpandable)
-                RefreshFields();
+                lock (this.nodes)
+                    RefreshFields();
         }
 
         /// <summary>
