@@ -226,6 +226,7 @@ namespace Welnotec.Designers.Rules.Containers
 			this.ColumnDefinitions.RemoveAt(this.ColumnDefinitions.Count - 1);
 
 			this.OnChildrenCollectionChanged();
+			this.UpdateChildrenPosition();
 			return true;
 		}
 		void EnsureColumn(int index)
