@@ -21,12 +21,12 @@ namespace Welnotec.Designers.Rules.Containers {
 					return;
 
 				// Assignment inside the condition stores the new value and branches on it; false
-				// drops the template so only the plain content shows.
+				// restores the default template so only the plain content shows.
 				if (this.isBracketed = value) {
 					this.Template = (ControlTemplate)this.Resources["Bracketed"];
 				}
 				else {
-					this.Template = null;
+					this.ClearValue(Control.TemplateProperty);
 				}
 			}
 		}
