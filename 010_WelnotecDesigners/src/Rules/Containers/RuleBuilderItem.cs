@@ -110,10 +110,10 @@ namespace Welnotec.Designers.Rules.Containers
                     fieldValue.Click += OnFieldValueClicked;
 
                     // Before Initialize there is no model, so visibility is left as the template
-                    // sets it; UpdateFieldsProperties later applies a broader rule that also shows
+                    // sets it; otherwise UpdateFieldsProperties applies the rule that also shows
                     // the value field when anchor or verb is specified.
                     if (Model != null)
-                        fieldValue.Visibility = Model.HasValueInfo ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        UpdateFieldsProperties();
                 }
             }
 
