@@ -43,6 +43,7 @@ namespace Welnotec.Components
 		void OnSilverButtonLoaded(object sender, RoutedEventArgs e)
 		{
 			// Not attached in the designer, so design-time clicks never reach the handler.
+			TypedContent.Click -= OnButtonClick;
 			if (EnvironmentState == SilverEnvironmentState.Runtime)
 				TypedContent.Click += OnButtonClick;
 		}

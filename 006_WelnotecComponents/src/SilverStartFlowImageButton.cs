@@ -43,6 +43,7 @@ namespace Welnotec.Components
 		{
 			// Only a running form listens for presses, so selecting the image in the designer
 			// starts nothing.
+			TypedContent.MouseLeftButtonDown -= OnButtonClick;
 			if (EnvironmentState == SilverEnvironmentState.Runtime)
 				TypedContent.MouseLeftButtonDown += OnButtonClick;
 		}
