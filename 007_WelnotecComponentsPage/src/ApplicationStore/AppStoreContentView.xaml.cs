@@ -151,10 +151,8 @@ namespace Welnotec.Components.Page.ApplicationStore
 
         void click_btn(object args)
         {
-            // Each click creates a new view and window. Only the most recent window is tracked for
-            // closing.
+            // Each click creates a new view and window; the view's close event closes its own window.
             this.kbContentView = new KnowledgeBaseContentView();
-            this.kbContentView.CloseViewWindow+=new EventHandler(kbContentView_CloseViewWindow);
             
                 this.kbContentView.Result = ((ApplicationStoreArticleHelper)args).ApplicationStoreArticleData;
                 // ViewDetails is collapsed here because the article is shown on its own, outside
@@ -167,6 +165,8 @@ namespace Welnotec.Components.Page.ApplicationStore
                         CanResize = true,
                         CanMaximize = true
                     };
+                SilverWindow openedWindow = this.window;
+                this.kbContentView.CloseViewWindow += (s, a) => openedWindow.Close();
                 this.window.Show();
 
           

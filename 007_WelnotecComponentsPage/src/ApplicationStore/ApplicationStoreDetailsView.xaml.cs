@@ -226,10 +226,7 @@ namespace Welnotec.Components.Page.ApplicationStore
         {
 
             RequestDemoPage demoPage = new RequestDemoPage() { DataContext = this.DataContext };
-            // The demo page raises CloseViewWindow to close its host window, which is the one held
-            // in this.window.
-            demoPage.CloseViewWindow += demoPage_CloseViewWindow;
-            
+            // The demo page raises CloseViewWindow to close its own host window.
              this.window = new SilverWindow(demoPage)
             {
                 CanClose = true,
@@ -237,6 +234,8 @@ namespace Welnotec.Components.Page.ApplicationStore
                 CanResize = false,
                 CanMaximize=false
             };
+            SilverWindow openedWindow = this.window;
+            demoPage.CloseViewWindow += (s, a) => openedWindow.Close();
             this.window.Show();
         }
 
