@@ -76,8 +76,9 @@ namespace Welnotec.Designers.Forms.Toolbox
             }
             catch (Exception ex)
             {
-                // On failure the error event runs on the worker thread and initThread stays set,
-                // so later Initialize calls do not retry.
+                // On failure initThread is cleared, so a later Initialize call can retry; the error
+                // event runs on the worker thread.
+                SilverDispatcher.Send(() => initThread = null);
                 if (InitializeError != null)
                     InitializeError(this, new SilverTreeAsyncModelErrorArgs(ex));
 
