@@ -97,9 +97,7 @@ namespace Welnotec.Designers.Reports.Templates
             set
             {
                 this.cellhorizontalAlignment = value;
-                // The change notification uses the name HorizontalTextAlignment, not
-                // CellHorizontalAlignment, so only bindings on that name are notified.
-                OnPropertyChanged("HorizontalTextAlignment");
+                OnPropertyChanged("CellHorizontalAlignment");
             }
         }
 

@@ -53,13 +53,9 @@ namespace Welnotec.Designers.Reports.Templates.Views
                 var model = e.NewValue as CellSpacerTemplateModel;
                 var style = model != null ? model.GetEditStyle() : null;
                 
-                // When there is no model or no edit style, the previous ItemWidth and ItemHeight
-                // are kept rather than cleared.
-                if (style != null)
-                {
-                    editor.ItemWidth = style.Width;
-                    editor.ItemHeight = style.Height;
-                }
+                // When there is no model or no edit style, ItemWidth and ItemHeight are cleared.
+                editor.ItemWidth = style != null ? style.Width : null;
+                editor.ItemHeight = style != null ? style.Height : null;
             }
         }
 
