@@ -80,6 +80,16 @@ namespace JaltaTec.ChartRenderer.Tests
         }
 
         [Fact]
+        public void VerticalStackedBars_AreNotDrawnSideBySide()
+        {
+            var rows = new[] { "North", "South" }.SelectMany(s => new[] { Row(s, "Jan", 10m), Row(s, "Feb", 20m) }).ToArray();
+            byte[] RenderBars(ChartType type) => ChartRendererRepository.GetRenderer(type)
+                .RenderChart(new ChartOutputData { OutputType = type, Width = 400, Height = 250, ChartDataSource = rows }).Single();
+
+            Assert.NotEqual(RenderBars(ChartType.BarChartVertical), RenderBars(ChartType.BarChartVerticalStacked));
+        }
+
+        [Fact]
         public void Pie_DrawsEachSliceColour()
         {
             var data = new ChartOutputData

@@ -113,6 +113,9 @@ namespace ZenreLia.Tests
                 {
                     web.Headers[HttpRequestHeader.ContentType] = "application/json";
                     Assert.Equal("{\"EchoResult\":\"hello\"}", web.UploadString("http://127.0.0.1:" + port + "/EchoService/Echo", "{\"text\":\"hello\"}"));
+                    // A date inside ordinary text is the user's text, not a date value.
+                    web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    Assert.Equal("{\"EchoResult\":\"due 2024-01-15 noon\"}", web.UploadString("http://127.0.0.1:" + port + "/EchoService/Echo", "{\"text\":\"due 2024-01-15 noon\"}"));
                 }
             }
             finally
