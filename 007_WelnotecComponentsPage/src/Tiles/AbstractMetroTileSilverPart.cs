@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using NorbeTix.UI.Controls;
 using NorbeTix.UI.Actions;
 using NorbeTix.UI;
@@ -153,6 +154,26 @@ namespace Welnotec.Components.Page.Tiles
      DisplayFlowExecutionResult(outputs[0].OutputValue as TileReturn);
     }
    }
+  }
+
+  private UIElement entityClickTarget;
+  private MouseButtonEventHandler entityClickHandler;
+
+  /// <summary>
+  /// Takes the previous result's click handler off. When this result names both an entity id and
+  /// a type, a click on clickTarget then opens the entity's actions at element, so only the latest
+  /// result's handler stays attached and one click fetches actions once.
+  /// </summary>
+  protected void AttachEntityActions(UIElement clickTarget, TileReturn result, UIElement element)
+  {
+   if (entityClickTarget != null)
+    entityClickTarget.MouseLeftButtonUp -= entityClickHandler;
+   entityClickTarget = null;
+   if (clickTarget == null || String.IsNullOrEmpty(result.EntityId) || String.IsNullOrEmpty(result.EntityTypeName))
+    return;
+   entityClickHandler = (sender, args) => GetEntityActions(result, element);
+   entityClickTarget = clickTarget;
+   clickTarget.MouseLeftButtonUp += entityClickHandler;
   }
 
   protected void GetEntityActions(TileReturn result, UIElement element)

@@ -53,8 +53,6 @@ namespace Welnotec.Components.Page.Tiles
             ExecuteFlow(Context.FolderId);
         }
 
-        private MouseButtonEventHandler entityClickHandler;
-
         /// <summary>
         /// Results of any other type are ignored, and the background is applied only inside this
         /// branch. Each call replaces the previous click handler on tbText.
@@ -72,19 +70,7 @@ namespace Welnotec.Components.Page.Tiles
                 {
                     LayoutRoot.Background = NorbeTix.UI.Utilities.DesignerColorUtilities.ConvertToBrush(result.BackgroundColor);
                 }
-                if (entityClickHandler != null)
-                {
-                    tbText.MouseLeftButtonUp -= entityClickHandler;
-                    entityClickHandler = null;
-                }
-                if (!String.IsNullOrEmpty(result.EntityId) && !String.IsNullOrEmpty(result.EntityTypeName))
-                {
-                    entityClickHandler = (object sender, MouseButtonEventArgs args) =>
-                    {
-                        GetEntityActions(result, tbText);
-                    };
-                    tbText.MouseLeftButtonUp += entityClickHandler;
-                }
+                AttachEntityActions(tbText, result, tbText);
             }
         }
         #endregion

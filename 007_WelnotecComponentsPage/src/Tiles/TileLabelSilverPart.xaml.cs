@@ -15,8 +15,6 @@ namespace Welnotec.Components.Page.Tiles
 {
     public partial class TileLabelSilverPart : AbstractMetroTileSilverPart
     {
-        private MouseButtonEventHandler entityClickHandler;
-
         #region Constructor & initialization
 
         /// <summary>
@@ -100,22 +98,9 @@ namespace Welnotec.Components.Page.Tiles
                 {
                     LayoutRoot.Background = NorbeTix.UI.Utilities.DesignerColorUtilities.ConvertToBrush(result.BackgroundColor);
                 }
-                if (entityClickHandler != null)
-                {
-                    LayoutRoot.MouseLeftButtonUp -= entityClickHandler;
-                    entityClickHandler = null;
-                }
-                if (!String.IsNullOrEmpty(result.EntityId) && !String.IsNullOrEmpty(result.EntityTypeName))
-                {
-                    // The handler goes on LayoutRoot so a click anywhere on the tile counts, not
-                    // just on the text. It still passes tbText as the element for the entity
-                    // actions; only the latest result's handler stays attached.
-                    entityClickHandler = (object sender, MouseButtonEventArgs args) =>
-                    {
-                        GetEntityActions(result, tbText);
-                    };
-                    LayoutRoot.MouseLeftButtonUp += entityClickHandler;
-                }
+                // The handler goes on LayoutRoot so a click anywhere on the tile counts, not just
+                // on the text. It still passes tbText as the element for the entity actions.
+                AttachEntityActions(LayoutRoot, result, tbText);
             }
         }
 

@@ -19,8 +19,6 @@ namespace Welnotec.Components.Page.Tiles
     public partial class TilePart : AbstractMetroTileSilverPart
     {
         private FrameworkElement addedElement;
-        private FrameworkElement clickTarget;
-        private MouseButtonEventHandler clickHandler;
         #region Constructor & initialization
 
         /// <summary>
@@ -77,12 +75,6 @@ namespace Welnotec.Components.Page.Tiles
             {
                 LayoutRoot.Children.Remove(addedElement);
                 addedElement = null;
-            }
-            if (clickTarget != null)
-            {
-                clickTarget.MouseLeftButtonUp -= clickHandler;
-                clickTarget = null;
-                clickHandler = null;
             }
             // Rich text and label elements are added to LayoutRoot on every call; the one from
             // the previous call is removed first.
@@ -198,15 +190,7 @@ namespace Welnotec.Components.Page.Tiles
             // The click opens entity actions only when both the id and the type name are present.
             // The handler captures this result; the handler from the previous call is removed
             // first.
-            if (preparedEl != null && !String.IsNullOrEmpty(result.EntityId) && !String.IsNullOrEmpty(result.EntityTypeName))
-            {
-                clickHandler = (object sender, MouseButtonEventArgs args) =>
-                {
-                    GetEntityActions(result, preparedEl);
-                };
-                clickTarget = preparedEl;
-                preparedEl.MouseLeftButtonUp += clickHandler;
-            }
+            AttachEntityActions(preparedEl, result, preparedEl);
         }
 
         /// <summary>

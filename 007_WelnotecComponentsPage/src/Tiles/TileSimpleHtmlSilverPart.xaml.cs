@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using Welnotec.Components.Page.Tiles;
 using Smo = NorbeTix.UI.Core.FormDesignerModel;
 
@@ -12,7 +11,6 @@ namespace Welnotec.Components.Page.Tiles
 {
     public partial class TileSimpleHtmlSilverPart : AbstractMetroTileSilverPart
     {
-        private MouseButtonEventHandler entityClickHandler;
         /// <summary>
         /// Tile that runs a configured flow for the current folder and shows its TileSimpleHTMLText
         /// result as formatted text.
@@ -75,24 +73,9 @@ namespace Welnotec.Components.Page.Tiles
                 var simpleText = result.TileDetails as DecisionsFramework.Design.Flow.CoreSteps.Metro.TileSimpleHTMLText;
                 RichAreaUtils.LoadBlockCollectionFromXml(tbText, simpleText.Text);
 
-                if (entityClickHandler != null)
-                {
-                    tbText.MouseLeftButtonUp -= entityClickHandler;
-                    entityClickHandler = null;
-                }
-
                 // Clicks open entity actions only when the result names both an entity id and a
                 // type.
-                if (!string.IsNullOrEmpty(result.EntityId) && !string.IsNullOrEmpty(result.EntityTypeName))
-                {
-                    // Each matching result replaces the previous handler, so one click fetches
-                    // actions once for the latest result.
-                    entityClickHandler = (sender, args) =>
-                    {
-                        GetEntityActions(result, tbText);
-                    };
-                    tbText.MouseLeftButtonUp += entityClickHandler;
-                }
+                AttachEntityActions(tbText, result, tbText);
             }
         }
     }

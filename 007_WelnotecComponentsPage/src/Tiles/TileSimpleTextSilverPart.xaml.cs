@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using Welnotec.Components.Page.Tiles;
 using Smo = NorbeTix.UI.Core.FormDesignerModel;
 using NorbeTix.UI.Forms;
@@ -9,7 +8,6 @@ namespace Welnotec.Components.Page.Tiles
 {
     public partial class TileSimpleTextSilverPart : AbstractMetroTileSilverPart
     {
-        private MouseButtonEventHandler entityClickHandler;
         /// <summary>
         /// Tile that runs a configured flow for the current folder and shows its TileSimpleText
         /// result as plain text.
@@ -68,24 +66,9 @@ namespace Welnotec.Components.Page.Tiles
                 var simpleText = result.TileDetails as DecisionsFramework.Design.Flow.CoreSteps.Metro.TileSimpleText;
                 tbText.Text = simpleText.Text;
 
-                if (entityClickHandler != null)
-                {
-                    LayoutRoot.MouseLeftButtonUp -= entityClickHandler;
-                    entityClickHandler = null;
-                }
-
                 // Clicking opens entity actions only when the result names both an entity id and a
-                // type.
-                if (!string.IsNullOrEmpty(result.EntityId) && !string.IsNullOrEmpty(result.EntityTypeName))
-                {
-                    // Attached to LayoutRoot so the whole tile takes the click, not just the text;
-                    // only the latest result's handler stays attached.
-                    entityClickHandler = (sender, args) =>
-                    {
-                        GetEntityActions(result, tbText);
-                    };
-                    LayoutRoot.MouseLeftButtonUp += entityClickHandler;
-                }
+                // type. Attached to LayoutRoot so the whole tile takes the click, not just the text.
+                AttachEntityActions(LayoutRoot, result, tbText);
             }
         }
     }
