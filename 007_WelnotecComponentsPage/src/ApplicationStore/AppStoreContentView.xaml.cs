@@ -172,14 +172,6 @@ namespace Welnotec.Components.Page.ApplicationStore
           
         }
 
-        private void kbContentView_CloseViewWindow(object sender, EventArgs e)
-        {
-            if (this.window!=null)
-            {
-                this.window.Close();
-            }
-        }
-
     }
 
     public partial class AppStoreContentView : UserControl, ISilverWindowContent

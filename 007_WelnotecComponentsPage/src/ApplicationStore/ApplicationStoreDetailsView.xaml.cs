@@ -239,18 +239,6 @@ namespace Welnotec.Components.Page.ApplicationStore
             this.window.Show();
         }
 
-        /// <summary>
-        /// Closes whichever window was opened last. Opening a second window replaces the reference,
-        /// so only the latest one can be closed from here.
-        /// </summary>
-        void demoPage_CloseViewWindow(object sender, EventArgs e)
-        {
-            if (this.window != null)
-            {
-                this.window.Close();
-            }
-        }
-
         
     }
 }

@@ -336,12 +336,6 @@ namespace Welnotec.Components.Page.KnowledgeBase
             }
         }
 
-        private void kbContentView_CloseViewWindow(object sender, EventArgs e)
-        {
-            if (this.window != null)
-                this.window.Close();
-        }
-
         private void KnowledgeBasePart_Loaded(object sender, System.Windows.RoutedEventArgs args)
         {
             Action a = null;

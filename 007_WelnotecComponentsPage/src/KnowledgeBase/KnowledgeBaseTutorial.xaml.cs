@@ -148,12 +148,6 @@ namespace Welnotec.Components.Page.KnowledgeBase
                 this.Visibility = System.Windows.Visibility.Collapsed;
         }
        
-        void kbContentView_CloseViewWindow(object sender, EventArgs e)
-        {
-            if(window !=  null)
-                this.window.Close();            
-        }
-
         public void RefreshKBTutorial() 
         {
             this.UserControl_Loaded(this, new RoutedEventArgs());
