@@ -371,13 +371,15 @@ namespace Welnotec.Designers.Rules.Models
             }
         }
         /// <summary>
-        /// When an override cannot be set, ValueClicked still runs but the override is selected
-        /// afterwards anyway.
+        /// When an override cannot be set, the value part is selected instead.
         /// </summary>
         public void OverrideClicked(UIElement view)
         {
             if (!CanOverrideValueInfo)
+            {
                 ValueClicked(view);
+                return;
+            }
 
             IsSelected = true;
             IsOverrideSelected = true;
