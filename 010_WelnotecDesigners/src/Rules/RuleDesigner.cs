@@ -106,11 +106,11 @@ namespace Welnotec.Designers.Rules
 				var productName = designerSetting.ProductNameToShowInDesigners;
 				var title = String.Format("{0} Rule Designer", productName);
 
-				this.DesignerInformation = new RuleDesignerInformation(title, this.ruleId, settingService.EntityFolderID, this.ruleSessionId);
+				this.DesignerInformation = new RuleDesignerInformation(title, this.ruleId, settingService != null ? settingService.EntityFolderID : null, this.ruleSessionId);
 
-				// settingService is dereferenced here without a null check, although the title
-				// logic above allows for it to be null.
-				this.InitializePageViews(worker, settingService.EntityFolderID, settingService.HistoryFolderID, settingService);
+				// settingService may be null here, as the title logic above allows; the folder
+				// ids are then passed as null.
+				this.InitializePageViews(worker, settingService != null ? settingService.EntityFolderID : null, settingService != null ? settingService.HistoryFolderID : null, settingService);
 			}
 			else
 				throw new InvalidOperationException("No rule id found.");
