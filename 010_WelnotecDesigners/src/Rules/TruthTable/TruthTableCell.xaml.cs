@@ -88,7 +88,7 @@ namespace Welnotec.Designers.Rules.TruthTable
 		internal void OnLabelClick(RuleBuilderItemText source, bool editRowResult)
 		{
 			TruthTableContainer container = this.GetProvidedStuff<TruthTableContainer>();
-			if (container == null)
+			if (container == null || this.Step == null)
 				return;
 
 			ContextEditor view = new ContextEditor()
