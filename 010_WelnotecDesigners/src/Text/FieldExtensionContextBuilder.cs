@@ -35,9 +35,8 @@ namespace Welnotec.Designers.Text
             // The fetch blocks on service calls, so only background creation is allowed.
             if (!inBackground) { throw new InvalidOperationException(); }
 
-            // A finished context is reported again, then creation continues and fetches a fresh
-            // one.
-            if (this.contextCreated == true) { OnContextCreated(this.Context); }
+            // A finished context is reported again and reused.
+            if (this.contextCreated == true) { OnContextCreated(this.Context); return; }
             // A second call while a fetch is running returns without starting another.
             if (this.contextCreated == false) { return; }
 
@@ -49,13 +48,17 @@ namespace Welnotec.Designers.Text
             {
                 pool.RunAsync(()=>
                 {
-                    IContextProvider context = CreateFieldExtensionContext();
+                    IContextProvider context;
+                    try { context = CreateFieldExtensionContext(); }
+                    catch { this.contextCreated = null; throw; }
                     ContinueContextCreation(context);
                 }, null);
             }
             else
             {
-                IContextProvider context = CreateFieldExtensionContext();
+                IContextProvider context;
+                try { context = CreateFieldExtensionContext(); }
+                catch { this.contextCreated = null; throw; }
                 ContinueContextCreation(context);
             }
         }

@@ -73,18 +73,27 @@ namespace Welnotec.Designers.TextMerge
 
 		private IContextProvider CreateFieldExtensionContext()
 		{
-			var textMergeService = new TextMergeEditServiceClient();
-			var contextId = textMergeService.GetEditContextForFieldExtension(SilverServices.Context, TextMergeSessionId, FieldExtensionId);
+			try
+			{
+				var textMergeService = new TextMergeEditServiceClient();
+				var contextId = textMergeService.GetEditContextForFieldExtension(SilverServices.Context, TextMergeSessionId, FieldExtensionId);
 
-			var contextProviderService = new ContextProviderServiceClient();
-			var editorId = contextProviderService.RegisterEditor(SilverServices.Context, contextId);
+				var contextProviderService = new ContextProviderServiceClient();
+				var editorId = contextProviderService.RegisterEditor(SilverServices.Context, contextId);
 
-			var provider = new RemoteContextProvider(editorId, false);
+				var provider = new RemoteContextProvider(editorId, false);
 
-			// Root nodes are loaded here so the first use of the provider does not block.
-			provider.GetRootNodes();
+				// Root nodes are loaded here so the first use of the provider does not block.
+				provider.GetRootNodes();
 
-			return provider;
+				return provider;
+			}
+			catch
+			{
+				// A failed fetch lets a later request try again.
+				contextCreated = null;
+				throw;
+			}
 		}
     }
 }
