@@ -33,9 +33,9 @@ namespace Welnotec.Designers.Text
             // The fetch blocks on service calls, so only background creation is allowed.
             if (!inBackground) { throw new InvalidOperationException(); }
 
-            // A finished context is reported again, then creation continues and fetches a fresh
+            // A finished context is reported again without fetching a fresh
             // one.
-            if (this.contextCreated == true) { OnContextCreated(this.Context); }
+            if (this.contextCreated == true) { OnContextCreated(this.Context); return; }
             // A second call while a fetch is running returns without starting another.
             if (this.contextCreated == false) { return; }
 
@@ -69,16 +69,24 @@ namespace Welnotec.Designers.Text
 
         private IContextProvider CreateTextMergeContext()
         {
-            var client = new TextMergeEditServiceClient();
-            string contextId = client.GetEditContextForTextMerge(SilverServices.Context, this.TextMergeSessionId);
+            try
+            {
+                var client = new TextMergeEditServiceClient();
+                string contextId = client.GetEditContextForTextMerge(SilverServices.Context, this.TextMergeSessionId);
 
-            var providerClient = new ContextProviderServiceClient();
-            string handle = providerClient.RegisterEditor(SilverServices.Context, contextId);
+                var providerClient = new ContextProviderServiceClient();
+                string handle = providerClient.RegisterEditor(SilverServices.Context, contextId);
 
-            var provider = new RemoteContextProvider(handle, false);
-            // Loads the root nodes here, off the UI thread, before the provider is handed out.
-            provider.GetRootNodes();
-            return provider;
+                var provider = new RemoteContextProvider(handle, false);
+                // Loads the root nodes here, off the UI thread, before the provider is handed out.
+                provider.GetRootNodes();
+                return provider;
+            }
+            catch
+            {
+                this.contextCreated = null;
+                throw;
+            }
         }
     }
 }

@@ -63,19 +63,28 @@ namespace Welnotec.Designers.TextMerge
 
 		private IContextProvider CreateTextMergeContext()
 		{
-			var textMergeService = new TextMergeEditServiceClient();
-			var contextId = textMergeService.GetEditContextForTextMerge(SilverServices.Context, TextMergeSessionId);
+			try
+			{
+				var textMergeService = new TextMergeEditServiceClient();
+				var contextId = textMergeService.GetEditContextForTextMerge(SilverServices.Context, TextMergeSessionId);
 
-			var contextProviderService = new ContextProviderServiceClient();
-			var editorId = contextProviderService.RegisterEditor(SilverServices.Context, contextId);
+				var contextProviderService = new ContextProviderServiceClient();
+				var editorId = contextProviderService.RegisterEditor(SilverServices.Context, contextId);
 
-			var provider = new RemoteContextProvider(editorId, false);
+				var provider = new RemoteContextProvider(editorId, false);
 
-			// Root nodes are loaded before the provider is returned, so the first use does not
-			// wait.
-			provider.GetRootNodes();
+				// Root nodes are loaded before the provider is returned, so the first use does not
+				// wait.
+				provider.GetRootNodes();
 
-			return provider;
+				return provider;
+			}
+			catch
+			{
+				// A failed fetch lets a later request try again.
+				contextCreated = null;
+				throw;
+			}
 		}
     }
 }
