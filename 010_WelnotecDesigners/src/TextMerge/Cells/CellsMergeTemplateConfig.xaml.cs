@@ -28,6 +28,8 @@ namespace Welnotec.Designers.TextMerge.Cells
 
         TableTemplatePropertiesModel propertiesModel;
         IContextProvider templateContextProvider;
+        private readonly object saveLock = new object();
+        private int saveVersion;
 
         /// <summary>
         /// Can be called again with a new template; handlers are removed first so each event is
@@ -95,17 +97,24 @@ namespace Welnotec.Designers.TextMerge.Cells
 
         private void SaveTemplate()
         {
-            // Every edit saves the full template on a worker thread, then sends the refresh to the
+            // Every edit requests a save of the full template on a worker thread; saves run one at a
+            // time and a save superseded by a newer edit is skipped. The refresh is then sent to the
             // UI thread so the host updates the preview after the save.
+            int version = System.Threading.Interlocked.Increment(ref saveVersion);
             SilverDispatcher.StartSafeThread(() =>
             {
-                TextMergeEditService.SetCellsMergeTableTemplate(
-                    SilverServices.Context,
-                    CellsMergeContextId,
-                    templateDesigner.TableTemplate
-                    );
-                if (RefreshHandler != null)
-                    SilverDispatcher.Send(RefreshHandler);
+                lock (saveLock)
+                {
+                    if (version != saveVersion)
+                        return;
+                    TextMergeEditService.SetCellsMergeTableTemplate(
+                        SilverServices.Context,
+                        CellsMergeContextId,
+                        templateDesigner.TableTemplate
+                        );
+                    if (RefreshHandler != null)
+                        SilverDispatcher.Send(RefreshHandler);
+                }
             }
             );
         }
