@@ -40,7 +40,10 @@ namespace Welnotec.Designers.TextMerge
 
 			// Once a context exists, it is reported again to each new request.
 			if (contextCreated == true)
+			{
 				OnContextCreated(this.Context);
+				return;
+			}
 
 			// A request made while creation is running returns without a callback.
 			if (contextCreated == false)
