@@ -32,7 +32,10 @@ namespace Welnotec.Designers.TextMerge
 
 			// A context that already exists is reported again to the caller.
 			if (contextCreated == true)
+			{
 				OnContextCreated(this.Context);
+				return;
+			}
 
 			// Requests made while creation is in progress return without a callback.
 			if (contextCreated == false)
