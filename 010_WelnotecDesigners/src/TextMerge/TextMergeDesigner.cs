@@ -439,10 +439,13 @@ namespace Welnotec.Designers.TextMerge
 				if (contextProvider != null)
 					contextProvider.EditComplete(EditCompleteType.Save);
 
+				bool bodySaved;
 				if (this.isCellsMerge)
-					SaveCellsMerge();
+					bodySaved = SaveCellsMerge();
 				else
-					SaveTextMerge();
+					bodySaved = SaveTextMerge();
+				if (!bodySaved)
+					return;
 
 				// Runs only if the merge body was handed to the service; an exception skips it and
 				// the after-save action, and the busy state is always cleared.
@@ -466,7 +469,7 @@ namespace Welnotec.Designers.TextMerge
 		/// The control text and the preview image must be read on the UI thread, so both are
 		/// fetched through synchronous dispatcher sends before the service call.
 		/// </summary>
-		private void SaveTextMerge()
+		private bool SaveTextMerge()
 		{
 			var text = string.Empty;
 			var errorOnHost = false;
@@ -488,7 +491,7 @@ namespace Welnotec.Designers.TextMerge
 			// If the text could not be read, nothing is saved and the error has already been
 			// shown.
 			if (errorOnHost)
-				return;
+				return false;
 
 			Storage<byte[], byte[]> storage = null;
 			SilverDispatcher.Send(() =>
@@ -501,12 +504,13 @@ namespace Welnotec.Designers.TextMerge
 				SilverServices.TextMergeEditService.SaveTextMergeWithPreview(SilverServices.Context, this.SessionId, text, storage.First, storage.Second);
 			else
 				SilverServices.TextMergeEditService.SaveTextMerge(SilverServices.Context, this.SessionId, text);
+			return true;
 		}
 
 		/// <summary>
 		/// Same sequence as SaveTextMerge, with the table template instead of text.
 		/// </summary>
-		private void SaveCellsMerge()
+		private bool SaveCellsMerge()
 		{
 			TableTemplate tableTempate = null;
 			var errorOnHost = false;
@@ -526,7 +530,7 @@ namespace Welnotec.Designers.TextMerge
 				}
 			});
 			if (errorOnHost)
-				return;
+				return false;
 
 			Storage<byte[], byte[]> storage = null;
 			SilverDispatcher.Send(() =>
@@ -538,6 +542,7 @@ namespace Welnotec.Designers.TextMerge
 				SilverServices.TextMergeEditService.SaveCellsMergeWithPreview(SilverServices.Context, this.SessionId, tableTempate, storage.First, storage.Second);
 			else
 				SilverServices.TextMergeEditService.SaveCellsMerge(SilverServices.Context, this.SessionId, tableTempate);
+			return true;
 		}
 
 		/// <summary>
