@@ -332,8 +332,9 @@ namespace Welnotec.Designers.Themes
         void EditSelectedColor()
         {
             var selectedIndex = colorsPanel.ColorList.SelectedIndex;
-            // Assumes an item is selected; with no selection, reading DesignerColor below throws.
+            // With no selection there is nothing to edit.
             var selectedColor = (SilverThemeColor)colorsPanel.ColorList.SelectedItem;
+            if (selectedColor == null) return;
 
             var dialog = new EditThemeElement { WindowTitle = "Edit Color" };
             var panel = new SilverColorPanel
@@ -443,6 +444,7 @@ namespace Welnotec.Designers.Themes
         {
             var selectedIndex = gradientsPanel.GradientList.SelectedIndex;
             var selectedGradient = (SilverThemeGradient)gradientsPanel.GradientList.SelectedItem;
+            if (selectedGradient == null) return;
 
             var dialog = new EditThemeElement { WindowTitle = "Edit Gradient" };
             var panel = new SilverGradientPanel
