@@ -94,7 +94,7 @@ namespace Welnotec.Editors
             else
             {
                 var type = control.GetType();
-                isNullable = type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
+                isNullable = isNullable || (type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>)));
                 // Any value other than null or Date is handled as a DateTime.
                 isDateType = false;
                 if (Convert.ToDateTime(control) == DateTime.MinValue)
