@@ -520,10 +520,13 @@ namespace Welnotec.Editors.Controls
             {
                 IsBusy = false;
 
-                // When an error occurs and nobody subscribes to InitializeError, FillTree still
-                // runs. treeData then holds whatever Load left, possibly null.
-                if (e.Error != null && InitializeError != null)
-                    InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+                // When an error occurs, FillTree does not run, and any InitializeError
+                // subscribers are notified.
+                if (e.Error != null)
+                {
+                    if (InitializeError != null)
+                        InitializeError(this, new SilverTreeAsyncModelErrorArgs(e.Error));
+                }
                 else
                     SilverDispatcher.Send(FillTree);
             }
