@@ -383,7 +383,7 @@ namespace Welnotec.Editors.Controls
         /// Unique names pass through unchanged. Each duplicate costs one folder service call, and
         /// the EntityName of the passed objects is overwritten in place.
         /// </summary>
-        private static List<EntityHeaderData> GetEHDWithFolderNameIfDuplicate(EntityHeaderData[] result)
+        private List<EntityHeaderData> GetEHDWithFolderNameIfDuplicate(EntityHeaderData[] result)
         {
             var groupedResults = result.GroupBy(g => g.EntityName);
             var finalResults = new List<EntityHeaderData>();
@@ -396,7 +396,7 @@ namespace Welnotec.Editors.Controls
                         // A duplicate with no FolderID is kept under its bare name.
                         if(!string.IsNullOrWhiteSpace(eHD.FolderID)){
                             var entityFolder =
-                                SilverServices.FolderService.GetByID(SilverServices.Context, eHD.FolderID);
+                                SilverServices.FolderService.GetByID(string.IsNullOrEmpty(this.sessionID) ? SilverServices.Context : new SessionUserContext { SessionValue = this.sessionID }, eHD.FolderID);
                             eHD.EntityName = string.Format("{0} [{1}]", eHD.EntityName, entityFolder.EntityName);
                         }
                         finalResults.Add(eHD);
@@ -489,6 +489,7 @@ namespace Welnotec.Editors.Controls
                     // Account results are converted to EntityIdentifier so BindEntities can treat
                     // every mode alike; a null result still yields an empty return object.
                     this.entities = new EntitySearchReturn();
+                    this.entities.EntityIdentifiers = new EntityIdentifier[0];
                     if (accountSearchResults != null)
                     {
                         if (accountSearchResults.AccountIdentifiers != null)
