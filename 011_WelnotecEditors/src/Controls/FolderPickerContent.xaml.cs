@@ -165,16 +165,17 @@ namespace Welnotec.Editors.Controls
 
             SilverDispatcher.StartThread(() =>
             {
+                Folder[] found;
                 // Perform the search in a background thread
                 if (rootFolderId != null)
                 {
-                    folders = (from f in SilverServices.FolderService.SearchSubFolders(SilverServices.Context, folderName, rootFolderId, QueryMatchType.Contains)
+                    found = (from f in SilverServices.FolderService.SearchSubFolders(SilverServices.Context, searchText, rootFolderId, QueryMatchType.Contains)
                                orderby f.EntityName
                                select f).ToArray();
                 }
                 else
                 {
-                    folders = (from f in SilverServices.FolderService.Search(SilverServices.Context, folderName, QueryMatchType.Contains)
+                    found = (from f in SilverServices.FolderService.Search(SilverServices.Context, searchText, QueryMatchType.Contains)
                                orderby f.EntityName
                                select f).ToArray();
                 }
@@ -183,6 +184,10 @@ namespace Welnotec.Editors.Controls
                 // the checkbox.
                 SilverDispatcher.Send(() =>
                 {
+                    // Results for text that is no longer current are discarded.
+                    if (folderName != searchText)
+                        return;
+                    folders = found;
                     // UI operations in foreground thread
                     this.Bind();
                 });
