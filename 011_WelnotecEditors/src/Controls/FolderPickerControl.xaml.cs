@@ -81,6 +81,7 @@ namespace Welnotec.Editors.Controls
         private void bnReset_Click(object sender, RoutedEventArgs e)
         {
             txtFolderName.Text = string.Empty;
+            folder = null;
 
             if (FolderChanged != null)
                 FolderChanged(this, null);
