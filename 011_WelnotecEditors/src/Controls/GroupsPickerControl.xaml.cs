@@ -144,9 +144,11 @@ namespace Welnotec.Editors.Controls
             // Matching is by GroupId, not by reference, and only the first match is removed; the
             // break is needed because removing while enumerating would otherwise throw on the next
             // step.
+            if (gop == null)
+                return;
             foreach (Group g in groups)
             {
-                if (g.GroupId == gop.GroupId)
+                if (g != null && g.GroupId == gop.GroupId)
                 {
                     groups.Remove(g);
                     break;
