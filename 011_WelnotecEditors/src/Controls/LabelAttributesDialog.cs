@@ -276,14 +276,14 @@ namespace Welnotec.Editors.Controls {
 		private void OnFontFamilySelectionChanged( object sender, SelectionChangedEventArgs e ) {
 			// Changes raised while the template is being applied are ignored; after that every
 			// edit writes straight into LabelProperties, which the picker hands in as a copy.
-			if( LabelProperties != null &&  isInitialized ) {
+			if( LabelProperties != null &&  isInitialized && fontFamilySelector.SelectedItem != null ) {
 				LabelProperties.FontFamily = (string)fontFamilySelector.SelectedItem;
 				UpdateTextPreview();
 			}
 		}
 
 		private void OnFontSizeSelectionChanged( object sender, SelectionChangedEventArgs e ) {
-			if( LabelProperties != null && isInitialized ) {
+			if( LabelProperties != null && isInitialized && fontSizeSelector.SelectedItem != null ) {
 				LabelProperties.FontSize = (double)fontSizeSelector.SelectedItem;
 				UpdateTextPreview();
 			}
