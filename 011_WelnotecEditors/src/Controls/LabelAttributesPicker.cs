@@ -10,8 +10,8 @@ using NorbeTix.UI.Utilities;
 
 namespace Welnotec.Editors.Controls {
 	/// <summary>
-	/// The drop-down button part is looked up as Button although the declared part type is
-	/// ButtonBase, so a template supplying any other ButtonBase is not wired.
+	/// The drop-down button part is looked up as ButtonBase, matching the declared part type,
+	/// so a template may supply any ButtonBase.
 	/// </summary>
 	[TemplatePart( Name = ElementRoot, Type = typeof( FrameworkElement ) )]
 	[TemplatePart( Name = ElementButton, Type = typeof( ButtonBase ) )]
@@ -50,7 +50,7 @@ namespace Welnotec.Editors.Controls {
 			rootElement = GetTemplateChild( ElementRoot ) as FrameworkElement;
 
 			if( dropDownButton != null ) dropDownButton.Click -= new RoutedEventHandler( OnDropDownButtonClick );
-			dropDownButton = GetTemplateChild( ElementButton ) as Button;
+			dropDownButton = GetTemplateChild( ElementButton ) as ButtonBase;
 			if( dropDownButton != null ) {
 				dropDownButton.Click += new RoutedEventHandler( OnDropDownButtonClick );
 				// Kept out of the tab order so keyboard focus goes to the picker itself.
