@@ -151,7 +151,7 @@ namespace Welnotec.Editors.Controls
         {
             // A double-click on a category toggles it open or shut; a double-click on a field does
             // nothing here.
-            if (!IsAValidNodeSelected(tree))
+            if (!IsAValidNodeSelected(tree) && tree.SelectedNode != null)
             {
                 tree.SelectedNode.Expanded = !tree.SelectedNode.Expanded;
             }
