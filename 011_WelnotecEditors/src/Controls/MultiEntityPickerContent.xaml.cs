@@ -246,9 +246,9 @@ namespace Welnotec.Editors.Controls
             else if (SearchAccounts)
             {
                 searchBindName = "Name";
-                // GroupToSearchIn is dereferenced without a null check, so this branch needs the
-                // group list to have loaded and a group to be selected first.
-                var returnObject = SilverServices.AccountService.SearchAccounts(currentContext, searchString, rootFolderID, GroupToSearchIn.GroupId, 200);
+                // Until the group list has loaded and a group is selected, this branch returns no
+                // account results.
+                var returnObject = GroupToSearchIn == null ? null : SilverServices.AccountService.SearchAccounts(currentContext, searchString, rootFolderID, GroupToSearchIn.GroupId, 200);
                 if (returnObject != null)
                     searchEntities = returnObject.AccountIdentifiers;
             }
@@ -312,9 +312,9 @@ namespace Welnotec.Editors.Controls
                     entities = SilverServices.CommonActionService.GetElementRegistrationEntitiesForFolder(currentContext, selectedFolderID, typesInfo, elementtypeInfo, 200);
                 else if (SearchAccounts)
                 {
-                    // Like the search path, this needs GroupToSearchIn to be set; account listing
+                    // Like the search path, this lists nothing until GroupToSearchIn is set; account listing
                     // is capped at 200 results, while TotalCountAvailable reports the full count.
-                    var returnObject = SilverServices.AccountService.SearchAccounts(currentContext, null, selectedFolderID, GroupToSearchIn.GroupId, 200);
+                    var returnObject = GroupToSearchIn == null ? null : SilverServices.AccountService.SearchAccounts(currentContext, null, selectedFolderID, GroupToSearchIn.GroupId, 200);
                     entities = new EntitySearchReturn();
                     if (returnObject != null)
                     {
@@ -332,10 +332,10 @@ namespace Welnotec.Editors.Controls
         EntityIdentifier[] multipleEntities;
         private void BindEntities() 
         {
-            // Entities are sorted by name before binding. EntityIdentifiers is not checked for
-            // null, so an account result without identifiers fails here.
-            BindToList(entities.EntityIdentifiers.OrderBy(entity => entity.Name), "Name");
-            DisplayCountText(entities.TotalCountAvailable.ToString());
+            // Entities are sorted by name before binding. A missing result or identifiers list
+            // binds an empty list.
+            BindToList(entities?.EntityIdentifiers?.OrderBy(entity => entity.Name), "Name");
+            DisplayCountText(entities?.TotalCountAvailable.ToString());
         }
 
         protected void DisplayCountText(string totalCount)
