@@ -102,7 +102,7 @@ namespace Welnotec.Editors.Controls
                         ).ToArray());
                     tempTypes.AddRange(NorbeTix.UI.SilverServices.DataStructureService.GetAllFolderEntityTypes(NorbeTix.UI.SilverServices.Context));
                     // Types stays null until this thread finishes, so typing in the search box
-                    // before then would fail in the filter.
+                    // before then does not filter the list.
                     this.Types = tempTypes.ToArray();
 
                     SilverDispatcher.Send(() =>
@@ -138,6 +138,8 @@ namespace Welnotec.Editors.Controls
         {
             // Any search clears the chosen type; the user must pick again from the filtered list.
             this.Type = null;
+            if (this.Types == null)
+                return;
             // Case-insensitive substring match, so "date" matches "System.DateTime".
             IEnumerable<string> result = this.Types.Where(n => n.IndexOf(e.Data.ToString(), StringComparison.OrdinalIgnoreCase) >= 0);
 
