@@ -154,16 +154,20 @@ namespace Welnotec.Editors.Controls
                 FormatSpecifier = format[3].ToString();
 
                 // Text after the last "}" is the suffix. When "}" is the last character,
-                // AppendString keeps its old value.
+                // AppendString is cleared.
                 var appendBracePosition = format.LastIndexOf("}");
 
                 if (appendBracePosition != format.Length - 1) //the closing brace of "{0:" isn't the last character
                     AppendString = format.Substring(appendBracePosition + 1, format.Length - appendBracePosition - 1);
+                else
+                    AppendString = null;
 
-                // Only one digit is read, so "{0:F12}" gives 1 place. With no digit, the previous
-                // NumberOfDecimalPlaces is kept.
+                // Only one digit is read, so "{0:F12}" gives 1 place. With no digit,
+                // NumberOfDecimalPlaces is cleared.
                 if (format.Length > 4 && char.IsDigit(format[4]))
                     NumberOfDecimalPlaces = Convert.ToInt32(format[4].ToString());
+                else
+                    NumberOfDecimalPlaces = null;
             }
             finally
             {
