@@ -116,7 +116,7 @@ namespace Welnotec.Editors
                     // A non-Date value switches the editor to DateTime mode whatever the
                     // configuration said.
                     Type type = value.GetType();
-                    isNullable = type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof (Nullable<>));
+                    isNullable |= type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof (Nullable<>));
                     isDateType = false;
                     if (Convert.ToDateTime(value) == DateTime.MinValue)
                     {
