@@ -125,8 +125,8 @@ namespace Welnotec.Editors.ImagePicker
 				if (rbFile.IsChecked == true)
 				{
 					// Tag holds the last loaded file, or the File value passed in; with neither,
-					// the as-cast gives null and the next line throws.
-					result = txtFileInfo.Tag as ImageInfo;
+					// the empty result is kept.
+					result = txtFileInfo.Tag as ImageInfo ?? result;
 					result.ImageType = ImageInfoType.File;
 				}
 				else if (rbURL.IsChecked == true)
