@@ -346,8 +346,8 @@ namespace Welnotec.Editors
 
         protected override void SetTextBoxValue(TextBox box)
         {
-            // An empty box stores 0 for int and long and NaN for double and float. Other types
-            // fall through to conversion of the empty text.
+            // An empty box stores 0 for int and long and NaN for double and float. For other types
+            // the empty text does not parse, so nothing is stored.
             if (string.IsNullOrEmpty(box.Text))
             {
                 if (type == typeof(long) || type == typeof(int))
@@ -367,9 +367,10 @@ namespace Welnotec.Editors
                     return;
                 }
             }
-            // A lone "-" is never submitted; the stored value stays as it was until a number
-            // follows.
-            if (box.Text != "-")
+            // A lone "-", or any text that does not parse, is never submitted; the stored value
+            // stays as it was until a number follows.
+            object parsed;
+            if (box.Text != "-" && TryParse(numericType, box.Text, out parsed))
                 SetValue(box.Text, (v) => Convert.ChangeType(v, type, System.Globalization.NumberFormatInfo.CurrentInfo));
         }
 
