@@ -46,6 +46,7 @@ namespace Welnotec.Host.Actions.Handlers
             {
                 Uri absoluteUrl = new Uri(HtmlPage.Document.DocumentUri, relativeUrl);
                 NorbeTix.UI.ClipboardUtils.SetText(absoluteUrl.AbsoluteUri);
+                OnExecutionCompleted();
             });
         }
     }
