@@ -18,21 +18,21 @@ namespace Welnotec.Host.Actions.Handlers
 		{
 			DisplayMethodReturnAction displayMethodReturnAction = (DisplayMethodReturnAction)action;
 			OnLayoutResized(200, 200);
-			// The server call runs off the UI thread. The dialog is shown from that same
-			// background callback.
+			// The server call runs off the UI thread. The dialog is shown back on the
+			// UI thread.
 			SilverInvoker.SafeExecuteAsync(() =>
 			{
 				var actOutput = CommonActionService.ProcessDisplayMethodReturnAction(userContext, displayMethodReturnAction.ActionUniqueName, entityID);
 
 				// With no action name, the title falls back to "Display String".
-				MessageDialog.Show(action.Name ?? "Display String",
+				SilverInvoker.SafeExecuteUI(() => MessageDialog.Show(action.Name ?? "Display String",
 								   actOutput,
 								   MessageDialogButton.OK,
 								   MessageDialogIcon.None, delegate
 							{
 								// Completion is raised only after the user closes the dialog.
 								SilverInvoker.SafeExecuteUI(OnExecutionCompleted);
-							});
+							}));
 			});
 			
 		}
