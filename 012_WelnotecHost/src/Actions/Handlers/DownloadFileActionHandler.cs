@@ -244,6 +244,12 @@ namespace Welnotec.Host.Actions.Handlers
 
                 SilverDispatcher.SafeSend(() =>
                                  {
+                                     if (file == null)
+                                     {
+                                         MessageDialog.Show("File is empty..");
+                                         return;
+                                     }
+
                                      using (Stream stream = dialog.OpenFile())
                                      {
                                          stream.Write(file.Contents, 0, file.Contents.Length);
