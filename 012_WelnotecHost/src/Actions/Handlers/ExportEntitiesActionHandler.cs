@@ -103,9 +103,9 @@ namespace Welnotec.Host.Actions.Handlers
                             }
                             else
                             {
-                                // After this message OnExecutionCompleted is not called on this
-                                // path.
+                                // The action ends after this message.
                                 MessageDialog.Show("No Items selected for Export");
+                                OnExecutionCompleted();
                             }
                         }
                     };
@@ -298,6 +298,7 @@ namespace Welnotec.Host.Actions.Handlers
                             else
                             {
                                 MessageDialog.Show("No Items selected for Export");
+                                OnExecutionCompleted();
                             }
                         }
 
