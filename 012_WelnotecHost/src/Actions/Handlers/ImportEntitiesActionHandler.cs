@@ -125,6 +125,7 @@ namespace Welnotec.Host.Actions.Handlers
                     // here.
                     if (fileDlg.ShowDialog() == false || fileDlg.Files == null || !fileDlg.Files.Any())
                     {
+                        this.OnExecutionCompleted();
                         return;
                     }
 
@@ -259,12 +260,14 @@ namespace Welnotec.Host.Actions.Handlers
                         }
                         break;
                     case ImportResults.NoImportNecessary:
-                        // This branch reads entity and entityFolder, which must be set before a
-                        // NoImportNecessary result is shown.
-                        string msg = string.Format("'{0}' is not modified and not need to be updated", this.entity.EntityName);
+                        // This branch reads entity and entityFolder when they are set, and shows a
+                        // general message otherwise.
+                        string msg = this.entity == null
+                            ? "The selected entities are not modified and not need to be updated"
+                            : string.Format("'{0}' is not modified and not need to be updated", this.entity.EntityName);
                         // The folder path is mentioned only when the entity lives somewhere other
                         // than the chosen import folder.
-                        if (this.entityFolder != null && !string.Equals(this.entity.FolderID, this.importFolderId))
+                        if (this.entity != null && this.entityFolder != null && !string.Equals(this.entity.FolderID, this.importFolderId))
                         {
                             msg = string.Format("'{0}' is not need to be updated and located in folder: '{1}'", this.entity.EntityName, this.entityFolder.FullPath);
                         }
