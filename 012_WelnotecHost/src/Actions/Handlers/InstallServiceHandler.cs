@@ -56,7 +56,15 @@ namespace Welnotec.Host.Actions.Handlers
                         SilverInvoker.SafeExecuteAsync(
                             () =>
                                 {
-                                    this.InstallService(userContext, install, file);
+                                    try
+                                    {
+                                        this.InstallService(userContext, install, file);
+                                    }
+                                    catch (System.Exception ex)
+                                    {
+                                        SilverErrorPopup.ShowException(ex);
+                                    }
+
                                     SilverInvoker.SafeExecuteUI(this.OnExecutionCompleted);
                                 });
                     }
