@@ -60,9 +60,9 @@ namespace Welnotec.Host.Actions.Handlers
                     {
                         if (categoryAction.SetType == ClientLogCategoriesSetType.EnableDisableCategories)
                         {
-                            // An empty selection changes nothing. It does not disable every
-                            // category, although the settings are still saved.
-                            if (listbox.SelectedItems != null && listbox.SelectedItems.Count > 0)
+                            // An empty selection disables every category, and the settings are
+                            // still saved.
+                            if (listbox.SelectedItems != null)
                             {
                                 var enabledOptions = listbox.SelectedItems.Cast<string>();
 
