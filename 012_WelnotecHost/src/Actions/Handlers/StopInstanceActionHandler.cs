@@ -63,7 +63,7 @@ namespace Welnotec.Host.Actions.Handlers
                     MessageDialog.Show("Instance stopped", string.Format("The instance '{0}' stopped successfully", serverInstances.Instance.EntityName));
                 else
                 {
-                    MessageDialog.Error("Instance failed to be stopped", "The instance '{0}' failed to be stopped on '{1}'. Please, see logs for details.", serverInstances.Instance.EntityName, serverInstances.Server.ServerName);
+                    MessageDialog.Error("Instance failed to be stopped", "The instance '{0}' failed to be stopped on '{1}'. Please, see logs for details.", serverInstances.Instance != null ? serverInstances.Instance.EntityName : string.Empty, serverInstances.Server.ServerName);
                 }
             });
 
