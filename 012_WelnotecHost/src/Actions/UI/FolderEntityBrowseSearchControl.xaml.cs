@@ -311,12 +311,12 @@ namespace Welnotec.Host.Actions.UI
             }
             else
             {
-                // Browse grid selections come back as SilverDataGridItem, so they are converted to
+                // Browse grid selections are read as ReportRowItem, so they are converted to
                 // a ReportRow before reading values.
-                var row = gridContent.GetSelectedItem<SilverDataGridItem>();
+                var row = gridContent.GetSelectedItem<ReportRowItem>();
                 if (row != null)
                 {
-                    ReportRow reportRow = ReportRowUtils.ToReportRow((ReportRowItem)(object)row);
+                    ReportRow reportRow = ReportRowUtils.ToReportRow(row);
                     if (reportRow != null)
                     {
                         var data = new FolderEntityData();
