@@ -66,6 +66,7 @@ namespace Welnotec.Host.Actions.UI
                             using (MemoryStream sourceMemStream = new MemoryStream())
                             {
                                 pngEncoder.Encode(theoutImage, sourceMemStream);
+                                sourceMemStream.Position = 0;
                                 // SetSource is called inside the using block, so the stream is
                                 // still open while the bitmap reads it.
                                 bitmapImage.SetSource(sourceMemStream);
