@@ -79,6 +79,8 @@ namespace Welnotec.Host.Actions.UI
 
         private void btnSwitchClick(object sender, RoutedEventArgs e)
         {
+            if (MergeEditorModel == null)
+                return;
             // Unchecking first makes matching rows visible again, since the panel is rebuilt and
             // the hide state would not carry over.
             this.ChkHideMatch.IsChecked = false;
@@ -93,7 +95,7 @@ namespace Welnotec.Host.Actions.UI
                 if (String.IsNullOrEmpty(MergeEditorModel.MergeEditActionUniqueName))
                 {
                     MergeEditorModel = new MergeEditorServiceClient().GetMergeEditorModel(SilverServices.Context,
-                        ObjectToKeepPair, ObjectToDeletePair, true);
+                        ObjectToKeepPair, ObjectToDeletePair, IsSwitched);
                 }
                 else
                 {
@@ -149,6 +151,8 @@ namespace Welnotec.Host.Actions.UI
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
+            if (MergeEditorModel == null)
+                return;
             // With an action name the panel's own accept path saves; otherwise the caller's
             // delegate receives the three context ids.
             if (!(String.IsNullOrEmpty(MergeEditorModel.MergeEditActionUniqueName)))
