@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -78,8 +79,8 @@ namespace Welnotec.Host.Actions.UI
         private static double GetValue(string value)
         {
             double result = 0.0;
-            if (double.TryParse(value.Replace(",", ""), out result))
-                result = double.Parse(value.Replace(",", ""));
+            if (double.TryParse(value.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""), out result))
+                result = double.Parse(value.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
             return result;
         }
         #endregion // Value
@@ -291,8 +292,13 @@ namespace Welnotec.Host.Actions.UI
             {
                 if (AllowDecimal)
                 {
-                    // Convert.ToDecimal throws on text it cannot parse, e.g. a lone "-".
-                    decimal btnValue = Convert.ToDecimal(this.Text.Replace(",",""));
+                    // Text that cannot be parsed yet, e.g. a lone ".", is left as typed.
+                    decimal btnValue;
+                    if (!decimal.TryParse(this.Text.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""), out btnValue))
+                    {
+                        base.OnKeyUp(e);
+                        return;
+                    }
                     // Out-of-range input is replaced by the limit, e.g. 150 with MaxValue 100
                     // becomes "100.00" under the default format.
                     if (btnValue < Convert.ToDecimal(MinValue))
@@ -302,9 +308,13 @@ namespace Welnotec.Host.Actions.UI
                 }
                 else
                 {
-                    // Convert.ToInt32 throws on non-integer text or on values outside the int
-                    // range.
-                    int btnValue = Convert.ToInt32(this.Text);
+                    // Non-integer text or values outside the int range are left as typed.
+                    int btnValue;
+                    if (!int.TryParse(this.Text, out btnValue))
+                    {
+                        base.OnKeyUp(e);
+                        return;
+                    }
                     if (btnValue < MinValue)
                         this.Text = MinValue.ToString();
                     if (btnValue > MaxValue)
@@ -324,15 +334,15 @@ namespace Welnotec.Host.Actions.UI
             {
                 int curPos = SelectionStart;
                 if (Value is decimal?)
-                    Value = this.Text == String.Empty ? (decimal?)null : Convert.ToDecimal(this.Text.Replace(",", ""));
+                    Value = this.Text == String.Empty ? (decimal?)null : Convert.ToDecimal(this.Text.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 else if (Value is decimal)
-                    Value = Convert.ToDecimal(this.Text.Replace(",", ""));
+                    Value = Convert.ToDecimal(this.Text.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 else if (Value == null || Value is double?)
-                    Value = this.Text == String.Empty ? (double?)null : Convert.ToDouble(this.Text.Replace(",", ""));
+                    Value = this.Text == String.Empty ? (double?)null : Convert.ToDouble(this.Text.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 else if (Value is double)
-                    Value = Convert.ToDouble(this.Text.Replace(",", ""));
+                    Value = Convert.ToDouble(this.Text.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 else if (Value is string)
-                    Value = this.Text.Replace(",", "");
+                    Value = this.Text.Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "");
                 // The caret position is restored because setting Value rewrites Text through the
                 // change callback.
                 if (curPos >= 0 && curPos <= this.Text.Length)
