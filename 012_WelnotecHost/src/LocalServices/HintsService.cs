@@ -242,6 +242,15 @@ namespace Welnotec.Host.LocalServices
             if (this.currentHandler == null || this.currentHints == null)
                 return;
 
+            // The refresh takes the lock and waits on the UI thread, so it never runs on the
+            // UI thread itself.
+            if (SilverDispatcher.IsOnUIThread)
+            {
+                Action<AbstractHintData> newProc = HintLayerClosed;
+                SilverDispatcher.StartSafeThread(newProc, hint);
+                return;
+            }
+
             int level = hint.HintOrder;
             this.currentHints.Remove(hint);
 
