@@ -201,13 +201,14 @@ namespace Welnotec.Host.Models
                 }
 
                 var newItems = item.Children.Where(item => item.ShowInTree);
+                bool installRecentHack = this.item.FolderId == NavigationItemStorage.Favorites.FolderId;
                 // Diffs current nodes against the item's current visible children by entity; each
                 // kind of difference is applied at the index the diff reports.
                 foreach (var diff in oldItems.GetDifferences(newItems, (a, b) => a.IsSameEntity(b), (a,b) => !a.IsSameEntity(b)))
                 {
                     if (diff.Type == DifferenceType.FirstOnly)
                     {
-                        this.InternalInsertNode(diff.SecondIndex, new LeftNodeModel(diff.Second));
+                        this.InternalInsertNode(diff.SecondIndex, new LeftNodeModel(diff.Second, installRecentHack));
                     }
                     else if (diff.Type == DifferenceType.SecondOnly)
                     {
@@ -215,9 +216,13 @@ namespace Welnotec.Host.Models
                     }
                     else if (diff.Type == DifferenceType.Difference)
                     {
-                        this.nodes[diff.SecondIndex] = new LeftNodeModel(diff.Second);
+                        this.InternalRemoveNode(diff.SecondIndex);
+                        this.InternalInsertNode(diff.SecondIndex, new LeftNodeModel(diff.Second, installRecentHack));
                     }
                 }
+
+                if (!this.IsInitialized)
+                    this.IsInitialized = true;
                
             }
             finally
