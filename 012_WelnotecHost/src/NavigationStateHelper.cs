@@ -453,15 +453,15 @@ namespace Welnotec.Host
 
                 if (string.IsNullOrEmpty(registrationId) == false)
                 {
-                    // The designer is always written with Action=Edit, whatever its
-                    // DesignerAction, e.g. "&FlowId=42&Action=Edit".
+                    // The designer is written with Action=Run when it runs and Action=Edit
+                    // otherwise, e.g. "&FlowId=42&Action=Edit".
                     fragment.AppendFormat(
                         "{0}{1}={2}&{3}={4}",
                         fragment.Length > 0 ? "&" : "#",
                         registrationId,
                         this.DesignerInfo.RegistrationId,
                         NavigationStateHelper.ActionParamName,
-                        NavigationStateHelper.EditValueName);
+                        this.DesignerInfo.DesignerAction == DesignerAction.Run ? NavigationStateHelper.RunValueName : NavigationStateHelper.EditValueName);
                 }
             }
 
