@@ -382,8 +382,8 @@ namespace Welnotec.Host.Views
 
         public string GetSelectedEntityName()
         {
-            // Only the browse mode returns the name; in page mode the result is always empty.
-            if (!inBrowseMode)
+            // Only the page mode returns the name; in browse mode the result is always empty.
+            if (inBrowseMode)
                 return string.Empty;
 
             return currentPageName;
