@@ -99,12 +99,12 @@ namespace Welnotec.Host.Views
 			AreAllViewsRendered = RealizedViews == views.Length;
 
 			RectangleGeometry clippingGeometry = new RectangleGeometry();
-			// Clips to the measured size so items cut off at the edge are not drawn outside the
-			// panel.
-			clippingGeometry.Rect = new Rect(0, 0, DesiredSize.Width, DesiredSize.Height);
+			// Clips to the measured width and arranged height so items cut off at the edge are not
+			// drawn outside the panel.
+			clippingGeometry.Rect = new Rect(0, 0, DesiredSize.Width, finalSize.Height);
 			Clip = clippingGeometry;
 
-			return DesiredSize;
+			return new Size(DesiredSize.Width, finalSize.Height);
 		}
 	}
 }
