@@ -147,11 +147,10 @@ namespace Welnotec.Host.Views
 					FolderViewData folderViewData = CachingService.Instance.GetFolderViewData(NavigateToFolder.CurrentFolderId);
 					if (folderViewData != null)
 					{
-						// Unlike RefreshAddActionIndicator, this does not guard against a null
-						// ActionHeaders.
-						ActionHeader addAction = folderViewData.ActionHeaders
+						// Like RefreshAddActionIndicator, a null ActionHeaders is read as no actions.
+						ActionHeader addAction = (folderViewData.ActionHeaders ?? new ActionHeader[] { })
 							.FirstOrDefault(action => action.Tp == typeof(AddToFavorites).FullName);
-						if (addAction != null)
+						if (addAction != null && !folderViewData.IsFavorite)
 							ActionHelper.ExecuteCommand(
 								addAction,
 								SilverServices.Context,
@@ -183,6 +182,8 @@ namespace Welnotec.Host.Views
 			SilverDispatcher.StartThread(() =>
 				{
 					NavigationItem favorites = NavigationItemStorage.Favorites;
+					if (favorites == null)
+						return;
                     // Reset favorites to pick up changes made by other controls
                     favorites.IsInitialized = false;
 					// Children are reversed before binding, so the most recently added favorite is
