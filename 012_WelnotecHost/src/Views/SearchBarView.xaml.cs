@@ -348,15 +348,15 @@ namespace Welnotec.Host.Views
             if( this.timeStamp > timeStamp )
                 return;
 
-            suggestions.Clear();
-
-            for( int i = 0; i < res.Length; i++ )
-            {
-                suggestions.Add( new SuggestionEntity( res[ i ] ) );
-            }
-
             SilverDispatcher.Send( () =>
                 {
+                    suggestions.Clear();
+
+                    for( int i = 0; i < res.Length; i++ )
+                    {
+                        suggestions.Add( new SuggestionEntity( res[ i ] ) );
+                    }
+
                     selectedSuggestion = null;
                     // selectedSuggestion is reset first so SetSuggestion picks the first result
                     // and records the full current text length as the selection start.
@@ -401,27 +401,34 @@ namespace Welnotec.Host.Views
                 temp.Add( new SuggestionEntity( pd, tags ) );
             }
 
-            suggestions.Clear();
+            // The list is built here and swapped into the bound collection on the UI thread.
+            List<SuggestionEntity> found = new List<SuggestionEntity>();
 
             // First add objects which contain the entered text in the name
             foreach( var item in temp.Where( i => (i.EntityName ?? String.Empty).IndexOf( textToSearch, StringComparison.InvariantCultureIgnoreCase ) != -1 ).ToArray() )
             {
-                suggestions.Add( item );
+                found.Add( item );
                 temp.Remove( item );
             }
 
             // Second add objects which contains the text in description
             foreach( var item in temp.Where( i => (i.Description ?? String.Empty).IndexOf( textToSearch, StringComparison.InvariantCultureIgnoreCase ) != -1 ).ToArray() )
             {
-                suggestions.Add( item );
+                found.Add( item );
                 temp.Remove( item );
             }
 
             // Third add objects which contains the text, but not with the previous conditions
             foreach( var item in temp )
-                suggestions.Add( item );
+                found.Add( item );
 
-            SilverDispatcher.Send( () => ShowSuggestions() );
+            SilverDispatcher.Send( () =>
+                {
+                    suggestions.Clear();
+                    foreach( var item in found )
+                        suggestions.Add( item );
+                    ShowSuggestions();
+                } );
         }
 
         /// <summary>
@@ -641,7 +648,7 @@ namespace Welnotec.Host.Views
 
                 // Last path segment typed, e.g. "/Home/Sy" gives "Sy"; with a suggestion "System"
                 // the hint becomes "stem".
-                string pathSeg = currentPath.Split( new[] { "\\", "/" }, StringSplitOptions.RemoveEmptyEntries ).Last();
+                string pathSeg = currentPath.Split( new[] { "\\", "/" }, StringSplitOptions.None ).Last();
 
                 if( !String.IsNullOrEmpty( pathSeg ) && selectedSuggestion.EntityName.Length > pathSeg.Length )
                 {
@@ -653,7 +660,7 @@ namespace Welnotec.Host.Views
                     hint = String.Empty;
                 }
 
-                folderId = selectedSuggestion.FolderId;
+                folderId = selectedSuggestion.IsFolder ? selectedSuggestion.EntityId : selectedSuggestion.FolderId;
 
                 // prepare search text box for as you type autocomplete text functionality:
                 searchTextBox.Text = currentPath + hint;
