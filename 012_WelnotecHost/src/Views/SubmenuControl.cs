@@ -224,7 +224,7 @@ namespace Welnotec.Host.Views
                     endViewIndex--;
                     // Subtracting one shown item frees its width plus the separator that came
                     // before it; index 0 is never removed here, so that separator always exists.
-                    freeSpace += GetView(items[endViewIndex]).Width + separatorWidth;
+                    freeSpace += views[endViewIndex].Width + separatorWidth;
                     count = views.Count - endViewIndex;
                     moreMeasureElement.MenuItem.Label = string.Format("More ({0})", count);
                 }
