@@ -171,10 +171,10 @@ namespace Welnotec.Designers.Flows {
 				var productName = settings.ProductNameToShowInDesigners;
 				var designerName = string.Format("{0} Flow Designer", productName);
 
-				// Assumes the registration was found; a null registration gets past the title code
-				// but not this line.
-				DesignerInformation = new FlowDesignerInformation(designerName, flowId, registration.EntityFolderID, isAgentMixin, flowSessionId);
-				InitializePageViews(worker, registration.EntityFolderID, registration.HistoryFolderID, registration);
+				// registration may be null here, as the title code above allows; the folder ids are
+				// then passed as null.
+				DesignerInformation = new FlowDesignerInformation(designerName, flowId, registration != null ? registration.EntityFolderID : null, isAgentMixin, flowSessionId);
+				InitializePageViews(worker, registration != null ? registration.EntityFolderID : null, registration != null ? registration.HistoryFolderID : null, registration);
 			} else throw new InvalidOperationException("No flow id found.");
 			var display = client.GetStepDisplayData(SilverServices.Context, flowSessionId);
 			var annotations = client.GetAnnotations(SilverServices.Context, flowSessionId);
