@@ -26,6 +26,8 @@ namespace Welnotec.Designers.Reports.Controls
 
         TableTemplatePropertiesModel propertiesModel;
         IContextProvider templateContextProvider;
+        private readonly object saveLock = new object();
+        private int saveVersion;
         public CellTemplateConfig()
         {
             InitializeComponent();
@@ -139,21 +141,27 @@ namespace Welnotec.Designers.Reports.Controls
 
         /// <summary>
         /// Every edit, cell change or property change sends the whole template to the service on a
-        /// background thread; the refresh handler is then marshalled back through
-        /// SilverDispatcher.Send.
+        /// background thread; saves run one at a time and a save superseded by a newer edit is
+        /// skipped. The refresh handler is then marshalled back through SilverDispatcher.Send.
         /// </summary>
         private void SaveTemplate()
         {
+            int version = System.Threading.Interlocked.Increment(ref saveVersion);
             SilverDispatcher.StartSafeThread(new Action(delegate
             {
-                SilverServices.ReportingService.SetReportCellSummaryTemplate(
-                SilverServices.Context,
-                ReportContextId,
-                templateDesigner.TableTemplate);
-                // RefreshHandler is optional; when it is null the save still happens but nothing
-                // is refreshed.
-                if (RefreshHandler != null)
-                    SilverDispatcher.Send(RefreshHandler);
+                lock (saveLock)
+                {
+                    if (version != saveVersion)
+                        return;
+                    SilverServices.ReportingService.SetReportCellSummaryTemplate(
+                    SilverServices.Context,
+                    ReportContextId,
+                    templateDesigner.TableTemplate);
+                    // RefreshHandler is optional; when it is null the save still happens but nothing
+                    // is refreshed.
+                    if (RefreshHandler != null)
+                        SilverDispatcher.Send(RefreshHandler);
+                }
             }));
         }
     }
