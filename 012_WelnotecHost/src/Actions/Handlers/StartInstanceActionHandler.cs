@@ -67,7 +67,7 @@ namespace Welnotec.Host.Actions.Handlers
                     MessageDialog.Show("Instance started", string.Format("The instance '{0}' started successfully", serverInstances.Instance.EntityName));
                 else
                 {
-                    MessageDialog.Error("Instance failed to start", "The instance '{0}' failed to start on '{1}'. Please, see logs for details.", serverInstances.Instance.EntityName, serverInstances.Server.ServerName);
+                    MessageDialog.Error("Instance failed to start", "The instance '{0}' failed to start on '{1}'. Please, see logs for details.", serverInstances.Instance != null ? serverInstances.Instance.EntityName : string.Empty, serverInstances.Server.ServerName);
                 }
             });
 
