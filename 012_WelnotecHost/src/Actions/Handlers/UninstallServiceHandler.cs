@@ -1,3 +1,4 @@
+using NorbeTix.UI.Controls;
 using NorbeTix.UI.Dialogs;
 using static NorbeTix.UI.SilverServices;
 using DecisionsFramework.ServiceLayer.Actions;
@@ -32,8 +33,15 @@ namespace Welnotec.Host.Actions.Handlers
                         // The uninstall is a blocking server call, so it runs off the UI thread.
                         SilverInvoker.SafeExecuteAsync(() =>
                         {
-                            // Uninstall service
-                            InstallerService.UninstallService(userContext, InstallType.InternalProvider, entityID);
+                            // Uninstall service; a failure is shown and logged, and execution still completes
+                            try
+                            {
+                                InstallerService.UninstallService(userContext, InstallType.InternalProvider, entityID);
+                            }
+                            catch (System.Exception ex)
+                            {
+                                SilverErrorPopup.ShowException(ex);
+                            }
 
                             // Continue execution on UI thread
                             SilverInvoker.SafeExecuteUI(OnExecutionCompleted);
