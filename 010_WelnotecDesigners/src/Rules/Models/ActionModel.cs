@@ -233,9 +233,9 @@ namespace Welnotec.Designers.Rules.Models
     public void ShowContextMenu(UIElement stickTo, bool simple = true)
     {
       var designerSettings = LocalServicesHelper.DesignerSettingsService.DesignerSettings;
-      // When the designer settings turn the automatic right-click menu off, the menu stays open
-      // with a close button and title; otherwise it closes and hides on its own. Missing settings
-      // count as automatic.
+      // When the designer settings turn the automatic right-click menu off, the menu closes and
+      // hides on its own; when it is on, or settings are missing, the menu stays open with a close
+      // button and title (as the actions menu does).
       bool autoPop = designerSettings == null ? false : !designerSettings.AutoShowRightClickMenu;
       // Null issues are treated as an empty list, giving "0 validation issues" with that item
       // disabled.
