@@ -48,17 +48,13 @@ namespace Welnotec.Designers.Text
             {
                 pool.RunAsync(()=>
                 {
-                    IContextProvider context;
-                    try { context = CreateFieldExtensionContext(); }
-                    catch { this.contextCreated = null; throw; }
+                    IContextProvider context = CreateFieldExtensionContext();
                     ContinueContextCreation(context);
                 }, null);
             }
             else
             {
-                IContextProvider context;
-                try { context = CreateFieldExtensionContext(); }
-                catch { this.contextCreated = null; throw; }
+                IContextProvider context = CreateFieldExtensionContext();
                 ContinueContextCreation(context);
             }
         }
@@ -71,16 +67,24 @@ namespace Welnotec.Designers.Text
 
         private IContextProvider CreateFieldExtensionContext()
         {
-            var client = new TextMergeEditServiceClient();
-            string contextId = client.GetEditContextForFieldExtension(SilverServices.Context, this.TextMergeSessionId, this.FieldExtensionId);
+            try
+            {
+                var client = new TextMergeEditServiceClient();
+                string contextId = client.GetEditContextForFieldExtension(SilverServices.Context, this.TextMergeSessionId, this.FieldExtensionId);
 
-            var providerClient = new ContextProviderServiceClient();
-            string handle = providerClient.RegisterEditor(SilverServices.Context, contextId);
+                var providerClient = new ContextProviderServiceClient();
+                string handle = providerClient.RegisterEditor(SilverServices.Context, contextId);
 
-            var provider = new RemoteContextProvider(handle, false);
-            // Loads the root nodes here, off the UI thread, before the provider is handed out.
-            provider.GetRootNodes();
-            return provider;
+                var provider = new RemoteContextProvider(handle, false);
+                // Loads the root nodes here, off the UI thread, before the provider is handed out.
+                provider.GetRootNodes();
+                return provider;
+            }
+            catch
+            {
+                this.contextCreated = null;
+                throw;
+            }
         }
     }
 }

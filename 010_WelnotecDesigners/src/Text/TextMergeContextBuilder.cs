@@ -33,8 +33,7 @@ namespace Welnotec.Designers.Text
             // The fetch blocks on service calls, so only background creation is allowed.
             if (!inBackground) { throw new InvalidOperationException(); }
 
-            // A finished context is reported again without fetching a fresh
-            // one.
+            // A finished context is reported again and reused.
             if (this.contextCreated == true) { OnContextCreated(this.Context); return; }
             // A second call while a fetch is running returns without starting another.
             if (this.contextCreated == false) { return; }
