@@ -48,7 +48,8 @@ namespace Welnotec.Components.Page.ReportViewer
     /// <summary>
     /// Main part of the report viewer: the visual tree (ReportViewerPart.xaml and the header layout),
     /// the settings that the other partial files read, and the loading of the report context. The
-    /// view rendering, refresh events and menus are in ReportViewerPart.2.cs to ReportViewerPart.5.cs.
+    /// configuration, actions menu, view rendering and refresh events are in ReportViewerPart.Configuration.cs,
+    /// ReportViewerPart.Actions.cs, ReportViewerPart.Rendering.cs and ReportViewerPart.Events.cs.
     /// </summary>
     public partial class ReportViewerPart
     {

@@ -41,7 +41,7 @@ namespace Welnotec.Designers.Common.Sidebar
 
         /// <summary>
         /// The quarter turn and its centre follow the size on every arrange (UpdateTranform in
-        /// RotateContent.2.cs), so no handler for Loaded or SizeChanged is needed.
+        /// RotateContent.Layout.cs), so no handler for Loaded or SizeChanged is needed.
         /// </summary>
         public RotateContent()
         {
