@@ -60,23 +60,23 @@ namespace Welnotec.ThemeTester.ThemedElements
             // outer group keys on category and yields one control group per control. With the
             // three entries this gives Common with Button, and Designer with Toolbar holding two
             // entries.
-            var tasinmazStiliAgaci =
-                this.themeBrushes.GroupBy(item1 => item1.Category)
-                    .SelectMany(level1 => level1.GroupBy(item2 => item2.Control), (level1, level2) => new { level1, level2 })
+            var brushesByCategory =
+                this.themeBrushes.GroupBy(brush => brush.Category)
+                    .SelectMany(level1 => level1.GroupBy(brush => brush.Control), (level1, level2) => new { level1, level2 })
                     .GroupBy(g => g.level1.Key, r => r.level2);
 
-            foreach (var level1 in tasinmazStiliAgaci)
+            foreach (var level1 in brushesByCategory)
             {
-                var stilSettingTreeNodeModel = new CategoryTreeNodeModel(level1.Key);
+                var categoryNode = new CategoryTreeNodeModel(level1.Key);
 
                 foreach (var level2 in level1)
                 {
-                    var stilSettingTreeNodeModel2 = new ControlTreeNodeModel(level2.Key);
+                    var controlNode = new ControlTreeNodeModel(level2.Key);
 
-                    stilSettingTreeNodeModel.AddChildren(stilSettingTreeNodeModel2);
+                    categoryNode.AddChildren(controlNode);
                 }
 
-                rootTreeNodeModel.AddChildren(stilSettingTreeNodeModel);
+                rootTreeNodeModel.AddChildren(categoryNode);
             }
 
             this.brushesTree.RootModelNode = rootTreeNodeModel;
