@@ -471,7 +471,7 @@ namespace Welnotec.ThemeTester
 					};
 
 			Binding
-				autoSetBinding =
+				autoHideMenuBinding =
 					new Binding("AutoHideMenu")
 					{
 						Source = this.menuView,
@@ -529,7 +529,7 @@ namespace Welnotec.ThemeTester
 
 			this.contextIsAutoHide.SetBinding(
 				CheckBox.IsCheckedProperty,
-				autoSetBinding);
+				autoHideMenuBinding);
 
 			// The Highlighted checkbox is enabled only while the menu is hidden, so the highlight
 			// can only be toggled when the menu is not on screen.
