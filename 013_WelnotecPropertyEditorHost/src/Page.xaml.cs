@@ -43,7 +43,7 @@ namespace Welnotec.PropertyEditorHost
             // A missing parameter comes back as String.Empty, so the checks below treat absent and
             // empty parameters alike.
             string entityId = SilverUtils.GetHostParameter("entityId", String.Empty);
-            string sessionId = SilverUtils.GetHostParameter("contextId", String.Empty);
+            string contextId = SilverUtils.GetHostParameter("contextId", String.Empty);
 
             // An entityId takes precedence: when it is present, a new context is created and any
             // contextId parameter is ignored.
@@ -51,24 +51,24 @@ namespace Welnotec.PropertyEditorHost
             {
                 worker.ShowMessage("EntityId: '{0}'", entityId);
 
-                // The id returned by the server replaces sessionId and is the one handed to the
+                // The id returned by the server replaces contextId and is the one handed to the
                 // editor.
-                sessionId = clientProxy.CreateContext(SilverServices.Context, entityId);                
-            } else if (String.IsNullOrEmpty(sessionId))
+                contextId = clientProxy.CreateContext(SilverServices.Context, entityId);                
+            } else if (String.IsNullOrEmpty(contextId))
             {
                 // Reached only when both parameters are missing or empty, so there is no context
                 // to edit.
                 throw new InvalidOperationException($"Neither EntityId nor ContextId were specified.");
             }
 
-            worker.ShowMessage("Context provider created: '{0}'.", sessionId);
+            worker.ShowMessage("Context provider created: '{0}'.", contextId);
 
             // The editor is a UI control, so the context builder is set through the dispatcher
             // rather than on the worker's thread; the id travels as the argument.
             SilverDispatcher.Send((string id) =>
             {
                 contextEditor.SetContextBuilder(new RemoteContextBuilder(id, false));
-            }, sessionId);           
+            }, contextId);           
         }
 
         #endregion // DesignerSurfaceControl methods
