@@ -226,7 +226,7 @@ namespace JaltaTec.ChartRenderer
                     g.TranslateTransform((width - w2) / 2, 0);
 
                     using (Brush fill = CreateCounterFillBrush(lowValue, normalValue, highValue, reverseGradient, Convert.ToDouble(rawValue), (int)w))
-                    using (Brush brush = CreateCounterBrushBrush(lowValue, normalValue, highValue, reverseGradient, Convert.ToDouble(rawValue), (int)w))
+                    using (Brush brush = CreateCounterBorderBrush(lowValue, normalValue, highValue, reverseGradient, Convert.ToDouble(rawValue), (int)w))
                     using (Pen p = new Pen(brush))
                     {
                         float r = 9;
@@ -350,7 +350,7 @@ namespace JaltaTec.ChartRenderer
                 return new LinearGradientBrush(new Point(0, 0), new Point(0, height), Color.FromArgb(194, 47, 47), Color.FromArgb(240, 96, 96));
         }
 
-        private static Brush CreateCounterBrushBrush(double lowValue, double normalValue, double highValue, bool reverseGradient, double value, int height)
+        private static Brush CreateCounterBorderBrush(double lowValue, double normalValue, double highValue, bool reverseGradient, double value, int height)
         {
             // Border colours follow the same bands as CreateCounterFillBrush, as darker shades of
             // its fill colours.
