@@ -118,8 +118,7 @@ namespace JaltaTec.ChartRenderer
                 var mode = GetRowValue<HistoricalValueMode>(data.ExtraSettings, "HistoricalValueMode");
                 if(mode != HistoricalValueMode.None)
                 {
-                    var value = GetRowValue<double>(data.ExtraSettings, "HistoricalValue");
-                    historicValue = value;
+                    historicValue = GetRowValue<double>(data.ExtraSettings, "HistoricalValue");
                 }
             }
             bool reverseGradient = GetRowValue<bool>(data.ExtraSettings, "ReverseLowAndHighStyles");
@@ -130,8 +129,7 @@ namespace JaltaTec.ChartRenderer
             if (labelBehavior == CounterChartLabelBehavior.BottomWrap
                 || labelBehavior == CounterChartLabelBehavior.BottomFixedWidth)
             {
-                var width = GetRowValue<double>(data.ExtraSettings, "LabelWidth");
-                labelWidth = width;
+                labelWidth = GetRowValue<double>(data.ExtraSettings, "LabelWidth");
             }
             // The label is hidden when either the counter label setting or the chart label type
             // turns it off.
@@ -269,7 +267,6 @@ namespace JaltaTec.ChartRenderer
                     if(historicValue != null)
                     {
                         double val = Convert.ToDouble(rawValue);
-                        double prev = historicValue.Value;
                         GraphicsPath gp = new GraphicsPath();
                         // Points down when the current value is below the historical one; equal or
                         // higher values draw an upward arrow.
