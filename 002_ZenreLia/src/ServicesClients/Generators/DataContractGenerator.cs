@@ -196,32 +196,32 @@ namespace ZenreLia.ServicesClients.Generators
             // Now delete the two ExtensionData declarations (SL doesn't need them
             // because they exist in IExtensibleDataObject, which we are removing
 
-            int para = 0;
-            bool found1 = false, found2 = false;
+            int index = 0;
+            bool propertyRemoved = false, fieldRemoved = false;
             // At most one matching property and one matching field are removed. The index advances
             // only when nothing is removed, and the loop stops early once both are found.
-            while (para < codeType.Members.Count)
+            while (index < codeType.Members.Count)
             {
-                if (!found1 && codeType.Members[para] is CodeMemberProperty
-                    && codeType.Members[para].Name == "ExtensionData"
-                    && ((CodeMemberProperty)codeType.Members[para]).Type.BaseType == typeof(System.Runtime.Serialization.ExtensionDataObject).FullName
+                if (!propertyRemoved && codeType.Members[index] is CodeMemberProperty
+                    && codeType.Members[index].Name == "ExtensionData"
+                    && ((CodeMemberProperty)codeType.Members[index]).Type.BaseType == typeof(System.Runtime.Serialization.ExtensionDataObject).FullName
                     )
                 {
-                    codeType.Members.RemoveAt(para);
-                    found1 = true;
+                    codeType.Members.RemoveAt(index);
+                    propertyRemoved = true;
                 }
-                else if (!found2 && codeType.Members[para] is CodeMemberField
-                    && codeType.Members[para].Name == "extensionDataField"
-                    && ((CodeMemberField)codeType.Members[para]).Type.BaseType == typeof(System.Runtime.Serialization.ExtensionDataObject).FullName
+                else if (!fieldRemoved && codeType.Members[index] is CodeMemberField
+                    && codeType.Members[index].Name == "extensionDataField"
+                    && ((CodeMemberField)codeType.Members[index]).Type.BaseType == typeof(System.Runtime.Serialization.ExtensionDataObject).FullName
                     )
                 {
-                    codeType.Members.RemoveAt(para);
-                    found2 = true;
+                    codeType.Members.RemoveAt(index);
+                    fieldRemoved = true;
                 }
                 else
-                    para++;
+                    index++;
 
-                if (found1 && found2)
+                if (propertyRemoved && fieldRemoved)
                     return;
             }
         }
