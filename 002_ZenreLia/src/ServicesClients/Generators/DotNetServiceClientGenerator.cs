@@ -70,8 +70,8 @@ namespace ZenreLia.ServicesClients.Generators
         protected override CodeCompileUnit GenerateContractCode(Type contractType, string serviceName, ContractDescription contract)
         {
 			// generate the client class
-            CodeCompileUnit continueMemberCodeCompileUnit = new CodeCompileUnit();
-            ServiceContractGenerator svcGen = new ServiceContractGenerator(continueMemberCodeCompileUnit);
+            CodeCompileUnit compileUnit = new CodeCompileUnit();
+            ServiceContractGenerator svcGen = new ServiceContractGenerator(compileUnit);
             // add the namespace mapping for the contract namespace
             svcGen.NamespaceMappings.Add(contract.Namespace, contractType.Namespace);
             // set generator options to only build an implementation class
@@ -83,7 +83,7 @@ namespace ZenreLia.ServicesClients.Generators
             CodeTypeDeclaration clientTypeDecl;
             // Without the generated client there is nothing for the facade to wrap, so generation
             // stops here.
-            if (!CodeDOMHelper.FindClientType(continueMemberCodeCompileUnit, contractTypeRef, out clientTypeDecl))
+            if (!CodeDOMHelper.FindClientType(compileUnit, contractTypeRef, out clientTypeDecl))
             {
                 if(log.IsErrorEnabled) log.LogError(null, "no client type was generated for contract type " + contractTypeRef.BaseType);
                 throw new Exception("no client type was generated for contract type " + contractTypeRef.BaseType);
@@ -99,22 +99,22 @@ namespace ZenreLia.ServicesClients.Generators
             clientTypeDecl.Name = faccadeClassName + "WCFClient";
             
             // Add the namspace import we'll need:
-            continueMemberCodeCompileUnit.Namespaces [0].Imports.Add (new CodeNamespaceImport ("System"));
-            continueMemberCodeCompileUnit.Namespaces[0].Imports.Add(new CodeNamespaceImport("System.ServiceModel"));
-            continueMemberCodeCompileUnit.Namespaces[0].Imports.Add(new CodeNamespaceImport("DecisionsFramework"));
+            compileUnit.Namespaces [0].Imports.Add (new CodeNamespaceImport ("System"));
+            compileUnit.Namespaces[0].Imports.Add(new CodeNamespaceImport("System.ServiceModel"));
+            compileUnit.Namespaces[0].Imports.Add(new CodeNamespaceImport("DecisionsFramework"));
             
             // generate the FaccadeClass
             try
             {
                 CodeTypeDeclaration faccadeTypeDecl = FaccadeCodeHelper.CreateFaccadeTypeDeclaration(contractType, serviceName, contractTypeRef, clientTypeDecl, "DecisionsFramework.ServiceClientFactory", faccadeClassName+"Client", false);
-                continueMemberCodeCompileUnit.Namespaces[0].Types.Add(faccadeTypeDecl);
+                compileUnit.Namespaces[0].Types.Add(faccadeTypeDecl);
             }
             catch(Exception ex)
             {
                 if(log.IsErrorEnabled) log.LogError(null, ex, "error adding Faccade client class");
                 throw new Exception("error adding Faccade client class", ex);
             }
-            return continueMemberCodeCompileUnit;
+            return compileUnit;
 			
         }
     }

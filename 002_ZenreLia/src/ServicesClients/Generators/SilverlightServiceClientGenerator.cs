@@ -81,14 +81,14 @@ namespace ZenreLia.ServicesClients.Generators
         {
 
 
-            List<string> referencedAssemblies2 = new List<string>();
+            List<string> references = new List<string>();
 
-            referencedAssemblies2.AddRange(this.customReferencedAssemblies);
+            references.AddRange(this.customReferencedAssemblies);
 
             foreach (var a in referencedAssemblies)
             {
-                if (!referencedAssemblies2.Contains(a))
-                    referencedAssemblies2.Add(a);
+                if (!references.Contains(a))
+                    references.Add(a);
             }
 
 
@@ -99,7 +99,7 @@ namespace ZenreLia.ServicesClients.Generators
                 this.IncludeDebugInfo,
                 TargetFramework.Silverlight,
                 "*.cs",
-                referencedAssemblies2.ToArray()
+                references.ToArray()
             );
 
 
