@@ -157,7 +157,7 @@ namespace ZenreLia.ServicesClients.Generators
                     this.log.LogDebug("generating code for contract types in assembly '{0}'", asm);
 
                     this.log.LogDebug("getting contracts from types");
-                    Dictionary<ContractType, ContractDescription> contractDescByEntityType =
+                    Dictionary<ContractType, ContractDescription> contractDescByContractType =
                         GetContracts(contractTypes[asm], this.MaxDegreeOfParallelism);
 
                     if (this.Platform == TargetFramework.DotNet)
@@ -165,7 +165,7 @@ namespace ZenreLia.ServicesClients.Generators
                         DotNetServiceClientGenerator dotNetServiceClientGenerator = new DotNetServiceClientGenerator(outputDir, listKnownTypes, new string[] { });
 
                         this.log.LogDebug("generating .net services clients code...");
-                        dotNetServiceClientGenerator.AddAssemblyContracts(contractDescByEntityType, asm);
+                        dotNetServiceClientGenerator.AddAssemblyContracts(contractDescByContractType, asm);
                     }
                     else
                     {
@@ -178,7 +178,7 @@ namespace ZenreLia.ServicesClients.Generators
                             new SilverLightServiceClientGenerator(outputDir, listKnownTypes, new string[] { }, this.SilverlightLibsDirectory);
 
                         this.log.LogDebug("generating silverlight services clients code...");
-                        silverlightServiceClientGenerator.AddAssemblyContracts(contractDescByEntityType, asm);
+                        silverlightServiceClientGenerator.AddAssemblyContracts(contractDescByContractType, asm);
                     }
                 }
             }
@@ -307,8 +307,8 @@ namespace ZenreLia.ServicesClients.Generators
             foreach (var contractTuple in
             ServiceTypeUtility.GetContracts(contratTypeByInterfaceType.Keys.ToArray(), true, true, maxDegreeOfParallelism))
             {
-                ContractType entityType = contratTypeByInterfaceType[contractTuple.Item1];
-                result[entityType] = contractTuple.Item2;
+                ContractType contractType = contratTypeByInterfaceType[contractTuple.Item1];
+                result[contractType] = contractTuple.Item2;
             }
 
             return result;

@@ -105,7 +105,7 @@ namespace ZenreLia.ServicesClients.Generators
                     listKnownTypes = new HashSet<string>(listKnownTypes.Concat(resultingKnownTypes)).ToArray();
 
                 this.log.LogDebug("getting contracts from types");
-                Dictionary<ContractType, ContractDescription> contractDescByEntityType =
+                Dictionary<ContractType, ContractDescription> contractDescByContractType =
                     GetContracts(contractTypes, MaxDegreeOfParallelism);
 
                 if (this.Platform == TargetFramework.DotNet)
@@ -116,7 +116,7 @@ namespace ZenreLia.ServicesClients.Generators
 
                     // All contracts come from the one runtime assembly, so a single generator call
                     // writes every proxy.
-                    dotNetServiceClientGenerator.AddAssemblyContracts(contractDescByEntityType, runtimeCompiledAssembly);
+                    dotNetServiceClientGenerator.AddAssemblyContracts(contractDescByContractType, runtimeCompiledAssembly);
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace ZenreLia.ServicesClients.Generators
                         new SilverLightServiceClientGenerator(outputDir, listKnownTypes, new string[] { }, this.SilverlightLibsDirectory);
 
                     this.log.LogDebug("generating silverlight services clients code...");
-                    silverlightServiceClientGenerator.AddAssemblyContracts(contractDescByEntityType, runtimeCompiledAssembly);
+                    silverlightServiceClientGenerator.AddAssemblyContracts(contractDescByContractType, runtimeCompiledAssembly);
                 }
             }
             finally
@@ -203,8 +203,8 @@ namespace ZenreLia.ServicesClients.Generators
             foreach (var contractTuple in
             ServiceTypeUtility.GetContracts(contratTypeByInterfaceType.Keys.ToArray(), true, true, maxDegreeOfParallelism))
             {
-                ContractType entityType = contratTypeByInterfaceType[contractTuple.Item1];
-                result[entityType] = contractTuple.Item2;
+                ContractType contractType = contratTypeByInterfaceType[contractTuple.Item1];
+                result[contractType] = contractTuple.Item2;
             }
 
             return result;
