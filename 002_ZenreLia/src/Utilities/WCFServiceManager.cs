@@ -421,7 +421,7 @@ namespace ZenreLia.Utilities
                         {
                             try
                             {
-                                DataContractSerializerOperationBehavior dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                                DataContractSerializerOperationBehavior dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>();
                                 if (dataContractBehavior != null)
                                 {
                                     op.Behaviors.Remove(dataContractBehavior);

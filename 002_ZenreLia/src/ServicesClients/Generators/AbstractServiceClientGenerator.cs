@@ -209,7 +209,7 @@ namespace ZenreLia.ServicesClients.Generators
                         }
                         // The handler returns false to veto a type. With several subscribers, only
                         // the last return value counts.
-                        if ((object)this.BeforeGenerateDataType != null && !this.BeforeGenerateDataType(typename))
+                        if (this.BeforeGenerateDataType != null && !this.BeforeGenerateDataType(typename))
                         {
                             if (this.log.IsDebugEnabled)
                             {
