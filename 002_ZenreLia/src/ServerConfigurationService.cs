@@ -79,10 +79,8 @@ namespace ZenreLia
 
         public bool CheckAccountIsInstanceUser(AbstractUserContext userContext, string userEmail)
         {
-            var instances = InstanceService.Instance.GetUserInstances(userContext, userEmail);
-
             // True when the account belongs to at least one instance; an empty result gives false.
-            return instances.Length > 0;
+            return InstanceService.Instance.GetUserInstances(userContext, userEmail).Length > 0;
 
         }
         #region IServerConfigurationService Members

@@ -34,8 +34,7 @@ namespace ZenreLia {
 		/// Registers the inspector on every endpoint this behavior is applied to.
 		/// </summary>
 		public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher) {
-			SilverlightFaultMessageInspector inspector = new SilverlightFaultMessageInspector();
-			endpointDispatcher.DispatchRuntime.MessageInspectors.Add(inspector);
+			endpointDispatcher.DispatchRuntime.MessageInspectors.Add(new SilverlightFaultMessageInspector());
 		}
 		
 		public void AddBindingParameters(ServiceEndpoint endpoint, System.ServiceModel.Channels.BindingParameterCollection bindingParameters) {

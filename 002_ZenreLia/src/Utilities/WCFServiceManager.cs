@@ -405,8 +405,7 @@ namespace ZenreLia.Utilities
                             jsonBehavior.HelpEnabled = true;
                             curEndpoint.Behaviors.Add(jsonBehavior);
 
-                            JSONInterceptor jsonInterceptor = new JSONInterceptor();
-                            curEndpoint.Behaviors.Add(jsonInterceptor);
+                            curEndpoint.Behaviors.Add(new JSONInterceptor());
                         }
                     }
 
