@@ -152,10 +152,9 @@ namespace ZenreLia.Utilities
                             var knownTypes = TypeUtilities.GetKnownTypes(p.PropertyType);
                             foreach (var knownType in knownTypes)
                             {
-                                Type type = knownType;
-                                if (!seenTypes.Contains(type))
+                                if (!seenTypes.Contains(knownType))
                                 {
-                                    objectsToProcess.Enqueue(type);
+                                    objectsToProcess.Enqueue(knownType);
                                 }
                             }
                         }
@@ -175,10 +174,9 @@ namespace ZenreLia.Utilities
                         var knownTypes = TypeUtilities.GetKnownTypes(p.PropertyType);
                         foreach (var knownType in knownTypes)
                         {
-                            Type type = knownType;
-                            if (!seenTypes.Contains(type))
+                            if (!seenTypes.Contains(knownType))
                             {
-                                objectsToProcess.Enqueue(type);
+                                objectsToProcess.Enqueue(knownType);
                             }
                         }
 
