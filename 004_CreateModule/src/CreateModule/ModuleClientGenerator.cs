@@ -124,9 +124,7 @@ namespace CreateModule
 
             output.WriteLine("done.");
 
-            string[] createdTypes = moduleClientsGenerator.ResultingDataTypes ?? new string[0];
-
-            return createdTypes;
+            return moduleClientsGenerator.ResultingDataTypes ?? new string[0];
         }
 
 
@@ -225,9 +223,7 @@ namespace CreateModule
             output.WriteLine("done.");
 
 
-            string[] createdTypes = moduleClientsGenerator.ResultingDataTypes ?? new string[0];
-
-            return createdTypes;
+            return moduleClientsGenerator.ResultingDataTypes ?? new string[0];
         }
 
     }
