@@ -133,9 +133,9 @@ namespace CreateModule
                 for (int i = 0; i < assems.Length; i++)
                 {
                     Assembly a = assems[i];
-                    string x = a.FullName.Split(',')[0];
+                    string simpleName = a.FullName.Split(',')[0];
                     
-                    if (x.Equals(assemName))
+                    if (simpleName.Equals(assemName))
                     {
                         assemblyMap[args.Name] = a;
                         return a;

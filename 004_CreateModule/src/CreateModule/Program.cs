@@ -331,7 +331,7 @@ namespace CreateModule {
 		/// </summary>
 		private static string Merge(Dictionary<string,string> variables, string text)
 		{
-			var sb = "";
+			var merged = "";
 			int offset = 0;
 			int copyStart = 0;
 			// The loop stops three characters before the end, so a "$(" that starts in the last
@@ -361,7 +361,7 @@ namespace CreateModule {
 							// text because copyStart is not moved past it. Example: with vars
 							// {out: "C:\o"}, "$(out)\a.dll" becomes "C:\o\a.dll", while
 							// "$(zz)\a.dll" is returned unchanged.
-							sb += text.Substring(copyStart, offset-copyStart) + variables[varName];
+							merged += text.Substring(copyStart, offset-copyStart) + variables[varName];
 							copyStart = closingParenthesesIndex + 1;
 							
 						}
@@ -373,9 +373,9 @@ namespace CreateModule {
 				else
 					++offset;
 			}
-			sb += text.Substring(copyStart);
+			merged += text.Substring(copyStart);
 
-			return sb;
+			return merged;
 		}
 
 		static void Run( string[] args ) {
