@@ -76,7 +76,7 @@ namespace Welnotec.Core.Remote
             this.shuttingDown = true;
             if (this.reconnectTimer != null)
             {
-                this.reconnectTimer.Change(-1, -1);
+                this.reconnectTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 this.reconnectTimer.Dispose();
                 this.reconnectTimer = null;
             }

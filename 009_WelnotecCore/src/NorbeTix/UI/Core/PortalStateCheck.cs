@@ -120,7 +120,7 @@ namespace NorbeTix.UI.Core
             {
                 // Stops further callbacks before disposing, so no new tick starts against a nulled
                 // timer.
-                this.stateCheckThread.Change(-1, -1);
+                this.stateCheckThread.Change(Timeout.Infinite, Timeout.Infinite);
                 this.stateCheckThread.Dispose();
                 this.stateCheckThread = null;
             }
