@@ -221,12 +221,12 @@ namespace Welnotec.Core.IsolatedCache {
             webClient.OpenReadCompleted += (sender, e) => {
                 if (!e.Cancelled && e.Error == null && e.Result != null) {
                     try {
-                        StreamResourceInfo tempRI = new StreamResourceInfo(e.Result, null);
-                        if (tempRI != null) {
+                        StreamResourceInfo packageInfo = new StreamResourceInfo(e.Result, null);
+                        if (packageInfo != null) {
                             string metaFile = String.Format("{0}{1}.comps", fileInfo.FileName, fileInfo.LastWriteTime);
-                            StreamResourceInfo tempRI2 = Application.GetResourceStream(tempRI, new Uri(metaFile, UriKind.Relative));
-                            if (tempRI2 != null && tempRI2.Stream != null) {
-                                var xmlData = XElement.Load(new StreamReader(tempRI2.Stream));
+                            StreamResourceInfo metaFileInfo = Application.GetResourceStream(packageInfo, new Uri(metaFile, UriKind.Relative));
+                            if (metaFileInfo != null && metaFileInfo.Stream != null) {
+                                var xmlData = XElement.Load(new StreamReader(metaFileInfo.Stream));
                                 XmlSerializer xs = new XmlSerializer(typeof (FileData));
                                 result = xs.Deserialize(new StringReader(xmlData.ToString())) as FileData;
                             }
