@@ -140,7 +140,7 @@ namespace Welnotec.Core
             this.popBack = g;
             pop.Child = g;
 
-            UIElement rootElement = Application.Current.RootVisual as UIElement;
+            UIElement rootElement = Application.Current.RootVisual;
             // The popup must be in the visual tree under the root to receive input. A custom root
             // context exposes its panel through RootPanel. Otherwise the root itself is used if it
             // is a Panel.
