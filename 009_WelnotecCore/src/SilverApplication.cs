@@ -423,14 +423,11 @@ namespace Welnotec.Core
 
             // Host flags are parsed with XmlConvert, so only "true", "false", "1" or "0" are
             // accepted. Any other value throws during startup.
-            string useIS = SilverUtils.GetHostParameter("useIsolatedStorage", "true");
-            this.useIsolatedStorage = XmlConvert.ToBoolean(useIS);
+            this.useIsolatedStorage = XmlConvert.ToBoolean(SilverUtils.GetHostParameter("useIsolatedStorage", "true"));
 
-            string isH = SilverUtils.GetHostParameter("isHosted", "false");
-            this.isHosted = XmlConvert.ToBoolean(isH);
+            this.isHosted = XmlConvert.ToBoolean(SilverUtils.GetHostParameter("isHosted", "false"));
 
-            string isRP = SilverUtils.GetHostParameter("isRunningPage", "false");
-            this.isRunningPage = XmlConvert.ToBoolean(isRP);
+            this.isRunningPage = XmlConvert.ToBoolean(SilverUtils.GetHostParameter("isRunningPage", "false"));
 
             this.xapTimestamp = SilverUtils.GetHostParameter("xapTimestamp", String.Empty);
 

@@ -173,8 +173,7 @@ namespace Welnotec.Core.Remote
             {
                 try
                     {
-                    Socket socket = e.UserToken as Socket;
-                    this.Initialize(socket);
+                    this.Initialize(e.UserToken as Socket);
                 }
                 catch (Exception ex)
                 {

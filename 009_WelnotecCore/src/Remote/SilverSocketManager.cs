@@ -242,8 +242,7 @@ namespace Welnotec.Core.Remote
         {
             logger.LogDebug(null, "Handling Welcome message");
             // The Welcome payload must be exactly 16 bytes, or the Guid constructor throws.
-            Guid uniqueId = new Guid(packet.Buffer);
-            socket.UniqueID = uniqueId;
+            socket.UniqueID = new Guid(packet.Buffer);
             this.SendAck();
         }
 
