@@ -110,11 +110,8 @@ namespace Welnotec.ThemeTester
 			// The gradient is top-to-bottom (x fixed at 0.5, y from 0 to 1) with four stops:
 			// yellow at 0, red at 0.25, blue at 0.75 and light gray at 1.0. Converting it gives
 			// the colour picker a multi-stop brush to show.
-			DesignerColor designColor =
-				DesignerColorUtilities.ConvertToDesignerColor(brush);
-
 			this.colorPicker.DesignerColor =
-				designColor;
+				DesignerColorUtilities.ConvertToDesignerColor(brush);
 
 			// This one item instance, with its three children, is placed in both embedded menus
 			// below.
