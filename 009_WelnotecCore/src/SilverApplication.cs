@@ -710,13 +710,13 @@ namespace Welnotec.Core
                     // The root visual can be created asynchronously. OnRootVisualCreated runs
                     // whenever the subclass invokes the callback, not necessarily before this
                     // method returns.
-                    Action<UIElement> result = (UIElement rootVisualElement) => { OnRootVisualCreated(rootVisualElement, worker); };
+                    Action<UIElement> createRootVisualCallback = (UIElement rootVisualElement) => { OnRootVisualCreated(rootVisualElement, worker); };
                     // A hosted plug-in uses the hosted root unless it is a running page. A running
                     // page uses the full root visual even when hosted.
                     if (this.isHosted && !this.isRunningPage)
-                        this.CreateHostedRootVisual(result);
+                        this.CreateHostedRootVisual(createRootVisualCallback);
                     else
-                        this.CreateRootVisual(result);
+                        this.CreateRootVisual(createRootVisualCallback);
                 });
 
             HelpSystemHelper.Initialize();
