@@ -105,15 +105,15 @@ namespace NorbeTix.UI.Core
 				}
 			}
 			SilverServices.ClientEventsService.UnRegisterSession(SilverServices.Context, ClientEventsHandler.clientEventsSessionID);
-			System.Collections.Generic.Dictionary<string, string> obj;
-			Monitor.Enter(obj = ClientEventsHandler.eventRegister);
+			System.Collections.Generic.Dictionary<string, string> lockedRegister;
+			Monitor.Enter(lockedRegister = ClientEventsHandler.eventRegister);
 			try
 			{
 				ClientEventsHandler.eventRegister.Clear();
 			}
 			finally
 			{
-				Monitor.Exit(obj);
+				Monitor.Exit(lockedRegister);
 			}
 		}
 		public static void Register(string eventId, string localBusName)
@@ -131,8 +131,8 @@ namespace NorbeTix.UI.Core
 			{
 				return;
 			}
-			object obj;
-			Monitor.Enter(obj = ClientEventsHandler.registerLock);
+			object lockedSyncRoot;
+			Monitor.Enter(lockedSyncRoot = ClientEventsHandler.registerLock);
 			try
 			{
 				// Registering an existing event id replaces its bus, so each event maps to only
@@ -148,7 +148,7 @@ namespace NorbeTix.UI.Core
 			}
 			finally
 			{
-				Monitor.Exit(obj);
+				Monitor.Exit(lockedSyncRoot);
 			}
 			SilverServices.ClientEventsService.RegisterForEvent(SilverServices.Context, ClientEventsHandler.ClientEventSessionId, eventId);
 			// Events are fetched right after registering, so pending ones are delivered without
@@ -170,13 +170,13 @@ namespace NorbeTix.UI.Core
 			{
 				return;
 			}
-			bool flag = false;
+			bool wasRegistered = false;
 			Monitor.Enter(ClientEventsHandler.registerLock);
 			try
 			{
 				if (ClientEventsHandler.eventRegister.ContainsKey(eventId))
 				{
-					flag = true;
+					wasRegistered = true;
 					ClientEventsHandler.eventRegister.Remove(eventId);
 				}
 			}
@@ -185,7 +185,7 @@ namespace NorbeTix.UI.Core
 				Monitor.Exit(ClientEventsHandler.registerLock);
 			}
 			// The server is told only when the event was actually registered locally.
-			if (flag)
+			if (wasRegistered)
 			{
 				SilverServices.ClientEventsService.UnRegisterForEvent(SilverServices.Context, ClientEventsHandler.ClientEventSessionId, eventId);
 			}
