@@ -101,11 +101,11 @@ namespace NorbeTix.UI.Utilities
 		{
 			if (color == null)
 				return background;
-			double text = Luminance(ColorUtilities.GetColorFromString(color.ColorName));
+			double colorLuminance = Luminance(ColorUtilities.GetColorFromString(color.ColorName));
 			SolidColorBrush solid = background as SolidColorBrush;
-			if (solid != null && System.Math.Abs(Luminance(solid.Color) - text) >= 0.4)
+			if (solid != null && System.Math.Abs(Luminance(solid.Color) - colorLuminance) >= 0.4)
 				return background;
-			return text > 0.5 ? Brushes.Black : Brushes.White;
+			return colorLuminance > 0.5 ? Brushes.Black : Brushes.White;
 		}
 
 		private static double Luminance(Color c)

@@ -94,14 +94,14 @@ namespace NorbeTix.UI.Controls.RichText.Internal
         {
             // Delete is greyed out until SetDesignContainer has given this element an editor
             // inline to remove.
-            ContextMenuItem item2 = new ContextMenuItem("Delete", string.Empty, new Action<ContextMenuItem>(DeleteSelf), false)
+            ContextMenuItem deleteItem = new ContextMenuItem("Delete", string.Empty, new Action<ContextMenuItem>(DeleteSelf), false)
             {
                 Disabled = container == null
             };
 
-            ContextMenuItem item3 = new ContextMenuItem("Select Data Field", string.Empty, new Action<ContextMenuItem>(SelectNewDataField), false);
+            ContextMenuItem selectFieldItem = new ContextMenuItem("Select Data Field", string.Empty, new Action<ContextMenuItem>(SelectNewDataField), false);
 
-            var cm = new ContextMenuView(new[] { item2, item3 })
+            var cm = new ContextMenuView(new[] { deleteItem, selectFieldItem })
             {
                 AutoCloseMenu = true,
                 AutoHideMenu = true,
