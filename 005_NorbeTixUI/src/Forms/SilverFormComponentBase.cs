@@ -773,26 +773,26 @@ namespace NorbeTix.UI.Forms
             {
                 // Work around to silverlight's non-thread-safe event subscription
                 PropertyChangedEventHandler handler = this.propertyChangedHandler;
-                PropertyChangedEventHandler tmp;
+                PropertyChangedEventHandler original;
                 do
                 {
-                    tmp = handler;
-                    var newVal = (PropertyChangedEventHandler)Delegate.Combine(tmp, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChangedHandler, newVal, tmp);
+                    original = handler;
+                    var combined = (PropertyChangedEventHandler)Delegate.Combine(original, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChangedHandler, combined, original);
                 }
-                while(handler != tmp);
+                while(handler != original);
             }
             remove
             {
                 PropertyChangedEventHandler handler = this.propertyChangedHandler;
-                PropertyChangedEventHandler tmp;
+                PropertyChangedEventHandler original;
                 do
                 {
-                    tmp = handler;
-                    var newVal = (PropertyChangedEventHandler)Delegate.Remove(tmp, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChangedHandler, newVal, tmp);
+                    original = handler;
+                    var remaining = (PropertyChangedEventHandler)Delegate.Remove(original, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChangedHandler, remaining, original);
                 }
-                while (handler != tmp);
+                while (handler != original);
             }
         }
 
