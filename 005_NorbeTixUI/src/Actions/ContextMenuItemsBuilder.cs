@@ -59,10 +59,10 @@ namespace NorbeTix.UI.Actions
 					// is stable.
 					foreach (GroupAction groupAction in group.Actions.OrderBy(a => a.Action.Order).OrderBy(a => a.Action.Name))
 					{
-						var items2 = groupAction.Entities;
+						var entities = groupAction.Entities;
 						// An entity without its own folder id falls back to the folderId argument,
 						// which may itself be null.
-						var menuItem = new ActionHandlerMenuItem(items2.Select(x => ActionMessageUtils.BuildEntityActionInfo(x.EntityFolderId ?? folderId, x.EntityTypeName, x.EntityId, x.ActionUniqueName))
+						var menuItem = new ActionHandlerMenuItem(entities.Select(x => ActionMessageUtils.BuildEntityActionInfo(x.EntityFolderId ?? folderId, x.EntityTypeName, x.EntityId, x.ActionUniqueName))
 						.ToArray(), groupAction.Action);
 						// The label shows how many of the selected items the action applies to,
 						// e.g. "Delete 3/5" when 3 of 5 selected entities support it.

@@ -118,9 +118,9 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                         RichTextBox.Selection = range;
                     }
                     // The action runs once per edit range, not once for the whole selection.
-                    foreach (C1TextRange range2 in RichTextBox.Selection.EditRanges)
+                    foreach (C1TextRange editRange in RichTextBox.Selection.EditRanges)
                     {
-                        this.action(range2);
+                        this.action(editRange);
                     }
 
                     this.RichTextBox.Focus();
