@@ -377,10 +377,9 @@ namespace NorbeTix.UI.Actions
 			if (null == actions)
 				return null;
 
-			var actions1 = BuildActions(actions, entityClassName, entityId, folderId, true);
 			// Only top-level labels are checked, so a "Preview" entry inside a category submenu
 			// remains. BuildActions never returns null here because actions is non-null.
-			return actions1.Where(item => !item.Label.StartsWith("Preview")).ToArray();
+			return BuildActions(actions, entityClassName, entityId, folderId, true).Where(item => !item.Label.StartsWith("Preview")).ToArray();
 		}
 
 		public static ContextMenuItem[] BuildContextFolderActions(IEnumerable<ActionHeader> actions, string entityClassName, string entityId, string folderId)
@@ -388,8 +387,7 @@ namespace NorbeTix.UI.Actions
 			if (null == actions)
 				return null;
 
-			var actions1 = BuildActions(actions, entityClassName, entityId, folderId, true);
-			return actions1.Where(item => !item.Label.StartsWith("Preview")).ToArray();
+			return BuildActions(actions, entityClassName, entityId, folderId, true).Where(item => !item.Label.StartsWith("Preview")).ToArray();
 		}
 
 		#endregion
