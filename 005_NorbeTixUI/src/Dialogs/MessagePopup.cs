@@ -34,7 +34,7 @@ namespace NorbeTix.UI.Dialogs
             else
             {
                 MessagePopup popup = null;
-                DecisionsFramework.SL.SilverDispatcher.SafeSend(() => popup = MessagePopup.Show(target, message, tagname, buttons, closedAction)); //Enable show popup while updating ui. DelSubmission issue.
+                DecisionsFramework.SL.SilverDispatcher.SafeSend(() => popup = MessagePopup.Show(target, message, tagname, buttons, closedAction)); //Enable show popup while updating ui.
 
                 return popup;
             }
