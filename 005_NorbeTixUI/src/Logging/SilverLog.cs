@@ -319,7 +319,7 @@ namespace NorbeTix.UI.Logging
                     entry.Category,
                     entry.Level.ToString(),
                     entry.TimeStamp,
-                    entry.Exception != null ? entry.Exception.ToString() : (string) null);
+                    entry.Exception != null ? entry.Exception.ToString() : null);
                 rows.Add(row);
             }
             result.Rows = rows.ToArray();

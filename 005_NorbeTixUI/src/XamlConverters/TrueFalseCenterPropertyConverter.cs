@@ -42,7 +42,7 @@ namespace NorbeTix.UI.XamlConverters
 
     public object Element
     {
-      get { return (object)GetValue (ElementProperty); }
+      get { return GetValue (ElementProperty); }
       set { SetValue (ElementProperty, value); }
     }
 

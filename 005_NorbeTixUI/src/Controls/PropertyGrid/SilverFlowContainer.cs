@@ -162,14 +162,14 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 
 			// Columns follows from how many widest items fit, never more than there are items.
 			// With no visible items this is 0 and columnWidth becomes infinite.
-			Columns = Math.Max(1, (int)Math.Floor(requestedSize / (double)maxWidthColumn));
+			Columns = Math.Max(1, (int)Math.Floor(requestedSize / maxWidthColumn));
 
 			if (Columns > uiNodeList.Count)
 			{
 				Columns = uiNodeList.Count;
 			}
 
-			columnWidth = requestedSize / (double)Columns;
+			columnWidth = requestedSize / Columns;
 			double maxHeight = 0;
 			int currentColumn = 0;
 			columns.Clear();
@@ -202,7 +202,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 					currentColumnHeight += uiElem.DesiredSize.Height;
 				}
 
-				currentColumnHeight += SpaceBetweenItems * (double)(columns[col].Count - 1);
+				currentColumnHeight += SpaceBetweenItems * (columns[col].Count - 1);
 				maxHeight = Math.Max(maxHeight, currentColumnHeight);
 			}
 

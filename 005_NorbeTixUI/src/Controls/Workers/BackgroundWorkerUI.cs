@@ -246,7 +246,7 @@ namespace NorbeTix.UI.Controls.Workers
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {
             if (EventHandlerCloseButtonClick != null)
-                EventHandlerCloseButtonClick((object)this, EventArgs.Empty);
+                EventHandlerCloseButtonClick(this, EventArgs.Empty);
         }
 
         private void OnDetailsToggleButtonClick(object sender, RoutedEventArgs e)
@@ -354,14 +354,14 @@ namespace NorbeTix.UI.Controls.Workers
         #region INotifyPropertyChanged members
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { this.PropertyChangedEventHandler = (PropertyChangedEventHandler)System.Delegate.Combine((Delegate)this.PropertyChangedEventHandler, (Delegate)value); }
-            remove { this.PropertyChangedEventHandler = (PropertyChangedEventHandler)System.Delegate.Remove((Delegate)this.PropertyChangedEventHandler, (Delegate)value); }
+            add { this.PropertyChangedEventHandler = (PropertyChangedEventHandler)System.Delegate.Combine(this.PropertyChangedEventHandler, value); }
+            remove { this.PropertyChangedEventHandler = (PropertyChangedEventHandler)System.Delegate.Remove(this.PropertyChangedEventHandler, value); }
         }
 
         private void OnPropertyChanged(string propertyName)
         {
             if (this.PropertyChangedEventHandler != null)
-                this.PropertyChangedEventHandler((object)this, new PropertyChangedEventArgs(propertyName));
+                this.PropertyChangedEventHandler(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
     }
