@@ -174,8 +174,8 @@ namespace NorbeTix.UI.Controls.PropertyGrid
 			int currentColumn = 0;
 			columns.Clear();
 
-			for (int stuff = 0; stuff < Columns; stuff++)
-				columns[stuff] = new List<UIElement>();
+			for (int col = 0; col < Columns; col++)
+				columns[col] = new List<UIElement>();
 
 			// Items are dealt round-robin, so with 3 columns items 0, 3, 6 share column 0.
 			foreach (UIElement uiElem in uiNodeList)
