@@ -285,22 +285,22 @@ namespace NorbeTix.UI.Actions
         /// then the server broadcast for other sessions, then the hosting window. The broadcast is
         /// moved off the UI thread because the service call blocks.
         /// </summary>
-        private static void OnHandlerExecutionCompleted(IActionHandler obj)
+        private static void OnHandlerExecutionCompleted(IActionHandler handler)
         {
-            NotificationBusRepository.GetBus(ACTIONS_NOTIFICATION_BUS).Send(obj.NotificationMessage);
+            NotificationBusRepository.GetBus(ACTIONS_NOTIFICATION_BUS).Send(handler.NotificationMessage);
 
             if (SilverDispatcher.IsOnUIThread)
             {
                 SilverDispatcher.StartSafeThread(() =>
                     {
                         SilverServices.ClientEventsService.BroadcastEvent(SilverServices.Context,
-                            ClientEventsHandler.ClientEventSessionId, ACTIONS_EVENT_ID, obj.NotificationMessage);
+                            ClientEventsHandler.ClientEventSessionId, ACTIONS_EVENT_ID, handler.NotificationMessage);
                     });
             }
             else
             {
                 SilverServices.ClientEventsService.BroadcastEvent(SilverServices.Context,
-                            ClientEventsHandler.ClientEventSessionId, ACTIONS_EVENT_ID, obj.NotificationMessage);
+                            ClientEventsHandler.ClientEventSessionId, ACTIONS_EVENT_ID, handler.NotificationMessage);
             }
 
             // notify host container that dialog completed

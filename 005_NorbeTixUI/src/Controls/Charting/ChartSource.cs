@@ -129,24 +129,24 @@ namespace NorbeTix.UI.Controls.Charting
             // Holds the value for the item being built; it is reassigned for every stored value,
             // not carried over.
             bool hasOtherSeries = false;
-            Dictionary<string, DataDimension> temp = new Dictionary<string, DataDimension>();
+            Dictionary<string, DataDimension> trackedDimensions = new Dictionary<string, DataDimension>();
             foreach (var value in this.source.IntersectionData)
             {
                 String seriesKey = value.Column.Name;
-                if (!temp.ContainsKey(seriesKey))
-                    temp.Add(seriesKey, null);
+                if (!trackedDimensions.ContainsKey(seriesKey))
+                    trackedDimensions.Add(seriesKey, null);
                 // A value on a data-selection row restarts tracking at that row. Any other row
                 // moves the tracked dimension one level up, so values that follow a selection row
                 // attach to its ancestors.
                 if (value.Row.IsDataSelectionDimension)
                 {
-                    temp[seriesKey] = value.Row;
+                    trackedDimensions[seriesKey] = value.Row;
                 }
-                else if (temp[seriesKey] != null)
+                else if (trackedDimensions[seriesKey] != null)
                 {
-                    temp[seriesKey] = temp[seriesKey].Parent;
+                    trackedDimensions[seriesKey] = trackedDimensions[seriesKey].Parent;
                 }
-                DataDimension dimension = temp[seriesKey];
+                DataDimension dimension = trackedDimensions[seriesKey];
                 if (dimension != null)
                 {
                     PathInfo pathInfo = BuildDataDimensionPath(dimension);
@@ -163,28 +163,28 @@ namespace NorbeTix.UI.Controls.Charting
                 }
             }
             // Series follow the order in which each column first appeared.
-            this.series.AddRange(temp.Keys);
+            this.series.AddRange(trackedDimensions.Keys);
         }
         private void SetupNavigationByColumn(string dimensionName)
         {
             if (this.source == null)
                 return;
             bool hasOtherSeries = false;
-            Dictionary<string, DataDimension> temp = new Dictionary<string, DataDimension>();
+            Dictionary<string, DataDimension> trackedDimensions = new Dictionary<string, DataDimension>();
             foreach (var value in this.source.IntersectionData)
             {
                 String seriesKey = dimensionName;
-                if (!temp.ContainsKey(seriesKey))
-                    temp.Add(seriesKey, null);
+                if (!trackedDimensions.ContainsKey(seriesKey))
+                    trackedDimensions.Add(seriesKey, null);
                 if (value.Row.IsDataSelectionDimension)
                 {
-                    temp[seriesKey] = value.Row;
+                    trackedDimensions[seriesKey] = value.Row;
                 }
-                else if (temp[seriesKey] != null)
+                else if (trackedDimensions[seriesKey] != null)
                 {
-                    temp[seriesKey] = temp[seriesKey].Parent;
+                    trackedDimensions[seriesKey] = trackedDimensions[seriesKey].Parent;
                 }
-                DataDimension dimension = temp[seriesKey];
+                DataDimension dimension = trackedDimensions[seriesKey];
                 if (dimension != null)
                 {
                     PathInfo pathInfo = BuildDataDimensionPath(dimension);
@@ -197,28 +197,28 @@ namespace NorbeTix.UI.Controls.Charting
                     this.data[pathInfo][seriesKey].Add(dataItem);
                 }
             }
-            this.series.AddRange(temp.Keys);
+            this.series.AddRange(trackedDimensions.Keys);
         }
         private void SetupNavigationByRow(string dimensionName)
         {
             if (this.source == null)
                 return;
             bool hasOtherSeries = false;
-            Dictionary<string, DataDimension> temp = new Dictionary<string, DataDimension>();
+            Dictionary<string, DataDimension> trackedDimensions = new Dictionary<string, DataDimension>();
             foreach (var value in this.source.IntersectionData)
             {
                 String seriesKey = value.Column.Name;
-                if (!temp.ContainsKey(seriesKey))
-                    temp.Add(seriesKey, null);
+                if (!trackedDimensions.ContainsKey(seriesKey))
+                    trackedDimensions.Add(seriesKey, null);
                 if (value.Row.IsDataSelectionDimension)
                 {
-                    temp[seriesKey] = value.Row;
+                    trackedDimensions[seriesKey] = value.Row;
                 }
-                else if (temp[seriesKey] != null)
+                else if (trackedDimensions[seriesKey] != null)
                 {
-                    temp[seriesKey] = temp[seriesKey].Parent;
+                    trackedDimensions[seriesKey] = trackedDimensions[seriesKey].Parent;
                 }
-                DataDimension dimension = temp[seriesKey];
+                DataDimension dimension = trackedDimensions[seriesKey];
                 if (dimension != null)
                 {
                     PathInfo pathInfo = BuildDataDimensionPath(dimension);
@@ -233,7 +233,7 @@ namespace NorbeTix.UI.Controls.Charting
                     this.data[pathInfo][seriesKey].Add(dataItem);
                 }
             }
-            this.series.AddRange(temp.Keys);
+            this.series.AddRange(trackedDimensions.Keys);
         }
 
         /// <summary>
