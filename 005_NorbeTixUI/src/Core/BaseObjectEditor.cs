@@ -42,8 +42,8 @@ namespace NorbeTix.UI.Core
         #region Events
         public event Action<IObjectEditor> Completed
         {
-            add { this.completedHandler = (Action<IObjectEditor>) Delegate.Combine((Delegate) this.completedHandler, (Delegate) value); }
-            remove { this.completedHandler = (Action<IObjectEditor>) Delegate.Remove((Delegate) this.completedHandler, (Delegate) value); }
+            add { this.completedHandler = (Action<IObjectEditor>) Delegate.Combine(this.completedHandler, value); }
+            remove { this.completedHandler = (Action<IObjectEditor>) Delegate.Remove(this.completedHandler, value); }
         }
         #endregion
 
