@@ -64,7 +64,7 @@ namespace NorbeTix.UI.Core
         {
             if (this.completedHandler == null)
                 return;
-            SilverDispatcher.Send<IObjectEditor>(this.completedHandler, (IObjectEditor) this);
+            SilverDispatcher.Send<IObjectEditor>(this.completedHandler, this);
         }
         #endregion
     }
