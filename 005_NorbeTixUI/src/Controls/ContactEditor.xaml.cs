@@ -1561,7 +1561,7 @@ namespace NorbeTix.UI.Controls
 
         private Phone GetPhoneObject(PhoneType type)
         {
-            Phone phone = new Phone()
+            return new Phone()
             {
                 PhoneId = Guid.NewGuid().ToString(),
                 PhoneNumber = txtBoxContactDetailValue.Text,
@@ -1570,44 +1570,36 @@ namespace NorbeTix.UI.Controls
                 Extension = txtBoxExtension.Text,
                 TypeOfPhone = chkBoxHasExt.IsChecked.GetValueOrDefault() ? PhoneType.Work : type
             };
-
-            return phone;
         }
 
         private EmailAddress GetEmailAddressObject()
         {
-            EmailAddress email = new EmailAddress()
+            return new EmailAddress()
             {
                 EmailId = Guid.NewGuid().ToString(),
                 Address = txtBoxContactDetailValue.Text,
             };
-
-            return email;
         }
 
         private InstantMessengerAddress GetInstantMessengerObject(InstantMessengerNetwork network)
         {
-            InstantMessengerAddress im = new InstantMessengerAddress()
+            return new InstantMessengerAddress()
             {
                 InstantMessengerId = Guid.NewGuid().ToString(),
                 InstantMessengerUserName = txtBoxContactDetailValue.Text,
                 Network = network,
             };
-
-            return im;
         }
 
         private OtherContact GetOtherContactObject(OtherContactType otherContactType)
         {
-            OtherContact otherContact = new OtherContact()
+            return new OtherContact()
             {
                 OtherContactId = Guid.NewGuid().ToString(),
                 OtherContactTypeId = otherContactType.OtherContactTypeId,
                 OtherContactTypeName = otherContactType.EntityName,
                 Account = string.IsNullOrEmpty(txtBoxContactDetailValue.Text) ? txtBoxAuxValue.Text : txtBoxContactDetailValue.Text,
             };
-
-            return otherContact;
         }
 
         #endregion

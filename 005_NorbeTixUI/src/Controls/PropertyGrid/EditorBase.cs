@@ -156,8 +156,7 @@ namespace NorbeTix.UI.Controls.PropertyGrid {
 
 		protected object GetValue() {
 			try {
-				object value = context.ContextProvider.GetValue(context.PropertyPath);
-				return value;
+				return context.ContextProvider.GetValue(context.PropertyPath);
 			} catch (Exception ex) {
 				log.LogError(this, ex, "Could not get value.");
 				// A failed read becomes a high-severity issue shown on the editor instead of an

@@ -231,8 +231,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
             	image.Source = new BitmapImage(new Uri(imageUri));
             }
 			catch {}
-            C1Inline dElem = new C1InlineUIContainer { Content = image };
-            return dElem;
+            return new C1InlineUIContainer { Content = image };
         }
 
         public void SetDesignContainer(C1Inline container)
@@ -251,8 +250,7 @@ namespace NorbeTix.UI.Controls.RichText.Internal
                 image.Source = new BitmapImage(new Uri(imageUri));
             }
 			catch {}
-            C1Inline dElem = new C1InlineUIContainer { Content = image };
-            return dElem;
+            return new C1InlineUIContainer { Content = image };
         }
     }
 }
