@@ -15,8 +15,7 @@ namespace NorbeTix.UI.Controls
         {
             if (value != null && targetType == typeof(Visibility))
             {
-                AddressType item = (AddressType)value;
-                if (item == AddressType.Global)
+                if ((AddressType)value == AddressType.Global)
                     return Visibility.Collapsed;
             }
             return Visibility.Visible;

@@ -72,8 +72,7 @@ namespace NorbeTix.UI.Dialogs
             var fields = typeof(MessageDialogButton).GetFields().Where(field => field.IsLiteral);
             foreach (var @field in fields)
             {
-                object val = @field.GetValue(typeof(MessageDialogButton));
-                enumValues.Add(val);
+                enumValues.Add(@field.GetValue(typeof(MessageDialogButton)));
             }
 
             foreach (var v in enumValues)
