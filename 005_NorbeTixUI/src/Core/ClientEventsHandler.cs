@@ -338,10 +338,9 @@ namespace NorbeTix.UI.Core
 			{
 				return;
 			}
-			DataPair[] array = events;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < events.Length; i++)
 			{
-				DataPair dataPair = array[i];
+				DataPair dataPair = events[i];
 				if (ClientEventsHandler.eventRegister.ContainsKey(dataPair.Name))
 				{
 					NotificationBusRepository.Send(ClientEventsHandler.eventRegister[dataPair.Name], dataPair.OutputValue);
