@@ -1485,17 +1485,17 @@ namespace NorbeTix.UI.Controls
             // "A\rB\rC\rD" gives Line1 "A", Line2 "B" and Line3 " C D". Everything past the second
             // line is joined into Line3, and each part is prefixed with a space, including the
             // first.
-            String[] strArray = s.Split(new string[] { "\r" }, StringSplitOptions.RemoveEmptyEntries);
-            int length = strArray.Length;
+            String[] addressLines = s.Split(new string[] { "\r" }, StringSplitOptions.RemoveEmptyEntries);
+            int length = addressLines.Length;
             if (length > 0)
-                address.AddressLine1 = strArray[0];
+                address.AddressLine1 = addressLines[0];
             if (length > 1)
-                address.AddressLine2 = strArray[1];
+                address.AddressLine2 = addressLines[1];
             if (length > 2)
             {
                 for (int i = 2; i < length; i++)
                 {
-                    address.AddressLine3 = String.Format("{0} {1}", address.AddressLine3,strArray[i]);
+                    address.AddressLine3 = String.Format("{0} {1}", address.AddressLine3,addressLines[i]);
                 }
             }
 
