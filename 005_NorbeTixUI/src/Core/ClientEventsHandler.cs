@@ -224,7 +224,7 @@ namespace NorbeTix.UI.Core
 				System.Threading.Monitor.Enter(ClientEventsHandler.lockObject, ref lockTaken);
 				if (ClientEventsHandler.poolingEnabled)
 				{
-					ClientEventsHandler.timer.Change(-1, -1);
+					ClientEventsHandler.timer.Change(Timeout.Infinite, Timeout.Infinite);
 					ClientEventsHandler.poolingEnabled = false;
 				}
 			}
@@ -306,7 +306,7 @@ namespace NorbeTix.UI.Core
 			}
 			// The timer is stopped while handling and re-armed only if pooling is still enabled,
 			// so StopPooling during a poll takes effect.
-			ClientEventsHandler.timer.Change(-1, -1);
+			ClientEventsHandler.timer.Change(Timeout.Infinite, Timeout.Infinite);
 			bool lockTaken;
 			try
 			{
@@ -320,7 +320,7 @@ namespace NorbeTix.UI.Core
 					System.Threading.Monitor.Enter(ClientEventsHandler.lockObject, ref lockTaken);
 					if (ClientEventsHandler.poolingEnabled)
 					{
-						ClientEventsHandler.timer.Change((int)ClientEventsHandler.POOLING_INTERVAL.TotalMilliseconds, -1);
+						ClientEventsHandler.timer.Change((int)ClientEventsHandler.POOLING_INTERVAL.TotalMilliseconds, Timeout.Infinite);
 					}
 				}
 				finally
@@ -443,7 +443,7 @@ namespace NorbeTix.UI.Core
 			SilverServices.ClientEventsService.RegisterSession(SilverServices.Context, ClientEventsHandler.ClientEventSessionId);
 			SilverServices.ClientEventsService.RegisterForEvents(SilverServices.Context, ClientEventsHandler.ClientEventSessionId, registeredEvents);
 			// A short 250 ms one-shot makes the restored session poll almost immediately.
-			ClientEventsHandler.timer.Change(250, -1);
+			ClientEventsHandler.timer.Change(250, Timeout.Infinite);
 		}
 	}
 }
