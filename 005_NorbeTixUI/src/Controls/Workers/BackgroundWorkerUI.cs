@@ -43,8 +43,8 @@ namespace NorbeTix.UI.Controls.Workers
         string lastCommonState;
         string lastTitleAndDetailsState;
         Exception exception;
-        EventHandler EventHandlerCloseButtonClick;
-        PropertyChangedEventHandler PropertyChangedEventHandler;
+        EventHandler closeButtonClickHandler;
+        PropertyChangedEventHandler propertyChangedHandler;
         string failedTitle = string.Empty;
         bool canClose = false;
         bool detailsVisible = false;
@@ -169,8 +169,8 @@ namespace NorbeTix.UI.Controls.Workers
         #region Events
         public event EventHandler CloseButtonClick
         {
-            add { EventHandlerCloseButtonClick = (EventHandler)System.Delegate.Combine(EventHandlerCloseButtonClick, value); }
-            remove { EventHandlerCloseButtonClick = (EventHandler)System.Delegate.Remove(EventHandlerCloseButtonClick, value); }
+            add { closeButtonClickHandler = (EventHandler)System.Delegate.Combine(closeButtonClickHandler, value); }
+            remove { closeButtonClickHandler = (EventHandler)System.Delegate.Remove(closeButtonClickHandler, value); }
         }
 
         /// <summary>
@@ -245,8 +245,8 @@ namespace NorbeTix.UI.Controls.Workers
 
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {
-            if (EventHandlerCloseButtonClick != null)
-                EventHandlerCloseButtonClick(this, EventArgs.Empty);
+            if (closeButtonClickHandler != null)
+                closeButtonClickHandler(this, EventArgs.Empty);
         }
 
         private void OnDetailsToggleButtonClick(object sender, RoutedEventArgs e)
@@ -354,14 +354,14 @@ namespace NorbeTix.UI.Controls.Workers
         #region INotifyPropertyChanged members
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { this.PropertyChangedEventHandler = (PropertyChangedEventHandler)System.Delegate.Combine(this.PropertyChangedEventHandler, value); }
-            remove { this.PropertyChangedEventHandler = (PropertyChangedEventHandler)System.Delegate.Remove(this.PropertyChangedEventHandler, value); }
+            add { this.propertyChangedHandler = (PropertyChangedEventHandler)System.Delegate.Combine(this.propertyChangedHandler, value); }
+            remove { this.propertyChangedHandler = (PropertyChangedEventHandler)System.Delegate.Remove(this.propertyChangedHandler, value); }
         }
 
         private void OnPropertyChanged(string propertyName)
         {
-            if (this.PropertyChangedEventHandler != null)
-                this.PropertyChangedEventHandler(this, new PropertyChangedEventArgs(propertyName));
+            if (this.propertyChangedHandler != null)
+                this.propertyChangedHandler(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
     }
