@@ -236,19 +236,19 @@ namespace Welnotec.Components
             }
             set
             {
-                List<string> stringList1 = new List<string>((IEnumerable<string>)(this.requiredOnOutputs ?? new string[0]));
-                List<string> stringList2 = new List<string>((IEnumerable<string>)(this.optionalOnOutputs ?? new string[0]));
+                List<string> required = new List<string>((IEnumerable<string>)(this.requiredOnOutputs ?? new string[0]));
+                List<string> optional = new List<string>((IEnumerable<string>)(this.optionalOnOutputs ?? new string[0]));
                 foreach (string str in value ?? new string[0])
                 {
-                    if (stringList1.Contains(str))
-                        stringList1.Remove(str);
-                    if (stringList2.Contains(str))
-                        stringList2.Remove(str);
+                    if (required.Contains(str))
+                        required.Remove(str);
+                    if (optional.Contains(str))
+                        optional.Remove(str);
                 }
-                if ((this.requiredOnOutputs ?? new string[0]).Length != stringList1.Count)
-                    this.RequiredOnOutputs = stringList1.ToArray();
-                if ((this.optionalOnOutputs ?? new string[0]).Length != stringList2.Count)
-                    this.OptionalOnOutputs = stringList2.ToArray();
+                if ((this.requiredOnOutputs ?? new string[0]).Length != required.Count)
+                    this.RequiredOnOutputs = required.ToArray();
+                if ((this.optionalOnOutputs ?? new string[0]).Length != optional.Count)
+                    this.OptionalOnOutputs = optional.ToArray();
                 this.OnPropertyChanged("NotUsedOnOutputs");
                 this.OnPropertyChanged("OutcomeScenarios");
             }

@@ -172,20 +172,20 @@ namespace Welnotec.Components.CMS
                                 }
 
                                 // The description (Number 1) is added as the last tab.
-                                CmsContentEditorTextArea a2 = areas.Where((ca) => (ca.IsHtml && ca.Number == 1))
+                                CmsContentEditorTextArea descriptionArea = areas.Where((ca) => (ca.IsHtml && ca.Number == 1))
                                     .FirstOrDefault();
-                                if (a2 != null)
+                                if (descriptionArea != null)
                                 {
-                                    TabItem tbi = new TabItem { Header = a2.Label };
+                                    TabItem tbi = new TabItem { Header = descriptionArea.Label };
 
                                     tc.Items.Add(tbi);
 
-                                    CMSEditArea editControl = new CMSEditArea() { DataContext = a2, Number = a2.Number };
+                                    CMSEditArea editControl = new CMSEditArea() { DataContext = descriptionArea, Number = descriptionArea.Number };
                                     tbi.Content = editControl;
                                     this.editAreas.Add(editControl);
 
-                                    if (!string.IsNullOrEmpty(a2.Value))
-                                        editControl.htmlEditor.XmlText = a2.Value;
+                                    if (!string.IsNullOrEmpty(descriptionArea.Value))
+                                        editControl.htmlEditor.XmlText = descriptionArea.Value;
                                 }
                             }
                             else
