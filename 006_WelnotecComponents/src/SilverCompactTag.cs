@@ -551,13 +551,13 @@ namespace Welnotec.Components
             // True means the stored path count still matches the form's scenario count. The stored
             // paths are replaced, and a change is raised, only when the counts differ. A rename
             // that keeps the count the same is not detected.
-            bool pathsCountWasZero = true;
+            bool same = true;
             if (this.Paths.Length != parentForm.OutboundScenarioNames.Length)
             {
-                pathsCountWasZero = false;
+                same = false;
                 this.paths = parentForm.OutboundScenarioNames;
             }
-            if (this.outcomePaths.Length >= 0 && !pathsCountWasZero)
+            if (this.outcomePaths.Length >= 0 && !same)
             {
                 this.OnPropertyChanged("OutcomePaths");
             }

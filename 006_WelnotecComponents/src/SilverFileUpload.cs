@@ -542,16 +542,16 @@ namespace Welnotec.Components
             if (silverForm == null)
                 return;
             outcomePaths = silverForm.OutboundScenarioNames;
-            bool flag = true;
+            bool same = true;
             // The cached paths are refreshed, and a change is raised, only when the number of
             // outbound scenarios differs. A rename that keeps the same count does not raise
             // OutcomePaths.
             if (Paths.Length != silverForm.OutboundScenarioNames.Length)
             {
-                flag = false;
+                same = false;
                 paths = silverForm.OutboundScenarioNames;
             }
-            if (outcomePaths.Length >= 0 && !flag)
+            if (outcomePaths.Length >= 0 && !same)
                 this.OnPropertyChanged("OutcomePaths");
         }
 

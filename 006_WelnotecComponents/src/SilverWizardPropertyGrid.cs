@@ -429,17 +429,17 @@ namespace Welnotec.Components
                 return;
 
             outcomePaths = form.OutboundScenarioNames;
-            bool changed = true;
-            // Despite its name, changed is false when the path count differs. In that case the
+            bool same = true;
+            // same is false when the path count differs. In that case the
             // cached paths are updated and OutcomePaths listeners are notified. Only a change in
             // count is detected, not renamed paths.
             if (Paths.Length != form.OutboundScenarioNames.Length)
             {
-                changed = false;
+                same = false;
                 paths = form.OutboundScenarioNames;
             }
 
-            if (outcomePaths.Length >= 0 && !changed)
+            if (outcomePaths.Length >= 0 && !same)
             {
                 OnPropertyChanged("OutcomePaths");
             }
