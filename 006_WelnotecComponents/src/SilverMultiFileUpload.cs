@@ -183,7 +183,7 @@ namespace Welnotec.Components
                     return;
                 this.requiredOnOutputs = value;
                 this.OnPropertyChanged("RequiredOnOutputs");
-                List<string> stringList = new List<string>((IEnumerable<string>)(this.optionalOnOutputs ?? new string[0]));
+                List<string> stringList = new List<string>(this.optionalOnOutputs ?? new string[0]);
                 foreach (string str in this.requiredOnOutputs ?? new string[0])
                 {
                     if (stringList.Contains(str))
@@ -210,7 +210,7 @@ namespace Welnotec.Components
                 this.optionalOnOutputs = value;
                 this.OnPropertyChanged("OptionalOnOutputs");
                 this.OnPropertyChanged("UseAdditionalOutputProperties");
-                List<string> stringList = new List<string>((IEnumerable<string>)(this.requiredOnOutputs ?? new string[0]));
+                List<string> stringList = new List<string>(this.requiredOnOutputs ?? new string[0]);
                 foreach (string str in this.optionalOnOutputs ?? new string[0])
                 {
                     if (stringList.Contains(str))
@@ -236,8 +236,8 @@ namespace Welnotec.Components
             }
             set
             {
-                List<string> required = new List<string>((IEnumerable<string>)(this.requiredOnOutputs ?? new string[0]));
-                List<string> optional = new List<string>((IEnumerable<string>)(this.optionalOnOutputs ?? new string[0]));
+                List<string> required = new List<string>(this.requiredOnOutputs ?? new string[0]);
+                List<string> optional = new List<string>(this.optionalOnOutputs ?? new string[0]);
                 foreach (string str in value ?? new string[0])
                 {
                     if (required.Contains(str))

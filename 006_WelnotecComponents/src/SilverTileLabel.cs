@@ -323,10 +323,10 @@ namespace Welnotec.Components
                 result = obj as TileReturn;
                 if (result.TileDetails is TileLabel)
                 {
-                    TileLabel tLabel = (TileLabel)result.TileDetails as TileLabel;
+                    TileLabel tLabel = (TileLabel)result.TileDetails;
 
                     TypedContent.Text = tLabel.Text;
-                    TypedContent.FontSize = (double)tLabel.FontSize;
+                    TypedContent.FontSize = tLabel.FontSize;
                     TypedContent.FontFamily = new FontFamily(tLabel.FontFamily);
                     TypedContent.Foreground = DesignerColorUtilities.ConvertToBrush(tLabel.FontColor);
                     switch (tLabel.VerticalAlign)
