@@ -318,13 +318,13 @@ namespace Welnotec.Components
 
             if (string.IsNullOrEmpty(DataName) && (!StaticListItems))
             {
-                issues.Add(new ValidationIssue((object)DataName, "List Items Data Name cannot be empty", (string)null, BreakLevel.Fatal, "DataName"));
+                issues.Add(new ValidationIssue(DataName, "List Items Data Name cannot be empty", null, BreakLevel.Fatal, "DataName"));
             }
 
             // Seldom triggers, because the getter falls back to a name built from DataName.
             if (string.IsNullOrEmpty(SelectedItemsDataName))
             {
-                issues.Add(new ValidationIssue((object)SelectedItemsDataName, "Selected Items Data Name cannot be empty", (string)null, BreakLevel.Fatal, "SelectedItemsDataName"));
+                issues.Add(new ValidationIssue(SelectedItemsDataName, "Selected Items Data Name cannot be empty", null, BreakLevel.Fatal, "SelectedItemsDataName"));
             }
 
             if (SetMaxSize)
@@ -333,12 +333,12 @@ namespace Welnotec.Components
                 // form.
                 if (double.IsNaN(RequestedMaxWidth) || RequestedMaxWidth < RequestedWidth)
                 {
-                    issues.Add(new ValidationIssue((object)RequestedMaxWidth, "Maximum Width should be greater than Width", (string)null, BreakLevel.Fatal, "RequestedMaxWidth"));
+                    issues.Add(new ValidationIssue(RequestedMaxWidth, "Maximum Width should be greater than Width", null, BreakLevel.Fatal, "RequestedMaxWidth"));
                 }
 
                 if (double.IsNaN(RequestedMaxHeight) || RequestedMaxHeight < RequestedHeight)
                 {
-                    issues.Add(new ValidationIssue((object)RequestedMaxHeight, "Maximum Height should be greater than Height", (string)null, BreakLevel.Fatal, "RequestedMaxHeight"));
+                    issues.Add(new ValidationIssue(RequestedMaxHeight, "Maximum Height should be greater than Height", null, BreakLevel.Fatal, "RequestedMaxHeight"));
                 }
             }
 
@@ -346,12 +346,12 @@ namespace Welnotec.Components
             {
                 if (double.IsNaN(RequestedMinWidth) || RequestedMinWidth > RequestedWidth)
                 {
-                    issues.Add(new ValidationIssue((object)RequestedMinWidth, "Maximum Width should be less than Width", (string)null, BreakLevel.Fatal, "RequestedMinWidth"));
+                    issues.Add(new ValidationIssue(RequestedMinWidth, "Maximum Width should be less than Width", null, BreakLevel.Fatal, "RequestedMinWidth"));
                 }
 
                 if (double.IsNaN(RequestedMinHeight) || RequestedMinHeight > RequestedHeight)
                 {
-                    issues.Add(new ValidationIssue((object)RequestedMinHeight, "Maximum Height should be less than Height", (string)null, BreakLevel.Fatal, "RequestedMinHeight"));
+                    issues.Add(new ValidationIssue(RequestedMinHeight, "Maximum Height should be less than Height", null, BreakLevel.Fatal, "RequestedMinHeight"));
                 }
             }
 
