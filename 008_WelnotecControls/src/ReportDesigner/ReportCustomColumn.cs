@@ -50,7 +50,7 @@ public class ReportCustomColumn : DataGridBoundColumn, ISilverDataGridColumn
 		});
 		
 		// A binding without a path leaves the field name null.
-		cell.SetValue(ReportColumn.FieldNameProperty, (object)this.Binding.Path?.Path);
+		cell.SetValue(ReportColumn.FieldNameProperty, this.Binding.Path?.Path);
 		
 		if (this.Binding.Path != null && this.Binding.Path.Path != null) {
 			// The cell is enabled only when the bound value converts to true, so a cell can be
