@@ -26,7 +26,7 @@ namespace Welnotec.Controls.ReportDesigner
 
             // A row with null Data is treated as having no fields. The first pair with a matching
             // name wins, compared by ordinal, case-sensitive string equality.
-            DataPair dp = (row.Data??new DataPair[0]).FirstOrDefault(dp2 => dp2.Name == fieldName);
+            DataPair dp = (row.Data??new DataPair[0]).FirstOrDefault(pair => pair.Name == fieldName);
 
             return dp == null ? null : dp.OutputValue;
         }

@@ -254,7 +254,7 @@ namespace Welnotec.Controls.ReportDesigner
             var element = sender as FrameworkElement;
             if (element == null) return;
 
-            var row = element.GetVisualAncestors().FirstOrDefault(element1 => element1 is DataGridRow) as DataGridRow;
+            var row = element.GetVisualAncestors().FirstOrDefault(ancestor => ancestor is DataGridRow) as DataGridRow;
             if (row == null) return;
             // Starts from RowMinHeight, with NaN treated as 0, so rows never shrink below the
             // designer minimum.

@@ -79,8 +79,8 @@ namespace Welnotec.Controls.ReportDesigner
             foreach (var prop in item.GetType().GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty))
             {
                 string name = prop.Name;
-                object data2 = prop.GetValue(item, null);
-                data.Add(new DataPair { Name = name, OutputValue = data2 });
+                object value = prop.GetValue(item, null);
+                data.Add(new DataPair { Name = name, OutputValue = value });
             }
 
             return new ReportRow { Data = data.ToArray(), EntityActions = item.EntityActions, PreviewText = item.PreviewText, SelectionParameters = item.SelectionParameters, RowId = item.RowId };
@@ -297,13 +297,13 @@ namespace Welnotec.Controls.ReportDesigner
                 }
             }
 
-            var prop2 = objectType.GetProperty("Brushes");
-            if (prop2 != null)
+            var brushesProperty = objectType.GetProperty("Brushes");
+            if (brushesProperty != null)
             {
                 // All four row brushes are rewritten on every call. Any colour the row leaves
                 // unset goes back to the ReportRowItem default, so an updated row keeps no colours
                 // from its earlier data.
-                ReportElementBrushes designerBrush = (ReportElementBrushes)prop2.GetValue(item, null);
+                ReportElementBrushes designerBrush = (ReportElementBrushes)brushesProperty.GetValue(item, null);
                 var defaultBrush = ReportRowItem.ElementDefaultBrushes;
 
                 if (row.RowColors != null && row.RowColors.Foreground != null)
@@ -334,19 +334,19 @@ namespace Welnotec.Controls.ReportDesigner
                 else
                     designerBrush.SelectedBackground = defaultBrush.SelectedBackground;
 
-                prop2.SetValue(item, designerBrush, new object[] { });
+                brushesProperty.SetValue(item, designerBrush, new object[] { });
             }
 
-            var prop3 = objectType.GetProperty("SelectionParameters");
-            if (prop3 != null)
+            var selectionParameters = objectType.GetProperty("SelectionParameters");
+            if (selectionParameters != null)
             {
-                prop3.SetValue(item, row.SelectionParameters, new object[] { });
+                selectionParameters.SetValue(item, row.SelectionParameters, new object[] { });
             }
 
-            var prop4 = objectType.GetProperty("RowId");
-            if (prop4 != null)
+            var rowId = objectType.GetProperty("RowId");
+            if (rowId != null)
             {
-                prop4.SetValue(item, row.RowId, new object[] { });
+                rowId.SetValue(item, row.RowId, new object[] { });
             }
         }
 

@@ -299,10 +299,10 @@ namespace Welnotec.Controls.General.Browser
 			foreach (ReportRow item in items)
 			{
 				// Rows are matched only by Id, the first DataPair.
-				int num = ArrayUtilities.IndexOf(gridDataSource, item, ReportRowsAreSame, out var _);
-				if (num > -1)
+				int index = ArrayUtilities.IndexOf(gridDataSource, item, ReportRowsAreSame, out var _);
+				if (index > -1)
 				{
-					gridDataSource[num] = item;
+					gridDataSource[index] = item;
 				}
 			}
 		}
@@ -345,33 +345,33 @@ namespace Welnotec.Controls.General.Browser
 				throw new ArgumentOutOfRangeException("b");
 			}
 
-			bool flag = false;
+			bool changed = false;
 			// The loop stops at the first pair that differs in name or value; values are compared
 			// with Equals, and two nulls count as equal.
 			for (int i = 0; i < a.Data.Length; i++)
 			{
 				if (a.Data[i].Name != b.Data[i].Name)
 				{
-					flag = true;
+					changed = true;
 				}
 				else if (a.Data[i].OutputValue != null)
 				{
 					object outputValue = a.Data[i].OutputValue;
 					object outputValue2 = b.Data[i].OutputValue;
-					flag = !outputValue.Equals(outputValue2);
+					changed = !outputValue.Equals(outputValue2);
 				}
 				else
 				{
-					flag = b.Data[i].OutputValue != null;
+					changed = b.Data[i].OutputValue != null;
 				}
 
-				if (flag)
+				if (changed)
 				{
 					break;
 				}
 			}
 
-			return flag;
+			return changed;
 		}
 	}
 }
