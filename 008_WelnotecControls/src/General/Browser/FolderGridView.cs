@@ -356,9 +356,7 @@ namespace Welnotec.Controls.General.Browser
 				}
 				else if (a.Data[i].OutputValue != null)
 				{
-					object outputValue = a.Data[i].OutputValue;
-					object outputValue2 = b.Data[i].OutputValue;
-					changed = !outputValue.Equals(outputValue2);
+					changed = !a.Data[i].OutputValue.Equals(b.Data[i].OutputValue);
 				}
 				else
 				{

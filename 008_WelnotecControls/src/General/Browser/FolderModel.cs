@@ -510,8 +510,7 @@ namespace Welnotec.Controls.General.Browser
             }
             else
             {
-                var folders2 = SilverServices.CommonActionService.GetRootFoldersForTree(user);
-                folders.AddRange(folders2);
+                folders.AddRange(SilverServices.CommonActionService.GetRootFoldersForTree(user));
             }
 
             return folders.ToArray();
