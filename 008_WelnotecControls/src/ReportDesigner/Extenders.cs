@@ -61,8 +61,7 @@ namespace Welnotec.Controls.ReportDesigner
         public static object GetValue(this object data, string fieldName)
         {
             PropertyInfo pi;
-            object ret  = GetValue(data, fieldName, out pi);
-            return ret;
+            return GetValue(data, fieldName, out pi);
         }
 
         /// <summary>

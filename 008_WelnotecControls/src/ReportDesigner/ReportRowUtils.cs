@@ -51,8 +51,7 @@ namespace Welnotec.Controls.ReportDesigner
                 return null;
 
             Type objectType = typeBuilderRepository.GetType(columns );
-            IEnumerable generatedSource = GenerateSource(objectType, rows, inlineEdit);
-            return generatedSource;
+            return GenerateSource(objectType, rows, inlineEdit);
         }
 
         /// <summary>
