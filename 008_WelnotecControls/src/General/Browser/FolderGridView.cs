@@ -79,7 +79,7 @@ namespace Welnotec.Controls.General.Browser
 			InitializeComponent();
 			gridDataSource = new ObservableCollection<ReportRow>();
 			grid.ColumnsFillEntireWidth = true;
-			((FrameworkElement)grid).Loaded += delegate
+			grid.Loaded += delegate
 			{
 				grid.PreviewHeight = 150.0;
 			};
@@ -215,25 +215,25 @@ namespace Welnotec.Controls.General.Browser
 			folderActions.Visibility = Visibility.Collapsed;
 			// Old action menus are removed so repeated refreshes do not stack menus.
 			folderActions.Children.Clear();
-			((Control)folderActions).ApplyTemplate();
+			folderActions.ApplyTemplate();
 			string parentFolderId = null;
 			if (folderViewData.Parents.Length > 0)
 			{
 				// Only the first parent is used; a null entry there gives an empty string rather
 				// than null.
-				parentFolderId = ((folderViewData.Parents[0] != null) ? ((SubFolderData)folderViewData.Parents[0]).FolderId : string.Empty);
+				parentFolderId = ((folderViewData.Parents[0] != null) ? folderViewData.Parents[0].FolderId : string.Empty);
 			}
 
 			ContextMenuItem[] array = ContextMenuItemsBuilder.BuildActions(folderViewData.FolderActions, typeof(Folder).FullName, FolderId, parentFolderId, true, false, false);
 			if (array != null && array.Length != 0)
 			{
 				ContextMenuView contextMenuView = new ContextMenuView(array);
-				((FrameworkElement)contextMenuView).HorizontalAlignment = HorizontalAlignment.Right;
-				((FrameworkElement)contextMenuView).VerticalAlignment = VerticalAlignment.Top;
+				contextMenuView.HorizontalAlignment = HorizontalAlignment.Right;
+				contextMenuView.VerticalAlignment = VerticalAlignment.Top;
 				contextMenuView.HasTitle = false;
 				contextMenuView.MenuCorners = Corners.All;
 				contextMenuView.Highlighted = true;
-				((FrameworkElement)contextMenuView).Margin = new Thickness(1.0);
+				contextMenuView.Margin = new Thickness(1.0);
 				contextMenuView.HasIcons = false;
 				contextMenuView.AutoCloseMenu = true;
 				folderActions.Children.Add(contextMenuView);
