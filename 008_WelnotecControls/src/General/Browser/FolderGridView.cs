@@ -149,8 +149,7 @@ namespace Welnotec.Controls.General.Browser
 		{
 			// A snapshot is taken so the diff compares against a fixed list while gridDataSource
 			// is edited during the update.
-			ReportRow[] array = gridDataSource.ToArray();
-			IEnumerable<ReportRow> oldItems = array;
+			IEnumerable<ReportRow> oldItems = gridDataSource.ToArray();
 			IEnumerable<ReportRow> newItems = FolderGridHelper.GetRows(FolderId);
 			// The diff and its edits run on the UI thread because gridDataSource is bound to the
 			// grid.
