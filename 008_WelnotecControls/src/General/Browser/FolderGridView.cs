@@ -223,10 +223,10 @@ namespace Welnotec.Controls.General.Browser
 				parentFolderId = ((folderViewData.Parents[0] != null) ? folderViewData.Parents[0].FolderId : string.Empty);
 			}
 
-			ContextMenuItem[] array = ContextMenuItemsBuilder.BuildActions(folderViewData.FolderActions, typeof(Folder).FullName, FolderId, parentFolderId, true, false, false);
-			if (array != null && array.Length != 0)
+			ContextMenuItem[] menuItems = ContextMenuItemsBuilder.BuildActions(folderViewData.FolderActions, typeof(Folder).FullName, FolderId, parentFolderId, true, false, false);
+			if (menuItems != null && menuItems.Length != 0)
 			{
-				ContextMenuView contextMenuView = new ContextMenuView(array);
+				ContextMenuView contextMenuView = new ContextMenuView(menuItems);
 				contextMenuView.HorizontalAlignment = HorizontalAlignment.Right;
 				contextMenuView.VerticalAlignment = VerticalAlignment.Top;
 				contextMenuView.HasTitle = false;
@@ -273,22 +273,22 @@ namespace Welnotec.Controls.General.Browser
 			// Edits are applied in the order GetDifferences returns them; Add and Change use
 			// indexes into the new list and Remove uses indexes into the old one, so this relies
 			// on that order keeping the indexes valid.
-			Difference<ReportRow>[] array = ArrayUtilities.GetDifferences(oldItems, newItems, (ReportRow a, ReportRow b) => ReportRowsAreSame(a, b), (ReportRow a, ReportRow b) => ReportRowIsChanged(a, b)).ToArray();
-			foreach (Difference<ReportRow> differences in array)
+			Difference<ReportRow>[] differences = ArrayUtilities.GetDifferences(oldItems, newItems, (ReportRow a, ReportRow b) => ReportRowsAreSame(a, b), (ReportRow a, ReportRow b) => ReportRowIsChanged(a, b)).ToArray();
+			foreach (Difference<ReportRow> difference in differences)
 			{
-				if (differences.Type == DifferenceType.Add)
+				if (difference.Type == DifferenceType.Add)
 				{
-					gridDataSource.Insert(differences.SecondIndex, differences.Second);
+					gridDataSource.Insert(difference.SecondIndex, difference.Second);
 				}
 
-				if (differences.Type == DifferenceType.Change)
+				if (difference.Type == DifferenceType.Change)
 				{
-					gridDataSource[differences.SecondIndex] = differences.Second;
+					gridDataSource[difference.SecondIndex] = difference.Second;
 				}
 
-				if (differences.Type == DifferenceType.Remove)
+				if (difference.Type == DifferenceType.Remove)
 				{
-					gridDataSource.RemoveAt(differences.FirstIndex);
+					gridDataSource.RemoveAt(difference.FirstIndex);
 				}
 			}
 		}
