@@ -63,7 +63,7 @@ namespace Welnotec.Controls.General.Browser
 		/// The DataPair order and count must stay the same as in BuildRowsForFolders, because the
 		/// grid view compares rows by index and throws when Data lengths differ.
 		/// </summary>
-		public static List<ReportRow> BuildRowsForEntities(IEnumerable<EntityHeaderData> entities) => entities.Cast<EntityHeaderData>().Select(data => new ReportRow
+		public static List<ReportRow> BuildRowsForEntities(IEnumerable<EntityHeaderData> entities) => entities.Select(data => new ReportRow
 		{
 			Data = new DataPair[]
 			{
@@ -120,7 +120,7 @@ namespace Welnotec.Controls.General.Browser
 		/// <summary>
 		/// Folder rows reuse the entity field names so both kinds fit the same Columns definition.
 		/// </summary>
-		public static List<ReportRow> BuildRowsForFolders(IEnumerable<FolderForTree> folders) => folders.Cast<FolderForTree>().Select(data => new ReportRow
+		public static List<ReportRow> BuildRowsForFolders(IEnumerable<FolderForTree> folders) => folders.Select(data => new ReportRow
 		{
 			Data = new DataPair[]
 			{
