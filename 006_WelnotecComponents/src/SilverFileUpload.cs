@@ -443,7 +443,7 @@ namespace Welnotec.Components
         {
             // A newly picked file is sent on the next submit, not the one cached from before.
             this.AsyncDataDictionary = null;
-            SilverFormEvents.RaiseSilverFormEvents((ISilverFormComponent)this, SilverFormEvents.ValueChanged);
+            SilverFormEvents.RaiseSilverFormEvents(this, SilverFormEvents.ValueChanged);
 
         }
         #endregion
