@@ -119,8 +119,7 @@ namespace Welnotec.Components
                     // Holds the rows to return.
                     List<object> rowsToReturn = new List<object>();
 
-                    object tempObj = this.TypedContent.SelectedItems[0].GetValue<object>("RowValue");
-                    Type type = tempObj.GetType();
+                    Type type = this.TypedContent.SelectedItems[0].GetValue<object>("RowValue").GetType();
                     var localDMAs =  type.GetDataMemberAccessorsForClass();
                     foreach (ReportRowItem row in this.TypedContent.CollectionView)
                     {

@@ -295,8 +295,7 @@ namespace Welnotec.Components
                         // This is a direct cast, so a non-string ID value throws
                         // InvalidCastException. The type value, by contrast, is converted with
                         // ToString.
-                        string entityId = (string)(entityIdObj);
-                        EntityID = entityId;
+                        EntityID = (string)entityIdObj;
                     }
                 }
             }

@@ -740,8 +740,7 @@ namespace Welnotec.Components
                     {
                         // In this mode the value must be a FileData; any other type throws an
                         // InvalidCastException here.
-                        var file = (FileData)fileObject;
-                        this.fileContent = file;
+                        this.fileContent = (FileData)fileObject;
                     }
                 }
             }

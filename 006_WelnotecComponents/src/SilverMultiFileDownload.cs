@@ -784,8 +784,7 @@ namespace Welnotec.Components
                     }
                     else
                     {
-                        var files = (FileData[])val;
-                        fileDatas = files;
+                        fileDatas = (FileData[])val;
                     }
                     InitializeView();
                 }
