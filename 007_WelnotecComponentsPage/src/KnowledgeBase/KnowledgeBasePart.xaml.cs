@@ -82,48 +82,48 @@ namespace Welnotec.Components.Page.KnowledgeBase
                     EntityHeaderData data = (EntityHeaderData)lstPopularArticles.SelectedValue;
                     // A popular entry only has header data, so a KnowledgeBaseResult is built from
                     // it for the content view to use.
-                    KnowledgeBaseResult item1 = new KnowledgeBaseResult();
-                    item1.EntityName = data.EntityName;
-                    item1.Description = data.EntityDescription;
-                    item1.ID = data.Id;
-                    item1.ModifiedDate = data.ModifiedDate;
-                    string str1 = data.ShortTypeName;
+                    KnowledgeBaseResult selectedResult = new KnowledgeBaseResult();
+                    selectedResult.EntityName = data.EntityName;
+                    selectedResult.Description = data.EntityDescription;
+                    selectedResult.ID = data.Id;
+                    selectedResult.ModifiedDate = data.ModifiedDate;
+                    string shortTypeName = data.ShortTypeName;
 
-                    if (str1 != null)
+                    if (shortTypeName != null)
                     {
                         // This maps the short type name to both EntityType and the matching Is*
                         // flag, because the filters read the flags. An unlisted name leaves both
                         // at their defaults.
-                        switch (str1)
+                        switch (shortTypeName)
                         {
                             case "Document":
-                                item1.EntityType = KnowledgeBaseType.Document;
-                                item1.IsDocument = true;
+                                selectedResult.EntityType = KnowledgeBaseType.Document;
+                                selectedResult.IsDocument = true;
                                 break;
                             case "Alert":
-                                item1.EntityType = KnowledgeBaseType.Alert;
-                                item1.IsAlert = true;
+                                selectedResult.EntityType = KnowledgeBaseType.Alert;
+                                selectedResult.IsAlert = true;
                                 break;
                             case "Article":
-                                item1.EntityType = KnowledgeBaseType.Article;
-                                item1.IsArticle = true;
+                                selectedResult.EntityType = KnowledgeBaseType.Article;
+                                selectedResult.IsArticle = true;
                                 break;
                             case "ExternalLink":
-                                item1.EntityType = KnowledgeBaseType.Link;
-                                item1.IsExternalLink = true;
+                                selectedResult.EntityType = KnowledgeBaseType.Link;
+                                selectedResult.IsExternalLink = true;
                                 break;
                             case "InternalLink":
-                                item1.EntityType = KnowledgeBaseType.InternalLink;
-                                item1.IsInternalLink = true;
+                                selectedResult.EntityType = KnowledgeBaseType.InternalLink;
+                                selectedResult.IsInternalLink = true;
                                 break;
                             case "FAQ":
-                                item1.EntityType = KnowledgeBaseType.FAQ;
-                                item1.IsFAQ = true;
+                                selectedResult.EntityType = KnowledgeBaseType.FAQ;
+                                selectedResult.IsFAQ = true;
                                 break;
                         }
                     }
 
-                    kbContentView.Result = item1;
+                    kbContentView.Result = selectedResult;
                     // Only the newest window is kept in this field, and CloseWindow acts on that one
                     // alone; the view's close event closes its own window.
                     this.window = new SilverWindow((FrameworkElement)kbContentView);
