@@ -135,10 +135,10 @@ namespace Welnotec.Components.Page.Charts
             else
                 filters.Add(new HasSubtotalsOrGroupingsFilter());
 
-            IntersectFilter filter2 = new IntersectFilter() { FilterList = filters.ToArray() };
+            IntersectFilter intersectFilter = new IntersectFilter() { FilterList = filters.ToArray() };
 
             // Search data source elements that meet filter criteria.
-            ElementRegistration[] results = SilverServices.ConfigSerivce.SearchConfigurationsByQuery(SilverServices.Context, filter2);
+            ElementRegistration[] results = SilverServices.ConfigSerivce.SearchConfigurationsByQuery(SilverServices.Context, intersectFilter);
 
             // A null result or null entries produce an empty array rather than failing.
             return (from r in (results ?? new ElementRegistration[0])

@@ -205,7 +205,7 @@ namespace Welnotec.Components.Page.Notifications
             
         }
 
-        private void LoadNotifications(FolderChangedMessage obj)
+        private void LoadNotifications(FolderChangedMessage message)
         {
             FolderViewData data = LocalServicesHelper.CachingService.GetFolderViewData(Context.FolderId);
 

@@ -243,7 +243,7 @@ namespace Welnotec.Components.Page.ServiceCatalog
 		/// <summary>
 		/// Clicking a menu item closes the enclosing action layer, if there is one.
 		/// </summary>
-		private void menu_MenuItemClicked(ContextMenuView arg1, ContextMenuItem arg2)
+		private void menu_MenuItemClicked(ContextMenuView menu, ContextMenuItem item)
 		{
 			//after clicking on action item destroy it's container i.e. layer
 			CloseLayer();
