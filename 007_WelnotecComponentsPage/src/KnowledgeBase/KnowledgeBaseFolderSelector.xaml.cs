@@ -27,7 +27,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
         public KnowledgeBaseFolderSelector()
         {
             InitializeComponent();
-            ((Application)SilverApplication.Current).RootVisual.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnLBMouseClick), true);
+            SilverApplication.Current.RootVisual.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnLBMouseClick), true);
             tree.SelectedNodeChanged += new SilverTreeNodeEventHandler(tree_SelectedNodeChanged);
         }
 

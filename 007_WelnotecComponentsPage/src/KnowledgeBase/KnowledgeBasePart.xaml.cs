@@ -126,7 +126,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                     kbContentView.Result = selectedResult;
                     // Only the newest window is kept in this field, and CloseWindow acts on that one
                     // alone; the view's close event closes its own window.
-                    this.window = new SilverWindow((FrameworkElement)kbContentView);
+                    this.window = new SilverWindow(kbContentView);
                     SilverWindow openedWindow = this.window;
                     kbContentView.CloseViewWindow += (s, a) => openedWindow.Close();
                     this.window.Title = data.ShortTypeName;
@@ -313,7 +313,7 @@ namespace Welnotec.Components.Page.KnowledgeBase
                                 break;
                         }
 
-                        this.window = new SilverWindow((FrameworkElement)kbContentView);
+                        this.window = new SilverWindow(kbContentView);
                         SilverWindow openedWindow = this.window;
                         kbContentView.CloseViewWindow += (s, a) => openedWindow.Close();
                         this.window.Title = viewTitle;

@@ -63,7 +63,7 @@ namespace Welnotec.Components.Page.DesignerFolder.Actions
                 if (image != null && image.Length > 0)
                 {
                     //dispatch back to UI Thread
-                    SilverDispatcher.Send<ExtendedImage>((x) => this.preview.Source = ((ImageBase)x).ToBitmap()
+                    SilverDispatcher.Send<ExtendedImage>((x) => this.preview.Source = x.ToBitmap()
                             , BuildPreviewImageObject(image));
                 }
             }
