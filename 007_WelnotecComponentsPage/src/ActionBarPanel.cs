@@ -109,8 +109,7 @@ namespace Welnotec.Components.Page
 
             // Height is that of the tallest visible button, whether shown or hidden.
             double height =  visiblesAndSorteds.Length == 0 ? availableSize.Height : visiblesAndSorteds.Max(ui => ui.DesiredSize.Height);
-            Size measureSize = new Size(totalWidth, height);
-            return measureSize;
+            return new Size(totalWidth, height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)

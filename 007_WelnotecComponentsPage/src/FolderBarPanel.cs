@@ -130,8 +130,7 @@ namespace Welnotec.Components.Page
             {
                 Rect = new Rect(0, 0, DesiredSize.Width, DesiredSize.Height)
             };
-            Size size = DesiredSize;
-            return size;
+            return DesiredSize;
         }
     }
 }

@@ -804,20 +804,17 @@ namespace Welnotec.Components.Page.Matrix
         /// </summary>
         private string CreateAndEditMatrixDefinition(AbstractDimension dimension, string field, bool isRow)
         {
-            var definition = SilverServices.ReportViewService.CreateAndEditMatrixDimension(SilverServices.Context, ReportViewContext.ContextId, dimension.GetType().FullName, field, isRow);
-            return definition;
+            return SilverServices.ReportViewService.CreateAndEditMatrixDimension(SilverServices.Context, ReportViewContext.ContextId, dimension.GetType().FullName, field, isRow);
         }
 
         private ReportFieldInfo[] LoadReportFields()
         {
-            var reportFields = SilverServices.ReportViewService.GetFields(SilverServices.Context, ReportViewContext.ContextId);
-            return reportFields;
+            return SilverServices.ReportViewService.GetFields(SilverServices.Context, ReportViewContext.ContextId);
         }
 
         private AbstractDimension[] LoadAvailableDimensions(string fullTypeName)
         {
-            var dimensions = SilverServices.ReportViewService.GetDimensionsForType(SilverServices.Context, fullTypeName);
-            return dimensions;
+            return SilverServices.ReportViewService.GetDimensionsForType(SilverServices.Context, fullTypeName);
         }
 
         #region WIZARDS
