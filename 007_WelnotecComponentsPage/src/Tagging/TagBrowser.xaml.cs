@@ -169,12 +169,10 @@ namespace Welnotec.Components.Page.Tagging
                     // one.
                     foreach (var name in hs.Select(h => h.ShortTypeName).Distinct())
                     {
-                        // The filter lambda uses this local copy of the loop value.
-                        string name1 = name;
                         var group = new TagGroupModel
                             {
                                 TypeName = name,
-                                TaggedObjects = hs.Where(h => h.ShortTypeName == name1).ToList()
+                                TaggedObjects = hs.Where(h => h.ShortTypeName == name).ToList()
                             };
                         tag.TypeGroups.Add(group);
                     }
