@@ -129,7 +129,7 @@ namespace Welnotec.Components.Page.Chat
             DateTime fromTime = DateTime.Today.Subtract(TimeSpan.FromDays(days));
             Action getMessages = () =>
             {
-                if (days != 0)
+                if (days != fromBeginning)
                 {
                     messages = SilverServices.ChatService.GetMessageHistory(SilverServices.Context, this.ChatId, fromTime, toTime);
                 }
