@@ -69,8 +69,7 @@ namespace Welnotec.Components.Page
             // base only.
             if (e.PropertyName == "LabelAlignment")
             {
-                LabelAlignment labelAlignment = this.LabelAlignment;
-                switch (labelAlignment)
+                switch (this.LabelAlignment)
                 {
                     case Welnotec.Components.LabelAlignment.Left:
                         this.link.HorizontalAlignment = HorizontalAlignment.Left;
@@ -85,8 +84,7 @@ namespace Welnotec.Components.Page
             }
             else if (e.PropertyName == "LabelVerticalAlignment")
             {
-                LabelVerticalAlignment labelVerticalAlignment = this.LabelVerticalAlignment;
-                switch (labelVerticalAlignment)
+                switch (this.LabelVerticalAlignment)
                 {
                     case Welnotec.Components.LabelVerticalAlignment.Top:
                         this.link.VerticalAlignment = VerticalAlignment.Top;
