@@ -86,18 +86,18 @@ namespace Welnotec.Designers.Flows.Executioner
             bool stretchedY = false;
             if (parameters.ContainsKey("SizeY"))
             {
-                double num2;
-                string str2 = parameters["SizeY"];
-                if (double.TryParse(str2.Replace("%", string.Empty), out num2))
+                double parsedHeight;
+                string heightText = parameters["SizeY"];
+                if (double.TryParse(heightText.Replace("%", string.Empty), out parsedHeight))
                 {
-                    if (str2.Contains("%"))
+                    if (heightText.Contains("%"))
                     {
-                        configuredHeight = new GridLength(num2 / 100d, GridUnitType.Star);
+                        configuredHeight = new GridLength(parsedHeight / 100d, GridUnitType.Star);
                         stretchedY = (configuredHeight == new GridLength(1d, GridUnitType.Star));
                     }
                     else
                     {
-                        configuredHeight = new GridLength(num2, GridUnitType.Pixel);
+                        configuredHeight = new GridLength(parsedHeight, GridUnitType.Pixel);
                     }
                     formPositionSet = true;
                 }
@@ -207,7 +207,7 @@ namespace Welnotec.Designers.Flows.Executioner
         /// </summary>
         private void UpdateWindowSize()
         {
-            bool flag = false;
+            bool sizeSet = false;
             if (isMaximized)
             {
                 if (configuredWidth.GridUnitType == GridUnitType.Pixel)
@@ -228,7 +228,7 @@ namespace Welnotec.Designers.Flows.Executioner
                 {
                     this.formHost.Height = this.LayoutRoot.ActualHeight;
                 }
-                flag = true;
+                sizeSet = true;
             }
             else if (this.controller.CurrentFormInstruction.OwnWindowSetSizeOnlyIfNotSpecified &&
                 (configuredHeight != new GridLength(1d, GridUnitType.Star) || configuredWidth != new GridLength(1d, GridUnitType.Star)))
@@ -260,12 +260,12 @@ namespace Welnotec.Designers.Flows.Executioner
                         {
                             this.formHost.Width = this.size.Width;
                         }
-                        flag = true;
+                        sizeSet = true;
                     }
                     else if (this.formHost.Width < this.LayoutRoot.ActualWidth)
                     {
                         this.formHost.Width = this.size.Width;
-                        flag = true;
+                        sizeSet = true;
                     }
                 }
                 if (!double.IsInfinity(this.size.Height))
@@ -284,18 +284,18 @@ namespace Welnotec.Designers.Flows.Executioner
                         {
                             this.formHost.Height = this.size.Height;
                         }
-                        flag = true;
+                        sizeSet = true;
                     }
                     else if (this.formHost.Height < this.LayoutRoot.ActualHeight)
                     {
                         this.formHost.Height = this.size.Height;
-                        flag = true;
+                        sizeSet = true;
                     }
                 }
             }
             // Tracks whether this pass set any size; it replaces, rather than adds to, the flag
             // from the constructor parameters.
-            this.formPositionSet = flag;
+            this.formPositionSet = sizeSet;
         }
 
         #endregion
