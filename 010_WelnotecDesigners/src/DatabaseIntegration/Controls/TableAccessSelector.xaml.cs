@@ -143,7 +143,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
 
             // Only an OK result reaches AddNewAccess; a cancelled dialog leaves the list
             // unchanged.
-            dialog.Closed += new EventHandler((param0, param1) =>
+            dialog.Closed += new EventHandler((closedSender, closedArgs) =>
             {
                 if(dialog.DialogResult == true)
                 {
@@ -166,7 +166,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
 
             // The edit applies to the item selected when the dialog opened, even if the selection
             // changes while it is open.
-            dialog.Closed += new EventHandler((param0, param1) =>
+            dialog.Closed += new EventHandler((closedSender, closedArgs) =>
             {
                 if (dialog.DialogResult == true)
                 {
