@@ -135,7 +135,7 @@ namespace Welnotec.Designers.Common
 			catch (Exception ex)
 			{
 				if (this.InitializeError != null)
-					SilverDispatcher.Send(ex2 => this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(ex2)), ex);
+					SilverDispatcher.Send(error => this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(error)), ex);
 			}
 		}
 	}

@@ -131,7 +131,7 @@ namespace Welnotec.Designers.Forms.QuickAdd
 			catch (Exception ex)
 			{
 				if (this.InitializeError != null)
-					SilverDispatcher.Send(ex2 => this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(ex2)), ex);
+					SilverDispatcher.Send(error => this.InitializeError(this, new SilverTreeAsyncModelErrorArgs(error)), ex);
 			}
 		}
 
