@@ -90,7 +90,7 @@ namespace Welnotec.Designers.Common.Mapping
                 throw new InvalidOperationException("You can't call this method on an UI thread.");
             }
             var svc = new FlowEditServiceClient();
-            return svc.GetInputMappingContextForStep(SilverServices.Context, this.SessionId, stepId, null); // BP10-1863
+            return svc.GetInputMappingContextForStep(SilverServices.Context, this.SessionId, stepId, null);
         }
 
         public bool HasOutputMappings
