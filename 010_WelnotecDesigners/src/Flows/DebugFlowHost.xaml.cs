@@ -676,7 +676,7 @@ namespace Welnotec.Designers.Flows
             // get top level flow tracking id (to which this event corresponds)
             string topFlowTrackingId = GetTopFlowTrackingId(instruction.FlowTrackingId);
 
-            FlowDebugSession session = sessions.FirstOrDefault(session1 => session1.FlowTrackingId == topFlowTrackingId);
+            FlowDebugSession session = sessions.FirstOrDefault(candidate => candidate.FlowTrackingId == topFlowTrackingId);
             if (session == null)
             {
                 log.LogError(null, "no session for the running flow '"+topFlowTrackingId+"'");

@@ -1187,10 +1187,10 @@ namespace Welnotec.Designers.Flows
 			var possibleXAlignment = new List<Tuple<double, Point, Point>>();
 			var possibleYAlignment = new List<Tuple<double, Point, Point>>();
 
-			var links2 = this.GetLinksForComponent(comp.FlowStepId, FlowComponentLinkDirection.All);
+			var connectedLinks = this.GetLinksForComponent(comp.FlowStepId, FlowComponentLinkDirection.All);
 			var compRect = new GlobalRectangle(comp).GetRect(presenter);
 
-			foreach (var link in (links2 ?? new FlowComponentLink[] { }))
+			foreach (var link in (connectedLinks ?? new FlowComponentLink[] { }))
 			{
 				FlowComponent other = this.GetComponentById(link.ConnectionFromStepId == comp.FlowStepId ? link.ConnectionToStepId : link.ConnectionFromStepId);
 				// Links whose side stays fixed are skipped, because their waypoint follows the
