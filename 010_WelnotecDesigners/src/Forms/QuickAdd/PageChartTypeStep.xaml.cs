@@ -119,13 +119,13 @@ namespace Welnotec.Designers.Forms.QuickAdd
         {
             // IsChecked is a nullable bool; GetValueOrDefault already treats null as unchecked, so
             // the HasValue test adds nothing.
-            var button1 = this.LayoutRoot.Children.OfType<RadioButton>().FirstOrDefault(r => r.GroupName == this.radioGroup && r.IsChecked.GetValueOrDefault() && r.IsChecked.HasValue);
-            if (button1 == null || !(button1.Tag is Type))
+            var checkedButton = this.LayoutRoot.Children.OfType<RadioButton>().FirstOrDefault(r => r.GroupName == this.radioGroup && r.IsChecked.GetValueOrDefault() && r.IsChecked.HasValue);
+            if (checkedButton == null || !(checkedButton.Tag is Type))
             {
                 return;
             }
 
-            this.creationInfo.ChartType = (Type)button1.Tag;
+            this.creationInfo.ChartType = (Type)checkedButton.Tag;
 
             // The wrapper carries the pressed button and this step into the creation calls, which
             // report back through InvokeCompleted.
