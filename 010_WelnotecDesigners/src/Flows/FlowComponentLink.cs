@@ -721,7 +721,7 @@ namespace Welnotec.Designers.Flows
                 points.Clear();
 
             for (int x = 0; x < waypoints.Count; x++)
-                this.arrow.SetPoint(x, new Point((double)waypoints[x].X, (double)waypoints[x].Y));
+                this.arrow.SetPoint(x, new Point(waypoints[x].X, waypoints[x].Y));
 
             this.RefreshPoints();
         }

@@ -1134,12 +1134,12 @@ namespace Welnotec.Designers.Forms.Runtime
                     {
                         message = ((IDataMissingErrorMessageProvider)producer).GetDataValidationErrorMessage(dd);
                         if (String.IsNullOrEmpty(message) == false)
-                            result.Add(new ValidationIssue((ISilverFormDataProducer)producer, message, String.Empty));
+                            result.Add(new ValidationIssue(producer, message, String.Empty));
                     }
                     else
                     {
                         message = String.Format("'{0}' must be specified", (dd.Name ?? ""));
-                        result.Add(new ValidationIssue((ISilverFormDataProducer)producer, message, String.Empty));
+                        result.Add(new ValidationIssue(producer, message, String.Empty));
                     }
                 }
             }
