@@ -130,8 +130,7 @@ namespace Welnotec.Designers.Forms
         {
             get
             {
-                string name = (string)Component.ComponentName;
-                return name;
+                return Component.ComponentName;
             }
         }
 
