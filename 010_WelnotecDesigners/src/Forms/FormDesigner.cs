@@ -1038,8 +1038,7 @@ namespace Welnotec.Designers.Forms
                 }
 
                 // convert to results
-                var ret = allNames.Select(kvp => new OutcomeScenarioData(kvp.Key, kvp.Value.ToArray())).ToArray();
-                return ret;
+                return allNames.Select(kvp => new OutcomeScenarioData(kvp.Key, kvp.Value.ToArray())).ToArray();
             }
         }
 

@@ -11,8 +11,7 @@ namespace Welnotec.Designers.Flows.Executioner
 			// ToString.
 			if(targetType == typeof(string))
 			{
-				var rv = value is string ? (string)value : (value == null ? string.Empty : value.ToString());
-				return rv;
+				return value is string ? (string)value : (value == null ? string.Empty : value.ToString());
 			}
 
 			// Any non-string target type throws.
