@@ -393,8 +393,7 @@ namespace Welnotec.Designers.Forms
                     }
                     else if (component is UIElement)
                     {
-                        UIElement unk = (UIElement)component;
-                        if (location.IsInside(unk))
+                        if (location.IsInside((UIElement)component))
                             return component;
                     }
                 }

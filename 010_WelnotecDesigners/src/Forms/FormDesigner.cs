@@ -1020,8 +1020,7 @@ namespace Welnotec.Designers.Forms
 
                     if (c is IDataProducer)
                     {
-                        IDataProducer producer = (IDataProducer)c;
-                        scens = producer.OutcomeScenarios;
+                        scens = ((IDataProducer)c).OutcomeScenarios;
                     }
                     if (scens == null || scens.Length == 0)
                         continue;
@@ -1124,8 +1123,7 @@ namespace Welnotec.Designers.Forms
         {
             if (source is ComponentValidationWatcher)
             {
-                ComponentValidationWatcher watcher = (ComponentValidationWatcher)source;
-                this.designer.presenter.SetAdornedChild(watcher.Component);
+                this.designer.presenter.SetAdornedChild(((ComponentValidationWatcher)source).Component);
             }
         }
 

@@ -170,8 +170,7 @@ namespace Welnotec.Designers.Forms
             else if (parameters.ContainsKey("registrationId"))
             {
                 worker.ShowMessage("loading saved element...");
-                var id = (string)parameters["registrationId"];
-                FormId = id;
+                FormId = (string)parameters["registrationId"];
                 // A "registrationTimeStamp" parameter must be a boxed long, or this cast throws.
                 source = LocalServicesHelper.LocalPagesService.LoadPageFromCache(FormId, parameters.ContainsKey("registrationTimeStamp") ? (long?)parameters["registrationTimeStamp"] : null, worker);
             }

@@ -139,13 +139,11 @@ namespace Welnotec.Designers.Forms.QuickAdd
 			{
 				if (item is IFormQuickAddActionItem)
 				{
-					var tmpItem = (IFormQuickAddActionItem)item;
-					return new QuickAddTreeLeafActionNode(tmpItem);
+					return new QuickAddTreeLeafActionNode((IFormQuickAddActionItem)item);
 				}
 				else if (item is IFormQuickAddWizardItem)
 				{
-					var tmpItem = (IFormQuickAddWizardItem)item;
-					return new QuickAddTreeLeafWizardNode(tmpItem);
+					return new QuickAddTreeLeafWizardNode((IFormQuickAddWizardItem)item);
 				}
 				else
 				{

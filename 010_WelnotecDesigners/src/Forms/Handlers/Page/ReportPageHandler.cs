@@ -91,8 +91,7 @@ namespace Welnotec.Designers.Forms.Handlers.Page
                 part.SilverPartType = SilverPartType.PageContent;
                 if (part is Welnotec.Components.Page.ReportViewer.ReportViewerPart)
                 {
-                    var reportviewerPart = (Welnotec.Components.Page.ReportViewer.ReportViewerPart)part;
-                    reportviewerPart.HideSilverpartHeader = true;
+                    ((Welnotec.Components.Page.ReportViewer.ReportViewerPart)part).HideSilverpartHeader = true;
                 }
             }
 
