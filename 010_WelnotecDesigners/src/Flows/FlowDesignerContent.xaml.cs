@@ -250,8 +250,7 @@ namespace Welnotec.Designers.Flows
 		{
 			if (args.PropertyName == "ValidationIssues" && sender is FlowComponent)
 			{
-				var flowComponent = (FlowComponent)sender;
-				this.RefreshValidationAdorner(flowComponent);
+				this.RefreshValidationAdorner((FlowComponent)sender);
 			}
 
 			this.OnContentUpdated();
