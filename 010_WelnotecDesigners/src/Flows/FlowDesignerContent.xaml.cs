@@ -362,7 +362,7 @@ namespace Welnotec.Designers.Flows
 			{
 				this.snapLineA = new Path()
 				{
-					Stroke = new SolidColorBrush(Color.FromArgb(255, (byte)100, (byte)150, (byte)255)),
+					Stroke = new SolidColorBrush(Color.FromArgb(255, 100, 150, 255)),
 					StrokeThickness = 1.0d,
 					HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
 					VerticalAlignment = System.Windows.VerticalAlignment.Stretch
@@ -373,7 +373,7 @@ namespace Welnotec.Designers.Flows
 			{
 				this.snapLineB = new Path()
 				{
-					Stroke = new SolidColorBrush(Color.FromArgb(255, (byte)100, (byte)150, (byte)255)),
+					Stroke = new SolidColorBrush(Color.FromArgb(255, 100, 150, 255)),
 					StrokeThickness = 1.0d,
 					HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
 					VerticalAlignment = System.Windows.VerticalAlignment.Stretch
@@ -384,7 +384,7 @@ namespace Welnotec.Designers.Flows
 			{
 				this.snapLineC = new Path()
 				{
-					Stroke = new SolidColorBrush(Color.FromArgb(255, (byte)100, (byte)150, (byte)255)),
+					Stroke = new SolidColorBrush(Color.FromArgb(255, 100, 150, 255)),
 					StrokeThickness = 1.0d,
 					HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
 					VerticalAlignment = System.Windows.VerticalAlignment.Stretch
@@ -395,7 +395,7 @@ namespace Welnotec.Designers.Flows
 			{
 				this.snapLineD = new Path()
 				{
-					Stroke = new SolidColorBrush(Color.FromArgb(255, (byte)100, (byte)150, (byte)255)),
+					Stroke = new SolidColorBrush(Color.FromArgb(255, 100, 150, 255)),
 					StrokeThickness = 1.0d,
 					HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
 					VerticalAlignment = System.Windows.VerticalAlignment.Stretch
