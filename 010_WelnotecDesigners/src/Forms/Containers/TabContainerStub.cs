@@ -45,9 +45,7 @@ namespace Welnotec.Designers.Forms.Containers
 		protected override string[] GetValues(object target, MemberInformation member)
 		{
 			var ctr = target as SilverTabContainer;
-			// The object cast forces a reference comparison, so any == overload on
-			// SilverTabContainer is skipped.
-			if((object)ctr == null) return new string[0];
+			if(ctr == null) return new string[0];
 
 			return ctr.Pages
 				.Select(getHeader)
