@@ -67,8 +67,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
             System.Globalization.CultureInfo culture)
         {
             // Only Visible maps back to true; Collapsed gives false.
-            System.Windows.Visibility visibility = (System.Windows.Visibility)value;
-            return visibility == System.Windows.Visibility.Visible;
+            return (System.Windows.Visibility)value == System.Windows.Visibility.Visible;
         }
     }
 }

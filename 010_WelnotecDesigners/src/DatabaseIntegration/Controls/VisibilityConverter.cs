@@ -20,8 +20,7 @@ namespace Welnotec.Designers.DatabaseIntegration.Controls
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Only Visible maps back to true; Collapsed gives false.
-            Visibility visible = (Visibility)value;
-            return visible == Visibility.Visible;
+            return (Visibility)value == Visibility.Visible;
         }
     }
 }
