@@ -81,8 +81,7 @@ namespace Welnotec.Designers.Flows {
 					designer.SetAdornedComponent(null, null);
 				else designer.SetAdornedComponent(comp, comp.CenterOf());
 			} else if (args.NodeModel is ComponentInspectorAnnotationNode) {
-				var ann = (ComponentInspectorAnnotationNode)args.NodeModel;
-				var annotation = designer.annotationLayer.GetAnnotationView(ann.FlowAnnotationId);
+				var annotation = designer.annotationLayer.GetAnnotationView(((ComponentInspectorAnnotationNode)args.NodeModel).FlowAnnotationId);
 				if (annotation != null && annotation is FrameworkElement)
 					designer.SetAdornedComponent(annotation, ((FrameworkElement)annotation).CenterOf());
 			}
@@ -96,8 +95,7 @@ namespace Welnotec.Designers.Flows {
 					designer.SetAdornedComponent(null, null);
 				else designer.SetAdornedComponent(comp, comp.CenterOf());
 			} else if (rawNode is ComponentInspectorAnnotationNode) {
-				var ann = (ComponentInspectorAnnotationNode)rawNode;
-				var annotation = designer.annotationLayer.GetAnnotationView(ann.FlowAnnotationId);
+				var annotation = designer.annotationLayer.GetAnnotationView(((ComponentInspectorAnnotationNode)rawNode).FlowAnnotationId);
 				if (annotation != null && annotation is FrameworkElement)
 					designer.SetAdornedComponent(annotation, ((FrameworkElement)annotation).CenterOf());
 			}

@@ -94,8 +94,7 @@ namespace Welnotec.Designers.Flows.QuickAdd
 			// thread; ContinueSubmit handles that.
 			if (this.view is IFlowStepDefaultEditorCustomSubmit)
 			{
-				IFlowStepDefaultEditorCustomSubmit sv = (IFlowStepDefaultEditorCustomSubmit)this.view;
-				sv.Submit(this.context.Designer.GetProvidedStuff<ISilverContext>(), 
+				((IFlowStepDefaultEditorCustomSubmit)this.view).Submit(this.context.Designer.GetProvidedStuff<ISilverContext>(), 
 							this.context, button, view, 
 							(handled, hideQuickAdd) => 
 								ContinueSubmit(button,view,handled,hideQuickAdd));
