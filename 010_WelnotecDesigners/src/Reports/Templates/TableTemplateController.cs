@@ -74,33 +74,33 @@ namespace Welnotec.Designers.Reports.Templates
                 // Lock-free subscribe: the combined delegate is published only if the field still
                 // holds the list it was built from, otherwise the loop retries with the newer
                 // list, so concurrent adds are not lost.
-                EventHandler<CellTemplateEventArgs> handler2;
+                EventHandler<CellTemplateEventArgs> original;
                 EventHandler<CellTemplateEventArgs> cellDataAdded = this.cellDataAdded;
                 do
                 {
-                    handler2 = cellDataAdded;
-                    EventHandler<CellTemplateEventArgs> handler3 =
-                        (EventHandler<CellTemplateEventArgs>) Delegate.Combine(handler2, value);
+                    original = cellDataAdded;
+                    EventHandler<CellTemplateEventArgs> combined =
+                        (EventHandler<CellTemplateEventArgs>) Delegate.Combine(original, value);
                     cellDataAdded =
-                        System.Threading.Interlocked.CompareExchange(ref this.cellDataAdded, handler3,
-                                                                     handler2);
-                } while (cellDataAdded != handler2);
+                        System.Threading.Interlocked.CompareExchange(ref this.cellDataAdded, combined,
+                                                                     original);
+                } while (cellDataAdded != original);
             }
             remove
             {
                 // Same compare-and-retry pattern as add; removing a handler that is not subscribed
                 // leaves the list unchanged.
-                EventHandler<CellTemplateEventArgs> handler2;
+                EventHandler<CellTemplateEventArgs> original;
                 EventHandler<CellTemplateEventArgs> cellDataAdded = this.cellDataAdded;
                 do
                 {
-                    handler2 = cellDataAdded;
-                    EventHandler<CellTemplateEventArgs> handler3 =
-                        (EventHandler<CellTemplateEventArgs>) Delegate.Remove(handler2, value);
+                    original = cellDataAdded;
+                    EventHandler<CellTemplateEventArgs> remaining =
+                        (EventHandler<CellTemplateEventArgs>) Delegate.Remove(original, value);
                     cellDataAdded =
-                        System.Threading.Interlocked.CompareExchange(ref this.cellDataAdded, handler3,
-                                                                     handler2);
-                } while (cellDataAdded != handler2);
+                        System.Threading.Interlocked.CompareExchange(ref this.cellDataAdded, remaining,
+                                                                     original);
+                } while (cellDataAdded != original);
             }
         }
 
@@ -114,31 +114,31 @@ namespace Welnotec.Designers.Reports.Templates
         {
             add
             {
-                EventHandler<CellTemplateEventArgs> handler2;
+                EventHandler<CellTemplateEventArgs> original;
                 EventHandler<CellTemplateEventArgs> cellDataRemoved = this.cellDataRemoved;
                 do
                 {
-                    handler2 = cellDataRemoved;
-                    EventHandler<CellTemplateEventArgs> handler3 =
-                        (EventHandler<CellTemplateEventArgs>) Delegate.Combine(handler2, value);
+                    original = cellDataRemoved;
+                    EventHandler<CellTemplateEventArgs> combined =
+                        (EventHandler<CellTemplateEventArgs>) Delegate.Combine(original, value);
                     cellDataRemoved =
-                        System.Threading.Interlocked.CompareExchange(ref this.cellDataRemoved, handler3,
-                                                                     handler2);
-                } while (cellDataRemoved != handler2);
+                        System.Threading.Interlocked.CompareExchange(ref this.cellDataRemoved, combined,
+                                                                     original);
+                } while (cellDataRemoved != original);
 			}
             remove
             {
-                EventHandler<CellTemplateEventArgs> handler2;
+                EventHandler<CellTemplateEventArgs> original;
                 EventHandler<CellTemplateEventArgs> cellDataRemoved = this.cellDataRemoved;
                 do
                 {
-                    handler2 = cellDataRemoved;
-                    EventHandler<CellTemplateEventArgs> handler3 =
-                        (EventHandler<CellTemplateEventArgs>) Delegate.Remove(handler2, value);
+                    original = cellDataRemoved;
+                    EventHandler<CellTemplateEventArgs> remaining =
+                        (EventHandler<CellTemplateEventArgs>) Delegate.Remove(original, value);
                     cellDataRemoved =
-                        System.Threading.Interlocked.CompareExchange(ref this.cellDataRemoved, handler3,
-                                                                     handler2);
-                } while (cellDataRemoved != handler2);
+                        System.Threading.Interlocked.CompareExchange(ref this.cellDataRemoved, remaining,
+                                                                     original);
+                } while (cellDataRemoved != original);
             }
         }
 
