@@ -101,24 +101,24 @@ namespace Welnotec.Designers.Rules.Containers{
 		internal event Action<RuleBuilderItemText> Click{
 			add{
 				Action<RuleBuilderItemText> original;
-				Action<RuleBuilderItemText> value2;
+				Action<RuleBuilderItemText> combined;
 				// Lock-free add: retried until no other thread has swapped the handler between the
 				// read and the compare-exchange, so no subscriber is lost.
 				do{
 					original = this.clickHandler;
-					value2 = (Action<RuleBuilderItemText>)Delegate.Combine(original, (Action<RuleBuilderItemText>)value);
-				}while (original != Interlocked.CompareExchange(ref this.clickHandler, value2, original));
+					combined = (Action<RuleBuilderItemText>)Delegate.Combine(original, (Action<RuleBuilderItemText>)value);
+				}while (original != Interlocked.CompareExchange(ref this.clickHandler, combined, original));
 			}//add
 			remove{
 				Action<RuleBuilderItemText> original;
-				Action<RuleBuilderItemText> value2;
+				Action<RuleBuilderItemText> remaining;
 				
 				// Same retry loop as add; removing a handler that was never added leaves the list
 				// unchanged.
 				do{
 					original = this.clickHandler;
-					value2 = (Action<RuleBuilderItemText>)Delegate.Remove(original, (Action<RuleBuilderItemText>)value);
-				}while (original != Interlocked.CompareExchange(ref this.clickHandler, value2, original));
+					remaining = (Action<RuleBuilderItemText>)Delegate.Remove(original, (Action<RuleBuilderItemText>)value);
+				}while (original != Interlocked.CompareExchange(ref this.clickHandler, remaining, original));
 			}//remove
 		}//Click
 

@@ -146,8 +146,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
                 do
                 {
                     assumed = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref okClicked, value2, assumed);
+                    EventHandler combined = (EventHandler)Delegate.Combine(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref okClicked, combined, assumed);
                 } while ((object)handler != (object)assumed);
             }
             remove
@@ -157,8 +157,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
                 do
                 {
                     assumed = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref okClicked, value2, assumed);
+                    EventHandler remaining = (EventHandler)Delegate.Remove(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref okClicked, remaining, assumed);
                 } while ((object)handler != (object)assumed);
             }
         }

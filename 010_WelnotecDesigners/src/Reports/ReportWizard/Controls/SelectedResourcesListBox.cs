@@ -72,8 +72,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
                 do
                 {
                     assumed = handler;
-                    RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref interact, value2, assumed);
+                    RoutedEventHandler combined = (RoutedEventHandler)Delegate.Combine(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref interact, combined, assumed);
                 } while ((object)handler != (object)assumed);
             }
             remove
@@ -83,8 +83,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
                 do
                 {
                     assumed = handler;
-                    RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref interact, value2, assumed);
+                    RoutedEventHandler remaining = (RoutedEventHandler)Delegate.Remove(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref interact, remaining, assumed);
                 } while ((object)handler != (object)assumed);
             }
         }
