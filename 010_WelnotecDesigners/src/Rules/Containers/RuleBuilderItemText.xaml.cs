@@ -106,7 +106,7 @@ namespace Welnotec.Designers.Rules.Containers{
 				// read and the compare-exchange, so no subscriber is lost.
 				do{
 					original = this.clickHandler;
-					combined = (Action<RuleBuilderItemText>)Delegate.Combine(original, (Action<RuleBuilderItemText>)value);
+					combined = (Action<RuleBuilderItemText>)Delegate.Combine(original, value);
 				}while (original != Interlocked.CompareExchange(ref this.clickHandler, combined, original));
 			}//add
 			remove{
@@ -117,7 +117,7 @@ namespace Welnotec.Designers.Rules.Containers{
 				// unchanged.
 				do{
 					original = this.clickHandler;
-					remaining = (Action<RuleBuilderItemText>)Delegate.Remove(original, (Action<RuleBuilderItemText>)value);
+					remaining = (Action<RuleBuilderItemText>)Delegate.Remove(original, value);
 				}while (original != Interlocked.CompareExchange(ref this.clickHandler, remaining, original));
 			}//remove
 		}//Click
