@@ -131,7 +131,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
             }
         }
 
-        EventHandler okClicked;
+        EventHandler previewRefreshed;
         /// <summary>
         /// Subscribers are added and removed with a compare-exchange loop, so concurrent add and
         /// remove calls never lose a handler. The loop retries until the field still holds the
@@ -141,24 +141,24 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
         {
             add
             {
-                EventHandler handler = okClicked;
+                EventHandler handler = previewRefreshed;
                 EventHandler assumed;
                 do
                 {
                     assumed = handler;
                     EventHandler combined = (EventHandler)Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref okClicked, combined, assumed);
+                    handler = System.Threading.Interlocked.CompareExchange(ref previewRefreshed, combined, assumed);
                 } while ((object)handler != (object)assumed);
             }
             remove
             {
-                EventHandler handler = okClicked;
+                EventHandler handler = previewRefreshed;
                 EventHandler assumed;
                 do
                 {
                     assumed = handler;
                     EventHandler remaining = (EventHandler)Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref okClicked, remaining, assumed);
+                    handler = System.Threading.Interlocked.CompareExchange(ref previewRefreshed, remaining, assumed);
                 } while ((object)handler != (object)assumed);
             }
         }
@@ -168,7 +168,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.Controls
         /// </summary>
         public void InvokeOnPreviewRefreshed(object resultData, EventArgs e)
         {
-            EventHandler handle = okClicked;
+            EventHandler handle = previewRefreshed;
             if (handle != null) handle(resultData, e);
         }
 
