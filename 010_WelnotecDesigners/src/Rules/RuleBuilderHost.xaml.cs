@@ -82,17 +82,17 @@ namespace Welnotec.Designers.Rules
             }
         }
 
-        private void OnRootItemsLoaded(IContextMenuItemsLoader arg1, ContextMenuItem[] arg2)
+        private void OnRootItemsLoaded(IContextMenuItemsLoader loader, ContextMenuItem[] items)
         {
             UpdateNoConditionsLabels();
         }
 
-        private void OnRootItemRemoved(IRuleCollection arg1, IRuleItem arg2)
+        private void OnRootItemRemoved(IRuleCollection group, IRuleItem item)
         {
             UpdateNoConditionsLabels();
         }
 
-        private void OnRootItemAdded(IRuleCollection arg1, IRuleItem arg2)
+        private void OnRootItemAdded(IRuleCollection group, IRuleItem item)
         {
             UpdateNoConditionsLabels();
         }
