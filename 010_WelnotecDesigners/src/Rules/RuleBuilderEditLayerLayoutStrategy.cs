@@ -94,11 +94,11 @@ namespace Welnotec.Designers.Rules
             // Indicators.
             if (content is RuleBuilderLayerContent)
             {
-                var content2 = (RuleBuilderLayerContent)content;
+                var layerContent = (RuleBuilderLayerContent)content;
                 // The arrow shows on the side that faces the target: top when below it, bottom
                 // when above.
-                content2.ShowBottomArrow = !mayGoBelow;
-                content2.ShowTopArrow = mayGoBelow;
+                layerContent.ShowBottomArrow = !mayGoBelow;
+                layerContent.ShowTopArrow = mayGoBelow;
             }
 
             content.Width = finalArea.Width;

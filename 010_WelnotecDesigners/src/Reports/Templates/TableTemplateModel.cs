@@ -244,7 +244,7 @@ namespace Welnotec.Designers.Reports.Templates
         public bool IsConfigured(int index, bool isRow)
         {
             bool configured = false;
-            var item = (isRow ? configuredRows : configuredColumns).FirstOrDefault(item2 => item2.Index == index);
+            var item = (isRow ? configuredRows : configuredColumns).FirstOrDefault(slot => slot.Index == index);
             configured = item != null && (item.NullValueBehavior != TableSlotBehavior.AutoDetect || item.LengthType != LengthType.Variable || item.Height.HasValue);
             return configured;
         }

@@ -157,9 +157,9 @@ namespace Welnotec.Designers.Rules.Containers
             // Shifts every later row up by one, the add button included, so no blank row is left.
             foreach (var child in this.Children.OfType<FrameworkElement>())
             {
-                var index2 = Grid.GetRow(child);
-                if (index2 > row)
-                    Grid.SetRow(child, index2 - 1);
+                var childRow = Grid.GetRow(child);
+                if (childRow > row)
+                    Grid.SetRow(child, childRow - 1);
             }
 
             // When the first rule goes, the label that moved into row 0 still reads "or" and is
