@@ -849,15 +849,13 @@ namespace Welnotec.Designers.Reports
             // handle other data
             if (nodeModel is DataSourceNode)
             {
-                var component = new SilverReportElement(nodeModel as DataSourceNode);
-                return component;
+                return new SilverReportElement(nodeModel as DataSourceNode);
             }
 
             if (nodeModel is ReportElementToolboxNode)
             {
                 //logical filter
-                var component = new SilverReportElement(nodeModel as ReportElementToolboxNode);
-                return component;
+                return new SilverReportElement(nodeModel as ReportElementToolboxNode);
             }
 
             return null;

@@ -88,8 +88,7 @@ namespace Welnotec.Designers.Reports
 				}
 
 			}
-			ReportColumnToolboxNode[] result = list.ToArray();
-			return result;
+			return list.ToArray();
 		}
 
 		/// <summary>

@@ -48,8 +48,7 @@ namespace Welnotec.Designers.Reports.Matrix
         /// </summary>
         public static LabelDimensionConfig GetDimensionConfig(LabelDimension dimension)
         {
-            var config = new LabelDimensionConfig();
-            return config;
+            return new LabelDimensionConfig();
         }
 
         public static void PopulateDimensionConfiguration(LabelDimension dimension, LabelDimensionConfig dimensionConfig)

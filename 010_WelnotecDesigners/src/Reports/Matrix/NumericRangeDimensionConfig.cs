@@ -157,9 +157,7 @@ namespace Welnotec.Designers.Reports.Matrix
         public static NumericRangeDimensionConfig GetDimensionConfig(NumericRangeDimension dimension)
         {
 
-            NumericRangeDimensionConfig cfg = new NumericRangeDimensionConfig();
-
-            return cfg;
+            return new NumericRangeDimensionConfig();
         }
 
         public static void PopulateDimensionConfiguration(NumericRangeDimension dimension, NumericRangeDimensionConfig dimensionConfig)

@@ -176,9 +176,7 @@ namespace Welnotec.Designers.Reports.Matrix
         {
 
             // Returns a fresh default config; the dimension argument is not read here.
-            SummarizedValueDimensionConfig cfg = new SummarizedValueDimensionConfig();
-
-            return cfg;
+            return new SummarizedValueDimensionConfig();
         }
 
         public static void PopulateDimensionConfiguration(SummarizedValueDimension dimension, SummarizedValueDimensionConfig dimensionConfig)
