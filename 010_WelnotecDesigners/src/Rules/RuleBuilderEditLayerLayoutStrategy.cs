@@ -141,8 +141,7 @@ namespace Welnotec.Designers.Rules
 					y = target.Y - height / 2;
 			}
 
-			Rect calculatedPositon = new Rect(x, y, width, height);
-			return calculatedPositon;
+			return new Rect(x, y, width, height);
 		}
 
         private GlobalRectangle target;

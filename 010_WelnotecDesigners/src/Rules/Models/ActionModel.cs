@@ -467,8 +467,7 @@ namespace Welnotec.Designers.Rules.Models
     /// <returns>ActionTextView</returns>
     public UIElement CreateHeaderView()
     {
-      var actionTextView = new ActionTextView(this);
-      return actionTextView;
+      return new ActionTextView(this);
     }
 
     /// <summary>
@@ -490,9 +489,7 @@ namespace Welnotec.Designers.Rules.Models
 
     public UIElement CreateEditor()
     {
-      var view = CreateView(Context, ActionModelEditorType.Auto);
-
-      return view;
+      return CreateView(Context, ActionModelEditorType.Auto);
     }
 
     public void DisposeEditor(UIElement editor)

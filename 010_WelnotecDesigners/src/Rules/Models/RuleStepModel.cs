@@ -631,8 +631,7 @@ namespace Welnotec.Designers.Rules.Models
 
 		public UIElement CreateEditor()
 		{
-			RuleStepEditPanel ret = new RuleStepEditPanel(this);
-			return ret;
+			return new RuleStepEditPanel(this);
 		}
 
 		public void DisposeEditor(UIElement rawEditor)

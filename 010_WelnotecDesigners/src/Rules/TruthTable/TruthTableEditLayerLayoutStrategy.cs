@@ -154,8 +154,7 @@ namespace Welnotec.Designers.Rules.TruthTable
             else
                 y = target.Y - (height / 2.0);
 
-            var finalRect = new Rect(x, y, width, height);
-            return finalRect;
+            return new Rect(x, y, width, height);
         }
 
 
