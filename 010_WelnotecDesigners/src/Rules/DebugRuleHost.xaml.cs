@@ -536,8 +536,7 @@ namespace Welnotec.Designers.Rules
 					var outcome = array.GetValue(i);
 					if (outcome != null && outcome is Outcome)
 					{
-						var value2 = (Outcome)outcome;
-						builder.AppendFormat("[{0}] {1}", i, value2.OutcomeData ?? "");
+						builder.AppendFormat("[{0}] {1}", i, ((Outcome)outcome).OutcomeData ?? "");
 					} 
 					else
 						builder.AppendFormat("[{0}] {1}", i, outcome ?? "");

@@ -94,8 +94,7 @@ namespace Welnotec.Designers.Rules
 			// the path. lastStepId stays empty here, so no step is marked current.
 			if (String.IsNullOrWhiteSpace(lastExecutingStepId) && item.DebugEvent is RuleExecutionCompletedEvent)
 			{
-				RuleExecutionCompletedEvent rece = (RuleExecutionCompletedEvent)item.DebugEvent;
-				lastExecutingStepId = rece.LastRuleStepId;
+				lastExecutingStepId = ((RuleExecutionCompletedEvent)item.DebugEvent).LastRuleStepId;
 				if (!string.IsNullOrWhiteSpace(lastExecutingStepId))
 					currentPathIds.Add(lastExecutingStepId);
 			}
