@@ -243,10 +243,8 @@ namespace Welnotec.Designers.Reports.Templates
         /// </summary>
         public bool IsConfigured(int index, bool isRow)
         {
-            bool configured = false;
             var item = (isRow ? configuredRows : configuredColumns).FirstOrDefault(slot => slot.Index == index);
-            configured = item != null && (item.NullValueBehavior != TableSlotBehavior.AutoDetect || item.LengthType != LengthType.Variable || item.Height.HasValue);
-            return configured;
+            return item != null && (item.NullValueBehavior != TableSlotBehavior.AutoDetect || item.LengthType != LengthType.Variable || item.Height.HasValue);
         }
 
         /// <summary>
