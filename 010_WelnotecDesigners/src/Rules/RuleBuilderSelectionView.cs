@@ -50,7 +50,7 @@ namespace Welnotec.Designers.Rules
                 UIElement stick = this.overrideStickToTarget ?? designer.GetCurrentEditableStepStickToTarget();
                 if (stick != null)
                 {
-                    GeneralTransform transform = stick.TransformToVisual((UIElement)this);
+                    GeneralTransform transform = stick.TransformToVisual(this);
                     tailTop = transform.Transform(new Point(0, stick.RenderSize.Height / 2)).Y - 9;
                 }
             }
