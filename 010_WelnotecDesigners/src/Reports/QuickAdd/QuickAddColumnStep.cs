@@ -62,8 +62,8 @@ namespace Welnotec.Designers.Reports.QuickAdd
                     }
                     else if (nodeData is CalcColumnToolboxNode)
                     {
-                        var reportColumn = (CalcColumnToolboxNode)nodeData;
-                        this.addcolumnHandler(reportColumn.NodeData, true);
+                        var calcColumn = (CalcColumnToolboxNode)nodeData;
+                        this.addcolumnHandler(calcColumn.NodeData, true);
                     }
                 }
             }
