@@ -405,8 +405,8 @@ namespace Welnotec.Designers.Rules.Models
     private void EditorClosed(UIElement view)
     {
       // This is necessary for QuickAccessView
-      var bopper = view as IRuleActionEditor;
-      if (bopper != null) bopper.Update(this);
+      var ruleEditor = view as IRuleActionEditor;
+      if (ruleEditor != null) ruleEditor.Update(this);
       else
       {
         // Call explicit context edit complete
