@@ -175,7 +175,7 @@ namespace Welnotec.Designers.Rules.Containers
             if (layoutRoot == null)
                 return;
 
-            mouseDownLocation = ((GlobalPoint)(MouseEventArgs)args).GetPointOnElement(layoutRoot);
+            mouseDownLocation = ((GlobalPoint)args).GetPointOnElement(layoutRoot);
             // Capturing the mouse makes the left release arrive here even when the pointer leaves
             // the row, so mouseDownLocation is always cleared.
             layoutRoot.CaptureMouse();
@@ -190,7 +190,7 @@ namespace Welnotec.Designers.Rules.Containers
 
             // Only a release at the same point on layoutRoot as the press counts as a click; any
             // movement between press and release leaves the current step unchanged.
-            if (mouseDownLocation.Equals(((GlobalPoint)(MouseEventArgs)args).GetPointOnElement(layoutRoot)))
+            if (mouseDownLocation.Equals(((GlobalPoint)args).GetPointOnElement(layoutRoot)))
             {
                 var context = this.GetProvidedStuff<IMappingContext>();
                 if (context != null)
@@ -204,7 +204,7 @@ namespace Welnotec.Designers.Rules.Containers
 
         void OnLayoutRootMouseRightButtonDown(object sender, MouseButtonEventArgs args)
         {
-            mouseRightButtonDownLocation = ((GlobalPoint)(MouseEventArgs)args).GetRootVisualPoint();
+            mouseRightButtonDownLocation = ((GlobalPoint)args).GetRootVisualPoint();
             // Marking the right press handled keeps it from reaching parent elements, and the
             // matching release below is handled for the same reason.
             args.Handled = true;
@@ -215,7 +215,7 @@ namespace Welnotec.Designers.Rules.Containers
             if (mouseRightButtonDownLocation == null)
                 return;
 
-            Point pRelease = ((GlobalPoint)(MouseEventArgs)args).GetPoint(this);
+            Point pRelease = ((GlobalPoint)args).GetPoint(this);
             Point pDown = mouseRightButtonDownLocation.GetPoint(this);
             // The context menu opens only when release and press coincide exactly in this
             // control's coordinates, so a right-drag shows no menu. The press point is stored
