@@ -581,7 +581,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
         /// <param name="index">The index.</param>
         public void MoveSelectedColumnUp(ObservableCollection<SilverReportColumnElement> list, int index)
         {
-            ObservableCollection<SilverReportColumnElement> selectedList = (ObservableCollection<SilverReportColumnElement>)list;
+            ObservableCollection<SilverReportColumnElement> selectedList = list;
             // Index 0 has no row above it. Negative values mean no selection.
             if (index <= 0)
             {
@@ -654,7 +654,7 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
         /// <param name="index">The index.</param>
         public void MoveSelectedColumnDown(ObservableCollection<SilverReportColumnElement> list, int index)
         {
-            ObservableCollection<SilverReportColumnElement> selectedList = (ObservableCollection<SilverReportColumnElement>)list;
+            ObservableCollection<SilverReportColumnElement> selectedList = list;
             if (index < 0 || index >= selectedList.Count - 1)
             {
                 return;
