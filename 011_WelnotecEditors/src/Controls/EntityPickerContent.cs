@@ -209,30 +209,30 @@ namespace Welnotec.Editors.Controls
             add
             {
                 EventHandler handler = this.okClickHandler;
-                EventHandler handler2;
+                EventHandler original;
                 do
                 {
-                    handler2 = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(handler2, value);
+                    original = handler;
+                    EventHandler combined = (EventHandler)Delegate.Combine(original, value);
                     // Lock-free add: the combined delegate is published only if no other thread
                     // replaced the handler since it was read; otherwise the loop retries with the
                     // fresh value.
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.okClickHandler, value2, handler2);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.okClickHandler, combined, original);
                 }
-                while (handler != handler2);
+                while (handler != original);
             }
             remove
             {
                 EventHandler handler = this.okClickHandler;
-                EventHandler handler2;
+                EventHandler original;
                 do
                 {
-                    handler2 = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(handler2, value);
+                    original = handler;
+                    EventHandler remaining = (EventHandler)Delegate.Remove(original, value);
                     // Same compare-and-swap retry as add, using Delegate.Remove.
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.okClickHandler, value2, handler2);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.okClickHandler, remaining, original);
                 }
-                while (handler != handler2);
+                while (handler != original);
             }
         }
 
@@ -241,26 +241,26 @@ namespace Welnotec.Editors.Controls
             add
             {
                 EventHandler handler = this.cancelClickHandler;
-                EventHandler handler2;
+                EventHandler original;
                 do
                 {
-                    handler2 = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.cancelClickHandler, value2, handler2);
+                    original = handler;
+                    EventHandler combined = (EventHandler)Delegate.Combine(original, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.cancelClickHandler, combined, original);
                 }
-                while (handler != handler2);
+                while (handler != original);
             }
             remove
             {
                 EventHandler handler = this.cancelClickHandler;
-                EventHandler handler2;
+                EventHandler original;
                 do
                 {
-                    handler2 = handler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.cancelClickHandler, value2, handler2);
+                    original = handler;
+                    EventHandler remaining = (EventHandler)Delegate.Remove(original, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.cancelClickHandler, remaining, original);
                 }
-                while (handler != handler2);
+                while (handler != original);
             }
         }
 
