@@ -103,7 +103,7 @@ namespace Welnotec.Editors.Controls
             else
                 folderPickerContent = new FolderPickerContent();
 
-            folderPickerContent.OKClick += (param0, param1) =>
+            folderPickerContent.OKClick += (_, _) =>
             {
                 // The browse selection only counts while the browse tab is active, so a tree
                 // selection left behind on the other tab is ignored.
@@ -125,7 +125,7 @@ namespace Welnotec.Editors.Controls
                 window.DialogResult = true;
             };
 
-            folderPickerContent.CancelClick += (param0, param1) =>
+            folderPickerContent.CancelClick += (_, _) =>
             {
                 window.DialogResult = false;
             };
