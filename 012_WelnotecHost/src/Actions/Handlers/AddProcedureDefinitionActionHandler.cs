@@ -43,7 +43,7 @@ namespace Welnotec.Host.Actions.Handlers
             {
                 ProcedureEditDialog window =
                     new ProcedureEditDialog(contextID);
-                window.Closed += (param0, param1) =>
+                window.Closed += (sender, e) =>
                                      {
                                          var result = window.DialogResult;
                                          if(result != null && (bool)result)

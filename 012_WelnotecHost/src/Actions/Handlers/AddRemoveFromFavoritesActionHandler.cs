@@ -54,7 +54,7 @@ namespace Welnotec.Host.Actions.Handlers
 
                     // The handler reads inFavorites as it was captured before the dialog opened,
                     // so the action chosen is the one the prompt offered.
-                    dlg.Closed += (param0, param1) =>
+                    dlg.Closed += (sender, e) =>
                     {
                         if (dlg.IsConfirmed)
                         {

@@ -39,7 +39,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new DatabaseDefinitionCreateWizard();
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // DialogResult is a nullable bool; a null or false result, as after cancelling,

@@ -40,7 +40,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new QueryDefinition(databaseId, CreateInvoker);
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // Completion is reported here only when the dialog closes with a true result.

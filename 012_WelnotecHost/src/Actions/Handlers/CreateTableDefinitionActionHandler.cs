@@ -38,7 +38,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new TableDefinitionDialog(databaseFolderId);
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // Null or false results, as from cancelling, do not signal completion.

@@ -38,7 +38,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new ViewDefinitionDialog(databaseFolderId);
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // Only a confirmed close reports completion to the caller.

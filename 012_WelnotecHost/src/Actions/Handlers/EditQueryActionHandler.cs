@@ -40,7 +40,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new QueryDefinition(databaseId, queryId, CreateInvoker);
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // Completion is also reported here when the dialog closes confirmed, on top of any

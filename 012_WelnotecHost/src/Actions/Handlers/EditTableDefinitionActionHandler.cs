@@ -39,7 +39,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new TableDefinitionDialog(databaseFolderId, tableId);
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // A null or false result, as after cancelling, leaves the caller unnotified.

@@ -39,7 +39,7 @@ namespace Welnotec.Host.Actions.Handlers
             }
 
             var window = new ViewDefinitionDialog(databaseFolderId, tableId);
-            window.Closed += (param0, param1) =>
+            window.Closed += (sender, e) =>
             {
                 var result = window.DialogResult;
                 // Completion is reported only on a true DialogResult.
