@@ -577,7 +577,7 @@ namespace Welnotec.Host.Views
                 }
                 else
                 {
-                    item.Click += item2 => EndSearch();
+                    item.Click += _ => EndSearch();
                 }
             }
         }
