@@ -103,7 +103,7 @@ namespace Welnotec.Editors.Controls
                 fd.Contents = buff;
                 fd.FileName = ofd.File.Name;
 
-                bool flag = false;
+                bool isDuplicate = false;
 
                 // Names are compared with ==, which is ordinal and case-sensitive, so "a.txt" and
                 // "A.txt" both get added.
@@ -111,11 +111,11 @@ namespace Welnotec.Editors.Controls
                 {
                     if (fdata.FileName == fd.FileName)
                     {
-                        flag = true;
+                        isDuplicate = true;
                     }
                 }
 
-                if (!flag)
+                if (!isDuplicate)
                 {
                     fileDatas.Add(fd);
                     RefreshFileDatasView();
@@ -256,7 +256,7 @@ namespace Welnotec.Editors.Controls
                 fd.FileName = ofd.File.Name;
 
 
-                bool flag = false;
+                bool isDuplicate = false;
 
                 // The duplicate check uses fileDatas, the full list, and not the new-style list,
                 // so a name added through either button blocks the same name here.
@@ -264,12 +264,12 @@ namespace Welnotec.Editors.Controls
                 {
                     if (fdata.FileName == fd.FileName)
                     {
-                        flag = true;
+                        isDuplicate = true;
                     }
                 }
 
 
-                if (!flag)
+                if (!isDuplicate)
                 {
                     // Resetting the source below shows every row checked again, so rows the user
                     // unchecked (no longer in fileDatas) are dropped rather than shown as sent.
