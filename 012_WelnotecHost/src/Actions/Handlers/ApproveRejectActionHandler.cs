@@ -52,10 +52,9 @@ namespace Welnotec.Host.Actions.Handlers
                 if (dialogResult.HasValue)
                 {
                     dialogResult = dialog.DialogResult;
-                    bool flag = true;
                     // A true result approves and any other non-null result rejects. A false result
                     // is a reject, not a cancel.
-                    if ((dialogResult.GetValueOrDefault() == flag) && dialogResult.HasValue)
+                    if ((dialogResult.GetValueOrDefault() == true) && dialogResult.HasValue)
                     {
                         approve(editor.Notes);
                     }
