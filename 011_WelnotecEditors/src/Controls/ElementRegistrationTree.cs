@@ -18,11 +18,11 @@ public sealed class ElementRegistrationTree : SilverTree
         {
             // The cast throws InvalidCastException if the root node was set to a model of another
             // type through the base property.
-            return (ElementRegistrationFolderNodeModel)((object)base.RootModelNode);
+            return (ElementRegistrationFolderNodeModel)base.RootModelNode;
         }
         set
         {
-            base.RootModelNode = ((ISilverNodeModel)value);
+            base.RootModelNode = value;
         }
     }
 }

@@ -272,7 +272,7 @@ namespace Welnotec.Editors.Controls
             // a newer one. The stamp comes from DateTime.Now, so two searches started within the
             // same clock tick share a stamp and both may bind.
             if (lastStartCallTime == searchStartTime)
-                SilverDispatcher.Send(BindToList, searchEntities, (string)searchBindName);
+                SilverDispatcher.Send(BindToList, searchEntities, searchBindName);
         }
 
         private DateTime lastStartCallTime;

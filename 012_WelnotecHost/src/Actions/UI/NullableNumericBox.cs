@@ -23,7 +23,7 @@ namespace Welnotec.Host.Actions.UI
         {
             get
             {
-                return (object)GetValue(ValueProperty);
+                return GetValue(ValueProperty);
             }
             set
             {
