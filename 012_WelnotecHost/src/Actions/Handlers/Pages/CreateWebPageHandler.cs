@@ -19,8 +19,7 @@ namespace Welnotec.Host.Actions.Handlers.Pages
 			OKCancelDialog dialog = new OKCancelDialog();
 
 			Welnotec.Host.Actions.UI.CreateWebPage editor = new Welnotec.Host.Actions.UI.CreateWebPage();
-			// Every action type is an ActionHeader, which carries the action's Name.
-			dialog.SetupDialog(((ActionHeader)action).Name, action.Description, editor);
+			dialog.SetupDialog(action.Name, action.Description, editor);
 			
 			// The handler is attached before Show so that no close of the dialog can go unhandled.
 			dialog.Closed += (a, b) =>
