@@ -66,8 +66,7 @@ namespace Welnotec.Editors.ImagePicker
 			ImageDocument[] docs = SilverServices.ImageService.SearchSharedImages(SilverServices.Context, searchText);
 			if (docs != null)
 			{
-				PickerItem[] items = docs.Select((i) => new PickerItem(i.Name, i)).ToArray<PickerItem>();
-				return items;
+				return docs.Select((i) => new PickerItem(i.Name, i)).ToArray<PickerItem>();
 			}
 
 			return new PickerItem[0];

@@ -31,8 +31,7 @@ namespace Welnotec.Host.LocalServices
 
 		public byte[] LoadFormDataFromCache(string elementId, long? timeStamp, IBackgroundWorker worker)
 		{
-			byte[] data = PreviewSurface.LoadFormDataById(worker, elementId, timeStamp);
-			return data;
+			return PreviewSurface.LoadFormDataById(worker, elementId, timeStamp);
 		}
 
 		internal static FormsCacheService Instance = new FormsCacheService();

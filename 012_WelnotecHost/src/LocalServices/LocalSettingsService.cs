@@ -67,8 +67,7 @@ namespace Welnotec.Host.LocalServices
             if (buffer == null)
                 return default(T);
 
-            T result = ObjectGraphSerializer.Deserialize<T>(buffer);
-            return result;
+            return ObjectGraphSerializer.Deserialize<T>(buffer);
         }
         [MethodImpl(MethodImplOptions.Synchronized)]
         public T LoadSettings<T> (string name)
@@ -81,8 +80,7 @@ namespace Welnotec.Host.LocalServices
             if (buffer == null)
                 return default(T);
 
-            T result = ObjectGraphSerializer.Deserialize<T>(buffer);
-            return result;
+            return ObjectGraphSerializer.Deserialize<T>(buffer);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]

@@ -192,8 +192,7 @@ namespace Welnotec.Host.Actions.UI.UserSelection
             {
                 // Returns the text in the box, which may be text the user typed that matches no
                 // choice.
-                var selectedText = GetText();
-                return selectedText;
+                return GetText();
             }
         }
 
