@@ -72,63 +72,63 @@ namespace Welnotec.Editors
             {
                 // The selector supplies both name and id; a sender of any other type leaves the
                 // value untouched.
-                var elem2 = (sender as Welnotec.Editors.Controls.ElementRegistrationSelector);
+                var sourceSelector = (sender as Welnotec.Editors.Controls.ElementRegistrationSelector);
                 foreach (var element in elements)
                 {   
                     switch (element)
                     {
                         case ElementType.FLOW:
-                            if (elem2 != null)
+                            if (sourceSelector != null)
                             {
                                 FlowReference flowRef = new FlowReference()
                                 {
-                                    Name = elem2.ElementName,
-                                    Id = elem2.ElementId
+                                    Name = sourceSelector.ElementName,
+                                    Id = sourceSelector.ElementId
                                 };
                                 SetValue(flowRef);
                             }
                             // return leaves the handler after the first recognised type.
                             return;
                         case ElementType.FORM:
-                            if (elem2 != null)
+                            if (sourceSelector != null)
                             {
                                 FormReference formRef = new FormReference()
                                 {
-                                    Name = elem2.ElementName,
-                                    Id = elem2.ElementId
+                                    Name = sourceSelector.ElementName,
+                                    Id = sourceSelector.ElementId
                                 };
                                 SetValue(formRef);
                             }
                             return;
                         case ElementType.TRUTHTABLE:
-                            if (elem2 != null)
+                            if (sourceSelector != null)
                             {
                                 TruthTableReference truthRef = new TruthTableReference()
                                 {
-                                    Name = elem2.ElementName,
-                                    Id = elem2.ElementId
+                                    Name = sourceSelector.ElementName,
+                                    Id = sourceSelector.ElementId
                                 };
                                 SetValue(truthRef);
                             }
                             return;
                         case ElementType.REPORT:
-                            if (elem2 != null)
+                            if (sourceSelector != null)
                             {
                                 ReportReference repRef = new ReportReference()
                                 {
-                                    Name = elem2.ElementName,
-                                    Id = elem2.ElementId
+                                    Name = sourceSelector.ElementName,
+                                    Id = sourceSelector.ElementId
                                 };
                                 SetValue(repRef);
                             }
                             return;
                         case ElementType.RULES:
-                            if (elem2 != null)
+                            if (sourceSelector != null)
                             {
                                 RuleReference ruleRef = new RuleReference()
                                 {
-                                    Name = elem2.ElementName,
-                                    Id = elem2.ElementId
+                                    Name = sourceSelector.ElementName,
+                                    Id = sourceSelector.ElementId
                                 };
                                 SetValue(ruleRef);
                             }

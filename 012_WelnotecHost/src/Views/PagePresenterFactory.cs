@@ -68,9 +68,9 @@ namespace Welnotec.Host.Views
 
                 if (webPageData.RelativeToWebHost)
                 {
-                    Uri uri1 = new Uri(Application.Current.Host.Source.AbsoluteUri);
+                    Uri hostUri = new Uri(Application.Current.Host.Source.AbsoluteUri);
                     UriBuilder uriB = new UriBuilder(Application.Current.Host.Source.AbsoluteUri);
-                    uriB.Path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(uri1.AbsolutePath), webPageData.Url);
+                    uriB.Path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(hostUri.AbsolutePath), webPageData.Url);
                     urlString = uriB.Uri.ToString();
                 }
                 else

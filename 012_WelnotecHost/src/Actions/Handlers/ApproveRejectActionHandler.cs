@@ -29,19 +29,19 @@ namespace Welnotec.Host.Actions.Handlers
         /// </summary>
         public void Execute(AbstractUserContext userContext, BaseActionType action, string folderID, Action<string> approve, Action<string> reject)
         {
-            ApproveRejectAction action2 = (ApproveRejectAction) action;
+            ApproveRejectAction approveRejectAction = (ApproveRejectAction) action;
             OKCancelDialog dialog = new OKCancelDialog();
             ApproveRejectEditor editor = new ApproveRejectEditor
             {
-                NeedNotes = action2.AskForNotes, 
-                ConfirmText = action2.Label, 
-                RequireApproveNotes = action2.RequireApproveNotes, 
-                RequireRejectNotes = action2.RequireRejectNotes
+                NeedNotes = approveRejectAction.AskForNotes, 
+                ConfirmText = approveRejectAction.Label, 
+                RequireApproveNotes = approveRejectAction.RequireApproveNotes, 
+                RequireRejectNotes = approveRejectAction.RequireRejectNotes
             };
             dialog.DialogContent = editor;
-            dialog.OKButtonText = action2.ApproveButtonLabel;
-            dialog.CancelButtonText = action2.RejectButtonLabel;
-            dialog.WindowTitle = action2.Title;
+            dialog.OKButtonText = approveRejectAction.ApproveButtonLabel;
+            dialog.CancelButtonText = approveRejectAction.RejectButtonLabel;
+            dialog.WindowTitle = approveRejectAction.Title;
             
             
             // A null DialogResult means the window was closed without either button. In that case
