@@ -66,13 +66,13 @@ namespace Welnotec.Host.Actions.UI
 
         private void fileUploaded(object sender, FileUploadedEventArgs e)
         {
-            var list = e.Files.GetEnumerator();
-            // Only the first reported file is kept, and an empty list leaves the dialog not
+            var fileEnumerator = e.Files.GetEnumerator();
+            // Only the first reported file is kept, and an empty fileEnumerator leaves the dialog not
             // accepted.
-            if (list.MoveNext())
+            if (fileEnumerator.MoveNext())
             {
                 accepted = true;
-                file = list.Current;
+                file = fileEnumerator.Current;
             }
         }
 
