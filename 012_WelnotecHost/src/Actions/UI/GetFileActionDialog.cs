@@ -67,7 +67,7 @@ namespace Welnotec.Host.Actions.UI
         private void fileUploaded(object sender, FileUploadedEventArgs e)
         {
             var fileEnumerator = e.Files.GetEnumerator();
-            // Only the first reported file is kept, and an empty fileEnumerator leaves the dialog not
+            // Only the first reported file is kept, and an empty list leaves the dialog not
             // accepted.
             if (fileEnumerator.MoveNext())
             {
