@@ -130,14 +130,14 @@ namespace Welnotec.Host.Actions.Handlers
 
                     // A failed cast throws InvalidCastException, not null, so the null check only
                     // catches a null action.
-                    var realAction__ = (ConfirmGoToFolderAction)action;
-                    if (realAction__ == null)
+                    var goToFolderAction = (ConfirmGoToFolderAction)action;
+                    if (goToFolderAction == null)
                         throw new ArgumentNullException("action", "ConfirmGoToFolderAction is null");
 
-                    if (realAction__.InNewWindow)
-                        NavigateToFolder.OpenFolderInWindow(realAction__.FolderId, realAction__.PageName, realAction__.ShowAlternativeView);
+                    if (goToFolderAction.InNewWindow)
+                        NavigateToFolder.OpenFolderInWindow(goToFolderAction.FolderId, goToFolderAction.PageName, goToFolderAction.ShowAlternativeView);
                     else
-                        NavigateToFolder.OpenFolder(realAction__.FolderId);
+                        NavigateToFolder.OpenFolder(goToFolderAction.FolderId);
                 }
                 else
                 {
