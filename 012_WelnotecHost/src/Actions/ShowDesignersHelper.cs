@@ -33,7 +33,7 @@ using Welnotec.Designers.Rules;
 namespace Welnotec.Host.Actions
 {
 	/// <summary>
-	/// Opens the designers of part 010 (flow, form, end form, form background, page, rule, report
+	/// Opens the Welnotec.Designers designers (flow, form, end form, form background, page, rule, report
 	/// and text merge), their previews and the run-flow windows. A designer is built on the UI
 	/// thread, its Initialize runs on a BackgroundWorker, and its DesignerWindow is shown once that
 	/// finishes (as ElementRegistrationEditHelper does).
