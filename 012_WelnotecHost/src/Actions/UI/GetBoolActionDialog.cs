@@ -17,7 +17,7 @@ namespace Welnotec.Host.Actions.UI
                                Content = label,
                                VerticalAlignment = System.Windows.VerticalAlignment.Top,
                                VerticalContentAlignment = System.Windows.VerticalAlignment.Top,
-                               MinHeight = 23,
+                               MinHeight = ActionSizeHelper.DEFAULT_EDITOR_HEIGHT,
                            };
             // The label is passed as the checkbox content, so no separate label is shown.
             base.SetupDialog(title, null, cbEditor);

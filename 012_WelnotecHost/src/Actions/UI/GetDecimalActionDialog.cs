@@ -12,7 +12,7 @@ namespace Welnotec.Host.Actions.UI
         {
             // The editor works in double, so the answer round-trips decimal to double to decimal
             // and may lose precision.
-            editor = new NumericUpDown {Value = (double) currentAnswer, MinHeight = 23};
+            editor = new NumericUpDown {Value = (double) currentAnswer, MinHeight = ActionSizeHelper.DEFAULT_EDITOR_HEIGHT};
             base.SetupDialog(title, label, editor);
         }
 

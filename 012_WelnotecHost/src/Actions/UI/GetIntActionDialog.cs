@@ -20,7 +20,7 @@ namespace Welnotec.Host.Actions.UI
         {
             this.minValue = minValue;
             this.maxValue = maxValue;
-            editor = new IntUpDown(minValue, maxValue){MinHeight = 23};
+            editor = new IntUpDown(minValue, maxValue){MinHeight = ActionSizeHelper.DEFAULT_EDITOR_HEIGHT};
             editor.Value = currentAnswer;
             base.SetupDialog(title, label, editor);
 
@@ -51,7 +51,7 @@ namespace Welnotec.Host.Actions.UI
         /// </summary>
         public void SetupDialog(string title, string label, int currentAnswer)
         {
-            editor = new IntUpDown {MinHeight = 23};
+            editor = new IntUpDown {MinHeight = ActionSizeHelper.DEFAULT_EDITOR_HEIGHT};
             editor.Value = currentAnswer;
             base.SetupDialog(title, label, editor);
         }

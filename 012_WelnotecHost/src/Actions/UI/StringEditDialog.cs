@@ -35,7 +35,7 @@ namespace Welnotec.Host.Actions.UI
                 AcceptsReturn = multiline,
                 TextWrapping = multiline ? TextWrapping.Wrap : TextWrapping.NoWrap,
                 VerticalScrollBarVisibility = multiline ? ScrollBarVisibility.Auto : ScrollBarVisibility.Disabled,
-                MinHeight = multiline ? 100 : 23
+                MinHeight = multiline ? 100 : ActionSizeHelper.DEFAULT_EDITOR_HEIGHT
             };
             if (!multiline)
                 editor.KeyUp += OnEditorKeyUp;
