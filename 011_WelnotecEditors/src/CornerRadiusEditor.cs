@@ -45,7 +45,7 @@ namespace Welnotec.Editors
         {
             // Read fills the control; edits flow back through OnEditorPropertyChanged, which
             // writes the whole radius.
-            System.Windows.CornerRadius value = (System.Windows.CornerRadius)GetValue<System.Windows.CornerRadius>();
+            System.Windows.CornerRadius value = GetValue<System.Windows.CornerRadius>();
             this.editor.SetupDialog(value);
         }
 
