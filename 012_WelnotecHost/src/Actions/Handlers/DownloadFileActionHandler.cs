@@ -55,8 +55,7 @@ namespace Welnotec.Host.Actions.Handlers
                 if (!string.IsNullOrEmpty(downloadFileAction.FileInfo.FileExtension))
                 {
                     dialog.DefaultExt = downloadFileAction.FileInfo.FileExtension;
-                    string s = string.Format("{0} File|*.{1}", downloadFileAction.FileInfo.FileExtension, downloadFileAction.FileInfo.FileExtension);
-                    dialog.Filter = s;
+                    dialog.Filter = string.Format("{0} File|*.{1}", downloadFileAction.FileInfo.FileExtension, downloadFileAction.FileInfo.FileExtension);
                 }
             }
 
