@@ -1,7 +1,7 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): contract of the server's
 // PrintExportService (the operations the client calls) and its client, which reaches the implementation registered
 // with ServiceClientFactory; with none and a server address set, chart exports go to the chart renderer
-// (Parts/007/ChartRendererPrintExport.cs).
+// (ChartRendererPrintExport.cs).
 using DecisionsFramework.Design.Page.Layouts;
 using DecisionsFramework.SL;
 using DecisionsFramework.ServiceLayer.Actions.Common;
