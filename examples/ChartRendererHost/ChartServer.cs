@@ -156,9 +156,9 @@ namespace ChartRendererHost
                 return (HistoricalValueMode)Enum.Parse(typeof(HistoricalValueMode), text);
             if (key == "LabelBehavior")
                 return (CounterChartLabelBehavior)Enum.Parse(typeof(CounterChartLabelBehavior), text);
-            bool flag;
-            if (bool.TryParse(text, out flag))
-                return flag;
+            bool boolean;
+            if (bool.TryParse(text, out boolean))
+                return boolean;
             double number;
             if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                 return number;
