@@ -348,7 +348,7 @@ namespace DecisionsFramework.Design.Flow.Service.Debugging.Events
     }
 }
 
-namespace DecisionsFramework.Design.Flow.CoreActivities.Run { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Flow.CoreActivities.Run { internal static class FlowDesignerNamespaceMarker { } }
 
 namespace DecisionsFramework.Design.Flow.Service.Execution
 {

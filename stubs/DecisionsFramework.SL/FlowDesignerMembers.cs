@@ -208,17 +208,17 @@ namespace DecisionsFramework.ServiceLayer.Services.SearchFilters
 }
 
 // Namespaces of the framework that files of part 010 (Flows) import without using any type from them.
-namespace DecisionsFramework.Design.Hints.Shared { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.Design.Flow.CoreSteps.Connectors { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.Design.Flow.CoreSteps.Decision { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.Design.Flow.CoreSteps.Link { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.Design.Flow.Execution { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.Design.Flow.Service.StepFactories { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.Design.ProcessFocusedExperience { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.ServiceLayer.Actions.ContextActions { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.ServiceLayer.Actions.Folder { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.Data { internal static class NamespaceMarker010Flows { } }
-namespace DecisionsFramework.ServiceLayer.Services.Persistence.Remote.Shared { internal static class NamespaceMarker010Flows { } }
+namespace DecisionsFramework.Design.Hints.Shared { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.Connectors { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.Decision { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.Link { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.Design.Flow.Execution { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.Design.Flow.Service.StepFactories { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.Design.ProcessFocusedExperience { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.ServiceLayer.Actions.ContextActions { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.ServiceLayer.Actions.Folder { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.ServiceLayer.Services.ConfigurationStorage.Data { internal static class FlowDesignerNamespaceMarker { } }
+namespace DecisionsFramework.ServiceLayer.Services.Persistence.Remote.Shared { internal static class FlowDesignerNamespaceMarker { } }
 
 namespace DecisionsFramework.SL
 {

@@ -1,4 +1,4 @@
 // Stand-in for the outside framework's client assembly (DecisionsFramework.SL): framework namespaces that the
 // theme tester (014) imports. A namespace exists only through a type, so each gets an internal marker.
-namespace Decisions.Repositories.ForScheduledActions { internal static class NamespaceMarker014 { } }
-namespace DecisionsFramework.Design.Flow.CoreSteps.SubFlow { internal static class NamespaceMarker014 { } }
+namespace Decisions.Repositories.ForScheduledActions { internal static class ThemeTesterNamespaceMarker { } }
+namespace DecisionsFramework.Design.Flow.CoreSteps.SubFlow { internal static class ThemeTesterNamespaceMarker { } }
