@@ -336,16 +336,16 @@ namespace Welnotec.Controls.ReportDesigner
                 brushesProperty.SetValue(item, designerBrush, new object[] { });
             }
 
-            var selectionParameters = objectType.GetProperty("SelectionParameters");
-            if (selectionParameters != null)
+            var selectionParametersProperty = objectType.GetProperty("SelectionParameters");
+            if (selectionParametersProperty != null)
             {
-                selectionParameters.SetValue(item, row.SelectionParameters, new object[] { });
+                selectionParametersProperty.SetValue(item, row.SelectionParameters, new object[] { });
             }
 
-            var rowId = objectType.GetProperty("RowId");
-            if (rowId != null)
+            var rowIdProperty = objectType.GetProperty("RowId");
+            if (rowIdProperty != null)
             {
-                rowId.SetValue(item, row.RowId, new object[] { });
+                rowIdProperty.SetValue(item, row.RowId, new object[] { });
             }
         }
 
