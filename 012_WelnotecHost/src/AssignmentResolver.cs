@@ -74,7 +74,7 @@ namespace Welnotec.Host
         /// Any chosen action closes the dialog; the action itself runs through the menu items built
         /// from Actions.
         /// </summary>
-        private void OnMenuItemClicked(ContextMenuView menu, ContextMenuItem item)
+        private void OnMenuItemClicked(ContextMenuView sender, ContextMenuItem item)
         {
             this.Close();
         }
