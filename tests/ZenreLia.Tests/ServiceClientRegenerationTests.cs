@@ -3,6 +3,7 @@ using System.IO;
 using DecisionsFramework.ServiceLayer;
 using Xunit;
 using ZenreLia.ServicesClients;
+using ZenreLia.ServicesClients.Utilities;
 
 namespace ZenreLia.Tests
 {
@@ -33,6 +34,15 @@ namespace ZenreLia.Tests
             {
                 Directory.Delete(root, true);
             }
+        }
+
+        [Fact]
+        public void CodeFileNameWithAnUnderscoreParsesBackToItsDllAndType()
+        {
+            string dll, type;
+            ServiceClientHelper.ParseCodeFile(ServiceClientHelper.MakeCodeFile(typeof(EchoService).Assembly, "Echo.My_Type"), out dll, out type);
+            Assert.Equal("ZenreLia.Tests.dll", dll);
+            Assert.Equal("Echo.My_Type", type);
         }
     }
 }

@@ -16,7 +16,8 @@ namespace ZenreLia.ServicesClients.Utilities
 	/// </summary>
 	public static class ServiceClientHelper
 	{
-		public const string DELIMITER = "_";
+		// Type names and ordinary dll file names hold no "#", so a code file name has exactly two parts.
+		public const string DELIMITER = "#";
 
 		private static Log log = new Log("Server");
 
@@ -257,7 +258,7 @@ namespace ZenreLia.ServicesClients.Utilities
 		}
 
 		/// <summary>
-		/// Groups code files named DLL_TYPE.cs by dll name. Each group keeps the write time of the
+		/// Groups code files named DLL#TYPE.cs by dll name. Each group keeps the write time of the
 		/// first file seen for that dll, which depends on file order.
 		/// </summary>
 		public static GeneratedCodeInfo[] ParseCodeDirectory(string codeDirectoryPath)
@@ -292,7 +293,7 @@ namespace ZenreLia.ServicesClients.Utilities
 		}
 		
 		/// <summary>
-		/// Deletes every file whose name is not DLL_TYPE.cs.
+		/// Deletes every file whose name is not DLL#TYPE.cs.
 		/// </summary>
 		public static void RemoveNonCodeFiles(string codeDirectoryPath)
 		{
@@ -325,7 +326,7 @@ namespace ZenreLia.ServicesClients.Utilities
 			
 			// The wildcard match is confirmed with IsCodeFileName, so names with extra delimiters
 			// are not deleted.
-			foreach(FileInfo fi in di.GetFiles(dllName + "_*.cs"))
+			foreach(FileInfo fi in di.GetFiles(dllName + DELIMITER + "*.cs"))
 			{
 				if(IsCodeFileName(fi.Name))
 					fi.Delete();
@@ -340,9 +341,9 @@ namespace ZenreLia.ServicesClients.Utilities
 			if(IsCodeFileName(fileName) == false)
 				throw new Exception("file name " + fileName + " is not a valid code file name");
 			
-			//DLL_SERVICE.cs
+			//DLL#SERVICE.cs
 			fileName = Path.GetFileNameWithoutExtension(fileName);
-			//DLL_SERVICE
+			//DLL#SERVICE
 			string[] tokens = fileName.Split(new string[]{DELIMITER}, StringSplitOptions.None);
 
 			dllName = tokens[0];
@@ -359,13 +360,13 @@ namespace ZenreLia.ServicesClients.Utilities
 			
 			fileName = Path.GetFileNameWithoutExtension(fileName);
 			// Empty parts are dropped here but kept when ParseCodeFile splits, so a name like
-			// "a__b.cs" passes this check and then parses into an empty type name.
+			// "a##b.cs" passes this check and then parses into an empty type name.
 			return fileName.Split(new string[]{DELIMITER}, StringSplitOptions.RemoveEmptyEntries).Length == 2;
 		}
 		
 		public static string MakeCodeFile(Assembly assembly, string typeName)
 		{
-			// The dll part includes the file extension, such as "X.dll_Type.cs".
+			// The dll part includes the file extension, such as "X.dll#Type.cs".
 			return Path.GetFileName(assembly.Location) + DELIMITER + typeName + ".cs";
 		}
 	}
