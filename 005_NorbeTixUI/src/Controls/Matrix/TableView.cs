@@ -76,13 +76,9 @@ namespace NorbeTix.UI.Controls.Matrix
                 tableView.Render();
             }
         }
-        /// <summary>
-        /// The registered type is IEnumerable&lt;DataPair&gt;, while this property casts to
-        /// IEnumerable&lt;DataPair[]&gt;.
-        /// </summary>
-        public IEnumerable<DataPair[]> ItemsSource
+        public IEnumerable<DataPair> ItemsSource
         {
-            get { return (IEnumerable<DataPair[]>)GetValue(ItemsSourceProperty); }
+            get { return (IEnumerable<DataPair>)GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
         public override void OnApplyTemplate()
