@@ -60,8 +60,8 @@ namespace NorbeTix.UI.Controls
             Loaded += ContactEditor_Loaded;
             Unloaded += ContactEditor_Unloaded;
             InitializeContactDetailTypeComboBox();
-            // The bus listeners are registered at construction, and each new instance replaces the
-            // ones held in the static IDs.
+            // The bus listeners are registered at construction and held per instance, so several
+            // editors each keep their own.
             AddEventListeners();
             // SetModelData must run after portalSettings is assigned.
             SetModelData();
@@ -172,6 +172,9 @@ namespace NorbeTix.UI.Controls
         {
             //need this because of the tabs, when the tab is closed the open dialog does not get closed
             ClientEventsHandler.UnRegister(CONTACT_INFO_CHANGED_EVENT_ID);
+            // The bus listeners go with the control, and come back on Loaded.
+            foreach (string listenerID in new[] { addressListenerID, phoneListenerID, emailListenerID, imListenerID, otherContactListenerID, autoAddListenerID })
+                NotificationBusRepository.GetBus(CONTACT_INFO_CHANGED_NOTIFICATION_BUS).RemoveListener(listenerID);
         }
 
         private void ContactEditor_Loaded(object sender, RoutedEventArgs e)
@@ -179,6 +182,7 @@ namespace NorbeTix.UI.Controls
             // Registers the event again on every Loaded, so re-adding the control to the tree
             // restores it.
             ClientEventsHandler.Register(CONTACT_INFO_CHANGED_EVENT_ID, CONTACT_INFO_CHANGED_NOTIFICATION_BUS);
+            AddEventListeners();
         }
 
         private void hyperlinkContactDetailAdvancedDetails_Click(object sender, RoutedEventArgs e)
@@ -1044,16 +1048,15 @@ namespace NorbeTix.UI.Controls
         }
 
         /// <summary>
-        /// These listener IDs are static, so every ContactEditor instance shares them. Each new
-        /// instance removes the listeners the previous instance registered, which means only the
-        /// most recently constructed editor receives bus events.
+        /// These listener IDs belong to this instance, so re-registering replaces only this
+        /// editor's listeners and every editor on a form receives bus events.
         /// </summary>
-        static String addressListenerID = null;
-        static String phoneListenerID = null;
-        static String emailListenerID = null;
-        static String imListenerID = null;
-        static String otherContactListenerID = null;
-        static String autoAddListenerID = null;
+        String addressListenerID = null;
+        String phoneListenerID = null;
+        String emailListenerID = null;
+        String imListenerID = null;
+        String otherContactListenerID = null;
+        String autoAddListenerID = null;
 
         #endregion
 
