@@ -367,10 +367,10 @@ namespace Welnotec.Components
                         OpenHtmlHelper.OpenUrl(url, RelativeToBaseURL, PopupWidth, PopupHeight, IsChrome);
                         break;
                     case HtmlSourceEnum.Html:
-                        // Live data HTML is used only in test mode; in every other state the popup
-                        // shows the data name in brackets, for example "[Body]", or "[n/a]" when
-                        // no name is set.
-                        string dataHtmlOrPlaceholder = EnvironmentState == SilverEnvironmentState.Preview? dataHtml : string.Format("[{0}]", string.IsNullOrEmpty(DataName) ? "n/a" : DataName); 
+                        // Live data HTML is used in test mode and on a running form; in any other
+                        // state the popup shows the data name in brackets, for example "[Body]", or
+                        // "[n/a]" when no name is set.
+                        string dataHtmlOrPlaceholder = EnvironmentState == SilverEnvironmentState.Preview || EnvironmentState == SilverEnvironmentState.Runtime ? dataHtml : string.Format("[{0}]", string.IsNullOrEmpty(DataName) ? "n/a" : DataName); 
                         OpenHtmlHelper.PopupHtml(dataHtmlOrPlaceholder, PopupWidth, PopupHeight, IsChrome);
                         break;
                     case HtmlSourceEnum.Static:
