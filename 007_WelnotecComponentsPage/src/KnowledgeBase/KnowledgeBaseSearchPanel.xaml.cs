@@ -22,14 +22,14 @@ namespace Welnotec.Components.Page.KnowledgeBase
             if(this.chkArticle.IsChecked.Value) knowledgeBaseTypes.Add("Article");
             if(this.chkDocument.IsChecked.Value) knowledgeBaseTypes.Add("Document");
             if(this.chkAlert.IsChecked.Value) knowledgeBaseTypes.Add("Alert");
+            if(this.chkFaq.IsChecked.Value) knowledgeBaseTypes.Add("FAQ");
             // The single Links box maps to two server types.
             if(this.chkLinks.IsChecked.Value)
             {
                 knowledgeBaseTypes.Add("InternalLink");
                 knowledgeBaseTypes.Add("ExternalLink");
             }
-            // chkFaq is not read here, so ticking FAQ adds nothing to the types. If no box is
-            // ticked, an empty array is sent.
+            // If no box is ticked, an empty array is sent.
             this.InvokeSearchSelectionChanged(new SearchEventArgs(e.SearchText, this.postedBy.Text, this.PostedAfter.SelectedDate, this.postedBefore.SelectedDate, knowledgeBaseTypes.ToArray()));
             // Focus moves to the panel after the search is raised.
             this.Focus();
