@@ -379,9 +379,8 @@ namespace Welnotec.Core
             if (height == 0)
                 height = Convert.ToDouble(((ScriptObject)HtmlPage.Document.DocumentElement).GetProperty("clientHeight"));
 
-            // Skips the attribute writes when the size is unchanged. A change to minWidth alone
-            // through UpdateSurfaceConstraints is therefore not applied until the window size
-            // changes.
+            // Skips the attribute writes when the size is unchanged. UpdateSurfaceConstraints
+            // forgets the last size first, so new constraints are applied at once.
             if (width == this.lastWindowWidth && height == this.lastWindowHeight)
                 return;
 
@@ -829,6 +828,7 @@ namespace Welnotec.Core
             this.minWidth = minWidth;
             this.minHeight = minHeight;
             this.useZoomFactor = useZoomFactor;
+            this.lastWindowWidth = 0;
             if(!SilverDispatcher.IsOnUIThread)
                 SilverDispatcher.Send(() => this.UpdatePluginSize() );
             else
