@@ -14,7 +14,8 @@ namespace Welnotec.Core.Dialogs
     public partial class PickExistingElementControl : UserControl
     {
         /// <summary>
-        /// Keeps the last tree leaf chosen; selecting a folder node afterwards does not clear it.
+        /// Keeps the last leaf chosen in the tree or the search results; selecting a folder node
+        /// afterwards does not clear it.
         /// </summary>
         private string registrationId;
         private ElementType elementType;
@@ -201,10 +202,13 @@ namespace Welnotec.Core.Dialogs
             paneSearch.Visibility = Visibility.Collapsed;
             paneBrowse.Visibility = Visibility.Visible;
 
-            // Leaves the pane hidden when nothing was chosen in the tree, because PreviewItem is
-            // skipped.
+            // The tree's leaf, shown again, is the pick again. Leaves the pane as it is when nothing
+            // was chosen in the tree, because PreviewItem is skipped.
             if (itemSelectedInTree != null)
+            {
+                this.registrationId = itemSelectedInTree.EntityId;
                 PreviewItem(itemSelectedInTree);
+            }
         }
     }
 }
