@@ -41,21 +41,20 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             {
                 // An empty name gets a default of "Run" plus the report name, written back into
                 // the text box.
-                if (string.IsNullOrEmpty(txtAPIName.Text))
-                    txtAPIName.Text = "Run" + rptWizardScreen.Context.Preview.Name;
-                return this.txtAPIName.Text;
+                if (string.IsNullOrEmpty(txtTypeName.Text))
+                    txtTypeName.Text = "Run" + rptWizardScreen.Context.Preview.Name;
+                return this.txtTypeName.Text;
             }
             set
             {
-                if (this.txtAPIName.Text == value)
-                    return;
+                if (this.txtTypeName.Text != value)
+                    this.txtTypeName.Text = value;
 
-                this.txtAPIName.Text = value;
-
-                // The stored text has characters that are not allowed in language names removed,
-                // so the box may end up differing from the value assigned.
-                if (txtAPIName.Text != null)
-                    this.txtAPIName.Text = StringUtils.StripInvalidCharactersFromLanguageName(this.txtAPIName.Text);
+                // The stored text has characters that are not allowed in language names removed
+                // (also when the box already holds the value, as when it is left), so the box may
+                // end up differing from the value assigned.
+                if (txtTypeName.Text != null)
+                    this.txtTypeName.Text = StringUtils.StripInvalidCharactersFromLanguageName(this.txtTypeName.Text);
 
             }
         }
