@@ -64,11 +64,8 @@ namespace Welnotec.Designers.Flows.Editors
 
         public bool Submit()
         {
-            // Unlike DefaultAssignedCustomFormEditor, this submits the context before validating,
-            // so values are submitted even when the step is then refused.
-            if (editor != null && editor.Context != null) editor.Context.Submit();
-
-            // Prevents editing-Done if there are validation errors
+            // Prevents editing-Done if there are validation errors; as in
+            // DefaultAssignedCustomFormEditor, the context is submitted only once it validates.
 
             var validationIssues = this.editor != null ? this.editor.GetCurrentValidationIssues() : null;
 
@@ -78,6 +75,7 @@ namespace Welnotec.Designers.Flows.Editors
                 return false;
             }
 
+            if (editor != null && editor.Context != null) editor.Context.Submit();
             return true;
         }
 
