@@ -67,7 +67,7 @@ namespace Welnotec.Designers.Flows.QuickAdd {
             // OnWrapedTreeInitialized.
             if (nodeType == QuickAddNodeModelType.Root || nodeType == QuickAddNodeModelType.Integrations) {
                 wrappedTree.Initialize();
-            } else if (!nodes.IsEmpty()) {
+            } else if (wrappedTree != null) {
                 SilverDispatcher.StartSafeThread(() => {
                     InitializeNodes();
 
