@@ -26,13 +26,9 @@ namespace Welnotec.Host.Actions.Handlers
             dialog.SetupDialog("Test Approval Creation", null, approvalEditor, null, new Size(640, 480));
             dialog.Closed += (a, b) =>
                                  {
-                                     // Completion is only signalled when the dialog closes with no
-                                     // result set at all; closing with OK or Cancel does not
-                                     // signal it.
-                                     if (!dialog.DialogResult.HasValue)
-                                     {
-                                         OnExecutionCompleted();
-                                     }
+                                     // Completion is signalled however the dialog closes: OK,
+                                     // Cancel or the close button.
+                                     OnExecutionCompleted();
                                  };
             dialog.Show();
         }
