@@ -31,8 +31,8 @@ namespace Welnotec.Host.Actions.Handlers
     public class MakeMultiSelectionActionHandler : BaseActionHandler, IMultipleActionHandler
     {
         /// <summary>
-        /// Unlike the single-choice handlers, a cancelled dialog here never calls
-        /// OnExecutionCompleted; completion happens only through the callback.
+        /// The callback is invoked only on OK, and it is then responsible for calling
+        /// OnExecutionCompleted; on cancel this method completes the action itself.
         /// </summary>
         public void Execute(AbstractUserContext userContext, BaseActionType action, string folderID, Action<string[]> selectedValues)
         {
@@ -63,6 +63,10 @@ namespace Welnotec.Host.Actions.Handlers
                         {
                             selectedValues.Invoke(editor.GetSelectedValues());
                         }
+                        else
+                        {
+                            this.OnExecutionCompleted();
+                        }
                     };
             }
             else
@@ -78,6 +82,10 @@ namespace Welnotec.Host.Actions.Handlers
                     {
                         var values = editor.GetSelectedValues();
                         selectedValues.Invoke(values);
+                    }
+                    else
+                    {
+                        this.OnExecutionCompleted();
                     }
                 };
             }
