@@ -30,8 +30,8 @@ namespace Welnotec.Editors
 
         public override void Initialize(IContextProvider provider, PropertyNodeInformation context)
         {
-            // An explicit IsNullable setting wins; without it nullability is guessed from the
-            // runtime type in ReadValue.
+            // An explicit IsNullable setting wins; without it ReadValue takes a null value to mean
+            // the property is nullable.
             IDictionary<string, object> config = provider.GetEditorConfigurationValue(context.NodePath);
             if (config != null && config.Keys != null && config.Keys.Contains("IsNullable"))
             {
@@ -52,12 +52,18 @@ namespace Welnotec.Editors
                 return;
             }
             object value = GetValue();
+            // A boxed DateTime? reads as a plain DateTime, so only a null value shows that the
+            // property takes null.
+            if (value == null && !isNullableDefined)
+            {
+                isNullable = true;
+            }
             if (value != null)
             {
                 if (!isNullableDefined)
                 {
                     Type type = value.GetType();
-                    isNullable = type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
+                    isNullable |= type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
                 }
                 // DateTime.MinValue is taken as unset and replaced with the current time, written
                 // back once and counted.
