@@ -52,12 +52,6 @@ namespace Welnotec.Editors
                 return;
             }
             object value = GetValue();
-            // A boxed DateTime? reads as a plain DateTime, so only a null value shows that the
-            // property takes null.
-            if (value == null && !isNullableDefined)
-            {
-                isNullable = true;
-            }
             if (value != null)
             {
                 if (!isNullableDefined)
@@ -73,6 +67,12 @@ namespace Welnotec.Editors
                     ++setCount;
                     SetValue(value);
                 }
+            }
+            else if (!isNullableDefined)
+            {
+                // A boxed DateTime? reads as a plain DateTime, so only a null value shows that the
+                // property takes null.
+                isNullable = true;
             }
             picker.SelectedDateTime = value as DateTime?;
         }
