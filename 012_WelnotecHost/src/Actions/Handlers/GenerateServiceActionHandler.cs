@@ -44,7 +44,9 @@ namespace Welnotec.Host.Actions.Handlers
 			
 
 			// The structure loads off the UI thread while the dialog is already showing, so the
-			// checkboxes are filled later through SafeExecuteUI, which control access requires.
+			// checkboxes are filled later through SafeExecuteUI, which control access requires;
+			// OK stays disabled until then.
+			dialog.IsOkButtonEnabled = false;
 			SilverInvoker.SafeExecuteAsync(() =>
 			{
 				// entityID is passed as the data structure's name.
@@ -55,6 +57,7 @@ namespace Welnotec.Host.Actions.Handlers
 					editor.chkAddAction.IsChecked = dataStructure.AddAction;
 					editor.chkDeleteAction.IsChecked = dataStructure.DeleteAction;
 					editor.chkEditAction.IsChecked = dataStructure.EditAction;
+					dialog.IsOkButtonEnabled = true;
 				});
 			});
 
@@ -65,8 +68,8 @@ namespace Welnotec.Host.Actions.Handlers
 				if(dialog.DialogResult == true)
 				{
 					MessageDialog.Show("Changes for Service & Actions will not be reflected until restart", MessageDialogIcon.Attention);
-					// If the user confirms before the load finishes, dataStructure is still null
-					// and the checkbox values are not copied.
+					// OK is enabled only once the load has filled the checkboxes, so dataStructure
+					// is set here.
 					if (dataStructure != null)
 					{
 						// IsChecked is a nullable bool, so comparing with true turns an
