@@ -287,9 +287,8 @@ namespace Welnotec.Host.Actions.UI
         }
 
         /// <summary>
-        /// On the search tab, the pick types come from Setup and the invoked types come from the
-        /// selected row. On the browse tab, it is the reverse. Returns null when the active tab has
-        /// no selection.
+        /// On both tabs, the pick types come from the selected row and the invoked types come from
+        /// Setup. Returns null when the active tab has no selection.
         /// </summary>
         public FolderEntityData GetAnswer()
         {
@@ -302,10 +301,10 @@ namespace Welnotec.Host.Actions.UI
                     var data = new FolderEntityData();
                     data.PickEntityID = row.GetValue<string>("Id");
                     data.PickEntityName = row.GetValue<string>("EntityName");
-                    data.PickEntityType = pickType;
-                    data.PickEntityExtensionType = pickExtensionType;
-                    data.InvokedEntityType = row.GetValue<string>("TypeName");
-                    data.InvokedEntityExtensionType = row.GetValue<string>("ExtensionTypeName");
+                    data.PickEntityType = row.GetValue<string>("TypeName");
+                    data.PickEntityExtensionType = row.GetValue<string>("ExtensionTypeName");
+                    data.InvokedEntityType = invokedType;
+                    data.InvokedEntityExtensionType = invokedExtensionType;
                     return data;
                 }
             }
