@@ -469,16 +469,16 @@ namespace Welnotec.Host.Views
 						if (this.layoutRoot != null)
 							this.layoutRoot.Visibility = Visibility.Visible;
 
-						// HideToolbar collapses only the toolbar host; Center and
-						// CenterHideToolbar force it visible; any other setting leaves the toolbar
-						// host's visibility as it was.
-						if ( controller.ChromeSetting == ChromeSetting.HideToolbar )
+						// HideToolbar and CenterHideToolbar collapse only the toolbar host; Center
+						// forces it visible; any other setting leaves the toolbar host's
+						// visibility as it was.
+						if ( controller.ChromeSetting == ChromeSetting.HideToolbar ||
+							controller.ChromeSetting == ChromeSetting.CenterHideToolbar )
 						{
 							if (this.toolbarHost != null)
 								this.toolbarHost.Visibility = Visibility.Collapsed;
 						}
-						else if ( controller.ChromeSetting == ChromeSetting.Center ||
-							controller.ChromeSetting == ChromeSetting.CenterHideToolbar )
+						else if ( controller.ChromeSetting == ChromeSetting.Center )
 						{
 							if (this.toolbarHost != null)
 								this.toolbarHost.Visibility = Visibility.Visible;
