@@ -192,15 +192,15 @@ namespace Welnotec.Components
                 // Empty text passes here; otherwise each type passes only when its pattern matches; any type without a branch here,
                 // CustomRegex aside, is reported as invalid. Examples: Money accepts "$12" and
                 // "12.50" but not "12.5"; SSN needs "123-45-6789". The Email pattern has no
-                // anchors, so a match anywhere in the text passes. In the Decimal pattern the
-                // unescaped "." matches any character.
+                // anchors, so a match anywhere in the text passes. Decimal accepts "12", "12.5"
+                // and "12,5" but not "12a5".
                 if (string.IsNullOrEmpty(this.TypedContent.Text))
                     validate = true;
                 else if (this.TextType == TextType.Integer && Regex.IsMatch(this.TypedContent.Text, "^\\d*[0-9]?$"))
                     validate = true;
                 else if (this.TextType == TextType.Email && Regex.IsMatch(this.TypedContent.Text, "\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*"))
                     validate = true;
-                else if (this.TextType == TextType.Decimal && Regex.IsMatch(this.TypedContent.Text, "^\\d*[0-9](|.\\d*[0-9]|,\\d*[0-9])?$"))
+                else if (this.TextType == TextType.Decimal && Regex.IsMatch(this.TypedContent.Text, "^\\d*[0-9](|\\.\\d*[0-9]|,\\d*[0-9])?$"))
                     validate = true;
                 else if (this.TextType == TextType.Money && Regex.IsMatch(this.TypedContent.Text, "^\\$?\\d+(\\.(\\d{2}))?$"))
                     validate = true;
@@ -238,7 +238,7 @@ namespace Welnotec.Components
                     validate = true;
                 else if (this.TextType == TextType.Email && Regex.IsMatch(this.Text, "\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*"))
                     validate = true;
-                else if (this.TextType == TextType.Decimal && Regex.IsMatch(this.Text, "^\\d*[0-9](|.\\d*[0-9]|,\\d*[0-9])?$"))
+                else if (this.TextType == TextType.Decimal && Regex.IsMatch(this.Text, "^\\d*[0-9](|\\.\\d*[0-9]|,\\d*[0-9])?$"))
                     validate = true;
                 else if (this.TextType == TextType.Money && Regex.IsMatch(this.Text, "^\\$?\\d+(\\.(\\d{2}))?$"))
                     validate = true;
