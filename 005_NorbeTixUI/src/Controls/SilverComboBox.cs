@@ -763,7 +763,8 @@ namespace NorbeTix.UI.Controls
         }
 
         /// <summary>
-        /// Items with an empty display text are left out of the suggestions.
+        /// Items with an empty display text are left out of the suggestions. New items refresh a
+        /// list that is open; a closed one stays closed.
         /// </summary>
         private void SetupSuggestionDataItems(Boolean isInitializing = false)
         {
@@ -780,7 +781,7 @@ namespace NorbeTix.UI.Controls
                     this.searchSuggestion.DataItems.Add(new SuggestionEntity() { EntityName = entityName, Tag = item });
             }
 
-            if (!isInitializing)
+            if (!isInitializing && this.searchSuggestion.AreSuggestionsVisible)
             {
                 this.UpdateSuggestions();
             }
