@@ -239,8 +239,8 @@ namespace Welnotec.Components.Page.Charts
                 this.searchSuggestion.AutoClose = true;
             }
 
-            // The dialog is created eagerly because the text box handler calls into it without a
-            // null check.
+            // The dialog is created eagerly so the text box handler finds it; after Reset the
+            // handler creates it again.
             EnsureSelectionDialog();
         }
 
@@ -358,6 +358,9 @@ namespace Welnotec.Components.Page.Charts
                 if (this.shown)
                     CloseDropDown();
 
+                // Reset drops the dialog, so typing before the drop-down is reopened builds it again.
+                if (this.selectDialog == null)
+                    EnsureSelectionDialog();
                 this.selectDialog.EnsureModel();
                 ChartSourceRootNodeModel rootModel =  selectDialog.RootNodeModel;
 
