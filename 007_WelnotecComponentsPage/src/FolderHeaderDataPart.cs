@@ -269,10 +269,13 @@ namespace Welnotec.Components.Page
                                 false);
 
                             // With no actions, the method returns here. Any menu already in
-                            // actionMenuHolder from an earlier folder stays in place, and
-                            // folderActions stays visible.
+                            // actionMenuHolder from an earlier folder stays in place, but
+                            // folderActions is hidden so that folder's actions cannot be run.
                             if (items == null || items.Length == 0)
+                            {
+                                folderActions.Visibility = Visibility.Collapsed;
                                 return;
+                            }
 
                             var cm = new ContextMenuView(items);
                             // The limit is removed so the embedded menu lists every action instead
