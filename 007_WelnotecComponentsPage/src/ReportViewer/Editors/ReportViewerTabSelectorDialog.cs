@@ -61,6 +61,9 @@ namespace Welnotec.Components.Page.ReportViewer.Editors
 
 			try
 			{
+				// Replacing ItemsSource clears a current selection, which is not a user pick
+				// either.
+				this.ignoreSelection = true;
 				if (isLoading)
 				{
 					this.list.IsEnabled = false;
