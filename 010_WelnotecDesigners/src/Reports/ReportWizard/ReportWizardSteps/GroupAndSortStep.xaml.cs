@@ -276,8 +276,8 @@ namespace Welnotec.Designers.Reports.ReportWizard.ReportWizardSteps
             foreach (string groupColumn in groupedColumns)
             {
                 // Empty names and fields that are missing from the preview columns are skipped
-                // without showing a box.
-                if (!String.IsNullOrEmpty(groupColumn))
+                // without showing a box, as are all names while there is no preview yet.
+                if (!String.IsNullOrEmpty(groupColumn) && reportDataGridLayout.ReportContext.Preview != null && reportDataGridLayout.ReportContext.Preview.Columns != null)
                 {
                     ReportColumnInfo info = reportDataGridLayout.ReportContext.Preview.Columns.FirstOrDefault<ReportColumnInfo>(c => c.FieldName == groupColumn);
                     if (info != null)
