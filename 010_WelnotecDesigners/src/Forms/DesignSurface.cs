@@ -627,10 +627,10 @@ namespace Welnotec.Designers.Forms
         }
         public override void Read(ReadStream stream)
         {
-            // A missing key yields 0, not NaN, so older saved data loads with a zero design size
-            // rather than an unset one.
-            designerWidth = stream.GetValue<double>("designerWidth", 0d);
-            designerHeight = stream.GetValue<double>("designerHeight", 0d);
+            // A missing key yields NaN, so older saved data loads with an unset design size
+            // rather than a zero one.
+            designerWidth = stream.GetValue<double>("designerWidth", double.NaN);
+            designerHeight = stream.GetValue<double>("designerHeight", double.NaN);
             base.Read(stream);
         }
         public override void Save(WriteStream stream)
