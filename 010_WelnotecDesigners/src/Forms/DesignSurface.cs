@@ -177,9 +177,9 @@ namespace Welnotec.Designers.Forms
             get { return root; }
             set
             {
-                // TakeChildren is lazy, and this result is never enumerated. Its removal callbacks
-                // therefore never run in this setter.
-                var notUsedComponents = TakeChildren();
+                // The current root, if any, is detached first: its children get their removal
+                // callbacks, its handlers are dropped and it leaves the surface and the content.
+                RemoveCurrentRoot();
                 if (value != null)
                 {
                     // Only the five known root layouts are accepted. Any other container type
@@ -198,14 +198,6 @@ namespace Welnotec.Designers.Forms
                         throw new InvalidOperationException();
                     this.InvalidateArrange();
                     this.InvalidateMeasure();
-                }
-                else
-                {
-                    // When the value is null, the current root is detached from the surface and
-                    // the content is cleared. This assumes a root is already set.
-                    root.Surface = null;
-                    this.Content = null;
-                    root = value;
                 }
             }
         }
