@@ -1257,22 +1257,21 @@ namespace Welnotec.Designers.Flows
 				double anchY = snapTarget.Y + anchorPoint.Y;
 				
 				// A waypoint is dropped when the anchor crosses it on either axis. The sign of
-				// waypoint minus position is compared from before the drag and after the move, and
-				// a zero on either side never counts as a crossing. Example: a waypoint at X=200
-				// with the drag starting at X=150 gives +1, and an anchor now at X=230 gives -1,
-				// so the link's waypoints are cleared.
-				int beforeX = Math.Sign(link.Value.X - initialMouseLocation.X);
+				// waypoint minus anchor is compared from before the drag (the grab point less the
+				// grab offset gives the starting component origin) and after the move, and a zero
+				// on either side never counts as a crossing. Example: a waypoint at X=200 with the
+				// anchor starting at X=150 gives +1, and an anchor now at X=230 gives -1, so the
+				// link's waypoints are cleared.
+				int beforeX = Math.Sign(link.Value.X - (initialMouseLocation.X - this.mouseDownOffset.Value.Width + anchorPoint.X));
 				int afterX = Math.Sign(link.Value.X - anchX);
-				int beforeY = Math.Sign(link.Value.Y - initialMouseLocation.Y);
+				int beforeY = Math.Sign(link.Value.Y - (initialMouseLocation.Y - this.mouseDownOffset.Value.Height + anchorPoint.Y));
 				int afterY = Math.Sign(link.Value.Y - anchY);
 
 				if ((beforeX != 0 && afterX != 0 && beforeX != afterX) || (beforeY != 0 && afterY != 0 && beforeY != afterY))
 				{
 					recalculateMovement = true;
-					// This refers to the links array captured in the first-move block, which is
-					// shadowed here by the field of the same name. It is a Dictionary and is null
-					// when it holds no entry for the key, so ClearWaypoints is not reached through
-					// this path.
+					// This is the field holding every link by id (the first-move block's local of
+					// the same name is out of scope here), so the crossed link's waypoints are cleared.
 					if (links != null && links.ContainsKey(link.Key))
 					{
 						links[link.Key].ClearWaypoints();
