@@ -256,11 +256,11 @@ namespace Welnotec.Host.LocalServices
             {
                 long estimatedSize = buffer.Length;
                 IsolatedStorageFileStream fmhandle = null;
-                // An existing file is opened with Truncate, so its old contents are gone from here
-                // on whatever happens next.
+                // An existing file is opened without truncating it, so its old contents stay until
+                // the new bytes are written.
                 if (storage.FileExists(realFileName))
                 {
-                    fmhandle = storage.OpenFile(realFileName, FileMode.Truncate, FileAccess.Write);
+                    fmhandle = storage.OpenFile(realFileName, FileMode.Open, FileAccess.Write);
                     // When the old file is larger, the estimate becomes the size difference
                     // instead of the buffer length.
                     if (fmhandle.Length > estimatedSize)
@@ -301,9 +301,11 @@ namespace Welnotec.Host.LocalServices
                     using (fmhandle)
                     {
                         // Writes only with a positive estimate and enough free space; otherwise
-                        // the file is left created or truncated but empty and false is returned.
+                        // a new file is left created but empty, an existing one keeps its old
+                        // contents, and false is returned.
                         if (estimatedSize > 0 && AvailableFreeSpace >= estimatedSize)
                         {
+                            fmhandle.SetLength(0);
                             fmhandle.Write(buffer, 0, buffer.Length);
                             result = true;
                         }
