@@ -541,14 +541,14 @@ namespace Welnotec.Host.LocalServices
                         var count = reader.ReadUInt32();
                         for (uint i = 0; i < count; i++)
                         {
-                            // Add throws on a duplicate key; only IsolatedStorageException is
-                            // caught here.
+                            // Add throws on a duplicate key; that, like a truncated file, ends
+                            // the load with the mappings read so far.
                             mappedFiles.Add(reader.ReadString(), reader.ReadInt32());
                         }
                     }
                 }
             }
-            catch (IsolatedStorageException)
+            catch (Exception)
             {
             }
         }
