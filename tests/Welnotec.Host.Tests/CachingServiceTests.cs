@@ -52,5 +52,13 @@ namespace Welnotec.Host.Tests
             CachingService.Instance.StoreFolderViewData("folder-1", new FolderViewData { Pages = new ViewPageData[0] }, true);
             Assert.Equal("folder-1", heard);
         }
+
+        /// <summary>Folder data the server sends without pages is stored all the same.</summary>
+        [Fact]
+        public void FolderDataWithoutPagesIsStored()
+        {
+            CachingService.Instance.StoreFolderViewData("folder-2", new FolderViewData());
+            Assert.NotNull(CachingService.Instance.GetCachedFolderViewDataWithoutRefresh("folder-2"));
+        }
     }
 }

@@ -260,8 +260,8 @@ namespace Welnotec.Host.LocalServices
             if (folderViewData == null) return;
 
             // This adds a page on every call; data that has already been patched gets a second
-            // browse page if it is patched again.
-            List<ViewPageData> pages = folderViewData.Pages.ToList();
+            // browse page if it is patched again. A folder sent without pages starts from none.
+            List<ViewPageData> pages = (folderViewData.Pages ?? new ViewPageData[0]).ToList();
             string defaultPage = folderViewData.DefaultPageName;
 
             if (folderViewData.ShowBrowseView)
