@@ -144,9 +144,10 @@ namespace Welnotec.Host.LocalServices
         {
             if (string.IsNullOrWhiteSpace(folderId)) return null;
             // On a background thread a missing entry is loaded from the server; on the UI thread
-            // only the cache is read, so a miss there returns null and never blocks.
+            // only the cache is read under its lock, so a miss there returns null and never loads
+            // (it may wait while a worker holds the lock for a load).
             if (!SilverDispatcher.IsOnUIThread) return GetFolderViewDataOnBackgroundThread(folderId, sendNotification);
-            return folderViewDataCache.ContainsKey(folderId) ? folderViewDataCache[folderId].Data : null;
+            return GetCachedFolderViewDataWithoutRefresh(folderId);
         }
 
         internal FolderViewData GetCachedFolderViewDataWithoutRefresh(string folderId)
