@@ -170,7 +170,7 @@ namespace Welnotec.Host.LocalServices
                 INotificationBus bus = NotificationBusRepository.GetBus(KnownNotificationBuses.FolderNotificationBus);
                 bus.Send(new FolderChangedMessage() { FolderId = folderId });
             }
-            return folderViewDataCache.ContainsKey(folderId) ? folderViewDataCache[folderId].Data : null;
+            return GetCachedFolderViewDataWithoutRefresh(folderId);
         }
 
         private bool UpdateCachedFolderViewData(string folderId)
