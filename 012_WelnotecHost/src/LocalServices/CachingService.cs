@@ -382,7 +382,10 @@ namespace Welnotec.Host.LocalServices
             bool result = false;
             if (!string.IsNullOrEmpty(key))
             {
-                result = formDataCache.ContainsKey(key);
+                lock (formDataCacheLockObject)
+                {
+                    result = formDataCache.ContainsKey(key);
+                }
             }
             return result;
         }
